@@ -1,0 +1,16 @@
+using ICSharpCode.Core;
+using ICSharpCode.SharpDevelop;
+using ICSharpCode.SharpDevelop.Gui;
+using ICSharpCode.SharpDevelop.Project;
+using DorbeVo.Ide.Core;
+using ICSharpCode.SharpDevelop.Services;
+
+namespace Clarion.ASL
+{
+    public class Helper
+    {
+        public Helper()
+        {
+        } 
+    }
+}

@@ -1,0 +1,16 @@
+namespace Clarion.ASL
+{
+	/// <summary>
+	/// Per-key flags a driver may support for a given key type.
+	/// </summary>
+	public enum KeyAttribute
+	{
+		Descending,
+		MixedOrder,
+		Unique,
+		Case,
+		Nulls,
+		Primary,
+		AutoNumber
+	}
+}

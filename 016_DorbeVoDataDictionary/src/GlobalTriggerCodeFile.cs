@@ -1,0 +1,31 @@
+namespace DorbeVo.DataDictionary
+{
+    using ICSharpCode.Core;
+    using DorbeVo.Clarion;
+    using DorbeVo.Clarion.RefWraps;
+    using System;
+
+    [GlobalClass]
+    public class GlobalTriggerCodeFile
+    {
+        static GlobalTriggerCodeFile()
+        {
+            // The handlers are registered once, when the type is first used, and do nothing on
+            // thread start or finish.
+            RTL.CThreadSupport.AddOnStartHandler(__OnStartThread);
+            RTL.CThreadSupport.AddOnFinishHandler(__OnFinishThread);
+        }
+
+        private static void __OnStartThread(object sender, EventArgs args)
+        {
+        }
+
+        private static void __OnFinishThread(object sender, EventArgs args)
+        {
+        }
+
+        public static void __InitThreadSupport()
+        {
+        }
+    }
+}

@@ -1,0 +1,195 @@
+using System;
+using System.IO;
+using System.Collections.Generic;
+using DevExpress.Data.Filtering;
+using DevExpress.Data.Filtering.Exceptions;
+using ClarionCompiler.AST;
+
+namespace Dorbevo.ReportWriter.Parser
+{
+	public class Parser
+	{
+		private CriteriaOperator	m_result;
+		private List<OperandValue>	m_resultParameters;
+		public Parser()
+		{
+			m_result		 = null;
+			m_resultParameters  = new List<OperandValue>();
+		}
+
+		public void Parse(string expr)
+		{
+			using (TextReader reader = new StringReader(expr)) {
+				Lexer lexer = new Lexer(reader);
+				m_result  = Parse6(lexer);
+				lexer.AssertToken(Tokens.EndOfFile);
+			}
+		}
+
+		public CriteriaOperator Result {
+			get { return m_result; }
+		}
+
+		public List<OperandValue> ResultParameters {
+			get { return m_resultParameters; }
+		}
+
+		/// <summary>
+		/// Lowest precedence: "and" and "or" share one level and group left to right, so "a or b
+		/// and c" is "(a or b) and c".
+		/// </summary>
+		private CriteriaOperator Parse6(Lexer lexer)
+		{
+			CriteriaOperator res = Parse4(lexer);
+			while (true) {
+								if (lexer.MatchToken(Tokens.And)) {
+					res = new ClaBinaryOperator(EASTBinaryOperatorType.And, res, Parse4(lexer));
+				} else if (lexer.MatchToken(Tokens.Or)) {
+					res = new ClaBinaryOperator(EASTBinaryOperatorType.Or, res, Parse4(lexer));
+				} else {
+					break;
+				}
+			}
+			return res;
+		}
+
+		/// <summary>
+		/// Comparisons chain left to right, so "1 &lt; 2 &lt; 3" parses as "(1 &lt; 2) &lt; 3".
+		/// </summary>
+		private CriteriaOperator Parse4(Lexer lexer)
+		{
+			CriteriaOperator res = Parse1(lexer);
+			while (true) {
+				if (lexer.MatchToken(Tokens.Less)) {
+					res = new ClaBinaryOperator(EASTBinaryOperatorType.Lt, res, Parse1(lexer));
+				} else if (lexer.MatchToken(Tokens.LessEqual)) {
+					res = new ClaBinaryOperator(EASTBinaryOperatorType.Le, res, Parse1(lexer));
+				} else if (lexer.MatchToken(Tokens.Greater)) {
+					res = new ClaBinaryOperator(EASTBinaryOperatorType.Gt, res, Parse1(lexer));
+				} else if (lexer.MatchToken(Tokens.GreaterEqual)) {
+					res = new ClaBinaryOperator(EASTBinaryOperatorType.Ge, res, Parse1(lexer));
+				} else if (lexer.MatchToken(Tokens.Equal)) {
+					res = new ClaBinaryOperator(EASTBinaryOperatorType.Eq, res, Parse1(lexer));
+				} else if (lexer.MatchToken(Tokens.NotEqual)) {
+					res = new ClaBinaryOperator(EASTBinaryOperatorType.Ne, res, Parse1(lexer));
+				} else {
+					break;
+				}
+			}
+			return res;
+		}
+
+		/// <summary>
+		/// "+", "-" and "&amp;" share one level, so "'a' &amp; 1 + 2" is "('a' &amp; 1) + 2".
+		/// </summary>
+		private CriteriaOperator Parse1(Lexer lexer)
+		{
+			CriteriaOperator res = Parse2(lexer);
+			while (true) {
+				if (lexer.MatchToken(Tokens.Plus)) {
+					CriteriaOperator op = Parse2(lexer);
+					res = new ClaBinaryOperator(EASTBinaryOperatorType.Add, res, op);
+				} else if (lexer.MatchToken(Tokens.Minus)) {
+					CriteriaOperator op = Parse2(lexer);
+					res = new ClaBinaryOperator(EASTBinaryOperatorType.Sub, res, op);
+				} else if (lexer.MatchToken(Tokens.Ampersand)) {  
+					CriteriaOperator op = Parse2(lexer);
+					res = new ClaBinaryOperator(EASTBinaryOperatorType.Concat, res, op);
+				} else {
+					break;
+				}
+			}
+			return res;
+		}
+
+		private CriteriaOperator Parse2(Lexer lexer)
+		{
+			CriteriaOperator res = Parse5(lexer);
+			while (true) {
+				if (lexer.MatchToken(Tokens.Asterisk)) {
+					CriteriaOperator op = Parse5(lexer);
+					res = new ClaBinaryOperator(EASTBinaryOperatorType.Mult, res, op);
+				} else if (lexer.MatchToken(Tokens.Slash)) {
+					CriteriaOperator op = Parse5(lexer);
+					res = new ClaBinaryOperator(EASTBinaryOperatorType.Div, res, op);
+				} else if (lexer.MatchToken(Tokens.Percent)) {
+					CriteriaOperator op = Parse5(lexer);
+					res = new ClaBinaryOperator(EASTBinaryOperatorType.Mod, res, op);
+				} else
+					break;
+			}
+			return res;
+		}
+
+		/// <summary>
+		/// "^" binds tighter than "*" and groups left to right, so "2^3^2" is "(2^3)^2", that is
+		/// 64.
+		/// </summary>
+		private CriteriaOperator Parse5(Lexer lexer)
+		{
+			CriteriaOperator res = Parse3(lexer);
+			while (true) {
+				if (lexer.MatchToken(Tokens.Caret)) {
+					CriteriaOperator op = Parse3(lexer);
+					res = new ClaBinaryOperator(EASTBinaryOperatorType.Pow, res, op);
+				} else
+					break;
+			}
+			return res;
+		}
+
+		private CriteriaOperator Parse3(Lexer lexer)
+		{
+			CriteriaOperator res		= null;
+			// Brackets re-enter at the comparison level, so "and" or "or" inside brackets is never
+			// consumed there and the closing-bracket check fails.
+			if (lexer.MatchToken(Tokens.LeftBracket)) {
+				res = Parse4(lexer);
+				lexer.AssertToken(Tokens.RightBracket);
+			} else if (lexer.MatchToken(Tokens.Identifier)) {
+				Token tok            = lexer.MatchedToken;
+				if (lexer.MatchToken(Tokens.LeftBracket)) {
+					ClaFunctionOperator func = new ClaFunctionOperator(tok.Text);
+					// An immediate ")" gives a call with no operands; after a comma another
+					// operand is always parsed, so "f(a,)" is an error.
+					while (!lexer.MatchToken(Tokens.RightBracket)) {
+						func.Operands.Add(Parse4(lexer));
+						if (!lexer.MatchToken(Tokens.Comma)) {
+							lexer.AssertToken(Tokens.RightBracket);
+							break;
+						}
+					}
+					res = func;
+				} else {
+					res = new OperandProperty(tok.Text);
+				}
+			} else if (lexer.MatchToken(Tokens.Not)) {  
+				// Unary operators take a whole logical expression, so "-a + b" parses as "-(a +
+				// b)" and "not a and b" as "not (a and b)".
+				res = new ClaUnaryOperator(EASTUnaryOperatorType.Not, Parse6(lexer));
+			} else if (lexer.MatchToken(Tokens.Minus)) {
+				res = new ClaUnaryOperator(EASTUnaryOperatorType.Minus, Parse6(lexer));
+			} else if (lexer.MatchToken(Tokens.Plus)) {
+				res = new ClaUnaryOperator(EASTUnaryOperatorType.Plus, Parse6(lexer));
+			} else if (lexer.MatchToken(Tokens.String)) {
+				res = new OperandValue(lexer.MatchedToken.Text);
+			} else if (lexer.MatchToken(Tokens.IntNumber)) {
+				int val;
+				// A digit run too large for int gives a null node instead of an error.
+				if (int.TryParse(lexer.MatchedToken.Text, out val)) {
+					res = new OperandValue(val);
+				}
+			} else if (lexer.MatchToken(Tokens.RealNumber)) {
+				double val;
+				// Parsed with the current culture, so where the decimal separator is not "." the
+				// text "1.5" leaves a null node.
+				if (double.TryParse(lexer.MatchedToken.Text, out val)) {
+					res = new OperandValue(val);
+				}
+			} else {
+				lexer.ReportError();
+			}
+			return res;
+		}
+	}
+}

@@ -1,0 +1,150 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Clarion;
+using ClarionCompiler;
+
+namespace ClarionCompiler.AST
+{
+    /// <summary>
+    /// Grouped join (join ... into). It reuses the base join resolution, then rebuilds the scope so
+    /// that the into name is visible in place of the joined variable.
+    /// </summary>
+    class ASTQueryJoinInto : ASTQueryJoin
+    {
+        public CASTType IntoID;
+
+        public override CASTElement ResolveNames(CASTElement oParent, CASTClassDecl oOwnerClass, object oParams)
+        {
+            // The base call runs first so that m_InitContext holds the scope that existed before
+            // the join.
+            base.ResolveNames(oParent, oOwnerClass, oParams);
+            CASTVariableCollection context = new CASTVariableCollection();
+
+            CASTVariableCollection outerCtx = m_InitContext;
+            if (outerCtx != null)
+            {
+                foreach (CASTVariableDecl vd in outerCtx.Items)
+                {
+                    context.Add(vd);
+                }
+            }
+
+            string varName = IntoID.Name;
+            // The into variable takes the type of the whole source expression, not an element
+            // type.
+            CASTType type = InExpr.GetExprType();
+            if (type == null)
+            {
+                CASTPosition pos = Pos;
+                CError.Report(ErrorCode.SELFDEF_FUNC_CONFLICT, pos, varName);
+            }
+            context.Add(MakeVar(type, varName));
+
+            // This replaces the base context, so the joined range variable from the base is no
+            // longer in scope here.
+            m_Context = context;
+
+            // On and equals are resolved a second time, now against the scope that holds the into
+            // variable.
+            OnExpr.ResolveNames(this, oOwnerClass, null);
+            EqualsExpr.ResolveNames(this, oOwnerClass, null);
+
+            return null;
+        }
+
+        public override string ToString(List<ASTQueryClause> oParams)
+        {
+            string exprstr = string.Empty;
+            ASTQueryFrom from = null;
+            // from is dereferenced below without a null check, so a body as the first clause would
+            // throw.
+            if (oParams[0] is ASTQueryFrom)
+            {
+                from = (ASTQueryFrom)oParams[0];
+            }
+            else if (oParams[0] is ASTQueryBody)
+            {
+                ASTQueryBody body = (ASTQueryBody)oParams[0];
+            }
+
+            if (oParams.Count > 1)
+            {
+                for (int i = 1, n = oParams.Count; i < n; i++)
+                {
+                    // Every clause after the first produces a .GroupJoin, including clauses that
+                    // are not selects. Two trailing clauses give two calls.
+                    if (oParams[i] is ASTQuerySelect)
+                    {
+                        ASTQuerySelect select = (ASTQuerySelect)oParams[i];
+                        if (Type.Opt != null)
+                        {
+                            exprstr = exprstr + ".GroupJoin(" + InExpr.ToString(oParams) + Type.ToString(oParams) + ", [" + from.Type.Id.ToString()
+                            + "] -> " + OnExpr.ToString(oParams) + ", [" + Type.Id.ToString() + "] -> " + EqualsExpr.ToString(oParams) + ", ["
+                            + from.Type.Id.ToString() + ", " + IntoID.ToString() + "] -> " + select.Expr.ToString(oParams) + ")";
+                        }
+                        else
+                        {
+                            exprstr = exprstr + ".GroupJoin(" + InExpr.ToString(oParams) + ", [" + from.Type.Id.ToString()
+                            + "] -> " + OnExpr.ToString(oParams) + ", [" + Type.Id.ToString() + "] -> " + EqualsExpr.ToString(oParams) + ", ["
+                            + from.Type.Id.ToString() + ", " + IntoID.ToString() + "] -> " + select.Expr.ToString(oParams) + ")";
+                        }
+                    }
+                    else
+                    {
+                        if (Type.Opt != null)
+                        {
+                            exprstr = exprstr + ".GroupJoin(" + InExpr.ToString(oParams) + Type.ToString(oParams) + ", [" + from.Type.Id.ToString()
+                            + "] -> " + OnExpr.ToString(oParams) + ", [" + Type.Id.ToString() + "] -> " + EqualsExpr.ToString(oParams) + ", ["
+                            + from.Type.Id.ToString() + ", " + IntoID.ToString() + "] -> new {" + from.Type.Id.ToString() + ", " + IntoID.ToString() + "})";
+                        }
+                        else
+                        {
+                            exprstr = exprstr + ".GroupJoin(" + InExpr.ToString(oParams) + ", [" + from.Type.Id.ToString()
+                            + "] -> " + OnExpr.ToString(oParams) + ", [" + Type.Id.ToString() + "] -> " + EqualsExpr.ToString(oParams) + ", ["
+                            + from.Type.Id.ToString() + ", " + IntoID.ToString() + "] -> new {" + from.Type.Id.ToString() + ", " + IntoID.ToString() + "})";
+                        }
+                    }
+                }
+            }
+            else
+            {
+                // As in the plain join, a generated __Cla_xN name replaces the outer variable once
+                // X.Count differs from Xn.
+                if (from.X.Count == from.Xn)
+                {
+                    exprstr = exprstr + ".GroupJoin(" + InExpr.ToString(oParams) + ", [" + from.Type.Id.ToString()
+                    + "] -> " + OnExpr.ToString(oParams) + ", [" + Type.Id.ToString() + "] -> " + EqualsExpr.ToString(oParams) + ", ["
+                     + from.Type.Id.ToString() + ", " + IntoID.ToString() + "] -> new {" + from.Type.Id.ToString() + ", " + IntoID.ToString() + "})";
+                }
+                else
+                    exprstr = exprstr + ".GroupJoin(" + InExpr.ToString(oParams) + ", [__Cla_x" + from.X.Count.ToString()
+                    + "] -> " + OnExpr.ToString(oParams) + ", [" + Type.Id.ToString() + "] -> " + EqualsExpr.ToString(oParams) + ", ["
+                    + "__Cla_x" + from.X.Count.ToString() + ", " + IntoID.ToString()
+                    + "] -> new {__Cla_x" + from.X.Count.ToString() + ", " + IntoID.ToString() + "})";
+                {
+                    // This block runs in both branches of the if/else above, because the unbraced
+                    // else covers only the single assignment.
+                    Dictionary<string, bool> vlist = new Dictionary<string, bool>(StringComparer.CurrentCultureIgnoreCase);
+                    from.X.Add(vlist);
+                    if (!vlist.ContainsKey(from.Type.Id.ToString()))
+                    {
+                        vlist.Add(from.Type.Id.ToString(), false);
+                    }
+                    if (!vlist.ContainsKey(IntoID.ToString()))
+                    {
+                        // The flags are the reverse of the plain join: the into variable is true
+                        // and the outer variable false.
+                        vlist.Add(IntoID.ToString(), true);
+                    }
+                }
+            }
+            return exprstr;
+        }
+
+        public override void Cleanup()
+        {
+
+        }
+    }
+}

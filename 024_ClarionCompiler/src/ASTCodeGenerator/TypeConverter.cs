@@ -1,0 +1,60 @@
+namespace ClarionCompiler.ASTCodeGenerator
+{
+    using ClarionCompiler.AST;
+    using System;
+    using System.CodeDom;
+    using Clarion;
+
+    internal partial class TypeConverter
+    {
+        internal static bool HasDirectCast(CASTType from, CASTType to)
+        {
+            // Any target with dimensions counts as a direct cast, whatever the source type.
+            if (to.Dimensions > 0)
+            {
+                return true;
+            }
+            return from.HasDirectCast(to);
+        }
+
+        internal static CodeExpression ConvertExpr(CASTType typeTo, CASTExpression oExprFrom)
+        {
+            return ConvertExpr(typeTo, oExprFrom, false);
+        }
+
+        internal static CodeExpression ConvertExpr(CASTType typeTo, CASTExpression oExprFrom, bool bValueAssign)
+        {
+            CASTType type;
+            object obj2;
+            string strNameTo;
+            // Fold to a constant only when no report data is involved; with the compact option
+            // set, argument-taking expressions are never folded and always go through the runtime
+            // conversion path.
+            if (!oExprFrom.HasReportData && (!CASTCodeGenerator.GetInstance().GetCompOpt().compact || !(oExprFrom is CASTWithArgumentsExpr)))
+            {
+                obj2 = oExprFrom.Evaluate();
+                strNameTo = GetToTypeNameForEvalCasting(typeTo.InternalType);
+                // NotAValue marks an expression that cannot be evaluated at compile time, and a
+                // null type name means the target type has no typed-constant form.
+                if (obj2 != CASTExpression.NotAValue && strNameTo != null)
+                {
+                    return new CodePrimitiveExpression(RTLSupport.CastObjectToTypedObject(obj2, strNameTo));
+                }
+            }
+            type = oExprFrom.GetExprType();
+            CodeExpression oExprFrom2 = CASTExprConverter.Convert(oExprFrom);
+            // Identical types need no conversion, so the converted expression is returned
+            // unchanged.
+            if (object.Equals(typeTo, type))
+            {
+                return oExprFrom2;
+            }
+            return ConvertExpr(typeTo, type, oExprFrom2, bValueAssign);
+        }
+
+        internal static CodeExpression ConvertExpr(CASTType typeTo, CASTType typeFrom, CodeExpression oExprFrom)
+        {
+            return ConvertExpr(typeTo, typeFrom, oExprFrom, false);
+        }
+    }
+}

@@ -1,0 +1,23 @@
+/// <summary>
+/// Build version constants used elsewhere in the program.
+/// </summary>
+internal static class RevisionClass
+{
+    public const string Version = "10.0";
+    public const string FilePostFix = "100";
+    public const string FileVersion = "10.0";
+    public const string NetVersion = "4.0";
+
+    public const string Ver = "la";
+
+    public const string NetVer = "40";
+    public const string NetBuild = "0";
+    public const string Revision = "12799";
+
+    internal const int CurYear = 2016;
+    public const string SVCopyright = "(c) 2001-2016 DorbeVo";
+    /// <summary>
+    /// Joins the version, ".0." and the revision into one dotted string.
+    /// </summary>
+    public const string SVRevision = Version + ".0." + Revision;
+}

@@ -1,0 +1,13 @@
+using System;
+
+namespace Clarion
+{
+    public class CGroupType
+    {
+        /// <summary>
+        /// Assembly-qualified type name built from the revision constants, so it must change with
+        /// them.
+        /// </summary>
+        public const string Description = "Clarion.CGroupTypeDescriptionProvider,DorbeVo.Clarion.Runtime.Procedures, Version=" + RevisionClass.NetVersion + "." + RevisionClass.NetBuild + "." + RevisionClass.Revision + ", Culture=neutral, PublicKeyToken=" + "4aca31c24e330653";
+    }
+}

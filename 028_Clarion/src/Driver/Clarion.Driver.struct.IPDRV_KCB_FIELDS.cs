@@ -1,0 +1,7 @@
+namespace Clarion.Driver
+{
+    public unsafe partial struct IPDRV_KCB_FIELDS
+    {
+        public uint hRemoteKey;
+    }
+}

@@ -1,0 +1,8 @@
+namespace Clarion.Driver
+{
+    public partial struct PicPlaces
+    {
+        public byte c;
+        public byte phold;
+    }
+} 

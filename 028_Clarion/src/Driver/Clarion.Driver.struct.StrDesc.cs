@@ -1,0 +1,8 @@
+namespace Clarion.Driver
+{
+    public unsafe  partial struct StrDesc
+    {
+        public  sbyte* str;
+        public  uint len;
+    }
+}

@@ -1,0 +1,8 @@
+namespace Clarion.Driver
+{
+    public unsafe partial struct UINT64
+    {
+        public uint lo;
+        public uint hi;
+    }
+}

@@ -1,0 +1,336 @@
+namespace Clarion.Driver
+{
+    using Clarion;
+    using Clarion.RefWraps;
+
+    public partial struct UshortUfo : IUshortUfo
+    {
+        /// <summary>
+        /// As with ShortUfo, the only content is an embedded LongUfo, which supplies the shared
+        /// layout.
+        /// </summary>
+        private LongUfo _LongUfo;
+
+        public unsafe sbyte* address
+        {
+            get
+            {
+                return this._LongUfo.address;
+            }
+            set
+            {
+                this._LongUfo.address = value;
+            }
+        }
+
+        public sbyte flags
+        {
+            get
+            {
+                return this._LongUfo.flags;
+            }
+            set
+            {
+                this._LongUfo.flags = value;
+            }
+        }
+
+        /// <summary>
+        /// Constructing UshortUfo_ allocates the struct, and a pointer into it is returned.
+        /// </summary>
+        public static unsafe UshortUfo* @new(sbyte* m, sbyte copy)
+        {
+            return new UshortUfo_(m, copy)._;
+        }
+
+        /// <summary>
+        /// If o is bound, Long reads the object's value and not the buffer.
+        /// </summary>
+        public static unsafe UshortUfo* @new(sbyte* m, sbyte copy, IClaReference o)
+        {
+            return new UshortUfo_(m, copy, o)._;
+        }
+
+        public int Distinct(double s)
+        {
+            return this.That.Distinct(s);
+        }
+
+        public int Distinct(int l)
+        {
+            return this.That.Distinct(l);
+        }
+
+        public int Distinct(ref Ufo u)
+        {
+            return this.That.Distinct(ref u);
+        }
+
+        public int Distincts(int l)
+        {
+            return this.That.Distincts(l);
+        }
+
+        public int Distincts(double s)
+        {
+            return this.That.Distincts(s);
+        }
+
+        public int Distincts(ref Ufo u)
+        {
+            return this.That.Distincts(ref u);
+        }
+
+        public int DistinctU(ref Ufo u)
+        {
+            return this.That.DistinctU(ref u);
+        }
+
+        public int Identical(ref VarUfo v)
+        {
+            return this.That.Identical(ref v);
+        }
+
+        public int Cleared()
+        {
+            return this.That.Cleared();
+        }
+
+        public int Null()
+        {
+            return this.That.Null();
+        }
+
+        public int Hash()
+        {
+            return this.That.Hash();
+        }
+
+        public uint Max()
+        {
+            return this.That.Max();
+        }
+
+        public uint Size()
+        {
+            return this.That.Size();
+        }
+
+        public uint Type()
+        {
+            return this.That.Type();
+        }
+
+        public uint BaseType()
+        {
+            return this.That.BaseType();
+        }
+
+        public double Real()
+        {
+            return this.That.Real();
+        }
+
+        public int Long()
+        {
+            return this.That.Long();
+        }
+
+        public unsafe sbyte* Address()
+        {
+            return this.That.Address();
+        }
+
+        public unsafe VarUfo* AClone(sbyte copy)
+        {
+            return this.That.AClone(copy);
+        }
+
+        public unsafe Ufo* Clone(sbyte value)
+        {
+            return this.That.Clone(value);
+        }
+
+        /// <summary>
+        /// This relies on UshortUfo starting with its LongUfo, so the two pointers coincide.
+        /// </summary>
+        public unsafe UshortUfo* _
+        {
+            get
+            {
+                return (UshortUfo*)this._LongUfo._;
+            }
+        }
+
+        /// <summary>
+        /// This resolves the owning managed UshortUfo_ from the self pointer, and every forwarding
+        /// member depends on it.
+        /// </summary>
+        private unsafe UshortUfo_ That
+        {
+            get
+            {
+                return (UshortUfo_)__Cla_Class.This((uint)this._);
+            }
+        }
+
+        /// <summary>
+        /// This throws if o is not a boxed UshortUfo.
+        /// </summary>
+        public override bool Equals(object o)
+        {
+            return this == (UshortUfo)o;
+        }
+
+        /// <summary>
+        /// The hash is computed from the field value through That.
+        /// </summary>
+        public override int GetHashCode()
+        {
+            return this.That.Hash();
+        }
+
+        public void OEMANSITRANS()
+        {
+            this.That.OEMANSITRANS();
+        }
+
+        public void ANSIOEMTRANS()
+        {
+            this.That.ANSIOEMTRANS();
+        }
+
+        public void Bind()
+        {
+            this.That.Bind();
+        }
+
+        public void Add(ref Ufo u)
+        {
+            this.That.Add(ref u);
+        }
+
+        public void Divide(ref Ufo u)
+        {
+            this.That.Divide(ref u);
+        }
+
+        public unsafe void SetAddress(sbyte* m)
+        {
+            this.That.SetAddress(m);
+        }
+
+        public unsafe int Match(ClassDesc* cd, int n)
+        {
+            return this.That.Match(cd, n);
+        }
+
+        public unsafe uint Store(void* p)
+        {
+            return this.That.Store(p);
+        }
+
+        public void error(int i)
+        {
+            this.That.error(i);
+        }
+
+        public unsafe void Assign(sbyte* s)
+        {
+            this.That.Assign(s);
+        }
+
+        public unsafe void String(sbyte* s, uint max)
+        {
+            this.That.String(s, max);
+        }
+
+        public unsafe Ufo* Select(uint t)
+        {
+            return this.That.Select(t);
+        }
+
+        /// <summary>
+        /// The second argument is ignored.
+        /// </summary>
+        public unsafe Ufo* Select(uint t, uint u)
+        {
+            return this.That.Select(t);
+        }
+
+        public unsafe Ufo* Designate(uint t)
+        {
+            return this.That.Designate(t);
+        }
+
+        public unsafe void Init(sbyte* m, uint size, sbyte copy)
+        {
+            this.That.Init(m, size, copy);
+        }
+
+        public void ToMem(ref vmem v)
+        {
+            this.That.ToMem(ref v);
+        }
+
+        public void FromMem(ref vmem v)
+        {
+            this.That.FromMem(ref v);
+        }
+
+        public void OldFromMem(ref vmem v)
+        {
+            this.That.OldFromMem(ref v);
+        }
+
+        public void Pop()
+        {
+            this.That.Pop();
+        }
+
+        public void Push()
+        {
+            this.That.Push();
+        }
+
+        public void DPop()
+        {
+            this.That.DPop();
+        }
+
+        public void DPush()
+        {
+            this.That.DPush();
+        }
+
+        public void Free()
+        {
+            this.That.Free();
+        }
+
+        public void Clear(sbyte c)
+        {
+            this.That.Clear(c);
+        }
+
+        public void Assign(int n)
+        {
+            this.That.Assign(n);
+        }
+
+        public void Assign(double n)
+        {
+            this.That.Assign(n);
+        }
+
+        public void Assign(ref Ufo u)
+        {
+            this.That.Assign(ref u);
+        }
+
+        public void delete()
+        {
+            this.That.delete();
+        }
+    }
+}

@@ -1,0 +1,5 @@
+namespace Clarion.Data
+{
+	public delegate void ClaRowUpdatedEventHandler(object sender, ClaRowUpdatedEventArgs args);
+
+}

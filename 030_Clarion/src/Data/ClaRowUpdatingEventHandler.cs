@@ -1,0 +1,5 @@
+namespace Clarion.Data
+{
+	public delegate void ClaRowUpdatingEventHandler(object sender, ClaRowUpdatingEventArgs args);
+
+}

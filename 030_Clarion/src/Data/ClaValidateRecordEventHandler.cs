@@ -1,0 +1,5 @@
+namespace Clarion.Data
+{
+	public delegate void ClaValidateRecordEventHandler(object sender, ClaValidateRecordEventArgument args);
+
+}

@@ -1,0 +1,11 @@
+namespace Clarion.Windows.Forms
+{
+	/// <summary>
+	/// Left is 0, then Center, then Right.
+	/// </summary>
+	public enum Alignment
+	{
+		Left, Center, Right
+	}
+
+}

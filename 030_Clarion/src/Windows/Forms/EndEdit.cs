@@ -1,0 +1,7 @@
+using System;
+
+namespace Clarion.Windows.Forms
+{
+	internal delegate void EndEditEventHandler(Object sender, EndEditEventArgs args);
+
+}

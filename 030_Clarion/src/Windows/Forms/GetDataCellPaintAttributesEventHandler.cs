@@ -1,0 +1,7 @@
+using System; 
+
+namespace Clarion.Windows.Forms
+{
+	public delegate void GetDataCellPaintAttributesEventHandler(Object sender, GetDataCellPaintAttributesEventArgs e);
+
+}

@@ -1,0 +1,4 @@
+namespace Clarion.Windows.Forms
+{
+	public delegate void RowInitEventHandler(object sender, RowInitEventArgs e);
+}

@@ -1,0 +1,21 @@
+namespace DorbeVo.DataDictionary.Design
+{
+    /// <summary>
+    /// Describes the format used when a dictionary item is placed on the clipboard.
+    /// </summary>
+    public enum DictionaryItemClipboardFormat
+    {
+        /// <summary>
+        /// Values are explicit and may be stored, so append new formats rather than renumbering.
+        /// </summary>
+        Simple = 0,
+        Win32FileStructure = 1,
+        Win32FileStructureWithInitialValue = 2,
+        DotNetFileStructure = 3,
+        DotNetFileStructureWithInitialValue = 4,
+        ScreenControl = 5,
+        ReportControl = 6,
+        Xml = 7,
+        Txa = 8
+    }
+}

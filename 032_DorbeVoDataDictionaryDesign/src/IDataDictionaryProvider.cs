@@ -1,0 +1,10 @@
+namespace DorbeVo.DataDictionary.Design
+{
+    /// <summary>
+    /// Gives access to the current dictionary.
+    /// </summary>
+    public interface IDataDictionaryProvider
+    {
+        IDataDictionary DataDictionary { get; }
+    }
+}

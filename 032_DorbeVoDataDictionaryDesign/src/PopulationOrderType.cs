@@ -1,0 +1,12 @@
+namespace DorbeVo.DataDictionary.Design
+{
+    /// <summary>
+    /// Where a column is placed when filling a form.
+    /// </summary>
+    public enum PopulationOrderType
+    {
+        Normal,
+        First,
+        Last
+    }
+}
