@@ -10,7 +10,7 @@ namespace DorbeVo.DataDictionary.Design
 	/// A List of <see cref="IColumn"/> with a UITypeEditor and TypeConverter
 	/// </summary>
 	[TypeConverter(typeof(ITableColumnCollectionTypeConverter))]
-	[Editor(typeof(ITableColumnCollectionTypeEditor), typeof(UITypeEditor))]
+	[Editor(typeof(ITableColumnNameCollectionTypeEditor), typeof(UITypeEditor))]
     public class IColumnCollection : List<IColumn>
     {
     }

@@ -5,6 +5,8 @@ namespace DorbeVo.DataDictionary.Design
     /// </summary>
     public enum LogicOperation
     {
-        AND, OR, LAST
+        AND, OR, LAST,
+        // The names the search code uses; None means no condition joined yet.
+        And = AND, Or = OR, End = LAST, None
     }
 }

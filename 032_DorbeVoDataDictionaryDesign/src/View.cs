@@ -5,7 +5,6 @@ namespace DorbeVo.DataDictionary.Design
 	using System.ComponentModel;
 	using System.Text;
 	using System.Xml.Serialization;
-	using DorbeVo.DataDictionary.Design.Util;
 
 	[Serializable]
 	public class View : ViewProject, IView
