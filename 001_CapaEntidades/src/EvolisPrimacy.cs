@@ -20,6 +20,13 @@ namespace CapaEntidades
         public string cmdLeerSensPotenciometro = "<Rps;c>";
         public string cmdLeerImpresoraStatus = "<Rlr;p>";
 
+        //COMANDOS DE CONFIGURACION Y SECUENCIA PARA IMPRIMIR TEXTO
+        public string cmdConfigTipoCinta = "<Pr;k>";
+        public string cmdConfigTipoJustificacion = "<Pj;l>";
+        public string cmdConfigTipoRotacion = "<Po;0>";
+        public string cmdLimpiaBitmap = "<Wcb;k>";
+        public string cmdIniciaSecuencia = "<Ss>";
+
         //COMANDO COMPLETO QUE SE ENVIARA A LA IMPRESORA PARA IMPRIMIR EL TEXTO
         public string cmdImprimirTexto = "<Wt;26;88;0;60;F>";
 

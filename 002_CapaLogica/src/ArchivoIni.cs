@@ -19,31 +19,31 @@ namespace CapaLogica
 
         /// <summary>
         /// Maps the six-letter codes to CodErrores. Matching is exact and case-sensitive, so
-        /// "errsnd", a null or any unknown code falls through to Otros.
+        /// "errsnd", a null or any unknown code falls through to ERROTR.
         /// </summary>
         public CodErrores devolverCodError(string pCodError)
         {
-            CodErrores error = CodErrores.Otros;
+            CodErrores error = CodErrores.ERROTR;
 
             // A null pCodError does not throw here; it simply matches no case and reaches the
             // default.
             switch(pCodError)
             {
-                case "ERRSND": error = CodErrores.TCP_Enviar;
+                case "ERRSND": error = CodErrores.ERRSND;
                     break;
-                case "ERRREC": error = CodErrores.TCP_Recibir;
+                case "ERRREC": error = CodErrores.ERRREC;
                     break;
-                case "ERRLEE": error = CodErrores.USB_Leer;
+                case "ERRLEE": error = CodErrores.ERRLEE;
                     break;
-                case "ERRSLE": error = CodErrores.USB_SinLector;
+                case "ERRSLE": error = CodErrores.ERRSLE;
                     break;
-                case "ERRPNS": error = CodErrores.USB_ProtMifareNoSoportado;
+                case "ERRPNS": error = CodErrores.ERRPNS;
                     break;
-                case "ERRBVA": error = CodErrores.IMP_BandejaVacia;
+                case "ERRBVA": error = CodErrores.ERRBVA;
                     break;
-                case "ERROCU": error = CodErrores.IMP_Ocupada;
+                case "ERROCU": error = CodErrores.ERROCU;
                     break;
-                default: error = CodErrores.Otros;
+                default: error = CodErrores.ERROTR;
                     break;
             }
 
@@ -52,7 +52,7 @@ namespace CapaLogica
 
         /// <summary>
         /// Every CodErrores value yields a description. Values without their own case, including
-        /// Otros, get descrErrorCmd_Otros.
+        /// ERROTR, get descrErrorCmd_Otros.
         /// </summary>
         public string devolverDescripcionError(CodErrores pCodError)
         {
@@ -63,19 +63,19 @@ namespace CapaLogica
 
             switch (pCodError)
             {
-                case CodErrores.TCP_Enviar: descripcion = objEntidadesArchivoIni.descrErrorCmd_TCP_Enviar;
+                case CodErrores.ERRSND: descripcion = objEntidadesArchivoIni.descrErrorCmd_TCP_Enviar;
                     break;
-                case CodErrores.TCP_Recibir: descripcion = objEntidadesArchivoIni.descrErrorCmd_TCP_Recibir;
+                case CodErrores.ERRREC: descripcion = objEntidadesArchivoIni.descrErrorCmd_TCP_Recibir;
                     break;
-                case CodErrores.USB_Leer: descripcion = objEntidadesArchivoIni.descrErrorCmd_USB_Leer;
+                case CodErrores.ERRLEE: descripcion = objEntidadesArchivoIni.descrErrorCmd_USB_Leer;
                     break;
-                case CodErrores.USB_SinLector: descripcion = objEntidadesArchivoIni.descrErrorCmd_USB_SinLector;
+                case CodErrores.ERRSLE: descripcion = objEntidadesArchivoIni.descrErrorCmd_USB_SinLector;
                     break;
-                case CodErrores.USB_ProtMifareNoSoportado: descripcion = objEntidadesArchivoIni.descrErrorCmd_USB_ProtMifareNoSoportado;
+                case CodErrores.ERRPNS: descripcion = objEntidadesArchivoIni.descrErrorCmd_USB_ProtMifareNoSoportado;
                     break;
-                case CodErrores.IMP_BandejaVacia: descripcion = objEntidadesArchivoIni.descrErrorCmd_IMP_BandejaVacia;
+                case CodErrores.ERRBVA: descripcion = objEntidadesArchivoIni.descrErrorCmd_IMP_BandejaVacia;
                     break;
-                case CodErrores.IMP_Ocupada: descripcion = objEntidadesArchivoIni.descrErrorCmd_IMP_Ocupada;
+                case CodErrores.ERROCU: descripcion = objEntidadesArchivoIni.descrErrorCmd_IMP_Ocupada;
                     break;
                 default: descripcion = objEntidadesArchivoIni.descrErrorCmd_Otros;
                     break;

@@ -40,12 +40,12 @@ namespace CapaLogica
             {
                 // The send-error text doubles as a flag that the finally block checks, so a failed
                 // send never attempts a receive.
-                mensajeRespuesta = CodErrores.TCP_Enviar.ToString();
+                mensajeRespuesta = CodErrores.ERRSND.ToString();
                 
             }
             finally
             {
-                if (mensajeRespuesta != CodErrores.TCP_Enviar.ToString())
+                if (mensajeRespuesta != CodErrores.ERRSND.ToString())
                 {
                     // On success the reply is read from the same socket, which recibirRespuesta
                     // then closes.
@@ -76,7 +76,7 @@ namespace CapaLogica
             }
             catch (SocketException)
             {
-                strRespuesta = CodErrores.TCP_Recibir.ToString();
+                strRespuesta = CodErrores.ERRREC.ToString();
                 
             }
             finally

@@ -9,7 +9,7 @@ namespace CapaLogica
     {
         /// <summary>
         /// Turns any PC/SC status other than Success into a PCSCException, which leerCredencial
-        /// maps to USB_Leer.
+        /// maps to ERRLEE.
         /// </summary>
         public void verificarErrores(SCardError err)
         {
@@ -52,7 +52,7 @@ namespace CapaLogica
 
                 if (readerNames.Length <= 0)
                 {
-                    return CodErrores.USB_SinLector.ToString();
+                    return CodErrores.ERRSLE.ToString();
                 }
                 else
                 {
@@ -76,7 +76,7 @@ namespace CapaLogica
                         default:
                             // Early returns here and in the no-reader branch skip
                             // context.Release().
-                            return CodErrores.USB_ProtMifareNoSoportado.ToString();
+                            return CodErrores.ERRPNS.ToString();
                     }
                     
                     var receiveBuffer = new byte[256];
@@ -96,7 +96,7 @@ namespace CapaLogica
             }
             catch(PCSCException)
             {
-                return CodErrores.USB_Leer.ToString();
+                return CodErrores.ERRLEE.ToString();
             }
 
             return num_credencial;

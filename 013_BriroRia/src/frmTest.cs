@@ -77,8 +77,8 @@ namespace BriroRia
                             timerImpresoraOcupada.Enabled = true;
                             // Runs the first status poll at once instead of waiting a full timer
                             // interval.
+                            // The designer already wires the Tick handler, so it is not added again here.
                             timerImpresoraOcupada_Tick(null, null);
-                            this.timerImpresoraOcupada.Tick += new System.EventHandler(timerImpresoraOcupada_Tick);
                         }
                         catch (Exception ex)
                         {
@@ -416,8 +416,8 @@ namespace BriroRia
         }
 
         /// <summary>
-        /// Error results are recognised by enum name text, e.g. CodErrores.Codigo03.ToString()
-        /// gives "Codigo03". On Codigo02, 03 or 04, the error is recorded, the card ejected and the
+        /// Error results are recognised by enum name text, e.g. CodErrores.ERRSLE.ToString()
+        /// gives "ERRSLE". On ERRLEE, ERRSLE or ERRPNS, the error is recorded, the card ejected and the
         /// form closed. The result string is still returned to the caller.
         /// </summary>
         private string leerCredencial()
@@ -428,9 +428,9 @@ namespace BriroRia
             retorno = objOmnkey521.leerCredencial();
 
             //TRATAMIENTO DE ERRORES EN LECTURA DE LA CREDENCIAL
-            if ((retorno == CapaEntidades.CodErrores.Codigo03.ToString()) ||
-                (retorno == CapaEntidades.CodErrores.Codigo04.ToString()) ||
-                (retorno == CapaEntidades.CodErrores.Codigo02.ToString()))
+            if ((retorno == CapaEntidades.CodErrores.ERRSLE.ToString()) ||
+                (retorno == CapaEntidades.CodErrores.ERRPNS.ToString()) ||
+                (retorno == CapaEntidades.CodErrores.ERRLEE.ToString()))
             {
                 CapaEntidades.CodErrores codError;
                 string codErrorTxt = "";
@@ -454,8 +454,8 @@ namespace BriroRia
                
                 cargarCredencial();
                 string retorno = leerCredencial();
-                if ((retorno == CapaEntidades.CodErrores.Codigo03.ToString()) ||
-                    (retorno == CapaEntidades.CodErrores.Codigo02.ToString()))
+                if ((retorno == CapaEntidades.CodErrores.ERRSLE.ToString()) ||
+                    (retorno == CapaEntidades.CodErrores.ERRLEE.ToString()))
                      
                 {
                     CapaEntidades.CodErrores codError;
@@ -472,7 +472,7 @@ namespace BriroRia
                 else
                 {
 
-                    // Any result other than Codigo03 or Codigo02 is written with code "0",
+                    // Any result other than ERRSLE or ERRLEE is written with code "0",
                     // description "0" and the result itself as the fourth field.
                     objLogicaArchIni.GrabarIni(archivoRespuesta, "0", "0", retorno);
                 }
@@ -619,8 +619,8 @@ namespace BriroRia
             if (!estado) {
                 gbControles.Visible = false;
                 string txtRTA = "";
-                // While busy, the status box shows the description mapped from Codigo06.
-                txtRTA = objLogicaArchIni.devolverDescripcionError(CapaEntidades.CodErrores.Codigo06);
+                // While busy, the status box shows the description mapped from ERROCU.
+                txtRTA = objLogicaArchIni.devolverDescripcionError(CapaEntidades.CodErrores.ERROCU);
                 txtEstadoImpresora.BackColor = Color.Red;
                 txtEstadoImpresora.Text = txtRTA;
                 txtEstadoImpresora.Refresh();
