@@ -1024,7 +1024,7 @@ namespace Clarion
 					{
 						// Layouts 7 and 8 use the current culture's short or long time. Only a
 						// FormatException is caught here.
-						dtNumber = (DateTime)(new ClaTime(nTime-1));
+						dtNumber = (DateTime)(new ClaTime(nTime));
 						if(nLen==7)
 							strTime = dtNumber.ToShortTimeString();
 						else

@@ -1,7 +1,6 @@
 using System;
 
 using Clarion.RefWraps;
-using Clarion.Nanny;
 
 namespace Clarion
 {

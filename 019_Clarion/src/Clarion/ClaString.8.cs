@@ -373,28 +373,6 @@ namespace Clarion
 		// Meat and potatoes ...
 		// ---------------------------------------------------
 
-		public enum EStringKind : int
-		{
-			CLASTRING = 0,
-			ASTRING,
-			CSTRING,
-			PSTRING
-		}
-
-		protected enum EStringDepository : int
-		{
-			CHARS = 0,
-			BYTES,
-			UNSAFESTORE
-		}
-
-		protected enum EStringMode : int
-		{
-			STRING = 0,
-			SLICE,
-			NULL
-		}
-
 		public static readonly ClaString Empty = new ClaString(string.Empty);
 	} //ClaString
 

@@ -20,7 +20,26 @@ namespace Clarion
             CLASTRING,
             ASTRING,
             CSTRING,
-            PSTRING
+            PSTRING,
+
+            // Other names of the kinds above.
+            Normal = CLASTRING,
+            String = CLASTRING,
+            STRING = CLASTRING,
+            eString = CLASTRING,
+            Heap = CLASTRING,
+            Data = CLASTRING,
+            BLOB = CLASTRING,
+            Length = CLASTRING,
+            Any = ASTRING,
+            Fixed = ASTRING,
+            C = CSTRING,
+            CString = CSTRING,
+            Pascal = PSTRING,
+            PString = PSTRING,
+            // No string here has these kinds; they never match a string's Kind.
+            EMPTY = 100,
+            NULL = 101
         }
 
         public enum EStringDepository

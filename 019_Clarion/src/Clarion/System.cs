@@ -39,6 +39,27 @@ namespace Clarion
         CT_PSTRING,
         CT_BFLOAT4,
         CT_BFLOAT8,
+        // Plain integer kinds, numbered after CT_BFLOAT8.
+        Byte,
+        SByte,
+        Int16,
+        UInt16,
+        Int32,
+        UInt32,
+        Int64,
+        UInt64,
+        // Other names of the raw types above.
+        CDECIMAL = CT_CLADECIMAL,
+        CPDECIMAL = CT_PDECIMAL,
+        CSTRING = CT_CLASTRING,
+        String = CT_CLASTRING,
+        CCSTRING = CT_CSTRING,
+        Cstring = CT_CSTRING,
+        CString = CT_CSTRING,
+        CPSTRING = CT_PSTRING,
+        CBFLOAT4 = CT_BFLOAT4,
+        CBFLOAT8 = CT_BFLOAT8,
+        CGROUP = CT_NONE,
         /// <summary>
         /// Set apart from the numbered raw types so new types can follow CT_BFLOAT8 without
         /// reaching it.
@@ -74,6 +95,23 @@ namespace Clarion
         /// Combine with one of the codes above, e.g. PT_ANY | PT_OPTIONAL gives 0x0011.
         /// </summary>
         PT_OPTIONAL = 0x0010,        // Optional argument
+
+        // Other names of the codes above.
+        ET_ANY = PT_ANY,
+        AsAny = PT_ANY,
+        AnyRef = PT_ANYREF,
+        AsAnyRef = PT_ANYREF,
+        STRING = PT_CLASTRINGBYVAL,
+        AsString = PT_CLASTRINGBYVAL,
+        Optional = PT_OPTIONAL,
+        // Codes with no PT_ name.
+        AsCstring = 0x0006,         // CSTRING by value
+        CString = AsCstring,
+        AsCstringRef = 0x0007,      // CSTRING by reference
+        StringRef = 0x0008,         // STRING by reference
+        Ref = 0x0009,               // plain value by reference
+        Value = 0x000A,             // plain value by value
+        eParamOut = 0x000B,         // output argument
     };
     /// <summary>
     /// Parameter Value Type
@@ -87,6 +125,23 @@ namespace Clarion
         FT_REF = 0,
         FT_VALUE = 0x0001,
         FT_ELEMVALUE = 0x0002,
+
+        // Other names: a field held by value.
+        VALUE = FT_VALUE,
+        ChildFirst = FT_VALUE,
+        Victim = FT_VALUE,
+        Constant = FT_VALUE,
+        BrowseState = FT_VALUE,
+        // A field held by reference.
+        Reference = FT_REF,
+        CLASS = FT_REF,
+        // Arrays: whether the array and its elements are held by value.
+        ValueType = FT_VALUE | FT_ELEMVALUE,
+        ARRAY = FT_VALUE | FT_ELEMVALUE,
+        ArrayReference = FT_ELEMVALUE,
+        SIMPLE = FT_ELEMVALUE,
+        ElementReference = FT_VALUE,
+        CLASSX = FT_VALUE,
     }
     /// <summary>
     /// Method that compares items in a queue

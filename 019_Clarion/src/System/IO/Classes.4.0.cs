@@ -703,8 +703,9 @@ namespace Clarion.RTL {
         private static string fileErrorCode = string.Empty;
         [global::System.ThreadStatic]
         private static string errorFile = string.Empty;
+        // Made by the first PushErrors on each thread.
         [global::System.ThreadStatic]
-        private static Stack stackErrors = new Stack();
+        private static Stack stackErrors;
         /// <summary>
         /// Not thread-static, so this setting applies to every thread in the process.
         /// </summary>
@@ -826,12 +827,15 @@ namespace Clarion.RTL {
             tmpErr.fileErrorCode = fileErrorCode;
             tmpErr.errorFile = errorFile;
 
+            if (stackErrors == null) {
+                stackErrors = new Stack();
+            }
             stackErrors.Push(tmpErr);
         }
 
         public static void PopErrors() {
             // Popping an empty stack does nothing and leaves the current error state unchanged.
-            if (stackErrors.Count > 0) {
+            if (stackErrors != null && stackErrors.Count > 0) {
                 ErrEntry tmpErr = (ErrEntry)stackErrors.Pop();
                 currentError = (tmpErr.currentError);
                 currentErrorCode = (tmpErr.currentErrorCode);
@@ -865,7 +869,7 @@ namespace Clarion.RTL {
             : base(name, null) {
             m_tpOwner = tpOwner;
             // The declared type is reported as string, and subclasses convert on get and set.
-            if (type == typeof(Clarion.RTL.ClaString)) {
+            if (type == typeof(Clarion.ClaString)) {
                 m_type = typeof(string);
             } else {
                 m_type = type;
@@ -978,7 +982,7 @@ namespace Clarion.RTL {
         /// a string and the field must already hold an instance.
         /// </summary>
         public override void SetValue(object comp, object val) {
-            if (m_fi.FieldType == typeof(Clarion.RTL.ClaString)) {
+            if (m_fi.FieldType == typeof(Clarion.ClaString)) {
                 ((ClaString)m_fi.GetValue(comp)).AssignString((String)val);
             } else {
                 m_fi.SetValue(comp, val);
@@ -990,7 +994,7 @@ namespace Clarion.RTL {
 
         public override object GetValue(object comp) {
             // ClaString values are returned as their string form to match PropertyType.
-            if (m_fi.FieldType == typeof(Clarion.RTL.ClaString)) {
+            if (m_fi.FieldType == typeof(Clarion.ClaString)) {
                 return m_fi.GetValue(comp).ToString();
             } else {
                 return m_fi.GetValue(comp);
@@ -1036,7 +1040,7 @@ namespace Clarion.RTL {
         /// property has no setter.
         /// </summary>
         public override void SetValue(object comp, object val) {
-            if (m_propi.PropertyType == typeof(Clarion.RTL.ClaString)) {
+            if (m_propi.PropertyType == typeof(Clarion.ClaString)) {
                 ((ClaString)m_propi.GetValue(comp, new object[] { })).AssignString((String)val);
             } else {
                 m_propi.SetValue(comp, val, new object[] { });
@@ -1047,7 +1051,7 @@ namespace Clarion.RTL {
         }
 
         public override object GetValue(object comp) {
-            if (m_propi.PropertyType == typeof(Clarion.RTL.ClaString)) {
+            if (m_propi.PropertyType == typeof(Clarion.ClaString)) {
                 return m_propi.GetValue(comp, null).ToString();
             } else {
                 return m_propi.GetValue(comp, null);
