@@ -34,6 +34,7 @@ namespace Aga.Controls.Tree
             _view.MouseDoubleClick += delegate (object sender, MouseEventArgs e) { OnMouseDoubleClick(e); };
             _view.MouseClick += delegate (object sender, MouseEventArgs e) { OnMouseClick(e); };
             _view.KeyDown += delegate (object sender, KeyEventArgs e) { OnKeyDown(e); };
+            _view.NodeMouseClick += View_NodeMouseClick;
             Controls.Add(_view);
         }
 
@@ -81,7 +82,9 @@ namespace Aga.Controls.Tree
             get { return _selected; }
             set
             {
-                if (value == _selected)
+                // Choosing a node again still counts as a selection change; only null over null
+                // does not.
+                if (value == null && _selected == null)
                     return;
                 if (value != null)
                 {
@@ -384,6 +387,15 @@ namespace Aga.Controls.Tree
                 _selected = node;
                 OnSelectionChanged();
             }
+        }
+
+        /// <summary>
+        /// A click on the node already selected selects it again.
+        /// </summary>
+        private void View_NodeMouseClick(object sender, TreeNodeMouseClickEventArgs e)
+        {
+            if (e.Node != null && _selected != null && e.Node.Tag == _selected)
+                OnSelectionChanged();
         }
 
         private TreeNodeAdv NodeOf(TreePath path)
