@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Clarion;
 using System.Collections;
-using Clarion.Builtin;
 using Clarion.Driver;
 
 namespace Clarion
@@ -546,6 +545,92 @@ namespace Clarion
 
 			return pClaView;
 		}
+
+		/// <summary>
+		/// Prepares the parameter block of a view operation, as CFile.InitParams does for a file:
+		/// the block is zeroed and the three scratch buffers are handed over.
+		/// </summary>
+		[InternalProc]
+		public unsafe void InitParams(ClaData* p, eClaOp nOp)
+		{
+			mem.set(p, 0, (uint)sizeof(ClaData));
+
+			mem.EnsureSize(ref str1, ref nAlloc1, 16384);
+			mem.EnsureSize(ref str2, ref nAlloc2, 16384);
+			mem.EnsureSize(ref str3, ref nAlloc3, 16384);
+
+			p->nOp = nOp;
+			p->pView = m_pClaView;
+			p->nLen1 = 16384;
+			p->maxLen1 = nAlloc1;
+			p->s1 = str1;
+			p->nLen2 = 16384;
+			p->maxLen2 = nAlloc2;
+			p->s2 = str2;
+			p->nLen3 = 16384;
+			p->maxLen3 = nAlloc3;
+			p->s3 = str3;
+		}
+
+		[InternalProc]
+		public unsafe void InitParams(ClaData* p, eClaOp nOp, int n)
+		{
+			var a = System.Convert.ToString(n, 10);
+
+			InitParams(p, nOp);
+
+			mem.EnsureSize(ref str1, ref nAlloc1, a.Length + 1);
+			p->s1 = str1;
+			StrCopy(p->s1, a);
+			p->nLen1 = a.Length;
+			p->maxLen1 = nAlloc1;
+		}
+
+		[InternalProc]
+		public unsafe void InitParams(ClaData* p, eClaOp nOp, ClaString s)
+		{
+			InitParams(p, nOp);
+
+			byte[] arrBytes = s.GetBytes();
+			mem.EnsureSize(ref str1, ref nAlloc1, arrBytes.Length + 1);
+			p->s1 = str1;
+			for (int i = 0; i < arrBytes.Length; i++)
+			{
+				p->s1[i] = (sbyte)arrBytes[i];
+			}
+			p->nLen1 = arrBytes.Length;
+			p->maxLen1 = nAlloc1;
+		}
+
+		[InternalProc]
+		public unsafe void InitParams(ClaData* p, eClaOp nOp, int n, ClaString s)
+		{
+			var a = System.Convert.ToString(n, 10);
+			string z = (string)s;
+
+			InitParams(p, nOp);
+
+			mem.EnsureSize(ref str1, ref nAlloc1, a.Length + 1);
+			mem.EnsureSize(ref str2, ref nAlloc2, z.Length + 1);
+			p->s1 = str1;
+			p->s2 = str2;
+			StrCopy(p->s1, a);
+			p->nLen1 = a.Length;
+			p->maxLen1 = nAlloc1;
+			StrCopy(p->s2, z);
+			p->nLen2 = z.Length;
+			p->maxLen2 = nAlloc2;
+		}
+
+		/// <summary>
+		/// The files of the view in the order of its components, the primary file first.
+		/// </summary>
+		public List<CFile> Files
+		{
+			get { return m_arrFiles; }
+		}
+
+		public unsafe ClaView* GetClaView() { return m_pClaView; }
 
 		/// <summary>
 		/// Copies only the low byte of each character and adds a terminating zero; p must have room

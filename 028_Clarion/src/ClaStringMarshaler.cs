@@ -41,7 +41,7 @@ namespace Clarion
             // characters take 12 bytes.
             int requiredSize = (iLen + 1) * sizeof(char) + 4;
             IntPtr spBstr = new IntPtr(Marshal.AllocCoTaskMem(requiredSize).ToPointer());
-            int iSpBstr = spBstr.ToInt32();
+            long iSpBstr = spBstr.ToInt64();
             // The pointer handed out points past the count, so native code sees the text first.
             iSpBstr = iSpBstr + 4;
             IntPtr pBstr = new IntPtr(iSpBstr);
@@ -63,7 +63,7 @@ namespace Clarion
 
         public void CleanUpNativeData(IntPtr pNativeData)
         {
-            int iData = pNativeData.ToInt32();
+            long iData = pNativeData.ToInt64();
             // Steps back over the count to reach the block that was really allocated. Only
             // pointers made by MarshalManagedToNative may be passed here.
             iData = iData - 4;

@@ -1,5 +1,4 @@
 using Clarion;
-using Clarion.Builtin;
 
 namespace Clarion
 {
@@ -28,6 +27,26 @@ namespace Clarion
                 }
             }
             return pGroup;
+        }
+
+        /// <summary>
+        /// Stores the group into a buffer of its own size and returns those bytes as a string.
+        /// </summary>
+        public static unsafe ClaString CastClarion_CGroupToClarion_ClaString(CGroup pGroup)
+        {
+            sbyte[] __tempSbyteArray = new sbyte[pGroup.__CLA___GetSize()];
+            byte[] __tempBuffer = new byte[__tempSbyteArray.Length];
+            if (__tempSbyteArray.Length > 0)
+            {
+                fixed (sbyte* __tempSbytePointer = &__tempSbyteArray[0])
+                {
+                    CGroupBuffer __tempBuff = new CGroupBuffer(__tempSbytePointer, __tempSbyteArray.Length);
+
+                    pGroup.__CLA___Store(__tempBuff);
+                }
+                System.Buffer.BlockCopy(__tempSbyteArray, 0, __tempBuffer, 0, __tempBuffer.Length);
+            }
+            return new ClaString(__tempBuffer);
         }
 
         /// <summary>

@@ -171,12 +171,13 @@ namespace Clarion
         }
 
         /// <summary>
-        /// The buffer address is truncated to 32 bits, so this is only meaningful in a 32-bit
-        /// process.
+        /// Generated records lay their fields over the buffer at this address. An address that does
+        /// not fit in 32 bits is reported as 0, so the fields keep their own storage and reach the
+        /// buffer through StoreRec and RetrieveRec.
         /// </summary>
         public unsafe uint GetRec()
         {
-            if (m_pClaFile != null)
+            if (m_pClaFile != null && (ulong)m_pClaFile->rec_buf <= uint.MaxValue)
             {
                 return (uint)m_pClaFile->rec_buf;
             }
@@ -1108,9 +1109,8 @@ namespace Clarion
         {
             int retval = 0;
             // Offsets inside the runtime description are relative to the structure that holds
-            // them, so the address is rebuilt by adding the base pointer. This relies on pointers
-            // fitting in 32 bits.
-            RtlField* pField = (RtlField*)(((int)oGroup->Group) + (int)oGroup);
+            // them, so the address is rebuilt by adding the base pointer.
+            RtlField* pField = (RtlField*)(((int)oGroup->Group) + (long)oGroup);
             // Recursion passes the same maxField, so a nested group is scanned by its own index
             // and not by the absolute field position.
             for (int i = 0; i < oGroup->nFieldNum && i < maxField; i++)
@@ -1124,7 +1124,7 @@ namespace Clarion
                     if (pField->Type == eClaType.TYP_DATE_TIME)
                         retval++;
                 }
-                pField = (RtlField*)(pField->nStructSize + (int)pField);
+                pField = (RtlField*)(pField->nStructSize + (long)pField);
             }
 
             return retval;
@@ -1136,7 +1136,7 @@ namespace Clarion
             // Add that to our field count to get an adjusted field id
             //  ( results in one of the _time, _date, _group id's... )
             // return that.
-            RtlGroup* typeDesc = (RtlGroup*)(*(int*)(((int)pFile->TypeDesc) + (int)pFile) + (int)pFile);
+            RtlGroup* typeDesc = (RtlGroup*)(*(int*)(((int)pFile->TypeDesc) + (long)pFile) + (long)pFile);
 
             // Each DATE_TIME field ahead of the component expands into three extra descriptor
             // entries (the wrapping group, its date part and its time part), so the key component
@@ -1151,12 +1151,12 @@ namespace Clarion
             p = (ClaKey*)mem.alloc((uint)sizeof(ClaKey));
             mem.set(p, 0, (uint)sizeof(ClaKey));
 
-            p->name_len = mem.strlen((void*)((int)pKey + pKey->sPhysicalName));
+            p->name_len = mem.strlen((void*)((long)pKey + pKey->sPhysicalName));
             p->pname = (sbyte*)mem.alloc((uint)(p->name_len + 1));
-            mem.strcpy(p->pname, (sbyte*)((int)pKey + pKey->sPhysicalName));
-            p->lname_len = mem.strlen((void*)((int)pKey + pKey->sLabelName));
+            mem.strcpy(p->pname, (sbyte*)((long)pKey + pKey->sPhysicalName));
+            p->lname_len = mem.strlen((void*)((long)pKey + pKey->sLabelName));
             p->lname = (sbyte*)mem.alloc((uint)(p->lname_len + 1));
-            mem.strcpy(p->lname, (sbyte*)((int)pKey + pKey->sLabelName));
+            mem.strcpy(p->lname, (sbyte*)((long)pKey + pKey->sLabelName));
             p->key_attr = pKey->nAttributes;
             p->num_comps = pKey->nCompNum;
             // Each slot holds an int, but the buffer is sized by pointer width, so on a 32-bit
@@ -1168,7 +1168,7 @@ namespace Clarion
             {
                 // Component ids from the runtime description are shifted for DATE_TIME expansion,
                 // so they index the generated t_desc and not the declared field list.
-                p->comps[i] = FixupKeyComponent(pRtlFile, ((int*)((int)pKey + (int)pKey->Comps))[i]);
+                p->comps[i] = FixupKeyComponent(pRtlFile, ((int*)((long)pKey + (int)pKey->Comps))[i]);
             }
 
             p->parent = pClaFile;
@@ -1238,9 +1238,9 @@ namespace Clarion
             mem.set(pClaFile, 0, (uint)sizeof(ClaFile));
 
             // Get driver name
-            int name_len = mem.strlen((void*)((int)pFile + pFile->sDriverName)) + 1;
+            int name_len = mem.strlen((void*)((long)pFile + pFile->sDriverName)) + 1;
             m_sDrvName = (sbyte*)mem.alloc((uint)name_len);
-            mem.strcpy(m_sDrvName, (sbyte*)((int)pFile + pFile->sDriverName));
+            mem.strcpy(m_sDrvName, (sbyte*)((long)pFile + pFile->sDriverName));
 
             String sName = new String(m_sDrvName);
             // Files using the DCTFORMAT driver can only be set up when the entry assembly has one
@@ -1294,23 +1294,23 @@ namespace Clarion
 
             if (pFile->sPhysFileName != 0)
             {
-                pClaFile->phyname_len = mem.strlen((void*)(pFile->sPhysFileName + (int)pFile));
+                pClaFile->phyname_len = mem.strlen((void*)(pFile->sPhysFileName + (long)pFile));
                 pClaFile->phyname = (sbyte*)mem.alloc((uint)(pClaFile->phyname_len + 1));
-                mem.strcpy(pClaFile->phyname, (sbyte*)(pFile->sPhysFileName + (int)pFile));
+                mem.strcpy(pClaFile->phyname, (sbyte*)(pFile->sPhysFileName + (long)pFile));
             }
 
             if (pFile->sDriverString != 0)
             {
-                pClaFile->drvstr_len = mem.strlen((void*)(pFile->sDriverString + (int)pFile));
+                pClaFile->drvstr_len = mem.strlen((void*)(pFile->sDriverString + (long)pFile));
                 pClaFile->drvstr = (sbyte*)mem.alloc((uint)(pClaFile->drvstr_len + 1));
-                mem.strcpy(pClaFile->drvstr, (sbyte*)(pFile->sDriverString + (int)pFile));
+                mem.strcpy(pClaFile->drvstr, (sbyte*)(pFile->sDriverString + (long)pFile));
             }
 
             if (pFile->sOwner != 0)
             {
-                pClaFile->oname_len = mem.strlen((void*)(pFile->sOwner + (int)pFile));
+                pClaFile->oname_len = mem.strlen((void*)(pFile->sOwner + (long)pFile));
                 pClaFile->oname = (sbyte*)mem.alloc((uint)(pClaFile->oname_len + 1));
-                mem.strcpy(pClaFile->oname, (sbyte*)(pFile->sOwner + (int)pFile));
+                mem.strcpy(pClaFile->oname, (sbyte*)(pFile->sOwner + (long)pFile));
             }
 
             // The record buffer size is known only after the type description has been built, so
@@ -1324,10 +1324,10 @@ namespace Clarion
                 pClaFile->num_keys = pFile->nKeyNum;
                 pClaFile->k_desc = (ClaKey**)mem.alloc((uint)(sizeof(ClaKey*) * pFile->nKeyNum));
                 Int32* key_list;
-                key_list = (Int32*)(pFile->Keys + (int)pFile);
+                key_list = (Int32*)(pFile->Keys + (long)pFile);
                 for (int i = 0; i < pClaFile->num_keys; ++i)
                 {
-                    RtlKey* pKey = (RtlKey*)(key_list[i] + (int)pFile);
+                    RtlKey* pKey = (RtlKey*)(key_list[i] + (long)pFile);
                     // Key and memo numbers are assigned from 1 upward in declaration order.
                     // GetKey, GetClaMemo and the negative memo indices in the property calls
                     // depend on this numbering.
@@ -1341,10 +1341,10 @@ namespace Clarion
                 pClaFile->num_memos = pFile->nMemoNum;
                 pClaFile->m_desc = (ClaMemo**)mem.alloc((uint)(sizeof(ClaMemo*) * pFile->nMemoNum));
                 Int32* memo_list;
-                memo_list = (Int32*)(pFile->Memos + (int)pFile);
+                memo_list = (Int32*)(pFile->Memos + (long)pFile);
                 for (int i = 0; i < pClaFile->num_memos; ++i)
                 {
-                    RtlMemo* pMemo = (RtlMemo*)(memo_list[i] + (int)pFile);
+                    RtlMemo* pMemo = (RtlMemo*)(memo_list[i] + (long)pFile);
                     pClaFile->m_desc[i] = (ClaMemo*)NewClaMemo(pMemo, i + 1);
                 }
             }
@@ -1367,7 +1367,7 @@ namespace Clarion
             // larger layout would run past it.
             sbyte* pWorkMem = (sbyte*)mem.alloc(64000);  // Temporary alloc for the new TypeDesc
             GroupDesc* pDesc = (GroupDesc*)pWorkMem;
-            RtlField* startField = (RtlField*)((*(int*)(((int)pFile->TypeDesc) + (int)pFile)) + (int)pFile);
+            RtlField* startField = (RtlField*)((*(int*)(((int)pFile->TypeDesc) + (long)pFile)) + (long)pFile);
 
             // t_desc has to be set before AddField and AddGroup run, because they write through
             // pClaFile->t_desc at offset p.
@@ -1395,7 +1395,7 @@ namespace Clarion
             int iGroupPos = 0;
             int iHold = 0;
 
-            RtlField* pField = (RtlField*)(((int)oGroup->Group) + (int)oGroup);
+            RtlField* pField = (RtlField*)(((int)oGroup->Group) + (long)oGroup);
             for (int i = 0; i < oGroup->nFieldNum; ++i)
             {
                 if (pField->Type == eClaType.TYP_GROUP)
@@ -1409,7 +1409,7 @@ namespace Clarion
                     AddGroup(pClaFile, (RtlGroup*)pField, ref p, pNested);
 
                     // Manually Set the group size
-                    pNested->m_Data.m_nSize = (int)pClaFile->t_desc + p - (int)pNested;
+                    pNested->m_Data.m_nSize = (int)((long)pClaFile->t_desc + p - (long)pNested);
                     // Get the recordLength of the entire group
                     int nGroupSize = pNested->m_Data.m_nRecLen;
                     // A dimensioned group takes up its record length once per element. For
@@ -1419,7 +1419,7 @@ namespace Clarion
                         int nDim = 1;
                         for (int j = 0; j < pField->DimSize; ++j)
                         {
-                            nDim *= ((int*)(pField->Dim + (int)pField))[j];
+                            nDim *= ((int*)(pField->Dim + (long)pField))[j];
                         }
 
                         nGroupSize *= nDim;
@@ -1478,7 +1478,7 @@ namespace Clarion
                         // update the _group structure information now that we have information
                         dtGroup->m_Data.m_nRecLen = pDesc->m_Data.m_nRecLen - orgRecSize; // subtract previous fields' size
                         dtGroup->m_Data.m_nFieldNum = 2; // the _date and _time fields
-                        dtGroup->m_Data.m_nSize = (int)pClaFile->t_desc + p - (int)dtGroup; // group field + nested fields
+                        dtGroup->m_Data.m_nSize = (int)((long)pClaFile->t_desc + p - (long)dtGroup); // group field + nested fields
 
                         pDesc->m_Data.m_nRecLen = orgRecSize;
                         // This counts the group, date and time entries. Together with the
@@ -1493,7 +1493,7 @@ namespace Clarion
                     }
                 }
                 pDesc->m_Data.m_nFieldNum++;  // this was an iterator, everyone should have this incremented... 
-                pField = (RtlField*)(pField->nStructSize + (int)pField);
+                pField = (RtlField*)(pField->nStructSize + (long)pField);
             }
         }
 

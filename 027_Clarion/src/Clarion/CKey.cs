@@ -92,6 +92,11 @@ namespace Clarion
         /// <param name="nProp">the property to get.</param>
         /// <param name="nIndex">the index of the property.</param>
         /// <returns>An object based on the Get.</returns>
+        public object GetProp(PROP nProp)
+        {
+            return GetProp(nProp, 0);
+        }
+
         public object GetProp(PROP nProp, int nIndex)
         {
             // The file holds the property values, and this key only supplies its own identity.

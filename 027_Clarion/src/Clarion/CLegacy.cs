@@ -45,11 +45,11 @@ namespace Clarion
 		static Hashtable	m_htEval = new Hashtable();
 
 		[System.Runtime.InteropServices.DllImport("Kernel32.dll", EntryPoint="LoadLibrary", SetLastError=true)]
-		private static extern int LoadLibrary(string sPath);
+		private static extern IntPtr LoadLibrary(string sPath);
 
 		[System.Runtime.InteropServices.DllImport("Kernel32.dll", EntryPoint="FreeLibrary", SetLastError=true)]
-		private static extern int FreeLibrary(int hModule);
-		int m_hModule = 0;
+		private static extern int FreeLibrary(IntPtr hModule);
+		IntPtr m_hModule = IntPtr.Zero;
 
 		static ClaRtlCallFunc ClaRtlCall;
 
@@ -138,7 +138,7 @@ namespace Clarion
 			while (true)
 			{
 				m_hModule = LoadLibrary(rtlfile);
-				if (m_hModule > 0)
+				if (m_hModule != IntPtr.Zero)
 				{
 					// ClaRtlCall is static, so whichever instance loads last decides the entry
 					// point for all threads.
@@ -170,7 +170,7 @@ namespace Clarion
 
 			// 193 is the Win32 code for a DLL of the wrong bitness. Any other failure is split by
 			// whether the file exists.
-			if (m_hModule <= 0)
+			if (m_hModule == IntPtr.Zero)
 			{
 				int	error = Marshal.GetLastWin32Error();
 				if (error == 193)
@@ -208,10 +208,10 @@ namespace Clarion
 		/// </summary>
 		unsafe ~CLegacy()
 		{
-			if (m_hModule != 0)
+			if (m_hModule != IntPtr.Zero)
 			{
 				FreeLibrary(m_hModule);
-				m_hModule = 0;
+				m_hModule = IntPtr.Zero;
 			}
 			if (m_gcH.IsAllocated)
 				m_gcH.Free();
@@ -1540,7 +1540,7 @@ namespace Clarion
 			{
 				nError = 47;
 			}
-			else if(p->pFile != null && p->nOp == eClaOp.CLEARrec && p->pFile->pipe == 0)
+			else if(p->pFile != null && p->nOp == eClaOp.CLEARrec && p->pFile->pipe == null)
 			{
 				nError = 0;
 			}
@@ -1862,7 +1862,7 @@ namespace Clarion
 		/// integer-like, 'R' real. Null objects are ignored. Values whose type fits none of these
 		/// are not bound at all.
 		/// </summary>
-		[InternalProc]	public unsafe void Bind(string i, object o, CFile pFile)
+		[InternalProc]	public override unsafe void Bind(string i, object o, CFile pFile)
 		{
 			ClaData* p = stackalloc ClaData[1];
 			string s = i.ToUpper().Trim();
@@ -1962,7 +1962,7 @@ namespace Clarion
 			}
 		}
 
-		[InternalProc]	public void BindExpression(string s, string e)
+		[InternalProc]	public override void BindExpression(string s, string e)
 		{
 			string sKey = s.ToUpper();
 			Hashtable hashTable = (Hashtable)m_arrBinds[m_arrBinds.Count - 1];
@@ -1975,7 +1975,7 @@ namespace Clarion
 			hashTable.Add(sKey, new BindVal(e, null, 'S'));
 		}
 
-		[InternalProc]	public unsafe string Evaluate(string e)
+		[InternalProc]	public override unsafe string Evaluate(string e)
 		{
 			ClaData* p = stackalloc ClaData[1];
 			// The expression is rewritten against the bind scopes before being sent. m_bEval is
@@ -1986,7 +1986,7 @@ namespace Clarion
 			ClaCall(p, true);
 			m_bEval = false;
 			// A failed evaluation returns an empty string; the error stays in ErrData.
-			if (ErrData.CurrentErrorCode == ERRORCODE.NoError)
+			if (ErrData.CurrentErrorCode == ErrData.noError)
 			{
 				p->s2[p->nLen2] = (sbyte)'\0';
 				return new string(p->s2);
@@ -1994,7 +1994,7 @@ namespace Clarion
 			return String.Empty;
 		}
 
-		[InternalProc]	public unsafe void PopBind()
+		[InternalProc]	public override unsafe void PopBind()
 		{
 			ClaData* p = stackalloc ClaData[1];
 			// The base scope is never removed, so m_arrBinds always has at least one table for
@@ -2005,7 +2005,7 @@ namespace Clarion
 			ClaCall(p, false);
 		}
 
-		[InternalProc]	public unsafe void PushBind(int nCopy)
+		[InternalProc]	public override unsafe void PushBind(int nCopy)
 		{
 			ClaData* p = stackalloc ClaData[1];
 			Hashtable hashTable = (Hashtable)m_arrBinds[m_arrBinds.Count - 1];
@@ -2022,7 +2022,7 @@ namespace Clarion
 			ClaCall(p, false);
 		}
 
-		[InternalProc]	public unsafe void Unbind()
+		[InternalProc]	public override unsafe void Unbind()
 		{
 			ClaData* p = stackalloc ClaData[1];
 			Hashtable hashTable = (Hashtable)m_arrBinds[m_arrBinds.Count - 1];
@@ -2031,7 +2031,7 @@ namespace Clarion
 			ClaCall(p, false);
 		}
 
-		[InternalProc]	public unsafe void Unbind(string s)
+		[InternalProc]	public override unsafe void Unbind(string s)
 		{
 			ClaData* p = stackalloc ClaData[1];
 			Hashtable hashTable = (Hashtable)m_arrBinds[m_arrBinds.Count - 1];
@@ -2055,7 +2055,7 @@ namespace Clarion
 			ClaCall(p, true);
 		}
 
-		[InternalProc]	public unsafe void Commit()
+		[InternalProc]	public override unsafe void Commit()
 		{
 			ClaData*	p = stackalloc ClaData[1];
 
@@ -2063,7 +2063,7 @@ namespace Clarion
 			ClaCall(p, true);
 		}
 
-		[InternalProc]	public unsafe void Rollback()
+		[InternalProc]	public override unsafe void Rollback()
 		{
 			ClaData*	p = stackalloc ClaData[1];
 

@@ -1,4 +1,3 @@
-using Clarion.Framework;
 
 namespace Clarion
 {

@@ -38,14 +38,11 @@ namespace Clarion {
 
 		/* This class is passed in as "object" - which in most cases will
 		 * just be 'this', but containment is a separate issue.  We represent
-		 * _this as an unsigned int.
-		 *
-		 * 64-bit foo: works fine on 64-bit machines, provided the pointer
-		 * allocated in the standard malloc is less than 4 gigabytes! ;-)
+		 * _this as an unsigned 64-bit number, which holds the whole pointer.
 		 */
 		unsafe public void *	@const(int size) {
 			// Creates new instance of any app class
-			_Enter((uint)mem.alloc(size));
+			_Enter((ulong)mem.alloc(size));
 			// Only instances whose block came from @const set this, so delete() frees only memory
 			// this class allocated. A block supplied through _Enter by other means is never freed
 			// here.
@@ -54,7 +51,7 @@ namespace Clarion {
 		}
 
 		unsafe public void *	@const(int size, IClaReference o) {
-			_Enter((uint)mem.alloc(size));
+			_Enter((ulong)mem.alloc(size));
 			bCreated = true;
 			@object = o;
 			return @this;
@@ -96,9 +93,6 @@ namespace Clarion {
 		// to pass it around.  The only reason this isn't a proper
 		// member field is that we need to know the type when we
 		// use it.  It's inevitably multithreaded.
-		//
-		// This stores "this" as a uint, which would be a problem
-		// on 64-bit systems.
 		protected static Hashtable m_htThis = new Hashtable();
 		/// <summary>
 		/// Keyed by the managed string. Each distinct text is converted once, and the shown code
@@ -112,14 +106,14 @@ namespace Clarion {
 		protected static Hashtable m_htToCall = new Hashtable();
 
 		// Great name, huh?
-		public static __Cla_Class This(uint o) {
+		public static __Cla_Class This(ulong o) {
 			// Returns null for an address that was never registered or has already been removed by
 			// _Leave.
 			return (__Cla_Class)m_htThis[o];
 		}
 
 		// 64-bit foo: works fine, as long as all allocations are < 4 GB
-		unsafe protected void _Enter(uint _this) {
+		unsafe protected void _Enter(ulong _this) {
 			// remember that we're there
 			@this = (void *)_this;
 			// All access to m_htThis is under the one lock, because instances register and
@@ -143,9 +137,9 @@ namespace Clarion {
 				Monitor.Enter(m_htThis);
 				// Unregistering an address that is not present is treated as an internal error, so
 				// _Leave must be paired with exactly one earlier _Enter.
-				if (!m_htThis.ContainsKey((uint)@this))
+				if (!m_htThis.ContainsKey((ulong)@this))
 					throw new System.ApplicationException("Internal error.");
-				m_htThis.Remove((uint)@this);
+				m_htThis.Remove((ulong)@this);
 			} finally {
 				Monitor.Exit(m_htThis);
 			}
@@ -156,9 +150,9 @@ namespace Clarion {
 			// Look for converted string in Hashtable
 			if (!m_htText.ContainsKey(s)) {
 				// The pointer is stored as an int, so the cached address is truncated to 32 bits.
-				m_htText[s] = (int)mem.ToBytes(s);
+				m_htText[s] = (long)mem.ToBytes(s);
 			}
-			return (sbyte *)(int)m_htText[s];
+			return (sbyte *)(long)m_htText[s];
 		}
 
 		/// <summary>

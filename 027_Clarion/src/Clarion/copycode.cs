@@ -588,6 +588,11 @@ using System.Collections;
 		DuplicateKey = 0x7359, // change a key to not primary (Legacy - BTRIEVEO.DLL driver only)
 
 		DefaultExtension = 0x735A, // change the default extension of a file (BTRIEVE & REL)
+
+		// upper-case names some callers use for the same properties
+		NAME = Name, LABEL = Label, FIELD = Field, FILTER = Filter, COMPONENTS = Components,
+		COMPONENT = Component, ASCENDING = Ascending, CREATE = Create, FILE = File, FILES = Files,
+		PRIMARY = Primary,
 	};
 
 	/// <summary>
@@ -1039,5 +1044,9 @@ using System.Collections;
 	{
 		ENDGROUP  =0,BYTE=1,SHORT=2,USHORT=3,DATE=4,TIME=5,LONG=6,ULONG=7,SREAL=8,REAL=9,DECIMAL=10,PDECIMAL=11,SBYTE=12,BFLOAT4=13,BFLOAT8=14,ANY=15,SIGNED=16,UNSIGNED=17,STRING=18,CSTRING=19,PSTRING=20,MEMO=21,GROUP=22,CLASS=23,LIKE=24,QUEUE=26,BLOB=27,PICTURE=29,TYPE=31,FILE=32,KEY=33,WINDOW=36,VIEW=37,BSTRING=42,ASTRING=43,REPORT=47,
 		DATE_TIME = -1,
+		// mixed-case names the compiler uses for the same types
+		Byte = BYTE, Short = SHORT, UShort = USHORT, Date = DATE, Time = TIME, Long = LONG, ULong = ULONG,
+		SReal = SREAL, Real = REAL, Decimal = DECIMAL, PDecimal = PDECIMAL, BFloat4 = BFLOAT4, BFloat8 = BFLOAT8,
+		String = STRING, CString = CSTRING, PString = PSTRING, Ascii = ASTRING, Struct = GROUP, Variable = DATE_TIME,
 	}
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 using Clarion.RTL;
-using Clarion.Framework;
 using Clarion;
 
 namespace Clarion
@@ -182,29 +181,22 @@ namespace Clarion
 		}
 
 		/// <summary>
-		/// Reserves size plus the 8-byte header, zero-filled; for size 10 the heap block is 18
-		/// bytes and the caller gets 10 usable bytes.
+		/// Reserves size plus the 8-byte header, zero-filled; for size 10 the block is 18 bytes and
+		/// the caller gets 10 usable bytes.
 		/// </summary>
 		public static unsafe void* alloc (uint size)
 		{
-			uint ph = PH;
 			v_alloc *__this = null;
 			int v_size = (int) size + v_alloc.size;
 
 			try {
-                __this = (v_alloc*)HeapAlloc(ph, HEAP_ZERO_MEMORY, v_size);
+				__this = (v_alloc*)Marshal.AllocHGlobal(v_size);
 			}
 			catch (Exception) {
 				throw new InvalidClarionOperationException ();
 			}
-
-			lock (m_htAlloc)
-			{
-				// Counted only after a successful HeapAlloc, so the count matches blocks that
-				// really exist.
-				m_htAlloc [ph] = ((uint)m_htAlloc [ph])+1;
-			}
-			return __this->Init(ph, v_size, __this);
+			set(__this, 0, v_size);
+			return __this->Init(0, v_size, __this);
 		}
 
 		public static unsafe void* alloc (int size)
@@ -222,65 +214,57 @@ namespace Clarion
 		}
 
 		/// <summary>
-		/// A null block behaves like alloc. The block keeps the heap it came from, even when a
-		/// different thread resizes it; the live count is unchanged because the block is only
-		/// moved.
+		/// A null block behaves like alloc. Bytes added at the end are zero-filled.
 		/// </summary>
 		public static unsafe void* realloc (void* block, uint size)
 		{
 			if (block == null)
 				return mem.alloc(size);
 
-			// Steps back over the header to reach the real heap block.
+			// Steps back over the header to reach the real block.
 			v_alloc *__this = (v_alloc *) ((byte *) block-sizeof (v_alloc));
-			uint ph = __this->PH;
+			int  old_size = __this->len;
 			int  v_size = (int) size + v_alloc.size;
 
 			try
 			{
-				__this = (v_alloc*) HeapReAlloc (ph, HEAP_ZERO_MEMORY, __this, v_size);
+				__this = (v_alloc*) Marshal.ReAllocHGlobal ((IntPtr)__this, (IntPtr)v_size);
 			}
 			catch (Exception)
 			{
 				throw new InvalidClarionOperationException ();
 			}
+			if (v_size > old_size)
+				set((byte*)__this + old_size, 0, v_size - old_size);
 
-			return __this->Init(ph, v_size, __this);
+			return __this->Init(0, v_size, __this);
 		}
 
 		/// <summary>
-		/// Frees into the heap recorded in the header. When that heap's last block goes, the heap
-		/// is destroyed and the calling thread's entry is dropped, so its next alloc creates a
-		/// fresh heap.
+		/// Usable size of a block handed out by alloc or realloc.
 		/// </summary>
+		public static unsafe uint size(void* block)
+		{
+			if (block == null)
+				return 0;
+
+			v_alloc *__this = (v_alloc *) ((byte *) block-sizeof (v_alloc));
+			return (uint)(__this->len - v_alloc.size);
+		}
+
 		public static unsafe void free(void* block)
 		{
 			if (block == null)
 				return ;
 
 			v_alloc *__this = (v_alloc *) ((byte *) block-sizeof (v_alloc));
-			uint ph = __this->PH;
 			try
 			{
-				HeapFree (ph, 0, __this);
+				Marshal.FreeHGlobal ((IntPtr)__this);
 			}
 			catch (Exception)
 			{
 				throw new InvalidClarionOperationException ();
-			}
-			lock (m_htAlloc)
-			{
-				uint n = ((uint) m_htAlloc [ph])-1;
-				m_htAlloc [ph] = n;
-
-				if (n==0)
-				{
-					m_htAlloc.Remove (ph);
-					uint current = GetCurrentThreadId();
-					if (m_htEval.ContainsKey(current))
-						m_htEval.Remove(current);
-					HeapDestroy (ph);
-				}
 			}
 		}
 
@@ -1183,7 +1167,7 @@ namespace Clarion
 
 		public static void sleep (int n)
 		{
-			mem.Sleep ((uint) n);
+			System.Threading.Thread.Sleep (n);
 		}
 	}
 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Clarion;
-using Clarion.ABS;
 
 namespace ClarionCompilerFile
 {

@@ -1,6 +1,5 @@
 using System.Collections;
 using Clarion;
-using Clarion.Framework;
 
 namespace ClarionCompilerFile
 {   
@@ -19,6 +18,47 @@ namespace ClarionCompilerFile
         {
             // Entries for key joins are null.
             get { return (string[])m_arrJoinExprs.ToArray( typeof( string ) ); }
+        }
+
+        /// <summary>
+        /// Builds the view descriptor: the RtlView header, the filter and order texts, the view
+        /// description CopyTypeDesc writes and one component byte per file or key (0 file, 1 key).
+        /// Positions are byte offsets from the start of the header.
+        /// </summary>
+        unsafe public CViewInfo( IASTView pView )
+        {
+            m_Comps = new byte[256];
+            m_arrJoinExprs = new ArrayList();
+
+            sbyte* pBase = (sbyte*)mem.alloc( 0x40000 );
+            RtlView* pRtlView = (RtlView*)pBase;
+            sbyte* p = pBase + sizeof( RtlView );
+            mem.set( pRtlView, 0, (uint)sizeof( RtlView ) );
+
+            if( pView.GetFilter() != null )
+            {
+                (*pRtlView).sFilter = (uint)( p - pBase );
+                p = StrCopy( p, pView.GetFilter() );
+            }
+            if( pView.GetOrder() != null )
+            {
+                (*pRtlView).sOrder = (uint)( p - pBase );
+                p = StrCopy( p, pView.GetOrder() );
+            }
+
+            (*pRtlView).TypeDesc = (uint)( p - pBase );
+            sbyte* pDesc = p;
+            p = CopyTypeDesc( p, pView, pRtlView );
+            (*pRtlView).nSize = (int)( p - pDesc );
+
+            (*pRtlView).Comps = (uint)( p - pBase );
+            for( int i = 0; i < (*pRtlView).nCompNum; i++ )
+            {
+                *p++ = (sbyte)m_Comps[i];
+            }
+
+            ArrayCopy( pBase, (int)( p - pBase ) );
+            mem.free( pBase );
         }
 
         unsafe public sbyte * CopyTypeDesc( sbyte * p, IASTView pView ,RtlView* pRtlView)

@@ -1,7 +1,4 @@
 using System.Collections;
-using ClarionCompiler;
-using BinaryBuddies.LibCS;
-using BigSur;
 
 namespace ClarionCompilerFile
 {

@@ -35,7 +35,7 @@ public static bool IsValidName (string sDrvName)
 
 // ----------------------------------------------------------------------------
 // pick driver instance based on sDrvName of the given CFile instance
-public static CDriver GetDriver (CFile o)
+public static unsafe CDriver GetDriver (CFile o)
 {
     CDriver Drv = null;
     string sDrvName = new String(o.DrvName).ToUpper();
@@ -43,36 +43,74 @@ public static CDriver GetDriver (CFile o)
     // DrvName must therefore name a registered driver.
     EDrvType eDrv = (EDrvType) m_htDrvNames[sDrvName];
 
-    // Every case only breaks, so the driver type picks nothing yet. The result below is the same
-    // for all names.
+    // Without the native driver library every file driver name is served by the managed
+    // driver; with it, the instance returned is CLegacy.RTL.
+    bool bNative = NativeLibraryPresent;
     switch (eDrv)
     {
-        case EDrvType.ASCII:      break;
-        case EDrvType.BASIC:      break; 
-        case EDrvType.BTRIEVE:    break;
-        case EDrvType.CLARION:    break;
-        case EDrvType.CLIPPER:    break; 
-        case EDrvType.DBASE3:     break; 
-        case EDrvType.DBASE4:     break;
-        case EDrvType.DCTFORMAT:  break;
-        case EDrvType.DOS:        break;
-        case EDrvType.FOXPRO:     break; 
-        case EDrvType.TOPSPEED:   break; 
-        case EDrvType.MSSQL:      break;
-        case EDrvType.MEMORY:     break;
-        case EDrvType.ODBC:       break;
-        case EDrvType.ORACLE:     break;
-        case EDrvType.SCALABLE:   break;
-        case EDrvType.SQLANYWHERE:break;
-        case EDrvType.SQLITE:     break;
+        case EDrvType.ASCII:
+        case EDrvType.BASIC:
+        case EDrvType.BTRIEVE:
+        case EDrvType.CLARION:
+        case EDrvType.CLIPPER:
+        case EDrvType.DBASE3:
+        case EDrvType.DBASE4:
+        case EDrvType.DCTFORMAT:
+        case EDrvType.DOS:
+        case EDrvType.FOXPRO:
+        case EDrvType.TOPSPEED:
+        case EDrvType.MSSQL:
+        case EDrvType.MEMORY:
+        case EDrvType.ODBC:
+        case EDrvType.ORACLE:
+        case EDrvType.SCALABLE:
+        case EDrvType.SQLANYWHERE:
+        case EDrvType.SQLITE:
+            if (!bNative)
+                Drv = ClaManagedDriver.Instance;
+            break;
     }
 
-    // Whatever the name, the instance returned is CLegacy.RTL.
-    Drv = CLegacy.RTL;
+    if (Drv == null)
+        Drv = CLegacy.RTL;
 
     return Drv;
 
 }// GetDriver
+
+// ----------------------------------------------------------------------------
+// true when the native driver library sits beside the program (Windows only)
+public static bool NativeLibraryPresent
+{
+    get
+    {
+        if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+            return false;
+        string baseDir = AppDomain.CurrentDomain.SetupInformation.ApplicationBase;
+        return System.IO.File.Exists(System.IO.Path.Combine(baseDir, "ClarionDrv.dll"))
+            || System.IO.File.Exists(System.IO.Path.Combine(baseDir, "ClaIde.dll"))
+            || System.IO.File.Exists(System.IO.Path.Combine(baseDir, "ClarionDrvRW.dll"));
+    }
+}// NativeLibraryPresent
+
+// ----------------------------------------------------------------------------
+// the driver for the calls that name no file: transactions, BIND and EVALUATE
+public static CDriver RTL
+{
+    get
+    {
+        if (NativeLibraryPresent)
+            return CLegacy.RTL;
+        return ClaManagedDriver.Instance;
+    }
+}// RTL
+
+// ----------------------------------------------------------------------------
+// BIND a name to a variable, an array or a procedure
+public static void Bind (string sName, object o)
+{
+    RTL.Bind(sName, o, null);
+}// Bind
 
 // ----------------------------------------------------------------------------
 // instance fields and methods
@@ -733,6 +771,62 @@ public virtual void Logout (int nTimeout, params CFile[] Files)
     // called.
     throw new UnsupportedFileDriverFunctionEx(eClaOp.LOGOUT);
 }// Logout
+
+// ----------------------------------------------------------------------------
+// transactions and the BIND/EVALUATE scopes
+// ----------------------------------------------------------------------------
+public virtual void Commit ()
+{
+    throw new UnsupportedFileDriverFunctionEx(eClaOp.COMMIT);
+}// Commit
+
+// ----------------------------------------------------------------------------
+public virtual void Rollback ()
+{
+    throw new UnsupportedFileDriverFunctionEx(eClaOp.ROLLBACK);
+}// Rollback
+
+// ----------------------------------------------------------------------------
+public virtual void Bind (string i, object o, CFile pFile)
+{
+    throw new UnsupportedFileDriverFunctionEx(eClaOp.BIND);
+}// Bind
+
+// ----------------------------------------------------------------------------
+public virtual void BindExpression (string s, string e)
+{
+    throw new UnsupportedFileDriverFunctionEx(eClaOp.BINDexpr);
+}// BindExpression
+
+// ----------------------------------------------------------------------------
+public virtual string Evaluate (string e)
+{
+    throw new UnsupportedFileDriverFunctionEx(eClaOp.EVALUATE);
+}// Evaluate
+
+// ----------------------------------------------------------------------------
+public virtual void PopBind ()
+{
+    throw new UnsupportedFileDriverFunctionEx(eClaOp.POPBIND);
+}// PopBind
+
+// ----------------------------------------------------------------------------
+public virtual void PushBind (int nCopy)
+{
+    throw new UnsupportedFileDriverFunctionEx(eClaOp.PUSHBIND);
+}// PushBind
+
+// ----------------------------------------------------------------------------
+public virtual void Unbind ()
+{
+    throw new UnsupportedFileDriverFunctionEx(eClaOp.UNBIND);
+}// Unbind
+
+// ----------------------------------------------------------------------------
+public virtual void Unbind (string s)
+{
+    throw new UnsupportedFileDriverFunctionEx(eClaOp.UNBINDname);
+}// Unbind
 
 // ----------------------------------------------------------------------------
 public virtual string Name (CFile o)

@@ -1,5 +1,4 @@
 using System;
-using Clarion.File;
 
 namespace Clarion.Driver
 {
