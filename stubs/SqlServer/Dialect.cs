@@ -193,7 +193,7 @@ namespace SqlServerStandIn
                                     repl = ConvertCall(t, args);
                                 break;
                             case "CHAR":
-                                if (args.Count == 1 && (p < a || (t[p].Kind == K.Punct && t[p].Text != ")") || ExprKeywords.Contains(t[p].Up)))
+                                if (args.Count == 1 && (p < a || (t[p].Kind == K.Punct && t[p].Text != ")" && t[p].Text != ":") || ExprKeywords.Contains(t[p].Up)))
                                     repl = "chr(" + Emit(t, args[0][0], args[0][1]) + ")";
                                 break;
                         }
