@@ -499,8 +499,8 @@ namespace Clarion
                 err(errEntryNotFound);
                 return;
             }
-            // The record is removed from every order, including slot 0, before its fields change;
-            // only the secondary orders get it back afterwards.
+            // The record is removed from every order, including slot 0, before its fields change,
+            // and then added back to each of them by its new values.
             for (int i = 0; i<m_nSorts; i++)
             {
                 m_Sorts[i].QDelete(m_CurRecord);
@@ -509,7 +509,7 @@ namespace Clarion
 
             m_CurRecord.__CLA___CopyFrom(__GetRecord());
             
-            for (int i = 1; i<m_nSorts; i++)
+            for (int i = 0; i<m_nSorts; i++)
             {
                 m_Sorts[i].QAdd(m_CurRecord);
             }

@@ -17,26 +17,28 @@ namespace Clarion
 
         public enum EStringKind
         {
-            CLASTRING,
-            ASTRING,
-            CSTRING,
-            PSTRING,
-
-            // Other names of the kinds above.
-            Normal = CLASTRING,
-            String = CLASTRING,
-            STRING = CLASTRING,
-            eString = CLASTRING,
-            Heap = CLASTRING,
-            Data = CLASTRING,
-            BLOB = CLASTRING,
-            Length = CLASTRING,
-            Any = ASTRING,
-            Fixed = ASTRING,
-            C = CSTRING,
-            CString = CSTRING,
-            Pascal = PSTRING,
-            PString = PSTRING,
+            // Each kind has other names too. Enum.ToString picks one of the names of a value by
+            // a binary search over them in this order, and callers turn a kind into a type name
+            // that way, so each kind's own name stands where that search lands (5th of the
+            // first run, first of the second, last of the third and fourth).
+            Normal = 0,
+            String = 0,
+            STRING = 0,
+            eString = 0,
+            CLASTRING = 0,
+            Heap = 0,
+            Data = 0,
+            BLOB = 0,
+            Length = 0,
+            ASTRING = 1,
+            Any = 1,
+            Fixed = 1,
+            C = 2,
+            CString = 2,
+            CSTRING = 2,
+            Pascal = 3,
+            PString = 3,
+            PSTRING = 3,
             // No string here has these kinds; they never match a string's Kind.
             EMPTY = 100,
             NULL = 101

@@ -553,7 +553,8 @@ namespace Clarion
                             else
                             {
                                 // Under entry control the first non-digit ends the integer part.
-                                // Without it, blanks become '0' digits and '(' marks a negative.
+                                // Without it, blanks become '0' digits, and '(' or a left '-' marks
+                                // a negative.
                                 if (bEntryControl)
                                 {
                                     break;
@@ -566,7 +567,7 @@ namespace Clarion
                                     strGoodIntegerString = "0" + strGoodIntegerString;
                                 }
 
-                                if (Ch == '(')
+                                if (Ch == '(' || (Ch == '-' && bSignLeft))
                                 {
                                     bNegative = true;
                                 }
@@ -1974,9 +1975,8 @@ namespace Clarion
                         }
                         else if (iTimeSeperatorSize == 3)
                         {
-                            // The letter 'P' right after the minutes adds 12 hours. The modulus
-                            // folds 12 PM past midnight; a result equal to ClaTime.MaxValue folds
-                            // to 0.
+                            // The letter 'P' right after the minutes adds 12 hours, except to 12
+                            // (12 PM is noon).
                             if (iStringToNumberIndex < strValue.Length && strValue[iStringToNumberIndex] == 'P')
                             {
                                 if (iOutputHour > 12)
@@ -1986,7 +1986,7 @@ namespace Clarion
 
                                 bValid = true;
 
-                                iTimeOutput = ((iOutputHour + 12) * 360000 + iOutputMinute * 6000 + 1) % (int)ClaTime.MaxValue;
+                                iTimeOutput = ((iOutputHour + (iOutputHour == 12 ? 0 : 12)) * 360000 + iOutputMinute * 6000 + 1) % (int)ClaTime.MaxValue;
                                 return iTimeOutput.ToString();
                             }
 
@@ -2010,7 +2010,7 @@ namespace Clarion
 
                                 bValid = true;
 
-                                iTimeOutput = (iOutputHour + 12) * 360000 + iOutputMinute * 6000 + 1;
+                                iTimeOutput = (iOutputHour + (iOutputHour == 12 ? 0 : 12)) * 360000 + iOutputMinute * 6000 + 1;
                                 return iTimeOutput.ToString();
                             }
 
@@ -2076,7 +2076,7 @@ namespace Clarion
 
                                     bValid = true;
 
-                                    iTimeOutput = ((iOutputHour + 12) * 360000 + iOutputMinute * 6000 + iOutputSecond * 100 + 1) % (int)ClaTime.MaxValue;
+                                    iTimeOutput = ((iOutputHour + (iOutputHour == 12 ? 0 : 12)) * 360000 + iOutputMinute * 6000 + iOutputSecond * 100 + 1) % (int)ClaTime.MaxValue;
                                     return iTimeOutput.ToString();
                                 }
 
@@ -2096,7 +2096,7 @@ namespace Clarion
 
                                     bValid = true;
 
-                                    iTimeOutput = (iOutputHour + 12) * 360000 + iOutputMinute * 6000 + iOutputSecond * 100 + 1;
+                                    iTimeOutput = (iOutputHour + (iOutputHour == 12 ? 0 : 12)) * 360000 + iOutputMinute * 6000 + iOutputSecond * 100 + 1;
                                     return iTimeOutput.ToString();
                                 }
 

@@ -1,0 +1,97 @@
+using System;
+using System.IO;
+using System.Threading;
+using Clarion.RTL;
+using Xunit;
+
+namespace DorbeVo.Clarion.Runtime.Classes.Tests
+{
+    public class ErrDataTests
+    {
+        [Fact]
+        public void CodesCarryTheirMessages()
+        {
+            ErrData.SetError(ErrData.noRecord);
+            Assert.Equal(33, ErrData.CurrentErrorCode);
+            Assert.Equal("No record is available", ErrData.CurrentError);
+            ErrData.SetError(999);
+            Assert.Equal("Unknown error code 999", ErrData.CurrentError);
+            ErrData.ClearError();
+            Assert.Equal(0, ErrData.CurrentErrorCode);
+
+            Assert.Equal("Error 2: File not found", new InvalidClarionOperationException(2).Message);
+            Assert.Equal("Error 5: Access denied (file error 13: locked)",
+                new InvalidClarionOperationException(5, "13", "locked").Message);
+            Assert.Equal("File error 13: disk full", new InvalidClarionOperationException(90, "13", "disk full").Message);
+        }
+
+        [Fact]
+        public void PushAndPopWorkOnEveryThread()
+        {
+            Exception failure = null;
+            int restored = -1;
+            // The first thread to touch ErrData may be any; two fresh threads make sure at least
+            // one is not it.
+            for (int i = 0; i < 2; i++)
+            {
+                Thread t = new Thread(() =>
+                {
+                    try
+                    {
+                        ErrData.SetFileError(ErrData.recordNotFound, "people.dat");
+                        ErrData.PushErrors();
+                        ErrData.SetError(ErrData.fileNotFound);
+                        ErrData.PopErrors();
+                        restored = ErrData.CurrentErrorCode;
+                    }
+                    catch (Exception e)
+                    {
+                        failure = e;
+                    }
+                });
+                t.Start();
+                t.Join();
+                Assert.Null(failure);
+                Assert.Equal(35, restored);
+            }
+        }
+    }
+
+    public class IniTests
+    {
+        [Fact]
+        public void WriteThenReadBack()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "claini-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            string file = Path.Combine(dir, "app.ini");
+            File.WriteAllText(file, "; settings\r\n[Main]\r\nName=First\r\n");
+            try
+            {
+                IniFileReader reader = new IniFileReader(file);
+                Assert.Equal("First", reader.Entry("main", "NAME"));
+
+                IniFileWriter writer = new IniFileWriter(file, true);
+                writer.Write("Main", "Name", "Second");
+                writer.Write("Window", "Width", "640");
+                string text = File.ReadAllText(file);
+                Assert.Contains("Name=Second", text);
+                Assert.Contains("[Window]", text);
+                Assert.Contains("; settings", text);
+
+                Assert.Equal("640", reader.Entry("Window", "Width"));
+                Assert.True(reader.Exists("Window", "Width"));
+                writer.Delete("Window", "Width");
+                Assert.False(reader.Exists("Window", "Width"));
+
+                NoSectionException ns = Assert.Throws<NoSectionException>(() => reader.Entry("Missing", "Name"));
+                Assert.Contains("Missing", ns.Message);
+                Assert.Throws<NoEntryException>(() => reader.Entry("Main", "Missing"));
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+    }
+}
