@@ -45,7 +45,8 @@ for f in "${files[@]}"; do
 done
 
 # TDS server
-if [ -f "$state/standin.pid" ] && kill -0 "$(cat "$state/standin.pid")" 2>/dev/null; then
+pid="$(cat "$state/standin.pid" 2>/dev/null || true)"
+if [ -n "$pid" ] && grep -qs SqlServerStandIn "/proc/$pid/cmdline" && (exec 3<>"/dev/tcp/127.0.0.1/$port") 2>/dev/null; then
   exit 0
 fi
 exe=""

@@ -7,7 +7,9 @@ port=1433
 state="${SQLSTANDIN_DIR:-/tmp/sqlserver-standin-$port}"
 if [ -f "$state/standin.pid" ]; then
   pid="$(cat "$state/standin.pid")"
-  kill "$pid" 2>/dev/null && for _ in $(seq 1 50); do kill -0 "$pid" 2>/dev/null || break; sleep 0.1; done
+  if grep -qs SqlServerStandIn "/proc/$pid/cmdline"; then
+    kill "$pid" && for _ in $(seq 1 50); do kill -0 "$pid" 2>/dev/null || break; sleep 0.1; done
+  fi
   rm -f "$state/standin.pid"
 fi
 pgbin="$(ls -d /usr/lib/postgresql/*/bin 2>/dev/null | sort -V | tail -1)"
