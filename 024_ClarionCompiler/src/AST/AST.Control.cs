@@ -1,7 +1,6 @@
 using System;
 
 using Clarion;
-using Clarion.Compiler;
 using Clarion.Controls;
 using Clarion.Controls.Windows;
 using Clarion.Controls.Reports;
@@ -266,7 +265,7 @@ namespace ClarionCompiler.AST
                 // the control interface class.
                 if (!Type.ClassDecl.FullName.StartsWith(m_strReportNS, StringComparison.CurrentCultureIgnoreCase)
                     || Type.ClassDecl.FullName.IndexOf(".", m_strReportNS.Length + 1, StringComparison.CurrentCultureIgnoreCase) > 0
-                    || !Type.ClassDecl.IsInheritedFrom(m_oIClaControl.ClassDecl))
+                    || !Type.ClassDecl.IsInheritedFrom(CASTType.m_oIClaControl.ClassDecl))
                 {
                     CError.Report(ErrorCode.ControlInvalidType1, Type.GetTypeName());
                 }
@@ -328,11 +327,11 @@ namespace ClarionCompiler.AST
 
                 if (!Parent.ClassDecl.FullName.StartsWith(m_strReportNS, StringComparison.CurrentCultureIgnoreCase)
                     || Parent.ClassDecl.FullName.IndexOf(".", m_strReportNS.Length + 1, StringComparison.CurrentCultureIgnoreCase) > 0
-                    || !Parent.ClassDecl.IsInheritedFrom(m_oIClaControlContainer.ClassDecl))
+                    || !Parent.ClassDecl.IsInheritedFrom(CASTType.m_oIClaControlContainer.ClassDecl))
                 {
                     // An invalid container type is only reported in the default compile mode;
                     // other modes stay silent.
-                    if (CurrentModule.CompileMode == EModuleCompileType.DEFAULT)
+                    if (CurrentModule.CompileMode == ECompileMode.NORMAL)
                     {
                         CError.Report(ErrorCode.ControlInvalidType1, Parent.GetTypeName());
                     }
@@ -428,7 +427,7 @@ namespace ClarionCompiler.AST
                 // controls use codes 1 to 3.
                 if (!Type.ClassDecl.FullName.StartsWith(m_strWindowNS, StringComparison.CurrentCultureIgnoreCase)
                     || Type.ClassDecl.FullName.IndexOf(".", m_strWindowNS.Length + 1, StringComparison.CurrentCultureIgnoreCase) > 0
-                    || !Type.ClassDecl.IsInheritedFrom(m_oIClaControl.ClassDecl))
+                    || !Type.ClassDecl.IsInheritedFrom(CASTType.m_oIClaControl.ClassDecl))
                 {
                     CError.Report(ErrorCode.ControlInvalidType4, Type.GetTypeName());
                 }
@@ -485,7 +484,7 @@ namespace ClarionCompiler.AST
 
                 if (!Parent.ClassDecl.FullName.StartsWith(m_strWindowNS, StringComparison.CurrentCultureIgnoreCase)
                     || Parent.ClassDecl.FullName.IndexOf(".", m_strWindowNS.Length + 1, StringComparison.CurrentCultureIgnoreCase) > 0
-                    || !Parent.ClassDecl.IsInheritedFrom(m_oIClaControlContainer.ClassDecl))
+                    || !Parent.ClassDecl.IsInheritedFrom(CASTType.m_oIClaControlContainer.ClassDecl))
                 {
                     CError.Report(ErrorCode.ControlInvalidType4, Parent.GetTypeName());
                 }

@@ -1,4 +1,5 @@
 using System;
+using Clarion;
 
 namespace ClarionCompiler.AST
 {
@@ -144,7 +145,7 @@ namespace ClarionCompiler.AST
                 if( t.InternalType != EClarType.DELEGATE &&
                     t.ResolvedDecl != null && t.ResolvedDecl.FullNameUp != "SYSTEM.LINQ.EXPRESSIONS.EXPRESSION`1")
                 {
-                    CError.Report(EERROR_CODE.ET_LAMBDA_NEEDS_EXPR_OR_DELEG, Pos);
+                    CError.Report(ErrorCode.ET_LAMBDA_NEEDS_EXPR_OR_DELEG, Pos);
                 }
                 else
                 {
@@ -152,7 +153,7 @@ namespace ClarionCompiler.AST
 
                     if (!bSuccess)
                     {
-                        CError.Report(EERROR_CODE.ET_CANT_INFER_LAMBDA_PARAM_TYPES, Pos);
+                        CError.Report(ErrorCode.ET_CANT_INFER_LAMBDA_PARAM_TYPES, Pos);
                     }
                     // The lambda is resolved now because its body could not be resolved before the
                     // parameter types were known.
@@ -192,7 +193,7 @@ namespace ClarionCompiler.AST
 
                     if (!inCommonClass)
                     {
-                        CError.Report(EERROR_CODE.ET_EVENT_USED_OUT_OF_CLASS, Pos, ((CASTEventDecl)m_oLeftExpr.ResolvedElement).FullName, m_oLeftExpr.ResolvedElement.OwnerClass.FullName);
+                        CError.Report(ErrorCode.ET_EVENT_USED_OUT_OF_CLASS, Pos, ((CASTEventDecl)m_oLeftExpr.ResolvedElement).FullName, m_oLeftExpr.ResolvedElement.OwnerClass.FullName);
                     }
                 }
                 else if (t != null && t.InternalType == EClarType.DELEGATE &&
@@ -267,7 +268,7 @@ namespace ClarionCompiler.AST
 
                 if (m_oRightExpr.ResolvedElement == null)
                 {
-                    CError.Report(EERROR_CODE.ET_CONTRADELEGATE_PROHIBITED, Pos, oLType.ResolvedDecl.FullName, ((CASTProcedureDecl)oDeleg[0]).FullName);
+                    CError.Report(ErrorCode.ET_CONTRADELEGATE_PROHIBITED, Pos, oLType.ResolvedDecl.FullName, ((CASTProcedureDecl)oDeleg[0]).FullName);
                     bSuccess = false;
                 }
             }
@@ -285,7 +286,7 @@ namespace ClarionCompiler.AST
                     string strName = "";
                     if (pod.Delegates.Count > 0)
                         strName = ((CASTProcedureDecl)pod.Delegates[0]).GetReportName(null, false);
-                    CError.Report(EERROR_CODE.ET_CANT_RESOLVE_DELEGATE, pod.UsePos, strName, "(Wrong number of parameters)");
+                    CError.Report(ErrorCode.ET_CANT_RESOLVE_DELEGATE, pod.UsePos, strName, "(Wrong number of parameters)");
                     bSuccess = false;
                 }
             }
@@ -301,7 +302,7 @@ namespace ClarionCompiler.AST
 
                 if(m_eOperator != EASTAssignType.Compatibility)
                 {
-                    CError.Report(EERROR_CODE.ET_DEFAULT_ASSIGN_PROHIBITED, Pos);
+                    CError.Report(ErrorCode.ET_DEFAULT_ASSIGN_PROHIBITED, Pos);
                     bSuccess = false;
                 }
                 
@@ -474,7 +475,7 @@ namespace ClarionCompiler.AST
                     if (!oLType.IsRefAssignable && oLType.InternalType != EClarType.DELEGATE)
                     {
                         bSuccess = false;
-                        CError.Report(EERROR_CODE.ET_REF_OPERATOR_NOT_ALLOWED, m_oLeftExpr.Pos);
+                        CError.Report(ErrorCode.ET_REF_OPERATOR_NOT_ALLOWED, m_oLeftExpr.Pos);
                     }
                     bSuccess = bSuccess && m_oRightExpr.CanBeTreatedAsReference(false);
                 }
@@ -501,7 +502,7 @@ namespace ClarionCompiler.AST
 
                     if (!((CASTGroupDecl)oLeftType.ClassDecl).IsSerializable())
                     {
-                        CError.Report(EERROR_CODE.ET_NON_SERIALIZABLE_USED_IN_ANY, m_oLeftExpr.Pos, oLeftType.GetTypeName());
+                        CError.Report(ErrorCode.ET_NON_SERIALIZABLE_USED_IN_ANY, m_oLeftExpr.Pos, oLeftType.GetTypeName());
                     }
                 }
                 
@@ -514,7 +515,7 @@ namespace ClarionCompiler.AST
 
                     if (!((CASTGroupDecl)oRightType.ClassDecl).IsSerializable())
                     {
-                        CError.Report(EERROR_CODE.ET_NON_SERIALIZABLE_USED_IN_ANY, m_oRightExpr.Pos, oRightType.GetTypeName());
+                        CError.Report(ErrorCode.ET_NON_SERIALIZABLE_USED_IN_ANY, m_oRightExpr.Pos, oRightType.GetTypeName());
                     }
                 }
             }
@@ -542,11 +543,11 @@ namespace ClarionCompiler.AST
                 {
                     if (oLeftType.IsRefAssignable)
                     {
-                        CError.Report(EERROR_CODE.ET_NULL_R_NOT_ALLOWED, Pos, oLeftType.GetTypeName());
+                        CError.Report(ErrorCode.ET_NULL_R_NOT_ALLOWED, Pos, oLeftType.GetTypeName());
                     }
                     else
                     {
-                        CError.Report(EERROR_CODE.ET_NULL_NOT_ALLOWED, Pos, oLeftType.GetTypeName());
+                        CError.Report(ErrorCode.ET_NULL_NOT_ALLOWED, Pos, oLeftType.GetTypeName());
                     }
                 }
 
@@ -561,11 +562,11 @@ namespace ClarionCompiler.AST
                         {   
                             if(oLeftType.CanReceiveNonRef(oRightType))
                             {
-                                CError.Report(EERROR_CODE.ET_BY_REF_OP_NEEDED, Pos, oLeftType.GetTypeName(), oRightType.GetValueOfName());
+                                CError.Report(ErrorCode.ET_BY_REF_OP_NEEDED, Pos, oLeftType.GetTypeName(), oRightType.GetValueOfName());
                             }
                             else
                             {
-                                CError.Report(EERROR_CODE.ET_ASSIGN_REF_NOT_ALLOWED, Pos, oLeftType.GetTypeName(),
+                                CError.Report(ErrorCode.ET_ASSIGN_REF_NOT_ALLOWED, Pos, oLeftType.GetTypeName(),
                                     oRightType.GetValueOfName());
                             }
                         }
@@ -582,18 +583,18 @@ namespace ClarionCompiler.AST
                         if (oLeftType.CanReceiveRef(oRightType) && oLeftType.IsRefAssignable &&
                             m_oRightExpr.CanBeTreatedAsReference(true))
                         {
-                            CError.Report(EERROR_CODE.ET_BY_REF_WITH_NORMAL_ASSIGN, Pos, oLeftType.GetTypeName(),
+                            CError.Report(ErrorCode.ET_BY_REF_WITH_NORMAL_ASSIGN, Pos, oLeftType.GetTypeName(),
                                 oRightType.GetValueOfName());
                         }
                         else if (oLeftType.Dimensions == 0 && !oLeftType.IsReference &&
                             oLeftType.IsEqualTo(oRightType, true))
                         {
-                            CError.Report(EERROR_CODE.ET_COPY_CONSTRUCTOR_NEEDED, Pos, oLeftType.GetTypeName());
+                            CError.Report(ErrorCode.ET_COPY_CONSTRUCTOR_NEEDED, Pos, oLeftType.GetTypeName());
                         }
                         else if (oRightType.InternalType != EClarType.VOID &&
                             (!oLeftType.IsNullable() || oRightType.InternalType != EClarType.NULL))
                         {
-                            CError.Report(EERROR_CODE.ET_CANT_ASSIGN_TO, Pos, oLeftType.GetTypeName(),
+                            CError.Report(ErrorCode.ET_CANT_ASSIGN_TO, Pos, oLeftType.GetTypeName(),
                                 oRightType.GetValueOfName());
                         }
                     }
@@ -602,7 +603,7 @@ namespace ClarionCompiler.AST
                 }
                 else if (Operator == EASTAssignType.Compatibility && !oLeftType.CanReceiveCompat(oRightType, false))
                 {
-                    CError.Report(EERROR_CODE.ET_CANT_ASSIGN_TO, Pos, oLeftType.GetTypeName(),
+                    CError.Report(ErrorCode.ET_CANT_ASSIGN_TO, Pos, oLeftType.GetTypeName(),
                                oRightType.GetValueOfName());
                     bSuccess = false;
                 }
@@ -640,7 +641,7 @@ namespace ClarionCompiler.AST
                     // Only scalar plain assignments of constants are range-checked.
                     if (Operator == EASTAssignType.Assign && oLeftType.Dimensions == 0 && oRightType.Dimensions == 0 && this.IsOverflow() == true)
                     {
-                        CError.Report(EERROR_CODE.ST_OVERFLOW, Pos, m_oRightExpr.Evaluate().ToString(), oLeftType.GetTypeName());
+                        CError.Report(ErrorCode.ST_OVERFLOW, Pos, m_oRightExpr.Evaluate().ToString(), oLeftType.GetTypeName());
                         bSuccess = false;
                     }
                 }

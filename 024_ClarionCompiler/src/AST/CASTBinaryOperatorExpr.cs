@@ -459,8 +459,8 @@ namespace ClarionCompiler.AST
                 }
                 // Built-in operators read both operands, so both are marked as requiring read
                 // access.
-                m_oExprLeft.RequireReadAccess();
-                m_oExprRight.RequireReadAccess();
+                m_oExprLeft.RequireReadAccess(false);
+                m_oExprRight.RequireReadAccess(false);
                 
                 // A generic-parameter operand supports only reference equality, and then only if
                 // the parameter has the reference-type constraint. Any other combination is
@@ -471,8 +471,8 @@ namespace ClarionCompiler.AST
                     {
                         eType = EClarType.BOOL;
                         if (m_eOperator != EASTBinaryOperatorType.ReferenceEquality && m_eOperator != EASTBinaryOperatorType.REF_NOT_EQUAL ||
-                            (LType.InternalType == EClarType.GENERIC_PARAM && (LType.InternalType != EClarType.GENERIC_PARAM || (((CASTGenericParam)LType.ResolvedElement).GenericAttributes & CASTGenericParam.EGenericAttributes.ReferenceTypeParam) != CASTGenericParam.EGenericAttributes.ReferenceTypeParam)) ||
-                            (RType.InternalType == EClarType.GENERIC_PARAM && (RType.InternalType != EClarType.GENERIC_PARAM || (((CASTGenericParam)RType.ResolvedElement).GenericAttributes & CASTGenericParam.EGenericAttributes.ReferenceTypeParam) != CASTGenericParam.EGenericAttributes.ReferenceTypeParam)))
+                            (LType.InternalType == EClarType.GENERIC_PARAM && (LType.InternalType != EClarType.GENERIC_PARAM || (((CASTGenericParam)LType.ResolvedElement).GenericAttributes & EConstraints.CLASSTYPE) != EConstraints.CLASSTYPE)) ||
+                            (RType.InternalType == EClarType.GENERIC_PARAM && (RType.InternalType != EClarType.GENERIC_PARAM || (((CASTGenericParam)RType.ResolvedElement).GenericAttributes & EConstraints.CLASSTYPE) != EConstraints.CLASSTYPE)))
                         {
                             CError.Report(ErrorCode.ERR_WrongOperator, m_oExprLeft.Pos, (string)m_htOpNames[m_eOperator], LType.GetTypeName(), RType.GetTypeName());
                         }
@@ -524,8 +524,8 @@ namespace ClarionCompiler.AST
                     // treated as references. Separately, it is an error when neither side can be
                     // reference-assigned, or when both sides are plain NULL, unless both are
                     // QUEUEs.
-                    bool bStrictRefCheck = m_oExprRight.CanBeTreatedAsReference();
-                    bStrictRefCheck = bStrictRefCheck && m_oExprLeft.CanBeTreatedAsReference();
+                    bool bStrictRefCheck = m_oExprRight.CanBeTreatedAsReference(true);
+                    bStrictRefCheck = bStrictRefCheck && m_oExprLeft.CanBeTreatedAsReference(true);
                     if (bStrictRefCheck && !RType.CanReceiveRef(LType) && !LType.CanReceiveRef(RType) ||
                         ((!RType.IsRefAssignable || RType.InternalType == EClarType.NULL) && (!LType.IsRefAssignable || LType.InternalType == EClarType.NULL) &&
                         (LType.InternalType != EClarType.QUEUE || RType.InternalType != EClarType.QUEUE)))
@@ -805,7 +805,7 @@ PostOperatorSwitch:
 
                 // The new type gets no declaration so that it does not resolve back into this
                 // expression. When an enum type is carried through, it is used as is.
-                m_oExprType = oNullableType != null ? oNullableType : new CASTType(eType, null); // null CASTDeclaration to prevent infinite recursion!
+                m_oExprType = oNullableType != null ? oNullableType : new CASTType(eType, (CASTDeclaration)null, ERWAccess.READONLY, false, 0); // null CASTDeclaration to prevent infinite recursion!
                 if (oNullableType == null)
                 {
                     // NA means no type could be worked out, usually after an error was reported.

@@ -1,4 +1,5 @@
 using System;
+using Clarion;
 
 namespace ClarionCompiler.AST
 {
@@ -101,7 +102,7 @@ namespace ClarionCompiler.AST
             else if (t.ResolvedElement != null && !t.ResolvedElement.IsClassDecl ||
                      t.ClassDecl != null && !t.ClassDecl.IsInheritedFrom(CASTType.m_oCException.ClassDecl) || t.Dimensions > 0)
             { 
-                CError.Report(EERROR_CODE.ET_CATCH_ARG_MUST_INH_CEX, m_oException.Pos);
+                CError.Report(ErrorCode.ET_CATCH_ARG_MUST_INH_CEX, m_oException.Pos);
                 bSuccess = false;
             }
             

@@ -126,7 +126,7 @@ namespace ClarionCompiler.AST
 
         public CASTType MakeType(CASTGenericContext context)
         {
-            CASTType oRes = new CASTType(EClarType.Class, this, ERWAccess.ReadWrite, false, Dimensions);
+            CASTType oRes = new CASTType(EClarType.CLASS, this, ERWAccess.READWRITE, false, Dimensions);
 
             // A nested class in a generic outer class carries the outer class's arguments first
             // and then its own. For example, an outer class with argument T and an inner class
@@ -613,7 +613,7 @@ namespace ClarionCompiler.AST
 				if (m_htInterfaces == null)
 					m_htInterfaces = new Hashtable();
 
-				foreach (TypeReference oIface in oType.Interfaces)
+				foreach (TypeReference oIface in System.Linq.Enumerable.Select(oType.Interfaces, i => i.InterfaceType))
 				{
 					try
 					{
@@ -729,11 +729,11 @@ namespace ClarionCompiler.AST
 
 			// Mono.Cecil keeps the return type on a separate return-type object, so it is read
 			// through that object here.
-			TypeReference tRes = met.ReturnType.ReturnType;
+			TypeReference tRes = met.ReturnType;
 			if (tRes == null)
 				return false;
 
-			ParameterDefinitionCollection arrPar = met.Parameters;
+			Mono.Collections.Generic.Collection<Mono.Cecil.ParameterDefinition> arrPar = met.Parameters;
 			if (arrPar == null)
 				return false;
 			if (arrPar.Count == 0)

@@ -1,8 +1,6 @@
 using System;
 using ClarionCompilerFile;
 using System.Reflection;
-using ClarionCompiler.IL;
-using ClarionCompiler.CGen;
 using Mono.Cecil;
 using Mono.Cecil.Cil;
 using Mono.Collections.Generic;

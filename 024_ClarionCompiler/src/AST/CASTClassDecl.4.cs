@@ -2,9 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
-using ClarionCompiler.Analyzer;
 using Clarion;
-using CTOPAttrEnums;
 using ClarionCompilerFile;
 using BaseType = System.Int32;
 using AddDelType = System.Int32;
@@ -169,7 +167,7 @@ namespace ClarionCompiler.AST
                             bool bPropFound = false;
 
                             //Properties that have the same name as methods
-                            if (mbr.Name.StartsWith(m_strGET, StringComparison.CurrentCultureIgnoreCase) || mbr.Name.StartsWith(m_strSET, StringComparison.CurrentCultureIgnoreCase))
+                            if (mbr.Name.StartsWith(CIDInfo.m_strGET, StringComparison.CurrentCultureIgnoreCase) || mbr.Name.StartsWith(CIDInfo.m_strSET, StringComparison.CurrentCultureIgnoreCase))
                             {
                                 // A get/set method counts as a property accessor if its member
                                 // name matches a default member. That keeps the indexer accessors
@@ -189,7 +187,7 @@ namespace ClarionCompiler.AST
                                 // The property is found by name, return type and index parameter
                                 // types. A lookup by name alone could fail or be ambiguous when a
                                 // method has the same name, as the comment below notes.
-                                if (mbr.Name.StartsWith(m_strGET, StringComparison.CurrentCultureIgnoreCase))
+                                if (mbr.Name.StartsWith(CIDInfo.m_strGET, StringComparison.CurrentCultureIgnoreCase))
                                 {
                                     //We need to do check, because (for example) Color class has both Color property and Color method so GetProperties() returns null
                                     ParameterInfo[] indxParams = mbr.GetParameters();
@@ -209,7 +207,7 @@ namespace ClarionCompiler.AST
                                         ((Hashtable)properties)[gProp] = gProp;
                                 }
 
-                                if (mbr.Name.StartsWith(m_strSET, StringComparison.CurrentCultureIgnoreCase))
+                                if (mbr.Name.StartsWith(CIDInfo.m_strSET, StringComparison.CurrentCultureIgnoreCase))
                                 {
                                     //We need to do check, because (for example) Color class has both Color property and Color method so GetProperties() returns null
                                     ParameterInfo[] indxParams = mbr.GetParameters();

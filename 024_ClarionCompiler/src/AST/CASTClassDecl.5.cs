@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Diagnostics.CodeAnalysis;
 
 using Mono.Cecil;
+using System.Linq;
 using Mono.Cecil.Cil;
 
 namespace ClarionCompiler.AST
@@ -68,11 +69,11 @@ namespace ClarionCompiler.AST
 	
 			Hashtable htPropEvents = new Hashtable();
 
-			MethodDefinitionCollection colPropEvents = tpeBase.Methods;
-			ConstructorCollection colConstr = tpeBase.Constructors;
-			PropertyDefinitionCollection colProps = tpeBase.Properties;
-			EventDefinitionCollection colEvents = tpeBase.Events;
-			FieldDefinitionCollection colFields = tpeBase.Fields;
+			System.Collections.Generic.List<Mono.Cecil.MethodDefinition> colPropEvents = tpeBase.Methods.Where(m => !m.IsConstructor).ToList();
+			System.Collections.Generic.List<Mono.Cecil.MethodDefinition> colConstr = tpeBase.Methods.Where(m => m.IsConstructor).ToList();
+			Mono.Collections.Generic.Collection<Mono.Cecil.PropertyDefinition> colProps = tpeBase.Properties;
+			Mono.Collections.Generic.Collection<Mono.Cecil.EventDefinition> colEvents = tpeBase.Events;
+			Mono.Collections.Generic.Collection<Mono.Cecil.FieldDefinition> colFields = tpeBase.Fields;
 
 			string strClassIndexer = "";
 			oAttribute = CompileUnit.GetCustomAttribute(typeof(DefaultMemberAttribute), tpeBase);
@@ -401,7 +402,7 @@ namespace ClarionCompiler.AST
 						// are not declared at all.
 						if ((bCanRead) || (bCanWrite))
 						{
-							ParameterDefinitionCollection colPars = propInfo.Parameters;
+							Mono.Collections.Generic.Collection<Mono.Cecil.ParameterDefinition> colPars = propInfo.Parameters;
 							bool isObsoleteDecl = false;
 							CASTPropertyDecl declTemp = null;
 							string strSystemMember = m_strINDEXER;
@@ -534,7 +535,7 @@ namespace ClarionCompiler.AST
 							}
 							else
 							{
-								declTemp = new CASTProcedureDecl(this, methodInfo.Name, methodInfo.ReturnType.ReturnType, methodInfo.Parameters, ref isObsoleteDecl);
+								declTemp = new CASTProcedureDecl(this, methodInfo.Name, methodInfo.ReturnType, methodInfo.Parameters, ref isObsoleteDecl);
 							}
 	
 							declTemp.Virtual = methodInfo.IsVirtual;
@@ -672,7 +673,7 @@ namespace ClarionCompiler.AST
 			* Nested types
 			*/
 	
-			NestedTypeCollection colNested;
+			Mono.Collections.Generic.Collection<Mono.Cecil.TypeDefinition> colNested;
 			// Port Namespace group types in a class declaration
 			try
 			{
@@ -733,7 +734,7 @@ namespace ClarionCompiler.AST
 			// Same rule as the reflection overload: only the trailing parameters counted by the
 			// name's arity are this type's own.
 			int iArgCount = CASTType.StripArgCount(tp.Name);
-			GenericParameterCollection type = tp.GenericParameters;
+			Mono.Collections.Generic.Collection<Mono.Cecil.GenericParameter> type = tp.GenericParameters;
 			for(int i = (type.Count - iArgCount); i < type.Count; i++)
 			{
 				CASTGenericParam gpTemp = new CASTGenericParam(type[i]);

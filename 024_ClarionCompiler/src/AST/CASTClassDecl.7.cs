@@ -417,7 +417,7 @@ namespace ClarionCompiler.AST
           if (m_oParentType.ResolvedDecl != null && !m_oParentType.ResolvedDecl.IsAccessibleBy(OwnerClass))
             CError.Report(ErrorCode.InaccessibleParentClass, this.Pos, m_oParentType.GetReportName());
           else
-            m_oParentType.TestLessAccessibleThan(this);
+            m_oParentType.TestLessAccessibleThan(this, null, false);
         }
       }
       return this;

@@ -530,7 +530,7 @@ namespace ClarionCompiler.AST {
 
           // Look within System.Object
           if (oDecl == null && IsInterface && strNameUp != m_strCTORup) {
-            CASTClassDecl oObject = (CASTClassDecl)CASTType.GetResolvedCachedType(EClarType.STObject);
+            CASTClassDecl oObject = (CASTClassDecl)CASTType.GetResolvedCachedType(EClarType.OBJECT);
             oDecl = oObject.Lookup(strName, strNameUp, oToResolve, eKind, oParams, null, null);
           }
 

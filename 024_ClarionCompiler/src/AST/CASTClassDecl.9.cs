@@ -55,9 +55,9 @@ namespace ClarionCompiler.AST
                             if (!oProp.Derived)
                             {
                                 if (oProp.GetResolvedSetter() != null && oProp.GetResolvedGetter() == null && !oProp.SetOnly)
-                                    CError.Report(ErrorCode.ERR_SETONLY_PROPERTY, oProp.Pos, oProp.GetReportName());
+                                    CError.Report(ErrorCode.ERR_SETONLY_PROPERTY, oProp.Pos, oProp.GetReportName(null));
                                 if (oProp.GetResolvedGetter() != null && oProp.GetResolvedSetter() == null && !oProp.GetOnly)
-                                    CError.Report(ErrorCode.ERR_GETONLY_PROPERTY, oProp.Pos, oProp.GetReportName());
+                                    CError.Report(ErrorCode.ERR_GETONLY_PROPERTY, oProp.Pos, oProp.GetReportName(null));
                             }
 
                             if (oProp.GetInterfaceProcs() != null)
@@ -65,9 +65,9 @@ namespace ClarionCompiler.AST
                                 foreach (CASTPropertyDecl oInt in oProp.GetInterfaceProcs().Values)
                                 {
                                     if (oInt.GetResolvedSetter() != null && oInt.GetResolvedGetter() == null && !oInt.SetOnly)
-                                        CError.Report(ErrorCode.ERR_SETONLY_PROPERTY, oInt.Pos, oInt.GetReportName());
+                                        CError.Report(ErrorCode.ERR_SETONLY_PROPERTY, oInt.Pos, oInt.GetReportName(null));
                                     if (oInt.GetResolvedGetter() != null && oInt.GetResolvedSetter() == null && !oInt.GetOnly)
-                                        CError.Report(ErrorCode.ERR_GETONLY_PROPERTY, oInt.Pos, oInt.GetReportName());
+                                        CError.Report(ErrorCode.ERR_GETONLY_PROPERTY, oInt.Pos, oInt.GetReportName(null));
                                 }
                             }
                         }
@@ -92,7 +92,7 @@ namespace ClarionCompiler.AST
                                     // that still has no body is reported, at the procedure's
                                     // position or, when it has none, at the class.
                                     if (!oProc.Implicit && !oProc.Duplicate)
-                                        CError.Report(ErrorCode.ERR_MEM_NOTIMPL, oProc.Pos, oProc.GetReportName());
+                                        CError.Report(ErrorCode.ERR_MEM_NOTIMPL, oProc.Pos, oProc.GetReportName(null));
                                     else
                                     {
                                         if (oProc.GetInterfaceProcs() != null && !oProc.ImplicitInherited)
@@ -102,7 +102,7 @@ namespace ClarionCompiler.AST
                                                 if (!oInt.IsDefined())
                                                 {
                                                     CASTPosition oPos = oProc.Pos != null ? oProc.Pos : Pos;
-                                                    CError.Report(ErrorCode.ERR_MEM_NOTIMPL, oPos, oInt.GetReportName());
+                                                    CError.Report(ErrorCode.ERR_MEM_NOTIMPL, oPos, oInt.GetReportName(null));
                                                 }
                                             }
                                         }
@@ -126,7 +126,7 @@ namespace ClarionCompiler.AST
                                 if (bDefined && oProc.ResolvedElement != null)
                                 {
                                     if (oProc.Implicit)
-                                        CError.Report(ErrorCode.ERR_MEM_IMPLNOTREQ, oProc.ResolvedElement.Pos, oProc.GetReportName(false));
+                                        CError.Report(ErrorCode.ERR_MEM_IMPLNOTREQ, oProc.ResolvedElement.Pos, oProc.GetReportName(null, false));
                                     else
                                         oProc.IntProc = null;
                                 }
@@ -185,16 +185,16 @@ namespace ClarionCompiler.AST
                                 CASTPropertyDecl oProp = (CASTPropertyDecl)oIntDecl;
 
                                 if (oProp.GetResolvedSetter() != null && oProp.GetResolvedGetter() == null && !oProp.SetOnly)
-                                    CError.Report(ErrorCode.ERR_SETONLY_PROPERTY, oProp.Pos, oProp.GetReportName());
+                                    CError.Report(ErrorCode.ERR_SETONLY_PROPERTY, oProp.Pos, oProp.GetReportName(null));
                                 if (oProp.GetResolvedGetter() != null && oProp.GetResolvedSetter() == null && !oProp.GetOnly)
-                                    CError.Report(ErrorCode.ERR_GETONLY_PROPERTY, oProp.Pos, oProp.GetReportName());
+                                    CError.Report(ErrorCode.ERR_GETONLY_PROPERTY, oProp.Pos, oProp.GetReportName(null));
                             }
                             else
                             {
                                 if (oIntDecl.ResolvedElement == null && !Duplicate)
                                 {
                                     CASTPosition oPos = oIntDecl.Pos != null ? oIntDecl.Pos : Pos;
-                                    CError.Report(ErrorCode.ERR_MEM_NOTIMPL, oPos, oIntDecl.GetReportName());
+                                    CError.Report(ErrorCode.ERR_MEM_NOTIMPL, oPos, oIntDecl.GetReportName(null));
                                 }
                             }
                         }

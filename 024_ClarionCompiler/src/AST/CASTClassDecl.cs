@@ -4,13 +4,10 @@ using System.CodeDom;
 using System.Windows.Forms;
 using Mono.Cecil;
 using ClarionCompilerFile;
-using ClarionCompilerMessages;
-using DorbeVo.RTL;
-using DorbeVo.RTL.Procedures;
 
 namespace ClarionCompiler.AST
 {
-	using Clarion.RTLProcs;
+	using Clarion;
 
 	public partial class CASTClassDecl : CASTDeclaration, IASTFileField, IASTWithGenericParams
 	{

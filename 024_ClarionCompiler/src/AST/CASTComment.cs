@@ -1,5 +1,3 @@
-using ClarionCompiler.Semantic;
-using ClarionCompiler.Parser;
 
 namespace ClarionCompiler.AST
 {

@@ -5,14 +5,10 @@ using System.Text;
 using System.Reflection;
 using System.IO;
 using Clarion;
-using ClarionCompiler.VisitorFramework;
-using ClarionCompiler.Debug;
 using Mono.Cecil;
-using ClarionCompiler.ClarionProj;
 using System.Windows.Forms;
 using System.Text.RegularExpressions;
 using Microsoft.Win32;
-using ClarionCompiler.UtilitiesClasses;
 using Clarion.RTL;
 
 namespace ClarionCompiler.AST
@@ -1656,9 +1652,8 @@ namespace ClarionCompiler.AST
             // loaded set.
             foreach (Assembly oAssm in oNames)
             {
-                AssemblyDefinition ad = AssemblyFactory.GetAssembly(oAssm.Location);
+                AssemblyDefinition ad = AssemblyDefinition.ReadAssembly(oAssm.Location, new ReaderParameters { AssemblyResolver = resolver });
                 resolver.RegAsm(ad);
-                ad.Resolver = resolver;
                 asslist.Add(ad);
             }
 
@@ -1674,7 +1669,7 @@ namespace ClarionCompiler.AST
                 {
                     ms_inx++;
 
-                    TypeDefinitionCollection arrTypes = oMD.Types;
+                    Mono.Collections.Generic.Collection<Mono.Cecil.TypeDefinition> arrTypes = oMD.Types;
 
                     foreach (TypeDefinition oRefType in arrTypes)
                     {
@@ -2394,7 +2389,7 @@ namespace ClarionCompiler.AST
                             // distinct match is reported as MULTIPLY_DECLARED_EXTERNAL.
                             if (oDecl2.IsClassDecl && oDecl2.Name.Equals(strName, StringComparison.CurrentCultureIgnoreCase))
                             {
-                                if (oDecl2 != null && oDecl2.GetDeclModule() == null && (oDecl2.AccessModifier == EclAccessModifier.NONE))
+                                if (oDecl2 != null && oDecl2.GetDeclModule() == null && (oDecl2.AccessModifier == EAccessModifier.NONE))
                                 {
                                     if (oResult == null || oResult == oDecl2)
                                         oResult = oDecl2;
@@ -2423,7 +2418,7 @@ namespace ClarionCompiler.AST
                                     if (oElement is CASTMemberReferenceExpr)
                                         oElement = oElement.ResolvedElement;
 
-                                    if (oElement != null && oElement.GetDeclModule() == null && oElement is CASTDeclaration && (((CASTDeclaration)oElement).AccessModifier == EclAccessModifier.NONE))
+                                    if (oElement != null && oElement.GetDeclModule() == null && oElement is CASTDeclaration && (((CASTDeclaration)oElement).AccessModifier == EAccessModifier.NONE))
                                     {
                                         // Non-class names are searched only in global classes. A
                                         // procedure qualifies only when it is marked GlobalProc.
@@ -2787,7 +2782,7 @@ namespace ClarionCompiler.AST
                             else
                                 oResult = Activator.CreateInstance(oCurType, arrArgObjs);
 
-                            foreach( CustomAttributeNamedArgument oValue in oAttribute.NamedArguments)
+                            foreach( System.Reflection.CustomAttributeNamedArgument oValue in oAttribute.NamedArguments)
                             {
                                 PropertyInfo pi = oCurType.GetProperty(oValue.MemberInfo.Name);
                                 pi.SetValue(oResult, oValue.TypedValue.Value, null);
@@ -2828,7 +2823,7 @@ namespace ClarionCompiler.AST
 
         public object GetCustomAttributeCecil(Type oAttrType, object oBase)
         {
-            CustomAttributeCollection oAttrs = null;
+            Mono.Collections.Generic.Collection<Mono.Cecil.CustomAttribute> oAttrs = null;
 
             if (oBase is AssemblyDefinition)
                 oAttrs = ((AssemblyDefinition)oBase).CustomAttributes;
@@ -2867,13 +2862,8 @@ namespace ClarionCompiler.AST
 
                             int jj = 0;
 
-                            // Cecil must resolve the attribute blob before constructor arguments
-                            // can be read. Attributes with no constructor arguments skip that
-                            // step.
-                            if (arrArgObjs.Length > 0)
-                                oAttribute.Resolve();
 
-                            foreach (object argument in oAttribute.ConstructorParameters)
+                            foreach (Mono.Cecil.CustomAttributeArgument argument in oAttribute.ConstructorArguments)
                             {
                                 string sArgType = ((ParameterReference)oAttribute.Constructor.Parameters[jj]).ParameterType.FullName;
                                 Type ty1 = oCurType.Assembly.GetType(sArgType);
@@ -2881,7 +2871,7 @@ namespace ClarionCompiler.AST
                                     arrTypes[jj] = ty1;
                                 else
                                     arrTypes[jj] = System.Type.GetType(sArgType, false);
-                                arrArgObjs[jj] = argument;
+                                arrArgObjs[jj] = argument.Value;
                                 jj++;
                             }
 
@@ -2890,10 +2880,10 @@ namespace ClarionCompiler.AST
                                 oResult = ci.Invoke(arrArgObjs);
                             else
                                 oResult = Activator.CreateInstance(oCurType, arrArgObjs);
-                            foreach (DictionaryEntry argument in oAttribute.Properties)
+                            foreach (Mono.Cecil.CustomAttributeNamedArgument argument in oAttribute.Properties)
                             {
-                                PropertyInfo pi = oCurType.GetProperty(argument.Key.ToString());
-                                pi.SetValue(oResult, argument.Value, null);
+                                PropertyInfo pi = oCurType.GetProperty(argument.Name);
+                                pi.SetValue(oResult, argument.Argument.Value, null);
                             }
                         }
                     }
@@ -2995,7 +2985,7 @@ namespace ClarionCompiler.AST
 
         public bool HasCustomAttributeCecil(string sFullName, object oBase)
         {
-            CustomAttributeCollection oAttrs = null;
+            Mono.Collections.Generic.Collection<Mono.Cecil.CustomAttribute> oAttrs = null;
 
             try
             {

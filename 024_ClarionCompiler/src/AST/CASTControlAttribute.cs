@@ -72,7 +72,7 @@ namespace ClarionCompiler.AST
                         CASTExpression oExpr = (CASTExpression)Arguments[0];
                         oExpr.ResolveNames(this, OwnerClass, null);
                         CASTType oExprType=oExpr.GetExprType();
-                        if (CurrentModule.CompileMode == CompileMode.CLARION)
+                        if (CurrentModule.CompileMode == ECompileMode.CLARION)
                         {
                             if (oExprType == null || !oExprType.HoldsAny(false))
                                 CError.Report(ErrorCode.EXPR_IS_NOT_CLARION0, oExpr.Pos);
@@ -86,7 +86,7 @@ namespace ClarionCompiler.AST
                             bool fMeetsRequirements;
                             fMeetsRequirements = oExpr.CanBeTreatedAsReference(false);
                             CError.SkipErrors(false);
-                            if (CurrentModule.CompileMode == CompileMode.CLARION && !fMeetsRequirements)
+                            if (CurrentModule.CompileMode == ECompileMode.CLARION && !fMeetsRequirements)
                                 CError.Report(ErrorCode.CONSTVAR_EXPR_IS_NOT_CLARION, oExpr.Pos);
                         }
                         ((IASTControl)ParentObject).UseVar = oExpr;
@@ -102,7 +102,7 @@ namespace ClarionCompiler.AST
                                 cNewName = "?" + ((CASTExpression)oExpr.OriginalElement).GetFEQName();
                         }
                     }
-                    else if (CurrentModule.CompileMode == CompileMode.CLARION)
+                    else if (CurrentModule.CompileMode == ECompileMode.CLARION)
                         CError.Report(ErrorCode.CONSTVAR_START_IS_PROP, Arguments.Pos);
                 }
                 //is ID specified explicitly?
@@ -120,7 +120,7 @@ namespace ClarionCompiler.AST
                         // control simply gets no explicit ID.
                         if (!oIDExpr.IsEvaluatable())
                         {
-                            if (CurrentModule.CompileMode == CompileMode.CLARION)
+                            if (CurrentModule.CompileMode == ECompileMode.CLARION)
                                 CError.Report(ErrorCode.NONCONST_ID, oIDExpr.Pos);
                         }
                         else

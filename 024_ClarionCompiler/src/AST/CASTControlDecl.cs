@@ -83,14 +83,7 @@ namespace ClarionCompiler.AST
 				if (value)
 					m_iFlags |= EState.AttrFormat;
 				else
-					m_iFlags &= ~(((EState.ActiveNewMethod | EState.AtAt) | EState.AutoDispose | EState.Abstract | EState.AddedTORProcDef | EState.ApplyToInst | EState.AsClass | EState.AttrAllowMultiple | EState.AttrAssembly)
-						| EState.AttrInherited | EState.AttrNew | EState.AttrReturn | EState.AttrUse | EState.BeingAutoResolved | EState.Binary | EState.Bindable | EState.BuiltIn
-						| EState.BuiltInDecl | EState.ByRef | EState.Captured | EState.Cloned | EState.DefaultAttribute | EState.Delegate | EState.Derived | EState.DllImport
-						| EState.DllImportModule | EState.Duplicate | EState.GetOnly | EState.Getter | EState.GlobalClass | EState.GlobalPrivate | EState.GroupComparator | EState.HasOptionalParams
-						| EState.HasParams | EState.Implicit | EState.Inferred | EState.InFinally | EState.InlineCompatible | EState.Interface | EState.IsArrayParams | EState.IsAttribute
-						| EState.IsConstructor | EState.IsCreate | EState.IsDestructor | EState.IsEncrypt | EState.IsEnumerator | EState.IsGeneric | EState.IsOem | EState.IsProcClass
-						| EState.IsRefCompatible | EState.LocalAssembly | EState.NeedRealization | EState.NeedEncoding | EState.Obsolete | EState.ObsoleteError | EState.OutArg | EState.ProcSubst
-						| EState.QueueSortKeys | EState.Resolved | EState.ResolvedExternal | EState.ResolvedOverloaded | EState.Sealed | EState.SetOnly | EState.Setter);
+					m_iFlags &= ~EState.AttrFormat;
 			}
 		}
 
@@ -107,14 +100,7 @@ namespace ClarionCompiler.AST
 				if (value)
 					m_iFlags |= EState.AttrUse;
 				else
-					m_iFlags &= ~(((EState.ActiveNewMethod | EState.AtAt) | EState.AutoDispose | EState.Abstract | EState.AddedTORProcDef | EState.ApplyToInst | EState.AsClass | EState.AttrAllowMultiple | EState.AttrAssembly)
-						| EState.AttrFormat | EState.AttrInherited | EState.AttrNew | EState.AttrReturn | EState.BeingAutoResolved | EState.Binary | EState.Bindable | EState.BuiltIn
-						| EState.BuiltInDecl | EState.ByRef | EState.Captured | EState.Cloned | EState.DefaultAttribute | EState.Delegate | EState.Derived | EState.DllImport
-						| EState.DllImportModule | EState.Duplicate | EState.GetOnly | EState.Getter | EState.GlobalClass | EState.GlobalPrivate | EState.GroupComparator | EState.HasOptionalParams
-						| EState.HasParams | EState.Implicit | EState.Inferred | EState.InFinally | EState.InlineCompatible | EState.Interface | EState.IsArrayParams | EState.IsAttribute
-						| EState.IsConstructor | EState.IsCreate | EState.IsDestructor | EState.IsEncrypt | EState.IsEnumerator | EState.IsGeneric | EState.IsOem | EState.IsProcClass
-						| EState.IsRefCompatible | EState.LocalAssembly | EState.NeedRealization | EState.NeedEncoding | EState.Obsolete | EState.ObsoleteError | EState.OutArg | EState.ProcSubst
-						| EState.QueueSortKeys | EState.Resolved | EState.ResolvedExternal | EState.ResolvedOverloaded | EState.Sealed | EState.SetOnly | EState.Setter);
+					m_iFlags &= ~EState.AttrUse;
 			}
 		}
 

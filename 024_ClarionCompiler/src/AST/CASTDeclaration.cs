@@ -3,11 +3,9 @@ using System;
 using System.Collections;
 using System.Reflection;
 using System.Reflection.Emit;
-using DorbeVo.Clarion.ClarionCodeProvider.AST;
+using Clarion;
 using Ast = ClarionCompiler.AST;
-using Laa = DorbeVo.Clarion.ClarionCodeProvider.AST;
-using Clarion = DorbeVo.Clarion.ClarionCodeProvider.AST;
-using CS = DorbeVo.Clarion.ClarionCodeProvider.CASTClassDecl.CloneStatus;
+using Laa = Clarion;
 #endregion
 
 namespace ClarionCompiler.AST
@@ -160,7 +158,7 @@ namespace ClarionCompiler.AST
             ReturnType.Access = ERWAccess.NOACCESS;
         }
 
-        public CASTPropertyDecl(CASTElement oParent, string strName, Mono.Cecil.TypeReference oRetType, Mono.Cecil.ParameterDefinitionCollection arrParams,ref bool bHasPointers)
+        public CASTPropertyDecl(CASTElement oParent, string strName, Mono.Cecil.TypeReference oRetType, Mono.Collections.Generic.Collection<Mono.Cecil.ParameterDefinition> arrParams,ref bool bHasPointers)
             : base(oParent, strName, oRetType, arrParams,ref bHasPointers)
         {
             ReturnType.Access = ERWAccess.NOACCESS;
@@ -660,7 +658,7 @@ namespace ClarionCompiler.AST
             ReturnType.Access = ERWAccess.NOACCESS;
         }
 
-        public CASTIndexerDecl(CASTElement oParent, string strName, Mono.Cecil.TypeReference oRetType, Mono.Cecil.ParameterDefinitionCollection arrParams, ref bool bHasPointers)
+        public CASTIndexerDecl(CASTElement oParent, string strName, Mono.Cecil.TypeReference oRetType, Mono.Collections.Generic.Collection<Mono.Cecil.ParameterDefinition> arrParams, ref bool bHasPointers)
             : base(oParent, strName, oRetType, arrParams,ref bHasPointers)
         {
             this.ReturnType.Access = ERWAccess.NOACCESS;

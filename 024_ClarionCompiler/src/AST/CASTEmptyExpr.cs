@@ -46,7 +46,7 @@ namespace ClarionCompiler.AST
             // Typed NA, read-only and not nullable. The type is built once and cached.
             if (m_oExprType == null)
             {
-                m_oExprType = new CASTType(EClarType.NA, null, ERWAccess.READONLY, false);
+                m_oExprType = new CASTType(EClarType.NA, null, ERWAccess.READONLY, false, 0);
                 m_oExprType.Pos = Pos;
             }
             return m_oExprType;

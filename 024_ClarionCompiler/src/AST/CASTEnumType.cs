@@ -419,7 +419,7 @@ namespace ClarionCompiler.AST
         //mono
         public static TypeReference GetEnumUnderlyingType(TypeDefinition self)
         {
-            FieldDefinitionCollection fields = self.Fields;
+            Mono.Collections.Generic.Collection<Mono.Cecil.FieldDefinition> fields = self.Fields;
             for (int i=0;i < fields.Count; i++)
             {
                 FieldDefinition current = fields[i];
@@ -449,7 +449,7 @@ namespace ClarionCompiler.AST
             m_Underlay.InitParent = ParentObject;
             m_Underlay.ForceResolve();
 
-            FieldDefinitionCollection fields = oType.Fields;
+            Mono.Collections.Generic.Collection<Mono.Cecil.FieldDefinition> fields = oType.Fields;
 
             // skip first item, it is the int marker
             for (int i = 1; i < fields.Count; i++)

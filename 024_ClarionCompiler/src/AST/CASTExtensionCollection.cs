@@ -2,7 +2,6 @@ using ClarionCompiler.AST;
 using Clarion;
 using System.Collections;
 using System;
-using Paraits.Utility;
 
 namespace ClarionCompiler.AST
 {

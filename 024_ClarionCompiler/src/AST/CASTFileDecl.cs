@@ -79,7 +79,7 @@ using ClarionCompilerFile;
                             // first, so the last one wins.
                             if (null != m_strDriverName)
                                 bMultiple = true;
-                            m_strDriverName = item.GetStringFromAttribute(false, 1, 2);
+                            m_strDriverName = item.GetStringFromAttribute(false, 1, 2, 0);
                             m_strDriverString = item.GetStringVarFromAttribute(ref m_oDriverString, 1,1,2);
                             item.Processed = true;
                             // An Incorrect driver attribute has already been reported, so the

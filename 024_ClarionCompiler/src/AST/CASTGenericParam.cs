@@ -5,7 +5,6 @@ namespace ClarionCompiler.AST
     using System.Reflection;
     using System.Collections;
     using Clarion;
-    using DotNetUtility.Collections;
     using Mono.Cecil;
 
     /// <summary>
@@ -49,9 +48,9 @@ namespace ClarionCompiler.AST
         {
             OriginalName = param.Name;
             GenericAttributes = GenAttrCecil(param.Attributes);
-            foreach (Mono.Cecil.TypeReference constr in param.Constraints)
+            foreach (Mono.Cecil.GenericParameterConstraint constr in param.Constraints)
             {
-                AddConstraintCecil(constr);
+                AddConstraintCecil(constr.ConstraintType);
             }
             AccessModifier = EAccessModifier.PUBLIC;
         }

@@ -1,3 +1,5 @@
+using Clarion;
+
 namespace ClarionCompiler.AST
 {
     /// <summary>
@@ -50,7 +52,7 @@ namespace ClarionCompiler.AST
             // Report an error if not found
             if (m_oResolvedName == null)
             {
-                CError.Report(EERROR_CODE.ET_GOTO_LABEL_DOESNT_EXIST, Pos, Label);
+                CError.Report(ErrorCode.ET_GOTO_LABEL_DOESNT_EXIST, Pos, Label);
             }
             return this;
         }

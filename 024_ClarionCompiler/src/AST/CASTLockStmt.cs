@@ -1,6 +1,5 @@
 using Clarion;
 
-using ClarionCompiler.CodeGenerator;
 
 namespace ClarionCompiler.AST
 {

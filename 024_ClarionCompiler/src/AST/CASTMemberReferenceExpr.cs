@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 using ClarionCompilerFile;
-using ClarionCompiler.Transform;
 using Clarion;
 
 

@@ -13,7 +13,7 @@ namespace ClarionCompiler.AST
 	{		
         #region Fields
 
-		ClarionCompiler.SyntaxAnalyzer.ECompileMode m_eCompileMode;
+		ECompileMode m_eCompileMode;
 
 		string    m_strName    		= null;
 		string    m_strProgram 		= null;
@@ -59,7 +59,7 @@ namespace ClarionCompiler.AST
 		
         #region Properties
 
-        public ClarionCompiler.SyntaxAnalyzer.ECompileMode CompileMode
+        public ECompileMode CompileMode
 		{
 			get { return m_eCompileMode; }
 			set { m_eCompileMode = value; }
@@ -564,7 +564,7 @@ namespace ClarionCompiler.AST
                         {
                             //if we get a proclist result, just take its first element for now, since the using we've found
                             //is not sufficient to resolve
-                            oResult = ((CASTProcedureList)ns.Data[sResult])[0];
+                            oResult = (CASTElement)((CASTProcedureList)ns.Data[sResult])[0];
                         }
                         else
                         {

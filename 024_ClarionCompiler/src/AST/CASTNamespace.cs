@@ -763,7 +763,7 @@ namespace ClarionCompiler.AST
 					}
 					else if (oAttr.AttrType == EASTAttributeType.GLOBALCLASS)
 					{
-						GlobalClassName = oAttr.GetStringFromAttribute(false, 1, 1);
+						GlobalClassName = oAttr.GetStringFromAttribute(false, 1, 1, 0);
 						oAttr.Processed = true;
 					}
 					else if (oAttr.AttrType == EASTAttributeType.PUBLIC)

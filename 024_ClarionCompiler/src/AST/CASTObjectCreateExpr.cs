@@ -371,7 +371,7 @@ namespace ClarionCompiler.AST
 						// so resolution stops here.
 						return this;
 					}
-					else if (oExprType != null && !m_oType.CanReceive(oExprType))
+					else if (oExprType != null && !m_oType.CanReceive(oExprType, false))
 						CError.Report(ErrorCode.CtorNotSpec, Pos, m_oType.GetTypeName());
 					if (oExpr.IsExtension)
 						CError.Report(ErrorCode.BadExtUse, oExpr.Pos, oExpr.ExprName);
@@ -420,7 +420,7 @@ namespace ClarionCompiler.AST
 			{
 				// Constructors are looked up by the member name '.Construct' with the call
 				// arguments; a match that is not a procedure counts as none.
-				ResolvedElement = m_oType.ResolvedElement.Lookup(".Construct", ".CONSTRUCT", this, EASTElementKind.MEMBERREF, Parameters, m_oType.MakeGenericContext());
+				ResolvedElement = m_oType.ResolvedElement.Lookup(".Construct", ".CONSTRUCT", this, EASTElementKind.MEMBERREF, Parameters, m_oType.MakeGenericContext(), null);
 				if (m_oResolvedName != null && !(m_oResolvedName is CASTProcedureDecl))
 					ResolvedElement = null;
 				// Value types may be created with no constructor when no arguments are given;
@@ -461,7 +461,7 @@ namespace ClarionCompiler.AST
 				CASTGenericParam param = (CASTGenericParam)m_oType.ResolvedElement;
 				// A generic parameter can be created only if it has the newable constraint, and
 				// never with arguments.
-				if ((param.GenericAttributes & GenericAttributesFlag.newable) != GenericAttributesFlag.newable || (Parameters != null && Parameters.Count > 0))
+				if ((param.GenericAttributes & EConstraints.DEFAULTCTOR) != EConstraints.DEFAULTCTOR || (Parameters != null && Parameters.Count > 0))
 					CError.Report(ErrorCode.CtorNotSpec, this.Pos, m_oType.GetTypeName());
 			}
 
@@ -512,7 +512,7 @@ namespace ClarionCompiler.AST
 					if (boe.LeftExpr is CASTSimpleReferenceExpr)
 					{
 						CASTSimpleReferenceExpr sre = (CASTSimpleReferenceExpr)boe.LeftExpr;
-						CASTElement oElement = oClassDecl.Lookup(sre.Name, sre.NameUp, sre, EASTElementKind.MEMBERREF, null, oContext);
+						CASTElement oElement = oClassDecl.Lookup(sre.Name, sre.NameUp, sre, EASTElementKind.MEMBERREF, null, oContext, null);
 						if (oElement != null && !(oElement is CASTPropertyDecl) && !(oElement is CASTVariableDecl))
 							oElement = null;
 						// Only instance fields and properties may be set in an object initializer;
@@ -602,7 +602,7 @@ namespace ClarionCompiler.AST
 						collVars.Add(o);
 						// Each collection item must match an 'Add' member that takes that single
 						// item; matched members are collected in order in m_collInitAdd.
-						CASTElement oElement = m_oType.ClassDecl.Lookup("Add", "ADD", (CASTExpression)o, EASTElementKind.MEMBERREF, collVars, m_oType.MakeGenericContext());
+						CASTElement oElement = m_oType.ClassDecl.Lookup("Add", "ADD", (CASTExpression)o, EASTElementKind.MEMBERREF, collVars, m_oType.MakeGenericContext(), null);
 						if (oElement == null)
 							CError.Report(ErrorCode.NoMatchInitList, ((CASTExpression)o).Pos, false, true, m_oType.GetReportName());
 						else
@@ -619,7 +619,7 @@ namespace ClarionCompiler.AST
 						oElemType = oElemType.GetElemType();
 						// A reference element of rank 0 rejects non-reference values, except for
 						// Clarion strings.
-						if ((!oElemType.CanReceive(oInitItemType) && oInitItemType != null) ||
+						if ((!oElemType.CanReceive(oInitItemType, false) && oInitItemType != null) ||
 							(oElemType.Dimensions == 0 && oElemType.IsReference && oInitItemType != null && !oInitItemType.IsReference && !oElemType.IsClaString()))
 						{
 							CError.Report(ErrorCode.InitListBadType, ((CASTExpression)o).Pos, oInitItemType.GetTypeName(), oElemType.GetTypeName());
@@ -665,7 +665,7 @@ namespace ClarionCompiler.AST
 						bRet = false;
 					CASTType oType = ((CASTBinaryOperatorExpr)o).LeftExpr.GetExprType();
 					CASTType oInitItemType = ((CASTBinaryOperatorExpr)o).RightExpr.GetExprType();
-					if (oType != null && oInitItemType != null && !oType.CanReceive(oInitItemType))
+					if (oType != null && oInitItemType != null && !oType.CanReceive(oInitItemType, false))
 					{
 						CError.Report(ErrorCode.InitListBadType, ((CASTExpression)o).Pos, oInitItemType.GetTypeName(), oType.GetTypeName());
 						bRet = false;

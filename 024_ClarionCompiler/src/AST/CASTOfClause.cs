@@ -1,6 +1,5 @@
 using System;
 
-using ClarionCompiler.CodeGenerator;
 
 namespace ClarionCompiler.AST
 {

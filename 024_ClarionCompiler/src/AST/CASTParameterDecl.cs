@@ -473,7 +473,7 @@ namespace ClarionCompiler.AST
 
                 if (ParentObject is CASTDeclaration)
                 {
-                    m_oType.TestLessAccessibleThan((CASTDeclaration)ParentObject, Pos);
+                    m_oType.TestLessAccessibleThan((CASTDeclaration)ParentObject, Pos, false);
                 }
 			}
 

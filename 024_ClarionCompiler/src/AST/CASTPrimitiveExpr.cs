@@ -139,7 +139,7 @@ namespace ClarionCompiler.AST
                 {
                     eType = EClarType.ULONG;
                 }
-                m_oExprType = new CASTType(eType, null, ERWAccess.READONLY, eType == EClarType.NULL)
+                m_oExprType = new CASTType(eType, null, ERWAccess.READONLY, eType == EClarType.NULL, 0)
                               {
                                   InitParent = this,
                                   Pos = Pos

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 
-using ClarionCompiler.Lexer;
 using Clarion;
 
 namespace ClarionCompiler.AST
@@ -39,7 +38,7 @@ namespace ClarionCompiler.AST
 		
 		public CASTProcedureDecl(CASTElement oParent, string strName,
 			Mono.Cecil.TypeReference oRetType,
-			Mono.Cecil.ParameterDefinitionCollection arrParams, ref bool bHasPointers)
+			Mono.Collections.Generic.Collection<Mono.Cecil.ParameterDefinition> arrParams, ref bool bHasPointers)
 		{
 			InitDecl(oParent, strName, oRetType, arrParams, ref bHasPointers);
 		}
@@ -80,9 +79,9 @@ namespace ClarionCompiler.AST
 			ref bool bHasPointers)
 		{
 			string strName= met.Name;
-			Mono.Cecil.TypeReference oRetType= met.ReturnType.ReturnType;
-			Mono.Cecil.ParameterDefinitionCollection arrParams= met.Parameters;
-			Mono.Cecil.GenericParameterCollection oGenericArgs= met.GenericParameters;
+			Mono.Cecil.TypeReference oRetType= met.ReturnType;
+			Mono.Collections.Generic.Collection<Mono.Cecil.ParameterDefinition> arrParams= met.Parameters;
+			Mono.Collections.Generic.Collection<Mono.Cecil.GenericParameter> oGenericArgs= met.GenericParameters;
 
 			if (oGenericArgs.Count>0)
 			{
@@ -641,7 +640,7 @@ namespace ClarionCompiler.AST
 			ResolvedParent       = oParent;
 			OriginalName         = strName;
 			m_oReturnType        = (oRetType!=null)? (new CASTType(oRetType)) :
-					(new CASTType((EClarType)ClarionType.ANY));
+					(new CASTType(EClarType.ANY));
 			m_oReturnType.Access = ERWAccess.READONLY;
 			m_oReturnType.ResolvedParent= this;
 				
@@ -688,27 +687,27 @@ namespace ClarionCompiler.AST
 					ePType &= ~EParamType.Optional;
 					if (ePType==EParamType.AsAny)
 					{
-						oCType= new CASTType((EClarType)ClarionType.ANY);
+						oCType= new CASTType(EClarType.ANY);
 						bIsRef= false;
 					}
 					else if (ePType==EParamType.AsAnyRef)
 					{
-						oCType= new CASTType((EClarType)ClarionType.ANY);
+						oCType= new CASTType(EClarType.ANY);
 						bIsRef= true;
 					}
 					else if (ePType==EParamType.AsString)
 					{
-						oCType= new CASTType((EClarType)ClarionType.STRING);
+						oCType= new CASTType(EClarType.STRING);
 						bIsRef= false;
 					}
 					else if (ePType==EParamType.AsCstring)
 					{
-						oCType= new CASTType((EClarType)ClarionType.CSTRING);
+						oCType= new CASTType(EClarType.CSTRING);
 						bIsRef= false;
 					}
 					else if (ePType==EParamType.AsCstringRef)
 					{
-						oCType= new CASTType((EClarType)ClarionType.CSTRING);
+						oCType= new CASTType(EClarType.CSTRING);
 						bIsRef= true;
 					}
 				}
@@ -812,14 +811,14 @@ namespace ClarionCompiler.AST
 		/// </summary>
 		private void InitDecl(CASTElement oParent, string strName,
 			Mono.Cecil.TypeReference oRetType,
-			Mono.Cecil.ParameterDefinitionCollection arrParams,
+			Mono.Collections.Generic.Collection<Mono.Cecil.ParameterDefinition> arrParams,
 			ref bool bHasPointers)
 		{
 			Parameters           = new CASTParameterCollection();
 			ResolvedParent       = oParent;
 			OriginalName         = strName;
 			m_oReturnType        = (oRetType!=null)? (new CASTType(oRetType)) :
-				(new CASTType((EClarType)ClarionType.VOID));
+				(new CASTType(EClarType.VOID));
 			m_oReturnType.Access = ERWAccess.READONLY;
 			m_oReturnType.ResolvedParent= this;
 				
@@ -839,8 +838,8 @@ namespace ClarionCompiler.AST
 				bOptional  = false;
 				oPar = new CASTParameterDecl();
 				oPar.OriginalName = info.Name;
-				// In Cecil a by-ref parameter type is a ReferenceType wrapper.
-				oPar.ByRef        = (info.ParameterType is Mono.Cecil.ReferenceType);
+				// In Cecil a by-ref parameter type is a ByReferenceType wrapper.
+				oPar.ByRef        = (info.ParameterType is Mono.Cecil.ByReferenceType);
 				oPar.IsOut        = 
 					(info.IsOut) && (oPar.ByRef) && (!info.IsIn);
 
@@ -883,27 +882,27 @@ namespace ClarionCompiler.AST
 					ePType &= ~EParamType.Optional;
 					if (ePType==EParamType.AsAny)
 					{
-						oCType= new CASTType((EClarType)ClarionType.ANY);
+						oCType= new CASTType(EClarType.ANY);
 						bIsRef= false;
 					}
 					else if (ePType==EParamType.AsAnyRef)
 					{
-						oCType= new CASTType((EClarType)ClarionType.ANY);
+						oCType= new CASTType(EClarType.ANY);
 						bIsRef= true;
 					}
 					else if (ePType==EParamType.AsString)
 					{
-						oCType= new CASTType((EClarType)ClarionType.STRING);
+						oCType= new CASTType(EClarType.STRING);
 						bIsRef= false;
 					}
 					else if (ePType==EParamType.AsCstring)
 					{
-						oCType= new CASTType((EClarType)ClarionType.CSTRING);
+						oCType= new CASTType(EClarType.CSTRING);
 						bIsRef= false;
 					}
 					else if (ePType==EParamType.AsCstringRef)
 					{
-						oCType= new CASTType((EClarType)ClarionType.CSTRING);
+						oCType= new CASTType(EClarType.CSTRING);
 						bIsRef= true;
 					}
 				}
@@ -2206,13 +2205,13 @@ namespace ClarionCompiler.AST
 				if (!bIsInlinedProc)
 				{
 					if ((Pos != null) && (Name.StartsWith(
-						CASTElement.m_strGET, StringComparison.CurrentCultureIgnoreCase)))
+						CIDInfo.m_strGET, StringComparison.CurrentCultureIgnoreCase)))
 					{
 						CError.Report(ErrorCode.E131_get_name_reserved,
 							Pos);
 					}
 					if ((Pos != null) && (Name.StartsWith(
-						CASTElement.m_strSET, StringComparison.CurrentCultureIgnoreCase)))
+						CIDInfo.m_strSET, StringComparison.CurrentCultureIgnoreCase)))
 					{
 						CError.Report(ErrorCode.E132_set_name_reserved,
 							Pos);
@@ -2253,7 +2252,7 @@ namespace ClarionCompiler.AST
 			// A missing return type means VOID; a partial procedure may not declare one.
 			if (m_oReturnType == null)
 			{
-				m_oReturnType= new CASTType((EClarType)ClarionType.VOID);
+				m_oReturnType= new CASTType(EClarType.VOID);
 				m_oReturnType.ResolvedParent= this;
 				m_oReturnType.Pos= this.Pos;
 			}
@@ -2499,12 +2498,12 @@ namespace ClarionCompiler.AST
 
 		public override void LoadFrom(Mono.Cecil.TypeDefinition oType, CASTElement oParent)
 		{
-			Mono.Cecil.MethodDefinition[] methods= oType.Methods.GetMethod("Invoke");
+			Mono.Cecil.MethodDefinition[] methods= System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Where(oType.Methods, m => m.Name == "Invoke"));
 			// Only the first method named Invoke is used.
 			Mono.Cecil.MethodDefinition method= methods[0];
 
 			bool bHasPointers= false;
-			InitDecl(oParent, oType.FullName, method.ReturnType.ReturnType,
+			InitDecl(oParent, oType.FullName, method.ReturnType,
 				method.Parameters, ref bHasPointers);
 			
 			if (oType.GenericParameters!=null && oType.GenericParameters.Count>0)
@@ -2741,7 +2740,7 @@ namespace ClarionCompiler.AST
 				{
 					if (!oChildParam.ConstrInherited)
 					{
-						if (oChildParam.GenericAttributes==EGenericAttributes.NO_ATTR
+						if (oChildParam.GenericAttributes==EConstraints.None
 							&& !oChildParam.ConstraintsExists)
 						{
 							CASTGenericParam oParParam=

@@ -487,8 +487,8 @@ namespace ClarionCompiler.AST{
 			if((bool)oParams){
 				// The prefixes are read before the base call so that the accessor check sees the
 				// name as written.
-				bool isGet = Name.StartsWith(m_strGET,StringComparison.CurrentCultureIgnoreCase);
-				bool isSet = Name.StartsWith(m_strSET,StringComparison.CurrentCultureIgnoreCase);
+				bool isGet = Name.StartsWith(CIDInfo.m_strGET,StringComparison.CurrentCultureIgnoreCase);
+				bool isSet = Name.StartsWith(CIDInfo.m_strSET,StringComparison.CurrentCultureIgnoreCase);
 
 				base.ResolveNames(oParent, oOwnerClass, oParams);
 
@@ -583,13 +583,13 @@ namespace ClarionCompiler.AST{
 								// A getter such as GET + Name is looked up under the bare property
 								// name; a setter does the same and has its parameters marked so
 								// the value argument is counted.
-								strPropertyAccessor = Name.Substring(m_strGET.Length);
+								strPropertyAccessor = Name.Substring(CIDInfo.m_strGET.Length);
 							}
 							if(isSet){
 								if(!ParametersExists)
 									Parameters = new CASTParameterCollection();
 								Parameters.SetterParameters = true;
-								strPropertyAccessor = Name.Substring(m_strSET.Length);
+								strPropertyAccessor = Name.Substring(CIDInfo.m_strSET.Length);
 							}
 							if(isGet || isSet){
 								// The comparison text is "INDEXER" without its dot, so a written
@@ -650,7 +650,7 @@ namespace ClarionCompiler.AST{
 									// the report is left out to avoid repeating it.
 									if(oGetter!=null && !Inline){
 										if(!oProp.Duplicate)
-											CError.Report(ErrorCode.E218_MultipleDefinitionsOfGetterForProperty1, SelectLatestPosition(oGetter), oProp.GetReportName());
+											CError.Report(ErrorCode.E218_MultipleDefinitionsOfGetterForProperty1, SelectLatestPosition(oGetter), oProp.GetReportName(null));
 									}else{
 										oProp.SetResolvedGetter(this);
 									}
@@ -659,7 +659,7 @@ namespace ClarionCompiler.AST{
 									CASTProcedureDefinition oSetter = oProp.GetResolvedSetter();
 									if(oSetter!=null && !Inline){
 										if(!oProp.Duplicate)
-											CError.Report(ErrorCode.E219_MultipleDefinitionsOfSetterForProperty1, SelectLatestPosition(oSetter), oProp.GetReportName());
+											CError.Report(ErrorCode.E219_MultipleDefinitionsOfSetterForProperty1, SelectLatestPosition(oSetter), oProp.GetReportName(null));
 									}else{
 										oProp.SetResolvedSetter(this);
 									}

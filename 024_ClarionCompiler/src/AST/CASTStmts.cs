@@ -103,7 +103,7 @@ public class CASTOrOfClause : CASTElement
    oElem = Statements.Lookup( strName );
 
   if ( oElem == null )
-   oElem = base.Lookup( strName, strNameUp, oToResolve, eKind, oParams );
+   oElem = base.Lookup( strName, strNameUp, oToResolve, eKind, oParams , null, null);
 
   return oElem;
  }
@@ -238,7 +238,7 @@ public class CASTExecuteStmt : CASTStatement
   }
 
   if ( oElem == null )
-   oElem = base.Lookup( strName, strNameUp, oToResolve, eKind, oParams );
+   oElem = base.Lookup( strName, strNameUp, oToResolve, eKind, oParams , null, null);
 
   return oElem;
  }
@@ -412,7 +412,7 @@ public class CASTBeginEndStmt : CASTStatement
    oElem = Statements.Lookup( strName );
 
   if ( oElem == null )
-   oElem = base.Lookup( strName, strNameUp, oToResolve, eKind, oParams );
+   oElem = base.Lookup( strName, strNameUp, oToResolve, eKind, oParams , null, null);
 
   return oElem;
  }
@@ -612,7 +612,7 @@ public class CASTReturnStmt : CASTStatement
 	  // NULL cannot be returned where the return type is a generic parameter, because it may be a
 	  // value type. Other values are checked with CanReceive only when their declaration is
 	  // resolved.
-	  if ( ( reType.ResolvedDecl != null && !pd.ReturnType.CanReceive( reType ) ) || reType.InternalType == EClarType.NULL && pd.ReturnType.InternalType == EClarType.GENERIC_PARAM )
+	  if ( ( reType.ResolvedDecl != null && !pd.ReturnType.CanReceive( reType , false) ) || reType.InternalType == EClarType.NULL && pd.ReturnType.InternalType == EClarType.GENERIC_PARAM )
      {
       CError.Report(ErrorCode.FunctionReturnTypeMismatch, m_oReturnValue.Pos, reType.GetTypeName(), pd.ReturnType.GetTypeName());
       bRetVal = false;
@@ -680,7 +680,7 @@ public class CASTDoStmt : CASTStatement
   base.ResolveNames( oParent, oOwnerClass, oParams );
 
   // Look up the routine I'm trying to Do within the current scope
-  m_oResolvedName = ParentObject.Lookup(Label, LabelUp, this, EASTElementKind.ROUTINE, null);
+  m_oResolvedName = ParentObject.Lookup(Label, LabelUp, this, EASTElementKind.ROUTINE, null, null, null);
 
   if (m_oResolvedName == null)
   {
@@ -812,7 +812,7 @@ public class CASTCheckedStmt : CASTStatement
    oElem = Statements.Lookup( strName );
 
   if ( oElem == null )
-   oElem = base.Lookup( strName, strNameUp, oToResolve, eKind, oParams );
+   oElem = base.Lookup( strName, strNameUp, oToResolve, eKind, oParams , null, null);
 
   return oElem;
  }
@@ -999,7 +999,7 @@ public class CASTYieldStmt : CASTReturnStmt
 
                     // The NULL check still looks at the procedure's declared return type, not the
                     // element type.
-                    if ((reType.ResolvedDecl != null && !fakeRetType.CanReceive(reType)) || reType.InternalType == EClarType.NULL && pd.ReturnType.InternalType == EClarType.GENERIC_PARAM)
+                    if ((reType.ResolvedDecl != null && !fakeRetType.CanReceive(reType, false)) || reType.InternalType == EClarType.NULL && pd.ReturnType.InternalType == EClarType.GENERIC_PARAM)
                     {
                         CError.Report(ErrorCode.FunctionReturnTypeMismatch, m_oReturnValue.Pos, reType.GetTypeName(), fakeRetType.GetTypeName());
                         bRetVal = false;

@@ -1,4 +1,5 @@
 using System;
+using Clarion;
 using System.Collections.Generic;
 
 namespace ClarionCompiler.AST
@@ -93,7 +94,7 @@ namespace ClarionCompiler.AST
             // position.
             if (!CatchClausesExists && !FinallyStatementsExists)
             {
-                CError.Report(EERROR_CODE.ET_CATCH_OR_FINALLY_REQUIRED, TryStatements.Pos);
+                CError.Report(ErrorCode.ET_CATCH_OR_FINALLY_REQUIRED, TryStatements.Pos);
             }
 
             if (FinallyStatementsExists)
@@ -170,7 +171,7 @@ namespace ClarionCompiler.AST
                         { // cc1 may not be located after cc2 if cc1 type is same or inherits the cc2 type
                             if (cc1.Exception.Type.ClassDecl.IsInheritedFrom(cc2.Exception.Type.ClassDecl))
                             {
-                                CError.Report(EERROR_CODE.ET_CATCH_DEFINED_AFTER, cc1.Pos, cc2.Exception.Type.ClassDecl.FullName);
+                                CError.Report(ErrorCode.ET_CATCH_DEFINED_AFTER, cc1.Pos, cc2.Exception.Type.ClassDecl.FullName);
                                 bSuccess = false;
                             }
                         }

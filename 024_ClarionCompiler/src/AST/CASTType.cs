@@ -378,10 +378,20 @@ namespace ClarionCompiler.AST
       if ( tp is Mono.Cecil.GenericParameter )
         return null;
       if ( tp is Mono.Cecil.ArrayType )
-        return GetAssemblyQNameCecil( tp.GetOriginalType() );
+        return GetAssemblyQNameCecil( tp.GetElementType() );
       if ( tp is Mono.Cecil.GenericInstanceType )
-        return GetAssemblyQNameCecil( tp.GetOriginalType() );
+        return GetAssemblyQNameCecil( tp.GetElementType() );
       return GetAQNameRef( tp );
+    }
+
+    /// <summary>
+    /// Strips the required/optional modifiers (modreq/modopt) Cecil wraps around a type.
+    /// </summary>
+    static TypeReference UnMod( TypeReference tp )
+    {
+      while ( tp is IModifierType )
+        tp = ( ( IModifierType ) tp ).ElementType;
+      return tp;
     }
 
     string GetAQNameRef( TypeReference tp )
@@ -417,7 +427,7 @@ namespace ClarionCompiler.AST
         tp = GetElemAndDims( tp );
         tp0 = tp;
         if ( tp is GenericInstanceType )
-          tp0 = tp.GetOriginalType();
+          tp0 = tp.GetElementType();
         name = tp0.FullName;
       }
 
@@ -438,7 +448,7 @@ namespace ClarionCompiler.AST
       {
         // Cecil also lists the enclosing types' arguments first, so again only the last n are
         // taken.
-        GenericArgumentCollection ta = ( tp as GenericInstanceType ).GenericArguments;
+        Mono.Collections.Generic.Collection<Mono.Cecil.TypeReference> ta = ( tp as GenericInstanceType ).GenericArguments;
         for ( int i = ta.Count - n; i < ta.Count; i++ )
         {
           CASTType gta = new CASTType( ta[i] );
@@ -2031,7 +2041,7 @@ namespace ClarionCompiler.AST
                 }
               }
               if ( m_oResolvedName == null )
-                m_oResolvedName = ParentObject.Lookup( Name, NameUp, this, EASTElementKind.TYPE, oParams );
+                m_oResolvedName = ParentObject.Lookup( Name, NameUp, this, EASTElementKind.TYPE, oParams , null, null);
               // A member reference stands for its target.
               if ( m_oResolvedName is CASTMemberReferenceExpr ) m_oResolvedName = m_oResolvedName.ResolvedElement;
               if ( m_htENamesToETypes.Contains( NameUp ) && m_oResolvedName != null &&  m_oResolvedName.Pos == null && NameUp != "DELEGATE" && !IsAtAt ) m_oResolvedName = null; //can't "redeclare" builtin types like string, blob, etc.
@@ -2044,7 +2054,7 @@ namespace ClarionCompiler.AST
               if ( m_oPos != null && ParentObject.Pos != null )
               {
                 CError.Report( ( ErrorCode ) 32, m_oPos, GetReportName() );
-                m_oResolvedName = ParentObject.Lookup( Name, NameUp, this, EASTElementKind.TYPE, oParams );
+                m_oResolvedName = ParentObject.Lookup( Name, NameUp, this, EASTElementKind.TYPE, oParams , null, null);
               }
               else if ( oPos != null || m_oPos != null )
                 CError.Report( ( ErrorCode ) 385, oPos != null ? oPos : m_oPos, false, true, GetReportName() );

@@ -347,7 +347,7 @@ namespace ClarionCompiler.AST
 
                     // Built only when the operand has a type. Otherwise m_oExprType stays null and
                     // is computed again on the next call.
-                    m_oExprType = new CASTType(eType, null, ERWAccess.READONLY, false) { InitParent = ParentObject, Pos = Pos };
+                    m_oExprType = new CASTType(eType, null, ERWAccess.READONLY, false, 0) { InitParent = ParentObject, Pos = Pos };
                     // An NA result is never made nullable.
                     if (bNullable && eType != EClarType.NA)
                         m_oExprType = m_oExprType.MakeNullable();

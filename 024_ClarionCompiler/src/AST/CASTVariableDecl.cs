@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections;
 
 using Clarion;
-using ClarionCompiler.CodeObjects;
 
 
 namespace ClarionCompiler.AST
@@ -402,7 +401,7 @@ namespace ClarionCompiler.AST
 
                             if (!oGroup.TestBindable(true, false))
                             {
-                                 CWarning.Report(WarningCode.W_GRP_IS_NOT_BINDABLE, Pos, FullName);
+                                 CWarning.Report(ErrorCode.W_GRP_IS_NOT_BINDABLE, Pos, FullName);
                             }
                             #endregion
                             break;
@@ -632,7 +631,7 @@ namespace ClarionCompiler.AST
                                 {
                                     CASTGenericParam oGenericParam = (CASTGenericParam)m_oType.ResolvedElement;
                                     /* as we have a s group param we can not call a construct */
-                                    if ((oGenericParam.GenericAttributes & GenericAttributes.CLASS) != GenericAttributes.CLASS ||
+                                    if ((oGenericParam.GenericAttributes & EConstraints.CLASSTYPE) != EConstraints.CLASSTYPE ||
                                         (ArgumentsExists && Arguments.Count > 0))
                                     {
                                         CError.Report(ErrorCode.UNSUPPORTED_GENERIC_USE, Pos, m_oType.GetTypeName());
@@ -755,11 +754,11 @@ namespace ClarionCompiler.AST
                                             if (bWarning && !bObjEvalIsExpr)
                                             {
                                                 /* if the evaluated object was a constant, the warning can name its type */
-                                                CWarning.Report(WarningCode.REDUCTION_OF_PRECISION, ((CASTExpression)m_collArguments[i]).Pos, objEval.GetType().ToString(), oProcParamType.GetTypeName());
+                                                CWarning.Report(ErrorCode.REDUCTION_OF_PRECISION, ((CASTExpression)m_collArguments[i]).Pos, objEval.GetType().ToString(), oProcParamType.GetTypeName());
                                             }
                                             else if (bWarning)
                                             {                                              
-                                                CWarning.Report(WarningCode.LOSE_PRECISION, ((CASTExpression)m_collArguments[i]).Pos);                                                   
+                                                CWarning.Report(ErrorCode.LOSE_PRECISION, ((CASTExpression)m_collArguments[i]).Pos);                                                   
                                             }                                          
 
 

@@ -292,7 +292,7 @@ namespace ClarionCompiler.AST
 						}
 					}
 					else
-						m_oExprType=new CASTType(EClarType.VOID_PROC,null,0);
+						m_oExprType=new CASTType(EClarType.VOID,null,0, false, 0);
 
 					m_oExprType.Pos = this.Pos;
 				}

@@ -1,10 +1,6 @@
 using System;
 using ClarionCompiler;
-using ClarionCompiler.Local;
 using Clarion;
-using ClarionCompiler.MDParser;
-using ClarionCompiler.Token;
-using ClarionCompiler.PP;
 
 namespace ClarionCompiler.AST
 {

@@ -783,11 +783,11 @@ namespace ClarionCompiler.AST
 			base.ResolveNames(oParent,oOwnerClass, oParams);
 
 			//self refers to a class in which this procedure is defined
-			m_oResolvedName = ParentObject.Lookup(String.Empty, String.Empty, this, EASTElementKind.SELF, null, null);
+			m_oResolvedName = ParentObject.Lookup(String.Empty, String.Empty, this, EASTElementKind.SELF, null, null, null);
 			if (m_oResolvedName == null)
 			{
 				//also ok to use reference parameter referencing Self
-				m_oResolvedName = ParentObject.Lookup("Self", "SELF", this, EASTElementKind.REFERENCE, null, null);
+				m_oResolvedName = ParentObject.Lookup("Self", "SELF", this, EASTElementKind.REFERENCE, null, null, null);
 				if ((CurrentModule.CompileMode == ECompileMode.APPLICATION) &&
 					(m_oResolvedName == null))
 				{
@@ -917,7 +917,7 @@ namespace ClarionCompiler.AST
 			base.ResolveNames(oParent,oOwnerClass, oParams);
 
 			//parent refers to the parent class in which this procedure is defined
-			m_oResolvedName = ParentObject.Lookup(String.Empty, String.Empty, this, EASTElementKind.PARENT, null, null);
+			m_oResolvedName = ParentObject.Lookup(String.Empty, String.Empty, this, EASTElementKind.PARENT, null, null, null);
 			if (m_oResolvedName == null)
 				CError.Report(ErrorCode.ERR_UseOfParentNotValid, Pos);
 

@@ -341,8 +341,8 @@ namespace ClarionCompiler.ASTCodeGenerator
 			CodeExpression oRightCodeExpr = CASTExprConverter.Convert(oExpr.RightExpr);
 
 			// Each operand is converted to LOGICAL before the boolean operator is applied.
-			oLeftCodeExpr = TypeConverter.ConvertExpr(new CASTType(EClarType.LOGICAL), oExpr.LeftExpr.GetExprType(), oLeftCodeExpr);
-			oRightCodeExpr = TypeConverter.ConvertExpr(new CASTType(EClarType.LOGICAL), oExpr.RightExpr.GetExprType(), oRightCodeExpr);
+			oLeftCodeExpr = TypeConverter.ConvertExpr(new CASTType(EClarType.BOOL), oExpr.LeftExpr.GetExprType(), oLeftCodeExpr);
+			oRightCodeExpr = TypeConverter.ConvertExpr(new CASTType(EClarType.BOOL), oExpr.RightExpr.GetExprType(), oRightCodeExpr);
 
 			switch (oExpr.Operator)
 			{

@@ -23,7 +23,6 @@ using System.Diagnostics.CodeAnalysis;
 using Clarion;
 using Clarion.Controls.Reports;
 
-using ClarionCompiler.Reports;
 using ClarionCompiler.AST;
 using ClarionCompiler.DllExport;
 
@@ -195,7 +194,7 @@ namespace ClarionCompiler.ASTCodeGenerator
 
 						foreach (CASTProcedureDecl procDecl in modDecl.ProcPrototypes.Items)
 						{
-							if (procDecl.AccessModifier == aa._AccessModifier.Prog && 
+							if (procDecl.AccessModifier == EAccessModifier.PUBLIC && 
 											procDecl.AttributesExists && 
 											procDecl.ResolvedElement != null &&
 											!procDecl.Delegate &&

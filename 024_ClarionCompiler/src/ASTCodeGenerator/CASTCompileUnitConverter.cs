@@ -13,6 +13,12 @@ namespace ClarionCompiler.ASTCodeGenerator
     {
         public const string m_cInitThreadSupport = "__InitThreadSupport";
         private const string m_ThreadSupport = "Clarion.RTL.CThreadSupport";
+        // Keys of CodeTypeDeclaration.UserData shared by the converters.
+        public const string TYPECONSTRUCTOR = "TYPECONSTRUCTOR";
+        public const string TYPECONSTRUCTORADD = "TYPECONSTRUCTORADD";
+        public const string CLAINITREPORTS = "CLAINITREPORTS";
+        public const string FLDNAMESINITILIZER = "FLDNAMESINITILIZER";
+        public const string BASEMETHODS = "BASEMETHODS";
 
         public bool m_bProgram = false;  //current module is a PROGRAM module
 

@@ -474,7 +474,7 @@ namespace ClarionCompiler.ASTCodeGenerator
 			{
                 // A primitive source value is replaced by a null literal, so only non-primitive
                 // expressions are assigned to the file's static fields.
-                CodeExpression convertExpr = TypeConverter.ConvertExpr(new CASTType(EClarType.CT_STRING), file.Owner);
+                CodeExpression convertExpr = TypeConverter.ConvertExpr(new CASTType(EClarType.STRING), file.Owner);
                 if (file.Owner is CASTPrimitiveExpr)
                     convertExpr = new CodePrimitiveExpression(null);
                 AddInitStmt(new CodeAssignStatement(
@@ -483,7 +483,7 @@ namespace ClarionCompiler.ASTCodeGenerator
 			}
 			if (file.FileName != null)
 			{
-                CodeExpression convertExpr = TypeConverter.ConvertExpr(new CASTType(EClarType.CT_STRING), file.FileName);
+                CodeExpression convertExpr = TypeConverter.ConvertExpr(new CASTType(EClarType.STRING), file.FileName);
                 if (file.FileName is CASTPrimitiveExpr)
                     convertExpr = new CodePrimitiveExpression(null);
                 AddInitStmt(new CodeAssignStatement(
@@ -492,7 +492,7 @@ namespace ClarionCompiler.ASTCodeGenerator
 			}
 			if (file.DriverString != null)
 			{
-                CodeExpression convertExpr = TypeConverter.ConvertExpr(new CASTType(EClarType.CT_STRING), file.DriverString);
+                CodeExpression convertExpr = TypeConverter.ConvertExpr(new CASTType(EClarType.STRING), file.DriverString);
                 if (file.DriverString is CASTPrimitiveExpr)
                     convertExpr = new CodePrimitiveExpression(null);
 				AddInitStmt(new CodeAssignStatement(
@@ -598,7 +598,7 @@ namespace ClarionCompiler.ASTCodeGenerator
 								new CodeAttributeDeclaration(new ClaCodeTypeReference(m_strNoTypeOnlyAttr));
 							classDecl.CustomAttributes.Add(ntypeOlnlyAttr);
 
-							CASTType classVarType = new CASTType(EClarType.CT_CLASS);
+							CASTType classVarType = new CASTType(EClarType.CLASS);
 							classVarType.Dimensions = classDecl1.Dimensions;
 							classVarType.DimensionsValues = classDecl1.DimensionsValues;
 							CASTVariableDecl classVarDecl = new CASTVariableDecl(classVarType);

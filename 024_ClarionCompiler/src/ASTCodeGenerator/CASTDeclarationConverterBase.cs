@@ -68,7 +68,7 @@ namespace ClarionCompiler.ASTCodeGenerator
             tp.BaseType = toadd + tp.BaseType;            
         }
 
-        public void InitSupportedAttrs(EASTAttributeType[] arrAtrTypes)
+        public void InitSupportedAttrs(params EASTAttributeType[] arrAtrTypes)
         {
         }
 

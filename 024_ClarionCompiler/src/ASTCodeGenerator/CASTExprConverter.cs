@@ -2334,7 +2334,7 @@ namespace ClarionCompiler.ASTCodeGenerator
                 {
                     foreach (CASTExpression oIndex in oExpr.Indices)
                     {
-                        CodeExpression oIndexExpr = TypeConverter.ConvertExpr(new CASTType(CASTType.Long), oIndex);
+                        CodeExpression oIndexExpr = TypeConverter.ConvertExpr(new CASTType(EClarType.LONG), oIndex);
                         // Compile units with Index1 use 1-based source indices, so each index is
                         // decremented for the 0-based array. For example, A[1] becomes A[0].
                         if (oExpr.CompileUnit.Index1)
@@ -2613,7 +2613,7 @@ namespace ClarionCompiler.ASTCodeGenerator
                             // example, index 3 becomes 2.
                             oReferenceWrapper.Parameters.Add(
                                 new CodeBinaryOperatorExpression(
-                                TypeConverter.ConvertExpr(new CASTType(CASTType.Long), oIndex.GetExprType(), Convert(oIndex)),
+                                TypeConverter.ConvertExpr(new CASTType(EClarType.LONG), oIndex.GetExprType(), Convert(oIndex)),
                                 CodeBinaryOperatorType.Subtract, new CodePrimitiveExpression(1)));
                         }
                     }
@@ -2622,7 +2622,7 @@ namespace ClarionCompiler.ASTCodeGenerator
                         foreach (CASTExpression oIndex in oExpr.Indices)
                         {
                             oReferenceWrapper.Parameters.Add(
-                                TypeConverter.ConvertExpr(new CASTType(CASTType.Long), oIndex.GetExprType(), Convert(oIndex)));
+                                TypeConverter.ConvertExpr(new CASTType(EClarType.LONG), oIndex.GetExprType(), Convert(oIndex)));
                         }
                     }
                 }

@@ -81,7 +81,7 @@ namespace ClarionCompiler.ASTCodeGenerator
         {
             if (this.m_exp.ParametersExists)
             {
-                CodeVariableReferenceExpression expression;
+                CodeParameterDeclarationExpression expression;
                 foreach (CASTParameterDecl decl in this.m_exp.Parameters.Items)
                 {
                     CodeParameterDeclarationExpression expression2 = ProcessParameter(decl, out expression);

@@ -119,7 +119,7 @@ namespace ClarionCompiler.ASTCodeGenerator
 				CFlowAnalysis flow = new CFlowAnalysis(m_def.Data,m_def.Parameters, m_def.Code, bSetAllPaths);
 				flow.Process(ref bHasReturn);
 				if (!bHasReturn && !m_def.IsEnumerator)
-					Clarion.CError.Report(ClarionCompiler.Clarion.ErrorCode.FunctionTypeMustReturn, m_def.Pos);
+					Clarion.CError.Report(Clarion.ErrorCode.FunctionTypeMustReturn, m_def.Pos);
 
 				// Process the LOCAL declarations in the DATA section.
 				ProcessDATA(cdMeth);

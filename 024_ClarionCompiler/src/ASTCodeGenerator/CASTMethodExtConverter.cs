@@ -2,8 +2,6 @@ using System;
 using System.CodeDom;
 using System.Runtime.InteropServices;
 using ClarionCompiler.AST;
-using Clarion = DorbeVo.Clarion;
-using DorbeVo.Clarion.Internal;
 using System.Diagnostics;
 
 namespace ClarionCompiler.ASTCodeGenerator

@@ -8,7 +8,6 @@ namespace ClarionCompiler.ASTCodeGenerator
 
     using Clarion.RefWraps;
 
-    using TypeRef = DorbeVo.Clarion.ClarionCodeProvider.ClaCodeTypeReference;
 
     class CASTReferenceWrapperSupport
     {

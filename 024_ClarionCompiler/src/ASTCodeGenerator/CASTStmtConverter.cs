@@ -646,7 +646,7 @@ namespace ClarionCompiler.ASTCodeGenerator
                 String  strTempVar = m_strLoopTimesTempVarPrefix + oStmt.Pos.Line.ToString();
                 oLoop.InitStatement = new CodeVariableDeclarationStatement(new ClaCodeTypeReference("System.Int32"),
                     strTempVar, new CodePrimitiveExpression(0));
-                oLoop.TestExpression = TypeConverter.ConvertComparison(new CASTType(EClarType.INT),
+                oLoop.TestExpression = TypeConverter.ConvertComparison(new CASTType(EClarType.SIGNED),
                     new CodeVariableReferenceExpression(strTempVar), EASTBinaryOperatorType.LessThan,
                     oStmt.Times.GetExprType(), CASTExprConverter.Convert(oStmt.Times));
                 oLoop.IncrementStatement = new CodeAssignStatement(new CodeVariableReferenceExpression(strTempVar),
@@ -699,9 +699,9 @@ namespace ClarionCompiler.ASTCodeGenerator
                     collParentStatements.Add(oStep);
 
                     CodeExpression oPositiveStep = TypeConverter.ConvertComparison(oStmt.Step.GetExprType(), new CodeVariableReferenceExpression(strStepVar),
-                                    EASTBinaryOperatorType.GreaterThanOrEqual, new CASTType(EClarType.INT), new CodePrimitiveExpression(0));
+                                    EASTBinaryOperatorType.GreaterThanOrEqual, new CASTType(EClarType.SIGNED), new CodePrimitiveExpression(0));
                     CodeExpression oNegativeStep = TypeConverter.ConvertComparison(oStmt.Step.GetExprType(), new CodeVariableReferenceExpression(strStepVar),
-                                    EASTBinaryOperatorType.LessThan, new CASTType(EClarType.INT), new CodePrimitiveExpression(0));
+                                    EASTBinaryOperatorType.LessThan, new CASTType(EClarType.SIGNED), new CodePrimitiveExpression(0));
                     // The parts are turned into snippets of their C# text, so CodeDom prints them
                     // as written. The combined condition relies on that text for grouping.
                     oPositiveStep = new CodeSnippetExpression(CASTExprConverter.GetCSRepresentation(oPositiveStep));
@@ -1220,7 +1220,7 @@ namespace ClarionCompiler.ASTCodeGenerator
             // The index is 1-based, so statement nIndex is matched by the value nIndex + 1.
             oNextStmt.Condition = TypeConverter.ConvertComparison(oIndexType,
                 oStatementIndex, EASTBinaryOperatorType.Equality,
-                new CASTType(EClarType.INT), new CodePrimitiveExpression(nIndex + 1));
+                new CASTType(EClarType.SIGNED), new CodePrimitiveExpression(nIndex + 1));
 
             // add true statement to index
             if (nIndex < aStatements.Length)

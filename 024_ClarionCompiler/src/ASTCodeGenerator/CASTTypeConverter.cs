@@ -103,7 +103,7 @@ namespace ClarionCompiler.ASTCodeGenerator
 				return tp;
 			}
 
-			if ((param.GenericAttributes & EGenericAttrib.Ref) == EGenericAttrib.Ref)
+			if ((param.GenericAttributes & EConstraints.CLASSTYPE) == EConstraints.CLASSTYPE)
 			{
 				// CodeTypeParameter has no flags for class or struct constraints, so the keyword
 				// is passed in as a constraint type reference.
@@ -111,13 +111,13 @@ namespace ClarionCompiler.ASTCodeGenerator
 			}
 
 			bool bConstraintStruct = false;
-			if ((param.GenericAttributes & EGenericAttrib.Value) == EGenericAttrib.Value)
+			if ((param.GenericAttributes & EConstraints.ISVALTYPE) == EConstraints.ISVALTYPE)
 			{
 				tp.Constraints.Add(new CodeTypeReference(" struct"));
 				bConstraintStruct = true;
 			}
 
-			if ((param.GenericAttributes & EGenericAttrib.NoInit) == EGenericAttrib.NoInit)
+			if ((param.GenericAttributes & EConstraints.DEFAULTCTOR) == EConstraints.DEFAULTCTOR)
 			{
 				// C# does not allow new() together with the struct constraint, and value types
 				// always have a parameterless constructor anyway.

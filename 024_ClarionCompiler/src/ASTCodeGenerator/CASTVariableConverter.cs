@@ -4,7 +4,6 @@ using System.CodeDom;
 using ClarionCompiler.AST;
 using ClarionCompilerFile;
 using Clarion;
-using ClarionCompiler.Build;
 using System.Reflection;
 
 
@@ -47,7 +46,7 @@ namespace ClarionCompiler.ASTCodeGenerator
       Process();
       CodeVariableDeclarationStatement varDecl = new CodeVariableDeclarationStatement(m_Type, m_vd.Orig_Name, m_InitExpression);
 
-      CParam opt = CASTCodeGenerator.GetInstance().GetCompOpt();
+      CompilerOptions opt = CASTCodeGenerator.GetInstance().GetCompOpt();
       if (!opt.noLines && m_vd.Pos != null)
       {
         varDecl.LinePragma = new CodeLinePragma(m_vd.Pos.UserFile, m_vd.Pos.UserLine);
@@ -60,7 +59,7 @@ namespace ClarionCompiler.ASTCodeGenerator
     #region GetInitStatements
     public CodeStatementCollection GetInitStatements()
     {
-      CParam opt = CASTCodeGenerator.GetInstance().GetCompOpt();
+      CompilerOptions opt = CASTCodeGenerator.GetInstance().GetCompOpt();
 
       if (!opt.noLines)
       {
@@ -134,7 +133,7 @@ namespace ClarionCompiler.ASTCodeGenerator
 
       GenCustomAttributes(m_vd.Attributes, varDecl.CustomAttributes);
 
-      CParam opt = CASTCodeGenerator.GetInstance().GetCompOpt();
+      CompilerOptions opt = CASTCodeGenerator.GetInstance().GetCompOpt();
       if (!opt.noLines && m_vd.Pos != null)
       {
         varDecl.LinePragma = new CodeLinePragma(m_vd.Pos.UserFile, m_vd.Pos.UserLine);

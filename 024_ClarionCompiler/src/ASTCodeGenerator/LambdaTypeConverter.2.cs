@@ -1,5 +1,4 @@
 using ClarionCompiler.AST;
-using ClarionCompiler.Util;
 using System;
 using System.Collections.Generic;
 using System.CodeDom;

@@ -5,9 +5,6 @@ using System.Diagnostics;
 using System.Text;
 using ClarionCompiler;
 using ClarionCompiler.AST;
-using ClarionCompiler.ASTCodeGenerator.Utilities;
-using ClarionCompiler.CodeDomGenerator.Generators;
-using ClarionCompiler.CodeDomGenerator.Utilities;
 
 namespace ClarionCompiler.ASTCodeGenerator
 {

@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using ClarionCompiler.AST;
 using System.CodeDom;
-using CompilerMessages;
 using Clarion;
 
 namespace ClarionCompiler.ASTCodeGenerator

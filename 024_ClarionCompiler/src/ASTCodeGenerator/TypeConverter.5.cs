@@ -1,6 +1,5 @@
 using System;
 using ClarionCompiler.AST;
-using ClarionCompiler.CompilerMessage;
 using System.CodeDom;
 using Clarion;
 

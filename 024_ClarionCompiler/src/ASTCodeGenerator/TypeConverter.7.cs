@@ -29,7 +29,7 @@ namespace ClarionCompiler.ASTCodeGenerator
                     CASTExpression kid = arrExprs[iDim];
                     
                     // Every array index is converted to a long before it is used in the indexer.
-                    CodeExpression argExp = ConvertExpr(new CASTType(EClarType.TLONG), kid);
+                    CodeExpression argExp = ConvertExpr(new CASTType(EClarType.LONG), kid);
 
                     // In units counting from one, an index of 3 becomes 2 for the zero-based
                     // generated indexer.

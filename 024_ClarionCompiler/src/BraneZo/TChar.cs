@@ -1,7 +1,7 @@
-namespace BraneZo
+namespace ClarionCompiler
 {
     using System;
-    using Dramerio;
+    using Clarion;
     using System.Text;
 
     /// <summary>

@@ -314,7 +314,7 @@ namespace ClarionCompiler.SyntaxAnalyzer
           // only in CLASSNEWL mode.
           if (tAttribute.Assembly)
           {
-            if (m_oMod.CompileMode == CompileModeEnum.CLASSNEWL)
+            if (m_oMod.CompileMode == ECompileMode.NORMAL)
             {
               tAttribute.InitParent = m_oMod;
 

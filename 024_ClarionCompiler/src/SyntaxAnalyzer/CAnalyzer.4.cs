@@ -286,7 +286,7 @@ namespace ClarionCompiler.SyntaxAnalyzer
                     us.Reg = m_arrTokensStack[m_iStackPos - 3].Reg(m_arrTokensStack[m_iStackPos]);
                     // Outside Namespace compile mode the using node is built and gets comments but
                     // is never attached to the tree.
-                    if (m_oMod.CompileMode == CompileMode.Namespace)
+                    if (m_oMod.CompileMode == ECompileMode.NORMAL)
                     {
                         us.InitParent = ds;
                         ds.AddChild(us);
@@ -307,7 +307,7 @@ namespace ClarionCompiler.SyntaxAnalyzer
                     CASTUsingDecl us = new CASTUsingDecl(name);
                     CASTNamespace ds = (CASTNamespace)el;
                     us.Reg = m_arrTokensStack[m_iStackPos - 1].Reg(m_arrTokensStack[m_iStackPos]);
-                    if (m_oMod.CompileMode == CompileMode.Namespace)
+                    if (m_oMod.CompileMode == ECompileMode.NORMAL)
                     {
                         us.InitParent = ds;
                         ds.AddChild(us);
@@ -329,7 +329,7 @@ namespace ClarionCompiler.SyntaxAnalyzer
                     CASTUsingDecl us = new CASTUsingDecl(name);
                     CASTNamespace ds = (CASTNamespace)el;
                     us.Reg = m_arrTokensStack[m_iStackPos - 3].Reg(m_arrTokensStack[m_iStackPos]);
-                    if (m_oMod.CompileMode == CompileMode.Namespace)
+                    if (m_oMod.CompileMode == ECompileMode.NORMAL)
                     {
                         us.InitParent = ds;
                         ds.AddChild(us);
@@ -360,7 +360,7 @@ namespace ClarionCompiler.SyntaxAnalyzer
                 if (el is CASTNamespace)
                 {
                     CASTNamespace ds = (CASTNamespace)el;
-                    if (m_oMod.CompileMode == CompileMode.Namespace)
+                    if (m_oMod.CompileMode == ECompileMode.NORMAL)
                     {
                         us.InitParent = ds;
                         ds.AddChild(us);
@@ -390,7 +390,7 @@ namespace ClarionCompiler.SyntaxAnalyzer
                 if (el is CASTNamespace)
                 {
                     CASTNamespace ds = (CASTNamespace)el;
-                    if (m_oMod.CompileMode == CompileMode.Namespace)
+                    if (m_oMod.CompileMode == ECompileMode.NORMAL)
                     {
                         us.InitParent = ds;
                         ds.AddChild(us);
@@ -623,7 +623,7 @@ namespace ClarionCompiler.SyntaxAnalyzer
                                 atr.Arguments.Add((CASTExpression)m_arrElements[j]);
                                 m_arrElements[j].InitParent = atr;
                             }
-                            if (m_oMod.CompileMode == CompileMode.Namespace)
+                            if (m_oMod.CompileMode == ECompileMode.NORMAL)
                             {
                                 atr.InitParent = ds;
                                 if (!ds.AttributesExists)

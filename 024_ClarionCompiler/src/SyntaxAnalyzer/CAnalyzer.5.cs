@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using Clarion;
 using ClarionCompiler.AST;
-using ClarionCompiler.CodeGenerator;
 
 namespace ClarionCompiler.SyntaxAnalyzer
 {

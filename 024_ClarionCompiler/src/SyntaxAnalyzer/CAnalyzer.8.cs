@@ -241,7 +241,7 @@ namespace ClarionCompiler.SyntaxAnalyzer
                 element.Type = (CASTType) null;
               }
               element.InitParent = (CASTElement) this.m_oName;
-              if (!((CASTElement) node).ParametersExists)
+              if (!node.ParametersExists)
                 node.Parameters = new CASTParameterCollection();
               node.Parameters.Add((CASTElement) element);
               element.InitParent = (CASTElement) node;
@@ -564,7 +564,7 @@ namespace ClarionCompiler.SyntaxAnalyzer
                 // Each argument is parented to m_oName before being added, and then re-parented to
                 // the creation node once it is in the collection.
                 this.m_arrElements[index3].InitParent = (CASTElement) this.m_oName;
-                if (!((CASTElement) parent).ParametersExists)
+                if (!parent.ParametersExists)
                   parent.Parameters = new CASTExpressionCollection();
                 ((ArrayList) parent.Parameters).Add((object) (CASTExpression) this.m_arrElements[index3]);
                 this.m_arrElements[index3].InitParent = (CASTElement) parent;
@@ -603,7 +603,7 @@ namespace ClarionCompiler.SyntaxAnalyzer
               for (int index3 = index2 + 1; index3 < this.m_iElementsNum; ++index3)
               {
                 this.m_arrElements[index3].InitParent = (CASTElement) this.m_oName;
-                if (!((CASTElement) parent).ParametersExists)
+                if (!parent.ParametersExists)
                   parent.Parameters = new CASTExpressionCollection();
                 ((ArrayList) parent.Parameters).Add((object) (CASTExpression) this.m_arrElements[index3]);
                 this.m_arrElements[index3].InitParent = (CASTElement) parent;
@@ -640,7 +640,7 @@ namespace ClarionCompiler.SyntaxAnalyzer
               for (int index3 = index2 + 1; index3 < this.m_iElementsNum; ++index3)
               {
                 this.m_arrElements[index3].InitParent = (CASTElement) this.m_oName;
-                if (!((CASTElement) parent).ParametersExists)
+                if (!parent.ParametersExists)
                   parent.Parameters = new CASTExpressionCollection();
                 ((ArrayList) parent.Parameters).Add((object) (CASTExpression) this.m_arrElements[index3]);
                 this.m_arrElements[index3].InitParent = (CASTElement) parent;

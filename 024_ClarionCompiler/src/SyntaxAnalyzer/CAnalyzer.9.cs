@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using Clarion;
 using ClarionCompiler.AST;
-using STRUCTS = ClarionCompiler.AST.CASTStructures;
 using COLLECTIONS = System.Collections.Generic;
 
 #pragma warning disable CS0219, CS0168, CS0414, CS0162

@@ -190,7 +190,7 @@ namespace ClarionCompiler.SyntaxAnalyzer
             // start value.
             concat.Reg = new CASTRegion(expr3.Pos, this.m_iPositionEnd, this.m_iLineEnd, this.m_iColumnEnd);
             concat.InitParent = (CASTElement)castLoopStmt;
-            castLoopStmt.InitStatement = (CASTStatement)concat;
+            castLoopStmt.InitStatement = concat;
             castLoopStmt.Limit = (CASTExpression)element2;
             ((CASTRegion)castLoopStmt.Reg).PositionEnd = ((CASTRegion)element2.Reg).PositionEnd;
             ((CASTRegion)castLoopStmt.Reg).LineEnd = ((CASTRegion)element2.Reg).LineEnd;
@@ -646,18 +646,18 @@ namespace ClarionCompiler.SyntaxAnalyzer
                             // is recorded as a chunk under its upper-cased ID, and the third
                             // argument gets the same check.
                             if (concat.Arguments[0] is CASTSimpleReferenceExpr && ((CASTSimpleReferenceExpr)concat.Arguments[0]).Name[0] == '?')
-                                this.m_oCU.AddChunk(CLexAnalyzer.GetID(((CASTSimpleReferenceExpr)concat.Arguments[0]).Name).NameUp, ((CASTSimpleReferenceExpr)concat.Arguments[0]).Pos, (CASTElement)this.m_oName);
+                                this.m_oCU.AddChunk(CLexAnalyzer.GetID(((CASTSimpleReferenceExpr)concat.Arguments[0]).Name).NameUp, ((CASTSimpleReferenceExpr)concat.Arguments[0]).Pos, (CASTNamespace)this.m_oName);
                             if (concat.Arguments.Count > 2 && concat.Arguments[2] is CASTSimpleReferenceExpr && ((CASTSimpleReferenceExpr)concat.Arguments[2]).Name[0] == '?')
-                                this.m_oCU.AddChunk(CLexAnalyzer.GetID(((CASTSimpleReferenceExpr)concat.Arguments[2]).Name).NameUp, ((CASTSimpleReferenceExpr)concat.Arguments[2]).Pos, (CASTElement)this.m_oName);
+                                this.m_oCU.AddChunk(CLexAnalyzer.GetID(((CASTSimpleReferenceExpr)concat.Arguments[2]).Name).NameUp, ((CASTSimpleReferenceExpr)concat.Arguments[2]).Pos, (CASTNamespace)this.m_oName);
                         }
                         concat.InitParent = (CASTElement)this.m_oName;
                         if (!element.AttributesExists)
                             element.Attributes = new CASTAttributeCollection();
                         element.Attributes.Add((object)concat);
                         concat.InitParent = (CASTElement)element;
-                        ((CASTRegion)element.BodyReg).PositionBody = this.m_iPositionEnd;
-                        ((CASTRegion)element.BodyReg).LineBody = this.m_iLineRPAR;
-                        ((CASTRegion)element.BodyReg).ColumnBody = this.m_iColumnRPAR;
+                        element.BodyReg.PositionBody = this.m_iPositionEnd;
+                        element.BodyReg.LineBody = this.m_iLineRPAR;
+                        element.BodyReg.ColumnBody = this.m_iColumnRPAR;
                         this.m_iElementsNum = iElementsNum1 + 1;
                         this.AddComments(element);
                     }
@@ -705,9 +705,9 @@ namespace ClarionCompiler.SyntaxAnalyzer
                         {
                             arrElement.AttrUse = true;
                             if (concat.Arguments[0] is CASTSimpleReferenceExpr && ((CASTSimpleReferenceExpr)concat.Arguments[0]).Name[0] == '?')
-                                this.m_oCU.AddChunk(CLexAnalyzer.GetID(((CASTSimpleReferenceExpr)concat.Arguments[0]).Name).NameUp, ((CASTSimpleReferenceExpr)concat.Arguments[0]).Pos, (CASTElement)this.m_oName);
+                                this.m_oCU.AddChunk(CLexAnalyzer.GetID(((CASTSimpleReferenceExpr)concat.Arguments[0]).Name).NameUp, ((CASTSimpleReferenceExpr)concat.Arguments[0]).Pos, (CASTNamespace)this.m_oName);
                             if (concat.Arguments.Count > 2 && concat.Arguments[2] is CASTSimpleReferenceExpr && ((CASTSimpleReferenceExpr)concat.Arguments[2]).Name[0] == '?')
-                                this.m_oCU.AddChunk(CLexAnalyzer.GetID(((CASTSimpleReferenceExpr)concat.Arguments[2]).Name).NameUp, ((CASTSimpleReferenceExpr)concat.Arguments[2]).Pos, (CASTElement)this.m_oName);
+                                this.m_oCU.AddChunk(CLexAnalyzer.GetID(((CASTSimpleReferenceExpr)concat.Arguments[2]).Name).NameUp, ((CASTSimpleReferenceExpr)concat.Arguments[2]).Pos, (CASTNamespace)this.m_oName);
                         }
                         concat.InitParent = (CASTElement)this.m_oName;
                         if (!arrElement.AttributesExists)

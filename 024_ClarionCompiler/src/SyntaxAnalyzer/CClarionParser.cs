@@ -1,6 +1,5 @@
 namespace ClarionCompiler.SyntaxAnalyzer
 {
-	using DorbeVo.Clarion.Compiler;
 
 	#region primary
 	/// <summary>

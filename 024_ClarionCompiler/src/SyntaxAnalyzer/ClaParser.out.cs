@@ -1,8 +1,6 @@
 using System;
 using Clarion;
 using ClarionCompiler.AST;
-using ClarionCompiler.ExpressionTokenAnalyzer;
-using ClarionCompiler.InternalCompilerError;
 
 namespace ClarionCompiler.SyntaxAnalyzer
 {
@@ -475,7 +473,7 @@ namespace ClarionCompiler.SyntaxAnalyzer
                     {
                         if(oParam.Name.Equals(m_arrTokensStack[m_iStackPos-2].ID.Name, StringComparison.CurrentCultureIgnoreCase))
                         {
-                            oParam.GenericAttributes|=EConstraints.Constructor;
+                            oParam.GenericAttributes|=EConstraints.DEFAULTCTOR;
                             break;
                         }
                     }
@@ -488,7 +486,7 @@ namespace ClarionCompiler.SyntaxAnalyzer
                     {
                         if(oParam.Name.Equals(m_arrTokensStack[m_iStackPos-2].ID.Name, StringComparison.CurrentCultureIgnoreCase))
                         {
-                            oParam.GenericAttributes|=EConstraints.Constructor;
+                            oParam.GenericAttributes|=EConstraints.DEFAULTCTOR;
                             break;
                         }
                     }
@@ -515,20 +513,20 @@ namespace ClarionCompiler.SyntaxAnalyzer
                             bFound=true;
                             if(m_arrTokensStack[m_iStackPos].Kind==LexemEnum.ID && m_arrTokensStack[m_iStackPos].ID.NameUp.Equals("NEW"))
                             {
-                                oParam.GenericAttributes|=EConstraints.Constructor;
+                                oParam.GenericAttributes|=EConstraints.DEFAULTCTOR;
                                 break;
                             }
                             else if(m_arrTokensStack[m_iStackPos].ID.Keyword==KeywordEnum.CLASS)
                             {
-                                oParam.GenericAttributes|=EConstraints.Class;
+                                oParam.GenericAttributes|=EConstraints.CLASSTYPE;
                                 break;
                             }
                             else if(m_arrTokensStack[m_iStackPos].ID.Keyword==KeywordEnum.STRUCT)
                             {
-                                oParam.GenericAttributes|=EConstraints.Struct;
+                                oParam.GenericAttributes|=EConstraints.ISVALTYPE;
                                 // On a class, a STRUCT constraint also implies a constructor. The
                                 // procedure branch below sets only Struct.
-                                oParam.GenericAttributes|=EConstraints.Constructor;
+                                oParam.GenericAttributes|=EConstraints.DEFAULTCTOR;
                                 break;
                             }
                             else
@@ -561,17 +559,17 @@ namespace ClarionCompiler.SyntaxAnalyzer
                             bFound=true;
                             if(m_arrTokensStack[m_iStackPos].Kind==LexemEnum.ID && m_arrTokensStack[m_iStackPos].ID.NameUp.Equals("NEW"))
                             {
-                                oParam.GenericAttributes|=EConstraints.Constructor;
+                                oParam.GenericAttributes|=EConstraints.DEFAULTCTOR;
                                 break;
                             }
                             else if(m_arrTokensStack[m_iStackPos].ID.Keyword==KeywordEnum.CLASS)
                             {
-                                oParam.GenericAttributes|=EConstraints.Class;
+                                oParam.GenericAttributes|=EConstraints.CLASSTYPE;
                                 break;
                             }
                             else if(m_arrTokensStack[m_iStackPos].ID.Keyword==KeywordEnum.STRUCT)
                             {
-                                oParam.GenericAttributes|=EConstraints.Struct;
+                                oParam.GenericAttributes|=EConstraints.ISVALTYPE;
                                 break;
                             }
                             else

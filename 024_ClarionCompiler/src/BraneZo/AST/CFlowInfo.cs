@@ -1,6 +1,6 @@
 using System.Collections;
 
-namespace BraneZo.AST
+namespace ClarionCompiler.AST
 {
     public class CFlowInfo
     {

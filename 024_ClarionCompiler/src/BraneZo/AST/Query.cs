@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Collections;
-using Dramerio;
+using Clarion;
 
-namespace BraneZo.AST
+namespace ClarionCompiler.AST
 {
     public class ASTQueryFrom : ASTQueryClause
     {
@@ -53,7 +53,7 @@ namespace BraneZo.AST
             // The error is reported, but the variable is still added with a null type, so later
             // clauses still find the name.
             if (oVarType == null)
-                CError.Report(Dramerio.ErrorCode.ERR_UnresolvableName, Pos, szName);
+                CError.Report(Clarion.ErrorCode.ERR_UnresolvableName, Pos, szName);
 
             oVarCol.Add(MakeVar(oVarType, szName));
 
