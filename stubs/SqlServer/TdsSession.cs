@@ -432,6 +432,7 @@ namespace SqlServerStandIn
         {
             byte inner = rpc ? (byte)0xFF : (byte)0xFD;
             bool failed = false;
+            string sql = tsql;
             try
             {
                 if (pg == null || pg.FullState != ConnectionState.Open)
@@ -439,7 +440,7 @@ namespace SqlServerStandIn
                     if (pg != null) pg.Dispose();
                     pg = OpenPg();
                 }
-                string sql = Dialect.Translate(tsql);
+                sql = Dialect.Translate(tsql);
                 using (var cmd = new NpgsqlCommand(sql, pg))
                 {
                     foreach (var p in pars) cmd.Parameters.Add(p);
@@ -474,6 +475,8 @@ namespace SqlServerStandIn
                 failed = true;
                 Error(50000, ex.Message);
             }
+            if (failed)
+                Console.Error.WriteLine("failed [" + database + "]: " + sql);
             if (rpc)
             {
                 w.Write((byte)0x79); w.Write(failed ? -6 : 0);
