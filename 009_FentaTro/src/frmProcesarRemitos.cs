@@ -4,7 +4,7 @@ using System.Configuration;
 using System.Linq;
 using System.Windows.Forms;
 using CapaEntidades_COTWs;
-using CapaLogica_COTWs;
+// CapaLogica_COTWs is named in full below: its Cbtes, Empresas, WebServiceCOT and AR_AGIP_WS_Tickets_Acceso would clash with the entities.
 
 
 namespace FentaTro
