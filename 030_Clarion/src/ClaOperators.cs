@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using Clarion.Framework;
 using Clarion.RefWraps;
 
 namespace Clarion

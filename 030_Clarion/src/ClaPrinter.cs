@@ -807,9 +807,74 @@ namespace Clarion
 		public Metafile CreateMeta()
 		{
 			IntPtr hdc = GetHdc();
+			MetaDpiX = DpiX();
+			MetaDpiY = DpiY();
 			// The frame is given in device pixels of the printer context.
 			Metafile met=new Metafile(hdc, GetPageSizeInPixel(), MetafileFrameUnit.Pixel, EmfType.EmfOnly);	//EmfOnly else Uint16 small
 			return met;
+		}
+
+		/// <summary>
+		/// Resolution of the last metafile made, which a band drawn without metafile recording
+		/// takes for its bitmap.
+		/// </summary>
+		internal static float MetaDpiX = 96;
+		internal static float MetaDpiY = 96;
+		static int s_RecordsMeta = -1;
+
+		/// <summary>
+		/// Whether drawing into a metafile is recorded here (libgdiplus creates metafiles but
+		/// records nothing into them): found once by recording a black square and playing it.
+		/// </summary>
+		internal static bool RecordsMeta
+		{
+			get
+			{
+				if (s_RecordsMeta < 0)
+				{
+					s_RecordsMeta = 0;
+					try
+					{
+						using (Bitmap bmp = new Bitmap(4, 4))
+						using (Graphics g = Graphics.FromImage(bmp))
+						{
+							Metafile mf;
+							IntPtr hdc = g.GetHdc();
+							try { mf = new Metafile(hdc, new Rectangle(0, 0, 4, 4), MetafileFrameUnit.Pixel, EmfType.EmfOnly); }
+							finally { g.ReleaseHdc(hdc); }
+							using (mf)
+							{
+								using (Graphics mg = Graphics.FromImage(mf))
+									mg.FillRectangle(Brushes.Black, 0, 0, 4, 4);
+								g.Clear(System.Drawing.Color.White);
+								g.DrawImage(mf, 0, 0);
+							}
+							if (bmp.GetPixel(1, 1).R < 128)
+								s_RecordsMeta = 1;
+						}
+					}
+					catch (Exception)
+					{
+					}
+				}
+				return s_RecordsMeta == 1;
+			}
+		}
+
+		/// <summary>
+		/// A new page for a report: a metafile where metafiles are recorded, else a white bitmap
+		/// of the page size at the printer's resolution.
+		/// </summary>
+		public Image CreatePage()
+		{
+			if (RecordsMeta)
+				return CreateMeta();
+			Rectangle size = GetPageSizeInPixel();
+			Bitmap page = new Bitmap(size.Width, size.Height);
+			page.SetResolution(DpiX(), DpiY());
+			using (Graphics g = Graphics.FromImage(page))
+				g.Clear(System.Drawing.Color.White);
+			return page;
 		}
 
 		/// <summary>

@@ -37,10 +37,10 @@ namespace Clarion
         const int helpButton = 0x0080;
 
         const string iconNone = "\u00FF\x01\0\0"; //e.g. ICON:None
-        const string iconHand = ""; //e.g. ICON:Hand
-        const string iconQuestion = ""; //e.g. ICON:Question  
-        const string iconExclamation = ""; //e.g. ICON:Exclamation 
-        const string iconAsterisk = ""; //e.g. ICON:Asterisk
+        const string iconHand = "\u00FF\x02\0\0"; //e.g. ICON:Hand
+        const string iconQuestion = "\u00FF\x03\0\0"; //e.g. ICON:Question  
+        const string iconExclamation = "\u00FF\x04\0\0"; //e.g. ICON:Exclamation 
+        const string iconAsterisk = "\u00FF\x05\0\0"; //e.g. ICON:Asterisk
         #endregion
         /// <summary>
         /// Use with OPTIONAL parameters to identify the actual passed values.
@@ -2617,7 +2617,7 @@ namespace Clarion
         [NonProc]
         public static object NAME([ConstParam] CFile oFile)
         {
-            return oFile.GetProperty(PROP.INCLUDE, 0);
+            return oFile.GetProperty(PROP.Name, 0);
         }
 
         public static void NEXT(CFile oFile)

@@ -328,11 +328,6 @@ namespace Clarion
                 return (ClaDecimal?) CastObjectToClaDecimal(oExpr, ClaDecimal.EDecimalKind.Decimal);
         }
 
-        public partial class ClaOperators
-        {
-            static Hashtable m_htOpToFunc;
-        }
-
         /// <summary>
         /// Typed view over an untyped enumerator of file records, so records can be walked one by
         /// one with foreach.

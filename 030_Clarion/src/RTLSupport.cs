@@ -4,9 +4,6 @@ using System.Text;
 using System.Data.SqlTypes;
 using System.Collections;
 using Clarion.RefWraps;
-using Clarion.VariantWraps;
-using DorbeVo.Clarion;
-using DorbeVo.Clarion.Collections;
 
 namespace Clarion
 {

@@ -6,9 +6,7 @@ namespace Clarion.Internal
 
     using Clarion;
     using Clarion.RTL;
-    using Clarion.Framework;
     using Clarion.Data;
-    using DorbeVo.Clarion.Files;
     #pragma warning disable 108
 
     /// <summary>

@@ -201,7 +201,7 @@ namespace Clarion.Internal
 
             #region ICustomTypeDescriptor members
 
-            void Clarion.Internal.IClaClass.__CLA_CopyFrom(object b)
+            void Clarion.IClaClass.__CLA_CopyFrom(object b)
             {
                 base.__CLA_CopyFrom(b);
             }
@@ -304,7 +304,7 @@ namespace Clarion.Internal
         {
             oleQ qfrom = (oleQ)grpFrom;
             base.__CLA_CopyFrom(grpFrom);
-            ((Clarion.Internal.IClaClass)m_rec).__CLA_CopyFrom(qfrom.m_rec);
+            ((Clarion.IClaClass)m_rec).__CLA_CopyFrom(qfrom.m_rec);
         }
 
         #endregion

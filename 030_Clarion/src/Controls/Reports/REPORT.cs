@@ -39,7 +39,7 @@ namespace Clarion.Controls.Reports
 		private int m_lastheader;
 		
 		private string m_JobName = "CLAREPORT";
-		private System.Drawing.Imaging.Metafile m_PageMeta;
+		private System.Drawing.Image m_PageMeta;
 		private ArrayList m_Pages = new ArrayList();
 		public System.Drawing.Graphics m_PageGraphics;
 
@@ -656,7 +656,7 @@ namespace Clarion.Controls.Reports
 				if (this.m_lastcommitted == null)
 				{// 1st record on a new page
 
-					this.m_PageMeta = this.m_printer.CreateMeta();
+					this.m_PageMeta = this.m_printer.CreatePage();
 					if (m_PageGraphics != null)
 						m_PageGraphics.Dispose();
 
@@ -677,7 +677,7 @@ namespace Clarion.Controls.Reports
 								if (this.m_FormMeta == null)
 								{
 									int n = 0;
-									this.m_FormMeta = this.Form.GetMeta(ref n, ref n, (CPropContainer) null);
+									this.m_FormMeta = this.Form.GetMeta(ref n, ref n, (CMetaGraphics) null);
 								}
 								this.Form.PaintMeta(this.m_FormMeta, 0, 0, false);
 							}
@@ -856,7 +856,7 @@ namespace Clarion.Controls.Reports
 			RTLProcs.ADD(this.m_Preview);
 		}
 
-		private Metafile GetMetaFile(int page)
+		private Image GetMetaFile(int page)
 		{
 			if (this.m_Preview == null)
 				return null;
@@ -874,10 +874,10 @@ namespace Clarion.Controls.Reports
 			}
 			else fn = this.m_PreviewFld.ToString().Trim();
 
-			FileStream fs = new FileStream( fn, FileMode.Open);
-			Metafile mf = new Metafile(fs);
-			fs.Close();	// we have an image now, so we don't need the file
-			return mf;
+			// A page is a metafile, or a PNG where metafiles are not recorded; the image keeps
+			// its own copy of the bytes, so the file can be closed.
+			MemoryStream ms = new MemoryStream(File.ReadAllBytes(fn));
+			return Image.FromStream(ms);
 
 		}
 
@@ -972,7 +972,10 @@ namespace Clarion.Controls.Reports
 							if (this.m_Preview != null)
 								this.AddToQueue(tempname);
 
-							RTLMetafileSupport.SaveMetaAs(this.m_PageMeta, tempname);
+							if (this.m_PageMeta is Metafile)
+								RTLMetafileSupport.SaveMetaAs((Metafile)this.m_PageMeta, tempname);
+							else
+								this.m_PageMeta.Save(tempname, ImageFormat.Png);
 
 						}
 					}
@@ -1170,7 +1173,7 @@ namespace Clarion.Controls.Reports
 			int n = 0;
 
 			if (this.Header != null)
-				this.m_LastHeaderMeta = this.Header.GetMeta(ref n, ref n, (CPropContainer) null);
+				this.m_LastHeaderMeta = this.Header.GetMeta(ref n, ref n, (CMetaGraphics) null);
 			else this.m_LastHeaderMeta = null;
 		}
 

@@ -27,7 +27,7 @@ namespace Clarion.Controls.Reports
                         res.AttrCol = m_Col;
                         res.AttrLine = m_Line;
                         string code;
-                        res.Message = Clarion.Controls.CErr.GetStr(Clarion.Controls.ErrorMsg.MSG_RADIOMustInOPTION, out code);
+                        res.Message = Clarion.Controls.CErr.GetStr(Clarion.ErrorMsg.MSG_RADIOMustInOPTION, out code);
                         res.Code = code;
                         return (new Clarion.Controls.CValidateResult[] { res });
                     }
@@ -46,7 +46,7 @@ namespace Clarion.Controls.Reports
                     res.AttrCol = m_Col;
                     res.AttrLine = m_Line;
                     string code;
-                    res.Message = Clarion.Controls.CErr.GetStr(Clarion.Controls.ErrorMsg.MSG_UseMust, out code);
+                    res.Message = Clarion.Controls.CErr.GetStr(Clarion.ErrorMsg.MSG_UseMust, out code);
                     res.Code = code;
                 }
                 return res;
@@ -79,7 +79,7 @@ namespace Clarion.Controls.Reports
                             res1.AttrLine = _attr.Line;
                             res1.AttrCol = _attr.Col;
                             string code;
-                            res1.Message = Clarion.Controls.CErr.GetStr(Clarion.Controls.ErrorMsg.MSG_SingleAlign, out code);
+                            res1.Message = Clarion.Controls.CErr.GetStr(Clarion.ErrorMsg.MSG_SingleAlign, out code);
                             res1.Code = code;
                             res = res1;
                             break;

@@ -1,6 +1,5 @@
 using Clarion.Controls;
 using Clarion.Controls.Reports;
-using DorbeVo.RedDotRunTime;
 using System;
 using System.Collections;
 using System.Drawing;

@@ -5,7 +5,6 @@ namespace Clarion.Controls.Windows
     using System.Drawing.Text;
     using System.Reflection;
     using Clarion;
-	using Clarion.Splits;
     using Clarion.Controls.Reports;
 
     /// <summary>

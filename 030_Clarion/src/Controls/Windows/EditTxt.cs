@@ -5,26 +5,8 @@ namespace Clarion.Controls.Windows
     using System.Drawing.Text;
     using System.Drawing.Printing;
     using System.Reflection;
-	using Clarion.Splits;
     using Clarion.Controls.Reports;
     using Clarion;
-
-
-    // RichText box...
-	public struct CharRange 
-	{
-		public int m_nStartPos;
-		public int m_nEndPos;
-        
-        	/// <summary>
-        	/// The range holds start and end character positions. TEXT starts with 0 and -1.
-        	/// </summary>
-        	public CharRange(int start, int end) 
-		{
-          	m_nStartPos = start;
-            m_nEndPos = end;
-        	}
-	}
 
 
     /// <summary>

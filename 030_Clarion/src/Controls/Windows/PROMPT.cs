@@ -1,7 +1,3 @@
-using DorbeVo.Clarion.Runtime.ClaTypes;
-using DorbeVo.Clarion.Runtime.Validation.Attributes;
-using DorbeVo.Clarion.Runtime.Validation.Processors;
-using DorbeVo.Clarion.Runtime.Validation;
 
 namespace Clarion.Controls.Windows { 
     /// <summary>

@@ -1,8 +1,4 @@
 using System.Windows.Forms;
-using DorbeVo.Clarion.Runtime.ClaTypes;
-using DorbeVo.Clarion.Runtime.Validation.Attributes;
-using DorbeVo.Clarion.Runtime.Validation.Processors;
-using DorbeVo.Clarion.Runtime.Validation;
 
 namespace Clarion.Controls.Windows { 
     /// <summary>

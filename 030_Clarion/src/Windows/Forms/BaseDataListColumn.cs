@@ -7,7 +7,6 @@ namespace Clarion.Windows.Forms {
     using System.Collections.Specialized;
     using System.Drawing;
 
-    using Clarion.Windows.Forms.Design;
 
     public class BaseDataListColumn : BaseListColumn {
 
@@ -498,7 +497,7 @@ namespace Clarion.Windows.Forms {
 			// Styles owned by the list are used when UseSameStyles is set. In that case this
 			// column's own indexes do not matter, and the list handles the repaint.
 			if (this.UseStyle == true && this.OwnerListControl.UseSameStyles == false) {
-				if (e.StyleChangeType == StyleChangeType.Changed) {
+				if (e.StyleChangeType == StyleChangedType.Changed) {
 					if (e.StyleIndex == this.Style ||
 						(this.CreateStyleGreenBarEffect == true && e.StyleIndex == this.AlternatingStyle)) {
 						this.InvalidateRows();

@@ -549,7 +549,7 @@ namespace Clarion.Windows.Forms
         {
             if (this.UseHeaderStyle && !this.OwnerListControl.UseSameHeaderStyles)
             {
-                if (e.StyleChangeType == StyleChangeType.Item)
+                if (e.StyleChangeType == StyleChangedType.Item)
                 {
                     if (e.StyleIndex == this.HeaderStyle)
                         this.InvalidateCaption();

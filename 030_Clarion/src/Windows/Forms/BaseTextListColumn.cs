@@ -4,7 +4,6 @@ namespace Clarion.Windows.Forms
     using System.Drawing;
     using System.Windows.Forms;
     using System;
-    using Clarion.Windows.Forms.Design;
 
     /// <summary>
     /// Base for columns that draw their value as text, with an optional image-list icon, tree

@@ -5,7 +5,6 @@ namespace Clarion.Windows.Forms
     using System.Windows.Forms;
     using System;
     using System.Drawing.Design;
-    using Clarion.Windows.Forms.Design;
 
     /// <summary>
     /// Text column that stores a key but shows the matching DisplayMember value from DataSource.

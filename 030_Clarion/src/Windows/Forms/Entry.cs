@@ -216,7 +216,7 @@ namespace Clarion.Windows.Forms
         Bindable(true),
         Browsable(false),
         DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden),
-        DisplayName("Value")
+        System.ComponentModel.DisplayName("Value")
         ]
         public object Value
         {

@@ -68,8 +68,8 @@ namespace Clarion.Windows.Forms
 
 			public event EventHandler RowCountChanged
 			{
-				add { v += value; }
-				remove { v -= value; }
+				add { m_eventHandler += value; }
+				remove { m_eventHandler -= value; }
 			}
 
 			/// <summary>
@@ -106,9 +106,9 @@ namespace Clarion.Windows.Forms
 
 			public virtual void OnRowCountChanged()
 			{
-				if (v != null)
+				if (m_eventHandler != null)
 				{
-					v(this, EventArgs.Empty);
+					m_eventHandler(this, EventArgs.Empty);
 				}
 			}
 

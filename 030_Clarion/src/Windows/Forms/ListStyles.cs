@@ -1,5 +1,4 @@
 using System;
-using System.Clarion;
 using System.Collections;
 using System.ComponentModel;
 using System.ComponentModel.Design;

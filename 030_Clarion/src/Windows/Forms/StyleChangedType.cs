@@ -18,7 +18,12 @@ namespace Clarion.Windows.Forms
 		/// <summary>
 		/// A style was removed.
 		/// </summary>
-		Removed = 2
+		Removed = 2,
+
+		/// <summary>
+		/// One style item was changed in place (the same as Changed).
+		/// </summary>
+		Item = Changed
 	}
 
 }

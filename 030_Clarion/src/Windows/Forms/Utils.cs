@@ -63,7 +63,7 @@ namespace Clarion.Windows.Forms
 				BaseTextListColumn tc = column as BaseTextListColumn;
 				if (tc != null)
 				{
-					if (tc.ShowNullsAs == ShowNullsAs.NullText)
+					if (tc.ShowNullsAs == ListColumnShowNulls.NullValueText)
 						text = tc.NullValueText;
 					else
 					{

@@ -17,7 +17,7 @@ namespace DorbeVo.ClarionNet.Web
     /// </summary>
     [Description("Connect to a Clarion database.")]
     [Designer("DorbeVo.ClarionNet.Web.Design.ClarionDataSourceDesigner, DorbeVo.Clarion.Design, Version=4.0.0.12799, Culture=neutral, PublicKeyToken=2573b09448f41939")]
-    [DisplayName("Clarion Database")]
+    [System.ComponentModel.DisplayName("Clarion Database")]
     [ToolboxBitmap(typeof(ClaRTLProcs.Resources.ClarionDataSource))]
     public class ClarionDataSource : DataSourceControl
     {

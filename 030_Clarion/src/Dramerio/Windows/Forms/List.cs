@@ -10,10 +10,9 @@ using System.Reflection;
 using System.Windows.Forms;
 using System.Collections;
 using System.Collections.Specialized;
-using Dramerio.Drawing;
 using System.Windows.Forms.VisualStyles;
 
-namespace Dramerio.Windows.Forms
+namespace Clarion.Windows.Forms
 {
     public partial class List : System.Windows.Forms.Control, ISupportInitialize
     {
@@ -413,14 +412,6 @@ namespace Dramerio.Windows.Forms
         #region RowSetBase Class
         private abstract partial class RowSetBase : Collection<RowSet>
         {
-            [Flags]
-            private enum State
-            {
-                None = 0,
-                Opened = 1,
-                Filled = 2
-            };
-
             private EventHandler m_eventHandler;
             private State m_state;
             private List m_parentListControl;
