@@ -1,0 +1,98 @@
+// Stands in for the native driver library (ClarionDrv.dll): the BIND scopes and the hand-over of
+// EVALUATE to an expression evaluator.
+using System;
+using System.Collections;
+using Clarion.RTL;
+
+namespace Clarion.Driver
+{
+    public partial class ClaManagedDriver
+    {
+        /// <summary>
+        /// EVALUATE hands the expression, bound names already rewritten by ParseExpr, to this
+        /// evaluator, which reads bound values through BoundValue. The evaluator of 028/src/Driver
+        /// is joined here by its own issue; until one is set, EVALUATE reports error 80.
+        /// </summary>
+        public static Func<string, ClaManagedDriver, string> Evaluator;
+
+        [ThreadStatic]
+        static ArrayList m_arrBinds;
+
+        static ArrayList Binds
+        {
+            get
+            {
+                if (m_arrBinds == null)
+                {
+                    m_arrBinds = new ArrayList();
+                    m_arrBinds.Add(new Hashtable());
+                }
+                return m_arrBinds;
+            }
+        }
+
+        static Hashtable Scope
+        {
+            get { return (Hashtable)Binds[Binds.Count - 1]; }
+        }
+
+        /// <summary>The object bound to the name in the innermost scope, or null.</summary>
+        public object BoundValue(string sName)
+        {
+            BindVal v = (BindVal)Scope[sName.ToUpper().Trim()];
+            return v == null ? null : v.m_o;
+        }
+
+        public override void Bind(string i, object o, CFile pFile)
+        {
+            if (o == null)
+                return;
+            char t = o is string || o is ClaString ? 'S' : (o is double || o is float || o is decimal ? 'R' : 'L');
+            Scope[i.ToUpper().Trim()] = new BindVal(o, pFile, t);
+            Ok();
+        }
+
+        public override void BindExpression(string s, string e)
+        {
+            Scope[s.ToUpper()] = new BindVal(e, null, 'S');
+            Ok();
+        }
+
+        public override string Evaluate(string e)
+        {
+            string s = ParseExpr(e, null, Binds);
+            if (Evaluator == null)
+            {
+                ErrData.SetError(ErrData.noDriverSupport);
+                return string.Empty;
+            }
+            ErrData.ClearError();
+            return Evaluator(s, this);
+        }
+
+        public override void PushBind(int nCopy)
+        {
+            Binds.Add(nCopy == 0 ? new Hashtable() : (Hashtable)Scope.Clone());
+            Ok();
+        }
+
+        public override void PopBind()
+        {
+            if (Binds.Count > 1)
+                Binds.RemoveAt(Binds.Count - 1);
+            Ok();
+        }
+
+        public override void Unbind()
+        {
+            Scope.Clear();
+            Ok();
+        }
+
+        public override void Unbind(string s)
+        {
+            Scope.Remove(s.ToUpper().Trim());
+            Ok();
+        }
+    }
+}

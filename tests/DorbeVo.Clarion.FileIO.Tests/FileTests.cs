@@ -1,0 +1,324 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Clarion;
+using Clarion.Driver;
+using Clarion.RTL;
+using ClarionCompilerFile;
+using Xunit;
+
+namespace DorbeVo.Clarion.FileIO.Tests
+{
+    public class FileTests : IDisposable
+    {
+        const int ReadWriteDenyWrite = 0x22;
+        readonly string m_dir;
+
+        public FileTests()
+        {
+            m_dir = Path.Combine(Path.GetTempPath(), "fileio-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(m_dir);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(m_dir, true);
+        }
+
+        CustomerFile NewCustomers()
+        {
+            return new CustomerFile(Path.Combine(m_dir, "customer.dat"));
+        }
+
+        static void AddCustomer(CustomerFile f, int id, string name)
+        {
+            f.RECORD.ID = id;
+            f.RECORD.Name.AssignString(name);
+            f.Add();
+            Assert.Equal(0, Cla.ERRORCODE());
+        }
+
+        CustomerFile CreateCustomers()
+        {
+            CustomerFile f = NewCustomers();
+            f.Create();
+            Assert.Equal(0, Cla.ERRORCODE());
+            f.Open(ReadWriteDenyWrite);
+            Assert.Equal(0, Cla.ERRORCODE());
+            AddCustomer(f, 3, "Charlie");
+            AddCustomer(f, 1, "alice");
+            AddCustomer(f, 2, "Bob");
+            return f;
+        }
+
+        static List<string> ReadAll(CustomerFile f, bool bNext)
+        {
+            List<string> l = new List<string>();
+            while (true)
+            {
+                if (bNext) f.Next(); else f.Previous();
+                if (Cla.ERRORCODE() != 0)
+                    break;
+                l.Add(f.RECORD.ID + ":" + f.RECORD.Name.ToString().Trim());
+            }
+            Assert.Equal(ErrData.noRecord, Cla.ERRORCODE());
+            return l;
+        }
+
+        [Fact]
+        public void RecordsComeBackInKeyOrderAndByPosition()
+        {
+            CustomerFile f = CreateCustomers();
+
+            f.SetKey(f.NameKey);
+            Assert.Equal(new[] { "1:alice", "2:Bob", "3:Charlie" }, ReadAll(f, true));
+
+            f.SetKey(f.IdKey);
+            Assert.Equal(new[] { "3:Charlie", "2:Bob", "1:alice" }, ReadAll(f, false));
+
+            f.RECORD.Name.AssignString("B");
+            f.Set(f.NameKey, f.NameKey);
+            Assert.Equal(new[] { "2:Bob", "3:Charlie" }, ReadAll(f, true));
+
+            f.Set();
+            Assert.Equal(new[] { "3:Charlie", "1:alice", "2:Bob" }, ReadAll(f, true));
+
+            f.Get(2);
+            Assert.Equal(0, Cla.ERRORCODE());
+            Assert.Equal(1, f.RECORD.ID);
+            ClaString pos = f.Position(f.IdKey);
+
+            f.Get(3);
+            Assert.Equal(2, f.RECORD.ID);
+            f.Reget(f.IdKey, pos);
+            Assert.Equal("alice", f.RECORD.Name.ToString().Trim());
+
+            f.Reset(f.IdKey, pos);
+            Assert.Equal(new[] { "1:alice", "2:Bob", "3:Charlie" }, ReadAll(f, true));
+
+            f.RECORD.ID = 3;
+            f.Get(f.IdKey);
+            Assert.Equal("Charlie", f.RECORD.Name.ToString().Trim());
+            Assert.Equal(1, f.Pointer());
+            f.Close();
+        }
+
+        [Fact]
+        public void PutAndDeleteReachTheFile()
+        {
+            CustomerFile f = CreateCustomers();
+            f.RECORD.ID = 2;
+            f.Get(f.IdKey);
+            f.RECORD.Name.AssignString("Robert");
+            f.Put();
+            Assert.Equal(0, Cla.ERRORCODE());
+
+            f.RECORD.ID = 1;
+            f.Get(f.IdKey);
+            f.Delete();
+            Assert.Equal(0, Cla.ERRORCODE());
+            Assert.Equal(2, f.Records());
+            f.Close();
+
+            CustomerFile g = NewCustomers();
+            g.Open(ReadWriteDenyWrite);
+            Assert.Equal(2, g.Records());
+            g.RECORD.ID = 2;
+            g.Get(g.IdKey);
+            Assert.Equal("Robert", g.RECORD.Name.ToString().Trim());
+            g.RECORD.ID = 1;
+            g.Get(g.IdKey);
+            Assert.Equal(ErrData.recordNotFound, Cla.ERRORCODE());
+
+            g.Close();
+            g.Put();
+            Assert.Equal(ErrData.notOpen, Cla.ERRORCODE());
+        }
+
+        [Fact]
+        public void PutWithoutAReadRecordIsRefused()
+        {
+            CustomerFile f = NewCustomers();
+            f.Create();
+            f.Open(ReadWriteDenyWrite);
+            f.RECORD.ID = 9;
+            f.Put();
+            Assert.Equal(ErrData.noRecord, Cla.ERRORCODE());
+            f.Delete();
+            Assert.Equal(ErrData.noRecord, Cla.ERRORCODE());
+            f.Close();
+        }
+
+        [Fact]
+        public void BlobRoundTrip()
+        {
+            byte[] photo = new byte[300];
+            for (int i = 0; i < photo.Length; i++)
+                photo[i] = (byte)(i * 7);
+
+            CustomerFile f = CreateCustomers();
+            f.Clear();
+            f.RECORD.ID = 4;
+            f.RECORD.Name.AssignString("Dora");
+            f.Photo.ReplaceSlice(0, photo.Length, photo);
+            f.Add();
+            Assert.Equal(0, Cla.ERRORCODE());
+            f.Close();
+
+            CustomerFile g = NewCustomers();
+            g.Open(ReadWriteDenyWrite);
+            g.RECORD.ID = 4;
+            g.Get(g.IdKey);
+            Assert.Equal(photo.Length, g.BlobSize(1));
+            ClaString back = (ClaString)g.Photo.GetProp(PROP.Handle, 0);
+            Assert.Equal(photo, back.GetBytes());
+
+            g.RECORD.ID = 1;
+            g.Get(g.IdKey);
+            Assert.Equal(0, g.BlobSize(1));
+            g.Close();
+        }
+
+        [Fact]
+        public void DuplicateKeyAndMissingFileErrors()
+        {
+            CustomerFile f = CreateCustomers();
+            f.RECORD.ID = 2;
+            f.RECORD.Name.AssignString("Other");
+            f.Add();
+            Assert.Equal(ErrData.duplicateKey, Cla.ERRORCODE());
+            Assert.Equal(3, f.Records());
+
+            AddCustomer(f, 5, "Bob");   // NameKey allows duplicates
+            Assert.Equal(0, f.Duplicate(f.IdKey));
+            f.RECORD.ID = 2;
+            Assert.Equal(1, f.Duplicate(f.IdKey));
+            f.Close();
+
+            CustomerFile g = new CustomerFile(Path.Combine(m_dir, "nothere.dat"));
+            g.Open(ReadWriteDenyWrite);
+            Assert.Equal(ErrData.fileNotFound, Cla.ERRORCODE());
+            Assert.Equal(0, g.Status());
+            g.Close();
+            Assert.Equal(ErrData.notOpen, Cla.ERRORCODE());
+        }
+
+        [Fact]
+        public void DenyAllKeepsOthersOut()
+        {
+            CustomerFile f = CreateCustomers();
+            f.Close();
+            f.Open(0x12);
+            CustomerFile g = NewCustomers();
+            g.Open(0x42);
+            Assert.Equal(ErrData.accessDenied, Cla.ERRORCODE());
+            f.Close();
+            g.Open(0x40);
+            g.Add();
+            Assert.Equal(ErrData.accessDenied, Cla.ERRORCODE());
+            g.Empty();
+            Assert.Equal(ErrData.accessDenied, Cla.ERRORCODE());
+            g.Close();
+        }
+
+        [Fact]
+        public void TransactionRolledBack()
+        {
+            CustomerFile f = CreateCustomers();
+            Cla.LOGOUT(1, f);
+            Assert.Equal(0, Cla.ERRORCODE());
+            AddCustomer(f, 7, "Gus");
+            f.RECORD.ID = 1;
+            f.Get(f.IdKey);
+            f.Delete();
+            Assert.Equal(3, f.Records());
+            Cla.ROLLBACK();
+            Assert.Equal(0, Cla.ERRORCODE());
+            Assert.Equal(3, f.Records());
+            f.RECORD.ID = 1;
+            f.Get(f.IdKey);
+            Assert.Equal("alice", f.RECORD.Name.ToString().Trim());
+
+            Cla.ROLLBACK();
+            Assert.Equal(ErrData.noLogout, Cla.ERRORCODE());
+
+            Cla.LOGOUT(1, f);
+            AddCustomer(f, 8, "Hal");
+            Cla.COMMIT();
+            f.Close();
+            CustomerFile g = NewCustomers();
+            g.Open(ReadWriteDenyWrite);
+            Assert.Equal(4, g.Records());
+            g.Close();
+        }
+
+        [Fact]
+        public void ViewJoinsTwoFiles()
+        {
+            CustomerFile c = CreateCustomers();
+            OrderFile o = new OrderFile(Path.Combine(m_dir, "orders.dat"));
+            o.Create();
+            o.Open(ReadWriteDenyWrite);
+            int[][] orders = { new[] { 10, 3, 0 }, new[] { 11, 1, 0 }, new[] { 12, 3, 0 } };
+            string[] items = { "pen", "ink", "pad" };
+            for (int i = 0; i < orders.Length; i++)
+            {
+                o.RECORD.ID = orders[i][0];
+                o.RECORD.CustID = orders[i][1];
+                o.RECORD.Item.AssignString(items[i]);
+                o.Add();
+                Assert.Equal(0, Cla.ERRORCODE());
+            }
+
+            // VIEW(Customer),ORDER('+CUS:NAME')
+            //   JOIN(ORD:CustKey, CUS:ID)
+            //   END
+            // END
+            KeyDecl custKey = (KeyDecl)OrderFile.Decl.Keys[1];
+            custKey.Runtime = o.CustKey;
+            ViewDecl decl = new ViewDecl { Primary = c, Order = "+CUS:NAME" };
+            decl.Joins.Add(new JoinDecl { Key = custKey, Fields = new[] { 1 } });
+            CViewInfo info = new CViewInfo(decl);
+            CView v = new CView(info.Info, decl.Files, info.Joins);
+
+            v.Open();
+            Assert.Equal(0, Cla.ERRORCODE());
+            v.Set();
+            List<string> rows = new List<string>();
+            while (true)
+            {
+                v.Next();
+                if (Cla.ERRORCODE() != 0)
+                    break;
+                rows.Add(c.RECORD.Name.ToString().Trim() + "/" + o.RECORD.Item.ToString().Trim());
+            }
+            Assert.Equal(ErrData.noRecord, Cla.ERRORCODE());
+            Assert.Equal(new[] { "Bob/", "Charlie/pen", "Charlie/pad", "alice/ink" }, rows);
+            Assert.Equal(4, v.Records());
+            v.Close();
+            o.Close();
+            c.Close();
+        }
+
+        [Fact]
+        public void GroupStoresAndRetrievesThroughItsBuffer()
+        {
+            CustomerRecord r = new CustomerRecord();
+            r.ID = 0x01020304;
+            r.Name.AssignString("Zed");
+            ClaString s = RTLGroupSupport.CastClarion_CGroupToClarion_ClaString(r);
+            byte[] b = s.GetBytes();
+            Assert.Equal(24, b.Length);
+            Assert.Equal(new byte[] { 4, 3, 2, 1, (byte)'Z', (byte)'e', (byte)'d', (byte)' ' }, new List<byte>(b).GetRange(0, 8).ToArray());
+
+            CustomerRecord back = new CustomerRecord();
+            RTLGroupSupport.CastClarion_ClaStringToClarion_CGroup(back, s);
+            Assert.Equal(r.ID, back.ID);
+            Assert.Equal("Zed", back.Name.ToString().Trim());
+
+            OrderRecord other = new OrderRecord();
+            other.__CLA_CopyFrom(r);
+            Assert.Equal(r.ID, other.ID);
+        }
+    }
+}
