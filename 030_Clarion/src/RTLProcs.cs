@@ -376,7 +376,7 @@ namespace Clarion
         public static double ROUND(double expression, double order)
         {
             int power = GetPower(order);
-            return Math.Round(expression / Math.Pow(10, power)) * Math.Pow(10, power);
+            return Math.Round(expression / Math.Pow(10, power), MidpointRounding.AwayFromZero) * Math.Pow(10, power);
         }
 
         [NonProc]
@@ -384,7 +384,7 @@ namespace Clarion
         public static decimal ROUND(decimal decExpr, double dOrder)
         {
             int power = GetPower(dOrder);
-            return Math.Round(decExpr / (decimal)Math.Pow(10, power)) * (decimal)Math.Pow(10, power);
+            return Math.Round(decExpr / (decimal)Math.Pow(10, power), MidpointRounding.AwayFromZero) * (decimal)Math.Pow(10, power);
         }
 
         [NonProc]

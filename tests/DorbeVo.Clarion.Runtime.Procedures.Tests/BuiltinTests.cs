@@ -1,0 +1,92 @@
+using System;
+using System.IO;
+using System.Threading;
+using Clarion;
+using Xunit;
+
+namespace DorbeVo.Clarion.Runtime.Procedures.Tests
+{
+    // The string, number, date, INI and thread built-ins in the form generated code calls them
+    // (1-based positions through the b1Based overloads).
+    public class BuiltinTests
+    {
+        [Fact]
+        public void StringBuiltins()
+        {
+            Assert.Equal("abc", RTLProcs.CLIP("abc   "));
+            Assert.Equal("BCD", RTLProcs.SUB(true, "ABCDEFGHI", 2, 3));
+            Assert.Equal("CD", RTLProcs.SUB(true, "ABCDE", -3, 2));
+            Assert.Equal(4, RTLProcs.INSTRING(true, "DEF", "ABCDEFG", 1, 1));
+            // With a step the position is counted in steps: DEF starts the second 3-character step.
+            Assert.Equal(2, RTLProcs.INSTRING(true, "DEF", "ABCDEFG", 3, 1));
+            Assert.Equal(0, RTLProcs.INSTRING(true, "XYZ", "ABCDEFG", 1, 1));
+        }
+
+        [Fact]
+        public void NumberBuiltins()
+        {
+            Assert.Equal("  1,234.50", RTLProcs.FORMAT(1234.5, "@N10.2"));
+            Assert.Equal(1234.5, double.Parse(RTLProcs.DEFORMAT("  1,234.50", "@N10.2"), System.Globalization.CultureInfo.InvariantCulture));
+            Assert.Equal(1234.57m, RTLProcs.ROUND(1234.5678m, 0.01));
+            // Halves round away from zero.
+            Assert.Equal(3m, RTLProcs.ROUND(2.5m, 1));
+            Assert.Equal(-3m, RTLProcs.ROUND(-2.5m, 1));
+            Assert.Equal(1300.0, RTLProcs.ROUND(1250.0, 100));
+        }
+
+        [Fact]
+        public void DateBuiltins()
+        {
+            // Day 4 is 1 January 1801; a month past December runs into the next year.
+            Assert.Equal(4, RTLProcs.DATE(1, 1, 1801));
+            Assert.Equal(RTLProcs.DATE(1, 1, 2024), RTLProcs.DATE(13, 1, 2023));
+            int leap = RTLProcs.DATE(2, 29, 2024);
+            Assert.Equal(29, RTLProcs.DAY(leap));
+            Assert.Equal(2, RTLProcs.MONTH(leap));
+            Assert.Equal(2024, RTLProcs.YEAR(leap));
+            DateTime today = DateTime.Today;
+            Assert.Equal(RTLProcs.DATE(today.Month, today.Day, today.Year), RTLProcs.TODAY());
+            int christmas = RTLProcs.DATE(12, 25, 2023);
+            Assert.Equal("12/25/2023", RTLProcs.FORMAT(christmas, "@D2"));
+            Assert.Equal(christmas.ToString(), RTLProcs.DEFORMAT("12/25/2023", "@D2"));
+        }
+
+        [Fact]
+        public void IniWriteThenRead()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "procs-" + Guid.NewGuid().ToString("N") + ".ini");
+            try
+            {
+                RTLProcs.PUTINI("Window", "Width", "640", file);
+                RTLProcs.PUTINI("Window", "Title", "Orders", file);
+                Assert.Equal("640", RTLProcs.GETINI("Window", "Width", "0", file));
+                Assert.Equal("Orders", RTLProcs.GETINI("Window", "Title", "", file));
+                Assert.Equal("none", RTLProcs.GETINI("Window", "Height", "none", file));
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void StartRunsTheProcedureOnItsOwnThread()
+        {
+            int startedId = 0, idInside = -1;
+            string passed = null;
+            ManualResetEvent done = new ManualResetEvent(false);
+            ThreadProc1 proc = delegate(ClaString p)
+            {
+                idInside = RTLProcs.THREAD();
+                passed = p.ToString().TrimEnd();
+                done.Set();
+            };
+            startedId = RTLProcs.START(proc, 0, new ClaString("Customers"));
+            Assert.True(done.WaitOne(10000));
+            Assert.True(startedId > 0);
+            Assert.Equal(startedId, idInside);
+            Assert.Equal("Customers", passed);
+            Assert.NotEqual(startedId, RTLProcs.THREAD());
+        }
+    }
+}
