@@ -28,7 +28,8 @@ namespace ClarionCompiler
             CompilerResults results = new Compiler().CompileFilesAndSources(list.ToArray(), null, true, false);
             if (bHelp)
                 return 0;
-            if (results == null || results.Errors.HasErrors || string.IsNullOrEmpty(results.PathToAssembly))
+            if (results == null || results.Errors.HasErrors || string.IsNullOrEmpty(results.PathToAssembly) ||
+                !File.Exists(results.PathToAssembly))
                 return 1;
             return 0;
         }

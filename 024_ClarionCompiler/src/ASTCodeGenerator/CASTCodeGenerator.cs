@@ -1025,6 +1025,11 @@ namespace ClarionCompiler.ASTCodeGenerator
 		
 		private static string GeneratePathToCompiler ()
 		{
+			// The appSettings key CSharpCompiler of the host program names the C# compiler to run
+			// (e.g. Mono's mcs); without it the .NET Framework 4.0 csc.exe is looked up.
+			string pathToSetting = System.Configuration.ConfigurationManager.AppSettings["CSharpCompiler"];
+			if (!String.IsNullOrEmpty(pathToSetting))
+				return pathToSetting;
 			// The compiler is always the .NET Framework 4.0 csc.exe, whatever framework the tool
 			// itself runs on. If it is not installed, a plain Exception is thrown.
 			string pathToCompiler = Microsoft.Build.Utilities.ToolLocationHelper.GetPathToDotNetFrameworkFile("Csc.exe", Microsoft.Build.Utilities.TargetDotNetFrameworkVersion.Version40);
