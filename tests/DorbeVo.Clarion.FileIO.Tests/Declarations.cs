@@ -33,19 +33,22 @@ namespace DorbeVo.Clarion.FileIO.Tests
         public int GetSize() { return Length; }
     }
 
+    /// <summary>A RECORD, or a GROUP inside it.</summary>
     class RecordDecl : IASTFileField
     {
         public ArrayList Fields = new ArrayList();
+        public string Label = "RECORD";
+        public int Number;
 
         FieldType IASTFileField.GetType() { return FieldType.GROUP; }
-        public string GetLabel() { return "RECORD"; }
+        public string GetLabel() { return Label; }
         public string GetName() { return null; }
         public string GetPict() { return null; }
         public int GetLength() { return 0; }
         public int GetPrecision() { return 0; }
         public int[] GetDim() { return null; }
         public ICollection GetFields() { return Fields; }
-        public int GetOffset() { return 0; }
+        public int GetOffset() { return Number; }
         public int GetRtlOffset() { return 0; }
         public int GetGroupOffset() { return 0; }
         public int GetElemSize() { return 0; }

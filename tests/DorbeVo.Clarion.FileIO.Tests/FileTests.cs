@@ -301,6 +301,31 @@ namespace DorbeVo.Clarion.FileIO.Tests
         }
 
         [Fact]
+        public void KeyOnAGroupMemberIsNotShiftedByALaterDateTime()
+        {
+            StockFile f = new StockFile(Path.Combine(m_dir, "stock.dat"));
+            f.Create();
+            f.Open(ReadWriteDenyWrite);
+            string[] codes = { "BBB", "AAA", "CCC" };
+            int[] years = { 2020, 2021, 2019 };
+            for (int i = 0; i < codes.Length; i++)
+            {
+                f.RECORD.ID = i + 1;
+                f.RECORD.Code.AssignString(codes[i]);
+                f.RECORD.Stamp = new DateTime(years[i], 1, 1, 10, 30, 0);
+                f.Add();
+                Assert.Equal(0, Cla.ERRORCODE());
+            }
+            f.SetKey(f.CodeKey);
+            List<int> ids = new List<int>();
+            for (f.Next(); Cla.ERRORCODE() == 0; f.Next())
+                ids.Add(f.RECORD.ID);
+            Assert.Equal(new[] { 2, 1, 3 }, ids);
+            Assert.Equal(new DateTime(2019, 1, 1, 10, 30, 0), f.RECORD.Stamp);
+            f.Close();
+        }
+
+        [Fact]
         public void GroupStoresAndRetrievesThroughItsBuffer()
         {
             CustomerRecord r = new CustomerRecord();

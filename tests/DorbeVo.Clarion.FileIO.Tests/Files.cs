@@ -166,3 +166,68 @@ namespace DorbeVo.Clarion.FileIO.Tests
         public override CGroup __CLA_GetRecord() { return RECORD; }
     }
 }
+
+namespace DorbeVo.Clarion.FileIO.Tests
+{
+    //   Stock FILE,DRIVER('TOPSPEED'),PRE(STO)
+    //   CodeKey    KEY(STO:Code),DUP
+    //   RECORD     RECORD
+    //   ID           LONG
+    //   Part         GROUP
+    //   Code           STRING(3)
+    //              END
+    //   Stamp        DATE_TIME
+    //              END
+    //            END
+    class StockRecord : CGroup
+    {
+        public int ID;
+        public ClaString Code = new ClaString(3);
+        public System.DateTime Stamp;
+
+        public override void __CLA___Store(CGroupBuffer __buf)
+        {
+            __buf.SetSystem_Int32(ID, 0);
+            __buf.SetClarion_ClaString(Code, 4);
+            __buf.SetSystem_DateTime(Stamp, 7);
+        }
+
+        public override void __CLA___Retrieve(CGroupBuffer __buf)
+        {
+            __buf.GetSystem_Int32(ref ID, 0);
+            __buf.GetClarion_ClaString(Code, 4);
+            __buf.GetSystem_DateTime(ref Stamp, 7);
+        }
+
+        public override int __CLA___GetSize() { return 15; }
+    }
+
+    class StockFile : CFile
+    {
+        static byte[] Info;
+
+        public StockRecord RECORD = new StockRecord();
+        public CKey CodeKey;
+
+        static StockFile()
+        {
+            FileDecl decl = new FileDecl { Label = "Stock", Pre = "STO" };
+            RecordDecl part = new RecordDecl { Label = "Part", Number = 2 };
+            part.Fields.Add(new FieldDecl(FieldType.STRING, "Code", 3, 3));
+            decl.Record.Fields.Add(new FieldDecl(FieldType.LONG, "ID", 1, 1));
+            decl.Record.Fields.Add(part);
+            decl.Record.Fields.Add(new FieldDecl(FieldType.DATE_TIME, "Stamp", 8, 4));
+            decl.Keys.Add(new KeyDecl { Label = "CodeKey", Id = 1, Fields = new[] { 3 }, Dup = true, File = decl });
+            Info = new CFileInfo(decl).m_arrFileInfo;
+        }
+
+        public StockFile(string name) : base(Info, new ClaString(name), null, null)
+        {
+            CodeKey = new CKey(1, this);
+        }
+
+        public override void __CLA_Store(CGroupBuffer __buf) { RECORD.__CLA___Store(__buf); }
+        public override void __CLA_Retrieve(CGroupBuffer __buf) { RECORD.__CLA___Retrieve(__buf); }
+        public override CGroup __CLA_GetRecord() { return RECORD; }
+    }
+}

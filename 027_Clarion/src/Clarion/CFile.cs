@@ -1105,19 +1105,19 @@ namespace Clarion
             return p;
         }
 
-        unsafe int CountDateTimesInGroup(RtlGroup* oGroup, int startField, int maxField)
+        unsafe int CountDateTimesInGroup(RtlGroup* oGroup, ref int nField, int maxField)
         {
             int retval = 0;
             // Offsets inside the runtime description are relative to the structure that holds
             // them, so the address is rebuilt by adding the base pointer.
             RtlField* pField = (RtlField*)(((int)oGroup->Group) + (long)oGroup);
-            // Recursion passes the same maxField, so a nested group is scanned by its own index
-            // and not by the absolute field position.
-            for (int i = 0; i < oGroup->nFieldNum && i < maxField; i++)
+            // nField is the field number of the declaration (a group counts once, then its
+            // members), so only the fields numbered below maxField are looked at.
+            for (int i = 0; i < oGroup->nFieldNum && ++nField < maxField; i++)
             {
                 if (pField->Type == eClaType.TYP_GROUP)
                 {
-                    retval += CountDateTimesInGroup((RtlGroup*)pField, startField + i, maxField);
+                    retval += CountDateTimesInGroup((RtlGroup*)pField, ref nField, maxField);
                 }
                 else
                 {
@@ -1142,7 +1142,8 @@ namespace Clarion
             // entries (the wrapping group, its date part and its time part), so the key component
             // id is shifted by three per such field. For example, two DATE_TIME fields before
             // field 7 give 2 * 3 + 7 = 13.
-            return CountDateTimesInGroup(typeDesc, 0, fieldId) * 3 + fieldId;
+            int nField = 0;
+            return CountDateTimesInGroup(typeDesc, ref nField, fieldId) * 3 + fieldId;
         }
 
         public unsafe ClaKey* NewClaKey(RtlFile* pRtlFile, ClaFile* pClaFile, RtlKey* pKey, int n)
