@@ -73,6 +73,11 @@ namespace DorbeVo.Clarion.FileIO.Tests
             f.SetKey(f.NameKey);
             Assert.Equal(new[] { "1:alice", "2:Bob", "3:Charlie" }, ReadAll(f, true));
 
+            List<string> names = new List<string>();
+            foreach (CustomerRecord r in f)
+                names.Add(r.Name.ToString().Trim());
+            Assert.Equal(new[] { "alice", "Bob", "Charlie" }, names);
+
             f.SetKey(f.IdKey);
             Assert.Equal(new[] { "3:Charlie", "2:Bob", "1:alice" }, ReadAll(f, false));
 

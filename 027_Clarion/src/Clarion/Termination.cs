@@ -2,13 +2,14 @@
 namespace Clarion
 {
 	/// <summary>
-	/// Static entry point that shuts down the legacy runtime.
+	/// Static entry point that shuts down the legacy runtime, when it was started on this thread.
 	/// </summary>
 	public class Termination 
 	{
 		public static void TerminateRTL()
 		{
-			CLegacy.RTL.TerminateRTL();
+			if (CLegacy.RTLInitialized)
+				CLegacy.RTL.TerminateRTL();
 		}
 	}
 }
