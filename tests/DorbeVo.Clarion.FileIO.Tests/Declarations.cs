@@ -79,10 +79,14 @@ namespace DorbeVo.Clarion.FileIO.Tests
 
     class BlobDecl : IASTFileBlob
     {
-        public bool IsMemo() { return false; }
-        public int GetLength() { return -1; }
-        public bool IsBinary() { return true; }
-        public string GetLabel() { return "Photo"; }
+        public bool Memo;
+        public int Length = -1;
+        public string Label = "Photo";
+
+        public bool IsMemo() { return Memo; }
+        public int GetLength() { return Length; }
+        public bool IsBinary() { return !Memo; }
+        public string GetLabel() { return Label; }
         public string GetName() { return null; }
     }
 

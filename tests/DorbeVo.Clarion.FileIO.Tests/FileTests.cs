@@ -185,6 +185,41 @@ namespace DorbeVo.Clarion.FileIO.Tests
         }
 
         [Fact]
+        public void MemoTextTravelsWithItsRecord()
+        {
+            OrderFile o = new OrderFile(Path.Combine(m_dir, "orders.dat"));
+            o.Create();
+            o.Open(ReadWriteDenyWrite);
+            o.RECORD.ID = 1;
+            o.Notes.AssignString("deliver after noon");
+            o.Add();
+            o.RECORD.ID = 2;
+            o.Notes.AssignString("no notes");
+            o.Add();
+            o.RECORD.ID = 1;
+            o.Get(o.IdKey);
+            Assert.Equal(0, Cla.ERRORCODE());
+            Assert.Equal("deliver after noon", o.Notes.ToString().TrimEnd());
+            o.Close();
+        }
+
+        [Fact]
+        public void EmptyAndRemove()
+        {
+            CustomerFile f = CreateCustomers();
+            f.Empty();
+            Assert.Equal(0, Cla.ERRORCODE());
+            Assert.Equal(0, f.Records());
+            f.Remove();
+            Assert.Equal(ErrData.accessDenied, Cla.ERRORCODE());
+            f.Close();
+            f.Remove();
+            Assert.Equal(0, Cla.ERRORCODE());
+            f.Open(ReadWriteDenyWrite);
+            Assert.Equal(ErrData.fileNotFound, Cla.ERRORCODE());
+        }
+
+        [Fact]
         public void DuplicateKeyAndMissingFileErrors()
         {
             CustomerFile f = CreateCustomers();

@@ -20,6 +20,7 @@ namespace DorbeVo.Clarion.FileIO.Tests
     //   Orders FILE,DRIVER('TOPSPEED'),PRE(ORD),CREATE
     //   IdKey      KEY(ORD:ID),PRIMARY
     //   CustKey    KEY(ORD:CustID),DUP
+    //   Notes      MEMO(50)
     //   RECORD     RECORD
     //   ID           LONG
     //   CustID       LONG
@@ -142,6 +143,7 @@ namespace DorbeVo.Clarion.FileIO.Tests
         public OrderRecord RECORD = new OrderRecord();
         public CKey IdKey;
         public CKey CustKey;
+        public CMemo Notes;
 
         static OrderFile()
         {
@@ -151,6 +153,7 @@ namespace DorbeVo.Clarion.FileIO.Tests
             Decl.Record.Fields.Add(new FieldDecl(FieldType.STRING, "Item", 10, 3));
             Decl.Keys.Add(new KeyDecl { Label = "IdKey", Id = 1, Fields = new[] { 1 }, Primary = true, File = Decl });
             Decl.Keys.Add(new KeyDecl { Label = "CustKey", Id = 2, Fields = new[] { 2 }, Dup = true, File = Decl });
+            Decl.Blobs.Add(new BlobDecl { Memo = true, Length = 50, Label = "Notes" });
             Info = new CFileInfo(Decl).m_arrFileInfo;
         }
 
@@ -158,6 +161,7 @@ namespace DorbeVo.Clarion.FileIO.Tests
         {
             IdKey = new CKey(1, this);
             CustKey = new CKey(2, this);
+            Notes = new CMemo(1, this);
             RECORD.__CLA____File = this;
         }
 

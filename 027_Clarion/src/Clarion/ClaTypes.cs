@@ -196,7 +196,7 @@ namespace Clarion
     {
         public UInt32 cbSize; // Do not change the position of this field
 
-        public Int32 pipe;                  // VIEW pipe
+        public unsafe void* pipe;           // VIEW pipe
 
         public unsafe void* patcher;        // pointer to optional VIEW patcher
 
