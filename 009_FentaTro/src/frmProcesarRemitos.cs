@@ -222,6 +222,9 @@ namespace FentaTro
                 Objconfig.ConnectionStrings.ConnectionStrings["strSQLMaster"].ConnectionString = strConexionSQLMaster;
 
                 Objconfig.Save(ConfigurationSaveMode.Modified);
+                // The data layer reads the strings through ConfigurationManager, which keeps the
+                // file as first loaded: reload the section so it sees the values just saved.
+                ConfigurationManager.RefreshSection("connectionStrings");
                 actualizarCadenaExitosamente = true;
             }
             catch (Exception ex)
