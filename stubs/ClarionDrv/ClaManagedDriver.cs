@@ -53,6 +53,10 @@ namespace Clarion.Driver
 
             public Dictionary<int, object[]> States = new Dictionary<int, object[]>();
             public int NextState = 1;
+
+            // key orders made for the table version they were made from
+            public ManagedTable OrdersTable;
+            public Dictionary<object, KeyValuePair<int, List<int>>> Orders = new Dictionary<object, KeyValuePair<int, List<int>>>();
         }
 
         #region helpers
@@ -215,6 +219,18 @@ namespace Clarion.Driver
         /// <summary>Record numbers of the key in key order, OPT-blank records left out.</summary>
         List<int> Order(FileState st, ManagedKey key)
         {
+            object oCacheKey = (object)key ?? st;
+            KeyValuePair<int, List<int>> cached;
+            if (st.OrdersTable != st.Table)
+            {
+                st.Orders.Clear();
+                st.OrdersTable = st.Table;
+            }
+            else if (st.Orders.TryGetValue(oCacheKey, out cached) && cached.Key == st.Table.Version)
+            {
+                return cached.Value;
+            }
+
             List<int> l = new List<int>();
             List<object[]> imgs = new List<object[]>();
             ManagedTable t = st.Table;
@@ -246,6 +262,7 @@ namespace Clarion.Driver
                     sorted.Add(l[i]);
                 l = sorted;
             }
+            st.Orders[oCacheKey] = new KeyValuePair<int, List<int>>(st.Table.Version, l);
             return l;
         }
 
@@ -949,19 +966,19 @@ namespace Clarion.Driver
             List<int> order = Order(st, st.SeqKey);
             if (st.SeqBegin)
                 return order.Count == 0 ? 0 : (bNext ? order[0] : order[order.Count - 1]);
+            // the order is sorted, so the position splits it in two
+            int lo = 0, hi = order.Count;
+            while (lo < hi)
+            {
+                int mid = (lo + hi) / 2;
+                if (bNext ? CompareToPosition(st, order[mid], true) >= 0 : CompareToPosition(st, order[mid], false) > 0)
+                    hi = mid;
+                else
+                    lo = mid + 1;
+            }
             if (bNext)
-            {
-                foreach (int n in order)
-                    if (CompareToPosition(st, n, true) >= 0)
-                        return n;
-            }
-            else
-            {
-                for (int i = order.Count - 1; i >= 0; i--)
-                    if (CompareToPosition(st, order[i], false) <= 0)
-                        return order[i];
-            }
-            return 0;
+                return lo < order.Count ? order[lo] : 0;
+            return lo > 0 ? order[lo - 1] : 0;
         }
 
         void MoveTo(FileState st, int n)
