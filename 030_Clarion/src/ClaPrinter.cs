@@ -645,13 +645,19 @@ namespace Clarion
 		/// <summary>
 		/// Unlike the other setters, this one is not passed to dependant printers.
 		/// </summary>
+		/// <summary>
+		/// Without a valid printer the page settings cannot be read, so the orientation last set
+		/// is kept here as well.
+		/// </summary>
 		public bool Landscape
 		{
-			get{return m_Settings.DefaultPageSettings.Landscape;}
+			get{return m_Settings.IsValid ? m_Settings.DefaultPageSettings.Landscape : m_bLandscape;}
 			set{
+				m_bLandscape = value;
 				m_Settings.DefaultPageSettings.Landscape = value;
 			}
 		}
+		bool m_bLandscape;
 
 		static PrinterSettings DefaultSettings()
 		{
@@ -811,6 +817,10 @@ namespace Clarion
 			MetaDpiY = DpiY();
 			// The frame is given in device pixels of the printer context.
 			Metafile met=new Metafile(hdc, GetPageSizeInPixel(), MetafileFrameUnit.Pixel, EmfType.EmfOnly);	//EmfOnly else Uint16 small
+			// The context is only needed while the metafile is made; held on, it keeps the
+			// measuring graphics busy, and disposing them then fails.
+			GetGraphics().ReleaseHdc(hdc);
+			m_hDC = (IntPtr) 0;
 			return met;
 		}
 

@@ -1,0 +1,100 @@
+using System;
+using System.ComponentModel;
+using System.Drawing;
+using System.Windows.Forms;
+using Clarion;
+using Clarion.Windows.Forms;
+using Xunit;
+
+namespace DorbeVo.Clarion.Runtime.Procedures.Tests
+{
+    // The runtime's Windows Forms controls on a form (run under Xvfb).
+    public class ControlTests
+    {
+        private static OrderQueue Orders(int n)
+        {
+            OrderQueue q = new OrderQueue();
+            for (int i = 1; i <= n; i++)
+                q.Add("Customer " + i, i * 10, i % 2 == 0);
+            return q;
+        }
+
+        [Fact]
+        public void ListBoundToAQueueShowsItsRecords()
+        {
+            OrderQueue q = Orders(30);
+            using (Form form = new Form())
+            {
+                form.ClientSize = new Size(400, 300);
+                List list = new List();
+                list.Dock = DockStyle.Fill;
+                list.DataSource = q;
+                form.Controls.Add(list);
+                form.Show();
+                Application.DoEvents();
+
+                // One column per queue field, one row per record, the first one selected.
+                Assert.Equal(3, list.Columns.Count);
+                Assert.Equal("Customer", ((BaseDataListColumn)list.Columns[0]).DataPropertyName);
+                Assert.IsType<CheckBoxListColumn>(list.Columns[2]);
+                Assert.Equal(30, list.RowCount);
+                Assert.Equal(0, list.SelectedRowIndex);
+                Assert.Equal("Customer 1", ((OrderQueue.Record)list.SelectedData).Customer.ToString().TrimEnd());
+
+                // Moving the selection down scrolls the rows so that it stays in view.
+                list.SelectedRowIndex = 25;
+                Application.DoEvents();
+                Assert.Equal("Customer 26", ((OrderQueue.Record)list.SelectedData).Customer.ToString().TrimEnd());
+                Assert.True(list.FirstVisibleRow > 0);
+                Assert.True(list.LastFullyVisibleRow >= 25);
+
+                // The painted rows show the records: dark text on the white cells.
+                using (Bitmap bmp = new Bitmap(list.Width, list.Height))
+                {
+                    list.DrawToBitmap(bmp, new Rectangle(0, 0, bmp.Width, bmp.Height));
+                    Assert.True(HasDarkPixel(bmp, new Rectangle(4, 45, 80, 16)));
+                }
+            }
+        }
+
+        private static bool HasDarkPixel(Bitmap bmp, Rectangle r)
+        {
+            for (int x = r.Left; x < r.Right; x++)
+                for (int y = r.Top; y < r.Bottom; y++)
+                    if (bmp.GetPixel(x, y).GetBrightness() < 0.3f)
+                        return true;
+            return false;
+        }
+
+        [Fact]
+        public void EntryShowsAndTakesValuesThroughItsPicture()
+        {
+            using (Form form = new Form())
+            {
+                Entry entry = new Entry();
+                form.Controls.Add(entry);
+                form.Show();
+                entry.Picture = "@N10.2";
+                entry.Value = 1234.5m;
+                Assert.Equal("  1,234.50", entry.Text);
+
+                entry.Text = "2,000.5";
+                CancelEventArgs ok = new CancelEventArgs();
+                entry.ValidatingHandler(entry, ok);
+                Assert.False(ok.Cancel);
+                Assert.Equal(2000.5m, Convert.ToDecimal(entry.Value));
+                Assert.Equal("  2,000.50", entry.Text);
+
+                // Text the picture cannot read is refused and the value stays.
+                bool rejected = false;
+                entry.Rejected += delegate { rejected = true; };
+                entry.Text = "abc";
+                CancelEventArgs bad = new CancelEventArgs();
+                entry.ValidatingHandler(entry, bad);
+                Assert.True(bad.Cancel);
+                Assert.True(rejected);
+                Assert.Equal(2000.5m, Convert.ToDecimal(entry.Value));
+            }
+        }
+    }
+}

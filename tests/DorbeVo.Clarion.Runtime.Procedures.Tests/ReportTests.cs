@@ -1,0 +1,98 @@
+using System;
+using System.Drawing;
+using System.IO;
+using Clarion;
+using Clarion.Controls;
+using Clarion.Controls.Reports;
+using Clarion.Internal;
+using Xunit;
+
+namespace DorbeVo.Clarion.Runtime.Procedures.Tests
+{
+    // A REPORT built as generated code builds one, printed into preview page images.
+    public class ReportTests
+    {
+        [Fact]
+        public void TwentyDetailsMakeTwoPagesWithHeaderAndPageNumbers()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "procs-report-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            try
+            {
+                ClaString customer = new ClaString(20);
+                ClaString qty = new ClaString(6);
+                REPORT report = new REPORT("Orders");
+                HEADER header = new HEADER();
+                STRING title = new STRING("Order list");
+                DETAIL detail = new DETAIL();
+                STRING customerString = new STRING(new CObjectPicture("@s20"));
+                STRING qtyString = new STRING(new CObjectPicture("@n6"));
+                FOOTER footer = new FOOTER();
+                STRING pageNo = new STRING(new CObjectPicture("@n3"));
+                customerString.USE = customer;
+                qtyString.USE = qty;
+                report.ClaControls.Add(header);
+                header.ClaControls.Add(title);
+                report.ClaControls.Add(detail);
+                detail.ClaControls.Add(customerString);
+                detail.ClaControls.Add(qtyString);
+                report.ClaControls.Add(footer);
+                footer.ClaControls.Add(pageNo);
+                // Thousandths of an inch: 4 inches of details, 0.3 inch a detail, so 13 a page.
+                report.THOUS = true;
+                report.AT = new ClaAT(500, 1000, 7500, 4000);
+                header.AT = new ClaAT(500, 400, 7500, 500);
+                title.AT = new ClaAT(0, 0, 3000, 250);
+                detail.AT = new ClaAT(0, 0, 7500, 300);
+                customerString.AT = new ClaAT(0, 0, 3000, 250);
+                qtyString.AT = new ClaAT(3500, 0, 1000, 250);
+                footer.AT = new ClaAT(500, 5200, 7500, 400);
+                pageNo.AT = new ClaAT(6000, 0, 1000, 250);
+                pageNo.PAGENO = true;
+                PrintPreviewFileQueue preview = new PrintPreviewFileQueue();
+                report[(int)EProp.preview] = preview;
+                report[(int)EProp.tempnamefunc] = (MetaNameProc)(page => Path.Combine(dir, "page" + page + ".png"));
+
+                RTLProcs.OPEN(report);
+                for (int i = 1; i <= 20; i++)
+                {
+                    customer.AssignString("Customer " + i);
+                    qty.AssignString((i * 10).ToString());
+                    RTLProcs.PRINT(detail);
+                }
+                RTLProcs.CLOSE(report);
+
+                Assert.Equal(2, preview.__RECORDS());
+                using (Bitmap page1 = new Bitmap(Path.Combine(dir, "page1.png")))
+                using (Bitmap page2 = new Bitmap(Path.Combine(dir, "page2.png")))
+                {
+                    float dpi = page1.HorizontalResolution;
+                    Func<int, int> px = thou => (int)(thou * dpi / 1000);
+                    foreach (Bitmap page in new[] { page1, page2 })
+                    {
+                        Assert.True(Inked(page, new Rectangle(px(500), px(400), px(3000), px(250))), "header");
+                        Assert.True(Inked(page, new Rectangle(px(6500), px(5200), px(1000), px(250))), "page number");
+                        Assert.True(Inked(page, new Rectangle(px(500), px(1000), px(3000), px(250))), "first detail");
+                    }
+                    // The 10th detail of a page is there on the first page only (7 go on the second).
+                    Rectangle tenth = new Rectangle(px(500), px(1000 + 9 * 300), px(3000), px(250));
+                    Assert.True(Inked(page1, tenth));
+                    Assert.False(Inked(page2, tenth));
+                }
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
+        private static bool Inked(Bitmap bmp, Rectangle r)
+        {
+            for (int x = r.Left; x < r.Right; x++)
+                for (int y = r.Top; y < r.Bottom; y++)
+                    if (bmp.GetPixel(x, y).GetBrightness() < 0.5f)
+                        return true;
+            return false;
+        }
+    }
+}
