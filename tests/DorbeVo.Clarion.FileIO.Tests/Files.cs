@@ -30,8 +30,13 @@ namespace DorbeVo.Clarion.FileIO.Tests
 
     class CustomerRecord : CGroup
     {
+        public static string[] __CLA____FldNames = { "ID", "Name" };
+        public static System.Collections.Hashtable __CLA____FldExtNames = new System.Collections.Hashtable();
         public CFile __CLA____File;
+        [ClaOffset(1)]
         public int ID;
+        [ClaOffset(2)]
+        [FieldValueType(EFieldValueType.ChildFirst)]
         public ClaString Name = new ClaString(20);
 
         public override CFile __CLA____GetFile() { return __CLA____File; }
@@ -112,8 +117,12 @@ namespace DorbeVo.Clarion.FileIO.Tests
     class OrderRecord : CGroup
     {
         public CFile __CLA____File;
+        [ClaOffset(1)]
         public int ID;
+        [ClaOffset(2)]
         public int CustID;
+        [ClaOffset(3)]
+        [FieldValueType(EFieldValueType.ChildFirst)]
         public ClaString Item = new ClaString(10);
 
         public override CFile __CLA____GetFile() { return __CLA____File; }
@@ -185,8 +194,12 @@ namespace DorbeVo.Clarion.FileIO.Tests
     //            END
     class StockRecord : CGroup
     {
+        [ClaOffset(1)]
         public int ID;
+        [ClaOffset(3)]
+        [FieldValueType(EFieldValueType.ChildFirst)]
         public ClaString Code = new ClaString(3);
+        [ClaOffset(4)]
         public System.DateTime Stamp;
 
         public override void __CLA___Store(CGroupBuffer __buf)
