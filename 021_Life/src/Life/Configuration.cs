@@ -134,7 +134,7 @@ namespace Life
 			}
 			catch (Exception e)
 			{
-				Msg = "Error on save setting: " + e.Message;
+				Msg = "Error on load setting: " + e.Message;
 				System.Windows.Forms.MessageBox.Show(Msg, "Life", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
 			}
 			try
@@ -146,7 +146,7 @@ namespace Life
 			}
 			catch (Exception e)
 			{
-				Msg = "Error on save setting: " + e.Message;
+				Msg = "Error on load setting: " + e.Message;
 				System.Windows.Forms.MessageBox.Show(Msg, "Life", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
 			}
 			try
@@ -158,7 +158,7 @@ namespace Life
 			}
 			catch (Exception e)
 			{
-				Msg = "Error on save setting: " + e.Message;
+				Msg = "Error on load setting: " + e.Message;
 				System.Windows.Forms.MessageBox.Show(Msg, "Life", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
 			}
 			try
@@ -170,7 +170,7 @@ namespace Life
 			}
 			catch (Exception e)
 			{
-				Msg = "Error on save setting: " + e.Message;
+				Msg = "Error on load setting: " + e.Message;
 				System.Windows.Forms.MessageBox.Show(Msg, "Life", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
 			}
 		}
