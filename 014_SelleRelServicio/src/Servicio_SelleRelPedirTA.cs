@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Configuration;
 using System.Diagnostics;
 using System.ServiceProcess;
 using System.Timers;
@@ -14,8 +15,9 @@ namespace SelleRel_Servicio
         // Constantes asociadas a los servidores (dirección web) donde se publican
         // los servicios (WebServices) a utilizar. Cada constante asociada a
         // WebService se aloja en un servidor.
-        private const String SERVIDOR_WSAA_PRODUCCION = "https://lb.agip.gob.ar/claveciudad/webservice/LoginWS?wsdl";
-        private const String SERVIDOR_WSAA_HOMOLOGACION = "https://hml.agip.gob.ar/claveciudad/webservice/LoginWS?wsdl";
+        // The settings of the same names in the .config file take their place when present.
+        private static readonly String SERVIDOR_WSAA_PRODUCCION = ConfigurationManager.AppSettings["SERVIDOR_WSAA_PRODUCCION"] ?? "https://lb.agip.gob.ar/claveciudad/webservice/LoginWS?wsdl";
+        private static readonly String SERVIDOR_WSAA_HOMOLOGACION = ConfigurationManager.AppSettings["SERVIDOR_WSAA_HOMOLOGACION"] ?? "https://hml.agip.gob.ar/claveciudad/webservice/LoginWS?wsdl";
         #endregion
 
         #region Declaraciones de variables globales
