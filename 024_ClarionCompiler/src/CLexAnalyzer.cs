@@ -127,7 +127,7 @@ namespace ClarionCompiler
                         if (sParent != null)
                         {
                             sTemp = Path.GetDirectoryName(sParent);
-                            m_bExists = File.Exists(sTemp + "\\" + m_sPath);
+                            m_bExists = File.Exists(Path.Combine(sTemp, m_sPath));
                         }
                         if (!m_bExists && (arrIncDirs != null))
                         {
@@ -135,7 +135,7 @@ namespace ClarionCompiler
                             for (int i1 = 0; i1 < n; i1++)
                             {
                                 sTemp = arrIncDirs[i1];
-                                m_bExists = File.Exists(sTemp + "\\" + m_sPath);
+                                m_bExists = File.Exists(Path.Combine(sTemp, m_sPath));
                                 if (m_bExists) break;
                             }
                         }
@@ -154,11 +154,11 @@ namespace ClarionCompiler
                         if (!m_bExists)
                         {
                             sTemp = Path.GetDirectoryName(System.Reflection.Assembly.GetAssembly(typeof(CLexAnalyzer)).Location);
-                            m_bExists = File.Exists(sTemp + "\\" + m_sPath);
+                            m_bExists = File.Exists(Path.Combine(sTemp, m_sPath));
                         }
                         // When no place has the file, the path is formed from the last directory
                         // tried.
-                        m_sPath = sTemp + "\\" + m_sPath;
+                        m_sPath = Path.Combine(sTemp, m_sPath);
                     }
                     m_sPath = System.IO.Path.GetFullPath(m_sPath);
                 }
@@ -199,7 +199,7 @@ namespace ClarionCompiler
                          sFullPath.Equals("BUILTINS.CLN", StringComparison.OrdinalIgnoreCase) ||
                          sFullPath.Equals("PROPERTY.CLN", StringComparison.OrdinalIgnoreCase))
                 {
-                    sFullPath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + @"\..\..\libsrc\dotnet\" + sFullPath;
+                    sFullPath = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location), "..", "..", "libsrc", "dotnet", sFullPath);
                 }
                 m_htFullPaths[sPath] = sFullPath;
             }

@@ -1,0 +1,50 @@
+using System.CodeDom;
+using System.CodeDom.Compiler;
+using System.IO;
+using ClarionCompiler;
+using Xunit;
+
+namespace DorbeVo.Clarion.Compiler.Tests
+{
+    public class CodeGeneratorTests
+    {
+        [Fact]
+        public void CompileUnitBecomesClarionSource()
+        {
+            CodeCompileUnit unit = new CodeCompileUnit();
+            CodeNamespace ns = new CodeNamespace("Demo");
+            ns.Imports.Add(new CodeNamespaceImport("System"));
+            unit.Namespaces.Add(ns);
+            CodeTypeDeclaration cls = new CodeTypeDeclaration("Counter");
+            ns.Types.Add(cls);
+            CodeMemberField fld = new CodeMemberField(typeof(int), "Count");
+            fld.Attributes = MemberAttributes.Public;
+            cls.Members.Add(fld);
+            CodeMemberMethod met = new CodeMemberMethod();
+            met.Name = "Add";
+            met.Attributes = MemberAttributes.Public | MemberAttributes.Final;
+            met.Parameters.Add(new CodeParameterDeclarationExpression(typeof(int), "n"));
+            met.ReturnType = new CodeTypeReference(typeof(int));
+            met.Statements.Add(new CodeAssignStatement(
+                new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "Count"),
+                new CodeBinaryOperatorExpression(new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "Count"),
+                    CodeBinaryOperatorType.Add, new CodeArgumentReferenceExpression("n"))));
+            met.Statements.Add(new CodeConditionStatement(
+                new CodeBinaryOperatorExpression(new CodeArgumentReferenceExpression("n"), CodeBinaryOperatorType.GreaterThan, new CodePrimitiveExpression(10)),
+                new CodeMethodReturnStatement(new CodePrimitiveExpression(0))));
+            met.Statements.Add(new CodeMethodReturnStatement(new CodeFieldReferenceExpression(new CodeThisReferenceExpression(), "Count")));
+            cls.Members.Add(met);
+
+            StringWriter sw = new StringWriter();
+            new CodeProvider().GenerateCodeFromCompileUnit(unit, sw, new CodeGeneratorOptions());
+            string text = sw.ToString();
+            Assert.Contains("NAMESPACE Demo", text);
+            Assert.Contains("USING System", text);
+            Assert.Matches(@"Counter\s+CLASS,NETCLASS,PUBLIC", text);
+            Assert.Matches(@"Count\s+SIGNED,PUBLIC", text);
+            Assert.Matches(@"Add\s+PROCEDURE\(SIGNED n\), SIGNED,PUBLIC", text);
+            Assert.Contains("SELF.Count = SELF.Count + n", text);
+            Assert.Matches(@"IF n > 10\s+RETURN 0\s+END\s+RETURN SELF.Count", text);
+        }
+    }
+}
