@@ -204,7 +204,9 @@ namespace EvolisPrinter
                 f[1] = uid;
                 lines[i] = string.Join("|", f);
             }
-            File.WriteAllLines(ReaderFile, lines.ToArray());
+            // Replaced whole (written aside, then renamed) so the reader never sees it half written.
+            File.WriteAllLines(ReaderFile + ".new", lines.ToArray());
+            File.Replace(ReaderFile + ".new", ReaderFile, null);
         }
     }
 }

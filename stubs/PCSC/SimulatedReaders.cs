@@ -10,7 +10,8 @@
 //   protocol  T0, T1 (default) or RAW: the protocol the card answers with
 //   serial    the number kept in the reader's own memory (0..255, default 0)
 //
-// Lines starting with '#' are comments.
+// Lines starting with '#' are comments. Change the file by replacing it whole (write a new file,
+// then rename it over the old one, as `sed -i` does), so that no reader sees it half written.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -89,6 +90,15 @@ namespace PCSC
             return null;
         }
 
+        /// <summary>Replaces the file in one step (write aside, then rename), so that a reader never
+        /// sees it half written. Whoever changes the reader file should do the same.</summary>
+        public static void WriteWhole(string path, string text)
+        {
+            string aside = path + ".new";
+            File.WriteAllText(aside, text);
+            File.Replace(aside, path, null);
+        }
+
         /// <summary>Writes a reader's serial back into the file (the reader's own memory).</summary>
         public static void SaveSerial(string name, int serial)
         {
@@ -105,7 +115,7 @@ namespace PCSC
                     }
                     else sb.Append(raw).Append('\n');
                 }
-                File.WriteAllText(FilePath, sb.ToString());
+                WriteWhole(FilePath, sb.ToString());
             }
         }
     }
