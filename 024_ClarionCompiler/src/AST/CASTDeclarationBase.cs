@@ -20,7 +20,6 @@ namespace ClarionCompiler.AST
         protected string m_strPreName;
         protected string m_strChunkName;
         protected string m_strGlobalClassName;
-        protected string m_strFullName;
         protected string m_strObsoleteMsg;
         protected EAccessModifier m_eAccessModifier = EAccessModifier.NA;
         protected CASTAttributeCollection m_collAttributes;
@@ -140,7 +139,6 @@ namespace ClarionCompiler.AST
             {
                 m_strOriginalName = value;
                 m_strName = value;
-                ClearFullNames();
             }
         }
 
@@ -156,7 +154,6 @@ namespace ClarionCompiler.AST
             set
             {
                 m_strName = value;
-                ClearFullNames();
             }
         }
 
@@ -218,16 +215,11 @@ namespace ClarionCompiler.AST
 
         /// <summary>
         /// The name qualified by the declarations that hold this one (namespace, class),
-        /// e.g. "Clarion.ClaString".
+        /// e.g. "Clarion.ClaString". It is worked out on each read, so it follows moves.
         /// </summary>
         public virtual string FullName
         {
-            get
-            {
-                if (m_strFullName == null)
-                    m_strFullName = GetFullName();
-                return m_strFullName;
-            }
+            get { return GetFullName(); }
         }
 
         public string FullNameUp
@@ -268,10 +260,12 @@ namespace ClarionCompiler.AST
             return sParent + "." + Name;
         }
 
-        /// <summary>Drops the cached full name, e.g. after the declaration moved.</summary>
+        /// <summary>
+        /// Called after declarations moved (namespaces combined, partial classes joined); full
+        /// names are worked out on each read, so there is nothing to drop.
+        /// </summary>
         public virtual void ClearFullNames()
         {
-            m_strFullName = null;
         }
 
         private static string GetNameUp(string s)
@@ -279,10 +273,13 @@ namespace ClarionCompiler.AST
             return s == null ? null : s.ToUpper();
         }
 
-        /// <summary>A new name no source can hold.</summary>
+        /// <summary>A new name no source can hold, made from the declaration's name.</summary>
         public string GenUniqueName()
         {
-            return GenUniqueNm();
+            System.Text.StringBuilder sb = new System.Text.StringBuilder("__CLA_");
+            foreach (char c in Orig_Name ?? String.Empty)
+                sb.Append(Char.IsLetterOrDigit(c) ? c : '_');
+            return sb.Append('_').Append(m_iUniqueCou++).ToString();
         }
 
         public static string GenUniqueNm()
@@ -403,7 +400,7 @@ namespace ClarionCompiler.AST
             CASTClassDecl oOwner = DeclaringClass;
             bool bRet;
             if (oOwner == null || oOwner == oClass)
-                bRet = m_eAccessModifier != EAccessModifier.PRIVATE || oOwner == oClass || IsLocalAssembly;
+                bRet = true;
             else
             {
                 switch (m_eAccessModifier)
@@ -454,8 +451,7 @@ namespace ClarionCompiler.AST
         /// <summary>Declared in the assembly being compiled (not imported).</summary>
         public bool IsLocalAssembly
         {
-            get { return !m_bImported || (m_iFlags & EState.LocalAssembly) != 0; }
-            set { if (value) m_iFlags |= EState.LocalAssembly; else m_iFlags &= ~EState.LocalAssembly; }
+            get { return !m_bImported; }
         }
 
         #endregion
