@@ -234,6 +234,9 @@ namespace ClarionCompiler
                     return false;
                 }
             }
+            // The scanner ends lines at CR; a text written with bare LF line ends gets CR LF.
+            if (m_sFile.IndexOf('\n') >= 0 && m_sFile.IndexOf('\r') < 0)
+                m_sFile = m_sFile.Replace("\n", "\r\n");
             m_sCont = m_sFile.ToCharArray();
             m_iMaxPos = m_sFile.Length;
             m_iCurPos = 0;

@@ -42,6 +42,14 @@ namespace DorbeVo.Clarion.Compiler.Tests
         }
 
         [Fact]
+        public void LinesEndedByLineFeedOnlyAreReadLikeCarriageReturnLineFeed()
+        {
+            List<CTokenInfo> t = Lex("Total  LONG ! count\n\n  Total = 1\n", null);
+            Assert.Equal("LABEL ID COMMENT LINEBREAK LINEBREAK ID EQ INT LINEBREAK LINEBREAK EOF", Kinds(t));
+            Assert.Equal(3, t[5].Line);
+        }
+
+        [Fact]
         public void StructureWordIsKeptAfterALabelAndIsAnIdentifierInAnExpression()
         {
             List<CTokenInfo> t = Lex("MyWin  WINDOW\r\n  x = Window\r\n", null);
