@@ -281,12 +281,15 @@ namespace ClarionCompiler
     public enum ECompileMode
     {
         NONE = 0,
-        NORMAL,
-        CLARION,
+        // The command-line compile: the analyzer names it NORMAL, COMPILE and NONE in different
+        // places (main code kept by _body, OMIT/COMPILE conditions evaluated, MAP prototypes
+        // and window/report declarations attached), so the three are one mode.
+        NORMAL = NONE,
+        COMPILE = NONE,
+        CLARION = 2,
         CLASS,
         APPLICATION,
-        COMPILE,
-        PRAGMA,
+        PRAGMA = 6,
         QUERY,
         REPORT,
     }

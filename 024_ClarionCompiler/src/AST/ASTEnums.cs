@@ -99,7 +99,7 @@ namespace ClarionCompiler.AST
         ExclusiveOr,
         ReferenceEquality,
         REF_NOT_EQUAL,
-        Null,
+        Null = None,
 
         Sub = Subtract,
         Mult = Multiply,
@@ -289,7 +289,9 @@ namespace ClarionCompiler.AST
         DT_LOCAL,
         DT_CLASS,
         DT_INTERFACE,
-        DT_FILE,
+        // File-level (global) declarations: the code generator creates them as DT_GLOBAL and
+        // tests for DT_FILE when it makes them static.
+        DT_FILE = DT_GLOBAL,
     }
 
     public enum ERWAccess

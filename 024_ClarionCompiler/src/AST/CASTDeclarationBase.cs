@@ -209,7 +209,13 @@ namespace ClarionCompiler.AST
         /// <summary>The class that holds the global data and procedures of a namespace or module.</summary>
         public string GlobalClassName
         {
-            get { return m_strGlobalClassName; }
+            get
+            {
+                // Data and procedures written in a namespace live in its global class.
+                if (m_strGlobalClassName == null && !(this is CASTNamespace) && CurrentNamespace != null)
+                    return CurrentNamespace.GlobalClassName;
+                return m_strGlobalClassName;
+            }
             set { m_strGlobalClassName = value; }
         }
 
@@ -541,7 +547,7 @@ namespace ClarionCompiler.AST
             CASTDeclaration oDecl;
             if (oType.IsEnum)
                 oDecl = new CASTEnumDecl(oType.Name, null);
-            else if (oType.IsValueType && !oType.IsPrimitive)
+            else if (oType.IsValueType)
                 oDecl = new CASTStructDecl();
             else
                 oDecl = new CASTClassDecl(oType.IsInterface);
@@ -556,7 +562,7 @@ namespace ClarionCompiler.AST
             CASTDeclaration oDecl;
             if (oType.IsEnum)
                 oDecl = new CASTEnumDecl(oType.Name, null);
-            else if (oType.IsValueType && !oType.IsPrimitive)
+            else if (oType.IsValueType)
                 oDecl = new CASTStructDecl();
             else
                 oDecl = new CASTClassDecl(oType.IsInterface);

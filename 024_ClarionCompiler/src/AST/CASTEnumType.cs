@@ -402,8 +402,12 @@ namespace ClarionCompiler.AST
             // skip first item, it is the int marker
             m_Underlay = GetEnumUnderlayType( oType );
 
+            System.Collections.Generic.HashSet<string> oNames = new System.Collections.Generic.HashSet<string>();
             for (int i = 1; i < oFIs.Length; i++)
             {
+                // Names that differ only in case are one name in the language: the first is kept.
+                if (!oNames.Add(oFIs[i].Name.ToUpperInvariant()))
+                    continue;
                 // GetRawConstantValue returns the constant in the enum's underlying type, so
                 // Convert.ToDecimal works for every width, including UInt64.
                 CASTEnumItem oItem = new CASTEnumItem(oFIs[i].Name, Convert.ToDecimal(oFIs[i].GetRawConstantValue()) );

@@ -1,0 +1,323 @@
+/* The grammar of the language, as CAnalyzer reads it. Each alternative names in braces the
+   CAnalyzer action method (and CGrammarHandler class) run when it is reduced; the action reads
+   the right-hand side through m_arrTokensStack[m_iStackPos - N], where the last symbol is at
+   m_iStackPos and a nonterminal's slot holds the token it started with.
+   grammar/gentables.py turns this file into src/SyntaxAnalyzer/CGrammarTables.cs.
+   Terminals are the members of LexemEnum. The first rule is production 0: CAnalyzer.Process
+   also runs its action when the input ends early. */
+%%
+
+source      : module                                {finish}
+            ;
+
+module      : seps header seps globals procs
+            ;
+
+header      : PROGRAM                               {program0}
+            | MEMBER                                {program1}
+            | MEMBER LPAR RPAR                      {program2}
+            | MEMBER LPAR STR RPAR                  {program3}
+            ;
+
+sep         : LINEBREAK
+            | SEMICOLON
+            ;
+seps        : %empty
+            | seps sep
+            ;
+
+/* ---- data sections ---- */
+
+globals     : datas
+            | datas codesec                         {body1}
+            ;
+
+datas       : %empty
+            | datas dataline
+            ;
+dataline    : sep
+            | datadecl sep
+            | map sep
+            | include sep
+            ;
+
+include     : INCLUDE LPAR STR RPAR                 {include0}
+            | INCLUDE LPAR STR COMMA incattr RPAR   {include}
+            ;
+incattr     : ID                                    {incattr}
+            | ONCE                                  {incattr}
+            ;
+
+datadecl    : simpdecl                              {simpdecl0}
+            ;
+
+simpdecl    : label vtype arglist                   {simpdecl1}
+            | label CAT vtype                       {simpdecl3}
+            | simpdecl COMMA dataattr
+            ;
+
+label       : %empty                                {label0}
+            | LABEL                                 {label1}
+            ;
+
+vtype       : typename
+            | EQUATE                                {genrctype0}
+            ;
+
+dataattr    : ID arglist                            {dataattr0}
+            | attrword arglist                      {dataattr0}
+            ;
+attrword    : PRE | DIM | OVER | NAME | EXTERNAL | DLL | STATIC | THREAD | AUTO | PRIVATE | PROTECTED
+            | PUBLIC | VIRTUAL | DERIVED | TYPE | C | PASCAL | RAW | PROC | OPT | BINARY
+            ;
+
+arglist     : %empty                                {arglist0}
+            | LPAR exprs RPAR                       {arglist1}
+            ;
+
+typename    : gtype                                 {typename1}
+            | typename DOT gtype                    {typename2}
+            ;
+gtype       : ID                                    {genrctype0}
+            ;
+
+/* ---- MAP ---- */
+
+map         : mapkw mapitems END                    {mapdecl}
+            ;
+mapkw       : MAP                                   {map0}
+            ;
+mapitems    : %empty
+            | mapitems mapitem
+            ;
+mapitem     : sep
+            | proto sep
+            | module1 mapitems END sep              {map1}
+            ;
+module1     : MODULE LPAR STR RPAR                  {module1}
+            ;
+
+proto       : protohead params RPAR protoend
+            | protohead2 protoend
+            ;
+protohead   : SLABEL PROCEDURE LPAR                 {procdecl1}
+            | SLABEL FUNCTION LPAR                  {procdecl1}
+            ;
+protohead2  : SLABEL PROCEDURE noprofile            {procdecl1}
+            | SLABEL FUNCTION noprofile             {procdecl1}
+            ;
+noprofile   : %empty
+            ;
+protoend    : protoparams
+            | protoparams protoattrs
+            ;
+protoparams : %empty                                {fullproto1}
+            ;
+protoattrs  : COMMA protoattr
+            | protoattrs COMMA protoattr
+            ;
+protoattr   : typename                              {proctype1}
+            | attrword arglist                      {dataattr0}
+            ;
+
+/* ---- parameters ---- */
+
+params      : %empty
+            | paramlist
+            ;
+paramlist   : param
+            | paramlist COMMA param
+            ;
+param       : partype
+            | partype ID                            {namedtype}
+            | _LT_ partype _GT_                     {omittype2}
+            | _LT_ partype ID _GT_                  {omittype2}
+            | partype ID EQ expr                    {omittype1}
+            ;
+partype     : typename                              {vartype0}
+            | MUL typename                          {vartype2}
+            | CAT typename                          {vartype1}
+            ;
+
+/* ---- procedures ---- */
+
+procs       : %empty
+            | procs procedure
+            ;
+procedure   : prochead datas codesec                {body1}
+            ;
+prochead    : SLABEL genopt PROCEDURE profile       {procdef}
+            | SLABEL genopt FUNCTION profile        {procdef}
+            ;
+genopt      : %empty
+            ;
+profile     : procdefkw                             {profile0}
+            | procdefkw LPAR RPAR rettype           {profile1}
+            | procdefkw LPAR params RPAR rettype    {profile2}
+            ;
+procdefkw   : %empty                                {procdef1}
+            ;
+rettype     : %empty
+            | COMMA typename
+            ;
+
+codesec     : codehd stmts routines
+            ;
+codehd      : codekw                                {code1}
+            ;
+codekw      : CODE                                  {code0}
+            ;
+
+routines    : %empty
+            | routines routine
+            ;
+routine     : routinehd stmts                       {body2}
+            ;
+routinehd   : RLABEL ROUTINE                        {routine1}
+            ;
+
+/* ---- statements ---- */
+
+stmts       : %empty
+            | stmts stmtline
+            ;
+stmtline    : sep
+            | stmt sep
+            ;
+
+stmt        : name asgnop expr                      {stmtasgn}
+            | name arglist                          {stmtcall}
+            | RETURN                                {stmtreturn0}
+            | RETURN expr                           {stmtreturn1}
+            | BREAK                                 {stmtbreak}
+            | CYCLE                                 {stmtcycle}
+            | EXIT                                  {stmtexit}
+            | DO ID                                 {stmtdo}
+            | iftrue noelse END                     {stmtif1}
+            | ifelse stmts END                      {stmtif1}
+            | ifelsifs noelse END                   {stmtif2}
+            | ifelse2 stmts END                     {stmtif2}
+            | casehead ofs END                      {stmtcase}
+            | casehead ofs ELSE stmts END           {stmtcase}
+            | loophead stmts END                    {stmtloop}
+            | loophead stmts UNTIL expr             {stmtloopuntil}
+            | loophead stmts WHILE expr             {stmtloopwhile}
+            ;
+
+asgnop      : EQ | AEQ | DAS | PLUS EQ | MINUS EQ | MUL EQ | DIV EQ
+            ;
+
+ifkw        : IF                                    {if0}
+            ;
+ifcond      : expr                                  {if1}
+            | expr THEN                             {if1}
+            ;
+iftrue      : ifkw ifcond stmts                     {ifstmt0}
+            ;
+noelse      : %empty
+            ;
+ifelse      : iftrue ELSE
+            ;
+elsifkw     : ELSIF                                 {elsif1}
+            ;
+elsifkw2    : ELSIF                                 {elsif2}
+            ;
+ifelsifs    : iftrue elsifpart
+            | ifelsifs elsifpart2
+            ;
+elsifpart   : elsifkw ifcond stmts                  {ifstmt1}
+            ;
+elsifpart2  : elsifkw2 ifcond stmts                 {ifstmt2}
+            ;
+ifelse2     : ifelsifs ELSE
+            ;
+
+casehead    : casekw expr                           {case1}
+            ;
+casekw      : CASE                                  {case0}
+            ;
+ofs         : stmts
+            | ofs ofclause stmts                    {case2}
+            ;
+ofclause    : OF expr                               {choice1}
+            | OROF expr                             {choice1}
+            | OF expr TO expr                       {choice2}
+            | OROF expr TO expr                     {choice2}
+            ;
+
+loophead    : loopkw
+            | loopkw expr TIMES                     {loophd2}
+            | loopto
+            | loopto BY expr                        {by1}
+            | loopkw UNTIL expr                     {loophd4}
+            | loopkw WHILE expr                     {loophd5}
+            ;
+loopto      : loopkw name EQ expr TO expr           {loophd3}
+            ;
+loopkw      : LOOP                                  {loop0}
+            ;
+
+/* ---- expressions ---- */
+
+exprs       : %empty                                {param0}
+            | expr                                  {exprs1}
+            | exprs COMMA expr                      {exprs2}
+            | exprs COMMA                           {param0}
+            ;
+
+expr        : expr OR andexpr                       {expror}
+            | expr XOR andexpr                      {exprxor}
+            | andexpr
+            ;
+andexpr     : andexpr AND notexpr                   {exprand}
+            | notexpr
+            ;
+notexpr     : NOT notexpr                           {exprnot}
+            | cmpexpr
+            ;
+cmpexpr     : cmpexpr relop catexpr                 {exprcond}
+            | catexpr
+            ;
+relop       : EQ | LT | GT | NE | LE | GE | AEQ
+            | LT GT                                 {cond}
+            | LT EQ                                 {cond}
+            | GT EQ                                 {cond}
+            | EQ LT                                 {cond}
+            | EQ GT                                 {cond}
+            | NOT EQ                                {cond}
+            | NOT LT                                {cond}
+            | NOT GT                                {cond}
+            ;
+catexpr     : catexpr CAT addexpr                   {exprcat}
+            | addexpr
+            ;
+addexpr     : addexpr PLUS mulexpr                  {exprari}
+            | addexpr MINUS mulexpr                 {exprari}
+            | mulexpr
+            ;
+mulexpr     : mulexpr MUL powexpr                   {exprari}
+            | mulexpr DIV powexpr                   {exprari}
+            | mulexpr MOD powexpr                   {exprari}
+            | powexpr
+            ;
+powexpr     : powexpr POW unexpr                    {exprari}
+            | unexpr
+            ;
+unexpr      : MINUS unexpr                          {exprsign}
+            | PLUS unexpr                           {exprsign}
+            | prim
+            ;
+prim        : INT                                   {primint}
+            | REAL                                  {primreal}
+            | DECIMAL                               {primdec}
+            | STR                                   {primstr}
+            | TRUE                                  {primtrue}
+            | FALSE                                 {primfalse}
+            | LPAR expr RPAR                        {primpar}
+            | name
+            ;
+name        : gtype                                 {sid}
+            | name DOT gtype                        {bsid}
+            | name LPAR exprs RPAR                  {primcall}
+            | name LBRA exprs RBRA                  {name2}
+            ;
