@@ -112,7 +112,6 @@ namespace PCSC
     {
         private readonly SCardContext context;
         private string connectedCard;
-        private SCardShareMode mode;
 
         public SCardReader(SCardContext context)
         {
@@ -141,7 +140,6 @@ namespace PCSC
                 connectedCard = r.Card;
             }
             ReaderName = readerName;
-            this.mode = mode;
             return SCardError.Success;
         }
 
@@ -154,21 +152,8 @@ namespace PCSC
             return SCardError.Success;
         }
 
-        /// <summary>State of the connected reader: its name, the card's protocol and ATR.</summary>
-        public SCardError Status(out string[] readerNames, out SCardProtocol protocol, out byte[] atr)
-        {
-            readerNames = null; protocol = SCardProtocol.Unset; atr = null;
-            SimulatedReader r;
-            SCardError err = Current(out r, mode != SCardShareMode.Direct);
-            if (err != SCardError.Success) return err;
-            readerNames = new[] { r.Name };
-            protocol = ActiveProtocol;
-            atr = r.HasCard ? r.Atr() : new byte[0];
-            return SCardError.Success;
-        }
-
-        /// <summary>Sends an APDU to the card. Answers the Get Data command (FF CA P1 00 Le): P1 = 00 the
-        /// card's UID, P1 = 01 the ATR's historical bytes; any other command is answered 6D 00.</summary>
+        /// <summary>Sends an APDU to the card. Answers the Get Data command for the card's UID
+        /// (FF CA 00 00 Le); any other command is answered 6D 00.</summary>
         public SCardError Transmit(IntPtr sendPci, byte[] sendBuffer, ref byte[] receiveBuffer)
         {
             SimulatedReader r;
@@ -176,9 +161,9 @@ namespace PCSC
             if (err != SCardError.Success) return err;
             if (sendPci.ToInt64() != (long)ActiveProtocol) return SCardError.InvalidParameter;
             byte[] answer;
-            if (sendBuffer.Length >= 5 && sendBuffer[0] == 0xFF && sendBuffer[1] == 0xCA && sendBuffer[2] <= 1)
+            if (sendBuffer.Length >= 5 && sendBuffer[0] == 0xFF && sendBuffer[1] == 0xCA && sendBuffer[2] == 0)
             {
-                byte[] data = sendBuffer[2] == 0 ? r.Uid() : new byte[] { 0x80, 0x4F, 0x0C, 0xA0, 0x00, 0x00, 0x03, 0x06, 0x03, 0x00, 0x01, 0x00, 0x00, 0x00, 0x00 };
+                byte[] data = r.Uid();
                 answer = new byte[data.Length + 2];
                 Array.Copy(data, answer, data.Length);
                 answer[data.Length] = 0x90;
