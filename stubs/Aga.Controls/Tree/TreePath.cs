@@ -5,8 +5,6 @@ namespace Aga.Controls.Tree
 {
     public class TreePath
     {
-        public static readonly TreePath Empty = new TreePath();
-
         private readonly object[] _path;
 
         public object[] FullPath
@@ -17,11 +15,6 @@ namespace Aga.Controls.Tree
         public object LastNode
         {
             get { return _path.Length > 0 ? _path[_path.Length - 1] : null; }
-        }
-
-        public object FirstNode
-        {
-            get { return _path.Length > 0 ? _path[0] : null; }
         }
 
         public TreePath()
