@@ -173,24 +173,6 @@ namespace Life
 		#endif
 		#endif
 		#endregion
-		// Age of a living cell in generations; 0 for a dead one
-		[NonProc()]
-		public int GetAge(int x, int y)
-		{
-			if (GetCell(x, y) == 0)
-			{
-				return 0;
-			}
-			return Ages[x, y];
-		}
-
-		#region Instance Targets
-		#if CLARION_INSTANCE_TARGETS
-		#if CLARION_INSTANCE_TARGETS_FULL
-		[System.Diagnostics.DebuggerHidden()]
-		#endif
-		#endif
-		#endregion
 		// Generations left of the trail a dead cell leaves for blur drawing
 		[NonProc()]
 		public int GetTrail(int x, int y)
