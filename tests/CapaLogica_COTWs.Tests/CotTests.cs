@@ -31,7 +31,9 @@ namespace CapaLogica_COTWs.Tests
             Root = dir;
             Script("start.sh", "-p " + SqlPort + " 010_CapaDatosCOTWs/db/FentaTro.sql 010_CapaDatosCOTWs/db/FentaTroMaster.sql");
 
-            Carpeta = Path.Combine(Path.GetTempPath(), "cot-tests-" + Guid.NewGuid().ToString("N"));
+            // Without MONO_IOMAP the data layer's backslash paths are plain names: all of them
+            // stay inside this folder's parent.
+            Carpeta = Path.Combine(Path.GetTempPath(), "cot-tests-" + Guid.NewGuid().ToString("N"), "remitos");
             Ejecutar("UPDATE xParametros SET Valor_Memo = @v WHERE IdParametro = 'REMITO_UBICA_PDF'", Carpeta);
 
             string exe = Directory.GetFiles(Path.Combine(Root, "stubs/CotWS/bin"), "CotWS.exe", SearchOption.AllDirectories)
@@ -46,7 +48,7 @@ namespace CapaLogica_COTWs.Tests
         {
             try { cotWs.Kill(); } catch { }
             Script("stop.sh", "-p " + SqlPort);
-            try { Directory.Delete(Carpeta, true); } catch { }
+            try { Directory.Delete(Path.GetDirectoryName(Carpeta), true); } catch { }
         }
 
         void Script(string name, string args)
