@@ -1,6 +1,4 @@
-using System;
 using System.ComponentModel;
-using System.Globalization;
 
 namespace DorbeVo.DataDictionary.Design
 {
@@ -8,42 +6,12 @@ namespace DorbeVo.DataDictionary.Design
     /// Converts between a column and its name, resolving names in the table the property belongs to
     /// (its ScopeAttribute target, or else the primary table of the current view).
     /// </summary>
-    public class IColumnTableTypeConverter : TypeConverter
+    public class IColumnTableTypeConverter : NamedEntityTypeConverter
     {
-        public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType)
+        protected override object Find(ITypeDescriptorContext context, string name)
         {
-            return sourceType == typeof(string) || base.CanConvertFrom(context, sourceType);
-        }
-
-        public override bool CanConvertTo(ITypeDescriptorContext context, Type destinationType)
-        {
-            return destinationType == typeof(string) || base.CanConvertTo(context, destinationType);
-        }
-
-        public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
-        {
-            if (value is string) {
-                if (string.IsNullOrEmpty((string)value))
-                    return null;
-                ITable table = ScopeTable.Find(context, context);
-                if (table != null) {
-                    IColumn column = table.Column(((string)value).Trim());
-                    if (column != null)
-                        return column;
-                }
-            }
-            return base.ConvertFrom(context, culture, value);
-        }
-
-        public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
-        {
-            if (destinationType == typeof(string)) {
-                if (value == null)
-                    return String.Empty;
-                if (value is INamedEntity)
-                    return ((INamedEntity)value).Name;
-            }
-            return base.ConvertTo(context, culture, value, destinationType);
+            ITable table = ScopeTable.Find(context, context);
+            return table == null ? null : table.Column(name);
         }
     }
 }
