@@ -2,8 +2,9 @@
 # Starts FentaTro (009) against its stand-ins: the SQL Server stand-in with the main and master
 # databases (010_CapaDatosCOTWs/db/FentaTro.sql and FentaTroMaster.sql, fresh copies) and the
 # transport-code web service stand-in (stubs/CotWS) on 127.0.0.1:8090, the URL the parameter
-# COT_WS_ServidorPOST names. FentaTro runs in a run folder that receives the COT files
-# (remitos/<yyyy-MM>/<branch>/TB_*.txt and the answers .xml). Needs a built tree
+# COT_WS_ServidorPOST names. FentaTro runs in a run folder; the COT files and the answers go to
+# the folder the parameter REMITO_UBICA_PDF names (/tmp/fentatro-run/remitos/<yyyy-MM>/<branch>/
+# TB_*.txt and .xml). Needs a built tree
 # (dotnet build Clarion.sln -c Release). Set FENTATRO_KEEP_DB=1 to keep the databases as they are,
 # FENTATRO_SQL_PORT to run the database stand-in on another port than 1433.
 #   bash 009_FentaTro/start.sh [Id_Empresa Server DB MasterDB User Password]
