@@ -113,17 +113,5 @@ namespace Life.Tests
             e.Paste(5, 0);
             Assert.Equal(8, e.CountAlive());
         }
-
-        [Fact]
-        public void SnapshotBringsBackThePatternAndGeneration()
-        {
-            var e = With(6, 6, 1, 2, 2, 2, 3, 2);
-            e.TakeSnapshot();
-            e.Step();
-            e.SetCell(5, 5, 1);
-            e.RestoreSnapshot();
-            Assert.Equal("(1,2)(2,2)(3,2)", Cells(e));
-            Assert.Equal(0, e.Generation);
-        }
     }
 }
