@@ -37,25 +37,16 @@ namespace EvolisPrinter
 
         public string CardInside { get; private set; }
         public int CardsPrinted { get; private set; }
-        public List<string> Ejected { get; private set; }
-        public string LastPrintedText { get; private set; }
         public int Port { get { return ((IPEndPoint)listener.LocalEndpoint).Port; } }
         public List<string> Received { get; private set; }
 
         public PrinterStandIn(IEnumerable<string> cardUids)
         {
             foreach (string uid in cardUids) feeder.Enqueue(uid);
-            Ejected = new List<string>();
             Received = new List<string>();
         }
 
         public int CardsInFeeder { get { lock (gate) return feeder.Count; } }
-
-        /// <summary>Keeps the printer busy (status CARD) for the given time, as if printing.</summary>
-        public void BusyFor(int milliseconds)
-        {
-            lock (gate) busyUntil = DateTime.Now.AddMilliseconds(milliseconds);
-        }
 
         public void Start(int port)
         {
@@ -169,7 +160,7 @@ namespace EvolisPrinter
                 CardInside = feeder.Dequeue();
             }
             CardsPrinted++;
-            LastPrintedText = text;
+            Log.WriteLine("printed card {0}: {1}", CardInside, text);
             busyUntil = DateTime.Now.AddMilliseconds(BusyMilliseconds);
             Eject();
             return true;
@@ -177,7 +168,7 @@ namespace EvolisPrinter
 
         private void Eject()
         {
-            Ejected.Add(CardInside);
+            Log.WriteLine("ejected card {0}", CardInside);
             CardInside = null;
             PutOnReader("");
         }
