@@ -49,6 +49,37 @@ incattr     : ID                                    {incattr}
             ;
 
 datadecl    : simpdecl                              {simpdecl0}
+            | classdecl
+            ;
+
+/* CLASS, QUEUE, GROUP, INTERFACE: class0 opens the structure as a statement, the members
+   follow, datadecl2 at END moves them into it. */
+classdecl   : classhd members END                   {datadecl2}
+            | classhd members END COMMA dataattrs   {datadecl2}
+            ;
+classhd     : classkw classgen basespec
+            | classkw classgen basespec COMMA dataattrs
+            ;
+classkw     : label CLASS                           {class0}
+            | label QUEUE                           {class0}
+            | label GROUP                           {class0}
+            | label INTERFACE                       {class0}
+            ;
+classgen    : %empty                                {genrctype0}
+            ;
+basespec    : %empty                                {basetype0}
+            | LPAR RPAR                             {basetype1}
+            | LPAR typename RPAR                    {basetype2}
+            ;
+dataattrs   : dataattr
+            | dataattrs COMMA dataattr
+            ;
+members     : %empty
+            | members member
+            ;
+member      : sep
+            | datadecl sep
+            | proto sep
             ;
 
 simpdecl    : label vtype arglist                   {simpdecl1}
@@ -146,16 +177,23 @@ procs       : %empty
             ;
 procedure   : prochead datas codesec                {body1}
             ;
-prochead    : SLABEL genopt PROCEDURE profile       {procdef}
-            | SLABEL genopt FUNCTION profile        {procdef}
+prochead    : SLABEL genopt PROCEDURE profile rettype          {procdef}
+            | SLABEL genopt FUNCTION profile rettype           {procdef}
+            | SLABEL genopt DOT ID genopt PROCEDURE profmeth rettype   {procdef}
             ;
 genopt      : %empty
             ;
 profile     : procdefkw                             {profile0}
-            | procdefkw LPAR RPAR rettype           {profile1}
-            | procdefkw LPAR params RPAR rettype    {profile2}
+            | procdefkw LPAR RPAR                   {profile1}
+            | procdefkw LPAR params RPAR            {profile2}
             ;
 procdefkw   : %empty                                {procdef1}
+            ;
+profmeth    : procdefkw2                            {profile0}
+            | procdefkw2 LPAR RPAR                  {profile1}
+            | procdefkw2 LPAR params RPAR           {profile2}
+            ;
+procdefkw2  : %empty                                {procdef2}
             ;
 rettype     : %empty
             | COMMA typename

@@ -99,7 +99,7 @@ namespace ClarionCompiler.AST
             {
                 CASTPosition oPos = Parent.Pos;
                 string sName = Parent.Name;
-                Parent = new CASTType(EClarType.GROUP);
+                Parent = new CASTType(EClarType.QUEUE);
                 Parent.Pos = oPos;
                 Parent.Name = sName;
             }

@@ -497,7 +497,8 @@ namespace ClarionCompiler.ASTCodeGenerator
                 initCreate.Parameters.Add(cdExpr);
               else
               {
-                CASTType expTp = new CASTType(EClarType.LONG);
+                // The runtime's ClaString takes its length as an int.
+                CASTType expTp = new CASTType(EClarType.SIGNED);
                 CodeExpression cdParm = TypeConverter.ConvertExpr(expTp, expr.GetExprType(), cdExpr);
                 initCreate.Parameters.Add(cdParm);
               }
