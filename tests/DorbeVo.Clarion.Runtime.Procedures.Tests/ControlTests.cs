@@ -6,6 +6,9 @@ using Clarion;
 using Clarion.Windows.Forms;
 using Xunit;
 
+// Windows Forms under Mono runs one message loop at a time: the tests take turns.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace DorbeVo.Clarion.Runtime.Procedures.Tests
 {
     // The runtime's Windows Forms controls on a form (run under Xvfb).

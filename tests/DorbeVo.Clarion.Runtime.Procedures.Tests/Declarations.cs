@@ -10,7 +10,7 @@ namespace DorbeVo.Clarion.Runtime.Procedures.Tests
     // the runtime reads, binding properties from CDataBindingSupport, and the IQRecord members.
     public class OrderQueue : CQueue
     {
-        public class Record : CGroup, IQRecord
+        public class Record : CGroup, IClaClass, IQRecord
         {
             public static string[] __CLA____FldNames = new string[] { "Customer", "Qty", "Shipped" };
             public static Hashtable __CLA____FldExtNames = new Hashtable();

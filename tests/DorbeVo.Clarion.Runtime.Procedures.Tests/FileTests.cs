@@ -1,0 +1,82 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using Clarion;
+using Clarion.Data;
+using Xunit;
+
+namespace DorbeVo.Clarion.Runtime.Procedures.Tests
+{
+    // The file built-ins and the ADO.NET adapter on a FILE kept by the managed file driver.
+    public class FileTests : IDisposable
+    {
+        const int ReadWriteDenyNone = 0x42;
+        const int RecordNotFound = 33;
+        readonly string m_dir;
+
+        public FileTests()
+        {
+            m_dir = Path.Combine(Path.GetTempPath(), "procs-file-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(m_dir);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(m_dir, true);
+        }
+
+        private CustomerFile Customers()
+        {
+            CustomerFile f = new CustomerFile(Path.Combine(m_dir, "customer.dat"));
+            RTLProcs.CREATE(f);
+            Assert.Equal(0, RTLProcs.ERRORCODE());
+            RTLProcs.OPEN(f, ReadWriteDenyNone);
+            Assert.Equal(0, RTLProcs.ERRORCODE());
+            foreach (string name in new[] { "Charlie", "alice", "Bob" })
+            {
+                f.RECORD.ID = name.Length;
+                f.RECORD.Name.AssignString(name);
+                RTLProcs.ADD(f);
+                Assert.Equal(0, RTLProcs.ERRORCODE());
+            }
+            return f;
+        }
+
+        [Fact]
+        public void AddedRecordsComeBackInKeyOrder()
+        {
+            CustomerFile f = Customers();
+            Assert.Equal(3, RTLProcs.RECORDS(f));
+
+            RTLProcs.SET(f.NameKey);
+            List<string> names = new List<string>();
+            while (true)
+            {
+                RTLProcs.NEXT(f);
+                if (RTLProcs.ERRORCODE() != 0)
+                    break;
+                names.Add(f.RECORD.Name.ToString().Trim());
+            }
+            Assert.Equal(RecordNotFound, RTLProcs.ERRORCODE());
+            Assert.Equal(new[] { "alice", "Bob", "Charlie" }, names);
+            RTLProcs.CLOSE(f);
+        }
+
+        [Fact]
+        public void AdapterFillsATableFromTheFile()
+        {
+            CustomerFile f = Customers();
+            ClaFileDataAdapter adapter = new ClaFileDataAdapter(f);
+            DataTable table = new DataTable("Customer");
+            Assert.Equal(3, adapter.Fill(table));
+
+            List<string> rows = new List<string>();
+            foreach (DataRow row in table.Rows)
+                rows.Add(row["ID"] + ":" + row["Name"].ToString().Trim());
+            rows.Sort();
+            Assert.Equal(new[] { "3:Bob", "5:alice", "7:Charlie" }, rows);
+            RTLProcs.CLOSE(f);
+        }
+    }
+}
