@@ -54,6 +54,10 @@ namespace DorbeVo.Clarion.Runtime.Procedures.Tests
                 report[(int)EProp.tempnamefunc] = (MetaNameProc)(page => Path.Combine(dir, "page" + page + ".png"));
 
                 RTLProcs.OPEN(report);
+                // A rule drawn into the header with the drawing built-ins.
+                RTLProcs.SETTARGET(header);
+                RTLProcs.BOX(0, 300, 7000, 100, 0);
+                RTLProcs.SETTARGET((IClaControlContainer)null);
                 for (int i = 1; i <= 20; i++)
                 {
                     customer.AssignString("Customer " + i);
@@ -74,6 +78,7 @@ namespace DorbeVo.Clarion.Runtime.Procedures.Tests
                         Assert.True(Inked(page, new Rectangle(px(6500), px(5200), px(1000), px(250))), "page number");
                         Assert.True(Inked(page, new Rectangle(px(500), px(1000), px(3000), px(250))), "first detail");
                     }
+                    Assert.True(Inked(page1, new Rectangle(px(4000), px(720), px(100), px(60))), "rule");
                     // The 10th detail of a page is there on the first page only (7 go on the second).
                     Rectangle tenth = new Rectangle(px(500), px(1000 + 9 * 300), px(3000), px(250));
                     Assert.True(Inked(page1, tenth));

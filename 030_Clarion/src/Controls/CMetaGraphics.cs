@@ -14,7 +14,7 @@ namespace Clarion.Controls
     public class CMetaGraphics : IDisposable
     {
         Graphics m_grGraphics;
-        Metafile m_Meta;
+        Image m_Meta;
 
         Color m_PenColor = Color.Black;
         int m_PenWidth = 1;
@@ -42,7 +42,7 @@ namespace Clarion.Controls
         /// Closes the recording Graphics before handing out the metafile, because a metafile cannot
         /// be replayed while a Graphics is still writing to it.
         /// </summary>
-        public Metafile GetMeta()
+        public Image GetMeta()
         {
             if ((m_Meta != null) && (m_grGraphics != null))
             {
@@ -53,9 +53,10 @@ namespace Clarion.Controls
             return m_Meta;
         }
 
-        Metafile CreMeta()
+        Image CreMeta()
         {
-            Metafile m = m_rep.m_printer.CreateMeta();
+            // The printer's metafile, or a bitmap where metafiles are not recorded.
+            Image m = new ClaMetafile(m_rep.m_printer.CreateMeta()).m_Metafile;
             return m;
         }
 
@@ -78,7 +79,7 @@ namespace Clarion.Controls
         {
             if (m_grGraphics == null)
             {
-                Metafile m = CreMeta();
+                Image m = CreMeta();
                 Graphics gr = Graphics.FromImage(m);
                 gr.PageUnit = GraphicsUnit.Pixel;
                 m_grGraphics = gr;
