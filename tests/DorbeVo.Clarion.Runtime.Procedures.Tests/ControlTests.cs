@@ -60,6 +60,64 @@ namespace DorbeVo.Clarion.Runtime.Procedures.Tests
             }
         }
 
+        // The list with its mouse and key handling reachable from the test.
+        private class TestList : List
+        {
+            public void Click(Point p)
+            {
+                OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, p.X, p.Y, 0));
+                OnMouseUp(new MouseEventArgs(MouseButtons.Left, 1, p.X, p.Y, 0));
+            }
+
+            public void Key(Keys key)
+            {
+                OnKeyDown(new KeyEventArgs(key));
+            }
+        }
+
+        [Fact]
+        public void MouseAndKeysSelectRowsAndHeaderClicksSort()
+        {
+            System.Data.DataTable table = new System.Data.DataTable("Orders");
+            table.Columns.Add("Customer", typeof(string));
+            table.Columns.Add("Qty", typeof(int));
+            foreach (string name in new[] { "Bravo", "Delta", "Alpha", "Charlie" })
+                table.Rows.Add(name, name.Length);
+            using (Form form = new Form())
+            {
+                form.ClientSize = new Size(400, 300);
+                TestList list = new TestList();
+                list.Dock = DockStyle.Fill;
+                list.DataSource = table;
+                form.Controls.Add(list);
+                form.Show();
+                Application.DoEvents();
+                BaseDataListColumn customer = (BaseDataListColumn)list.Columns[0];
+                Func<string> selected = () => ((System.Data.DataRowView)list.SelectedData)["Customer"].ToString();
+
+                // A click on the third row selects it; the arrow keys and End move from there.
+                list.Click(new Point(20, list.HeaderHeight + 2 * list.RowHeight + 10));
+                Assert.Equal(2, list.SelectedRowIndex);
+                Assert.Equal("Alpha", selected());
+                list.Key(Keys.Up);
+                Assert.Equal("Delta", selected());
+                list.Key(Keys.End);
+                Assert.Equal("Charlie", selected());
+
+                // A click on a header sorts by its column, a second one the other way round.
+                Point header = new Point(20, 10);
+                list.Click(header);
+                Application.DoEvents();
+                Assert.Contains("Customer", table.DefaultView.Sort);
+                list.Key(Keys.Home);
+                Assert.Equal("Alpha", selected());
+                list.Click(header);
+                Application.DoEvents();
+                list.Key(Keys.Home);
+                Assert.Equal("Delta", selected());
+            }
+        }
+
         private static bool HasDarkPixel(Bitmap bmp, Rectangle r)
         {
             for (int x = r.Left; x < r.Right; x++)

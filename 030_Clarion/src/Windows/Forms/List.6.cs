@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
@@ -138,6 +139,10 @@ namespace Clarion.Windows.Forms
         void m_rootRowSet_RowCountChanged(object sender, EventArgs e)
         {
             LayoutControls();
+            // The rows may have been rebuilt (a sort, a reset): the selection is the row now at
+            // the selected index.
+            if (SelectedRowIndex >= 0 && SelectedRowIndex < RowCount)
+                m_selectedRowSet = m_rootRowSet.GetRowSet(SelectedRowIndex);
             if (SelectedRowIndex >= RowCount)
                 SetSelectedCell(RowCount - 1, SelectedColumn, true);
             else if (SelectedRowIndex < 0 && RowCount > 0 && DataColumns.Count > 0)
@@ -435,6 +440,227 @@ namespace Clarion.Windows.Forms
         {
             if (EndEdit(false))
                 DeleteRecord();
+        }
+
+        #endregion
+
+        #region Mouse and keyboard
+
+        /// <summary>
+        /// A press on a header presses it (its release sorts), near a header edge starts a resize,
+        /// on a tree box opens or closes the row, on a cell selects it; a second click on the
+        /// selected cell, a double click, or a click on a check box cell starts editing.
+        /// </summary>
+        protected override void OnMouseDown(MouseEventArgs e)
+        {
+            base.OnMouseDown(e);
+            if (e.Button != MouseButtons.Left)
+                return;
+            Focus();
+            ListHitTestType hit;
+            int row;
+            RowSetBase rowSet;
+            BaseListColumn column = GetColumnAndRowFromPoint(e.Location, out hit, out row, out rowSet);
+            switch (hit)
+            {
+                case ListHitTestType.Resize:
+                    if (EndEdit(true))
+                    {
+                        m_resizedColumn = column;
+                        m_resizedColumnLines.Clear();
+                        ListColumnGroup group = column as ListColumnGroup;
+                        if (group != null)
+                        {
+                            m_resizedColumnLines.Add(new List<BaseDataListColumn>());
+                            group.GetColumnLines(m_resizedColumnLines);
+                        }
+                        m_oldMouseX = e.X;
+                        Capture = true;
+                    }
+                    break;
+                case ListHitTestType.Header:
+                    if (EndEdit(true))
+                    {
+                        SetPressedColumn(column);
+                        Capture = true;
+                    }
+                    break;
+                case ListHitTestType.TreeNode:
+                    if (rowSet != null)
+                        SetRowOpened(rowSet, !rowSet.Opened);
+                    break;
+                case ListHitTestType.Data:
+                    BaseDataListColumn dataColumn = column as BaseDataListColumn;
+                    bool wasSelected = (row == SelectedRowIndex && dataColumn == SelectedColumn);
+                    if (SetSelectedCell(row, dataColumn, true))
+                    {
+                        int level;
+                        OnCellMouseClick(new RowColumnEventArgs(row, dataColumn, GetRowDataObject(row, out level)));
+                        if (wasSelected || e.Clicks > 1 || dataColumn is CheckBoxListColumn)
+                            BeginEdit();
+                    }
+                    break;
+            }
+        }
+
+        protected override void OnMouseMove(MouseEventArgs e)
+        {
+            base.OnMouseMove(e);
+            if (m_resizedColumn != null)
+            {
+                ResizeColumn(e.X - m_oldMouseX);
+                return;
+            }
+            ListHitTestType hit;
+            int row;
+            RowSetBase rowSet;
+            BaseListColumn column = GetColumnAndRowFromPoint(e.Location, out hit, out row, out rowSet);
+            if (m_pressedColumn == null)
+                SetHighlightedColumn(hit == ListHitTestType.Header ? column : null);
+            if (hit == ListHitTestType.Resize && m_savedCursor == null)
+            {
+                m_savedCursor = Cursor;
+                Cursor = Cursors.VSplit;
+            }
+            else if (hit != ListHitTestType.Resize && m_savedCursor != null)
+            {
+                Cursor = m_savedCursor;
+                m_savedCursor = null;
+            }
+        }
+
+        /// <summary>
+        /// Widens the resized column by dx (a group: the last column of each of its lines), at
+        /// least 5 pixels wide; the mouse position taken into account moves by what was applied.
+        /// </summary>
+        private void ResizeColumn(int dx)
+        {
+            if (m_resizedColumnLines.Count == 0)
+            {
+                int width = Math.Max(5, m_resizedColumn.Width + dx);
+                m_oldMouseX += width - m_resizedColumn.Width;
+                m_resizedColumn.Width = width;
+                return;
+            }
+            List<List<BaseDataListColumn>> done = new List<List<BaseDataListColumn>>();
+            int applied = dx;
+            foreach (List<BaseDataListColumn> line in m_resizedColumnLines)
+            {
+                if (line.Count == 0 || done.Contains(line))
+                    continue;
+                done.Add(line);
+                BaseDataListColumn last = line[line.Count - 1];
+                int width = Math.Max(5, last.Width + dx);
+                applied = width - last.Width;
+                last.Width = width;
+            }
+            m_oldMouseX += applied;
+        }
+
+        protected override void OnMouseUp(MouseEventArgs e)
+        {
+            base.OnMouseUp(e);
+            Capture = false;
+            if (m_resizedColumn != null)
+            {
+                BaseListColumn resized = m_resizedColumn;
+                m_resizedColumn = null;
+                m_resizedColumnLines.Clear();
+                OnColumnResized(resized);
+            }
+            else if (m_pressedColumn != null)
+            {
+                BaseListColumn pressed = m_pressedColumn;
+                ListHitTestType hit;
+                int row;
+                RowSetBase rowSet;
+                bool over = GetColumnAndRowFromPoint(e.Location, out hit, out row, out rowSet) == pressed && hit == ListHitTestType.Header;
+                SetPressedColumn(null);
+                if (over)
+                    OnColumnHeaderClick(pressed);
+            }
+        }
+
+        protected override void OnMouseLeave(EventArgs e)
+        {
+            base.OnMouseLeave(e);
+            if (m_pressedColumn == null)
+                SetHighlightedColumn(null);
+        }
+
+        protected override bool IsInputKey(Keys keyData)
+        {
+            switch (keyData & Keys.KeyCode)
+            {
+                case Keys.Up:
+                case Keys.Down:
+                case Keys.Left:
+                case Keys.Right:
+                case Keys.PageUp:
+                case Keys.PageDown:
+                case Keys.Home:
+                case Keys.End:
+                case Keys.Enter:
+                    return true;
+            }
+            return base.IsInputKey(keyData);
+        }
+
+        /// <summary>
+        /// The arrow, page, Home and End keys move the selection as the VCR buttons do, Left and
+        /// Right move between columns, Enter or F2 (Space on a check box) edits the cell, Insert
+        /// adds a row (Ctrl+Insert a child row), Delete deletes the selected row, and + and -
+        /// open and close a tree row.
+        /// </summary>
+        protected override void OnKeyDown(KeyEventArgs e)
+        {
+            base.OnKeyDown(e);
+            if (e.Handled || InEditMode)
+                return;
+            BaseDataListColumn column = SelectedColumn;
+            if (column == null && DataColumns.Count > 0)
+                column = DataColumns[0];
+            switch (e.KeyCode)
+            {
+                case Keys.Up: VcrButtonsPrevClicked(this, EventArgs.Empty); break;
+                case Keys.Down: VcrButtonsNextClicked(this, EventArgs.Empty); break;
+                case Keys.PageUp: VcrButtonsPrevPageClicked(this, EventArgs.Empty); break;
+                case Keys.PageDown: VcrButtonsNextPageClicked(this, EventArgs.Empty); break;
+                case Keys.Home: VcrButtonsFirstClicked(this, EventArgs.Empty); break;
+                case Keys.End: VcrButtonsLastClicked(this, EventArgs.Empty); break;
+                case Keys.Left:
+                    if (GetPrevColumn(column) != null)
+                        SetSelectedCell(SelectedRowIndex, GetPrevColumn(column), true);
+                    break;
+                case Keys.Right:
+                    if (GetNextColumn(column) != null)
+                        SetSelectedCell(SelectedRowIndex, GetNextColumn(column), true);
+                    break;
+                case Keys.Enter:
+                case Keys.F2:
+                    BeginEdit();
+                    break;
+                case Keys.Space:
+                    if (column is CheckBoxListColumn)
+                        BeginEdit();
+                    break;
+                case Keys.Insert:
+                    if (EndEdit(true))
+                        AddNewRecord(e.Control);
+                    break;
+                case Keys.Delete:
+                    if (EndEdit(false))
+                        DeleteRecord();
+                    break;
+                case Keys.Add:
+                case Keys.Subtract:
+                    if (m_selectedRowSet != null && CanShowTree)
+                        SetRowOpened(m_selectedRowSet, e.KeyCode == Keys.Add);
+                    break;
+                default:
+                    return;
+            }
+            e.Handled = true;
         }
 
         #endregion
