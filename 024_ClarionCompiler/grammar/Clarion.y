@@ -36,7 +36,7 @@ datas       : %empty
             | datas dataline
             ;
 dataline    : sep
-            | datadecl sep
+            | datadecl sep                          {decl1}
             | map sep
             | include sep
             ;
@@ -50,6 +50,103 @@ incattr     : ID                                    {incattr}
 
 datadecl    : simpdecl                              {simpdecl0}
             | classdecl
+            | filedecl
+            | windecl
+            | rptdecl
+            ;
+
+/* WINDOW / APPLICATION: apphead (winhead) opens it with its arguments, dataattr1 gives it
+   its attributes; controls are made by winitem0 at their type, winitem1 after their
+   arguments and dataattr2 per attribute; GROUP, OPTION, SHEET, TAB, MENUBAR, MENU and
+   TOOLBAR are containers (wcid ... groupend); appdecl at END closes the window. */
+windecl     : winhd winattrs sep winitems END       {appdecl}
+            ;
+winhd       : LABEL WINDOW arglist                  {apphead}
+            | LABEL APPLICATION arglist             {winhead}
+            ;
+winattrs    : %empty
+            | winattrs COMMA attrname arglist       {dataattr1}
+            ;
+attrname    : ID
+            | attrword
+            ;
+winitems    : seps
+            | winitems winitem sep seps
+            ;
+winitem     : ctlitem ctlattrs
+            | cnthd arglist winattrs sep winitems END      {groupend}
+            ;
+ctlitem     : ctlhd arglist                         {winitem1}
+            ;
+ctlhd       : label ID                              {winitem0}
+            ;
+ctlattrs    : %empty
+            | ctlattrs COMMA attrname arglist       {dataattr2}
+            ;
+cnthd       : label GROUP                           {wcid}
+            | label OPTION                          {wcid}
+            | label SHEET                           {wcid}
+            | label TAB                             {wcid}
+            | label MENUBAR                         {wcid}
+            | label MENU                            {wcid}
+            | label TOOLBAR                         {wcid}
+            ;
+
+/* REPORT: rpthead opens it, bands (bandid0 ... groupend) hold the controls (rptitem0,
+   rptitem1, dataattr2), rptdecl at END closes it. */
+rptdecl     : rpthd winattrs sep bands END          {rptdecl}
+            ;
+rpthd       : LABEL REPORT arglist                  {rpthead}
+            ;
+bands       : seps
+            | bands band sep seps
+            ;
+band        : bandhd winattrs sep rptitems END      {groupend}
+            ;
+bandhd      : label bandword arglist                {bandhead}
+            ;
+bandword    : HEADER                                {bandid0}
+            | DETAIL                                {bandid0}
+            | FOOTER                                {bandid0}
+            | FORM                                  {bandid0}
+            | BREAK                                 {bandid0}
+            ;
+rptitems    : seps
+            | rptitems rptitem sep seps
+            ;
+rptitem     : rptctlitem ctlattrs
+            | band
+            ;
+rptctlitem  : rptctl arglist                        {rptitem1}
+            ;
+rptctl      : label ID                              {rptitem0}
+            ;
+
+/* FILE: file0 opens it, keys (keyid0 at the KEY word, key0 after its components, key1 after
+   its attributes) and the RECORD (record1) follow; filedecl at the END of the file closes the
+   record and the file. */
+filedecl    : filehd fileitems recordhd members END seps END          {filedecl}
+            | filehd COMMA dataattrs fileitems recordhd members END seps END   {filedecl}
+            ;
+filehd      : LABEL FILE                            {file0}
+            ;
+fileitems   : seps
+            | fileitems keyline sep seps
+            ;
+keyline     : keypart                               {key1}
+            | keypart COMMA dataattrs               {key1}
+            ;
+keypart     : LABEL keyhd arglist                   {key0}
+            ;
+keyhd       : KEY                                   {keyid0}
+            | INDEX                                 {keyid0}
+            | BLOB                                  {keyid0}
+            | MEMO                                  {keyid0}
+            ;
+recordhd    : recordkw
+            | recordkw COMMA dataattrs
+            ;
+recordkw    : label RECORD                          {record1}
             ;
 
 /* CLASS, QUEUE, GROUP, INTERFACE: class0 opens the structure as a statement, the members
@@ -98,8 +195,12 @@ vtype       : typename
 dataattr    : ID arglist                            {dataattr0}
             | attrword arglist                      {dataattr0}
             ;
-attrword    : PRE | DIM | OVER | NAME | EXTERNAL | DLL | STATIC | THREAD | AUTO | PRIVATE | PROTECTED
-            | PUBLIC | VIRTUAL | DERIVED | TYPE | C | PASCAL | RAW | PROC | OPT | BINARY
+attrword    : PUBLIC | PRIVATE | PROTECTED | INTERNAL | STATIC | THREAD | VIRTUAL | DERIVED | ABSTRACT
+            | SEALED | PARTIAL | OVERRIDE | REPLACE | IMPLEMENTS | TYPE | PRE | DIM | OVER | NAME
+            | EXTERNAL | DLL | LINK | C | PASCAL | RAW | PROC | DELEGATE | AUTO | AUTODISPOSE | BINARY
+            | BINDABLE | COM | CREATE | DRIVER | DUP | DYNAMIC | ENCRYPT | FILTER | GETONLY | SETONLY
+            | GLOBALCLASS | INNER | NETCLASS | NOCASE | OEM | OPT | ORDER | OWNER | PRIMARY | RECLAIM
+            | USE | ONCE | INSTANCE | MODULE
             ;
 
 arglist     : %empty                                {arglist0}
@@ -349,6 +450,7 @@ prim        : INT                                   {primint}
             | REAL                                  {primreal}
             | DECIMAL                               {primdec}
             | STR                                   {primstr}
+            | PICT                                  {primint}
             | TRUE                                  {primtrue}
             | FALSE                                 {primfalse}
             | LPAR expr RPAR                        {primpar}
