@@ -10,10 +10,10 @@ namespace Clarion.Driver
     {
         /// <summary>
         /// EVALUATE hands the expression, bound names already rewritten by ParseExpr, to this
-        /// evaluator, which reads bound values through BoundValue. The evaluator of 028/src/Driver
-        /// is joined here by its own issue; until one is set, EVALUATE reports error 80.
+        /// evaluator: the one of 028/src/Driver (EvaluateParsed). Without one, EVALUATE reports
+        /// error 80.
         /// </summary>
-        public static Func<string, ClaManagedDriver, string> Evaluator;
+        public static Func<string, ClaManagedDriver, string> Evaluator = EvaluateParsed;
 
         [ThreadStatic]
         static ArrayList m_arrBinds;

@@ -6,7 +6,7 @@ using System.Threading;
 using Clarion.RefWraps;
 
 namespace Clarion {
-	abstract public class __Cla_Class {
+	abstract public partial class __Cla_Class {
 		unsafe protected void*	@this = null;
 
 		// These values can't be defined in reference classes.

@@ -9,7 +9,7 @@ namespace Clarion
 	/// The .NET Garbage collector will take care of almost everything, but for API compability purposes,
 	/// the mem functions are being kept.
 	/// </summary>
-	public static class mem
+	public static partial class mem
 	{
 		/// <summary>
 		/// Header placed in front of every block handed out by alloc and realloc: 4-byte heap
@@ -109,11 +109,16 @@ namespace Clarion
 		[DllImportAttribute ("kernel32", EntryPoint="HeapReAlloc")]
 		public static extern  unsafe void* HeapReAlloc (uint hHeap, int flags, void* block, int size);
 
-		[DllImportAttribute ("kernel32", EntryPoint="GetLastError")]
-		public static extern  uint GetLastError ();
+		// The error code of the last platform call; managed code in between leaves it as it is,
+		// so there is nothing to put back.
+		public static uint GetLastError ()
+		{
+			return (uint) Marshal.GetLastWin32Error ();
+		}
 
-		[DllImportAttribute ("kernel32", EntryPoint="SetLastError")]
-		public static extern  void SetLastError (uint n);
+		public static void SetLastError (uint n)
+		{
+		}
 
 		[DllImportAttribute ("kernel32", EntryPoint="GetTickCount")]
 		public static extern  uint GetTickCount ();

@@ -27,8 +27,8 @@ public partial struct AStringUfo : IAStringUfo {
     /// <summary>
     /// Calls are forwarded to the managed AStringUfo_ that is registered for this struct's address.
     /// </summary>
-    private unsafe AStringUfo_ That {get {return (AStringUfo_) __Cla_Class.This((uint)_);}}
-    public override bool Equals(object o) {return this == (AStringUfo)o;}
+    private unsafe AStringUfo_ That {get {return (AStringUfo_) __Cla_Class.This((ulong)_);}}
+    public override bool Equals(object o) {return Cla.Same(this, (AStringUfo)o);}
     public override int GetHashCode() {return That.Hash();}
     public void error(int i) {That.error(i);}
     public unsafe void Assign(sbyte *s) {That.Assign(s);}

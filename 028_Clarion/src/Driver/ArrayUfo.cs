@@ -29,8 +29,8 @@ public partial struct ArrayUfo : IArrayUfo {
     /// <summary>
     /// Calls are forwarded to the managed ArrayUfo_ that is registered for this struct's address.
     /// </summary>
-    private unsafe ArrayUfo_ That {get {return (ArrayUfo_) __Cla_Class.This((uint)_);}}
-    public override bool Equals(object o) {return this == (ArrayUfo)o;}
+    private unsafe ArrayUfo_ That {get {return (ArrayUfo_) __Cla_Class.This((ulong)_);}}
+    public override bool Equals(object o) {return Cla.Same(this, (ArrayUfo)o);}
     public override int GetHashCode() {return That.Hash();}
     public void error(int i) {That.error(i);}
     public unsafe void Assign(sbyte *s) {That.Assign(s);}
@@ -86,7 +86,7 @@ public partial struct ArrayUfo : IArrayUfo {
 /// The child wraps only one element at a time. The array's value operations act on that element and
 /// then copy it across the whole array.
 /// </summary>
-public class ArrayUfo_ : VarUfo_ {
+public partial class ArrayUfo_ : VarUfo_ {
     public unsafe ArrayUfo* _ {get {return (ArrayUfo*) an;}}
     protected unsafe ArrayUfo_(IClaReference o) {
         @const(sizeof(Clarion.Driver.ArrayUfo),o);

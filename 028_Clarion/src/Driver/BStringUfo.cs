@@ -32,8 +32,8 @@ public partial struct BStringUfo : IBStringUfo {
     /// Calls are forwarded to the managed BStringUfo_ that is registered for this struct's address.
     /// This struct keeps no state apart from the embedded StringUfo.
     /// </summary>
-    private unsafe BStringUfo_ That {get {return (BStringUfo_) __Cla_Class.This((uint)_);}}
-    public override bool Equals(object o) {return this == (BStringUfo)o;}
+    private unsafe BStringUfo_ That {get {return (BStringUfo_) __Cla_Class.This((ulong)_);}}
+    public override bool Equals(object o) {return Cla.Same(this, (BStringUfo)o);}
     public override int GetHashCode() {return That.Hash();}
     public void error(int i) {That.error(i);}
     public unsafe void Assign(sbyte *s) {That.Assign(s);}

@@ -12,13 +12,13 @@ namespace Clarion.Driver
         /// the caller's pointer. The slot at address holds the pointer itself, so size is a
         /// pointer's width, not the text length.
         /// </summary>
-        public BStringUfo_(ushort *bs, sbyte copy):this(null){ this.Init(null,(uint)sizeof(ushort *),copy); if(copy!=0) *(IntPtr*)_->address = (IntPtr)Clarion.Cla.CloneBString(bs); else *(IntPtr*)_->address = (IntPtr)bs; _->size=(uint)sizeof(ushort *); }
-        public BStringUfo_(ushort *bs, sbyte copy, Clarion.RefWraps.IClaReference o):this(o) { this.Init(null,(uint)sizeof(ushort *),copy); if(copy!=0) *(IntPtr*)_->address = (IntPtr)Clarion.Cla.CloneBString(bs); else *(IntPtr*)_->address = (IntPtr)bs; _->size=(uint)sizeof(ushort *); }
+        public BStringUfo_(ushort *bs, sbyte copy):this(null){ this.Init(null,(uint)sizeof(ushort *),copy); if(copy!=0) *(IntPtr*)_->address = (IntPtr)Cla.CloneBString(bs); else *(IntPtr*)_->address = (IntPtr)bs; _->size=(uint)sizeof(ushort *); }
+        public BStringUfo_(ushort *bs, sbyte copy, Clarion.RefWraps.IClaReference o):this(o) { this.Init(null,(uint)sizeof(ushort *),copy); if(copy!=0) *(IntPtr*)_->address = (IntPtr)Cla.CloneBString(bs); else *(IntPtr*)_->address = (IntPtr)bs; _->size=(uint)sizeof(ushort *); }
         public ushort* BSTR() { return (ushort *)(*(IntPtr*)_->address); }
         /// <summary>
         /// Byte length of the text: two bytes per character, so a 5-character string gives 10.
         /// </summary>
-        private uint MemSize() {return (Clarion.Cla.BStringLen(BSTR())*2); }
+        private uint MemSize() {return (Cla.BStringLen(BSTR())*2); }
 
         /// <summary>
         /// The clone always shares this string's pointer (copy is passed as 0), whatever copy the
@@ -26,25 +26,25 @@ namespace Clarion.Driver
         /// </summary>
         public override VarUfo* AClone(sbyte copy) { return (VarUfo*)BStringUfo.@new(BSTR(),0,@object); }
         public override void ANSIOEMTRANS() { }
-        public override void Clear(sbyte way) { Clarion.Cla.ClearBString(BSTR(),way); }
+        public override void Clear(sbyte way) { Cla.ClearBString(BSTR(),way); }
         public override Ufo* Select(uint l, uint h) { return Ufo__Select(l,h); }
         public override void Free()
         {
             // Flag bit 1 is tested before clearing the string; otherwise only the base free runs.
             if((_->flags&1)!=0)
-                Clarion.Cla.ClearBString(BSTR());
+                Cla.ClearBString(BSTR());
             VarUfo__Free();
         }
-        public override void FromMem(ref Clarion.vmem v)
+        public override void FromMem(ref vmem v)
         {
             // Error 11 is raised when the stored type tag does not match this type.
             if(Type()!=v.get_char()) error(11);
             var memsize = v.get_unsigned();/* get the bstring byte length */
             if((_->flags&1)!=0)
-                Clarion.Cla.ClearBString(BSTR());
+                Cla.ClearBString(BSTR());
             else 
                 this.Init(null, (uint)sizeof(ushort *), 1);/* create an empty bstring */
-            *(IntPtr*)_->address = (IntPtr)Clarion.Cla.MakeBString(memsize/2);/* may have null terminators */
+            *(IntPtr*)_->address = (IntPtr)Cla.MakeBString(memsize/2);/* may have null terminators */
             v.get_chars(BSTR(),memsize);
         }
         public override int Hash()
@@ -65,19 +65,19 @@ namespace Clarion.Driver
         {
             // A string of zero size counts as null, so an empty string and a null one are treated
             // alike.
-            if(Clarion.Cla.BStringSize(BSTR())==0) return 1;
+            if(Cla.BStringSize(BSTR())==0) return 1;
             return 0;
         }
         public override void OEMANSITRANS() { }
         public override void Pop()
         {
-            Clarion.Cla.Stack2BString(BSTR());
+            Cla.Stack2BString(BSTR());
         }
         public override void Push()
         {
-            Clarion.Cla.PushBString(BSTR());
+            Cla.PushBString(BSTR());
         }
-        public override void ToMem(ref Clarion.vmem v)
+        public override void ToMem(ref vmem v)
         {
             // The layout is a type byte, then the byte length, then the raw text, which is the
             // order FromMem reads back.

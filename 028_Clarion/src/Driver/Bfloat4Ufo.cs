@@ -76,7 +76,7 @@ namespace Clarion.Driver
         {
             get
             {
-                return (Bfloat4Ufo_)__Cla_Class.This((uint)(this.@_));
+                return (Bfloat4Ufo_)__Cla_Class.This((ulong)(this.@_));
             }
         }
         
@@ -85,7 +85,7 @@ namespace Clarion.Driver
         /// </summary>
         public override bool Equals(object o)
         {
-            return this == (Bfloat4Ufo)o;
+            return Cla.Same(this, (Bfloat4Ufo)o);
         }
         
         /// <summary>

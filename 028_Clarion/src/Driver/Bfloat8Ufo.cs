@@ -77,7 +77,7 @@ namespace Clarion.Driver
         {
             get
             {
-                return (Bfloat8Ufo_)__Cla_Class.This((uint)(this.@_));
+                return (Bfloat8Ufo_)__Cla_Class.This((ulong)(this.@_));
             }
         }
         
@@ -86,7 +86,7 @@ namespace Clarion.Driver
         /// </summary>
         public override bool Equals(object o)
         {
-            return this == (Bfloat8Ufo)o;
+            return Cla.Same(this, (Bfloat8Ufo)o);
         }
         
         /// <summary>

@@ -30,7 +30,7 @@ namespace Clarion.Driver
 
         #region Helper
 
-        private BufferedString_ That => (BufferedString_)__Cla_Class.This((uint)@_);
+        private BufferedString_ That => (BufferedString_)__Cla_Class.This((ulong)@_);
         public void clip() { That.clip(); }
         public void fill(sbyte c) { That.fill(c); }
         public void fill(sbyte c, uint count) { That.fill(c, count); }
@@ -164,7 +164,7 @@ namespace Clarion.Driver
         public void __Add(double v)
         {
             sbyte* buf = stackalloc sbyte[40];
-            uint len = (uint)mem.strlen(Cla.gcvt(v, 15, buf));
+            uint len = (uint)mem.strlen(STACKEDDECIMAL_.gcvt(v, 15, buf));
             // Drops a trailing '.' from gcvt's output, so a whole number such as 3 prints as "3"
             // rather than "3.".
             if (len != 0 && buf[len - 1] == '.') buf[len - 1] = (sbyte)0;

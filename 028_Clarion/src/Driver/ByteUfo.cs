@@ -1,6 +1,5 @@
 namespace Clarion.Driver
 {
-    using DorbeVo.Classes;
     using System;
     using System.Runtime.InteropServices;
 
@@ -59,7 +58,7 @@ namespace Clarion.Driver
         {
             get
             {
-                return (ByteUfo_) __Cla_Class.This((uint) this.@_);
+                return (ByteUfo_) __Cla_Class.This((ulong) this.@_);
             }
         }
         public void delete()
@@ -82,7 +81,7 @@ namespace Clarion.Driver
         /// </summary>
         public override bool Equals(object o)
         {
-            return (this == ((ByteUfo) o));
+            return Cla.Same(this, (ByteUfo)o);
         }
 
         public int Distinct(double s)

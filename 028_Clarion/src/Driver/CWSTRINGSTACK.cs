@@ -114,7 +114,7 @@ namespace Clarion.Driver
     {
       get
       {
-        return (CWSTRINGSTACK_)__Cla_Class.This((uint)this._);
+        return (CWSTRINGSTACK_)__Cla_Class.This((ulong)this._);
       }
     }
   }

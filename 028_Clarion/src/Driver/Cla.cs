@@ -379,7 +379,7 @@ namespace Clarion.Driver
 
             // _ValToStr writes right-aligned into the 32-byte buffer, so the digits start at
             // offset 32 - len.
-            int len = (int)_ValToStr((uint)value, (byte*)str, 32, (uint)radix, 1, 97);
+            int len = (int)STACKEDDECIMAL_._ValToStr((uint)value, (byte*)str, 32, (uint)radix, 1, 97);
 
             mem.cpy(DestStr + ix, str + (32 - len), (uint)len);
             DestStr[len + ix] = 0;

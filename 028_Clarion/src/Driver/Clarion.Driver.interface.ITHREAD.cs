@@ -10,6 +10,6 @@ namespace Clarion.Driver
         DECIMALSTACK* DecimalStack { get; set; }
         EVALUATOR* Evaluator { get; set; }
         ERRDATA* ErrData { get; set; }
-        Transaction* Transact { get; set; }
+        void* Transact { get; set; }
     }
 }

@@ -35,7 +35,7 @@ namespace Clarion.Driver
 		/// </summary>
 		public unsafe ClassDesc* @_ => (ClassDesc*)field_list.@_;
 
-		private unsafe ClassDesc_ That => (ClassDesc_)(__Cla_Class.This((uint)@_));
+		private unsafe ClassDesc_ That => (ClassDesc_)(__Cla_Class.This((ulong)@_));
 
 		private unsafe uint NFIELDS(byte* gtype)
 		{

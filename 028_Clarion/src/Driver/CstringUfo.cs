@@ -1,6 +1,5 @@
 using System;
 using Clarion;
-using Clarion.ConvertToCS;
 using Clarion.RefWraps;
 
 namespace Clarion.Driver
@@ -28,8 +27,8 @@ namespace Clarion.Driver
 		public static unsafe CstringUfo  *  @new( sbyte  * m, uint  sze, sbyte copy, IClaReference o) { return new CstringUfo_(  m,   sze,   copy,   o).@_ ; }
 		 public void delete() { That.delete(); }
 		 public unsafe CstringUfo  * @_ { get { return (CstringUfo  *)_StringUfo.@_; } }
-		private unsafe CstringUfo_ That { get { return (CstringUfo_)__Cla_Class.This((uint)@_); } }
-		public override bool Equals(object o){ return this==(CstringUfo)o; }
+		private unsafe CstringUfo_ That { get { return (CstringUfo_)__Cla_Class.This((ulong)@_); } }
+		public override bool Equals(object o){ return Cla.Same(this, (CstringUfo)o); }
 		public override int GetHashCode(){ return That.Hash(); }
 		 public void error( int i) { That.error(  i); }
 		 /// <summary>
@@ -124,11 +123,11 @@ namespace Clarion.Driver
 		{
 			 // A null source with the given way lets storecstr decide how to fill the size-byte
 			 // buffer.
-			 Clarion.Cla.storecstr((*@_).address,(*@_).size,null,(uint ) way) ;
+			 Cla.storecstr((*@_).address,(*@_).size,null,(uint ) way) ;
 		}
 		public override unsafe void DPush()
 		{
-			 Clarion.Cla.DPushCString((*@_).address) ;
+			 Cla.DPushCString((*@_).address) ;
 		}
 		public override unsafe int Hash()
 		{
@@ -149,15 +148,15 @@ namespace Clarion.Driver
 		public override unsafe void Pop()
 		{
 			 // Pop is bounded by size, while Push and DPush read up to the terminator.
-			 Clarion.Cla.PopCString((*@_).address,(*@_).size) ;
+			 Cla.PopCString((*@_).address,(*@_).size) ;
 		}
 		public override unsafe void Push()
 		{
-			 Clarion.Cla.PushCString((*@_).address) ;
+			 Cla.PushCString((*@_).address) ;
 		}
 		public override unsafe double Real()
 		{
-			return Clarion.Cla.atof((*@_).address) ;
+			return Cla.atof((*@_).address) ;
 		}
 		public override  uint Type()
 		{

@@ -168,7 +168,7 @@ namespace Clarion.Driver
         {
             get
             {
-                return (DateUfo_)__Cla_Class.This((uint)this._);
+                return (DateUfo_)__Cla_Class.This((ulong)this._);
             }
         }
 
@@ -177,7 +177,7 @@ namespace Clarion.Driver
         /// </summary>
         public override bool Equals(object o)
         {
-            return this == (DateUfo)o;
+            return Cla.Same(this, (DateUfo)o);
         }
 
         /// <summary>

@@ -19,7 +19,7 @@ namespace Clarion.Driver {
         /// The base allocation size follows sizeof(DateUfo).
         /// </summary>
         protected unsafe DateUfo_(IClaReference o) : 
-                base(((uint)(sizeof(DateUfo))), o) {
+                base(((int)(sizeof(DateUfo))), o) {
         }
         
         public unsafe DateUfo_(sbyte* m, sbyte copy) : 
@@ -42,7 +42,7 @@ namespace Clarion.Driver {
         /// The runtime date value is converted to its stored form before it is written.
         /// </summary>
         public override unsafe void Assign(int l) {
-            *((int*)(this._->address)) = DorbeVo.Runtime.Clarion.Cla.storebtdate(l);
+            *((int*)(this._->address)) = Cla.storebtdate(l);
         }
         
         /// <summary>
@@ -63,7 +63,7 @@ namespace Clarion.Driver {
                 return System.Convert.ToInt32(@object.Value);
             }
             // This decodes the stored form back to a runtime date value and mirrors Assign.
-            return DorbeVo.Runtime.Clarion.Cla.loadbtdate(*((int*)(this._->address)));
+            return Cla.loadbtdate(*((int*)(this._->address)));
         }
         
         public override uint Size() {

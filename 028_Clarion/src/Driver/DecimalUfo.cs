@@ -206,7 +206,7 @@ namespace Clarion.Driver
         {
             get
             {
-                return (DecimalUfo_)__Cla_Class.This((uint)this._);
+                return (DecimalUfo_)__Cla_Class.This((ulong)this._);
             }
         }
 
@@ -215,7 +215,7 @@ namespace Clarion.Driver
         /// </summary>
         public override bool Equals(object o)
         {
-            return this == (DecimalUfo)o;
+            return Cla.Same(this, (DecimalUfo)o);
         }
 
         /// <summary>

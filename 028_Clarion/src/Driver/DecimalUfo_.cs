@@ -1,7 +1,6 @@
 using System;
 using System.Data.SqlTypes;
 using Clarion.RefWraps;
-using DorbeVo.Clarion.Runtime;
 
 namespace Clarion.Driver
 {

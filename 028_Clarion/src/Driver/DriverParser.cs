@@ -37,7 +37,7 @@ namespace Clarion.Driver
         public parser* _ => (parser*)this.ICOMPILER._;
 
         // Return the parser_ object managing the current instance.
-        private parser_ That => (parser_)__Cla_Class.This((uint)_);
+        private parser_ That => (parser_)__Cla_Class.This((ulong)_);
 
         /// <summary>Parse error, with a single string such as %s replacement.</summary>
         public void error(int n, sbyte* s) => That.error(n, s);
@@ -489,7 +489,7 @@ namespace Clarion.Driver
                         range->left= list;
                         range->right= cur;
                         range->far_right= ParseExpr();
-                        list = range;
+                        list = (node*)range;
                         break;
                     }
 
@@ -500,7 +500,7 @@ namespace Clarion.Driver
                     ind->op= node_operator.no_index;
                     ind->left= list;
                     ind->right= cur;
-                    list = ind;
+                    list = (node*)ind;
                 } while (_->this_token == token.to_operator && _->this_op == node_operator.no_comma);
                 if (_->this_token != token.to_rsq) {
                     // A missing ']' marks an error but still returns the partial tree; Parse
@@ -552,11 +552,11 @@ namespace Clarion.Driver
                 return R;
             }
 
-            if (_->this_token == token.to_identifier) {
+            if (_->this_token == token.to_ident) {
                 // Variables and fields can take subscripts; any other identifier is treated as a
                 // function and must be followed by '('.
                 uint k= _->this_node->Kind();
-                if (k == (uint)node_kind.nk_variable || k == (uint)node_kind.nk_field) {
+                if (k == (uint)node_kind.nk_ufo || k == (uint)node_kind.nk_externufo) {
                     R= (node *) _->this_node;
                     NextToken();
                     if (_->this_token == token.to_lsq || _->this_token == token.to_lparen) {
@@ -752,10 +752,9 @@ namespace Clarion.Driver
         {
             node *R= ParseSimple();
 
-            // This range check depends on the enum order placing no_gt, no_lt and no_eq together;
-            // a leading '~' also starts a comparison, for example "~=".
+            // '>', '<' and '=' start a comparison; a leading '~' does too, for example "~=".
             while (_->this_token == token.to_operator &&
-                   ((_->this_op >= node_operator.no_gt && _->this_op <= node_operator.no_eq)
+                   (_->this_op == node_operator.no_gt || _->this_op == node_operator.no_lt || _->this_op == node_operator.no_eq
                     || _->this_op == node_operator.no_not)) {
                 operation *o;
 

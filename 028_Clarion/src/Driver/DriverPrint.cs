@@ -33,7 +33,7 @@ namespace Clarion.Driver
         public PrintEngine* _ => (PrintEngine*)this.IPRINTER._;
 
         // Return the PrintEngine_ object managing the current instance.
-        private PrintEngine_ That => (PrintEngine_)__Cla_Class.This((uint)_);
+        private PrintEngine_ That => (PrintEngine_)__Cla_Class.This((ulong)_);
 
         /// <summary>Be able to Expand name and hint on object access nodes.</summary>
         public void Expand(int n) => That.Expand(n);

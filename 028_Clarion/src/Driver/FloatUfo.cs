@@ -1,7 +1,6 @@
 using System.Runtime.InteropServices;
 using core=System;
 using ksys=Clarion;
-using RTL=DorbeVo.Clarion.Runtime;
 
 namespace Clarion.Driver
 {
@@ -40,14 +39,14 @@ namespace Clarion.Driver
     /// Looks up the managed wrapper registered for this struct's address; every member below
     /// delegates to it.
     /// </summary>
-    unsafe FloatUfo_ That { get { return (FloatUfo_)__Cla_Class.This((uint)_); } }
+    unsafe FloatUfo_ That { get { return (FloatUfo_)__Cla_Class.This((ulong)_); } }
    
     /// <summary>
     /// Compares the two struct values with ==; the cast fails when o is not a FloatUfo.
     /// </summary>
     public override bool Equals(object o)
     {
-      return this == (FloatUfo)o;
+      return Cla.Same(this, (FloatUfo)o);
     }
     public override int GetHashCode()
     {

@@ -33,8 +33,8 @@ public partial struct GroupUfo : IGroupUfo {
     /// The struct holds no behaviour of its own. Each interface call finds the managed GroupUfo_
     /// registered for this struct's address and forwards the call to it.
     /// </summary>
-    private unsafe GroupUfo_ That {get {return (GroupUfo_) __Cla_Class.This((uint)_);}}
-    public override bool Equals(object o) {return this == (GroupUfo)o;}
+    private unsafe GroupUfo_ That {get {return (GroupUfo_) __Cla_Class.This((ulong)_);}}
+    public override bool Equals(object o) {return Cla.Same(this, (GroupUfo)o);}
     public override int GetHashCode() {return That.Hash();}
     public void error(int i) {That.error(i);}
     public unsafe void Assign(sbyte *s) {That.Assign(s);}

@@ -1,6 +1,5 @@
 namespace Clarion.Driver
 {
-    using DorbeVo.Classes;
     using System;
     using System.Runtime.InteropServices;
 
@@ -60,7 +59,7 @@ namespace Clarion.Driver
         {
             get
             {
-                return (LongUfo_) __Cla_Class.This((uint) this.@_);
+                return (LongUfo_) __Cla_Class.This((ulong) this.@_);
             }
         }
         public void delete()
@@ -87,7 +86,7 @@ namespace Clarion.Driver
         /// </summary>
         public override bool Equals(object o)
         {
-            return (this == ((LongUfo) o));
+            return Cla.Same(this, (LongUfo)o);
         }
 
         public int Distinct(double s)

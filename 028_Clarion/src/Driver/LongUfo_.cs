@@ -1,6 +1,5 @@
 namespace Clarion.Driver
 {
-    using DorbeVo.Classes;
     using System;
     using System.Runtime.InteropServices;
 

@@ -23,7 +23,7 @@ namespace Clarion.Driver
         {
             get
                 {
-                    return (ICONTEXTENTRY_)__Cla_Class.This((uint)@_);
+                    return (ICONTEXTENTRY_)__Cla_Class.This((ulong)@_);
                 }
         }
         public unsafe sbyte* name()
@@ -67,7 +67,7 @@ namespace Clarion.Driver
         {
             get
                 {
-                    return (ICONTEXT_)__Cla_Class.This((uint)@_);
+                    return (ICONTEXT_)__Cla_Class.This((ulong)@_);
                 }
         }
         public void push(int  retain)
@@ -153,7 +153,7 @@ namespace Clarion.Driver
         {
             get
                 {
-                    return (ICOMPILER_)__Cla_Class.This((uint)@_);
+                    return (ICOMPILER_)__Cla_Class.This((ulong)@_);
                 }
         }
         public void setup(ref ICONTEXT c)
@@ -221,7 +221,7 @@ namespace Clarion.Driver
         {
             get
                 {
-                    return (IPRINTER_)__Cla_Class.This((uint)@_);
+                    return (IPRINTER_)__Cla_Class.This((ulong)@_);
                 }
         }
         public unsafe void OutText(sbyte * s)
@@ -304,7 +304,7 @@ namespace Clarion.Driver
         {
             get
                 {
-                    return (EVALUATOR_)__Cla_Class.This((uint)@_);
+                    return (EVALUATOR_)__Cla_Class.This((ulong)@_);
                 }
         }
         /// <summary>
@@ -549,7 +549,7 @@ namespace Clarion.Driver
         {
             get
                 {
-                    return (node_)__Cla_Class.This((uint)@_);
+                    return (node_)__Cla_Class.This((ulong)@_);
                 }
         }
         public void Destroy()
@@ -753,7 +753,7 @@ namespace Clarion.Driver
                     mem.free((void*)u);
                     return i > 0 ? 1 : 0;
                 }
-                else if (((*@_).type == node_type.nt_divider) || ((*@_).type == node_type.nt_long))
+                else if (((*@_).type == node_type.nt_boolean) || ((*@_).type == node_type.nt_long))
                 {
                     return (L(ref e) != 0) ? 1 : 0;
                 }
@@ -986,7 +986,7 @@ namespace Clarion.Driver
                             // pointers.
                             uint size = (uint)(sizeof(node*) * (*(*b).fi).maxparams);
                             boundnode = (node*)f;
-                            (*f).from = ((*(*b).fi).func == func_type.ft_predicate ? mem.strdup((*b).boundname) : (*b).boundname);
+                            (*f).from = ((*(*b).fi).func == func_type.ft_user ? mem.strdup((*b).boundname) : (*b).boundname);
                             (*f).func = (*(*b).fi).func;
                             (*f).minparams = (sbyte)(*(*b).fi).minparams;
                             (*f).maxparams = (sbyte)(*(*b).fi).maxparams;
@@ -1039,7 +1039,7 @@ namespace Clarion.Driver
         {
             get
                 {
-                    return (constant_)__Cla_Class.This((uint)@_);
+                    return (constant_)__Cla_Class.This((ulong)@_);
                 }
         }
         public void Destroy()
@@ -1328,7 +1328,7 @@ namespace Clarion.Driver
         {
             get
                 {
-                    return (variable_)__Cla_Class.This((uint)@_);
+                    return (variable_)__Cla_Class.This((ulong)@_);
                 }
         }
         public void Destroy()

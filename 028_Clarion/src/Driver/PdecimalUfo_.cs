@@ -1,4 +1,3 @@
-using DorbeVo.Clarion.Runtime;
 namespace Clarion.Driver
 {
   /// <summary>

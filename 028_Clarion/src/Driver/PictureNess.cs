@@ -1,5 +1,4 @@
 using Clarion;
-using Clarion.ConvertToCS;
 using Clarion.RefWraps;
 
 namespace Clarion.Driver
@@ -28,7 +27,7 @@ namespace Clarion.Driver
 		public static unsafe PictureNess  *  @new( ref PicDesc ph) { return new PictureNess_(  ref    ph).@_ ; }
 		 public void delete() { That.delete(); }
 		 public unsafe PictureNess  * @_ { get { return (PictureNess  *)_StringNess.@_; } }
-		private unsafe PictureNess_ That { get { return (PictureNess_)__Cla_Class.This((uint)@_); } }
+		private unsafe PictureNess_ That { get { return (PictureNess_)__Cla_Class.This((ulong)@_); } }
 		 public void ToMem( ref VarUfo u, ref vmem v) { That.ToMem(  ref    u,   ref    v); }
 		 public void FromMem( ref VarUfo u, ref vmem v) { That.FromMem(  ref    u,   ref    v); }
 		 public void OldFromMem( ref VarUfo u, ref vmem v) { That.OldFromMem(  ref    u,   ref    v); }
@@ -53,22 +52,22 @@ namespace Clarion.Driver
 			// Maps the descriptor's data type onto the wrapper type codes. Any other dtype leaves
 			// type at its default value, which makes the Type() checks in the picture wrappers
 			// report error 9.
-			switch( ph.h.dtype)
+			switch( (sbyte)ph.h.dtype)
 {
 			case (sbyte ) (1):
-				(*@_).type = (sbyte ) (6);
+				(*@_).type = 6;
 				break;
 
 			case (sbyte ) (2):
-				(*@_).type = (sbyte ) (9);
+				(*@_).type = 9;
 				break;
 
 			case (sbyte ) (3):
-				(*@_).type = (sbyte ) (10);
+				(*@_).type = 10;
 				break;
 
 			case (sbyte ) (0):
-				(*@_).type = (sbyte ) (18);
+				(*@_).type = 18;
 				break;
 			}
 

@@ -1,6 +1,5 @@
 using System;
 using Clarion;
-using Clarion.ConvertToCS;
 using Clarion.RefWraps;
 
 namespace Clarion.Driver
@@ -41,8 +40,8 @@ namespace Clarion.Driver
 		public static unsafe PictureUfoD  *  @new( sbyte  * m, PicDesc pic, sbyte copy, IClaReference o) { return new PictureUfoD_(  m,   pic,   copy,   o).@_ ; }
 		 public void delete() { That.delete(); }
 		 public unsafe PictureUfoD  * @_ { get { return (PictureUfoD  *)_DecimalUfo.@_; } }
-		private unsafe PictureUfoD_ That { get { return (PictureUfoD_)__Cla_Class.This((uint)@_); } }
-		public override bool Equals(object o){ return this==(PictureUfoD)o; }
+		private unsafe PictureUfoD_ That { get { return (PictureUfoD_)__Cla_Class.This((ulong)@_); } }
+		public override bool Equals(object o){ return Cla.Same(this, (PictureUfoD)o); }
 		public override int GetHashCode(){ return That.Hash(); }
 		 public void error( int i) { That.error(  i); }
 		 public unsafe  void Assign( sbyte  * s) { ((Ufo_)That).Assign(  s); }
@@ -127,17 +126,17 @@ namespace Clarion.Driver
 		{
 			 // Every text operation here uses the PictureNess width rather than the decimal byte
 			 // size.
-			 Clarion.Cla.storestr((void *)(*@_).address,(*(*@_).PictureNess).size,null,(uint ) way) ;
+			 Cla.storestr((void *)(*@_).address,(*(*@_).PictureNess).size,null,(uint ) way) ;
 		}
 		public override unsafe void DPop()
 		{
-			 Clarion.Cla.DPopPict((*@_).address,(*(*@_).PictureNess).size,( (*@_).picture)) ;
+			 Cla.DPopPict((*@_).address,(*(*@_).PictureNess).size,( (*@_).picture)) ;
 		}
 		public override void DPush()
 		{
 			 // Deformats onto the normal stack, then moves the value to the decimal stack.
 			 this.Push() ;
-			 Clarion.Cla.Stack2DStack() ;
+			 Cla.Stack2DStack() ;
 		}
 		public override unsafe void Free()
 		{
@@ -149,13 +148,13 @@ namespace Clarion.Driver
 		public override unsafe void Pop()
 		{
 			 // The format is applied first so the stored text has exactly the display width.
-			 Clarion.Cla.StackFORMAT((*@_).picture) ;
-			 Clarion.Cla.PopString((*@_).address,(*(*@_).PictureNess).size) ;
+			 Cla.StackFORMAT((*@_).picture) ;
+			 Cla.PopString((*@_).address,(*(*@_).PictureNess).size) ;
 		}
 		public override unsafe void Push()
 		{
-			 Clarion.Cla.PushString((*@_).address,(*(*@_).PictureNess).size) ;
-			 Clarion.Cla.StackDEFORMAT((*@_).picture) ;
+			 Cla.PushString((*@_).address,(*(*@_).PictureNess).size) ;
+			 Cla.StackDEFORMAT((*@_).picture) ;
 		}
 		public override unsafe uint Size()
 		{

@@ -1,6 +1,5 @@
 using System;
 using Clarion;
-using Clarion.ConvertToCS;
 using Clarion.RefWraps;
 
 namespace Clarion.Driver
@@ -38,8 +37,8 @@ namespace Clarion.Driver
 		public static unsafe PictureUfoL  *  @new( sbyte  * m, PicDesc pic, sbyte copy, IClaReference o) { return new PictureUfoL_(  m,   pic,   copy,   o).@_ ; }
 		 public void delete() { That.delete(); }
 		 public unsafe PictureUfoL  * @_ { get { return (PictureUfoL  *)_LongUfo.@_; } }
-		private unsafe PictureUfoL_ That { get { return (PictureUfoL_)__Cla_Class.This((uint)@_); } }
-		public override bool Equals(object o){ return this==(PictureUfoL)o; }
+		private unsafe PictureUfoL_ That { get { return (PictureUfoL_)__Cla_Class.This((ulong)@_); } }
+		public override bool Equals(object o){ return Cla.Same(this, (PictureUfoL)o); }
 		public override int GetHashCode(){ return That.Hash(); }
 		 public void error( int i) { That.error(  i); }
 		 public unsafe  void Assign( sbyte  * s) { That.Assign(  s); }
@@ -119,7 +118,7 @@ namespace Clarion.Driver
 		public override void Assign( int l)
 		{
 			 // Storing a number goes through the stack so Pop can apply the display format.
-			 Clarion.Cla.PushLong(l) ;
+			 Cla.PushLong(l) ;
 			this.Pop() ;
 		}
 		public override  uint BaseType()
@@ -130,11 +129,11 @@ namespace Clarion.Driver
 		public override unsafe void Clear( sbyte  way)
 		{
 			 // Clears the whole display-width text with storestr, not a numeric zero.
-			 Clarion.Cla.storestr((void *)(*@_).address,(*@_).size,null,(uint ) way) ;
+			 Cla.storestr((void *)(*@_).address,(*@_).size,null,(uint ) way) ;
 		}
 		public override unsafe void DPop()
 		{
-			 Clarion.Cla.DPopPict((*@_).address,(*@_).size,( (*@_).picture)) ;
+			 Cla.DPopPict((*@_).address,(*@_).size,( (*@_).picture)) ;
 		}
 		public override unsafe void Free()
 		{
@@ -147,20 +146,20 @@ namespace Clarion.Driver
 			 this.Push() ;
 			// The value is deformatted by Push and then rounded to an int, so the text "12.6"
 			// reads back as 13.
-			return Clarion.Cla.lroundd( Clarion.Cla.PopReal()) ;
+			return Cla.lroundd( Cla.PopReal()) ;
 		}
 		public override unsafe void Pop()
 		{
 			 // The format must be applied to the stack value before PopString copies exactly size
 			 // bytes.
-			 Clarion.Cla.StackFORMAT((*@_).picture) ;
-			 Clarion.Cla.PopString((*@_).address,(*@_).size) ;
+			 Cla.StackFORMAT((*@_).picture) ;
+			 Cla.PopString((*@_).address,(*@_).size) ;
 		}
 		public override unsafe void Push()
 		{
-			 Clarion.Cla.PushString((*@_).address,(*@_).size) ;
+			 Cla.PushString((*@_).address,(*@_).size) ;
 			 // The text is pushed first, then turned back into a value by removing the picture.
-			 Clarion.Cla.StackDEFORMAT((*@_).picture) ;
+			 Cla.StackDEFORMAT((*@_).picture) ;
 		}
 		public override unsafe uint Size()
 		{

@@ -70,7 +70,7 @@ namespace Clarion.Driver
         /// </summary>
         private unsafe PictureUfoR_ That
         {
-            get { return (PictureUfoR_)__Cla_Class.This((uint) this._); }
+            get { return (PictureUfoR_)__Cla_Class.This((ulong) this._); }
         }
 
         /// <summary>
@@ -79,7 +79,7 @@ namespace Clarion.Driver
         /// </summary>
         public  override bool Equals(object o)
         {
-            return this == (PictureUfoR)o;
+            return Cla.Same(this, (PictureUfoR)o);
         }
 
         /// <summary>

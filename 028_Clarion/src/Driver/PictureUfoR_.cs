@@ -1,23 +1,22 @@
 using Clarion;
 using Clarion.RefWraps;
 using System.Runtime.CompilerServices;
-using Clarion.Impls;
 namespace Clarion.Driver
 {
     /// <summary>
     /// A sort of string that contains an internal picture.
     /// </summary>
-    public class PictureUfoR_ : Impls.RealUfo_
+    public class PictureUfoR_ : RealUfo_
     {
-        public unsafe Native.PictureUfoR* @_ 
+        public unsafe PictureUfoR* @_ 
         { 
             get 
             { 
-                return ((Native.PictureUfoR*)an); 
+                return ((PictureUfoR*)an); 
             } 
         }
 
-        protected unsafe PictureUfoR_ (IClaReference o) : base (sizeof (Native.PictureUfoR), o) { }
+        protected unsafe PictureUfoR_ (IClaReference o) : base (sizeof (PictureUfoR), o) { }
 
 		protected PictureUfoR_ (int nSize, IClaReference o) : base (nSize, o) { }
 
@@ -33,7 +32,7 @@ namespace Clarion.Driver
 
         public override unsafe VarUfo* AClone(sbyte copy)
         {
-            return (VarUfo*)Native.PictureUfoR.@new(@_->address, new PicDesc(@_->picture), copy, @object);
+            return (VarUfo*)PictureUfoR.@new(@_->address, new PicDesc(@_->picture), copy, @object);
         }
 
         public override void Assign(double d)

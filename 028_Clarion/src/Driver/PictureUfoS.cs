@@ -73,7 +73,7 @@ namespace Clarion.Driver
         /// </summary>
         private unsafe PictureUfoS_ That
         {
-            get { return (PictureUfoS_)__Cla_Class.This((uint) this._); }
+            get { return (PictureUfoS_)__Cla_Class.This((ulong) this._); }
         }
 
         /// <summary>
@@ -81,7 +81,7 @@ namespace Clarion.Driver
         /// </summary>
         public  override bool Equals(object o)
         {
-            return this == (PictureUfoS)o;
+            return Cla.Same(this, (PictureUfoS)o);
         }
 
         /// <summary>

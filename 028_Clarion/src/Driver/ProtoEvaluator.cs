@@ -60,6 +60,6 @@ namespace Clarion.Driver
         public ProtoEvaluator* _ => (ProtoEvaluator*)this.EVALUATOR._;
 
         // Return the ProtoEvaluator_ object managing the current instance.
-        private ProtoEvaluator_ That => (ProtoEvaluator_)__Cla_Class.This((uint)_);
+        private ProtoEvaluator_ That => (ProtoEvaluator_)__Cla_Class.This((ulong)_);
     }
 }

@@ -127,7 +127,7 @@ namespace Clarion.Driver
             // assigned u.
             if (Variable(node, u, n) != (int)bool_.False) return;
 
-            if (type == node_type.nt_void)
+            if (type == node_type.nt_boolean)
             {
                 if (B(n) != 0) u->Assign(1.0); else u->Assign(__Cla_Class.C(""));
             }
@@ -143,7 +143,7 @@ namespace Clarion.Driver
         {
             if (n != null)
             {
-                assert(n->Kind() == (uint)node_type.nt_func);
+                assert(n->Kind() == (uint)node_kind.nk_func);
                 assert(p >= 0);
 
                 function_call* f = (function_call*)n;
@@ -240,7 +240,7 @@ namespace Clarion.Driver
         /// </summary>
         public CWEvaluator* @_ => (CWEvaluator*)ProtoEvaluator.@_;
 
-        private CWEvaluator_ That => (CWEvaluator_)__Cla_Class.This((uint)@_);
+        private CWEvaluator_ That => (CWEvaluator_)__Cla_Class.This((ulong)@_);
         public ICONTEXT* CONTEXT() { return That.CONTEXT(null); }
         public ICONTEXT* CONTEXT(ICONTEXT* c) { return That.CONTEXT(c); }
         public ICOMPILER* COMPILER() { return That.COMPILER(null); }

@@ -83,7 +83,7 @@ namespace Clarion.Driver
         {
             get
             {
-                return (PstringUfo_)__Cla_Class.This((uint)(this.@_));
+                return (PstringUfo_)__Cla_Class.This((ulong)(this.@_));
             }
         }
         
@@ -92,7 +92,7 @@ namespace Clarion.Driver
         /// </summary>
         public override bool Equals(object o)
         {
-            return this == (PstringUfo)o;
+            return Cla.Same(this, (PstringUfo)o);
         }
         
         public override int GetHashCode()

@@ -1,7 +1,6 @@
 using System.Runtime.InteropServices;
 using core=System;
 using ksys=Clarion;
-using RTL=DorbeVo.Clarion.Runtime;
 
 namespace Clarion.Driver
 {
@@ -40,14 +39,14 @@ namespace Clarion.Driver
     /// Looks up the managed wrapper registered for this struct's address; every member below
     /// delegates to it.
     /// </summary>
-    unsafe RealUfo_ That { get { return (RealUfo_)__Cla_Class.This((uint)_); } }
+    unsafe RealUfo_ That { get { return (RealUfo_)__Cla_Class.This((ulong)_); } }
    
     /// <summary>
     /// Compares the two struct values with ==; the cast fails when o is not a RealUfo.
     /// </summary>
     public override bool Equals(object o)
     {
-      return this == (RealUfo)o;
+      return Cla.Same(this, (RealUfo)o);
     }
     public override int GetHashCode()
     {

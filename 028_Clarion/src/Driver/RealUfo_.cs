@@ -1,6 +1,5 @@
 using System;
 using Clarion.RefWraps;
-using DorbeVo.Clarion.Runtime;
 
 namespace Clarion.Driver
 {

@@ -1,6 +1,5 @@
 using System;
 using Clarion;
-using Clarion.ConvertToCS;
 using Clarion.RefWraps;
 
 namespace Clarion.Driver
@@ -36,8 +35,8 @@ namespace Clarion.Driver
 		/// Maps the raw struct address back to its managed object, so every call below lands on the
 		/// RefUfo_ overrides rather than on struct data.
 		/// </summary>
-		private unsafe RefUfo_ That { get { return (RefUfo_)__Cla_Class.This((uint)@_); } }
-		public override bool Equals(object o){ return this==(RefUfo)o; }
+		private unsafe RefUfo_ That { get { return (RefUfo_)__Cla_Class.This((ulong)@_); } }
+		public override bool Equals(object o){ return Cla.Same(this, (RefUfo)o); }
 		public override int GetHashCode(){ return That.Hash(); }
 		 public void error( int i) { That.error(  i); }
 		 public unsafe  void Assign( sbyte  * s) { ((Ufo_)That).Assign(  s); }

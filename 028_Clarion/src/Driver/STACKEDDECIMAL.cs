@@ -179,7 +179,7 @@ namespace Clarion.Driver
     {
       get
       {
-        return (STACKEDDECIMAL_)__Cla_Class.This((uint)this._);
+        return (STACKEDDECIMAL_)__Cla_Class.This((ulong)this._);
       }
     }
     public byte dirty

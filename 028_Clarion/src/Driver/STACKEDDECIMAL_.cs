@@ -80,7 +80,7 @@ namespace Clarion.Driver {
         /// slot.
         /// </summary>
         public unsafe STACKEDDECIMAL_(STACKEDDECIMAL* s) {
-            _Enter((uint)s);
+            _Enter((ulong)s);
             (*@_).value = (byte*)mem.alloc(MAX_DIGIT + 1);
         }
         public override unsafe void delete() {
@@ -522,13 +522,13 @@ namespace Clarion.Driver {
             }
             i64AssignS(val, (*@_).value[(int)msd]);
             while ((msd = msd - 1) >= lsd) {
-                if (i64Mult10(val, (*@_).value[(int)msd]) != i64RC.i64OK) {
+                if (i64Mult10(ref val, (*@_).value[(int)msd]) != i64RC.i64OK) {
                     return i64RC.i64OVERFLOW;
                 }
             }
             // Appends a zero for each integer position below the lowest stored digit.
             while ((msd = msd - 1) >= UNIT - 1) {
-                if (i64Mult10(val, 0u) != i64RC.i64OK) {
+                if (i64Mult10(ref val, 0u) != i64RC.i64OK) {
                     return i64RC.i64OVERFLOW;
                 }
             }
@@ -565,12 +565,12 @@ namespace Clarion.Driver {
             }
             i64AssignU(val, (*@_).value[(int)msd]);
             while ((msd = msd - 1) >= lsd) {
-                if (i64Mult10U(val, (*@_).value[(int)msd]) != i64RC.i64OK) {
+                if (i64Mult10U(ref val, (*@_).value[(int)msd]) != i64RC.i64OK) {
                     return i64RC.i64OVERFLOW;
                 }
             }
             while ((msd = msd - 1) >= UNIT - 1) {
-                if (i64Mult10U(val, 0u) != i64RC.i64OK) {
+                if (i64Mult10U(ref val, 0u) != i64RC.i64OK) {
                     return i64RC.i64OVERFLOW;
                 }
             }
@@ -616,7 +616,7 @@ namespace Clarion.Driver {
                 uint i = UNIT - 1;
                 i64AssignUU(work, val);
                 do {
-                    i64Div10U(work, digit);
+                    i64Div10U(ref work, ref digit);
                     (*@_).value[(int)(i = i + 1)] = (byte)digit;
                 } while ((work.lo | work.hi) != 0);
                 (*@_).hi = (byte)i;
@@ -1360,17 +1360,17 @@ namespace Clarion.Driver {
             return i64RC.i64OK;
         }
         private i64RC i64Add(INT64 dest, INT64 src) {
-            __LAdd(dest, src);
+            __LAdd(ref dest, src);
             return i64RC.i64OK;
         }
         private i64RC i64Sub(INT64 dest, INT64 src) {
-            __LSub(dest, src);
+            __LSub(ref dest, src);
             return i64RC.i64OK;
         }
         private unsafe i64RC i64Mult2(INT64 val) {
             // The shift overflows when the sign bit changes.
             int sign_ck = (int)((uint)val.hi & 0x80000000);
-            __LShiftL(*(UINT64*)&val);
+            __LShiftL(ref *(UINT64*)&val);
             //  plus MSB bit 0
             sign_ck ^= (int)((uint)val.hi & 0x80000000);
             if (sign_ck != 0) {
@@ -1380,7 +1380,7 @@ namespace Clarion.Driver {
         }
         private i64RC i64Mult2U(UINT64 val) {
             int sign_ck = (int)val.hi & int.MinValue;
-            __LShiftL(val);
+            __LShiftL(ref val);
             if (sign_ck != 0) {
                 return i64RC.i64OVERFLOW;
             }
@@ -1399,7 +1399,7 @@ namespace Clarion.Driver {
             if (sign < 0) {
                 i64Negate(val);
             }
-            i64Div10U(*(UINT64*)&val, remainder);
+            i64Div10U(ref *(UINT64*)&val, ref remainder);
             if (sign < 0) {
                 if (remainder != 0) {
                     remainder = 10 - remainder;

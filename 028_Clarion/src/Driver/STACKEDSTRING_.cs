@@ -50,7 +50,7 @@ unsafe public partial class STACKEDSTRING_ : __Cla_Class  {
           /// The 64-byte block allocated here is the inline buffer; any string of up to 64 bytes
           /// lives in it rather than on the heap.
           /// </summary>
-          public STACKEDSTRING_( STACKEDSTRING * s ) {  /* Preset THIS for calling other C++ methods */ _Enter((uint)s);
+          public STACKEDSTRING_( STACKEDSTRING * s ) {  /* Preset THIS for calling other C++ methods */ _Enter((ulong)s);
         _->space = (sbyte*) mem.alloc ( 64 ) ;
 }
    public override void delete (  ) {

@@ -74,7 +74,7 @@ That.delete (  );
      }
 
     private  STRINGSTACK_ That { 
-        get { return  (STRINGSTACK_) __Cla_Class.This ( (__Cla_uint) _ ); }
+        get { return  (STRINGSTACK_) __Cla_Class.This ( (ulong) _ ); }
         }
 
    /// <summary>

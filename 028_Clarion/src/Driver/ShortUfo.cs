@@ -173,7 +173,7 @@ namespace Clarion.Driver
         {
             get
             {
-                return (ShortUfo_)__Cla_Class.This((uint)this._);
+                return (ShortUfo_)__Cla_Class.This((ulong)this._);
             }
         }
 
@@ -183,7 +183,7 @@ namespace Clarion.Driver
         /// </summary>
         public override bool Equals(object o)
         {
-            return this == (ShortUfo)o;
+            return Cla.Same(this, (ShortUfo)o);
         }
 
         /// <summary>

@@ -20,7 +20,7 @@ namespace Clarion.Driver {
         /// how much memory the base class reserves.
         /// </summary>
         protected unsafe ShortUfo_(IClaReference o) : 
-                base(((uint)(sizeof(ShortUfo))), o) {
+                base(((int)(sizeof(ShortUfo))), o) {
         }
         
         public unsafe ShortUfo_(sbyte* m, sbyte copy) : 

@@ -79,7 +79,7 @@ namespace Clarion.Driver
         /// </summary>
         private unsafe StrValueUfo_ That
         {
-            get { return (StrValueUfo_)__Cla_Class.This((uint) this._); }
+            get { return (StrValueUfo_)__Cla_Class.This((ulong) this._); }
         }
 
         /// <summary>
@@ -87,7 +87,7 @@ namespace Clarion.Driver
         /// </summary>
         public  override bool Equals(object o)
         {
-            return this == (StrValueUfo)o;
+            return Cla.Same(this, (StrValueUfo)o);
         }
 
         public  override int GetHashCode()
@@ -128,7 +128,7 @@ namespace Clarion.Driver
         /// <summary>
         /// The second argument is ignored.
         /// </summary>
-        public unsafe Ufo* Select (uint t ,uint u) { return That.Select( t) ; }
+        public unsafe Ufo* Select (uint t ,uint u) { return That.Select( t, u) ; }
         public unsafe Ufo* Designate (uint t) { return That.Designate( t) ; }
         public   uint Max () { return That.Max() ; }
         public   uint Size () { return That.Size() ; }

@@ -38,7 +38,7 @@ namespace Clarion.Driver
         {
             get
             {
-                return (StringNess_)__Cla_Class.This((uint)(this.@_));
+                return (StringNess_)__Cla_Class.This((ulong)(this.@_));
             }
         }
         
@@ -84,7 +84,7 @@ namespace Clarion.Driver
         /// </summary>
         public unsafe void @new(StringNess* _this)
         {
-            this._Enter((uint)(_this));
+            this._Enter((ulong)(_this));
         }
         
         public unsafe Ufo* Select(ref VarUfo u, uint low, uint high)

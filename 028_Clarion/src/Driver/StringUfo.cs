@@ -86,7 +86,7 @@ namespace Clarion.Driver
         {
             get
             {
-                return (StringUfo_)__Cla_Class.This((uint)(this.@_));
+                return (StringUfo_)__Cla_Class.This((ulong)(this.@_));
             }
         }
         
@@ -95,7 +95,7 @@ namespace Clarion.Driver
         /// </summary>
         public override bool Equals(object o)
         {
-            return this == (StringUfo)o;
+            return Cla.Same(this, (StringUfo)o);
         }
         
         /// <summary>
@@ -555,7 +555,7 @@ namespace Clarion.Driver
             if ((this.@object != null))
             {
                 StrDesc s = default(StrDesc);
-                s.len = Cla.StackLen2();
+                s.len = (uint)Cla.StackLen2();
                 // Allocates one extra byte for the terminator that the managed string constructor
                 // needs. The buffer is freed after the assignment.
                 s.str = ((sbyte*)(mem.alloc((s.len + 1))));

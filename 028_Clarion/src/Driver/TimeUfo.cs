@@ -168,7 +168,7 @@ namespace Clarion.Driver
         {
             get
             {
-                return (TimeUfo_)__Cla_Class.This((uint)this._);
+                return (TimeUfo_)__Cla_Class.This((ulong)this._);
             }
         }
 
@@ -177,7 +177,7 @@ namespace Clarion.Driver
         /// </summary>
         public override bool Equals(object o)
         {
-            return this == (TimeUfo)o;
+            return Cla.Same(this, (TimeUfo)o);
         }
 
         /// <summary>

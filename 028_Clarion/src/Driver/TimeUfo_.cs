@@ -19,7 +19,7 @@ namespace Clarion.Driver {
         /// The base allocation size follows sizeof(TimeUfo).
         /// </summary>
         protected unsafe TimeUfo_(IClaReference o) : 
-                base(((uint)(sizeof(TimeUfo))), o) {
+                base(((int)(sizeof(TimeUfo))), o) {
         }
         
         public unsafe TimeUfo_(sbyte* m, sbyte copy) : 
@@ -43,7 +43,7 @@ namespace Clarion.Driver {
         /// never stored raw.
         /// </summary>
         public override unsafe void Assign(int l) {
-            *((int*)(this._->address)) = DorbeVo.Runtime.Clarion.Cla.storebttime(l);
+            *((int*)(this._->address)) = Cla.storebttime(l);
         }
         
         /// <summary>
@@ -65,7 +65,7 @@ namespace Clarion.Driver {
                 return System.Convert.ToInt32(@object.Value);
             }
             // This decodes the stored form back to a runtime time value and mirrors Assign.
-            return DorbeVo.Runtime.Clarion.Cla.loadbttime(*((int*)(this._->address)));
+            return Cla.loadbttime(*((int*)(this._->address)));
         }
         
         public override uint Size() {

@@ -1,6 +1,5 @@
 namespace Clarion.Driver
 {
-    using DorbeVo.Classes;
     using System;
     using System.Runtime.InteropServices;
 
@@ -28,7 +27,7 @@ namespace Clarion.Driver
         {
             get
             {
-                return (Ufo_) __Cla_Class.This((uint) this.@_);
+                return (Ufo_) __Cla_Class.This((ulong) this.@_);
             }
         }
         public void delete()

@@ -1,7 +1,6 @@
 using System.Runtime.InteropServices;
 using core=System;
 using ksys=Clarion;
-using RTL=DorbeVo.Clarion.Runtime;
 
 namespace Clarion.Driver
 {
@@ -42,14 +41,14 @@ namespace Clarion.Driver
     /// Looks up the managed wrapper registered for this struct's address; every member below
     /// delegates to it.
     /// </summary>
-    unsafe UlongUfo_ That { get { return (UlongUfo_)__Cla_Class.This((uint)_); } }
+    unsafe UlongUfo_ That { get { return (UlongUfo_)__Cla_Class.This((ulong)_); } }
    
     /// <summary>
     /// Compares the two struct values with ==; the cast fails when o is not a UlongUfo.
     /// </summary>
     public override bool Equals(object o)
     {
-      return this == (UlongUfo)o;
+      return Cla.Same(this, (UlongUfo)o);
     }
     public override int GetHashCode()
     {

@@ -1,5 +1,4 @@
 using Clarion.RefWraps;
-using DorbeVo.Clarion.Runtime;
 namespace Clarion.Driver
 {
   /// <summary>

@@ -170,7 +170,7 @@ namespace Clarion.Driver
         {
             get
             {
-                return (UshortUfo_)__Cla_Class.This((uint)this._);
+                return (UshortUfo_)__Cla_Class.This((ulong)this._);
             }
         }
 
@@ -179,7 +179,7 @@ namespace Clarion.Driver
         /// </summary>
         public override bool Equals(object o)
         {
-            return this == (UshortUfo)o;
+            return Cla.Same(this, (UshortUfo)o);
         }
 
         /// <summary>

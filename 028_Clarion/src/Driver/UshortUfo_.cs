@@ -19,7 +19,7 @@ namespace Clarion.Driver {
         /// The base allocation size follows sizeof(UshortUfo).
         /// </summary>
         protected unsafe UshortUfo_(IClaReference o) : 
-                base(((uint)(sizeof(UshortUfo))), o) {
+                base(((int)(sizeof(UshortUfo))), o) {
         }
         
         public unsafe UshortUfo_(sbyte* m, sbyte copy) : 

@@ -22,7 +22,7 @@ namespace Clarion.Driver
 		/// <summary>
 		/// Maps this raw struct address back to the managed wrapper object that owns its memory.
 		/// </summary>
-		private unsafe VARIANT_ That => (VARIANT_)__Cla_Class.This((uint)(@_));
+		private unsafe VARIANT_ That => (VARIANT_)__Cla_Class.This((ulong)(@_));
 
 		#endregion
 

@@ -67,7 +67,7 @@ namespace Clarion.Driver
         /// </summary>
         private unsafe ValueUfo_ That
         {
-            get { return (ValueUfo_)__Cla_Class.This((uint) this._); }
+            get { return (ValueUfo_)__Cla_Class.This((ulong) this._); }
         }
 
         /// <summary>
@@ -75,7 +75,7 @@ namespace Clarion.Driver
         /// </summary>
         public  override bool Equals(object o)
         {
-            return this == (ValueUfo)o;
+            return Cla.Same(this, (ValueUfo)o);
         }
 
         public  override int GetHashCode()
@@ -116,7 +116,7 @@ namespace Clarion.Driver
         /// <summary>
         /// The second argument is not passed on.
         /// </summary>
-        public unsafe Ufo* Select (uint t ,uint u) { return That.Select( t) ; }
+        public unsafe Ufo* Select (uint t ,uint u) { return That.Select( t, u) ; }
         public unsafe Ufo* Designate (uint t) { return That.Designate( t) ; }
         public   uint Max () { return That.Max() ; }
         public   uint Size () { return That.Size() ; }

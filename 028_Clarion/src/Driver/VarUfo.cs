@@ -1,6 +1,5 @@
 namespace Clarion.Driver
 {
-    using DorbeVo.Classes;
     using System;
     using System.Runtime.InteropServices;
 
@@ -45,7 +44,7 @@ namespace Clarion.Driver
         {
             get
             {
-                return (VarUfo_) __Cla_Class.This((uint) this.@_);
+                return (VarUfo_) __Cla_Class.This((ulong) this.@_);
             }
         }
         public void delete()
@@ -68,7 +67,7 @@ namespace Clarion.Driver
         /// </summary>
         public override bool Equals(object o)
         {
-            return (this == ((VarUfo) o));
+            return Cla.Same(this, (VarUfo)o);
         }
 
         public int Distinct(double s)

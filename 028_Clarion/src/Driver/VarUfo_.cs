@@ -1,6 +1,5 @@
 namespace Clarion.Driver
 {
-    using DorbeVo.Classes;
     using System;
     using System.Runtime.InteropServices;
 
@@ -8,7 +7,7 @@ namespace Clarion.Driver
     /// Base for wrappers whose value sits at a raw address, either owned or borrowed according to
     /// flag bit 1.
     /// </summary>
-    public abstract class VarUfo_ : Ufo_
+    public abstract partial class VarUfo_ : Ufo_
     {
         public unsafe VarUfo* @_
         {

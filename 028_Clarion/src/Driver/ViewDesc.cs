@@ -161,7 +161,7 @@ namespace Clarion.Driver
 		{
 			get
 			{
-				return ((ViewDesc_)__Cla_Class.This((uint)@_));
+				return ((ViewDesc_)__Cla_Class.This((ulong)@_));
 			}
 		}
 		public void extend_block(uint n)

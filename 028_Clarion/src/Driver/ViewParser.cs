@@ -68,7 +68,7 @@ namespace Clarion.Driver
 		{
 			get
 			{
-				return ((ViewParser_)__Cla_Class.This((uint)@_));
+				return ((ViewParser_)__Cla_Class.This((ulong)@_));
 			}
 		}
 		public int IsValid(int Parent)

@@ -1,5 +1,5 @@
-using static __Cla_Class;
-using static mem;
+using static Clarion.__Cla_Class;
+using static Clarion.mem;
 
 namespace Clarion.Driver
    {
@@ -26,6 +26,7 @@ namespace Clarion.Driver
       public Ufo* u { get => _u; set => _u = value; }
       public node_operator op { get => _op; set => _op = value; }
       public IVALUE* tree { get => _tree; set => _tree = value; }
+      public func_info* fi { get { fixed (func_info* p = &_fi) return p; } }
 
       public static bnode* @new()
          {
@@ -70,7 +71,7 @@ namespace Clarion.Driver
       /// ICONTEXTENTRY*.
       /// </summary>
       public bnode* _ { get { fixed (void* p = &this) return (bnode*)ICONTEXTENTRY._; } }
-      bnode_ That { get { fixed (void* p = &this) return (bnode_)This((uint)_); } }
+      bnode_ That { get { fixed (void* p = &this) return (bnode_)This((ulong)_); } }
 
 
       public void link(bnode* b)

@@ -1,13 +1,13 @@
 using System;
-using static __Cla_Class;
-using static mem;
+using static Clarion.__Cla_Class;
+using static Clarion.mem;
 
 namespace Clarion.Driver
    {
    /// <summary>
    /// Managed side of a bnode; each constructor sets the kind and takes ownership of the payload.
    /// </summary>
-   public unsafe class bnode_: ICONTEXTENTRY_
+   public unsafe partial class bnode_: ICONTEXTENTRY_
       {
       public bnode* _ { get { return (bnode*)an; } }
 

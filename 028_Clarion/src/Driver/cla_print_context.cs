@@ -1,4 +1,4 @@
-using static __Cla_Class;
+using static Clarion.__Cla_Class;
 namespace Clarion.Driver
    {
    /// <summary>
@@ -21,7 +21,7 @@ namespace Clarion.Driver
       /// lookup key.
       /// </summary>
       public cla_print_context* _ { get { fixed (void* p = &this) return (cla_print_context*)view_context._; } }
-      cla_print_context_ That { get { fixed (void* p = &this) return (cla_print_context_)This((uint)_); } }
+      cla_print_context_ That { get { fixed (void* p = &this) return (cla_print_context_)This((ulong)_); } }
 
 
       public uint in_buffer(Ufo* u, sbyte caseless)

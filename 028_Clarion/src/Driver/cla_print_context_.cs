@@ -1,4 +1,4 @@
-using static __Cla_Class;
+using static Clarion.__Cla_Class;
 
 namespace Clarion.Driver
    {

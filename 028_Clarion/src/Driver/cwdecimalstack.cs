@@ -21,7 +21,7 @@ namespace Clarion.Driver
 		/// Every struct method forwards through That, which maps this struct's address back to the
 		/// managed object that owns its memory.
 		/// </summary>
-		unsafe DECIMALSTACK_ That { get { return (DECIMALSTACK_)__Cla_Class.This((uint)@_);} } 
+		unsafe DECIMALSTACK_ That { get { return (DECIMALSTACK_)__Cla_Class.This((ulong)@_);} } 
 		public uint depth()
 		{
 			return That.depth();
@@ -227,7 +227,7 @@ namespace Clarion.Driver
 			That.delete();
 		}
 		unsafe public CWDECIMALSTACK* @_ { get { return (CWDECIMALSTACK*)_DECIMALSTACK.@_; } }
-		unsafe CWDECIMALSTACK_ That { get { return (CWDECIMALSTACK_)__Cla_Class.This((uint)@_);} } 
+		unsafe CWDECIMALSTACK_ That { get { return (CWDECIMALSTACK_)__Cla_Class.This((ulong)@_);} } 
 		public uint depth()
 		{
 			return That.depth();

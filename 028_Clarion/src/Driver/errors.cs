@@ -50,7 +50,7 @@ namespace Clarion.Driver
 		{
 			That.delete();
 		}
-		unsafe ErrorBlock_ That { get { return (ErrorBlock_)__Cla_Class.This((uint)@_); } } 
+		unsafe ErrorBlock_ That { get { return (ErrorBlock_)__Cla_Class.This((ulong)@_); } } 
 		public void save()
 		{
 			That.save();
@@ -123,7 +123,7 @@ namespace Clarion.Driver
 		{
 			get { return (ErrorBlockStack*)_ErrorBlock.@_; }
 		}
-		unsafe ErrorBlockStack_ That { get { return (ErrorBlockStack_)__Cla_Class.This((uint)@_); } } 
+		unsafe ErrorBlockStack_ That { get { return (ErrorBlockStack_)__Cla_Class.This((ulong)@_); } } 
 		public void __OpAssign(ref ErrorBlockStack other)
 		{
 			That.__OpAssign(ref other);
@@ -145,7 +145,7 @@ namespace Clarion.Driver
 	}
 
 	[StructLayout(LayoutKind.Explicit, Size = 872)]
-	public struct ERRDATA : IERRDATA
+	public partial struct ERRDATA : IERRDATA
 	{
 		[FieldOffset(0)]
 		private ErrorBlockStack _ErrorBlockStack;
@@ -171,7 +171,7 @@ namespace Clarion.Driver
 			That.delete();
 		}
 		unsafe public ERRDATA* @_ { get { return (ERRDATA*)_ErrorBlockStack.@_; } }
-		unsafe ERRDATA_ That { get { return (ERRDATA_)__Cla_Class.This((uint)@_); } } 
+		unsafe ERRDATA_ That { get { return (ERRDATA_)__Cla_Class.This((ulong)@_); } } 
 		public void push()
 		{
 			That.push();
@@ -460,7 +460,7 @@ namespace Clarion.Driver
 
 		public static void FAULT(FaultCode e)
 		{
-			if (e != FaultCode.fault_none)
+			if (e != FaultCode.fault_ok)
 				THROW(FaultArea.area_errdata, e);
 		}
 		unsafe private int dosexterr()

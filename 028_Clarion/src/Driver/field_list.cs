@@ -15,7 +15,7 @@ namespace Clarion.Driver
 
 		#region partial struct field_list
 
-		private unsafe field_list_ That => (field_list_)(__Cla_Class.This((uint)@_));
+		private unsafe field_list_ That => (field_list_)(__Cla_Class.This((ulong)@_));
 
 		public uint NFields()
 		{

@@ -42,7 +42,7 @@ namespace Clarion.Driver
 		/// <summary>
 		/// Looks up the managed function_call_ registered at this node's address.
 		/// </summary>
-		private unsafe function_call_ That { get { return (function_call_)(object)__Cla_Class.This( (uint)this.@_ ); } }
+		private unsafe function_call_ That { get { return (function_call_)(object)__Cla_Class.This( (ulong)this.@_ ); } }
 		public void Destroy() { this.That.Destroy(); }
 		public void S( ref EVALUATOR e ) { this.That.S( ref e ); }
 		public int L( ref EVALUATOR e ) { return this.That.L( ref e ); }

@@ -1,7 +1,7 @@
 using System;
 using System.Reflection;
-using static __Cla_Class;
-using static Cla;
+using static Clarion.__Cla_Class;
+using static Clarion.Driver.Cla;
 
 namespace Clarion.Driver
    {
@@ -9,7 +9,7 @@ namespace Clarion.Driver
    /// Managed wrapper around a native function_call block, which lives in memory allocated by the
    /// base constructor and is reached through the _ pointer.
    /// </summary>
-   public unsafe class function_call_ : node_
+   public unsafe partial class function_call_ : node_
       {
       public function_call* _ { get { return (function_call*)an; } }
       public function_call_(node_kind k, node_type t) : base(sizeof(function_call), k, t) { }

@@ -1,5 +1,4 @@
 using System.Runtime.CompilerServices;
-using DorbeVo.Clarion.Driver;
 using System;
 
 namespace Clarion.Driver
@@ -28,7 +27,7 @@ namespace Clarion.Driver
 
         private IVALUE_ That
         {
-            get { return (IVALUE_)__Cla_Class.This((uint)@_); }
+            get { return (IVALUE_)__Cla_Class.This((ulong)@_); }
         }
 
         public void Destroy()

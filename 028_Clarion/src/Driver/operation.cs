@@ -33,7 +33,7 @@ namespace Clarion.Driver
 		/// Looks up the managed object registered for this node's address; the struct itself holds
 		/// no behaviour.
 		/// </summary>
-		private unsafe operation_ That { get { return (operation_)(object)__Cla_Class.This( (uint)this.@_ ); } }
+		private unsafe operation_ That { get { return (operation_)(object)__Cla_Class.This( (ulong)this.@_ ); } }
 		public void Destroy() { this.That.Destroy(); }
 		public void S( ref EVALUATOR e ) { this.That.S( ref e ); }
 		public int L( ref EVALUATOR e ) { return this.That.L( ref e ); }

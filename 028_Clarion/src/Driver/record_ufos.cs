@@ -55,7 +55,7 @@ namespace Clarion.Driver
 		{
 			get
 			{
-				return ((record_ufos_)__Cla_Class.This((uint)@_));
+				return ((record_ufos_)__Cla_Class.This((ulong)@_));
 			}
 		}
 		public Ufo* field(uint n)

@@ -1,5 +1,5 @@
-using static __Cla_Class;
-using static mem;
+using static Clarion.__Cla_Class;
+using static Clarion.mem;
 
 namespace Clarion.Driver
    {
@@ -27,7 +27,7 @@ namespace Clarion.Driver
          That.delete();
          }
       public scope* _ { get { fixed (void* p = &this) return (scope*)ICONTEXT._; } }
-      scope_ That { get { fixed (void* p = &this) return (scope_)This((uint)_); } }
+      scope_ That { get { fixed (void* p = &this) return (scope_)This((ulong)_); } }
 
       public void push()
          {

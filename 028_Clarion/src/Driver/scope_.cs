@@ -1,5 +1,5 @@
-using static __Cla_Class;
-using static mem;
+using static Clarion.__Cla_Class;
+using static Clarion.mem;
 
 namespace Clarion.Driver
    {

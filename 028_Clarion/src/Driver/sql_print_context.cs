@@ -1,4 +1,4 @@
-using static __Cla_Class;
+using static Clarion.__Cla_Class;
 namespace Clarion.Driver
    {
    /// <summary>
@@ -18,7 +18,7 @@ namespace Clarion.Driver
 
       public sql_print_context* _ { get { fixed (void* p = &this) return (sql_print_context*)cla_print_context._; } }
 
-      sql_print_context_ That { get { fixed (void* p = &this) return (sql_print_context_)This((uint)_); } }
+      sql_print_context_ That { get { fixed (void* p = &this) return (sql_print_context_)This((ulong)_); } }
 
       public uint in_buffer(Ufo* u, sbyte caseless)
          {

@@ -1,5 +1,5 @@
-using static __Cla_Class;
-using static mem;
+using static Clarion.__Cla_Class;
+using static Clarion.mem;
 
 namespace Clarion.Driver
    {
@@ -52,7 +52,7 @@ namespace Clarion.Driver
       /// Looks up the managed object registered for this native address; all the interface calls
       /// below are routed to it.
       /// </summary>
-      sql_statement_ That { get { fixed (void* p = &this) return (sql_statement_)This((uint)_); } }
+      sql_statement_ That { get { fixed (void* p = &this) return (sql_statement_)This((ulong)_); } }
 
       public void Destroy()
          {

@@ -13,13 +13,13 @@ namespace Clarion.Driver
 		unsafe public EVALUATOR* Evaluator { get { return _Evaluator; } set { _Evaluator = value; } }
 		unsafe ERRDATA* _ErrData;
 		unsafe public ERRDATA* ErrData { get { return _ErrData; } set { _ErrData = value; } }
-		unsafe Transaction* _Transact;
-		unsafe public Transaction* Transact { get { return _Transact; } set { _Transact = value; } }
+		unsafe void* _Transact;      // the IP driver's Transaction, which is built with that driver
+		unsafe public void* Transact { get { return _Transact; } set { _Transact = value; } }
 		public void delete()
 		{
 			That.delete();
 		}
-		unsafe THREAD_ That { get { return (THREAD_)__Cla_Class.This((uint)@_); } }
+		unsafe THREAD_ That { get { return (THREAD_)__Cla_Class.This((ulong)@_); } }
 		unsafe public static THREAD* CURRENT()
 		{
 			return THREAD_.CURRENT();

@@ -1,5 +1,4 @@
 using System.Runtime.CompilerServices;
-using DorbeVo.Clarion.Driver;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -34,7 +33,7 @@ namespace Clarion.Driver
 
         private CThreads_ That
         {
-            get { return (CThreads_)__Cla_Class.This((uint)@_); }
+            get { return (CThreads_)__Cla_Class.This((ulong)@_); }
         }
 
         public void Add(CConnection* pDrv)

@@ -33,7 +33,7 @@ namespace Clarion.Driver
 		/// Finds the managed triop_ that owns this address, so calls go to the triop overrides
 		/// rather than to the operation ones.
 		/// </summary>
-		private unsafe triop_ That { get { return (triop_)(object)__Cla_Class.This( (uint)this.@_ ); } }
+		private unsafe triop_ That { get { return (triop_)(object)__Cla_Class.This( (ulong)this.@_ ); } }
 		public void Destroy() { this.That.Destroy(); }
 		public void S( ref EVALUATOR e ) { this.That.S( ref e ); }
 		public int L( ref EVALUATOR e ) { return this.That.L( ref e ); }

@@ -1,4 +1,4 @@
-using static __Cla_Class;
+using static Clarion.__Cla_Class;
 namespace Clarion.Driver
    {
    public unsafe partial struct view_context : i_view_context
@@ -18,7 +18,7 @@ namespace Clarion.Driver
       /// <summary>
       /// Dispatches to the managed object registered for this native address.
       /// </summary>
-      view_context_ That { get { return (view_context_)This((uint)_); } }
+      view_context_ That { get { return (view_context_)This((ulong)_); } }
 
       public uint in_buffer(Ufo* u, sbyte caseless)
          {

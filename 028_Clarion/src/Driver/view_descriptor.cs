@@ -94,6 +94,7 @@ namespace Clarion.Driver
 			}
 		}
 		public fixed byte _nest[80];
+		public tag_nest* nest { get { fixed (byte* p = _nest) return (tag_nest*)p; } }
 		
 		public void delete()
 		{
@@ -104,7 +105,7 @@ namespace Clarion.Driver
 		{
 			get
 			{
-				return ((view_descriptor_)__Cla_Class.This((uint)@_));
+				return ((view_descriptor_)__Cla_Class.This((ulong)@_));
 			}
 		}
 		public void extend_block(uint n)

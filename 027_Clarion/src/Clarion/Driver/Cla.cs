@@ -12,12 +12,10 @@ namespace Clarion.Driver
     /// </summary>
     public partial class Cla
     {
-        // FILEERRORCODE pushes onto the value stack, Stack2DStack moves the value to the number
+        // FILEERRORCODE pushes onto the value stack, Stack2DStack moves the value to the decimal
         // stack and DPopLong takes it from there.
         [ThreadStatic]
         static Stack m_stValues;
-        [ThreadStatic]
-        static Stack m_stNumbers;
 
         public static Stack Stack
         {
@@ -26,16 +24,6 @@ namespace Clarion.Driver
                 if (m_stValues == null)
                     m_stValues = new Stack();
                 return m_stValues;
-            }
-        }
-
-        static Stack Numbers
-        {
-            get
-            {
-                if (m_stNumbers == null)
-                    m_stNumbers = new Stack();
-                return m_stNumbers;
             }
         }
 
@@ -66,12 +54,7 @@ namespace Clarion.Driver
             int n;
             if (o == null || !int.TryParse(o.ToString().Trim(), out n))
                 n = 0;
-            Numbers.Push(n);
-        }
-
-        public static int DPopLong()
-        {
-            return Numbers.Count > 0 ? (int)Numbers.Pop() : 0;
+            DPushLong(n);
         }
         #endregion
 
