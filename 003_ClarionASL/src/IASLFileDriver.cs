@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using ClarionCompilerFile;
+using KeyType = DorbeVo.DataDictionary.Design.KeyType;
 
 namespace Clarion.ASL
 {
@@ -15,7 +16,11 @@ namespace Clarion.ASL
 		Reclaim,
 		OEM,
 		SQL,
-		Locale
+		Locale,
+		OWNER = Owner,
+		ENCRYPT = Encrypt,
+		RECLAIM = Reclaim,
+		LOCALE = Locale
 	}
 
 	/// <summary>

@@ -11,6 +11,12 @@ namespace Clarion.ASL
 		Case,
 		Nulls,
 		Primary,
-		AutoNumber
+		AutoNumber,
+		Ascending,
+		UNIQUE = Unique,
+		EXCLUDENULLS = Nulls,
+		AscendMix = MixedOrder,
+		CanBeDescending = Descending,
+		PerComponent = MixedOrder
 	}
 }
