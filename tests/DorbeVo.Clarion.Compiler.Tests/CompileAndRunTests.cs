@@ -1,0 +1,243 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Xunit;
+
+namespace DorbeVo.Clarion.Compiler.Tests
+{
+    /// <summary>
+    /// Programs of the language compiled by clc through the parser tables (grammar/Clarion.y) and
+    /// run under Mono: one per construct family, and the two ways a compile fails.
+    /// </summary>
+    public class CompileAndRunTests : IDisposable
+    {
+        readonly string m_dir = Path.Combine(Path.GetTempPath(), "cla" + Guid.NewGuid().ToString("N"));
+
+        public CompileAndRunTests()
+        {
+            Directory.CreateDirectory(m_dir);
+            foreach (string dll in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "DorbeVo.Clarion.*.dll"))
+                File.Copy(dll, Path.Combine(m_dir, Path.GetFileName(dll)));
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(m_dir, true);
+        }
+
+        static int Exec(string exe, string args, string dir, out string output)
+        {
+            ProcessStartInfo psi = Type.GetType("Mono.Runtime") != null
+                ? new ProcessStartInfo("mono", "\"" + exe + "\" " + args)
+                : new ProcessStartInfo(exe, args);
+            psi.UseShellExecute = false;
+            psi.RedirectStandardOutput = true;
+            psi.WorkingDirectory = dir;
+            using (Process p = Process.Start(psi))
+            {
+                output = p.StandardOutput.ReadToEnd();
+                p.WaitForExit();
+                return p.ExitCode;
+            }
+        }
+
+        /// <summary>Compiles prog.cln with clc; returns clc's exit code and its output.</summary>
+        int Compile(string source, out string output)
+        {
+            File.WriteAllText(Path.Combine(m_dir, "prog.cln"), source);
+            return Exec(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "clc.exe"), "prog.cln", m_dir, out output);
+        }
+
+        string CompileAndRun(string source)
+        {
+            string output;
+            Assert.True(Compile(source, out output) == 0, output);
+            Exec(Path.Combine(m_dir, "prog.exe"), "", m_dir, out output);
+            return output.Replace("\r\n", "\n");
+        }
+
+        [Fact]
+        public void ProgramWithMapProceduresArithmeticAndStringBuiltIns()
+        {
+            string output = CompileAndRun(
+@"  PROGRAM
+  MAP
+Add   PROCEDURE(LONG a, LONG b),LONG
+Show  PROCEDURE(STRING s)
+  END
+X  LONG
+R  REAL
+S  CLASTRING(10)
+  CODE
+  X = Add(2, 3) * 4
+  R = X / 8
+  S = 'abc'
+  Show(X & ' ' & R & ' ' & UPPER(S) & ' ' & LEN(CLIP(S)) & ' ' & SUB('abcdef', 2, 3))
+
+Add PROCEDURE(LONG a, LONG b)
+T  LONG
+  CODE
+  T = a + b
+  RETURN T
+
+Show PROCEDURE(STRING s)
+  CODE
+  System.Console.WriteLine(s)
+");
+            // .NET strings are indexed from 0 (SUB of a string literal), a CLASTRING keeps its length.
+            Assert.Equal("20 2.5 ABC        3 cde\n", output);
+        }
+
+        [Fact]
+        public void IfCaseAndLoopStatements()
+        {
+            string output = CompileAndRun(
+@"  PROGRAM
+I  LONG
+T  LONG
+  CODE
+  LOOP I = 1 TO 7
+    IF I < 3
+      T += 1
+    ELSIF I = 3
+      T += 10
+    ELSE
+      CASE I
+      OF 4
+        T += 100
+      OF 5 TO 6
+        T += 1000
+      ELSE
+        T += 10000
+      END
+    END
+  END
+  LOOP 2 TIMES
+    T += 100000
+  END
+  LOOP
+    T -= 1
+    IF T < 212113 THEN BREAK.
+  END
+  System.Console.WriteLine(T)
+");
+            Assert.Equal("212111\n", output);
+        }
+
+        [Fact]
+        public void ClassWithMethods()
+        {
+            string output = CompileAndRun(
+@"  PROGRAM
+Counter  CLASS,TYPE
+Value      LONG
+Add        PROCEDURE(LONG n)
+Get        PROCEDURE(),LONG
+         END
+C  Counter()
+  CODE
+  C.Add(5)
+  C.Add(7)
+  System.Console.WriteLine(C.Get())
+
+Counter.Add PROCEDURE(LONG n)
+  CODE
+  SELF.Value += n
+
+Counter.Get PROCEDURE()
+  CODE
+  RETURN SELF.Value
+");
+            Assert.Equal("12\n", output);
+        }
+
+        [Fact]
+        public void QueueSortedAndReadBack()
+        {
+            string output = CompileAndRun(
+@"  PROGRAM
+Q  QUEUE
+Name  CLASTRING(5)
+Age   LONG
+   END
+I  LONG
+  CODE
+  Q.Name = 'Carl'
+  Q.Age = 40
+  ADD(Q)
+  Q.Name = 'Anna'
+  Q.Age = 30
+  ADD(Q)
+  Q.Name = 'Bert'
+  Q.Age = 35
+  ADD(Q)
+  SORT(Q, Q.Name)
+  LOOP I = 1 TO RECORDS(Q)
+    GET(Q, I)
+    System.Console.WriteLine(CLIP(Q.Name) & ' ' & Q.Age)
+  END
+");
+            Assert.Equal("Anna 30\nBert 35\nCarl 40\n", output);
+        }
+
+        [Fact]
+        public void ReportPrintedToPages()
+        {
+            string output = CompileAndRun(
+@"  PROGRAM
+  MAP
+PrintIt  PROCEDURE
+  END
+PrevQ  QUEUE
+File     CLASTRING(260)
+       END
+  CODE
+  PrintIt()
+
+PrintIt PROCEDURE
+Name  CLASTRING(20)
+I     SIGNED
+Rpt  REPORT,AT(1000,1000,6000,9000),THOUS,PREVIEW(PrevQ)
+Hdr    HEADER,AT(1000,500,6000,400)
+         STRING('People'),AT(0,0),USE(?Title)
+       END
+Det    DETAIL,AT(0,0,6000,300),USE(?Det)
+         STRING(@s20),AT(0,0),USE(Name)
+       END
+     END
+  CODE
+  OPEN(Rpt)
+  LOOP I = 1 TO 3
+    Name = 'Line ' & I
+    PRINT(Det)
+  END
+  ENDPAGE(Rpt)
+  GET(PrevQ, 1)
+  System.Console.WriteLine(RECORDS(PrevQ) & ' ' & System.IO.File.Exists(CLIP(PrevQ.File)))
+  CLOSE(Rpt)
+");
+            Assert.Equal("1 1\n", output);
+        }
+
+        [Fact]
+        public void SyntaxErrorIsReportedWithItsLineAndNothingIsMade()
+        {
+            string output;
+            Assert.Equal(1, Compile("  PROGRAM\nX  LONG\n  CODE\n  X = 1\n  X = (2 +\n", out output));
+            Assert.Contains("prog.cln(5,", output);
+            Assert.Contains("Unexpected end of line.", output);
+            Assert.False(File.Exists(Path.Combine(m_dir, "prog.exe")));
+        }
+
+        [Fact]
+        public void TypeErrorIsReportedWithItsLineAndNothingIsMade()
+        {
+            string output;
+            Assert.Equal(1, Compile("  PROGRAM\nX  LONG\n  CODE\n  X = 1\n  ADD(X)\n", out output));
+            Assert.Contains("prog.cln(5,", output);
+            Assert.Contains("procedure 'ADD'", output);
+            Assert.Contains("Invalid type of a parameter", output);
+            Assert.False(File.Exists(Path.Combine(m_dir, "prog.exe")));
+        }
+    }
+}
