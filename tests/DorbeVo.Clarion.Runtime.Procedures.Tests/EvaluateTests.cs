@@ -22,6 +22,7 @@ namespace DorbeVo.Clarion.Runtime.Procedures.Tests
             Assert.Equal("3.5", RTLProcs.EVALUATE("7 / 2"));
             Assert.Equal("-1", RTLProcs.EVALUATE("-3 + 10 % 4"));
             Assert.Equal("8", RTLProcs.EVALUATE("2 ^ 3"));
+            Assert.Equal("-0.00000015", RTLProcs.EVALUATE("0 - 1.5e-7"));
             Assert.Equal(0, RTLProcs.ERRORCODE());
         }
 
@@ -75,6 +76,22 @@ namespace DorbeVo.Clarion.Runtime.Procedures.Tests
                 Assert.Equal("14", RTLProcs.EVALUATE("n * 2"));
                 Assert.Equal("XYZ-7.25", RTLProcs.EVALUATE("UPPER(S) & '-' & (R + N)"));
                 Assert.Equal("1", RTLProcs.EVALUATE("N > 6 AND S = 'xyz'"));
+            }
+            finally
+            {
+                RTLProcs.UNBIND();
+            }
+        }
+
+        [Fact]
+        public void BoundExpression()
+        {
+            System_Int32RefVar n = new System_Int32RefVar(5);
+            RTLProcs.BIND("N", new ClaAny(n));
+            RTLProcs.BINDEXPRESSION("TWICE", "(N * 2)");
+            try
+            {
+                Assert.Equal("11", RTLProcs.EVALUATE("TWICE + 1"));
             }
             finally
             {

@@ -153,8 +153,12 @@ namespace Clarion.Driver
             if (v == Math.Floor(v) && Math.Abs(v) < 1e15)
                 return ((long)v).ToString(CultureInfo.InvariantCulture);
             string s = v.ToString("G15", CultureInfo.InvariantCulture);
-            if (s.IndexOf('E') >= 0)
-                s = ClaDecimal.ConvertExponentToFloatFormat(s.Substring(0, s.IndexOf('E')).TrimStart('-'), v < 0, int.Parse(s.Substring(s.IndexOf('E') + 1), CultureInfo.InvariantCulture));
+            int e = s.IndexOf('E');
+            if (e >= 0)
+            {
+                int exp = int.Parse(s.Substring(e + 1), CultureInfo.InvariantCulture);
+                s = ClaDecimal.ConvertExponentToFloatFormat(s.Substring(0, e), exp < 0, Math.Abs(exp));
+            }
             return s;
         }
 
