@@ -30,6 +30,14 @@ if ! (exec 3<>/dev/tcp/127.0.0.1/8090) 2>/dev/null; then
   for _ in $(seq 1 50); do (exec 3<>/dev/tcp/127.0.0.1/8090) 2>/dev/null && break; sleep 0.2; done
 fi
 
+# FentaTro saves the connection strings its arguments make into its .config and reloads them, but
+# Mono's ConfigurationManager.RefreshSection does nothing: write them there before it starts.
+if [ ${#args[@]} -eq 6 ]; then
+  sed -i -e "s|\"strSQL\" connectionString=\"[^\"]*\"|\"strSQL\" connectionString=\"Server=${args[1]};DataBase=${args[2]};User Id=${args[4]};Password=${args[5]}\"|" \
+    -e "s|\"strSQLMaster\" connectionString=\"[^\"]*\"|\"strSQLMaster\" connectionString=\"Server=${args[1]};DataBase=${args[3]};User Id=${args[4]};Password=${args[5]}\"|" \
+    "$root/009_FentaTro/bin/$cfg/net48/FentaTro.exe.config"
+fi
+
 mkdir -p "$run"
 cd "$run"
 rc=0
