@@ -322,6 +322,8 @@ stmts       : %empty
             ;
 stmtline    : sep
             | stmt sep
+            | LABEL sep                             {stmtlabel}
+            | LABEL stmt sep                        {lablstmt}
             ;
 
 stmt        : name asgnop expr                      {stmtasgn}
@@ -332,6 +334,16 @@ stmt        : name asgnop expr                      {stmtasgn}
             | CYCLE                                 {stmtcycle}
             | EXIT                                  {stmtexit}
             | DO ID                                 {stmtdo}
+            | GOTO ID                               {stmtgoto}
+            | BREAK ID                              {stmtbreak1}
+            | CYCLE ID                              {stmtcycle1}
+            | THROW                                 {stmtthrow0}
+            | THROW expr                            {stmtthrow1}
+            | exechd execstmts END                  {stmtexec}
+            | exechd execstmts ELSE seps stmt seps END   {stmtexec2}
+            | beginkw sep stmts END                 {stmtbegin}
+            | trypart catches END                   {stmttry}
+            | trypart catches finallykw stmts END   {stmttry}
             | iftrue noelse END                     {stmtif1}
             | ifelse stmts END                      {stmtif1}
             | ifelsifs noelse END                   {stmtif2}
@@ -344,6 +356,31 @@ stmt        : name asgnop expr                      {stmtasgn}
             ;
 
 asgnop      : EQ | AEQ | DAS | PLUS EQ | MINUS EQ | MUL EQ | DIV EQ
+            ;
+
+exechd      : EXECUTE expr sep                      {execute1}
+            ;
+execstmts   : %empty
+            | execstmts sep
+            | execstmts stmt sep                    {execute2}
+            ;
+beginkw     : BEGIN                                 {begin0}
+            | CHECKED                               {begin0}
+            | UNCHECKED                             {begin0}
+            ;
+trypart     : trykw stmts                           {try1}
+            ;
+trykw       : TRY                                   {try0}
+            ;
+catches     : %empty
+            | catches catchhd stmts                 {catch2}
+            ;
+catchhd     : catchkw
+            | catchkw LPAR param RPAR               {catch1}
+            ;
+catchkw     : CATCH                                 {catch0}
+            ;
+finallykw   : FINALLY                               {finally0}
             ;
 
 ifkw        : IF                                    {if0}
@@ -455,6 +492,11 @@ prim        : INT                                   {primint}
             | FALSE                                 {primfalse}
             | LPAR expr RPAR                        {primpar}
             | name
+            | newfull                               {expnew1}
+            ;
+newfull     : newkw typename arglist                {newtype1}
+            ;
+newkw       : NEW                                   {new0}
             ;
 name        : gtype                                 {sid}
             | name DOT gtype                        {bsid}
