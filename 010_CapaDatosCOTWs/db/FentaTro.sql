@@ -121,7 +121,7 @@ CREATE TABLE dbo.AR_AGIP_WS_Tickets_Acceso (
 -- The certificate configuration the SelleRel service (014) signs its ticket requests with: CUIT,
 -- web service ('C' delivery notes), approval type ('P' production, 'H' homologation) and the
 -- certificate as PKCS#12 with its password. The certificate is the test one of
--- tests/Logica_CWA.Tests/data/CertificadoPrueba.pfx (made with openssl: self-signed RSA 2048,
+-- tests/Logica_CWA.Tests/data/CertificadoPrueba.pfx.base64 (base64 of the .pfx, made with openssl: self-signed RSA 2048,
 -- subject serialNumber "CUIT 30712345671", valid ten years from 2026-12-13).
 CREATE TABLE dbo.Configuracion_Certificado (
     Cuit bigint PRIMARY KEY, WebService char(1), TipoAprobacion char(1), Certificado bytea,
