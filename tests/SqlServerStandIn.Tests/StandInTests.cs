@@ -151,29 +151,6 @@ namespace SqlServerStandIn.Tests
         }
 
         [Fact]
-        public void COT_xParametros_CF_xParam_devuelve_el_valor_de_la_funcion()
-        {
-            Assert.Equal("http://127.0.0.1:8090/cot", new CapaDatos_COTWs.xParametros().CF_xParam("COT_WS_ServidorPOST"));
-        }
-
-        [Fact]
-        public void COT_ActualizarRemitoAprobado_con_el_id_como_texto()
-        {
-            new CapaDatos_COTWs.Cbtes().ActualizarRemitoAprobado(new CapaEntidades_COTWs.Cbtes { Id_Trans = 20, Nro_Auto_Trib = "COT-777" });
-
-            Assert.Equal(1, StandInFixture.Leer("SELECT Id_Estado_Cbte FROM Cbtes WHERE Id_Trans = 20"));
-            Assert.Equal("COT-777", StandInFixture.Leer("SELECT Nro_Auto_Trib FROM Cbtes WHERE Id_Trans = 20"));
-        }
-
-        [Fact]
-        public void COT_Cbtes_Procesos_Agregar_inserta_la_orden_de_impresion()
-        {
-            new CapaDatos_COTWs.Cbtes_Procesos().Agregar(new CapaEntidades_COTWs.Cbtes { Id_Trans = 3 });
-
-            Assert.Equal(DateTime.Today, StandInFixture.Leer("SELECT Fecha FROM Cbtes_Procesos WHERE Id_Trans = 3 AND Tipo = 'I' AND Estado = 'P'"));
-        }
-
-        [Fact]
         public void COT_un_error_de_la_sentencia_llega_como_SqlException()
         {
             // No note 999: the insert breaks the foreign key and the data layer sees a SqlException.

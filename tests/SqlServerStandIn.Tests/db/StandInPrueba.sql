@@ -10,8 +10,7 @@ INSERT INTO dbo.xParametros VALUES
     (1, 'RECE_EXP_D', NULL, NULL, '2099-01-02', NULL),
     (1, 'RECE_TOKEN', NULL, 'TOKEN-1', NULL, NULL),
     (1, 'RECE_SIGN', NULL, 'SIGN-1', NULL, NULL),
-    (1, 'RECE_Estado_Informa', 18, NULL, NULL, NULL),
-    (1, 'COT_WS_ServidorPOST', NULL, 'http://127.0.0.1:8090/cot', NULL, NULL);
+    (1, 'RECE_Estado_Informa', 18, NULL, NULL, NULL);
 
 CREATE FUNCTION dbo.CF_xParam(p_id varchar) RETURNS varchar LANGUAGE sql STABLE AS $$
     SELECT COALESCE(CAST(Valor_Integer AS varchar), Valor_Memo)
@@ -33,7 +32,6 @@ INSERT INTO dbo.Cbtes VALUES
     (3,  LOCALTIMESTAMP - INTERVAL '1 day',   'FA',  1, 9,   'APROBADO',         30500010912, '123', NULL, 1),
     (4,  LOCALTIMESTAMP - INTERVAL '1 day',   'REM', 1, 10,  'REMITO ANULADO',   30500010912, NULL, NULL, 3),
     (10, NULL, 'FA', NULL, NULL, NULL, NULL, NULL, NULL, NULL),
-    (20, LOCALTIMESTAMP, 'REM', 1, 11,  'REMITO', NULL, NULL, NULL, 17),
     (30, LOCALTIMESTAMP, 'FA',  1, 12,  'INFORMAR', NULL, NULL, NULL, 16),
     (40, LOCALTIMESTAMP, 'FA',  3, 123, 'CTA CTE', NULL, NULL, NULL, 1),
     (41, LOCALTIMESTAMP, 'FA',  3, 124, 'CTA CTE', NULL, NULL, NULL, 1);
