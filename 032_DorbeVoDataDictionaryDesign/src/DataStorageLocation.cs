@@ -10,6 +10,7 @@ namespace DorbeVo.DataDictionary.Design
         /// </summary>
         Application = 0,
         Dictionary = 1,
-        Template = 2
+        Template = 2,
+        File = 3
     }
 }

@@ -16,6 +16,9 @@ namespace DorbeVo.DataDictionary.Design
         ScreenControl = 5,
         ReportControl = 6,
         Xml = 7,
-        Txa = 8
+        Txa = 8,
+        ADO = 9, Author = 10, CSharp = 11, VBNet = 12, ClarionCode = 13, ClarionCodeOtherFormat = 14,
+        CompatibleTemplate = 15, Template = 16, Field = 17, FullControl = 18, Name = 19, Tab = 20,
+        Text = 21, TransferAscii = 22
     }
 }

@@ -49,6 +49,13 @@ namespace DorbeVo.DataDictionary.Design
         VIEW = 37,
         BSTRING = 42,
         ASTRING = 43,
-        REPORT = 47
+        REPORT = 47,
+        /// <summary>
+        /// The data dictionary's own kinds, numbered past the language's type codes.
+        /// </summary>
+        Undefined = 100, None = 101, AnyType = 102, Application = 103, BlobPointer = 104, Double = 105,
+        Float = 106, FROMBASE = 107, FString = 108, GRID = 109, IMAGE = 110, Index = 111, Interface = 112,
+        MULTI_GROUP = 113, MULTI_QUEUE = 114, PictureString = 115, QWORD = 116, Reference = 117,
+        Related = 118, UString = 119
     }
 }

@@ -13,6 +13,7 @@ namespace DorbeVo.DataDictionary.Design
         InRange = 2,
         Boolean = 3,
         InFile = 4,
-        InList = 5
+        InList = 5,
+        RULSet = 6
     }
 }

@@ -7,6 +7,7 @@ namespace DorbeVo.DataDictionary.Design
     {
         Normal,
         First,
-        Last
+        Last,
+        NotSet = 3
     }
 }
