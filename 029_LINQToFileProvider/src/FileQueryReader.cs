@@ -4,7 +4,6 @@ using System.Linq.Expressions;
 using System.Linq.Data.Query;
 using Clarion;
 using LINQToFileProvider.Data;
-using Clarion.Xml;
 using LINQToFileProvider.Language;
 
 namespace LINQToFileProvider

@@ -213,7 +213,7 @@ namespace LINQToFileProvider.Language
                     string index = (string)k.GetProp(PROP.FIELD,j);
                     int i;
                     int.TryParse(index, out i);
-                    string comp = (string)k.GetFileProp(PROP.COMPONENT, i);
+                    string comp = (string)k.GetFileProp(PROP.LABEL, i);
                     // m_pre may be null when the file name has no ".", and ToUpper then throws
                     // here.
                     comp = comp.Contains(":") ? comp.Replace(m_pre.ToUpper() + ":", "") : comp;
@@ -231,7 +231,7 @@ namespace LINQToFileProvider.Language
             string num = (string)key.GetProp(PROP.FIELD, index);
             int i;
             int.TryParse(num, out i);
-            string comp = (string)key.GetFileProp(PROP.COMPONENT, i);
+            string comp = (string)key.GetFileProp(PROP.LABEL, i);
             if (!comp.Contains(":"))
                 return comp;
             return comp.Replace(pre.ToUpper() + ":", "");

@@ -286,6 +286,14 @@ namespace LINQToFileProvider.Language
 
         #region RTL
         /// <summary>
+        /// CheckOpen results a caller tells apart: Shared means the file was already open.
+        /// </summary>
+        public static class Open
+        {
+            public const int Shared = (int)ErrorCode.FileAlreadyOpen;
+        }
+
+        /// <summary>
         /// Check for any errors that occur while opening a table.
         /// <remarks>Throws InvalidOperationException if can't open the file.</remarks>
         /// </summary>

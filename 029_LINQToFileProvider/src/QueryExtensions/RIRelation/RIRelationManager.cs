@@ -5,7 +5,6 @@ using LINQToFileProvider.Language;
 using System.Collections;
 using System.Reflection;
 using System.Collections.ObjectModel;
-using LINQToFileProvider.NativeInterface;
 
 namespace LINQToFileProvider.QueryExtensions.RIRelation
 {
@@ -43,7 +42,7 @@ namespace LINQToFileProvider.QueryExtensions.RIRelation
         ReadOnlyCollection<string> PrimaryKeys { get; }
         bool IsPrimaryField(string field);
         bool ProcessRestrict(List<ChangedField> changedFields);
-        IEnumerable ProcessCascade(List<ChangedField> changedFields);
+        IEnumerable<CGroup> ProcessCascade(List<ChangedField> changedFields);
         /// <summary>
         /// Calls to this and FinishProcessing are meant to be paired around restrict or cascade
         /// work.

@@ -1,0 +1,151 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using Clarion;
+using Clarion.RTL;
+using LINQToFileProvider.QueryExtensions;
+using LINQToFileProvider.QueryExtensions.RIRelation;
+using Xunit;
+
+namespace LINQToFileProvider.Tests
+{
+    public class ProviderTests : IDisposable
+    {
+        readonly string m_dir;
+        readonly CustomerFile m_customers;
+        readonly OrderFile m_orders;
+
+        public ProviderTests()
+        {
+            m_dir = Path.Combine(Path.GetTempPath(), "linqfile-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(m_dir);
+            m_customers = new CustomerFile(Path.Combine(m_dir, "customer.dat"));
+            m_orders = new OrderFile(Path.Combine(m_dir, "orders.dat"));
+            RTLProcs.CREATE(m_customers);
+            RTLProcs.OPEN(m_customers);
+            AddCustomer(3, "Charlie", 300);
+            AddCustomer(1, "alice", 100);
+            AddCustomer(2, "Bob", 50);
+            AddCustomer(4, "Dora", 400);
+            RTLProcs.CLOSE(m_customers);
+            RTLProcs.CREATE(m_orders);
+            RTLProcs.OPEN(m_orders);
+            AddOrder(10, 3, "pen");
+            AddOrder(11, 1, "ink");
+            AddOrder(12, 3, "pad");
+            RTLProcs.CLOSE(m_orders);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(m_dir, true);
+        }
+
+        void AddCustomer(int id, string name, int credit)
+        {
+            m_customers.RECORD.ID = id;
+            m_customers.RECORD.Name.AssignString(name);
+            m_customers.RECORD.Credit = credit;
+            RTLProcs.ADD(m_customers);
+            Assert.Equal(0, RTLProcs.ERRORCODE());
+        }
+
+        void AddOrder(int id, int custId, string item)
+        {
+            m_orders.RECORD.ID = id;
+            m_orders.RECORD.CustID = custId;
+            m_orders.RECORD.Item.AssignString(item);
+            RTLProcs.ADD(m_orders);
+            Assert.Equal(0, RTLProcs.ERRORCODE());
+        }
+
+        static string Trim(ClaString s)
+        {
+            return s.ToString().TrimEnd();
+        }
+
+        [Fact]
+        public void QueryFiltersOrdersProjectsAndTakes()
+        {
+            FileQueryProvider provider = new FileQueryProvider();
+            IQueryable<CustomerRecord> customers = provider.GetQueryableFile<CustomerRecord>(m_customers);
+            int least = 60;
+
+            var names = (from c in customers
+                         where c.Credit > least
+                         orderby c.Credit descending
+                         select c.Name).Take(2).ToList();
+
+            Assert.Equal(new[] { "Dora", "Charlie" }, names.Select(Trim));
+
+            List<CustomerRecord> all = customers.OrderBy(c => c.ID).Skip(1).ToList();
+            Assert.Equal(new[] { 2, 3, 4 }, all.Select(c => c.ID));
+            Assert.Equal(new[] { "Bob", "Charlie", "Dora" }, all.Select(c => Trim(c.Name)));
+        }
+    
+        List<string> Orders()
+        {
+            FileQueryProvider provider = new FileQueryProvider();
+            return provider.GetQueryableFile<OrderRecord>(m_orders).OrderBy(o => o.ID)
+                .Select(o => o.ID + ":" + o.CustID + ":" + o.Item.ToString().TrimEnd()).ToList();
+        }
+
+        [Fact]
+        public void DataViewWritesEditsAdditionsAndRemovals()
+        {
+            FileQueryProvider provider = new FileQueryProvider();
+            IQueryable<CustomerRecord> query = provider.GetQueryableFile<CustomerRecord>(m_customers).Where(c => c.Credit >= 100).OrderBy(c => c.Name);
+            FileDataView<CustomerRecord> view = provider.GetDataView(query);
+            // the VIEW's ORDER tells case apart
+            Assert.Equal(new[] { "Charlie", "Dora", "alice" }, view.Cast<CustomerRecord>().Select(c => Trim(c.Name)));
+
+            // an edit through the view's binding properties, as a grid makes it
+            PropertyDescriptor credit = view.GetItemProperties(null)["Credit"];
+            credit.SetValue(((IList)view)[0], 150);
+            view.RemoveAt(2);
+            CustomerRecord added = (CustomerRecord)((IBindingList)view).AddNew();
+            added.ID = 9;
+            added.Name.AssignString("Eve");
+            added.Credit = 900;
+
+            provider.SubmitChanges(view);
+
+            var stored = provider.GetQueryableFile<CustomerRecord>(m_customers).OrderBy(c => c.ID)
+                .Select(c => c.ID + ":" + c.Name.ToString().TrimEnd() + ":" + c.Credit).ToList();
+            Assert.Equal(new[] { "2:Bob:50", "3:Charlie:150", "4:Dora:400", "9:Eve:900" }, stored);
+        }
+
+        [Fact]
+        public void RelationCascadesUpdatesAndDeletesToRelatedRecords()
+        {
+            FileQueryProvider provider = new FileQueryProvider();
+            // Customer.ID (field 1) to the components of Orders' CustKey
+            provider.AddRIRelation(m_customers, m_orders, RIAction.Cascade, RIAction.Cascade, m_orders.CustKey, 1);
+
+            FileDataView<CustomerRecord> view = provider.GetDataView(provider.GetQueryableFile<CustomerRecord>(m_customers).OrderBy(c => c.ID));
+            CustomerRecord charlie = view.Cast<CustomerRecord>().Single(c => c.ID == 3);
+            view.GetItemProperties(null)["ID"].SetValue(charlie, 7);
+            view.RemoveAt(0); // alice, ID 1
+            provider.SubmitChanges(view);
+
+            Assert.Equal(new[] { "10:7:pen", "12:7:pad" }, Orders());
+        }
+
+        [Fact]
+        public void AddedRecordsAreNumberedByTheAutoIncrementKey()
+        {
+            FileQueryProvider provider = new FileQueryProvider();
+            provider.AddAutoInc(m_customers, m_customers.IdKey, 0);
+            FileDataView<CustomerRecord> view = provider.GetDataView(provider.GetQueryableFile<CustomerRecord>(m_customers));
+            CustomerRecord added = (CustomerRecord)((IBindingList)view).AddNew();
+            added.Name.AssignString("Eve");
+            provider.SubmitChanges(view);
+
+            Assert.Equal(5, provider.GetQueryableFile<CustomerRecord>(m_customers).Where(c => c.Name == "Eve").Select(c => c.ID).Single());
+            Assert.Throws<InvalidClarionOperationException>(() => view.GetItemProperties(null)["ID"].SetValue(((IList)view)[0], 8));
+        }
+    }
+}
