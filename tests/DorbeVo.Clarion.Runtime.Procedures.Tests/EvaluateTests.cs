@@ -70,11 +70,13 @@ namespace DorbeVo.Clarion.Runtime.Procedures.Tests
             {
                 Assert.Equal("10", RTLProcs.EVALUATE("n * 2"));
                 Assert.Equal("ABC-6.5", RTLProcs.EVALUATE("UPPER(S) & '-' & (R + N)"));
+                Assert.Equal("bc|c", RTLProcs.EVALUATE("S[2:3] & '|' & S[3]"));
                 n.m_iValue = 7;
                 r.m_fValue = 0.25;
                 s.AssignString("xyz");
                 Assert.Equal("14", RTLProcs.EVALUATE("n * 2"));
                 Assert.Equal("XYZ-7.25", RTLProcs.EVALUATE("UPPER(S) & '-' & (R + N)"));
+                Assert.Equal("yz", RTLProcs.EVALUATE("S[2:3]"));
                 Assert.Equal("1", RTLProcs.EVALUATE("N > 6 AND S = 'xyz'"));
             }
             finally

@@ -253,7 +253,7 @@ namespace Clarion.Driver
         /// </summary>
         public unsafe Ufo* Select(uint t, uint u)
         {
-            return this.That.Select(t);
+            return this.That.Select(t, u);
         }
 
         public unsafe Ufo* Designate(uint t)

@@ -616,7 +616,9 @@ namespace Clarion.Driver
                             // The evaluator checks the actual argument count p against the
                             // function's binding, for example LEFT with 3 arguments fails.
                             if (_->evaluator->IsValid((IVALUE*) f, p) != 0) {
-                                return (node*) f;
+                                // A bound variable comes as NAME('NAME') and may be sliced
+                                // like a variable, so the call can take subscripts too.
+                                return ParseIndex((node*) f);
                             }
                         }
 

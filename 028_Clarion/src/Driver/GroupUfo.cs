@@ -63,7 +63,7 @@ public partial struct GroupUfo : IGroupUfo {
     public void Assign(ref Ufo u) {That.Assign(ref u);}
     public unsafe VarUfo *AClone(sbyte copy) {return That.AClone(copy);}
     public unsafe Ufo *Select(uint t) {return That.Select(t);}
-    public unsafe Ufo *Select(uint t, uint u) {return That.Select(t);}
+    public unsafe Ufo *Select(uint t, uint u) {return That.Select(t, u);}
     public unsafe Ufo *Designate(uint t) {return That.Designate(t);}
     public uint Max() {return That.Max();}
     public uint Size() {return That.Size();}

@@ -770,9 +770,12 @@ namespace Clarion.Driver
                 }
             }
 
+        /// <summary>
+        /// The node's value as a temporary variable, so that it can be sliced or indexed.
+        /// </summary>
         public override unsafe Ufo * U(ref EVALUATOR  e)
             {
-                return null;
+                return make_ufo(ref e);
             }
 
         public override unsafe uint Type()

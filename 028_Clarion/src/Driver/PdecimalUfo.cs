@@ -87,7 +87,7 @@ namespace Clarion.Driver
 			/// <summary>
 			/// The second index is ignored, so this behaves like single-index Select.
 			/// </summary>
-			public unsafe  Ufo * Select(uint t, uint u) {return That.Select(t);}
+			public unsafe  Ufo * Select(uint t, uint u) {return That.Select(t, u);}
 			public unsafe  Ufo * Designate(uint t) {return That.Designate(t);}
 			public   uint Max() { return That.Max(); }
 			public   uint Size() { return That.Size(); }

@@ -121,7 +121,7 @@ namespace Clarion.Driver
         /// <summary>
         /// The second argument is ignored; this behaves like the one-argument Select.
         /// </summary>
-        public unsafe Ufo* Select (uint t ,uint u) { return That.Select( t) ; }
+        public unsafe Ufo* Select (uint t ,uint u) { return That.Select( t, u) ; }
         public unsafe Ufo* Designate (uint t) { return That.Designate( t) ; }
         public   uint Max () { return That.Max() ; }
         public   uint Size () { return That.Size() ; }

@@ -68,7 +68,7 @@ namespace Clarion.Driver
 		 /// <summary>
 		 /// The second bound u is dropped, so this overload behaves exactly like Select(t).
 		 /// </summary>
-		 public unsafe  Ufo  * Select( uint t, uint u) { return That.Select(  t); }
+		 public unsafe  Ufo  * Select( uint t, uint u) { return That.Select(  t, u); }
 		 public unsafe  Ufo  * Designate( uint t) { return That.Designate(  t); }
 		 public  uint Max() { return That.Max(); }
 		 public  uint Size() { return That.Size(); }

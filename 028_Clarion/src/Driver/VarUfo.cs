@@ -208,7 +208,7 @@ namespace Clarion.Driver
 
         public unsafe Ufo* Select(uint t, uint u)
         {
-            return this.that.Select(t);
+            return this.that.Select(t, u);
         }
 
         public unsafe Ufo* Designate(uint t)
