@@ -19,7 +19,7 @@ namespace Wsfev1
         const string FormatoFecha = "yyyyMMdd";
 
         class Ticket { public string Sign; public DateTime Expira; public string Servicio; }
-        class Serie { public long UltimoNro; public DateTime UltimaFecha; }
+        class Serie { public long UltimoNro; public DateTime UltimaFecha; public readonly Dictionary<long, string> Caes = new Dictionary<long, string>(); }
 
         readonly Dictionary<string, Ticket> tickets = new Dictionary<string, Ticket>();
         readonly Dictionary<string, Serie> series = new Dictionary<string, Serie>();
@@ -195,6 +195,8 @@ namespace Wsfev1
                     dr.Add(new XElement(Fe + "Resultado", "A"),
                         new XElement(Fe + "CAE", cae),
                         new XElement(Fe + "CAEFchVto", fch.AddDays(10).ToString(FormatoFecha)));
+                    for (long nro = desde; nro <= hasta; nro++)
+                        serie.Caes[nro] = cae + " " + fch.AddDays(10).ToString(FormatoFecha);
                     siguiente = hasta + 1;
                     fechaSerie = fch;
                 }
