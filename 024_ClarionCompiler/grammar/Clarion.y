@@ -179,9 +179,11 @@ member      : sep
             | proto sep
             ;
 
-simpdecl    : label vtype arglist                   {simpdecl1}
-            | label CAT vtype                       {simpdecl3}
+simpdecl    : vardecl                               {constraint}
             | simpdecl COMMA dataattr
+            ;
+vardecl     : label vtype arglist                   {simpdecl1}
+            | label CAT vtype                       {simpdecl3}
             ;
 
 label       : %empty                                {label0}
@@ -438,6 +440,7 @@ loopkw      : LOOP                                  {loop0}
 exprs       : %empty                                {param0}
             | expr                                  {exprs1}
             | exprs COMMA expr                      {exprs2}
+            | exprs COLON expr                      {exprs2}
             | exprs COMMA                           {param0}
             ;
 

@@ -68,11 +68,13 @@ Show  PROCEDURE(STRING s)
 X  LONG
 R  REAL
 S  CLASTRING(10)
+A  LONG,DIM(3)
   CODE
   X = Add(2, 3) * 4
   R = X / 8
   S = 'abc'
-  Show(X & ' ' & R & ' ' & UPPER(S) & ' ' & LEN(CLIP(S)) & ' ' & SUB('abcdef', 2, 3))
+  A[2] = X + 1
+  Show(X & ' ' & R & ' ' & UPPER(S) & ' ' & LEN(CLIP(S)) & ' ' & SUB('abcdef', 2, 3) & ' ' & A[2])
 
 Add PROCEDURE(LONG a, LONG b)
 T  LONG
@@ -84,8 +86,9 @@ Show PROCEDURE(STRING s)
   CODE
   System.Console.WriteLine(s)
 ");
-            // .NET strings are indexed from 0 (SUB of a string literal), a CLASTRING keeps its length.
-            Assert.Equal("20 2.5 ABC        3 cde\n", output);
+            // .NET strings and arrays are indexed from 0 (SUB of a string literal, DIM), a
+            // CLASTRING keeps its length.
+            Assert.Equal("20 2.5 ABC        3 cde 21\n", output);
         }
 
         [Fact]

@@ -69,6 +69,23 @@ namespace ClarionCompiler.AST
             Imported = true;
         }
 
+        bool m_bAttributesApplied;
+
+        /// <summary>
+        /// Resolves the declaration, then applies its source attributes once (procedures and
+        /// namespaces apply theirs in their own resolution).
+        /// </summary>
+        public override CASTElement ResolveNames(CASTElement oParent, CASTClassDecl oOwnerClass, object oParams)
+        {
+            CASTElement oRet = base.ResolveNames(oParent, oOwnerClass, oParams);
+            if (!m_bAttributesApplied && !Imported && !(this is CASTProcedureDecl) && !(this is CASTNamespace))
+            {
+                m_bAttributesApplied = true;
+                ProcessAttributes();
+            }
+            return oRet;
+        }
+
         /// <summary>Applies the attributes every declaration knows; subclasses add their own.</summary>
         public virtual void ProcessAttributes()
         {
