@@ -49,7 +49,7 @@ CREATE TABLE Empresas_Suc (
     Id_Sucursal  integer PRIMARY KEY,
     Sucursal_Nro integer NOT NULL
 );
-INSERT INTO Empresas_Suc VALUES (1, 2);
+INSERT INTO Empresas_Suc VALUES (2, 2);
 
 CREATE TABLE Cbtes_Tipos (
     Id_Tipo_Cbte       varchar(10) PRIMARY KEY,
@@ -65,11 +65,11 @@ CREATE TABLE Cbtes_Tipos (
     Id_Unid_Negocio    integer
 );
 INSERT INTO Cbtes_Tipos VALUES
-    ('FA',   'FACTURA',  'A', 1, '1',   1,  0, 1, 1, 1, 1),
-    ('NCA',  'N.CRED.',  'A', 1, '3',   -1, 0, 1, 1, 1, 1),
-    ('FB',   'FACTURA',  'B', 1, '6',   1,  0, 1, 0, 1, 1),
-    ('FCEA', 'FCE MIPYME', 'A', 1, '201', 1, 0, 1, 1, 1, 1),
-    ('REM',  'REMITO',   'R', 0, '91',  0,  1, 1, 1, 1, 1);
+    ('FA',   'FACTURA',  'A', 1, '1',   1,  0, 2, 1, 1, 1),
+    ('NCA',  'N.CRED.',  'A', 1, '3',   -1, 0, 2, 1, 1, 1),
+    ('FB',   'FACTURA',  'B', 1, '6',   1,  0, 2, 0, 1, 1),
+    ('FCEA', 'FCE MIPYME', 'A', 1, '201', 1, 0, 2, 1, 1, 1),
+    ('REM',  'REMITO',   'R', 0, '91',  0,  1, 2, 1, 1, 1);
 
 -- Id_Tributario of a VAT condition is the buyer document type sent to the service.
 CREATE TABLE Iva (
@@ -216,11 +216,11 @@ INSERT INTO Cbtes (Id_Trans, Fecha, Id_Tipo_Cbte, Id_Sucursal, Comprobante_Nro, 
     Imp_IVA, Imp_IVA2, Imp_IVA3, Imp_NoGravado, Imp_Exento, Imp_Percep, Imp_Percepcion_IB, Imp_Percepcion_Iva,
     Imp_DescEspecial, Imp_DescFin, Imp_Bonificacion, Imp_Total, Saldo, Cantidad, Fecha_Venc, id_cond_pago, Flag_Lote,
     Id_Trans_Origen, Nro_Djai, Id_Centro_Costo) VALUES
-    (1001, CURRENT_DATE, 'FA', 1, 0, 2, 'CLIENTE RESPONSABLE S.A.', 30500010912,
+    (1001, CURRENT_DATE, 'FA', 2, 0, 2, 'CLIENTE RESPONSABLE S.A.', 30500010912,
      16, '$', 1, 1000, 1000, 0, 0, 21, 0, 0, 210, 0, 0, 0, 0, 30, 30, 0, 0, 0, 0, 1240, 1240, 2, CURRENT_DATE + 30, 2, 0, 0, '', 1),
-    (1002, CURRENT_DATE, 'FA', 1, 0, 3, 'COMERCIO DEL CENTRO S.R.L.', 30714256544,
+    (1002, CURRENT_DATE, 'FA', 2, 0, 3, 'COMERCIO DEL CENTRO S.R.L.', 30714256544,
      16, '$', 1, 500, 500, 0, 0, 21, 0, 0, 105, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 600, 0, 1, NULL, 1, 0, 0, '', 1),
-    (1003, CURRENT_DATE, 'FB', 1, 0, 1, 'CONSUMIDOR FINAL', 0,
+    (1003, CURRENT_DATE, 'FB', 2, 0, 1, 'CONSUMIDOR FINAL', 0,
      16, '$', 1, 500, 500, 0, 0, 10.5, 0, 0, 52.5, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 552.5, 0, 1, NULL, 1, 0, 0, '', 1);
 
 INSERT INTO Cbtes_Items VALUES

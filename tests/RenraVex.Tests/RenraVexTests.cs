@@ -79,7 +79,7 @@ namespace RenraVex.Tests
             // On account: state 1 and the account movement approved and described.
             Assert.Equal(1, Convert.ToInt32(Leer("SELECT Id_Estado_Cbte FROM Cbtes WHERE Id_Trans = 1001")));
             Assert.Equal(1, Convert.ToInt32(Leer("SELECT Id_Estado_Cbte FROM Clientes_CtaCte WHERE Id_Trans = 1001")));
-            Assert.Equal("FACTURA A 0001-00000004", (string)Leer("SELECT Descripcion FROM Clientes_CtaCte WHERE Id_Trans = 1001"));
+            Assert.Equal("FACTURA A 0002-00000004", (string)Leer("SELECT Descripcion FROM Clientes_CtaCte WHERE Id_Trans = 1001"));
             Assert.Equal("P", ((string)Leer("SELECT Estado FROM Cbtes_Procesos WHERE Id_Trans = 1001 AND Tipo = 'I'")).Trim());
             // Cash sale: state 2 and the cash movement approved; its type is not printed.
             Assert.Equal(2, Convert.ToInt32(Leer("SELECT Id_Estado_Cbte FROM Cbtes WHERE Id_Trans = 1003")));
