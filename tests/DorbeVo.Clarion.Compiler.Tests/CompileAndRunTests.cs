@@ -184,6 +184,41 @@ I  LONG
         }
 
         [Fact]
+        public void FileWrittenAndReadBackInKeyOrder()
+        {
+            string output = CompileAndRun(
+@"  PROGRAM
+People  FILE,DRIVER('TOPSPEED'),CREATE,PRE(PEO),NAME('people.dat')
+ByName    KEY(PEO:Name),DUP,NOCASE
+Record    RECORD
+Name        CLASTRING(20)
+Age         SIGNED
+          END
+        END
+  CODE
+  CREATE(People)
+  OPEN(People)
+  PEO:Name = 'Zed'
+  PEO:Age = 50
+  ADD(People)
+  PEO:Name = 'Amy'
+  PEO:Age = 20
+  ADD(People)
+  CLOSE(People)
+  OPEN(People)
+  SET(PEO:ByName)
+  LOOP
+    NEXT(People)
+    IF ERRORCODE() THEN BREAK.
+    System.Console.WriteLine(CLIP(PEO:Name) & ' ' & PEO:Age)
+  END
+  CLOSE(People)
+");
+            Assert.Equal("Amy 20\nZed 50\n", output);
+            Assert.True(File.Exists(Path.Combine(m_dir, "people.dat")));
+        }
+
+        [Fact]
         public void ReportPrintedToPages()
         {
             string output = CompileAndRun(
