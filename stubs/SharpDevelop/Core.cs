@@ -34,6 +34,11 @@ namespace ICSharpCode.Core
         {
             Console.Error.WriteLine(StringParser.Parse(message));
         }
+
+        public static void ShowMessage(string message, string caption)
+        {
+            Console.Error.WriteLine(StringParser.Parse(caption) + ": " + StringParser.Parse(message));
+        }
     }
 
     public interface IStringTagProvider
@@ -133,6 +138,11 @@ namespace ICSharpCode.Core
             return defaultValue;
         }
 
+        public bool Contains(string key)
+        {
+            return values.ContainsKey(key);
+        }
+
         public void Set<T>(string key, T value)
         {
             object old;
@@ -156,6 +166,11 @@ namespace ICSharpCode.Core
         public static void Set<T>(string key, T value)
         {
             properties.Set(key, value);
+        }
+
+        /// <summary>The settings live in memory only, so there is nothing to write.</summary>
+        public static void Save()
+        {
         }
     }
 

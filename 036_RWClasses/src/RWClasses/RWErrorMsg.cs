@@ -3,8 +3,6 @@ using System.Data.OleDb;
 using System.Data.SqlClient;
 using System.Resources;
 
-using DataDictionary = Clarion.Data.DataDictionary;
-
 namespace RWClasses
 {
   /// <summary>
@@ -21,6 +19,7 @@ namespace RWClasses
     ER_NoDataFile,
     ER_MustSelectFile,
     ER_FileMustBe,
-    MSG_Synchronize
+    MSG_Synchronize,
+    RWInvalidDictionaryFileErr
   }
 }

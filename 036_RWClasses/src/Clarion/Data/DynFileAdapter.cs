@@ -1,0 +1,117 @@
+using System;
+using System.Data;
+using System.Data.Common;
+using System.IO;
+
+namespace Clarion.Data
+{
+  /// <summary>
+  /// DynFileAdapter is the data adapter of a report: a ClaFileDataAdapter whose view is described
+  /// by an RWViewDescriptor (files, joins, paths, pictures) instead of being compiled in.
+  /// </summary>
+  public class DynFileAdapter : ClaFileDataAdapter
+  {
+    private static bool m_bRTLReady;
+    private static string m_sBasePath;
+
+    private RWClasses.RWViewDescriptor m_ViewDescriptor;
+
+    /// <summary>
+    /// Sets up the runtime for the reports. The file driver of this build is managed and needs no
+    /// set-up, so this only marks the runtime ready.
+    /// </summary>
+    public static void InitRTL()
+    {
+      m_bRTLReady = true;
+    }
+
+    public static void FinishRTL()
+    {
+      m_bRTLReady = false;
+    }
+
+    /// <summary>
+    /// Attaches the calling program to the runtime; the runtime must have been set up.
+    /// </summary>
+    public static void AttachToClarion()
+    {
+      if (!m_bRTLReady)
+        throw new InvalidOperationException("The report runtime is not initialized");
+    }
+
+    /// <summary>
+    /// Relative file paths of a view are read from the directory of this file (a report library);
+    /// null goes back to the current directory.
+    /// </summary>
+    public static void SetBasePath(string fileName)
+    {
+      m_sBasePath = string.IsNullOrEmpty(fileName) ? null : Path.GetDirectoryName(Path.GetFullPath(fileName));
+    }
+
+    public static string BasePath
+    {
+      get { return m_sBasePath; }
+    }
+
+    public RWClasses.RWViewDescriptor ViewDescriptor
+    {
+      get { return m_ViewDescriptor; }
+      set { m_ViewDescriptor = value; }
+    }
+
+    public DbCommand SelectCommand { get; set; }
+    public DbCommand InsertCommand { get; set; }
+    public DbCommand UpdateCommand { get; set; }
+    public DbCommand DeleteCommand { get; set; }
+
+    /// <summary>
+    /// The full path of a file of the view: the path given for its mask, read from the base path
+    /// when relative, else the file name itself.
+    /// </summary>
+    public string GetFilePath(string file)
+    {
+      string path = file;
+      if (m_ViewDescriptor != null && m_ViewDescriptor.FilePaths != null)
+      {
+        foreach (RWClasses.RWPath p in m_ViewDescriptor.FilePaths)
+        {
+          if (string.Equals(p.Mask, file, StringComparison.OrdinalIgnoreCase))
+          {
+            path = p.Path;
+            if (p.IsRelative && m_sBasePath != null)
+              path = Path.Combine(m_sBasePath, path);
+            break;
+          }
+        }
+      }
+      return path;
+    }
+
+    /// <summary>
+    /// With a file or view opened, the schema comes from it; otherwise from the descriptor: one
+    /// column for each field whose picture the descriptor holds.
+    /// </summary>
+    public override DataTable[] FillSchema(DataSet dataSet, SchemaType schemaType)
+    {
+      if (Source != null)
+        return base.FillSchema(dataSet, schemaType);
+      if (m_ViewDescriptor == null)
+        throw new InvalidOperationException("DynFileAdapter has no view descriptor");
+      if (dataSet == null)
+        throw new ArgumentNullException("dataSet");
+      string name = "Table";
+      if (schemaType == SchemaType.Mapped && TableMappings.Contains("Table"))
+        name = TableMappings["Table"].DataSetTable;
+      DataTable table = dataSet.Tables.Contains(name) ? dataSet.Tables[name] : dataSet.Tables.Add(name);
+      if (m_ViewDescriptor.Pictures != null)
+      {
+        foreach (RWClasses.RWPictureInfo pic in m_ViewDescriptor.Pictures)
+        {
+          if (!table.Columns.Contains(pic.Name))
+            table.Columns.Add(pic.Name, typeof(string)).Caption = pic.Picture;
+        }
+      }
+      return new DataTable[] { table };
+    }
+  }
+}
