@@ -4,7 +4,6 @@ using System.Data;
 using System.Drawing;
 using System.Windows.Forms;
 using Clarion.Windows.Forms.Design;
-using DorbeVo.Windows.Forms;
 using System.ComponentModel.Design;
 using System.ComponentModel;
 using System.Reflection;

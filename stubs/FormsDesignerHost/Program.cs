@@ -1,0 +1,116 @@
+// Stands in for the IDE's forms designer host: a design surface holding a form with a List
+// control. Its menu carries the List designer's commands (Edit columns..., the style editors) and
+// the List's component editor (Ctrl+E), as the IDE offers them. "--edit-columns" opens the column
+// editor dialog at start.
+using System;
+using System.Collections;
+using System.ComponentModel;
+using System.ComponentModel.Design;
+using System.Drawing;
+using System.Windows.Forms;
+using System.Windows.Forms.Design;
+using Clarion.Windows.Forms;
+using Clarion.Windows.Forms.Design;
+
+namespace FormsDesignerHost
+{
+    /// <summary>The host's dialog service: the designer's dialogs open over the host window.</summary>
+    class UIService : IUIService
+    {
+        public IWin32Window Owner;
+
+        public IDictionary Styles { get { return new Hashtable(); } }
+        public bool CanShowComponentEditor(object component) { return false; }
+        public IWin32Window GetDialogOwnerWindow() { return Owner; }
+        public void SetUIDirty() { }
+        public bool ShowComponentEditor(object component, IWin32Window parent) { return false; }
+        public DialogResult ShowDialog(Form form) { return form.ShowDialog(Owner); }
+        public void ShowError(string message) { MessageBox.Show(Owner, message); }
+        public void ShowError(Exception ex) { MessageBox.Show(Owner, ex.Message); }
+        public void ShowError(Exception ex, string message) { MessageBox.Show(Owner, message); }
+        public void ShowMessage(string message) { MessageBox.Show(Owner, message); }
+        public void ShowMessage(string message, string caption) { MessageBox.Show(Owner, message, caption); }
+        public DialogResult ShowMessage(string message, string caption, MessageBoxButtons buttons) { return MessageBox.Show(Owner, message, caption, buttons); }
+        public bool ShowToolWindow(Guid toolWindow) { return false; }
+    }
+
+    static class Program
+    {
+        [STAThread]
+        static void Main(string[] args)
+        {
+            Application.EnableVisualStyles();
+
+            DesignSurface surface = new DesignSurface();
+            surface.BeginLoad(typeof(Form));
+            IDesignerHost host = (IDesignerHost)surface.GetService(typeof(IDesignerHost));
+            UIService ui = new UIService();
+            ((IServiceContainer)surface.GetService(typeof(IServiceContainer))).AddService(typeof(IUIService), ui);
+
+            Form root = (Form)host.RootComponent;
+            root.Text = "Form1";
+            root.Size = new Size(480, 320);
+            List list = (List)host.CreateComponent(typeof(List), "list1");
+            list.Location = new Point(12, 12);
+            list.Size = new Size(440, 250);
+            root.Controls.Add(list);
+            EntryListColumn name = new EntryListColumn();
+            name.CaptionText = "Name";
+            list.Columns.Add(name);
+            ListColumnGroup address = new ListColumnGroup();
+            address.CaptionText = "Address";
+            list.Columns.Add(address);
+            EntryListColumn city = new EntryListColumn();
+            city.CaptionText = "City";
+            address.SubColumns.Add(city);
+
+            Form window = new Form();
+            window.Text = "Forms designer - Form1";
+            window.Size = new Size(640, 480);
+            ui.Owner = window;
+            Control view = (Control)surface.View;
+            view.Dock = DockStyle.Fill;
+            window.Controls.Add(view);
+
+            MenuStrip menu = new MenuStrip();
+            ToolStripMenuItem listMenu = new ToolStripMenuItem("List");
+            menu.Items.Add(listMenu);
+            ComponentDesigner designer = host.GetDesigner(list) as ComponentDesigner;
+            if (designer != null)
+            {
+                foreach (DesignerActionList actions in designer.ActionLists)
+                {
+                    foreach (DesignerActionItem item in actions.GetSortedActionItems())
+                    {
+                        DesignerActionMethodItem method = item as DesignerActionMethodItem;
+                        if (method == null)
+                            continue;
+                        ToolStripMenuItem menuItem = new ToolStripMenuItem(method.DisplayName);
+                        menuItem.Click += delegate { method.Invoke(); };
+                        listMenu.DropDownItems.Add(menuItem);
+                    }
+                }
+            }
+            ToolStripMenuItem editor = new ToolStripMenuItem("Component editor");
+            editor.ShortcutKeys = Keys.Control | Keys.E;
+            editor.Click += delegate { OpenComponentEditor(list); };
+            listMenu.DropDownItems.Add(editor);
+            window.MainMenuStrip = menu;
+            window.Controls.Add(menu);
+
+            if (Array.IndexOf(args, "--edit-columns") >= 0)
+            {
+                window.Shown += delegate { window.BeginInvoke((MethodInvoker)delegate { OpenComponentEditor(list); }); };
+            }
+            Application.Run(window);
+        }
+
+        /// <summary>Opens the editor the List names in its Editor attribute, as the IDE does on Ctrl+E.</summary>
+        static void OpenComponentEditor(List list)
+        {
+            ComponentEditor editor = (ComponentEditor)TypeDescriptor.GetEditor(list, typeof(ComponentEditor));
+            if (editor != null)
+                editor.EditComponent(list);
+        }
+    }
+}

@@ -1,0 +1,84 @@
+using System;
+using System.Collections;
+using System.ComponentModel;
+using System.ComponentModel.Design;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using System.Windows.Forms.Design;
+using Clarion.Windows.Forms;
+using Clarion.Windows.Forms.Design;
+using Xunit;
+
+namespace DorbeVo.Clarion.Design.Tests
+{
+    // The column editor dialog as the designer opens it (Ctrl+E on a List), on a design surface.
+    public class ColumnEditorTests
+    {
+        /// <summary>The designer's dialog service; the test works the dialog once it is shown.</summary>
+        class UIService : IUIService
+        {
+            public Action<Form> OnShown;
+
+            public IDictionary Styles { get { return new Hashtable(); } }
+            public bool CanShowComponentEditor(object component) { return false; }
+            public IWin32Window GetDialogOwnerWindow() { return null; }
+            public void SetUIDirty() { }
+            public bool ShowComponentEditor(object component, IWin32Window parent) { return false; }
+            public DialogResult ShowDialog(Form form)
+            {
+                form.Shown += delegate { OnShown(form); };
+                return form.ShowDialog();
+            }
+            public void ShowError(string message) { }
+            public void ShowError(Exception ex) { }
+            public void ShowError(Exception ex, string message) { }
+            public void ShowMessage(string message) { }
+            public void ShowMessage(string message, string caption) { }
+            public DialogResult ShowMessage(string message, string caption, MessageBoxButtons buttons) { return DialogResult.OK; }
+            public bool ShowToolWindow(Guid toolWindow) { return false; }
+        }
+
+        static T Field<T>(Form form, string name)
+        {
+            return (T)form.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+        }
+
+        [Fact]
+        public void AddedAndMovedColumnsReachTheListOnOk()
+        {
+            using (DesignSurface surface = new DesignSurface())
+            {
+                surface.BeginLoad(typeof(Form));
+                IDesignerHost host = (IDesignerHost)surface.GetService(typeof(IDesignerHost));
+                UIService ui = new UIService();
+                ((IServiceContainer)surface.GetService(typeof(IServiceContainer))).AddService(typeof(IUIService), ui);
+                List list = (List)host.CreateComponent(typeof(List), "list1");
+                ((Form)host.RootComponent).Controls.Add(list);
+                EntryListColumn name = new EntryListColumn();
+                name.CaptionText = "Name";
+                list.Columns.Add(name);
+                EntryListColumn city = new EntryListColumn();
+                city.CaptionText = "City";
+                list.Columns.Add(city);
+
+                ui.OnShown = delegate(Form dialog)
+                {
+                    TreeView tree = Field<TreeView>(dialog, "columnsTreeView");
+                    tree.SelectedNode = tree.Nodes[0].Nodes[0];            // Name
+                    Field<ToolStripButton>(dialog, "btnAddGroup").PerformClick();  // a group after Name
+                    Field<ToolStripButton>(dialog, "btnMoveLeft").PerformClick();  // ... moved before it
+                    Assert.Equal(new[] { "ListColumnGroup", "Name", "City" }, tree.Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text));
+                    dialog.DialogResult = DialogResult.OK;
+                };
+
+                ComponentEditor editor = (ComponentEditor)TypeDescriptor.GetEditor(list, typeof(ComponentEditor));
+                Assert.IsType<ListEditor>(editor);
+                Assert.True(editor.EditComponent(list));
+
+                Assert.Equal(new[] { "ListColumnGroup", "Name", "City" }, list.Columns.Cast<BaseListColumn>().Select(c => c.CaptionText));
+                Assert.IsType<ListColumnGroup>(list.Columns[0]);
+            }
+        }
+    }
+}
