@@ -41,8 +41,23 @@ dataline    : sep
             | include sep
             ;
 
-include     : INCLUDE LPAR STR RPAR                 {include0}
-            | INCLUDE LPAR STR COMMA incattr RPAR   {include}
+/* INCLUDE('file'[, 'section'])[, ONCE]: include0/include1 take the names, include opens the
+   file. SECTION('name') starts a section of an included file. OMIT/COMPILE('terminator'[,
+   condition]) hand the skipping to the preprocessor. */
+include     : inchd                                 {include}
+            | INCLUDE STR                           {includestr}
+            | SECTION LPAR STR RPAR                 {section}
+            | omitcompile
+            ;
+inchd       : INCLUDE LPAR STR RPAR                 {include0}
+            | INCLUDE LPAR STR COMMA STR RPAR       {include1}
+            | inchd COMMA incattr
+            ;
+omitcompile : omitkw LPAR STR RPAR                  {omitcompile1}
+            | omitkw LPAR STR COMMA expr RPAR       {omitcompile2}
+            ;
+omitkw      : OMIT                                  {omitcompile0}
+            | COMPILE                               {omitcompile0}
             ;
 incattr     : ID                                    {incattr}
             | ONCE                                  {incattr}
@@ -175,6 +190,7 @@ members     : %empty
             | members member
             ;
 member      : sep
+            | include sep
             | datadecl sep
             | proto sep
             ;
@@ -225,6 +241,7 @@ mapitems    : %empty
             | mapitems mapitem
             ;
 mapitem     : sep
+            | include sep
             | proto sep
             | module1 mapitems END sep              {map1}
             ;
@@ -323,6 +340,7 @@ stmts       : %empty
             | stmts stmtline
             ;
 stmtline    : sep
+            | include sep
             | stmt sep
             | LABEL sep                             {stmtlabel}
             | LABEL stmt sep                        {lablstmt}
