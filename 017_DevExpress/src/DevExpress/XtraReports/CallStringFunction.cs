@@ -1,0 +1,9 @@
+using System;
+
+namespace DevExpress.XtraReports
+{
+    /// <summary>
+    /// Calls the native function at the given address and returns its text result.
+    /// </summary>
+    public delegate string CallStringFunction(IntPtr method);
+}

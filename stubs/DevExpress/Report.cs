@@ -1,0 +1,707 @@
+// Stand-in for the report model of the report library (DevExpress.XtraReports.UI): controls and
+// bands as plain objects, a report laid out as XML, and a report library file holding named report
+// layouts. A report prints as lines, one for each printed band, into text, CSV, HTML, RTF, MHT or
+// an image; its rows come from its DataSource, sorted by the detail band's sort fields and filtered
+// by FilterString (data-view expression syntax). Only the members the project calls are here.
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Data;
+using System.Drawing;
+using System.Drawing.Printing;
+using System.Globalization;
+using System.IO;
+using System.Text;
+using System.Windows.Forms;
+using System.Xml;
+using DevExpress.XtraPrinting;
+using DevExpress.XtraReports.Parameters;
+
+namespace DevExpress.XtraReports.UI
+{
+    [AttributeUsage(AttributeTargets.Field)]
+    public class BandTypeAttribute : Attribute
+    {
+        public BandTypeAttribute(Type type)
+        {
+            Type = type;
+        }
+
+        public Type Type { get; private set; }
+    }
+
+    public class XRControl : Component
+    {
+        XRControlCollection controls;
+        XRBindingCollection bindings = new XRBindingCollection();
+
+        public XRControl()
+        {
+            controls = new XRControlCollection(this);
+        }
+
+        public string Name { get; set; }
+        public virtual string Text { get; set; }
+        public int Left { get; set; }
+        public int Top { get; set; }
+        public int Width { get; set; }
+        public int Height { get; set; }
+        public XRControl Parent { get; internal set; }
+        public XRControlCollection Controls { get { return controls; } }
+        public XRBindingCollection DataBindings { get { return bindings; } }
+
+        public XtraReport Report
+        {
+            get
+            {
+                XRControl c = this;
+                while (c != null && !(c is XtraReport))
+                    c = c.Parent;
+                return (XtraReport)c;
+            }
+        }
+    }
+
+    public class XRControlCollection : Collection<XRControl>
+    {
+        readonly XRControl owner;
+
+        public XRControlCollection(XRControl owner)
+        {
+            this.owner = owner;
+        }
+
+        protected override void InsertItem(int index, XRControl item)
+        {
+            item.Parent = owner;
+            base.InsertItem(index, item);
+        }
+    }
+
+    public class XRLabel : XRControl
+    {
+    }
+
+    public class XRBinding
+    {
+        public XRBinding(string propertyName, object dataSource, string dataMember, string formatString)
+        {
+            PropertyName = propertyName;
+            DataSource = dataSource;
+            DataMember = dataMember;
+            FormatString = formatString;
+        }
+
+        public XRBinding(Parameter parameter, string propertyName, string formatString)
+        {
+            Parameter = parameter;
+            PropertyName = propertyName;
+            FormatString = formatString;
+        }
+
+        public string PropertyName { get; set; }
+        public object DataSource { get; set; }
+        public string DataMember { get; set; }
+        public string FormatString { get; set; }
+        public Parameter Parameter { get; set; }
+    }
+
+    public class XRBindingCollection : Collection<XRBinding>
+    {
+        public void Add(string propertyName, object dataSource, string dataMember, string formatString)
+        {
+            Add(new XRBinding(propertyName, dataSource, dataMember, formatString));
+        }
+
+        public XRBinding this[string propertyName]
+        {
+            get
+            {
+                foreach (XRBinding b in this)
+                    if (b.PropertyName == propertyName)
+                        return b;
+                return null;
+            }
+        }
+    }
+
+    public abstract class Band : XRControl
+    {
+        public abstract BandKind BandKind { get; }
+    }
+
+    public class TopMarginBand : Band { public override BandKind BandKind { get { return BandKind.TopMargin; } } }
+    public class BottomMarginBand : Band { public override BandKind BandKind { get { return BandKind.BottomMargin; } } }
+    public class PageHeaderBand : Band { public override BandKind BandKind { get { return BandKind.PageHeader; } } }
+    public class PageFooterBand : Band { public override BandKind BandKind { get { return BandKind.PageFooter; } } }
+    public class ReportHeaderBand : Band { public override BandKind BandKind { get { return BandKind.ReportHeader; } } }
+    public class ReportFooterBand : Band { public override BandKind BandKind { get { return BandKind.ReportFooter; } } }
+    public class GroupFooterBand : Band { public override BandKind BandKind { get { return BandKind.GroupFooter; } } }
+    public class DetailReportBand : Band { public override BandKind BandKind { get { return BandKind.DetailReport; } } }
+
+    public class DetailBand : Band
+    {
+        readonly GroupFieldCollection sortFields = new GroupFieldCollection();
+
+        public override BandKind BandKind { get { return BandKind.Detail; } }
+        public GroupFieldCollection SortFields { get { return sortFields; } }
+    }
+
+    public class GroupHeaderBand : Band
+    {
+        readonly GroupFieldCollection groupFields = new GroupFieldCollection();
+
+        public override BandKind BandKind { get { return BandKind.GroupHeader; } }
+        public GroupFieldCollection GroupFields { get { return groupFields; } }
+    }
+
+    public class GroupField
+    {
+        public GroupField()
+        {
+        }
+
+        public GroupField(string fieldName)
+        {
+            FieldName = fieldName;
+        }
+
+        public string FieldName { get; set; }
+        public XRColumnSortOrder SortOrder { get; set; }
+    }
+
+    public class GroupFieldCollection : Collection<GroupField>
+    {
+    }
+
+    public class BandCollection : Collection<Band>
+    {
+        readonly XRControl owner;
+
+        public BandCollection(XRControl owner)
+        {
+            this.owner = owner;
+        }
+
+        protected override void InsertItem(int index, Band item)
+        {
+            item.Parent = owner;
+            base.InsertItem(index, item);
+        }
+
+        public Band this[BandKind kind]
+        {
+            get
+            {
+                foreach (Band b in this)
+                    if (b.BandKind == kind)
+                        return b;
+                return null;
+            }
+        }
+    }
+
+    public class XtraReportBase : XRControl
+    {
+        readonly BandCollection bands;
+
+        public XtraReportBase()
+        {
+            bands = new BandCollection(this);
+        }
+
+        public BandCollection Bands { get { return bands; } }
+        public object DataSource { get; set; }
+        public string DataMember { get; set; }
+        public object DataAdapter { get; set; }
+    }
+
+    public class XtraReport : XtraReportBase
+    {
+        readonly ParameterCollection parameters = new ParameterCollection();
+        readonly ExportOptions exportOptions = new ExportOptions();
+
+        public ParameterCollection Parameters { get { return parameters; } }
+        public string FilterString { get; set; }
+        public ReportLibrary Library { get; set; }
+        public ExportOptions ExportOptions { get { return exportOptions; } }
+
+        #region layout
+        public void SaveLayout(Stream stream)
+        {
+            XmlWriterSettings settings = new XmlWriterSettings();
+            settings.Indent = true;
+            using (XmlWriter w = XmlWriter.Create(stream, settings))
+            {
+                w.WriteStartElement("XtraReport");
+                w.WriteAttributeString("Name", Name ?? "");
+                w.WriteAttributeString("FilterString", FilterString ?? "");
+                w.WriteAttributeString("DataMember", DataMember ?? "");
+                foreach (Parameter p in parameters)
+                {
+                    w.WriteStartElement("Parameter");
+                    w.WriteAttributeString("Name", p.Name ?? "");
+                    w.WriteAttributeString("Type", p.ParameterType.ToString());
+                    w.WriteAttributeString("Description", p.Description ?? "");
+                    w.WriteAttributeString("Visible", p.Visible.ToString());
+                    w.WriteAttributeString("Value", Convert.ToString(p.Value, CultureInfo.InvariantCulture));
+                    w.WriteEndElement();
+                }
+                foreach (Band b in Bands)
+                    WriteControl(w, b);
+                DataSet ds = DataSource as DataSet;
+                if (ds != null)
+                {
+                    w.WriteStartElement("DataSource");
+                    ds.WriteXml(w, XmlWriteMode.WriteSchema);
+                    w.WriteEndElement();
+                }
+                w.WriteEndElement();
+            }
+        }
+
+        static void WriteControl(XmlWriter w, XRControl c)
+        {
+            w.WriteStartElement("Control");
+            w.WriteAttributeString("Type", c.GetType().Name);
+            w.WriteAttributeString("Name", c.Name ?? "");
+            w.WriteAttributeString("Text", c.Text ?? "");
+            w.WriteAttributeString("Bounds", string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3}", c.Left, c.Top, c.Width, c.Height));
+            GroupFieldCollection fields = c is DetailBand ? ((DetailBand)c).SortFields : c is GroupHeaderBand ? ((GroupHeaderBand)c).GroupFields : null;
+            if (fields != null)
+                foreach (GroupField f in fields)
+                {
+                    w.WriteStartElement("Field");
+                    w.WriteAttributeString("Name", f.FieldName ?? "");
+                    w.WriteAttributeString("Order", f.SortOrder.ToString());
+                    w.WriteEndElement();
+                }
+            foreach (XRBinding b in c.DataBindings)
+            {
+                w.WriteStartElement("Binding");
+                w.WriteAttributeString("Property", b.PropertyName ?? "");
+                if (b.Parameter != null)
+                    w.WriteAttributeString("Parameter", b.Parameter.Name ?? "");
+                else
+                    w.WriteAttributeString("DataMember", b.DataMember ?? "");
+                w.WriteAttributeString("Format", b.FormatString ?? "");
+                w.WriteEndElement();
+            }
+            foreach (XRControl child in c.Controls)
+                WriteControl(w, child);
+            w.WriteEndElement();
+        }
+
+        /// <summary>Reads a report written by SaveLayout.</summary>
+        public static XtraReport FromStream(Stream stream, bool loadState)
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.Load(stream);
+            XmlElement root = doc.DocumentElement;
+            XtraReport report = new XtraReport();
+            report.Name = root.GetAttribute("Name");
+            report.FilterString = root.GetAttribute("FilterString");
+            report.DataMember = root.GetAttribute("DataMember");
+            foreach (XmlElement e in root.SelectNodes("Parameter"))
+            {
+                Parameter p = new Parameter();
+                p.Name = e.GetAttribute("Name");
+                p.ParameterType = (ParameterType)Enum.Parse(typeof(ParameterType), e.GetAttribute("Type"));
+                p.Description = e.GetAttribute("Description");
+                p.Visible = bool.Parse(e.GetAttribute("Visible"));
+                p.Value = e.GetAttribute("Value");
+                report.Parameters.Add(p);
+            }
+            XmlElement data = (XmlElement)root.SelectSingleNode("DataSource");
+            if (data != null)
+            {
+                DataSet ds = new DataSet();
+                using (XmlReader r = new XmlNodeReader(data.FirstChild))
+                    ds.ReadXml(r, XmlReadMode.ReadSchema);
+                report.DataSource = ds;
+            }
+            foreach (XmlElement e in root.SelectNodes("Control"))
+                report.Bands.Add((Band)ReadControl(e, report));
+            return report;
+        }
+
+        static XRControl ReadControl(XmlElement e, XtraReport report)
+        {
+            Type type = typeof(XRControl).Assembly.GetType("DevExpress.XtraReports.UI." + e.GetAttribute("Type"), true);
+            XRControl c = (XRControl)Activator.CreateInstance(type);
+            c.Name = e.GetAttribute("Name");
+            c.Text = e.GetAttribute("Text");
+            string[] bounds = e.GetAttribute("Bounds").Split(',');
+            c.Left = int.Parse(bounds[0], CultureInfo.InvariantCulture);
+            c.Top = int.Parse(bounds[1], CultureInfo.InvariantCulture);
+            c.Width = int.Parse(bounds[2], CultureInfo.InvariantCulture);
+            c.Height = int.Parse(bounds[3], CultureInfo.InvariantCulture);
+            foreach (XmlElement f in e.SelectNodes("Field"))
+            {
+                GroupField gf = new GroupField(f.GetAttribute("Name"));
+                gf.SortOrder = (XRColumnSortOrder)Enum.Parse(typeof(XRColumnSortOrder), f.GetAttribute("Order"));
+                if (c is DetailBand)
+                    ((DetailBand)c).SortFields.Add(gf);
+                else
+                    ((GroupHeaderBand)c).GroupFields.Add(gf);
+            }
+            foreach (XmlElement b in e.SelectNodes("Binding"))
+            {
+                if (b.HasAttribute("Parameter"))
+                    c.DataBindings.Add(new XRBinding(report.Parameters[b.GetAttribute("Parameter")], b.GetAttribute("Property"), b.GetAttribute("Format")));
+                else
+                    c.DataBindings.Add(b.GetAttribute("Property"), null, b.GetAttribute("DataMember"), b.GetAttribute("Format"));
+            }
+            foreach (XmlElement child in e.SelectNodes("Control"))
+                c.Controls.Add(ReadControl(child, report));
+            return c;
+        }
+        #endregion
+
+        #region printing
+        /// <summary>
+        /// The printed document: for each printed band, the texts of its controls from left to
+        /// right. Report header, page header, then for each row the group header when the group
+        /// changes and the detail, then group footer, report footer and page footer.
+        /// </summary>
+        public List<string[]> CreateDocument()
+        {
+            List<string[]> lines = new List<string[]>();
+            DetailBand detail = (DetailBand)Bands[BandKind.Detail];
+            GroupHeaderBand groupHeader = (GroupHeaderBand)Bands[BandKind.GroupHeader];
+            AddBand(lines, Bands[BandKind.ReportHeader], null);
+            AddBand(lines, Bands[BandKind.PageHeader], null);
+            string lastGroup = null;
+            DataRowView lastRow = null;
+            foreach (DataRowView row in GetRows(detail, groupHeader))
+            {
+                if (groupHeader != null)
+                {
+                    string key = GroupKey(groupHeader, row);
+                    if (key != lastGroup)
+                    {
+                        if (lastGroup != null)
+                            AddBand(lines, Bands[BandKind.GroupFooter], lastRow);
+                        AddBand(lines, groupHeader, row);
+                        lastGroup = key;
+                    }
+                }
+                AddBand(lines, detail, row);
+                lastRow = row;
+            }
+            if (lastGroup != null)
+                AddBand(lines, Bands[BandKind.GroupFooter], lastRow);
+            AddBand(lines, Bands[BandKind.ReportFooter], lastRow);
+            AddBand(lines, Bands[BandKind.PageFooter], lastRow);
+            return lines;
+        }
+
+        static string GroupKey(GroupHeaderBand band, DataRowView row)
+        {
+            StringBuilder sb = new StringBuilder();
+            foreach (GroupField f in band.GroupFields)
+                sb.Append(Convert.ToString(row[f.FieldName], CultureInfo.InvariantCulture)).Append('\u0001');
+            return sb.ToString();
+        }
+
+        IEnumerable<DataRowView> GetRows(DetailBand detail, GroupHeaderBand groupHeader)
+        {
+            DataTable table = DataSource as DataTable;
+            DataSet ds = DataSource as DataSet;
+            if (ds != null && ds.Tables.Count > 0)
+                table = string.IsNullOrEmpty(DataMember) ? ds.Tables[0] : ds.Tables[DataMember];
+            if (table == null || detail == null)
+                yield break;
+            DataView view = new DataView(table);
+            List<string> sort = new List<string>();
+            if (groupHeader != null)
+                foreach (GroupField f in groupHeader.GroupFields)
+                    sort.Add(SortItem(f));
+            foreach (GroupField f in detail.SortFields)
+                sort.Add(SortItem(f));
+            view.Sort = string.Join(", ", sort.ToArray());
+            view.RowFilter = FilterString ?? "";
+            foreach (DataRowView row in view)
+                yield return row;
+        }
+
+        static string SortItem(GroupField f)
+        {
+            return "[" + f.FieldName + "]" + (f.SortOrder == XRColumnSortOrder.Descending ? " DESC" : " ASC");
+        }
+
+        static void AddBand(List<string[]> lines, Band band, DataRowView row)
+        {
+            if (band == null)
+                return;
+            List<XRControl> controls = new List<XRControl>(band.Controls);
+            controls.Sort(delegate(XRControl a, XRControl b) { return a.Top != b.Top ? a.Top.CompareTo(b.Top) : a.Left.CompareTo(b.Left); });
+            List<string> texts = new List<string>();
+            foreach (XRControl c in controls)
+                texts.Add(GetText(c, row));
+            lines.Add(texts.ToArray());
+        }
+
+        static string GetText(XRControl c, DataRowView row)
+        {
+            XRBinding b = c.DataBindings["Text"];
+            if (b == null)
+                return c.Text ?? "";
+            object value = null;
+            if (b.Parameter != null)
+                value = b.Parameter.Value;
+            else if (row != null && !string.IsNullOrEmpty(b.DataMember))
+            {
+                string column = b.DataMember.Substring(b.DataMember.LastIndexOf('.') + 1);
+                if (row.Row.Table.Columns.Contains(column))
+                    value = row[column];
+            }
+            if (value == null || value == DBNull.Value)
+                return "";
+            return string.IsNullOrEmpty(b.FormatString) ? Convert.ToString(value, CultureInfo.CurrentCulture) : string.Format(CultureInfo.CurrentCulture, b.FormatString, value);
+        }
+
+        string ToText()
+        {
+            StringBuilder sb = new StringBuilder();
+            foreach (string[] line in CreateDocument())
+                sb.AppendLine(string.Join(" ", line).TrimEnd());
+            return sb.ToString();
+        }
+
+        public void ExportToText(string path)
+        {
+            File.WriteAllText(path, ToText());
+        }
+
+        public void ExportToCsv(string path)
+        {
+            StringBuilder sb = new StringBuilder();
+            foreach (string[] line in CreateDocument())
+            {
+                string[] cells = new string[line.Length];
+                for (int i = 0; i < line.Length; i++)
+                    cells[i] = "\"" + line[i].Replace("\"", "\"\"") + "\"";
+                sb.AppendLine(string.Join(",", cells));
+            }
+            File.WriteAllText(path, sb.ToString());
+        }
+
+        string ToHtml()
+        {
+            StringBuilder sb = new StringBuilder();
+            sb.Append("<html><head><meta charset=\"utf-8\"><title>").Append(System.Net.WebUtility.HtmlEncode(Name ?? "")).AppendLine("</title></head><body><table>");
+            foreach (string[] line in CreateDocument())
+            {
+                sb.Append("<tr>");
+                foreach (string cell in line)
+                    sb.Append("<td>").Append(System.Net.WebUtility.HtmlEncode(cell)).Append("</td>");
+                sb.AppendLine("</tr>");
+            }
+            sb.AppendLine("</table></body></html>");
+            return sb.ToString();
+        }
+
+        public void ExportToHtml(string path)
+        {
+            File.WriteAllText(path, ToHtml(), Encoding.UTF8);
+        }
+
+        public void ExportToMht(string path)
+        {
+            StringBuilder sb = new StringBuilder();
+            sb.AppendLine("MIME-Version: 1.0");
+            sb.AppendLine("Content-Type: multipart/related; boundary=\"report\"");
+            sb.AppendLine();
+            sb.AppendLine("--report");
+            sb.AppendLine("Content-Type: text/html; charset=utf-8");
+            sb.AppendLine();
+            sb.Append(ToHtml());
+            sb.AppendLine("--report--");
+            File.WriteAllText(path, sb.ToString(), Encoding.UTF8);
+        }
+
+        public void ExportToRtf(string path)
+        {
+            StringBuilder sb = new StringBuilder("{\\rtf1\\ansi\\deff0{\\fonttbl{\\f0 Courier New;}}\\f0\\fs20 ");
+            foreach (string line in ToText().Split(new string[] { Environment.NewLine }, StringSplitOptions.None))
+                sb.Append(line.Replace("\\", "\\\\").Replace("{", "\\{").Replace("}", "\\}")).Append("\\par ");
+            sb.Append('}');
+            File.WriteAllText(path, sb.ToString(), Encoding.ASCII);
+        }
+
+        public void ExportToImage(string path, ImageExportOptions options)
+        {
+            string[] lines = ToText().Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
+            using (Font font = new Font(FontFamily.GenericMonospace, 10))
+            using (Bitmap bmp = new Bitmap(850, Math.Max(100, 20 * lines.Length + 40)))
+            {
+                using (Graphics g = Graphics.FromImage(bmp))
+                {
+                    g.Clear(Color.White);
+                    for (int i = 0; i < lines.Length; i++)
+                        g.DrawString(lines[i], font, Brushes.Black, 20, 20 + 20 * i);
+                }
+                bmp.Save(path, options.Format);
+            }
+        }
+
+        /// <summary>The spreadsheet writer of the library is not part of the stand-in.</summary>
+        public void ExportToXls(string path)
+        {
+            throw new NotSupportedException("XLS export is not available in this build");
+        }
+
+        /// <summary>The PDF writer of the library is not part of the stand-in.</summary>
+        public void ExportToPdf(string path)
+        {
+            throw new NotSupportedException("PDF export is not available in this build");
+        }
+
+        /// <summary>The preview: the printed lines in a read-only window.</summary>
+        public void ShowPreviewDialog()
+        {
+            using (Form form = new Form())
+            using (TextBox box = new TextBox())
+            {
+                form.Text = "Preview - " + Name;
+                form.ClientSize = new Size(800, 600);
+                box.Multiline = true;
+                box.ReadOnly = true;
+                box.ScrollBars = ScrollBars.Both;
+                box.Font = new Font(FontFamily.GenericMonospace, 10);
+                box.Dock = DockStyle.Fill;
+                box.Text = ToText();
+                form.Controls.Add(box);
+                form.ShowDialog();
+            }
+        }
+
+        public void Print()
+        {
+            Print(null);
+        }
+
+        public void Print(string printerName)
+        {
+            using (PrintDocument doc = CreatePrintDocument())
+            {
+                if (!string.IsNullOrEmpty(printerName))
+                    doc.PrinterSettings.PrinterName = printerName;
+                doc.Print();
+            }
+        }
+
+        public void PrintDialog()
+        {
+            using (PrintDocument doc = CreatePrintDocument())
+            using (PrintDialog dlg = new PrintDialog())
+            {
+                dlg.Document = doc;
+                if (dlg.ShowDialog() == DialogResult.OK)
+                    doc.Print();
+            }
+        }
+
+        PrintDocument CreatePrintDocument()
+        {
+            string text = ToText();
+            PrintDocument doc = new PrintDocument();
+            doc.DocumentName = Name;
+            doc.PrintPage += delegate(object sender, PrintPageEventArgs e)
+            {
+                using (Font font = new Font(FontFamily.GenericMonospace, 10))
+                    e.Graphics.DrawString(text, font, Brushes.Black, e.MarginBounds);
+            };
+            return doc;
+        }
+        #endregion
+    }
+
+    /// <summary>A named report layout kept in a report library.</summary>
+    public class ReportLibraryItem
+    {
+        public string Name { get; set; }
+        public string Report { get; set; }
+        public ReportLibrary Library { get; internal set; }
+    }
+
+    public class ReportLibraryItemCollection : Collection<ReportLibraryItem>
+    {
+        readonly ReportLibrary owner;
+
+        public ReportLibraryItemCollection(ReportLibrary owner)
+        {
+            this.owner = owner;
+        }
+
+        protected override void InsertItem(int index, ReportLibraryItem item)
+        {
+            item.Library = owner;
+            base.InsertItem(index, item);
+        }
+    }
+
+    /// <summary>
+    /// A report library file: an XML list of named report layouts.
+    /// </summary>
+    public class ReportLibrary
+    {
+        readonly ReportLibraryItemCollection items;
+
+        public ReportLibrary()
+        {
+            items = new ReportLibraryItemCollection(this);
+        }
+
+        public string FileName { get; set; }
+        public ReportLibraryItemCollection LibraryItems { get { return items; } }
+
+        public ReportLibraryItem Add(string name, XtraReport report)
+        {
+            MemoryStream ms = new MemoryStream();
+            report.SaveLayout(ms);
+            ReportLibraryItem item = new ReportLibraryItem();
+            item.Name = name;
+            item.Report = Encoding.UTF8.GetString(ms.ToArray()).TrimStart('\uFEFF');
+            items.Add(item);
+            return item;
+        }
+
+        public void Save(string fileName)
+        {
+            XmlWriterSettings settings = new XmlWriterSettings();
+            settings.Indent = true;
+            using (XmlWriter w = XmlWriter.Create(fileName, settings))
+            {
+                w.WriteStartElement("ReportLibrary");
+                foreach (ReportLibraryItem item in items)
+                {
+                    w.WriteStartElement("Report");
+                    w.WriteAttributeString("Name", item.Name);
+                    w.WriteString(item.Report);
+                    w.WriteEndElement();
+                }
+                w.WriteEndElement();
+            }
+            FileName = fileName;
+        }
+
+        public static ReportLibrary Load(string fileName, IWin32Window owner)
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.Load(fileName);
+            ReportLibrary lib = new ReportLibrary();
+            lib.FileName = fileName;
+            foreach (XmlElement e in doc.DocumentElement.SelectNodes("Report"))
+            {
+                ReportLibraryItem item = new ReportLibraryItem();
+                item.Name = e.GetAttribute("Name");
+                item.Report = e.InnerText;
+                lib.LibraryItems.Add(item);
+            }
+            return lib;
+        }
+    }
+}
