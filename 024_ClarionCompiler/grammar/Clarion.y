@@ -36,6 +36,7 @@ datas       : %empty
             | datas dataline
             ;
 dataline    : sep
+            | usingdecl sep                         {usingdecl}
             | datadecl sep                          {decl1}
             | map sep
             | include sep
@@ -44,6 +45,17 @@ dataline    : sep
 /* INCLUDE('file'[, 'section'])[, ONCE]: include0/include1 take the names, include opens the
    file. SECTION('name') starts a section of an included file. OMIT/COMPILE('terminator'[,
    condition]) hand the skipping to the preprocessor. */
+/* USING name / USING('name') / USING alias = name: a namespace the names are looked up in. */
+usingdecl   : USING nsid                            {using0}
+            | USING LPAR STR RPAR                   {using_}
+            | USING LPAR nsid RPAR                  {using1}
+            | USING ID EQ nsid                      {using2}
+            | USING LPAR ID EQ nsid RPAR            {using3}
+            ;
+nsid        : ID
+            | nsid DOT ID                           {nsid2}
+            ;
+
 include     : inchd                                 {include}
             | INCLUDE STR                           {includestr}
             | SECTION LPAR STR RPAR                 {section}
