@@ -18,7 +18,7 @@ namespace Wsfev1
         static readonly XNamespace Wsaa = "http://wsaa.standin/";
         const string FormatoFecha = "yyyyMMdd";
 
-        class Ticket { public string Sign; public DateTime Expira; public string Servicio; }
+        class Ticket { public string Sign; public DateTime Expira; }
         class Serie { public long UltimoNro; public DateTime UltimaFecha; public readonly Dictionary<long, string> Caes = new Dictionary<long, string>(); }
 
         readonly Dictionary<string, Ticket> tickets = new Dictionary<string, Ticket>();
@@ -66,7 +66,7 @@ namespace Wsfev1
             if (servicio != "wsfe")
                 throw new SoapFault("Client", "coe.notAuthorized: service '" + servicio + "' is not served here.");
 
-            var t = new Ticket { Sign = Aleatorio(24), Expira = ahora.AddHours(12), Servicio = servicio };
+            var t = new Ticket { Sign = Aleatorio(24), Expira = ahora.AddHours(12) };
             string token = Aleatorio(48);
             tickets[token] = t;
             var respuesta = new XElement("loginTicketResponse", new XAttribute("version", "1.0"),
@@ -166,7 +166,8 @@ namespace Wsfev1
                 err = Err(10016, "CbteTipo " + tipo + " is not a valid voucher type.");
             if (err != null)
             {
-                res.Add(new XElement(Fe + "Errors", err));
+                // A request refused as a whole still carries its header (result R), without details.
+                res.Add(Cabecera(cuit, pto, tipo, cant, "R"), new XElement(Fe + "Errors", err));
                 return salida;
             }
 
@@ -215,16 +216,21 @@ namespace Wsfev1
             serie.UltimaFecha = fechaSerie;
 
             bool algunoAprobado = detallesResp.Any(x => Soap.Texto(x, "Resultado") == "A");
-            res.Add(new XElement(Fe + "FeCabResp",
-                    new XElement(Fe + "Cuit", cuit),
-                    new XElement(Fe + "PtoVta", pto),
-                    new XElement(Fe + "CbteTipo", tipo),
-                    new XElement(Fe + "FchProceso", DateTime.Now.ToString("yyyyMMddHHmmss")),
-                    new XElement(Fe + "CantReg", cant),
-                    new XElement(Fe + "Resultado", todosAprobados ? "A" : (algunoAprobado ? "P" : "R")),
-                    new XElement(Fe + "Reproceso", "N")),
+            res.Add(Cabecera(cuit, pto, tipo, cant, todosAprobados ? "A" : (algunoAprobado ? "P" : "R")),
                 new XElement(Fe + "FeDetResp", detallesResp));
             return salida;
+        }
+
+        static XElement Cabecera(long cuit, int pto, int tipo, int cant, string resultado)
+        {
+            return new XElement(Fe + "FeCabResp",
+                new XElement(Fe + "Cuit", cuit),
+                new XElement(Fe + "PtoVta", pto),
+                new XElement(Fe + "CbteTipo", tipo),
+                new XElement(Fe + "FchProceso", DateTime.Now.ToString("yyyyMMddHHmmss")),
+                new XElement(Fe + "CantReg", cant),
+                new XElement(Fe + "Resultado", resultado),
+                new XElement(Fe + "Reproceso", "N"));
         }
 
         /// <summary>The observations against one voucher; none means it can be authorised.</summary>
