@@ -1,6 +1,7 @@
 // The missing rest of the export-invoice web-service proxy: the client class and the types the
 // other classes of this proxy and Form1 use. Form1 only creates the client and the ticket object;
-// no operation of this service is called, so the client carries none.
+// no operation of this service is called, so the client carries none, and the error and event
+// types, only held by the response classes, carry no members.
 namespace RenraVex.AFIP_WsFExV1_Produccion {
 
     [System.ComponentModel.DesignerCategoryAttribute("code")]
@@ -26,18 +27,10 @@ namespace RenraVex.AFIP_WsFExV1_Produccion {
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://ar.gov.afip.dif.fexv1/")]
     public class ClsFEXErr {
-
-        public int ErrCode { get; set; }
-
-        public string ErrMsg { get; set; }
     }
 
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://ar.gov.afip.dif.fexv1/")]
     public class ClsFEXEvents {
-
-        public int EventCode { get; set; }
-
-        public string EventMsg { get; set; }
     }
 }
