@@ -1,8 +1,4 @@
 using System;
-using Clarion.Properties;
-using Clarion.Collections;
-using Clarion.Compiler;
-using Clarion.Collections.Queues;
 
 namespace DorbeVo.DataDictionary
 {
@@ -345,10 +341,10 @@ namespace DorbeVo.DataDictionary
             auditGroup.ModifiedUser = modifier.idUser.ToClaString();
             auditGroup.ModifiedVersionNumber = modifier.idVersion.ToClaString();
             // The same DateTime is given to both the date field and the time field of each pair.
-            auditGroup.CreateDate = creator.time;
-            auditGroup.CreateTime = creator.time;
-            auditGroup.ModifiedDate = modifier.time;
-            auditGroup.ModifiedTime = modifier.time;
+            auditGroup.CreateDate = (Clarion.ClaDate)creator.time;
+            auditGroup.CreateTime = new Clarion.ClaTime(creator.time);
+            auditGroup.ModifiedDate = (Clarion.ClaDate)modifier.time;
+            auditGroup.ModifiedTime = new Clarion.ClaTime(modifier.time);
         }
 
     }

@@ -3,7 +3,7 @@ using Clarion;
 
 namespace DorbeVo.DataDictionary
 {
-	internal class Convert
+	internal static class Convert
 	{
 		/// <summary>
 		/// Sixteen zero bytes stored as a BLOB, the same size as a Guid.
@@ -25,7 +25,7 @@ namespace DorbeVo.DataDictionary
 			return false;
 		}
 		
-		internal static Guid ToGuid(ClaString str)
+		internal static Guid ToGuid(this ClaString str)
 		{
 			if (str.Equals(nullGuid))
 				return Guid.Empty;
@@ -35,7 +35,7 @@ namespace DorbeVo.DataDictionary
 			return new Guid(str.GetBytes());
 		}
 		
-		internal static ClaString ToClaString(Guid g)
+		internal static ClaString ToClaString(this Guid g)
 		{
 			ClaString d =  null;
 			// Guid.Empty maps to a 16-character string rather than nullGuid itself.
@@ -47,7 +47,7 @@ namespace DorbeVo.DataDictionary
 		}
 		
 		
-		internal static ClaString ToClaString(string s)
+		internal static ClaString ToClaString(this string s)
 		{
 				// A null string becomes an empty ClaString.
 				ClaString n = new ClaString(s ?? "");
@@ -80,7 +80,7 @@ namespace DorbeVo.DataDictionary
 			return ToDateTime(date, new ClaTime(0));
 		}
 		
-		internal static DateTime ToDateTime(ClaDate date, ClaTime time)
+		internal static DateTime ToDateTime(this ClaDate date, ClaTime time)
 		{
 			// A zero date maps to DateTime.MinValue and ignores the time.
 			if(date == 0)

@@ -96,7 +96,7 @@ namespace DorbeVo.DataDictionary
         /// </summary>
         /// <param name="aliasedFile">The aliased file.</param>
         /// <param name="record">The @record.</param>
-        public DDAlias(DDFile aliasedFile, DorbeVo.DctFileIO.Aliases.Record record)
+        public DDAlias(DDFile aliasedFile, Aliases.Record record)
             : base(aliasedFile, record.IdAlias.ToGuid(), record.Audit)
         {
             if(aliasedFile == null)
@@ -329,7 +329,7 @@ namespace DorbeVo.DataDictionary
         /// Populates the item from the specified record.
         /// </summary>
         /// <param name="record">The record.</param>
-        private void FromRecord(DorbeVo.DctFileIO.Aliases.Record record)
+        private void FromRecord(Aliases.Record record)
         {
             bool upgradeChange = false;
 
@@ -381,9 +381,9 @@ namespace DorbeVo.DataDictionary
         /// Sets all properties of the Aliases.Record object from the properties of this class.
         /// </summary>
         /// <returns>Aliases.Record.</returns>
-        private DorbeVo.DctFileIO.Aliases.Record ToRecord()
+        private Aliases.Record ToRecord()
         {
-            DorbeVo.DctFileIO.Aliases.Record record = new DorbeVo.DctFileIO.Aliases.Record();
+            Aliases.Record record = new Aliases.Record();
             // Order comes from the alias's position in the list, not from a stored field.
             record.Order         = Order;
             record.Name          = Convert.ToClaString(Label);
@@ -412,7 +412,7 @@ namespace DorbeVo.DataDictionary
 
         protected override void DoInsert()
         {
-            DorbeVo.DctFileIO.Aliases.Record record = ToRecord();
+            Aliases.Record record = ToRecord();
             DataDictionary.PhysicalFile.Aliases.Insert(record, insertPosition);
             InsertCommentsAndOptions();
             OnDisk = true;
@@ -428,7 +428,7 @@ namespace DorbeVo.DataDictionary
                 if(UpdateCommentsAndOptions())
                     Touch(this);
 
-                DorbeVo.DctFileIO.Aliases.Record record = ToRecord();
+                Aliases.Record record = ToRecord();
                 DataDictionary.PhysicalFile.Aliases.Update(record);
             }
         }

@@ -3,12 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Clarion;
-using Clarion.Framework;
-using Clarion.Framework.Core;
-using DorbeVo.Clarion.Runtime.Procedures.Resource;
+using Clarion;
 using DorbeVo.DataDictionary.Design;
-using Tables = DorbeVo.DataDictionary.DataDictionaryFile.Tables;
-using Fields = DorbeVo.DataDictionary.DataDictionaryFile.Fields;
 using ICSharpCode.Core;
 using ICSharpCode.SharpDevelop.Gui;
 
@@ -95,14 +91,14 @@ namespace DorbeVo.DataDictionary
 		/// </summary>
 		private void TypeChanged(object sender, PropertyChangedEventArgs<FieldType> args)
 		{
-			if (args.Old == FieldType.Memo)
+			if (args.Old == FieldType.MEMO)
 				memosInFile--;
-			else if (args.Old == FieldType.Blob)
+			else if (args.Old == FieldType.BLOB)
 				blobsInFile--;
 
-			if (args.Current == FieldType.Blob)
+			if (args.Current == FieldType.BLOB)
 				blobsInFile++;
-			else if (args.Current == FieldType.Memo)
+			else if (args.Current == FieldType.MEMO)
 				memosInFile++;
 		}
 
@@ -346,7 +342,7 @@ namespace DorbeVo.DataDictionary
                 if (fields == null)
                 {
                     // Created on first use; with no parent the last argument is true.
-                    fields = new FieldContainer(Parent, this, filePrefix, (Parent == null));
+                    fields = new FieldContainer(Parent as IFieldContainer, this, filePrefix, (Parent == null));
                     fields.InitCallBack = InitialiseFieldList;
                 }
                 return fields;
@@ -482,11 +478,11 @@ namespace DorbeVo.DataDictionary
 
 			// watch for chages of field data type for memos and blobs
 			((DDField)args.Item).DataTypeHasChanged += TypeChanged;
-			if (IsOfType(args.Item, FieldType.Blob))
+			if (IsOfType(args.Item, FieldType.BLOB))
 			{
 				blobsInFile += 1;
 			}
-			else if (IsOfType(args.Item, FieldType.Memo))
+			else if (IsOfType(args.Item, FieldType.MEMO))
 			{
 				memosInFile += 1;
 			}
@@ -508,11 +504,11 @@ namespace DorbeVo.DataDictionary
 			
 			// watch for chages of field data type for memos and blobs
 			((DDField)args.Item).DataTypeHasChanged -= TypeChanged;
-			if (IsOfType(args.Item, FieldType.Memo))
+			if (IsOfType(args.Item, FieldType.MEMO))
 			{
 				memosInFile -= 1;
 			}
-			else if (IsOfType(args.Item, FieldType.Blob))
+			else if (IsOfType(args.Item, FieldType.BLOB))
 			{
 				blobsInFile -= 1;
 			}
@@ -545,11 +541,11 @@ namespace DorbeVo.DataDictionary
 			}
 
 			// handle memos and blobs
-			if (field.DataType == FieldType.Memo)
+			if (field.DataType == FieldType.MEMO)
 			{
 				memosInFile += 1;
 			}
-			else if (field.DataType == FieldType.Blob)
+			else if (field.DataType == FieldType.BLOB)
 			{
 				blobsInFile += 1;
 			}

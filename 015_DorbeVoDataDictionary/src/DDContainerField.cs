@@ -31,7 +31,7 @@ namespace DorbeVo.DataDictionary
 		/// </summary>
 		/// <param name="parent">The <see cref="DataDictionary"/> of the field.</param>
 		/// <param name="record">The record read from the field file.</param>
-        public DDContainerField(DataDictionaryItem parent, DataDictionaryFile.Fields.Record record)
+        public DDContainerField(DataDictionaryItem parent, Fields.Record record)
             : base(parent, record)
 		{
 			// The handler is only stored here. The field list is built lazily by FC, which picks
@@ -302,9 +302,9 @@ namespace DorbeVo.DataDictionary
         /// </summary>
         public static bool IsValidContainerType(FieldType value)
         {
-            return value == FieldType.Group ||
-                   value == FieldType.Queue ||
-                   value == FieldType.View;
+            return value == FieldType.GROUP ||
+                   value == FieldType.QUEUE ||
+                   value == FieldType.VIEW;
         }
 
         #region Storage methods
@@ -485,7 +485,7 @@ namespace DorbeVo.DataDictionary
             switch(format)
 			{
 				case DataDictionaryItemClipboardFormat.Field:
-				case DataDictionaryItemClipboardFormat.Transfer:
+				case DataDictionaryItemClipboardFormat.Txa:
 				case DataDictionaryItemClipboardFormat.TransferAscii:
 				case DataDictionaryItemClipboardFormat.FullControl:
 					// The indent grows when the label would overrun it. For example, a label of

@@ -25,7 +25,7 @@ namespace DorbeVo.DataDictionary
 {
     // dictionary level have all the items
     // if the parent is null, then the item is a child of the dictionary
-    public class DDDataDictionary : FileContainer, IFieldContainer, IDataDictionary
+    public class DDDataDictionary : FileContainer, IFieldContainer, IDataDictionary, IDataDictionaryProvider
     {
         #region members
         public delegate void ControlCalculator(DDField field);
@@ -3608,7 +3608,7 @@ namespace DorbeVo.DataDictionary
             // the dictionary's enumeration order.
             foreach (string theKey in columnsNameSize.Keys)
             {
-                newField = new DDField(newFile, FieldType.String);
+                newField = new DDField(newFile, FieldType.STRING);
                 newField.Label = theKey;
                 newSize = columnsNameSize[theKey];
                 newField.Characters = newSize;

@@ -1,7 +1,6 @@
 using System;
 
 
-using Clarion.Framework;  
 using DorbeVo.DataDictionary;
 
 namespace DorbeVo.DataDictionary

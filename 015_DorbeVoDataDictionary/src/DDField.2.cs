@@ -9,8 +9,7 @@ using System.Windows.Forms;
 using ClarionCompilerFile;
 using Clarion;
 using ICSharpCode.Core;
-using DorbeVo.Clarion.Windows.Forms;
-using DorbeVo.Windows;
+using Clarion.Windows.Forms;
 
 #endregion
 
@@ -18,6 +17,12 @@ namespace DorbeVo.DataDictionary
 {
 	public partial class DDField : DDLabeledItem, DorbeVo.DataDictionary.Design.IColumn
 	{
+		private EventHandler bq;
+		private EventHandler<PropertyChangedEventArgs<ulong>> br;
+		private EventHandler bs;
+		private EventHandler<PropertyVisibilityEventArgs> bt;
+		private EventHandler bu;
+
 		public System.Collections.Generic.List<Design.FieldType> ValidTypes
 		{
 			get
@@ -31,7 +36,7 @@ namespace DorbeVo.DataDictionary
 					File != null)
 				{
 					FileDriver driver = File.FileDriver;
-					System.Collections.Generic.List<Design.FieldType> supported = new List<Design.FieldType>(driver.Base.GetSupportedDataTypes());
+					System.Collections.Generic.List<Design.FieldType> supported = new List<Design.FieldType>(Array.ConvertAll(driver.Base.GetSupportedDataTypes(), t => (Design.FieldType)t));
 					
 					foreach (Design.FieldType type in supported)
 					{
@@ -85,7 +90,7 @@ namespace DorbeVo.DataDictionary
 									if (DataTypeCanHaveCharacters(type))
 										fieldLen = 1;
 									else
-										fieldLen = Clarion.CGroupBuffer.FixedSize(type);
+										fieldLen = Clarion.CGroupBuffer.FixedSize((ClarionCompilerFile.FieldType)type);
 									break;
 							}
 							// The field's current size is subtracted from File.Size so the record
@@ -201,9 +206,9 @@ namespace DorbeVo.DataDictionary
 					DDField touch = (DDField)GetTouchCopy();
 					Design.FieldType oldType = fieldType;
                     fieldType = value;
-                    if (bp != null)
+                    if (DataTypeHasChanged != null)
                     {
-                        bp(this, new PropertyChangedEventArgs<Design.FieldType>(oldType, fieldType));
+                        DataTypeHasChanged(this, new PropertyChangedEventArgs<Design.FieldType>(oldType, fieldType));
                     }
 					SuspendTouching();
                     if (fieldType != Design.FieldType.GROUP &&
@@ -561,7 +566,7 @@ namespace DorbeVo.DataDictionary
 	        // Only ClarionCode and Default include the initial value. They are then mapped to
 	        // ClarionCodeOtherFormat and Name when passed to the static builder.
 	        if (format == Design.DictionaryItemClipboardFormat.ClarionCode ||
-	            format == Design.DictionaryItemClipboardFormat.Default)
+	            format == Design.DictionaryItemClipboardFormat.Simple)
 	        {
 	            initialValue = this.InitialValue;
 	            if (format == Design.DictionaryItemClipboardFormat.ClarionCode)
@@ -909,7 +914,7 @@ namespace DorbeVo.DataDictionary
                     }
                     else if (DataType == Design.FieldType.DECIMAL || DataType == Design.FieldType.PDECIMAL)
                     {
-                        return Convert.ToUInt64(decimal.Truncate(Convert.ToDecimal(Characters / 2))) + 1;
+                        return System.Convert.ToUInt64(decimal.Truncate(System.Convert.ToDecimal(Characters / 2))) + 1;
                     }
                     else
                     {
@@ -918,7 +923,7 @@ namespace DorbeVo.DataDictionary
                 }
                 else
                 {
-                    return Clarion.CGroupBuffer.FixedSize(DataType);
+                    return Clarion.CGroupBuffer.FixedSize((ClarionCompilerFile.FieldType)DataType);
                 }
             }
         }

@@ -9,7 +9,6 @@ namespace DorbeVo.DataDictionary
 	using System.Text;
 	using System.Collections.Generic;
 	using System.Data;
-	using Runtime = DorbeVo.Clarion.Runtime;
 	using DorbeVo.DataDictionary.Design;
 	using System.Windows.Forms;
 	
@@ -199,7 +198,7 @@ namespace DorbeVo.DataDictionary
 		public bool CanHaveRowPicture
 		{
 			// Only memo fields use a row picture.
-			get { return this.DataType == Design.FieldType.Memo; }
+			get { return this.DataType == Design.FieldType.MEMO; }
 		}
 		
 		/// <summary>
@@ -724,9 +723,9 @@ namespace DorbeVo.DataDictionary
 					typeOfInitialValue = value;
 
 					SuspendTouching();
-					// Any initial value type other than None forces the field read-only within the
-					// same undo step. Returning to None leaves FlagReadOnly as it is.
-					if (value != FieldInitialValueType.None)
+					// Any initial value type other than InitialValue forces the field read-only within the
+					// same undo step. Returning to InitialValue leaves FlagReadOnly as it is.
+					if (value != FieldInitialValueType.InitialValue)
 						FlagReadOnly = true;
 					EnableTouching();
 						

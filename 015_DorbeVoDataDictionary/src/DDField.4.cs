@@ -9,10 +9,8 @@ using System.Windows.Forms.Design;
 using ICSharpCode.SharpDevelop;
 using ICSharpCode.SharpDevelop.Gui;
 
-using DorbeVo.Clarion.Driver;
-using DorbeVo.Data.Clarion;
+using Clarion.Driver;
 using DorbeVo.DataDictionary.Design;
-using DorbeVo.DataDictionary.DataDictionaryFile;
 using System.Drawing.Design;
 using System.Data;
 using ICSharpCode.Core;
@@ -265,10 +263,10 @@ namespace DorbeVo.DataDictionary {
                         break;
                 }
                 switch (CaseAttribute) {
-                    case FieldCaseType.Upper:
+                    case FieldCaseType.Uppercase:
                         sb.Append(",UPR");
                         break;
-                    case FieldCaseType.Capitalize:
+                    case FieldCaseType.WordCapitalize:
                         sb.Append(",CAP");
                         break;
                 }
@@ -303,7 +301,7 @@ namespace DorbeVo.DataDictionary {
             }
 
             void WriteTrueFalse( StringBuilder sb ) {
-                if ( ValidityChecks == FieldValidationType.Logical
+                if ( ValidityChecks == FieldValidationType.Boolean
                     && (!String.IsNullOrEmpty( ValidationTrueValue ) || !String.IsNullOrEmpty( ValidationFalseValue ))) {
                     sb.Append( ",VALUE(" );
                     sb.Append( AsQuotedString( ValidationTrueValue ) );
@@ -342,7 +340,7 @@ namespace DorbeVo.DataDictionary {
                     bool addJustification = false;
                     StringBuilder sb = new StringBuilder();
                     switch (ValidityChecks) {
-                        case FieldValidationType.Logical:
+                        case FieldValidationType.Boolean:
                             sb.Append(" CHECK(");
                             WriteNoColonPrompt(sb);
                             sb.Append(")");
@@ -358,7 +356,7 @@ namespace DorbeVo.DataDictionary {
                             sb.Append("),USE(?");
                             sb.Append(Name);
                             sb.AppendLine(":Prompt)");
-                            if (DataType == FieldType.Group)
+                            if (DataType == FieldType.GROUP)
                                 sb.Append(" TEXT");
                             else {
                                 sb.Append(" ENTRY(");
@@ -423,13 +421,13 @@ namespace DorbeVo.DataDictionary {
                 get {
                     {
                         StringBuilder sb = new StringBuilder();
-                        if (ValidityChecks == FieldValidationType.Logical) {
+                        if (ValidityChecks == FieldValidationType.Boolean) {
                             sb.Append(" CHECK(");
                             WriteNoColonPrompt(sb);
                             sb.Append(")");
                         }
                         else {
-                            if (DataType == FieldType.Group)
+                            if (DataType == FieldType.GROUP)
                                 sb.Append(" TEXT");
                             else {
                                 sb.Append(" STRING(");
@@ -440,7 +438,7 @@ namespace DorbeVo.DataDictionary {
                         sb.Append(",USE(");
                         sb.Append(Name);
                         sb.Append(")");
-                        if (ValidityChecks != FieldValidationType.Logical)
+                        if (ValidityChecks != FieldValidationType.Boolean)
                             WriteJustificationAttributes(sb);
                         WriteTrueFalse(sb);
                         sb.AppendLine();

@@ -281,7 +281,7 @@ namespace DorbeVo.DataDictionary
                 // prefix-change event from reaching the remaining fields.
                 Update();
             }
-            catch (RTL.InvalidClarionOperationException)
+            catch (Clarion.RTL.InvalidClarionOperationException)
             {
             }
             catch (InvalidOperationException)
@@ -510,33 +510,33 @@ namespace DorbeVo.DataDictionary
             // CString and PString spend one character on the terminator or the length byte, so the
             // picture covers one fewer visible character. Characters is unsigned, so a value of 0
             // here wraps around to a large number and the string case then returns "@s255".
-            if (fieldType == FieldType.CString || fieldType == FieldType.PString)
+            if (fieldType == FieldType.CSTRING || fieldType == FieldType.PSTRING)
                 fieldCharacters--;
 
             uint digits;
             switch (fieldType)
             {
-                case FieldType.Byte:
-                case FieldType.SByte:
+                case FieldType.BYTE:
+                case FieldType.SBYTE:
                     return "@n3";
-                case FieldType.Short:
+                case FieldType.SHORT:
                     return "@n-7";
-                case FieldType.UShort:
+                case FieldType.USHORT:
                     return "@n6";
-                case FieldType.Date:
+                case FieldType.DATE:
                     return "@d17";
-                case FieldType.Time:
+                case FieldType.TIME:
                     return "@t7";
-                case FieldType.Long:
+                case FieldType.LONG:
                     return "@n-14";
-                case FieldType.ULong:
+                case FieldType.ULONG:
                     return "@n13";
-                case FieldType.Real:
+                case FieldType.REAL:
                     return "@n10.2";
-                case FieldType.SReal:
+                case FieldType.SREAL:
                     return "@n10.2";
-                case FieldType.Decimal:
-                case FieldType.PDecimal:
+                case FieldType.DECIMAL:
+                case FieldType.PDECIMAL:
                     digits = fieldCharacters + 1;
                     // Integer division drops the remainder, so one thousands separator is added
                     // per full group of three integer digits. For 9 characters and 2 places: 9 + 1
@@ -550,14 +550,14 @@ namespace DorbeVo.DataDictionary
                     return "@n10.2";
                 case FieldType.Double:
                     return "@n10.2";
-                case FieldType.Signed:
+                case FieldType.SIGNED:
                     return "@n-14";
-                case FieldType.Unsigned:
+                case FieldType.UNSIGNED:
                     return "@n13";
-                case FieldType.String:
-                case FieldType.CString:
-                case FieldType.PString:
-                case FieldType.Memo:
+                case FieldType.STRING:
+                case FieldType.CSTRING:
+                case FieldType.PSTRING:
+                case FieldType.MEMO:
                 case FieldType.UString:
                     // Pictures are capped at 255 characters. A string with no characters gets an
                     // empty picture, which CheckState rejects until a picture is entered.
@@ -575,33 +575,33 @@ namespace DorbeVo.DataDictionary
         {
             switch (type1)
             {
-                case FieldType.Decimal: // allow packed to be changed
-                case FieldType.PDecimal:
-                    return type2 == FieldType.Decimal || type2 == FieldType.PDecimal;
+                case FieldType.DECIMAL: // allow packed to be changed
+                case FieldType.PDECIMAL:
+                    return type2 == FieldType.DECIMAL || type2 == FieldType.PDECIMAL;
 
-                case FieldType.String: // the string types are interchangeable
-                case FieldType.CString:
-                case FieldType.PString:
+                case FieldType.STRING: // the string types are interchangeable
+                case FieldType.CSTRING:
+                case FieldType.PSTRING:
                 case FieldType.UString:
-                    return type2 == FieldType.String || type2 == FieldType.CString || type2 == FieldType.PString || type2 == FieldType.UString;
+                    return type2 == FieldType.STRING || type2 == FieldType.CSTRING || type2 == FieldType.PSTRING || type2 == FieldType.UString;
 
-                case FieldType.Memo:
-                    return type2 == FieldType.Memo;
+                case FieldType.MEMO:
+                    return type2 == FieldType.MEMO;
             }
             switch (type2)
             {
-                case FieldType.Decimal:
-                case FieldType.PDecimal:
-                case FieldType.String:
-                case FieldType.CString:
-                case FieldType.PString:
-                case FieldType.Memo:
+                case FieldType.DECIMAL:
+                case FieldType.PDECIMAL:
+                case FieldType.STRING:
+                case FieldType.CSTRING:
+                case FieldType.PSTRING:
+                case FieldType.MEMO:
                 case FieldType.UString:
                     return false;
             }
             // Two types that are not string, decimal or memo are treated as similar only when they
             // have the same fixed storage size.
-            return CGroupBuffer.FixedSize(type1) == CGroupBuffer.FixedSize(type2);
+            return CGroupBuffer.FixedSize((ClarionCompilerFile.FieldType)type1) == CGroupBuffer.FixedSize((ClarionCompilerFile.FieldType)type2);
         }
 
 
@@ -611,33 +611,33 @@ namespace DorbeVo.DataDictionary
             fieldPlaces = 0;
             switch (fieldType)
             {
-                case FieldType.Byte:
-                case FieldType.SByte:
-                case FieldType.Short:
-                case FieldType.UShort:
-                case FieldType.Long:
-                case FieldType.ULong:
-                case FieldType.Real:
-                case FieldType.SReal:
+                case FieldType.BYTE:
+                case FieldType.SBYTE:
+                case FieldType.SHORT:
+                case FieldType.USHORT:
+                case FieldType.LONG:
+                case FieldType.ULONG:
+                case FieldType.REAL:
+                case FieldType.SREAL:
                 case FieldType.Float:
                 case FieldType.Double:
-                case FieldType.Date:
-                case FieldType.Time:
-                case FieldType.Signed:
-                case FieldType.Unsigned:
-                    fieldCharacters = CGroupBuffer.FixedSize(fieldType);
+                case FieldType.DATE:
+                case FieldType.TIME:
+                case FieldType.SIGNED:
+                case FieldType.UNSIGNED:
+                    fieldCharacters = CGroupBuffer.FixedSize((ClarionCompilerFile.FieldType)fieldType);
                     break;
 
-                case FieldType.Decimal:
-                case FieldType.PDecimal:
-                case FieldType.String:
-                case FieldType.CString:
-                case FieldType.PString:
-                case FieldType.Memo:
+                case FieldType.DECIMAL:
+                case FieldType.PDECIMAL:
+                case FieldType.STRING:
+                case FieldType.CSTRING:
+                case FieldType.PSTRING:
+                case FieldType.MEMO:
                 case FieldType.UString:
                     FieldOptions opt = DataDictionaryOptionsService.Instance.GetTypeOptions(fieldType);
                     fieldCharacters = opt.DefaultCharacters;
-                    if (fieldType == FieldType.Decimal || fieldType == FieldType.PDecimal)
+                    if (fieldType == FieldType.DECIMAL || fieldType == FieldType.PDECIMAL)
                     {
                         // Decimal sizes are limited to 31 characters, and places never exceed
                         // characters. With default characters of 40 and places of 35, the result
@@ -725,7 +725,7 @@ namespace DorbeVo.DataDictionary
         {
             get
             {
-                return (this.ActualDataType == FieldType.Blob || this.DataType == FieldType.Memo);
+                return (this.ActualDataType == FieldType.BLOB || this.DataType == FieldType.MEMO);
             }
         }
 
@@ -749,7 +749,7 @@ namespace DorbeVo.DataDictionary
 
         public override void CheckState(bool recordValid)
         {
-            if (ValidityChecks == FieldValidationType.LISTSchoices)   // List of Choices
+            if (ValidityChecks == FieldValidationType.InList)   // List of Choices
             {
                 if (String.IsNullOrEmpty(ValidationChoices))
                     throw new InvalidItemException(this, ResourceService.GetString("DorbeVo.DataDictionary.Fields.Exception.MustHaveChoices"), "ValidationChoices");
@@ -764,7 +764,7 @@ namespace DorbeVo.DataDictionary
                 }
             }
 
-            if (DataType == FieldType.Like && String.IsNullOrEmpty(BaseType))
+            if (DataType == FieldType.LIKE && String.IsNullOrEmpty(BaseType))
                 throw new InvalidItemException(this, ResourceService.GetString("DorbeVo.DataDictionary.Fields.Exception.LikeMustHaveBase"), "BaseType");
             if (MustBeReference && !Reference)
                 throw new InvalidItemException(this, String.Format(ResourceService.GetString("DorbeVo.DataDictionary.Fields.Exception.MustBeReference"), DataType), "DataType");
@@ -774,7 +774,7 @@ namespace DorbeVo.DataDictionary
             // current record size.
             if (!recordValid && CanHaveCharacters && File != null && File.Size > File.FileDriver.Base.MaxRecordLength)
                 throw new InvalidItemException(this, String.Format(ResourceService.GetString("DorbeVo.DataDictionary.Fields.Exception.TooBig"), File.FileDriver.Base.MaxRecordLength + FieldSize - File.Size), "Characters");
-            if (DataType == FieldType.CString || DataType == FieldType.PString)
+            if (DataType == FieldType.CSTRING || DataType == FieldType.PSTRING)
             {
                 // CString and PString need at least 2 characters, because one character is used as
                 // the terminator or the length byte.
@@ -797,10 +797,10 @@ namespace DorbeVo.DataDictionary
             {
                 // A timestamp is an 8-character string that is followed directly by a group. That
                 // group must be over this field and hold exactly a Date and then a Time.
-                if (DataType == FieldType.String && Characters == 8 && OverField == null && Container.Fields.IndexOf(this) < Container.Fields.Count - 1)
+                if (DataType == FieldType.STRING && Characters == 8 && OverField == null && Container.Fields.IndexOf(this) < Container.Fields.Count - 1)
                 {
                     DDContainerField overGroup = Container.Fields[Container.Fields.IndexOf(this) + 1] as DDContainerField;
-                    if (overGroup != null && overGroup.OverField == this && overGroup.Fields.Count == 2 && overGroup.Fields[0].DataType == FieldType.Date && overGroup.Fields[1].DataType == FieldType.Time)
+                    if (overGroup != null && overGroup.OverField == this && overGroup.Fields.Count == 2 && overGroup.Fields[0].DataType == FieldType.DATE && overGroup.Fields[1].DataType == FieldType.TIME)
                         return true;
                 }
                 return false;
@@ -814,8 +814,8 @@ namespace DorbeVo.DataDictionary
         {
             get
             {
-                if (DataType == FieldType.Real || DataType == FieldType.Decimal || DataType == FieldType.Byte || DataType == FieldType.PDecimal || DataType == FieldType.Short || DataType == FieldType.Signed || DataType == FieldType.SReal ||
-                DataType == FieldType.UShort || DataType == FieldType.Long || DataType == FieldType.ULong || DataType == FieldType.Unsigned || DataType == FieldType.Float || DataType == FieldType.Double)
+                if (DataType == FieldType.REAL || DataType == FieldType.DECIMAL || DataType == FieldType.BYTE || DataType == FieldType.PDECIMAL || DataType == FieldType.SHORT || DataType == FieldType.SIGNED || DataType == FieldType.SREAL ||
+                DataType == FieldType.USHORT || DataType == FieldType.LONG || DataType == FieldType.ULONG || DataType == FieldType.UNSIGNED || DataType == FieldType.Float || DataType == FieldType.Double)
                     return true;
                 return false;
             }
@@ -828,7 +828,7 @@ namespace DorbeVo.DataDictionary
         {
             get
             {
-                if (DataType == FieldType.AString || DataType == FieldType.UString || DataType == FieldType.String || DataType == FieldType.CString || DataType == FieldType.PString)
+                if (DataType == FieldType.ASTRING || DataType == FieldType.UString || DataType == FieldType.STRING || DataType == FieldType.CSTRING || DataType == FieldType.PSTRING)
                     return true;
                 return false;
             }

@@ -4,8 +4,6 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System;
 using System.Xml;
-using Clarion.Core;
-using Clarion.Core.Schema;
 using Clarion.Windows.Forms;
 using DorbeVo.DataDictionary.Design;
 using DorbeVo.DataDictionary.Schema;
@@ -625,9 +623,9 @@ namespace DorbeVo.DataDictionary
                     }
                     sb.AppendLine();
                     return sb.ToString();
-                case DictionaryItemClipboardFormat.Report:
+                case DictionaryItemClipboardFormat.ReportControl:
                     return ReportControls;
-                case DictionaryItemClipboardFormat.Window:
+                case DictionaryItemClipboardFormat.ScreenControl:
                     return WindowControls;
                 // The XML is a fragment without a declaration, indented by two spaces.
                 case DictionaryItemClipboardFormat.Xml:
@@ -765,7 +763,7 @@ namespace DorbeVo.DataDictionary
                         sb.Append(ValidationChoices);
                         sb.Append("')");
                         break;
-                    case FieldValidationType.NotZero:
+                    case FieldValidationType.NonZero:
                         sb.Append("NONZERO");
                         break;
                     case FieldValidationType.InRange:
@@ -810,16 +808,16 @@ namespace DorbeVo.DataDictionary
             sb.Append("'),PICTURE(");
             sb.Append(ScreenPicture);
             sb.Append(")");
-            if (CaseAttribute != FieldCaseType.NotSet) {
+            if (CaseAttribute != FieldCaseType.Normal) {
                 sb.Append(",CASE(");
-                if (CaseAttribute == FieldCaseType.Capitalized) {
+                if (CaseAttribute == FieldCaseType.WordCapitalize) {
                     sb.Append("CAPS");
                 } else {
                     sb.Append("UPPER");
                 }
                 sb.Append(")");
             }
-            if (TypingMode != FieldTypingModeType.NotSet) {
+            if (TypingMode != FieldTypingModeType.None) {
                 sb.Append(",TYPEMODE(");
                 if (TypingMode == FieldTypingModeType.Insert) {
                     sb.Append("INS");
@@ -828,7 +826,7 @@ namespace DorbeVo.DataDictionary
                 }
                 sb.Append(")");
             }
-            if (Justification != FieldJustificationType.NotSet) {
+            if (Justification != FieldJustificationType.None) {
                 sb.Append(",JUSTIFY(");
                 switch (Justification) {
                     case FieldJustificationType.Center:

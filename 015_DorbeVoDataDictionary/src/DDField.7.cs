@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Text;
-using Clarion.Core;
-using DataDictionaryFile;
 using ICSharpCode.Core;
 using DorbeVo.DataDictionary.Design;
 using CompilerFieldType = ClarionCompilerFile.FieldType;
@@ -20,7 +18,7 @@ namespace DorbeVo.DataDictionary
 			// A BLOB has no usable character count, so it starts from a nominal 100. Any other
 			// type starts from its own Characters.
 			uint size;
-			if (DataType == FieldType.Blob)
+			if (DataType == FieldType.BLOB)
 				size = 100;
 			else
 				size = Characters;
@@ -28,18 +26,18 @@ namespace DorbeVo.DataDictionary
 			FieldType newType;
 			if (newDriver.Base.Supports(CompilerFieldType.String))
 			{
-				newType = FieldType.String;
+				newType = FieldType.STRING;
 			}
 			else if (newDriver.Base.Supports(CompilerFieldType.CString))
 			{
-				newType = FieldType.CString;
+				newType = FieldType.CSTRING;
 				// CString needs room for its terminator and PString for its length byte, so each
 				// gets one extra character.
 				size ++;
 			}
 			else if (newDriver.Base.Supports(CompilerFieldType.PString))
 			{
-				newType = FieldType.PString;
+				newType = FieldType.PSTRING;
 				size ++;
 			}
 			else
@@ -82,7 +80,7 @@ namespace DorbeVo.DataDictionary
 		{
 			// When the current type is already supported, it ends here unchanged. Every recursive
 			// step below depends on this check to stop.
-			if (newDriver.Base.Supports(curType.type))
+			if (newDriver.Base.Supports((CompilerFieldType)curType.type))
 				return;
 			
 			// Each case either swaps curType.type for a wider or more general type and recurses,
@@ -90,10 +88,10 @@ namespace DorbeVo.DataDictionary
 			// default case. So a driver that supports nothing still finishes, ending as PString.
 			switch (curType.type)
 			{
-				case FieldType.PDecimal:
+				case FieldType.PDECIMAL:
 					if (newDriver.Base.Supports(CompilerFieldType.Decimal))
 					{
-						curType.type = FieldType.Decimal;
+						curType.type = FieldType.DECIMAL;
 						return;
 					}
 					
@@ -101,10 +99,10 @@ namespace DorbeVo.DataDictionary
 					ChangeDecimalToString(ref curType, newDriver);
 					return;
 					
-				case FieldType.Decimal:
+				case FieldType.DECIMAL:
 					if (newDriver.Base.Supports(CompilerFieldType.PDecimal))
 					{
-						curType.type = FieldType.PDecimal;
+						curType.type = FieldType.PDECIMAL;
 						return;
 					}
 					
@@ -112,37 +110,37 @@ namespace DorbeVo.DataDictionary
 					ChangeDecimalToString(ref curType, newDriver);
 					return;
 					
-				case FieldType.BFloat4:
+				case FieldType.BFLOAT4:
 					// chain to larger data type if possible
-					curType.type = FieldType.SReal;
+					curType.type = FieldType.SREAL;
 					ChangingDataType(ref curType, newDriver);
 					return;
 					
-				case FieldType.BFloat8:
+				case FieldType.BFLOAT8:
 					// chain to larger data type if possible
-					curType.type = FieldType.Real;
+					curType.type = FieldType.REAL;
 					ChangingDataType(ref curType, newDriver);
 					return;
 					
-				case FieldType.SReal:
+				case FieldType.SREAL:
 					// chain to larger data type if possible
-					curType.type = FieldType.Real;
+					curType.type = FieldType.REAL;
 					ChangingDataType(ref curType, newDriver);
 					return;
 					
 				// Character counts come from ActualDataType, so an SReal that chained up to Real
 				// gets 40 characters, not 310. The BFloat types get 41.
-				case FieldType.Real:
-					curType.type = FieldType.String;
+				case FieldType.REAL:
+					curType.type = FieldType.STRING;
 					
 					// get this type's max precision
 					switch (ActualDataType)
 					{
-						case FieldType.SReal:
+						case FieldType.SREAL:
 							curType.characters = 40;
 							break;
-						case FieldType.BFloat4:
-						case FieldType.BFloat8:
+						case FieldType.BFLOAT4:
+						case FieldType.BFLOAT8:
 							curType.characters = 41;
 							break;
 						default:
@@ -152,29 +150,29 @@ namespace DorbeVo.DataDictionary
 					ChangingDataType(ref curType, newDriver);
 					return;
 					
-				case FieldType.Byte:
+				case FieldType.BYTE:
 					// chain to larger data type if possible
-					curType.type = FieldType.Short;
+					curType.type = FieldType.SHORT;
 					ChangingDataType(ref curType, newDriver);
 					return;
 					
-				case FieldType.Short:
-				case FieldType.Date:
-				case FieldType.Time:
+				case FieldType.SHORT:
+				case FieldType.DATE:
+				case FieldType.TIME:
 					// chain to larger data type if possible
-					curType.type = FieldType.Long;
+					curType.type = FieldType.LONG;
 					ChangingDataType(ref curType, newDriver);
 					return;
 					
-				case FieldType.Long:
+				case FieldType.LONG:
 					// chain to larger data type if possible
-					curType.type = FieldType.ULong;
+					curType.type = FieldType.ULONG;
 					ChangingDataType(ref curType, newDriver);
 					return;
 					
-				case FieldType.UShort:
+				case FieldType.USHORT:
 					// chain to larger data type if possible
-					curType.type = FieldType.ULong;
+					curType.type = FieldType.ULONG;
 					ChangingDataType(ref curType, newDriver);
 					return;
 					
@@ -182,33 +180,33 @@ namespace DorbeVo.DataDictionary
 				// curType.type. The width then fits the original value. For example, a Byte that
 				// chained through Short, Long and ULong becomes Decimal(3,0) and not
 				// Decimal(10,0).
-				case FieldType.ULong:
-					curType.type = FieldType.Decimal;
+				case FieldType.ULONG:
+					curType.type = FieldType.DECIMAL;
 					curType.places = 0;
 					
 					// get this type's max supported precision
 					switch (ActualDataType)
 					{
-						case FieldType.Byte:
+						case FieldType.BYTE:
 							curType.characters = 3;
 							break;
 						// Date and Time skip Decimal and become picture strings.
 						// curType.characters is left as it was, so the recursion goes straight to
 						// the String handling below.
-						case FieldType.Date:
+						case FieldType.DATE:
 							curType.type = FieldType.PictureString;
 							curType.picture = "@D12";
 							break;
-						case FieldType.Time:
+						case FieldType.TIME:
 							curType.type = FieldType.PictureString;
 							curType.picture = "@T4";
 							break;
-						case FieldType.Short:
-						case FieldType.UShort:
+						case FieldType.SHORT:
+						case FieldType.USHORT:
 							curType.characters = 5;
 							break;
-						case FieldType.Long:
-						case FieldType.ULong:
+						case FieldType.LONG:
+						case FieldType.ULONG:
 							curType.characters = 10;
 							break;
 					}
@@ -218,23 +216,23 @@ namespace DorbeVo.DataDictionary
 				// The case label has already matched, so this test only decides whether the
 				// terminator character comes off the count. A Memo keeps its full size when it
 				// becomes a String.
-				case FieldType.CString:
-				case FieldType.Memo:
-					if (curType.type == FieldType.CString)
+				case FieldType.CSTRING:
+				case FieldType.MEMO:
+					if (curType.type == FieldType.CSTRING)
 						curType.characters--;
-					curType.type = FieldType.String;
+					curType.type = FieldType.STRING;
 					ChangingDataType(ref curType, newDriver);
 					return;
 					
 				// The length byte comes off the count. A PString of 21 becomes String(20), and the
 				// String step below may add the byte back.
-				case FieldType.PString:
-					curType.type = FieldType.String;
+				case FieldType.PSTRING:
+					curType.type = FieldType.STRING;
 					curType.characters--;
 					ChangingDataType(ref curType, newDriver);
 					return;
 					
-				case FieldType.String:
+				case FieldType.STRING:
 				case FieldType.PictureString:
 					// handled below
 					break;
@@ -246,11 +244,11 @@ namespace DorbeVo.DataDictionary
 			if (newDriver.Base.Supports(CompilerFieldType.CString))
 			{
 				curType.characters++;
-				curType.type = FieldType.CString;
+				curType.type = FieldType.CSTRING;
 				return;
 			}
 			curType.characters++;
-			curType.type = FieldType.PString;
+			curType.type = FieldType.PSTRING;
 		}
 		
 		// these three methods will be used to know what a field
@@ -278,8 +276,8 @@ namespace DorbeVo.DataDictionary
 		{
 			FieldDetails newType = ChangingDataType(type, size, newDriver);
 			
-			string oldType = DataTypeToString(fieldType, Characters, Places, RowPicture, InitialValue, BaseType, Reference, DictionaryItemClipboardFormat.Clarion);
-			string theNewType = DataTypeToString(newType.type, newType.characters, newType.places, newType.picture, InitialValue, BaseType, Reference, DictionaryItemClipboardFormat.Clarion);
+			string oldType = DataTypeToString(fieldType, Characters, Places, RowPicture, InitialValue, BaseType, Reference, DictionaryItemClipboardFormat.Win32FileStructure);
+			string theNewType = DataTypeToString(newType.type, newType.characters, newType.places, newType.picture, InitialValue, BaseType, Reference, DictionaryItemClipboardFormat.Win32FileStructure);
 			
 			e.Add(this, String.Format(ResourceService.GetString("DorbeVo.DataDictionary.DriverChanged.Field.DataTypeChanged"), oldType, theNewType));
 		}
@@ -304,17 +302,17 @@ namespace DorbeVo.DataDictionary
 				// memo. Otherwise nothing is reported or changed for them.
 				if (newDriver.Base.MaxMemos > 0)
 				{
-					if (!newDriver.Base.Supports(dataType))
+					if (!newDriver.Base.Supports((CompilerFieldType)dataType))
 					{
-						if (dataType == FieldType.Memo)
+						if (dataType == FieldType.MEMO)
 						{
-							if (newDriver.Base.Supports(CompilerFieldType.Blob))
+							if (newDriver.Base.Supports(CompilerFieldType.BLOB))
 								e.Add(this, ResourceService.GetString("DorbeVo.DataDictionary.DriverChanged.Memo.ChangedToBlob"));
 							else
 								ChangingDataType(e, dataType, newDriver);
 						}
 						else if (newDriver.CanHaveMemos)
-							e.Add(this, String.Format(ResourceService.GetString("DorbeVo.DataDictionary.Memo.ChangedToString"), FieldType.Blob.ToString(), FieldType.Memo.ToString(), 255));
+							e.Add(this, String.Format(ResourceService.GetString("DorbeVo.DataDictionary.Memo.ChangedToString"), FieldType.BLOB.ToString(), FieldType.MEMO.ToString(), 255));
 						else
 							ChangingDataType(e, dataType, 255, newDriver);
 					}
@@ -323,9 +321,9 @@ namespace DorbeVo.DataDictionary
 						e.Add(this, ResourceService.GetString("DorbeVo.DataDictionary.DriverChanged.Memo.BinaryRemoved"));
 				}
 			}
-			else if (dataType != FieldType.Group)
+			else if (dataType != FieldType.GROUP)
 			{
-				if (!newDriver.Base.Supports(dataType))
+				if (!newDriver.Base.Supports((CompilerFieldType)dataType))
 					ChangingDataType(e, dataType, newDriver);
 				
 				// Dimension1 > 0 marks an array. Non-array fields are never reported for
@@ -370,18 +368,18 @@ namespace DorbeVo.DataDictionary
 			{
 				if (newDriver.Base.MaxMemos > 0)
 				{
-					if (!newDriver.Base.Supports(dataType))
+					if (!newDriver.Base.Supports((CompilerFieldType)dataType))
 					{
-						if (dataType == FieldType.Memo)
+						if (dataType == FieldType.MEMO)
 						{
-							if (newDriver.Base.Supports(CompilerFieldType.Blob))
-								DataType = FieldType.Blob;
+							if (newDriver.Base.Supports(CompilerFieldType.BLOB))
+								DataType = FieldType.BLOB;
 							else
 								ChangeDataType(dataType, newDriver);
 						}
-						else if (newDriver.Base.Supports(CompilerFieldType.Memo))
+						else if (newDriver.Base.Supports(CompilerFieldType.MEMO))
 						{
-							DataType = FieldType.Memo;
+							DataType = FieldType.MEMO;
 							Characters = 255;
 						}
 						else
@@ -392,9 +390,9 @@ namespace DorbeVo.DataDictionary
 						Binary = false;
 				}
 			}
-			else if (dataType != FieldType.Group)
+			else if (dataType != FieldType.GROUP)
 			{
-				if (!newDriver.Base.Supports(dataType))
+				if (!newDriver.Base.Supports((CompilerFieldType)dataType))
 					ChangeDataType(dataType, newDriver);
 				
 				// The driver caps the number of dimensions. Only Dimension1 is changed here, and

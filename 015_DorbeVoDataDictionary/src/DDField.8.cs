@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using Clarion.Core;
 using DorbeVo.DataDictionary.Design;
 
 namespace DorbeVo.DataDictionary
@@ -378,15 +377,15 @@ namespace DorbeVo.DataDictionary
 						choices = parser.GetString();
 						break;
 					case "INLIST":
-						validityType = FieldValidationType.ValidationInList;
+						validityType = FieldValidationType.InList;
 						choices = parser.GetString();
 						break;
 					case "NONZERO":
-						validityType = FieldValidationType.ValidationNonZero;
+						validityType = FieldValidationType.NonZero;
 						break;
 					case "INRANGE":
 						{
-							validityType = FieldValidationType.ValidationInRange;
+							validityType = FieldValidationType.InRange;
 							parser.SkipChar('(');
 							// Either bound may be empty. For example, INRANGE(,100) sets only the
 							// high bound, and hasLow stays false.
@@ -418,7 +417,7 @@ namespace DorbeVo.DataDictionary
 							break;
 						}
 					case "BOOLEAN":
-						validityType = FieldValidationType.ValidationBoolean;
+						validityType = FieldValidationType.Boolean;
 						break;
 					default:
 						throw new ParsingException("Unknown Validation Type " + tok, pos, parser.Position);
@@ -468,10 +467,10 @@ namespace DorbeVo.DataDictionary
 						switch (case_attribute)
 						{
 							case "CAPS":
-								caseType = FieldCaseType.CaseProperAttribute;
+								caseType = FieldCaseType.WordCapitalize;
 								break;
 							case "UPPER":
-								caseType = FieldCaseType.CaseUpperAttribute;
+								caseType = FieldCaseType.Uppercase;
 								break;
 							default:
 								throw new ParsingException("Unknown Case.  Valid values: UPPER, CAPS", pos, parser.Position);
@@ -484,10 +483,10 @@ namespace DorbeVo.DataDictionary
 						switch (parser.NextId(")"))
 						{
 							case "INS":
-								typeMode = FieldTypingModeType.InsType;
+								typeMode = FieldTypingModeType.Insert;
 								break;
 							case "OVR":
-								typeMode = FieldTypingModeType.OverType;
+								typeMode = FieldTypingModeType.Overwrite;
 								break;
 							default:
 								throw new ParsingException("Unknown Type Mode.  Valid values: INS, OVR", pos, parser.Position);
@@ -500,16 +499,16 @@ namespace DorbeVo.DataDictionary
 						switch (justtype)
 						{
 							case "CENTRE":
-								justification = FieldJustificationType.JustifyCentre;
+								justification = FieldJustificationType.Center;
 								break;
 							case "DECIMAL":
-								justification = FieldJustificationType.JustifyDecimal;
+								justification = FieldJustificationType.Decimal;
 								break;
 							case "LEFT":
-								justification = FieldJustificationType.JustifyLeft;
+								justification = FieldJustificationType.Left;
 								break;
 							case "RIGHT":
-								justification = FieldJustificationType.JustifyRight;
+								justification = FieldJustificationType.Right;
 								break;
 							default:
 								throw new ParsingException("Unknown Justification.  Valid values: CENTER, DECIMAL, LEFT, RIGHT", pos, parser.Position);

@@ -230,7 +230,7 @@ namespace DorbeVo.DataDictionary
 		{
 			// Memo and Blob fields, and fields laid over another field, can leave their container;
 			// every other field is tied to it.
-			return DataType == FieldType.Memo || DataType == FieldType.Blob || OverField != null;
+			return DataType == FieldType.MEMO || DataType == FieldType.BLOB || OverField != null;
 		}
 
 		/// <summary>
@@ -447,8 +447,8 @@ namespace DorbeVo.DataDictionary
 			bool different = true;
 			switch (DataType)
 			{
-				case FieldType.Real:
-				case FieldType.Decimal:
+				case FieldType.REAL:
+				case FieldType.DECIMAL:
 					// Real and Decimal must match in both places and characters to count as the
 					// same type.
 					if (Places != other.Places)
@@ -456,25 +456,25 @@ namespace DorbeVo.DataDictionary
 					if (Characters != other.Characters)
 						return true;
 					break;
-				case FieldType.Cstring:
-				case FieldType.Pstring:
-				case FieldType.String:
-				case FieldType.Memo:
+				case FieldType.CSTRING:
+				case FieldType.PSTRING:
+				case FieldType.STRING:
+				case FieldType.MEMO:
 					if (Characters != other.Characters)
 						return true;
-					if (DataType == FieldType.Memo)
+					if (DataType == FieldType.MEMO)
 					{
 						different = false;
 						if (Binary != other.Binary)
 							return true;
 					}
 					break;
-				case FieldType.Blob:
+				case FieldType.BLOB:
 					different = false;
 					if (Binary != other.Binary)
 						return true;
 					break;
-				case FieldType.Picture:
+				case FieldType.PICTURE:
 					if (RowPicture != other.RowPicture)
 						return true;
 					break;
@@ -839,19 +839,19 @@ namespace DorbeVo.DataDictionary
 			// Structure and reference types cannot be pool types; plain data types can.
 			switch (ft)
 			{
-				case FieldType.File:
-				case FieldType.Queue:
-				case FieldType.View:
-				case FieldType.Group:
-				case FieldType.Class:
-				case FieldType.Key:
+				case FieldType.FILE:
+				case FieldType.QUEUE:
+				case FieldType.VIEW:
+				case FieldType.GROUP:
+				case FieldType.CLASS:
+				case FieldType.KEY:
 				case FieldType.Index:
-				case FieldType.Window:
-				case FieldType.Report:
+				case FieldType.WINDOW:
+				case FieldType.REPORT:
 				case FieldType.Application:
 				case FieldType.Interface:
 				case FieldType.Reference:
-				case FieldType.Any:
+				case FieldType.ANY:
 					return false;
 			}
 			return true;

@@ -7,9 +7,7 @@ using System.Text;
 using System.Collections;
 using System.Collections.Generic;
 using ICSharpCode.Core;
-using Clarion.Core;
 using DorbeVo.DataDictionary.Design;
-using Redirect = DorbeVo.Clarion.Runtime.Procedures.Sys;
 
 #endregion
 
@@ -329,7 +327,7 @@ namespace DorbeVo.DataDictionary
           // An empty data-only trigger is made only when none was stored.
           if (globalDataTrigger == null)
           {
-            globalDataTrigger = new DDTrigger(this, TriggerType.Global);
+            globalDataTrigger = new DDTrigger(this, TriggerType.GlobalData);
             globalDataTrigger.ItemChanged += ChildChanged;
             globalDataTrigger.PrepareEmptyNew();
           }
@@ -348,7 +346,7 @@ namespace DorbeVo.DataDictionary
         {
           // The Global type is held apart as the data-only trigger and is never offered in this
           // list.
-          if (val == (int)TriggerType.Global) continue;
+          if (val == (int)TriggerType.GlobalData) continue;
           alreadyDefined = false;
           foreach (DDTrigger trig in Triggers)
           {
@@ -507,7 +505,7 @@ namespace DorbeVo.DataDictionary
           if (field.IsBLOBorMEMO)
           {
             // A memo keeps its character count as a string; a blob becomes a 255 character string.
-            field.ChangeDataType(FieldType.String, field.ActualDataType == FieldType.Memo ? field.ActualCharacters : 255, newDriver);
+            field.ChangeDataType(FieldType.STRING, field.ActualDataType == FieldType.MEMO ? field.ActualCharacters : 255, newDriver);
             field.Update();
             --blobalizeFieldsCount;
           }
@@ -817,7 +815,7 @@ namespace DorbeVo.DataDictionary
             childObj.ItemChanged += ChildChanged;
             // Type values above Global go into the trigger list. A Global record becomes the
             // data-only trigger, and if there are several, the last one read wins.
-            if (childRecord.Type > (byte)TriggerType.Global)
+            if (childRecord.Type > (byte)TriggerType.GlobalData)
             {
               triggerList.Add(childObj);
             }
@@ -1431,13 +1429,13 @@ namespace DorbeVo.DataDictionary
       // Fields are written in this order: memos, then blobs, then all the others.
       foreach (DDField field in Fields)
       {
-        if (field.DataType == FieldType.Memo)
+        if (field.DataType == FieldType.MEMO)
           field.ToXML(w);
       }
 
       foreach (DDField field in Fields)
       {
-        if (field.DataType == FieldType.Blob)
+        if (field.DataType == FieldType.BLOB)
           field.ToXML(w);
       }
 
@@ -1511,7 +1509,7 @@ namespace DorbeVo.DataDictionary
         s.Append(",RECLAIM");
       // OEM, BINDABLE and THREAD are written only in the Clarion format, and PRE is left out in
       // the Template format.
-      if (OEM == true && format == DictionaryItemClipboardFormat.Clarion)
+      if (OEM == true && format == DictionaryItemClipboardFormat.Win32FileStructure)
         s.Append(",OEM");
       if (!string.IsNullOrEmpty(OwnerName))
       {
@@ -1533,18 +1531,18 @@ namespace DorbeVo.DataDictionary
         s.Append(Prefix);
         s.Append(')');
       }
-      if (IsBindable == true && format == DictionaryItemClipboardFormat.Clarion)
+      if (IsBindable == true && format == DictionaryItemClipboardFormat.Win32FileStructure)
         s.Append(",BINDABLE");
       if (Create == true || withCreate)
         s.Append(",CREATE");
-      if (Threaded == true && format == DictionaryItemClipboardFormat.Clarion)
+      if (Threaded == true && format == DictionaryItemClipboardFormat.Win32FileStructure)
         s.Append(",THREAD");
       return s;
     }
 
     public string ToClipBoard(string label, int indent, DictionaryItemClipboardFormat format, bool withCreate, string name)
     {
-      if (format == DictionaryItemClipboardFormat.XML)
+      if (format == DictionaryItemClipboardFormat.Xml)
       {
         return ToXML(label, withCreate, name);
       }
@@ -1787,7 +1785,7 @@ namespace DorbeVo.DataDictionary
     {
       // The round trip through a string drops columns this table cannot resolve and any
       // duplicates.
-      return DataDictionary.ColumnsToString(((ITable)this).ColumnsFromString(DataDictionary.ColumnsToString(columnsCollection)));
+      return ((IDataDictionary)DataDictionary).ColumnsToString(((ITable)this).ColumnsFromString(((IDataDictionary)DataDictionary).ColumnsToString(columnsCollection)));
     }
 
     string ITable.ColumnsToString()

@@ -1,5 +1,4 @@
 using System;
-using DorbeVo.DataDictionaryFile;
 using Clarion;
 
 namespace DorbeVo.DataDictionary

@@ -1,8 +1,6 @@
 using System; 
 using System.Data; 
 using Clarion; 
-using Clarion.Beans; 
-using Clarion.Framework; 
 using DorbeVo.DataDictionary;
 using ICSharpCode.Core;
 namespace DorbeVo.DataDictionary

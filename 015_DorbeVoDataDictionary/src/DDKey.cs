@@ -19,6 +19,11 @@ namespace DorbeVo.DataDictionary
     /// </summary>
     public class DDKey : DDLabeledItem, IKey
     {
+        protected override void AssignFrom(DataDictionaryItem itemCopied)
+        {
+            AssignDeclaredFields(typeof(DDKey), this, itemCopied);
+        }
+
         private static string _StatisticsInformationDDKey;
 
         private BaseDataDictionaryItemList<DDKeyComponent>.InitListCallBackHandler _InitKeyComponentsCallBack;
@@ -49,7 +54,7 @@ namespace DorbeVo.DataDictionary
             // File.FileDriver is read here inside the constructor, so the parent must already give
             // this key access to its file. A driver without KEY support starts the key as an
             // ORDER.
-            if (File.FileDriver.Base.Supports(Clarion.ASL.KeyType.Key) == false)
+            if (File.FileDriver.Base.Supports(Design.KeyType.Key) == false)
             {
                 KeyType = KeyType.Order;
             }
@@ -59,7 +64,7 @@ namespace DorbeVo.DataDictionary
         /// <summary>
         /// Constructs a new key updated from the disk
         /// </summary>
-        public DDKey(DataDictionaryItem parent, Clarion.Tps.Keys.Record record)
+        public DDKey(DataDictionaryItem parent, Keys.Record record)
             : base(parent, Convert.ToGuid(record.IdKey), record.Audit)
         {
             FromRecord(record);
@@ -87,15 +92,15 @@ namespace DorbeVo.DataDictionary
         /// </summary>
         private void InitKeyComponent()
         {
-            Clarion.Tps.KeyComponents.Record[] recordList = null;
-            DataDictionary.PhysicalFile.KeyComponents.Fetch(out recordList, Convert.ToClaString(this.Id));
+            KeyComponents.Record[] recordList = null;
+            DataDictionary.PhysicalFile.KeyComponents.Fetch(ref recordList, Convert.ToClaString(this.Id));
             using (Tracer tracer = new Tracer(this, "Loading key components for ", false))
             {
                 // PushKeepTrack(false) is called around the bulk load, and the Added and Removed
                 // handlers are attached only afterwards. So loading fires no change notifications.
                 components.PushKeepTrack(false);
                 int offSet = 0;
-                foreach (Clarion.Tps.KeyComponents.Record record in recordList)
+                foreach (KeyComponents.Record record in recordList)
                 {
                     try
                     {
@@ -275,12 +280,12 @@ namespace DorbeVo.DataDictionary
 
         public bool IsRuntimeIndex
         {
-            get { return KeyType == KeyType.Runtime; }
+            get { return KeyType == KeyType.DynamicIndex; }
         }
 
         public bool IsStaticIndex
         {
-            get { return KeyType == KeyType.Static; }
+            get { return KeyType == KeyType.Index; }
         }
 
         public bool IsOrder
@@ -541,7 +546,7 @@ namespace DorbeVo.DataDictionary
 
 
         #region Loading and Saving
-        private void FromRecord(Clarion.Tps.Keys.Record record)
+        private void FromRecord(Keys.Record record)
         {
             bool corrected = false;
             SuspendTouching();
@@ -602,9 +607,9 @@ namespace DorbeVo.DataDictionary
 
             OnDisk = true;
         }
-        private Clarion.Tps.Keys.Record ToRecord()
+        private Keys.Record ToRecord()
         {
-            Clarion.Tps.Keys.Record record = new Clarion.Tps.Keys.Record();
+            Keys.Record record = new Keys.Record();
             record.IdKey = Convert.ToClaString(Id);
             record.IdTable = Convert.ToClaString(Parent.Id);
             record.Name = Convert.ToClaString(Label);
@@ -636,7 +641,7 @@ namespace DorbeVo.DataDictionary
 
         protected override void DoInsert()
         {
-            Clarion.Tps.Keys.Record record = this.ToRecord();
+            Keys.Record record = this.ToRecord();
             DataDictionary.PhysicalFile.Keys.Insert(record, insertPosition);
             InsertCommentsAndOptions();
             // The key record is inserted first. After that come its comments and options, and then
@@ -667,7 +672,7 @@ namespace DorbeVo.DataDictionary
                 if (this.KeyComponents.UpateListToDisk())
                     Touch(this);
 
-                Clarion.Tps.Keys.Record record = ToRecord();
+                Keys.Record record = ToRecord();
                 DataDictionary.PhysicalFile.Keys.Update(record);
             }
         }
@@ -750,7 +755,7 @@ namespace DorbeVo.DataDictionary
         {
             // Only runtime indexes may have no components. Any other key type with an empty list
             // is invalid.
-            if (this.KeyType != KeyType.Runtime && KeyComponents.Count == 0)
+            if (this.KeyType != KeyType.DynamicIndex && KeyComponents.Count == 0)
             {
                 throw new InvalidItemException(this, ResourceService.GetString("DorbeVo.DataDictionary.Keys.Exception.MustHaveComponents"), "KeyComponents");
             }
@@ -801,8 +806,8 @@ namespace DorbeVo.DataDictionary
                     case KeyType.Key:
                         builder.Append("KEY");
                         break;
-                    case KeyType.Static:
-                    case KeyType.Runtime:
+                    case KeyType.Index:
+                    case KeyType.DynamicIndex:
                         // Static and runtime indexes are both shown as INDEX, so the type text
                         // cannot tell them apart.
                         builder.Append("INDEX");
@@ -886,8 +891,8 @@ namespace DorbeVo.DataDictionary
                 case KeyType.Key:
                     builder.Append("KEY");
                     break;
-                case KeyType.Static:
-                case KeyType.Runtime:
+                case KeyType.Index:
+                case KeyType.DynamicIndex:
                     builder.Append("INDEX");
                     break;
                 // An ORDER produces no declaration at all, so the Order checks further down never
@@ -1045,19 +1050,19 @@ namespace DorbeVo.DataDictionary
 
             switch(KeyType)
             {
-                case KeyType.Runtime:
-                    if (!newDriver.Base.Supports(Clarion.ASL.KeyType.Runtime))
+                case KeyType.DynamicIndex:
+                    if (!newDriver.Base.Supports(Design.KeyType.DynamicIndex))
                     {
                         e.Add(this, ResourceService.GetString("DorbeVo.DataDictionary.KeyComponent.Key.Delete"));
                         return;
                     }
                     break;
-                case KeyType.Static:
-                    if (!newDriver.Base.Supports(Clarion.ASL.KeyType.Static))
+                case KeyType.Index:
+                    if (!newDriver.Base.Supports(Design.KeyType.Index))
                     {
                         // Exception to what the driver sees, clarion uses columns to make index unique, driver does not care
                         
-                        if (!newDriver.Base.Supports(Clarion.ASL.KeyType.Key))
+                        if (!newDriver.Base.Supports(Design.KeyType.Key))
                         {
                             e.Add(this, ResourceService.GetString("DorbeVo.DataDictionary.KeyComponent.Key.Delete"));
                             return;
@@ -1070,17 +1075,17 @@ namespace DorbeVo.DataDictionary
                     }
                     break;
                 case KeyType.Key:
-                    if (!newDriver.Base.Supports(Clarion.ASL.KeyType.Key))
+                    if (!newDriver.Base.Supports(Design.KeyType.Key))
                     {
-                        if (!newDriver.Base.Supports(Clarion.ASL.KeyType.Static))
+                        if (!newDriver.Base.Supports(Design.KeyType.Index))
                         {
                             e.Add(this, ResourceService.GetString("DorbeVo.DataDictionary.KeyComponent.Key.Delete"));
                             return;
                         }
                         else
                         {
-                            e.Add(this, string.Format(ResourceService.GetString("DorbeVo.DataDictionary.DriverChanged.Key.TypeChanged"), KeyType.Static));
-                            newType = KeyType.Static;
+                            e.Add(this, string.Format(ResourceService.GetString("DorbeVo.DataDictionary.DriverChanged.Key.TypeChanged"), KeyType.Index));
+                            newType = KeyType.Index;
                         }
                     }
                     break;
@@ -1152,19 +1157,19 @@ namespace DorbeVo.DataDictionary
 
             switch(KeyType)
             {
-                case KeyType.Runtime:
-                    if (!newDriver.Base.Supports(Clarion.ASL.KeyType.Runtime))
+                case KeyType.DynamicIndex:
+                    if (!newDriver.Base.Supports(Design.KeyType.DynamicIndex))
                     {
                         Delete();
                         return;
                     }
                     break;
-                case KeyType.Static:
-                    if (!newDriver.Base.Supports(Clarion.ASL.KeyType.Static))
+                case KeyType.Index:
+                    if (!newDriver.Base.Supports(Design.KeyType.Index))
                     {
                         // Exception to what the driver sees, Clarion uses columns to make index unique, driver does not care
                         
-                        if (!newDriver.Base.Supports(Clarion.ASL.KeyType.Key))
+                        if (!newDriver.Base.Supports(Design.KeyType.Key))
                         {
                             Delete();
                             return;
@@ -1176,16 +1181,16 @@ namespace DorbeVo.DataDictionary
                     }
                     break;
                 case KeyType.Key:
-                    if (!newDriver.Base.Supports(Clarion.ASL.KeyType.Key))
+                    if (!newDriver.Base.Supports(Design.KeyType.Key))
                     {
-                        if (!newDriver.Base.Supports(Clarion.ASL.KeyType.Static))
+                        if (!newDriver.Base.Supports(Design.KeyType.Index))
                         {
                             Delete();
                             return;
                         }
                         else
                         {
-                            KeyType = KeyType.Static;
+                            KeyType = KeyType.Index;
                         }
                     }
                     break;
@@ -1611,7 +1616,7 @@ namespace DorbeVo.DataDictionary
                     {
                         foreach (DDKeyComponent keyComponent in KeyComponents)
                         {
-                            if (keyComponent.Field.ValidityChecks != FieldValidationType.ForeignKey)
+                            if (keyComponent.Field.ValidityChecks != FieldValidationType.InFile)
                             {
                                 return keyComponent;
                             }

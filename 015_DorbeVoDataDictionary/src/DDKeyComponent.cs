@@ -2,8 +2,6 @@ using System;
 using System.Data; 
 using Clarion; 
 using Clarion.ASL;
-using Clarion.Beans; 
-using Clarion.Framework; 
 using DorbeVo.DataDictionary;
 using ICSharpCode.Core;
 using DorbeVo.DataDictionary.Design;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Text.RegularExpressions;
 using ICSharpCode.Core;
-using DorbeVo.Common;
 using DorbeVo.DataDictionary.Design;
 
 namespace DorbeVo.DataDictionary

@@ -12,6 +12,11 @@ namespace DorbeVo.DataDictionary
 {
 	public class DDOption : DataDictionaryItem
 	{
+        protected override void AssignFrom(DataDictionaryItem itemCopied)
+        {
+            AssignDeclaredFields(typeof(DDOption), this, itemCopied);
+        }
+
 		public DDOption(DataDictionaryItem parent) : base(parent)
 		{
 			this.propertyValue = null;

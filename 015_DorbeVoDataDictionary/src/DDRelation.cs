@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel;
 using DorbeVo.DataDictionary.Design;
-using DorbeVo.Clarion;
+using Clarion;
 using ICSharpCode.Core;
 using System.Collections.Generic;
 using System.Reflection;
@@ -13,6 +13,11 @@ namespace DorbeVo.DataDictionary
     /// </summary>
     public class DDRelation : DDLabeledItem, IRelation
     {
+        protected override void AssignFrom(DataDictionaryItem itemCopied)
+        {
+            AssignDeclaredFields(typeof(DDRelation), this, itemCopied);
+        }
+
         // Fields
         private DDFile parentDDFile;
         private DDFile childDDFile;
@@ -795,12 +800,12 @@ namespace DorbeVo.DataDictionary
                     // Child and parent files are set up through SetupFile so the removal handlers
                     // are attached. An alias id, when present, replaces the table just set with
                     // the alias found in that table's Aliases.
-                    SetupFile(ref childDDFile, Parent.DataDictionary.Tables[Convert.ToGuid(record.IdForeignTable)]);
+                    SetupFile(ref childDDFile, (DDFile)Parent.DataDictionary.Tables[Convert.ToGuid(record.IdForeignTable)]);
                     if (!Convert.IsNullGuid(record.IdForeignAlias))
                     {
                         SetupFile(ref childDDFile, ChildFile.Aliases[Convert.ToGuid(record.IdForeignAlias)]);
                     }
-                    SetupFile(ref parentDDFile, Parent.DataDictionary.Tables[Convert.ToGuid(record.IdPrimaryTable)]);
+                    SetupFile(ref parentDDFile, (DDFile)Parent.DataDictionary.Tables[Convert.ToGuid(record.IdPrimaryTable)]);
                     if (!Convert.IsNullGuid(record.IdPrimaryAlias))
                     {
                         SetupFile(ref parentDDFile, ParentFile.Aliases[Convert.ToGuid(record.IdPrimaryAlias)]);
@@ -831,7 +836,7 @@ namespace DorbeVo.DataDictionary
                     {
                         var tParentFile = Parent.DataDictionary.Tables[Convert.ToGuid(record.IdPrimaryTable)];
                         if (!Convert.IsNullGuid(record.IdPrimaryAlias))
-                            tParent = tParentFile.Aliases[Convert.ToGuid(record.IdPrimaryAlias)].Label;
+                            tParent = ((DDFile)tParentFile).Aliases[Convert.ToGuid(record.IdPrimaryAlias)].Label;
                         else
                             tParent = tParentFile.Label;
                     }
@@ -844,7 +849,7 @@ namespace DorbeVo.DataDictionary
                     {
                         var tChildFile = Parent.DataDictionary.Tables[Convert.ToGuid(record.IdForeignTable)];
                         if (!Convert.IsNullGuid(record.IdForeignAlias))
-                            tChild = tChildFile.Aliases[Convert.ToGuid(record.IdForeignAlias)].Label;
+                            tChild = ((DDFile)tChildFile).Aliases[Convert.ToGuid(record.IdForeignAlias)].Label;
                         else
                             tChild = tChildFile.Label;
                     }

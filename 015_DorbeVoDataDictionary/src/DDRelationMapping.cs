@@ -6,6 +6,11 @@ namespace DorbeVo.DataDictionary {
     /// This class represents a relation maps.
     /// </summary>
     public class DDRelationMapping : DataDictionaryItem, DorbeVo.DataDictionary.Design.IRelationMapping {
+        protected override void AssignFrom(DataDictionaryItem itemCopied)
+        {
+            AssignDeclaredFields(typeof(DDRelationMapping), this, itemCopied);
+        }
+
         
         /// <summary>
         /// Constructs a new DDRelationMapping from an existing Mappings record,

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using Clarion.Core;
 using DorbeVo.DataDictionary.Design;
 
 namespace DorbeVo.DataDictionary
@@ -264,7 +263,7 @@ namespace DorbeVo.DataDictionary
 			bool isDirty = DataDictionary != null ? DataDictionary.IsDirty : false;
 
 			SuspendTouching();
-			Insert();
+			Insert(0);
 			EnableTouching();
 
 			if (DataDictionary != null)

@@ -8,6 +8,11 @@ namespace DorbeVo.DataDictionary
 {
 	public class DDUser : DDLabeledItem
 	{
+        protected override void AssignFrom(DataDictionaryItem itemCopied)
+        {
+            AssignDeclaredFields(typeof(DDUser), this, itemCopied);
+        }
+
 		public DDUser(DataDictionaryItem parent) : base(parent)
 		{ }
 
@@ -95,12 +100,12 @@ namespace DorbeVo.DataDictionary
 
 		protected override bool LabelUnique(string label)
 		{
-			return !((DDUserList)DataDictionary.Users).Contains(label, this);
+			return !DataDictionary.Users.Contains(label, this);
 		}
 
 		protected override void SetLabel(string value)
 		{
-			if (((DDUserList)DataDictionary.Users).Contains(value, this))
+			if (DataDictionary.Users.Contains(value, this))
 				throw new NotUniqueException(this, "label");
 
 			SetLabelNoCheck(value.TrimEnd(null));

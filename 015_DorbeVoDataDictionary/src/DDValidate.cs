@@ -24,7 +24,7 @@ namespace DorbeVo.DataDictionary
 			{
 				// Verify valid picture.
 				if (newValue != string.Empty &&
-				    PictureEditor.IsValidPicture(newValue) != -1)
+				    PictureEditor.IsValidPicture(newValue) != PictureEditor.PictureType.None)
 				    return true;
 
 				return false;

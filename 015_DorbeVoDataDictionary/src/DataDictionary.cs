@@ -6,7 +6,7 @@ using System.Data.OleDb;
 using System.Windows.Forms;
 using System.Reflection;
 using Microsoft.Win32;
-using DorbeVo.Clarion.Runtime.Classes;
+using Clarion;
 using DorbeVo.DataDictionary.Design;
 namespace DorbeVo.DataDictionary
 {

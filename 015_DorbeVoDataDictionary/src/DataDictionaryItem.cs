@@ -3,7 +3,7 @@ using System.IO;
 using System.Globalization;
 using System.Collections.Generic;
 using ICSharpCode.Core;
-using DorbeVo.Clarion.Runtime.Classes;
+using Clarion;
 using DorbeVo.DataDictionary.Design;
 using DorbeVo.DataDictionary.Schema;
 using System.Windows.Forms;
@@ -42,6 +42,16 @@ namespace DorbeVo.DataDictionary
         #region Abstract Members
 
         protected abstract void AssignFrom(DataDictionaryItem itemCopied);
+
+        /// <summary>
+        /// Copies the fields class t declares, but its events, from one item to the other.
+        /// </summary>
+        protected static void AssignDeclaredFields(Type t, DataDictionaryItem to, DataDictionaryItem from)
+        {
+            foreach (System.Reflection.FieldInfo f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+                if (!typeof(Delegate).IsAssignableFrom(f.FieldType))
+                    f.SetValue(to, f.GetValue(from));
+        }
 
         protected abstract void DoDelete();
         /// <summary>

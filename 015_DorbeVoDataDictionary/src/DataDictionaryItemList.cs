@@ -3,7 +3,6 @@ using System.IO;
 using System.Collections.Generic;
 using System.ComponentModel;
 using DorbeVo.DataDictionary;
-using DorbeVo.DataDictionary.Xml;
 using DorbeVo.DataDictionary.Design;
 using DorbeVo.DataDictionary.Schema;
 using System.Runtime;

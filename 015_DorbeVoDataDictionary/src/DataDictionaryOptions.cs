@@ -165,7 +165,7 @@ namespace DorbeVo.DataDictionary
 					case FieldType.USHORT:
 					case FieldType.LONG:
 					case FieldType.ULONG:	type = FieldJustificationType.Right;	break; 
-					default:				type = FieldJustificationType.Normal; break; 
+					default:				type = FieldJustificationType.None; break; 
 				}
 			 	// A stored justification overrides the type-based default for every type.
 			 	return prop.Get<FieldJustificationType>("Justification", type); 

@@ -23,6 +23,8 @@ namespace DorbeVo.DataDictionary
         /// Unknown is zero, so a default-initialised field of this type reads as Unknown rather
         /// than as a real kind.
         /// </summary>
+        /// <summary>Any kind, for searches over every kind of item.</summary>
+        Any                     = -1,
         Unknown                 = 0,
         DictionaryVersion       = 1,
         Table                   = 2,

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using DataDictionaryFile;
-using DataDictionaryFile.Fields;
 using Clarion;
 using FieldType = DorbeVo.DataDictionary.Design.FieldType;
 using IColumn = DorbeVo.DataDictionary.Design.IColumn;

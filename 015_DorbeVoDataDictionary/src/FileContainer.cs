@@ -1,7 +1,5 @@
 using System; 
 using Clarion; 
-using Clarion.Beans; 
-using Clarion.Framework; 
 using DorbeVo.DataDictionary;
 using ICSharpCode.Core;
 using System.Collections.Generic;
@@ -71,7 +69,7 @@ namespace DorbeVo.DataDictionary
     public DDFile FindTable(string label)
     {
       // A direct table label wins over an alias with the same label on another table.
-      if (FileList.Contains(label))
+      if (FileList.Contains(label, null))
         return (FileList.Find(label) as DDFile);
 
       DDFile file = null;
@@ -80,7 +78,7 @@ namespace DorbeVo.DataDictionary
       foreach (DDBaseFile fileTest in FileList)
       {
         file = fileTest as DDFile;
-        if (file != null && file.Aliases.Contains(label))
+        if (file != null && file.Aliases.Contains(label, null))
           return file.Aliases.Find(label);
       }
       return null;

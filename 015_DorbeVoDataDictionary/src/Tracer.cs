@@ -73,6 +73,18 @@ namespace DorbeVo.DataDictionary
 		public Tracer(object item, string proc, bool trace)
 			:this(proc + ":" + item.ToString(), trace) {}
 
+		public Tracer(object item, string proc)
+			:this(item, proc, true) {}
+
+		/// <summary>
+		/// Traces a point inside the procedure.
+		/// </summary>
+		public void Probe()
+		{
+			if (doTrace && trace)
+				TraceStart("Probe " + proc);
+		}
+
 		/// <summary>
 		/// Implements a trace exit specific to the application instance. 
 		/// </summary>

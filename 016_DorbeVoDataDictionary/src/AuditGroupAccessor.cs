@@ -1,11 +1,8 @@
 using System;
 using System.Text;
 using ICSharpCode.Core;
-using DorbeVo;
-using DorbeVo.Clarion.Runtime;
-using DorbeVo.Clarion.Runtime.Procedures;
-using DorbeVo.Resources;
-using DataDictionary;
+using Clarion;
+using Clarion;
 using Dictionary=DorbeVo.DataDictionary.DataDictionaryFile;
 
 namespace DorbeVo.DataDictionary
@@ -133,7 +130,7 @@ namespace DorbeVo.DataDictionary
                 // Times are counted in hundredths of a second, so an hour is 360000 of them. For
                 // example, 4523456 gives 12 h, then 3456 remaining gives 0 min, then 34 s, and a
                 // remainder of 56.
-                Hour = (uint)((ClaDecimal)ag.CreateTime / (ClaDecimal)360000);
+                Hour = (uint)((ClaDecimal)(int)ag.CreateTime / (ClaDecimal)360000);
                 Minute = (uint)((ClaDecimal)(ag.CreateTime - (Hour * 100 * 60 * 60)) / (ClaDecimal)6000);
                 Second = (uint)((ClaDecimal)(ag.CreateTime - (Hour * 100 * 60 * 60)
                     - (Minute * 6000)) / (ClaDecimal)100);
@@ -152,7 +149,7 @@ namespace DorbeVo.DataDictionary
             {
                 // Same split as the creation time, using the modified time in hundredths of a
                 // second.
-                Hour = (uint)((ClaDecimal)ag.ModifiedTime / (ClaDecimal)360000);
+                Hour = (uint)((ClaDecimal)(int)ag.ModifiedTime / (ClaDecimal)360000);
                 Minute = (uint)((ClaDecimal)(ag.ModifiedTime - (Hour * 100 * 60 * 60)) / (ClaDecimal)6000);
                 Second = (uint)((ClaDecimal)(ag.ModifiedTime - (Hour * 100 * 60 * 60)
                     - (Minute * 6000)) / (ClaDecimal)100);

@@ -40,7 +40,7 @@ namespace DorbeVo.DataDictionary
             }
             set
             {
-                @file.@__CLA_CVar_Record.@IdTrigger.AssignString(RTLSupport.AsCLASTRING(value));
+                @file.@__CLA_CVar_Record.@IdTrigger.AssignString((ClaString)RTLSupport.AsCLASTRING(value));
             }
         }
         protected override CKey IdKey
@@ -79,7 +79,7 @@ namespace DorbeVo.DataDictionary
             }
             set
             {
-                @file[DorbeVo.Builtins.Inst.PROP.NAME] =
+                @file[Clarion.PROP.NAME] =
                 value + "\\!TriggerCode";
                 base.FileName = value;
             }
@@ -221,10 +221,6 @@ namespace DorbeVo.DataDictionary
     [global::Clarion.GlobalClass]
     public partial class GlobalTriggerFile
     {
-    }
-    [global::Clarion.GlobalClass]
-    public partial class GlobalTriggerFile
-    {
         #region Class Constructor
         static GlobalTriggerFile()
         {
@@ -284,7 +280,7 @@ namespace DorbeVo.DataDictionary
             }
             set
             {
-                @file[DorbeVo.Builtins.Inst.PROP.NAME] =
+                @file[Clarion.PROP.NAME] =
                 value + "\\!Triggers";
                 base.FileName = value;
             }
@@ -311,7 +307,7 @@ namespace DorbeVo.DataDictionary
             }
             set
             {
-                @file.@__CLA_CVar_Record.@IdTable.AssignString(RTLSupport.AsCLASTRING(value));
+                @file.@__CLA_CVar_Record.@IdTable.AssignString((ClaString)RTLSupport.AsCLASTRING(value));
             }
         }
         private void __CLA___ClaInit()
@@ -343,7 +339,7 @@ namespace DorbeVo.DataDictionary
             {
                 throw (new ArgumentException("Record must be or type Triggers.Record"));
             }
-            f.@IdTrigger.AssignString(RTLSupport.AsCLASTRING(id));
+            f.@IdTrigger.AssignString((ClaString)RTLSupport.AsCLASTRING(id));
         }
         [NonProc]
         protected override Object GetId(CGroup @record)
@@ -403,7 +399,7 @@ namespace DorbeVo.DataDictionary
         [NonProc]
         public Boolean StopFetching(Object stoppingInfo)
         {
-            ClaString parentFile = RTLSupport.AsCLASTRING(stoppingInfo);
+            ClaString parentFile = (ClaString)RTLSupport.AsCLASTRING(stoppingInfo);
             return
                 RTLSupport.StringNotEqual((String)@file.@__CLA_CVar_Record.@IdTable, (String)parentFile);
         }
@@ -443,10 +439,6 @@ namespace DorbeVo.DataDictionary
             }
             return false;
         }
-    }
-    [global::Clarion.GlobalClass]
-    public partial class GlobalUsersFile
-    {
     }
     [global::Clarion.GlobalClass]
     public partial class GlobalUsersFile
@@ -531,7 +523,7 @@ namespace DorbeVo.DataDictionary
             }
             set
             {
-                @file[DorbeVo.Builtins.Inst.PROP.NAME] =
+                @file[Clarion.PROP.NAME] =
                 value + "\\!Users";
                 base.FileName = value;
             }
@@ -622,7 +614,7 @@ namespace DorbeVo.DataDictionary
             {
                 throw (new ArgumentException("Record must be or type Users.Record"));
             }
-            f.@IdUser.AssignString(RTLSupport.AsCLASTRING(id));
+            f.@IdUser.AssignString((ClaString)RTLSupport.AsCLASTRING(id));
         }
         [NonProc]
         protected override Object GetId(CGroup @record)
@@ -679,10 +671,6 @@ namespace DorbeVo.DataDictionary
             Fetch(sq, @file.@ByName);
             records = (DorbeVo.DataDictionary.Users.Record[])(RTLSupport.AsGROUP(sq.ToArray(typeof(DorbeVo.DataDictionary.Users.Record)), typeof(DorbeVo.DataDictionary.Users.Record[])));
         }
-    }
-    [global::Clarion.GlobalClass]
-    public partial class GlobalVersionFile
-    {
     }
     [global::Clarion.GlobalClass]
     public partial class GlobalVersionFile

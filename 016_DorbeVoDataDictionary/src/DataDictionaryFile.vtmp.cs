@@ -517,8 +517,8 @@ namespace Attributes
   {
     static GlobalSVGlobalAssemblyInfo()
     {
-      RTL.CThreadSupport.AddOnStartHandler(new EventHandler(__OnStartThread));
-      RTL.CThreadSupport.AddOnFinishHandler(new EventHandler(__OnFinishThread));
+      Clarion.RTL.CThreadSupport.AddOnStartHandler(new EventHandler(__OnStartThread));
+      Clarion.RTL.CThreadSupport.AddOnFinishHandler(new EventHandler(__OnFinishThread));
     }
     private static void __OnStartThread(object sender, EventArgs args)
     {
@@ -591,8 +591,8 @@ namespace DorbeVo.DataDictionary
     public static ClaString GUIDStr;
     static GlobalDataDictionaryFiles()
     {
-      RTL.CThreadSupport.AddOnStartHandler(new EventHandler(__OnStartThread));
-      RTL.CThreadSupport.AddOnFinishHandler(new EventHandler(__OnFinishThread));
+      Clarion.RTL.CThreadSupport.AddOnStartHandler(new EventHandler(__OnStartThread));
+      Clarion.RTL.CThreadSupport.AddOnFinishHandler(new EventHandler(__OnFinishThread));
       // This is a heap string of length 16.
       GUIDStr = new ClaString(16, ClaString.EStringKind.Heap);
     }

@@ -1,10 +1,7 @@
 using System;
 using ICSharpCode.Core;
-using DorbeVo;
-using DorbeVo.Clarion.Runtime;
-using DorbeVo.Clarion.Runtime.Procedures;
-using DorbeVo.Resources;
-using DataDictionary;
+using Clarion;
+using Clarion;
 using Dictionary=DorbeVo.DataDictionary.DataDictionaryFile;
 
 namespace DorbeVo.DataDictionary
@@ -34,7 +31,7 @@ namespace DorbeVo.DataDictionary
 		#region --> Properties
 
 		/// <inheritdoc /> 
-		protected override DorbeVo.Clarion.Runtime.CKey OrderKey
+		protected override Clarion.CKey OrderKey
 		{
 			get { return this.file.ByOrder; }
 		}
@@ -42,40 +39,40 @@ namespace DorbeVo.DataDictionary
 		/// <inheritdoc />
 		protected override long OrderField
 		{
-			get { return this.file.Record.Order; }
-			set { this.file.Record.Order = (int)value; }
+			get { return this.file.__CLA_CVar_Record.Order; }
+			set { this.file.__CLA_CVar_Record.Order = (int)value; }
 		}			
 
 		/// <inheritdoc /> 
 		protected override object ParentField
 		{
-			get { return this.file.Record.IdKey; }
+			get { return this.file.__CLA_CVar_Record.IdKey; }
 			// The parent value is expected to be a ClaString, and any other type fails the cast.
-			set { this.file.Record.IdKey.AssignString(((ClaString)value)); }
+			set { this.file.__CLA_CVar_Record.IdKey.AssignString(((ClaString)value)); }
 		}
 
 		/// <inheritdoc /> 
-		protected override DorbeVo.Clarion.Runtime.CGroup FilesRecord
+		protected override Clarion.CGroup FilesRecord
 		{
-			get { return this.file.Record; }
+			get { return this.file.__CLA_CVar_Record; }
 		}
 
 		/// <inheritdoc /> 
-		internal override DorbeVo.Clarion.Runtime.CFile DataFile
+		internal override Clarion.CFile DataFile
 		{
 			get { return this.file; }
 		}
 
 		/// <inheritdoc />
-		protected override DorbeVo.Clarion.Runtime.CKey IdKey
+		protected override Clarion.CKey IdKey
 		{
 			get { return file.ById; }
 		}
 
 		/// <inheritdoc />
-		protected override Files.AuditGroup Audit
+		protected override AuditGroup Audit
 		{
-			get { return file.Record.Audit; }
+			get { return file.__CLA_CVar_Record.Audit; }
 		}
 
 		/// <inheritdoc />
@@ -90,7 +87,7 @@ namespace DorbeVo.DataDictionary
 				// The owner string is the dictionary path followed by "\!KeyComponents", which
 				// selects this table inside the dictionary file. The getter always returns the
 				// bare table name.
-				this.file[ClarionConsts.OWNER] = value + @"\!KeyComponents";
+				this.file[Clarion.PROP.NAME] = value + @"\!KeyComponents";
 				base.FileName = value;
 			}
 		}
@@ -101,7 +98,7 @@ namespace DorbeVo.DataDictionary
 
 		/// <inheritdoc />
 		[NonProc]
-		protected override object GetParentField(DorbeVo.Clarion.Runtime.CGroup rec)
+		protected override object GetParentField(Clarion.CGroup rec)
 		{
 			// Passing a record of another type makes r null, so the next line throws
 			// NullReferenceException rather than ArgumentException.
@@ -111,25 +108,25 @@ namespace DorbeVo.DataDictionary
 
 		/// <inheritdoc />
 		[NonProc]
-		protected override DorbeVo.Clarion.Runtime.CGroup NewRecord()
+		protected override Clarion.CGroup NewRecord()
 		{
 			return new KeyComponents.Record();
 		}
 
 		/// <inheritdoc />
 		[NonProc]
-		protected override DorbeVo.Clarion.Runtime.CGroup CloneFilesRecord()
+		protected override Clarion.CGroup CloneFilesRecord()
 		{
 			KeyComponents.Record r = new KeyComponents.Record();
 			// The clone is taken from the file buffer, so it holds whatever record was last read
 			// or set there.
-			Assign(r, this.file.Record);
+			Assign(r, this.file.__CLA_CVar_Record);
 			return r;
 		}	
 
 		/// <inheritdoc />
 		[NonProc]
-		protected override void SetId(DorbeVo.Clarion.Runtime.CGroup record, object id)
+		protected override void SetId(Clarion.CGroup record, object id)
 		{
 			KeyComponents.Record r = record as KeyComponents.Record;
 			if (r == (KeyComponents.Record)null)
@@ -139,7 +136,7 @@ namespace DorbeVo.DataDictionary
 
 		/// <inheritdoc />
 		[NonProc]
-		protected override object GetId(DorbeVo.Clarion.Runtime.CGroup record)
+		protected override object GetId(Clarion.CGroup record)
 		{
 			KeyComponents.Record r = record as KeyComponents.Record;
 			if (r == (KeyComponents.Record)null)
@@ -172,8 +169,8 @@ namespace DorbeVo.DataDictionary
 		/// Assign the contents of one key components record to another key components record
 		/// </summary>
 		[NonProc]
-		protected override void Assign(DorbeVo.Clarion.Runtime.CGroup outRec, 
-			[ConstParam] DorbeVo.Clarion.Runtime.CGroup inRec)
+		protected override void Assign(Clarion.CGroup outRec, 
+			[ConstParam] Clarion.CGroup inRec)
 		{
 			// Casts directly, so a record of another type throws InvalidCastException.
 			Assign((KeyComponents.Record)outRec, (KeyComponents.Record)inRec);

@@ -1,10 +1,7 @@
 using System;
 using ICSharpCode.Core;
-using DorbeVo;
-using DorbeVo.Clarion.Runtime;
-using DorbeVo.Clarion.Runtime.Procedures;
-using DorbeVo.Resources;
-using DataDictionary;
+using Clarion;
+using Clarion;
 using Dictionary=DorbeVo.DataDictionary.DataDictionaryFile;
 
 namespace DorbeVo.DataDictionary
@@ -34,7 +31,7 @@ namespace DorbeVo.DataDictionary
 		#region --> Properties
 
 		/// <inheritdoc /> 
-		protected override DorbeVo.Clarion.Runtime.CKey OrderKey
+		protected override Clarion.CKey OrderKey
 		{
 			get { return this.file.ByOrder; }
 		}
@@ -42,40 +39,40 @@ namespace DorbeVo.DataDictionary
 		/// <inheritdoc />
 		protected override long OrderField
 		{
-			get { return this.file.Record.Order; }
-			set { this.file.Record.Order = (int)value; }
+			get { return this.file.__CLA_CVar_Record.Order; }
+			set { this.file.__CLA_CVar_Record.Order = (int)value; }
 		}			
 
 		/// <inheritdoc /> 
 		protected override object ParentField
 		{
-			get { return this.file.Record.IdTable; }
+			get { return this.file.__CLA_CVar_Record.IdTable; }
 			// The parent value is expected to be a ClaString, and any other type fails the cast.
-			set { this.file.Record.IdTable.AssignString(((ClaString)value)); }
+			set { this.file.__CLA_CVar_Record.IdTable.AssignString(((ClaString)value)); }
 		}
 
 		/// <inheritdoc /> 
-		protected override DorbeVo.Clarion.Runtime.CGroup FilesRecord
+		protected override Clarion.CGroup FilesRecord
 		{
-			get { return this.file.Record; }
+			get { return this.file.__CLA_CVar_Record; }
 		}
 
 		/// <inheritdoc /> 
-		internal override DorbeVo.Clarion.Runtime.CFile DataFile
+		internal override Clarion.CFile DataFile
 		{
 			get { return this.file; }
 		}
 
 		/// <inheritdoc />
-		protected override DorbeVo.Clarion.Runtime.CKey IdKey
+		protected override Clarion.CKey IdKey
 		{
 			get { return file.ById; }
 		}
 
 		/// <inheritdoc />
-		protected override Files.AuditGroup Audit
+		protected override AuditGroup Audit
 		{
-			get { return file.Record.Audit; }
+			get { return file.__CLA_CVar_Record.Audit; }
 		}
 
 		/// <inheritdoc />
@@ -89,7 +86,7 @@ namespace DorbeVo.DataDictionary
 			{
 				// The owner string is the dictionary path followed by "\!Keys". The getter always
 				// returns the bare table name.
-				this.file[ClarionConsts.OWNER] = value + @"\!Keys";
+				this.file[Clarion.PROP.NAME] = value + @"\!Keys";
 				base.FileName = value;
 			}
 		}
@@ -100,7 +97,7 @@ namespace DorbeVo.DataDictionary
 
 		/// <inheritdoc />
 		[NonProc]
-		protected override object GetParentField(DorbeVo.Clarion.Runtime.CGroup rec)
+		protected override object GetParentField(Clarion.CGroup rec)
 		{
 			// Passing a record of another type makes r null, so the next line throws
 			// NullReferenceException.
@@ -110,24 +107,24 @@ namespace DorbeVo.DataDictionary
 
 		/// <inheritdoc />
 		[NonProc]
-		protected override DorbeVo.Clarion.Runtime.CGroup NewRecord()
+		protected override Clarion.CGroup NewRecord()
 		{
 			return new Keys.Record();
 		}
 
 		/// <inheritdoc />
 		[NonProc]
-		protected override DorbeVo.Clarion.Runtime.CGroup CloneFilesRecord()
+		protected override Clarion.CGroup CloneFilesRecord()
 		{
 			Keys.Record r = new Keys.Record();
 			// The clone reflects the current file buffer.
-			Assign(r, this.file.Record);
+			Assign(r, this.file.__CLA_CVar_Record);
 			return r;
 		}	
 
 		/// <inheritdoc />
 		[NonProc]
-		protected override void SetId(DorbeVo.Clarion.Runtime.CGroup record, object id)
+		protected override void SetId(Clarion.CGroup record, object id)
 		{
 			Keys.Record r = record as Keys.Record;
 			if (r == (Keys.Record)null)
@@ -137,7 +134,7 @@ namespace DorbeVo.DataDictionary
 
 		/// <inheritdoc />
 		[NonProc]
-		protected override object GetId(DorbeVo.Clarion.Runtime.CGroup record)
+		protected override object GetId(Clarion.CGroup record)
 		{
 			Keys.Record r = record as Keys.Record;
 			if (r == (Keys.Record)null)
@@ -178,8 +175,8 @@ namespace DorbeVo.DataDictionary
 		/// Assign the contents of one key record to another key record
 		/// </summary>
 		[NonProc]
-		protected override void Assign(DorbeVo.Clarion.Runtime.CGroup outRec, 
-			[ConstParam] DorbeVo.Clarion.Runtime.CGroup inRec)
+		protected override void Assign(Clarion.CGroup outRec, 
+			[ConstParam] Clarion.CGroup inRec)
 		{
 			// Casts directly, so a record of another type throws InvalidCastException.
 			Assign((Keys.Record)outRec, (Keys.Record)inRec);

@@ -1,10 +1,7 @@
 using System;
 using ICSharpCode.Core;
-using DorbeVo;
-using DorbeVo.Clarion.Runtime;
-using DorbeVo.Clarion.Runtime.Procedures;
-using DorbeVo.Resources;
-using DataDictionary;
+using Clarion;
+using Clarion;
 using Dictionary=DorbeVo.DataDictionary.DataDictionaryFile;
 
 namespace DorbeVo.DataDictionary
@@ -34,7 +31,7 @@ namespace DorbeVo.DataDictionary
 		#region --> Properties
 
 		/// <inheritdoc /> 
-		protected override DorbeVo.Clarion.Runtime.CKey OrderKey
+		protected override Clarion.CKey OrderKey
 		{
 			// ByRelations serves both as the fetch order and as the lookup key used by the second
 			// Fetch method.
@@ -45,24 +42,24 @@ namespace DorbeVo.DataDictionary
 		/// <inheritdoc /> 
 		protected override object ParentField
 		{
-			get { return this.file.Record.IdRelation; }
-			set { this.file.Record.IdRelation.AssignString(((ClaString)value)); }
+			get { return this.file.__CLA_CVar_Record.IdRelation; }
+			set { this.file.__CLA_CVar_Record.IdRelation.AssignString(((ClaString)value)); }
 		}
 
 		/// <inheritdoc /> 
-		protected override DorbeVo.Clarion.Runtime.CGroup FilesRecord
+		protected override Clarion.CGroup FilesRecord
 		{
-			get { return this.file.Record; }
+			get { return this.file.__CLA_CVar_Record; }
 		}
 
 		/// <inheritdoc /> 
-		internal override DorbeVo.Clarion.Runtime.CFile DataFile
+		internal override Clarion.CFile DataFile
 		{
 			get { return this.file; }
 		}
 
 		/// <inheritdoc />
-		protected override DorbeVo.Clarion.Runtime.CKey IdKey
+		protected override Clarion.CKey IdKey
 		{
 			get { return file.ById; }
 		}
@@ -85,7 +82,7 @@ namespace DorbeVo.DataDictionary
 			{
 				// The owner string is the dictionary path followed by "\!Mappings". The getter
 				// always returns the bare table name.
-				this.file[ClarionConsts.OWNER] = value + @"\!Mappings";
+				this.file[Clarion.PROP.NAME] = value + @"\!Mappings";
 				base.FileName = value;
 			}
 		}
@@ -96,7 +93,7 @@ namespace DorbeVo.DataDictionary
 
 		/// <inheritdoc />
 		[NonProc]
-		protected override object GetParentField(DorbeVo.Clarion.Runtime.CGroup rec)
+		protected override object GetParentField(Clarion.CGroup rec)
 		{
 			// Passing a record of another type makes r null, so the next line throws
 			// NullReferenceException.
@@ -106,23 +103,23 @@ namespace DorbeVo.DataDictionary
 
 		/// <inheritdoc />
 		[NonProc]
-		protected override DorbeVo.Clarion.Runtime.CGroup NewRecord()
+		protected override Clarion.CGroup NewRecord()
 		{
 			return new Mappings.Record();
 		}
 
 		/// <inheritdoc />
 		[NonProc]
-		protected override DorbeVo.Clarion.Runtime.CGroup CloneFilesRecord()
+		protected override Clarion.CGroup CloneFilesRecord()
 		{
 			Mappings.Record r = new Mappings.Record();
-			Assign(r, this.file.Record);
+			Assign(r, this.file.__CLA_CVar_Record);
 			return r;
 		}	
 
 		/// <inheritdoc />
 		[NonProc]
-		protected override void SetId(DorbeVo.Clarion.Runtime.CGroup record, object id)
+		protected override void SetId(Clarion.CGroup record, object id)
 		{
 			Mappings.Record r = record as Mappings.Record;
 			if (r == (Mappings.Record)null)
@@ -132,7 +129,7 @@ namespace DorbeVo.DataDictionary
 
 		/// <inheritdoc />
 		[NonProc]
-		protected override object GetId(DorbeVo.Clarion.Runtime.CGroup record)
+		protected override object GetId(Clarion.CGroup record)
 		{
 			Mappings.Record r = record as Mappings.Record;
 			if (r == (Mappings.Record)null)
@@ -162,8 +159,8 @@ namespace DorbeVo.DataDictionary
 		/// Assign the contents of one Mapping record to another Mapping record
 		/// </summary>
 		[NonProc]
-		protected override void Assign(DorbeVo.Clarion.Runtime.CGroup outRec, 
-			[ConstParam] DorbeVo.Clarion.Runtime.CGroup inRec)
+		protected override void Assign(Clarion.CGroup outRec, 
+			[ConstParam] Clarion.CGroup inRec)
 		{
 			Assign((Mappings.Record)outRec, (Mappings.Record)inRec);
 		}
@@ -191,16 +188,16 @@ namespace DorbeVo.DataDictionary
 		{
 			// All three key fields must be set in the file buffer before GET, since ByRelations is
 			// looked up from them.
-			file.Record.IdRelation.AssignString(idRelation);
-			file.Record.IsFromPrimaryFile = isFromPrimaryFile;
-			file.Record.IdKeyComponent.AssignString(idKeyComponent);
+			file.__CLA_CVar_Record.IdRelation.AssignString(idRelation);
+			file.__CLA_CVar_Record.IsFromPrimaryFile = isFromPrimaryFile;
+			file.__CLA_CVar_Record.IdKeyComponent.AssignString(idKeyComponent);
 
 			// On success the buffer is copied into a new record, so rec does not share the file's
 			// buffer.
 			RTLProcs.GET(file, file.ByRelations);
 			if (!(RTLProcs.ERRORCODE() != 0)) {
 				Mappings.Record rt = new Mappings.Record();
-				Assign(rt, file.Record);
+				Assign(rt, file.__CLA_CVar_Record);
 				rec = rt;
 				return true;
 			}

@@ -2,7 +2,7 @@
 using System;
 using System.Data;
 using ICSharpCode.Core;
-using DorbeVo.Clarion.Runtime;
+using Clarion;
 #endregion
 
 namespace DorbeVo.DataDictionary

@@ -1,9 +1,6 @@
 using ICSharpCode.Core;
-using DorbeVo;
-using DorbeVo.Clarion.Runtime;
-using DorbeVo.Clarion.Runtime.Procedures;
-using DorbeVo.Resources;
-using DataDictionary;
+using Clarion;
+using Clarion;
 using Dictionary=DorbeVo.DataDictionary.DataDictionaryFile;
 
 namespace DorbeVo.DataDictionary

@@ -3,8 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using DorbeVo.Clarion;
-using DorbeVo.Clarion.FileIO;
+using Clarion;
+using Clarion;
 
 namespace DorbeVo.DataDictionary
 {
@@ -338,7 +338,7 @@ namespace DorbeVo.DataDictionary
             {
                 throw new ArgumentException("Record must be or type DictionaryOptions.Record");
             }
-            tmpRec.Id.AssignString(RTLSupport.AsCLASTRING(id));
+            tmpRec.Id.AssignString((ClaString)RTLSupport.AsCLASTRING(id));
         }
 
         [NonProc]
@@ -560,7 +560,7 @@ namespace DorbeVo.DataDictionary
             {
                 throw new ArgumentException("Record must be or type DictionaryVersions.Record");
             }
-            tmpRec.IdDictVersion.AssignString(RTLSupport.AsCLASTRING(id));
+            tmpRec.IdDictVersion.AssignString((ClaString)RTLSupport.AsCLASTRING(id));
         }
 
         [NonProc]

@@ -1,8 +1,8 @@
 namespace DorbeVo.DataDictionary
 {
     using ICSharpCode.Core;
-    using DorbeVo.Clarion;
-    using DorbeVo.Clarion.RefWraps;
+    using Clarion;
+    using Clarion.RefWraps;
     using System;
 
     [GlobalClass]
@@ -12,8 +12,8 @@ namespace DorbeVo.DataDictionary
         {
             // The handlers are registered once, when the type is first used, and do nothing on
             // thread start or finish.
-            RTL.CThreadSupport.AddOnStartHandler(__OnStartThread);
-            RTL.CThreadSupport.AddOnFinishHandler(__OnFinishThread);
+            Clarion.RTL.CThreadSupport.AddOnStartHandler(__OnStartThread);
+            Clarion.RTL.CThreadSupport.AddOnFinishHandler(__OnFinishThread);
         }
 
         private static void __OnStartThread(object sender, EventArgs args)

@@ -1,8 +1,8 @@
 namespace DorbeVo.DataDictionary
 {
     using ICSharpCode.Core;
-    using DorbeVo.Clarion;
-    using DorbeVo.Clarion.RefWraps;
+    using Clarion;
+    using Clarion.RefWraps;
     using System;
     using System.Collections;
     using System.Collections.Generic;

@@ -385,3 +385,40 @@ namespace ICSharpCode.SharpDevelop.Gui.XmlForms
         }
     }
 }
+
+namespace ICSharpCode.SharpDevelop.Gui
+{
+    /// <summary>A task shown on the host's progress bar: its name, size and the work done so far.</summary>
+    public class ProgressNotificationTaskInstance : System.IDisposable
+    {
+        public ProgressNotificationTaskInstance(string name)
+        {
+            Name = name;
+        }
+
+        public string Name { get; private set; }
+        public string TaskName { get; private set; }
+        public int TotalWork { get; private set; }
+        public int WorkDone { get; set; }
+        public bool IsDone { get; private set; }
+
+        public void BeginTask(string name, int totalWork, bool allowCancel)
+        {
+            TaskName = name;
+            TotalWork = totalWork;
+            WorkDone = 0;
+            IsDone = false;
+        }
+
+        public void Done()
+        {
+            WorkDone = TotalWork;
+            IsDone = true;
+        }
+
+        public void Dispose()
+        {
+            Done();
+        }
+    }
+}

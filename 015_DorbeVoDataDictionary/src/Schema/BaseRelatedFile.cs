@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using DorbeVo.DataDictionary.Design;
 using ICSharpCode.Core;
-using DorbeVo.SourceControl;
 using System.Linq;
-using DorbeVo.Collections.ObjectModel;
 using System.Windows.Forms;
 
 namespace DorbeVo.DataDictionary.Schema

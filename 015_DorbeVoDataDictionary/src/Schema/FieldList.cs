@@ -101,7 +101,7 @@ namespace DorbeVo.DataDictionary.Schema
             }
         }
 
-        public override Design.DictionaryItemType ItemType
+        public override DictionaryItemType ItemType
         {
             get { return DictionaryItemType.Unknown; }
         }
@@ -140,13 +140,13 @@ namespace DorbeVo.DataDictionary.Schema
 
         public override string ToDetailedString(int indent, DictionaryItemClipboardFormat format, bool withId)
         {
-            DorbeVo.Collections.ObjectModel.UniqueDataDictionaryItemList<DDField> flds = Fields;
+            UniqueDataDictionaryItemList<DDField> flds = Fields;
             StringBuilder str = new StringBuilder();
             // Only fields stored in the Clarion data dictionary are written; an empty list gives
             // an empty string.
             foreach (DDField f in flds)
             {
-                if (f.Location == DataStorageLocation.ClarionDataDictionary)
+                if (f.Location == DataStorageLocation.Dictionary)
                 {
                     str.Append(f.ToDetailedString(indent, format, withId));
                 }

@@ -51,11 +51,11 @@ namespace DorbeVo.DataDictionary.Schema
             this.name = view.Description;
             // The three flags are derived from PrimaryFlag. For example, WithPrimary requires both
             // a table and a key, while ReplaceWithPrimary requires neither but allows a key.
-            this.mustHavePrimaryFile = (view.PrimaryFlag == Design.ViewPrimaryFlag.WithPrimary || view.PrimaryFlag == Design.ViewPrimaryFlag.WithPrimaryNoKey
-                || view.PrimaryFlag == Design.ViewPrimaryFlag.WithKeyedPrimary);
-            this.mustHaveKey = (view.PrimaryFlag == Design.ViewPrimaryFlag.WithPrimary || view.PrimaryFlag == Design.ViewPrimaryFlag.ReplaceWithKeyedPrimary);
-            this.canHaveKey = this.mustHaveKey || view.PrimaryFlag == Design.ViewPrimaryFlag.WithKeyedPrimary
-                || view.PrimaryFlag == Design.ViewPrimaryFlag.ReplaceWithPrimary;
+            this.mustHavePrimaryFile = (view.PrimaryFlag == Design.ViewPrimaryFlag.Required || view.PrimaryFlag == Design.ViewPrimaryFlag.RequiredNoKey
+                || view.PrimaryFlag == Design.ViewPrimaryFlag.RequiredOptKey);
+            this.mustHaveKey = (view.PrimaryFlag == Design.ViewPrimaryFlag.Required || view.PrimaryFlag == Design.ViewPrimaryFlag.Optional);
+            this.canHaveKey = this.mustHaveKey || view.PrimaryFlag == Design.ViewPrimaryFlag.RequiredOptKey
+                || view.PrimaryFlag == Design.ViewPrimaryFlag.OptionalOptKey;
 
             // A to-do view that must have a primary table keeps the selection dialog open until a
             // table is picked. Cancelling does not exit the loop.
@@ -65,7 +65,7 @@ namespace DorbeVo.DataDictionary.Schema
                 Design.ITable newPrim = null;
                 do
                 {
-                    newPrim = Design.SelectTableDialog.Select(schema.DataDictionary, null, keylessTables, schema.DataDictionary.Tables, null);
+                    newPrim = Design.SelectTableDialog.Select(schema.DataDictionary, null, keylessTables, System.Linq.Enumerable.Cast<Design.ITable>(schema.DataDictionary.Tables), null);
                     if (newPrim != null)
                     {
                         if (view.View == null)
@@ -128,7 +128,7 @@ namespace DorbeVo.DataDictionary.Schema
                 if (value == null && this.mustHavePrimaryFile)
                 {
                     List<Design.ITable> keylessTables = KeylessTables(this.Schema.DataDictionary);
-                    Design.ITable newPrim = Design.SelectTableDialog.Select(this.Schema.DataDictionary, null, keylessTables, this.Schema.DataDictionary.Tables, null);
+                    Design.ITable newPrim = Design.SelectTableDialog.Select(this.Schema.DataDictionary, null, keylessTables, System.Linq.Enumerable.Cast<Design.ITable>(this.Schema.DataDictionary.Tables), null);
                     if (newPrim != null)
                     {
                         this.SetPrimary((DDFile)newPrim);

@@ -8,7 +8,6 @@ using ICSharpCode.Core;
 using ICSharpCode.SharpDevelop;
 using ICSharpCode.SharpDevelop.Gui;
 
-using Core = ICSharpCode.SharpDevelop.Dom;
 
 namespace DorbeVo.DataDictionary.Schema
 {
