@@ -484,8 +484,15 @@ andexpr     : andexpr AND notexpr                   {exprand}
 notexpr     : NOT notexpr                           {exprnot}
             | cmpexpr
             ;
-cmpexpr     : cmpexpr relop catexpr                 {exprcond}
+cmpexpr     : cmpexpr relop asexpr                  {exprcond}
+            | asexpr
+            ;
+/* expr AS type (conversion), TRYAS (strict), IS (type test); &type for a reference. */
+asexpr      : asexpr askw typename                  {expas1}
+            | asexpr askw CAT typename              {expas2}
             | catexpr
+            ;
+askw        : AS | TRYAS | IS
             ;
 relop       : EQ | LT | GT | NE | LE | GE | AEQ
             | LT GT                                 {cond}
@@ -526,8 +533,10 @@ prim        : INT                                   {primint}
             | LPAR expr RPAR                        {primpar}
             | name
             | newfull                               {expnew1}
+            | DEFAULTOF LPAR typename RPAR          {defaultof}
             ;
 newfull     : newkw typename arglist                {newtype1}
+            | newkw CAT typename arglist            {newtype2}
             ;
 newkw       : NEW                                   {new0}
             ;
