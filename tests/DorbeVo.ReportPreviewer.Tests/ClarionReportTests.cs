@@ -1,0 +1,63 @@
+using System;
+using System.Data;
+using System.IO;
+using DevExpress.XtraReports.Parameters;
+using DevExpress.XtraReports.UI;
+using RptPreviewer;
+using Xunit;
+
+public class ClarionReportTests
+{
+    static string WriteLibrary()
+    {
+        var ds = new DataSet("Customers");
+        DataTable t = ds.Tables.Add("Table");
+        t.Columns.Add("NAME");
+        t.Columns.Add("CITY");
+        t.Rows.Add("Ann", "Rome");
+        t.Rows.Add("Bob", "Oslo");
+        t.Rows.Add("Cid", "Rome");
+
+        var report = new XtraReport { Name = "Customers", DataSource = ds, DataMember = "Table" };
+        report.Parameters.Add(new Parameter { Name = "Title", Value = "none" });
+        var header = new ReportHeaderBand();
+        var title = new XRLabel();
+        title.DataBindings.Add(new XRBinding(report.Parameters[0], "Text", ""));
+        header.Controls.Add(title);
+        var detail = new DetailBand();
+        var name = new XRLabel { Left = 0 };
+        name.DataBindings.Add("Text", null, "Table.NAME", "");
+        var city = new XRLabel { Left = 100 };
+        city.DataBindings.Add("Text", null, "Table.CITY", "");
+        detail.Controls.Add(city);
+        detail.Controls.Add(name);
+        report.Bands.Add(header);
+        report.Bands.Add(detail);
+
+        var lib = new ReportLibrary();
+        lib.Add("Customers", report);
+        lib.Add("Empty", new XtraReport { Name = "Empty" });
+        string path = Path.Combine(Path.GetTempPath(), "rpt" + Guid.NewGuid().ToString("N") + ".repxl");
+        lib.Save(path);
+        return path;
+    }
+
+    [Fact]
+    public void OpensAReportOfALibraryAndExportsItFilteredSortedWithItsParameter()
+    {
+        string lib = WriteLibrary();
+        string output = Path.ChangeExtension(lib, ".txt");
+        var rpt = new ClarionReport(false);
+
+        Assert.True(rpt.LoadLibrary(lib));
+        Assert.Equal(new[] { "Customers", "Empty" }, rpt.GetReportList());
+        Assert.True(rpt.OpenReport("customers"));
+        rpt.SetReportFilter("[CITY] = 'Rome'");
+        rpt.SetOrder("CITY,NAME-");
+        rpt.SetParameter("Title", "Rome customers", "The title", false);
+        rpt.ExportText(output, false);
+
+        Assert.Equal(new[] { "Rome customers", "Cid Rome", "Ann Rome" }, File.ReadAllLines(output));
+        Assert.False(rpt.LoadLibrary(lib + ".missing"));
+    }
+}
