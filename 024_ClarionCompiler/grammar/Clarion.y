@@ -80,6 +80,36 @@ datadecl    : simpdecl                              {simpdecl0}
             | filedecl
             | windecl
             | rptdecl
+            | enumdecl
+            | itemizedecl
+            ;
+
+/* ENUM: enum0 opens it, items are "label ITEM[(value)]", enumdecl at END closes it.
+   ITEMIZE[(start)][,PRE(prefix)]: items are "label EQUATE[(value)]", each made an equate by
+   itemline; itemizedecl closes it. */
+enumdecl    : enumhd sep enumitems END              {enumdecl}
+            ;
+enumhd      : LABEL ENUM                            {enum0}
+            ;
+enumitems   : seps
+            | enumitems enumitem sep seps
+            ;
+enumitem    : itemid                                {itemvalue0}
+            | itemid LPAR expr RPAR                 {itemvalue1}
+            ;
+itemid      : LABEL ITEM                            {itemid1}
+            ;
+itemizedecl : itemizehd itemizeattrs sep itemlines END   {itemizedecl}
+            ;
+itemizehd   : label ITEMIZE arglist                 {itemizehead}
+            ;
+itemizeattrs: %empty
+            | itemizeattrs COMMA PRE arglist        {itemizeattr}
+            ;
+itemlines   : seps
+            | itemlines itemline sep seps
+            ;
+itemline    : LABEL EQUATE arglist                  {itemline}
             ;
 
 /* WINDOW / APPLICATION: apphead (winhead) opens it with its arguments, dataattr1 gives it
