@@ -13,6 +13,7 @@ namespace Clarion.ASL
 		Compilers,
 		Professional,
 		Enterprise,
-		ReportWriter
+		ReportWriter,
+		CW
 	}
 }

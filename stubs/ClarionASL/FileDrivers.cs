@@ -129,7 +129,7 @@ namespace Clarion.ASL
         }
     }
 
-    public class Commands
+    public partial class Commands
     {
         /// <summary>The managed runtime needs no per-thread registration.</summary>
         public static void AttachToClarion()

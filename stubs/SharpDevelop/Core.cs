@@ -8,12 +8,12 @@ using System.Windows.Forms;
 
 namespace ICSharpCode.Core
 {
-    /// <summary>The host's string table. None ships here, so a key stands for its own text.</summary>
-    public static class ResourceService
+    /// <summary>The host's string tables: those registered by RegisterStrings; a key none of them holds stands for its own text.</summary>
+    public static partial class ResourceService
     {
         public static string GetString(string name)
         {
-            return name;
+            return LookUp(name) ?? name;
         }
     }
 
@@ -154,7 +154,7 @@ namespace ICSharpCode.Core
     }
 
     /// <summary>The host's settings, kept in memory for the process.</summary>
-    public static class PropertyService
+    public static partial class PropertyService
     {
         static readonly Properties properties = new Properties();
 

@@ -9,7 +9,6 @@ using Clarion.Core;
 using Clarion.Core.Redirection;
 using Clarion.ASL;
 using Clarion.Base;
-using Clarion.Base.Library;
 using Clarion.PRJ;
 
 

@@ -1,0 +1,177 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Xml;
+using Microsoft.Build.Framework;
+using Microsoft.Build.Tasks;
+using Microsoft.Build.Utilities;
+using Xunit;
+
+namespace CWBuildTasksTests
+{
+    /// <summary>The task host's side: collects what the tasks log.</summary>
+    class Engine : IBuildEngine
+    {
+        public readonly List<string> Errors = new List<string>();
+        public readonly List<string> Warnings = new List<string>();
+        public readonly List<string> Messages = new List<string>();
+
+        public bool ContinueOnError { get { return false; } }
+        public int LineNumberOfTaskNode { get { return 0; } }
+        public int ColumnNumberOfTaskNode { get { return 0; } }
+        public string ProjectFileOfTaskNode { get { return "test.proj"; } }
+        public void LogErrorEvent(BuildErrorEventArgs e) { Errors.Add(e.File + ": " + e.Message); }
+        public void LogWarningEvent(BuildWarningEventArgs e) { Warnings.Add(e.File + ": " + e.Message); }
+        public void LogMessageEvent(BuildMessageEventArgs e) { Messages.Add(e.Message); }
+        public void LogCustomEvent(CustomBuildEventArgs e) { }
+        public bool BuildProjectFile(string projectFileName, string[] targetNames, IDictionary globalProperties, IDictionary targetOutputs) { return false; }
+    }
+
+    // One class: the tasks share the ASL layer's start count and the host's settings folder.
+    public class BuildTasksTests : IDisposable
+    {
+        readonly string dir = Path.Combine(Path.GetTempPath(), "cwtasks-" + Guid.NewGuid().ToString("N"));
+        readonly string config;
+
+        public BuildTasksTests()
+        {
+            Directory.CreateDirectory(dir);
+            config = Path.Combine(dir, "config");
+            Directory.CreateDirectory(config);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(dir, true);
+        }
+
+        CW NewCW(Engine engine, string target, params string[] sources)
+        {
+            List<ITaskItem> items = new List<ITaskItem>();
+            foreach (string s in sources)
+                items.Add(new TaskItem(s));
+            return new CW
+            {
+                BuildEngine = engine,
+                Sources = items.ToArray(),
+                ProjectName = Path.Combine(dir, "App.cwproj"),
+                TargetName = target,
+                RedirectionFile = dir,
+                ConfigDir = config,
+            };
+        }
+
+        [Fact]
+        public void CWMakesTheProjectWrittenFromItsInputsAndCWCleanRemovesTheOutput()
+        {
+            File.WriteAllText(Path.Combine(dir, "app.clw"), "  PROGRAM\n  CODE\n");
+            Engine engine = new Engine();
+            CW cw = NewCW(engine, "App", "app.clw");
+            cw.Defines = "TRACE;LEVEL=>2";
+            cw.CheckIndex = "true";
+
+            Assert.True(cw.Execute(), string.Join("\n", engine.Errors));
+            string exe = Path.Combine(dir, "App.exe");
+            Assert.Equal(exe, cw.OutputFile);
+            string made = File.ReadAllText(exe);
+            Assert.Contains("dest\tEXE", made);
+            Assert.Contains("pragma\tCHECK\tindex\ton", made);
+            Assert.Contains("pragma\tDEFINE\tTRACE\ton", made);
+            Assert.Contains("pragma\tDEFINE\tLEVEL\t2", made);
+            Assert.Contains("compile\tapp.clw", made);
+            Assert.Contains(engine.Messages, m => m == "Making app.clw");
+
+            XmlDocument list = new XmlDocument();
+            list.Load(Path.Combine(dir, "App.cwproj.FileList.xml"));
+            Assert.Equal(exe, list.SelectSingleNode("/File_List/Created_Files/file/@name").Value);
+            Assert.EndsWith("app.clw", list.SelectSingleNode("/File_List/Opened_Files/file/@name").Value);
+
+            Engine cleanEngine = new Engine();
+            CWClean clean = new CWClean { BuildEngine = cleanEngine, ProjectName = Path.Combine(dir, "App.cwproj"), ConfigDir = config };
+            Assert.True(clean.Execute());
+            Assert.False(File.Exists(exe));
+            Assert.True(File.Exists(Path.Combine(dir, "app.clw")));
+        }
+
+        [Fact]
+        public void CWFailsOnAMissingSourceAndNamesIt()
+        {
+            Engine engine = new Engine();
+            CW cw = NewCW(engine, "App", "missing.clw");
+
+            Assert.False(cw.Execute());
+            Assert.Contains(engine.Errors, e => e.Contains("missing.clw"));
+            Assert.False(File.Exists(Path.Combine(dir, "App.exe")));
+        }
+
+        [Fact]
+        public void CWRejectsASourceListedTwice()
+        {
+            File.WriteAllText(Path.Combine(dir, "app.clw"), "  PROGRAM\n  CODE\n");
+            Engine engine = new Engine();
+            CW cw = NewCW(engine, "App", "app.clw", "app.clw");
+
+            Assert.False(cw.Execute());
+            Assert.Contains(engine.Errors, e => e.Contains("app.clw") && e.Contains("more than once"));
+        }
+
+        [Fact]
+        public void CWDllTargetHandsBackItsImportLibrary()
+        {
+            File.WriteAllText(Path.Combine(dir, "lib.clw"), "  MEMBER\n");
+            Engine engine = new Engine();
+            CW cw = NewCW(engine, "Lib1", "lib.clw");
+            cw.TargetType = "Library";
+
+            Assert.True(cw.Execute(), string.Join("\n", engine.Errors));
+            Assert.Equal(Path.Combine(dir, "Lib1.dll"), cw.OutputFile);
+            Assert.Equal(Path.Combine(dir, "Lib1.lib"), cw.LibFile);
+            Assert.Contains("pragma\tDEFINE\tmaincode\toff", File.ReadAllText(cw.OutputFile));
+        }
+
+        [Fact]
+        public void CWCleanWithoutAFileListOnlyWarns()
+        {
+            Engine engine = new Engine();
+            CWClean clean = new CWClean { BuildEngine = engine, ProjectName = Path.Combine(dir, "Never.cwproj"), ConfigDir = config };
+
+            Assert.True(clean.Execute());
+            Assert.Contains(engine.Warnings, w => w.Contains("Never.cwproj.FileList.xml"));
+        }
+
+        [Fact]
+        public void RedirectionResolvesThroughTheActiveSection()
+        {
+            File.WriteAllText(Path.Combine(dir, "Clarion100.red"),
+                "-- test redirection\r\n[Common]\r\n*.exe = bin\r\n*.clw = src;.\r\n[Debug]\r\n*.exe = bin\\debug\r\n");
+            Directory.CreateDirectory(Path.Combine(dir, "src"));
+            File.WriteAllText(Path.Combine(dir, "src", "main.clw"), "");
+            Engine engine = new Engine();
+
+            Redirection create = new Redirection { BuildEngine = engine, RedirectionDirectory = dir, File = "app", FileType = "Exe", Sections = "Debug", ForOpen = false, ConfigDir = config };
+            Assert.True(create.Execute());
+            Assert.Equal(Path.Combine(dir, "bin", "debug"), create.OutputPath);
+
+            Redirection open = new Redirection { BuildEngine = engine, RedirectionDirectory = dir, File = "main.clw", DirectoryOnly = false, ConfigDir = config };
+            Assert.True(open.Execute());
+            Assert.Equal(Path.Combine(dir, "src", "main.clw"), open.OutputPath);
+
+            Redirection missing = new Redirection { BuildEngine = engine, RedirectionDirectory = dir, File = "other.clw", ConfigDir = config };
+            Assert.True(missing.Execute());
+            Assert.Equal(string.Empty, missing.OutputPath);
+        }
+
+        [Fact]
+        public void CWReportsAMalformedRedirectionFileAgainstIt()
+        {
+            string red = Path.Combine(dir, "Clarion100.red");
+            File.WriteAllText(red, "[Common]\r\nno rule here\r\n");
+            File.WriteAllText(Path.Combine(dir, "app.clw"), "");
+            Engine engine = new Engine();
+
+            Assert.False(NewCW(engine, "App", "app.clw").Execute());
+            Assert.Contains(engine.Errors, e => e.StartsWith(red + ":"));
+        }
+    }
+}
