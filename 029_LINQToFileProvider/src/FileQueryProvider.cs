@@ -94,7 +94,7 @@ namespace LINQToFileProvider
             QueryState state = BindSequence(expression);
             Type elementType = state.ElementType;
             MethodInfo read = typeof(FileQueryProvider).GetMethod("ReadAll", BindingFlags.NonPublic | BindingFlags.Instance).MakeGenericMethod(elementType);
-            return read.Invoke(this, new object[] { state });
+            return Call(read, new object[] { state });
         }
 
         /// <summary>The filter and order text the query becomes.</summary>
@@ -109,6 +109,20 @@ namespace LINQToFileProvider
         #endregion
 
         #region Running
+
+        /// <summary>Runs a generic reader of the provider; its own exception, not the reflection one, reaches the caller.</summary>
+        private object Call(MethodInfo method, object[] args)
+        {
+            try
+            {
+                return method.Invoke(this, args);
+            }
+            catch (TargetInvocationException e)
+            {
+                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+                throw;
+            }
+        }
 
         private IEnumerable<T> ReadAll<T>(QueryState state)
         {
@@ -155,11 +169,11 @@ namespace LINQToFileProvider
                 case "Max":
                 case "Average":
                     if (lambda != null)
-                        state.Selector = Expression.Lambda(Compose(state, lambda), state.Record);
+                        state.Current = Compose(state, lambda);
                     Type valueType = state.ElementType;
                     MethodInfo aggregate = typeof(FileQueryProvider).GetMethod("RunAggregate", BindingFlags.NonPublic | BindingFlags.Instance)
                         .MakeGenericMethod(valueType, call.Method.ReturnType);
-                    return aggregate.Invoke(this, new object[] { state, name });
+                    return Call(aggregate, new object[] { state, name });
                 case "ElementAt":
                 case "ElementAtOrDefault":
                     if (state.Skip != null || state.Take != null)
@@ -177,7 +191,7 @@ namespace LINQToFileProvider
                         AddWhere(state, BindColumns(state, Compose(state, lambda)));
                     MethodInfo count = typeof(FileQueryProvider).GetMethod("RunCount", BindingFlags.NonPublic | BindingFlags.Instance)
                         .MakeGenericMethod(call.Method.ReturnType);
-                    return count.Invoke(this, new object[] { state });
+                    return Call(count, new object[] { state });
             }
 
             if (lambda != null)
@@ -187,7 +201,7 @@ namespace LINQToFileProvider
             string executor = name.Replace("OrDefault", "");
             MethodInfo run = typeof(FileQueryProvider).GetMethod("RunElement", BindingFlags.NonPublic | BindingFlags.Instance)
                 .MakeGenericMethod(executor == "Any" ? typeof(bool) : state.ElementType);
-            return run.Invoke(this, new object[] { state, executor, orDefault });
+            return Call(run, new object[] { state, executor, orDefault });
         }
 
         private object RunElement<T>(QueryState state, string executor, bool orDefault)
@@ -261,23 +275,46 @@ namespace LINQToFileProvider
 
         #region Binding the query operators
 
-        /// <summary>What the operators of a query have built so far over one file.</summary>
-        private class QueryState
+        /// <summary>One file of a query: its alias and the parameter standing for its record.</summary>
+        private class QuerySource
         {
             public FileProperties File;
-            public string FileName;
             public TableAlias Alias;
             public ParameterExpression Record;
+        }
+
+        /// <summary>What the operators of a query have built so far over its files.</summary>
+        private class QueryState
+        {
+            public List<QuerySource> Sources = new List<QuerySource>();
+            /// <summary>The file, or the joins of the files.</summary>
+            public Expression From;
             public Expression Where;
             public List<OrderExpression> Orders = new List<OrderExpression>();
             public PartitioningChainUnit Skip;
             public PartitioningChainUnit Take;
-            /// <summary>The projection over Record; null while the records themselves are selected.</summary>
-            public LambdaExpression Selector;
+            /// <summary>The element so far, over the records' parameters: a record, or a projection.</summary>
+            public Expression Current;
+
+            /// <summary>The first (for a single file query, the only) file.</summary>
+            public FileProperties File
+            {
+                get { return Sources[0].File; }
+            }
 
             public Type ElementType
             {
-                get { return Selector == null ? Record.Type : Selector.Body.Type; }
+                get { return Current.Type; }
+            }
+
+            public QuerySource SourceOf(Expression record)
+            {
+                return Sources.Find(source => source.Record == record);
+            }
+
+            public bool IsPlain
+            {
+                get { return Sources.Count == 1 && Where == null && Orders.Count == 0 && Skip == null && Take == null && Current == Sources[0].Record; }
             }
         }
 
@@ -292,11 +329,14 @@ namespace LINQToFileProvider
             if (constant != null && constant.Value is IFileQuery && ((IFileQuery)constant.Value).File != null)
             {
                 CFile file = ((IFileQuery)constant.Value).File;
+                QuerySource source = new QuerySource();
+                source.File = Register(file);
+                source.Alias = new TableAlias("t0");
+                source.Record = Expression.Parameter(source.File.Record.GetType(), "r");
                 QueryState state = new QueryState();
-                state.File = Register(file);
-                state.FileName = state.File.FullName;
-                state.Alias = new TableAlias("t0");
-                state.Record = Expression.Parameter(state.File.Record.GetType(), "r");
+                state.Sources.Add(source);
+                state.From = new TableExpression(source.Record.Type, source.Alias, source.File.FullName);
+                state.Current = source.Record;
                 return state;
             }
 
@@ -332,8 +372,10 @@ namespace LINQToFileProvider
                 case "Select":
                     if (lambda.Parameters.Count != 1)
                         throw new NotSupportedException("Select with the element index is not supported");
-                    s.Selector = Expression.Lambda(Compose(s, lambda), s.Record);
+                    s.Current = Compose(s, lambda);
                     return s;
+                case "Join":
+                    return BindJoin(s, call);
                 case "Skip":
                     if (s.Skip != null || s.Take != null)
                         throw new NotSupportedException("Only one Skip before Take is supported");
@@ -356,6 +398,56 @@ namespace LINQToFileProvider
                     return s;
             }
             throw new NotSupportedException("The method '" + call.Method.Name + "' is not supported");
+        }
+
+        /// <summary>
+        /// outer.Join(inner, outerKey, innerKey, result): the files joined on the keys' fields (an
+        /// inner JOIN of the VIEW, through the inner file's key of those fields), the element the
+        /// result selector.
+        /// </summary>
+        private QueryState BindJoin(QueryState outer, MethodCallExpression call)
+        {
+            QueryState inner = BindSequence(call.Arguments[1]);
+            if (!inner.IsPlain || outer.Skip != null || outer.Take != null)
+                throw new NotSupportedException("Join is supported between files, before Skip and Take");
+            if (outer.Sources.Exists(source => source.File == inner.File))
+                throw new NotSupportedException("A file can be joined to itself only through an alias");
+
+            QuerySource joined = inner.Sources[0];
+            joined.Alias = new TableAlias("t" + outer.Sources.Count);
+            TableExpression table = new TableExpression(joined.Record.Type, joined.Alias, joined.File.FullName);
+            outer.Sources.Add(joined);
+
+            Expression outerKey = BindColumns(outer, Compose(outer, GetLambda(call.Arguments[2])));
+            LambdaExpression innerLambda = GetLambda(call.Arguments[3]);
+            Expression innerKey = BindColumns(outer, new ParameterReplacer(innerLambda.Parameters[0], joined.Record).Visit(innerLambda.Body));
+            Expression condition = KeyCondition(outerKey, innerKey);
+            outer.From = new JoinExpression(typeof(void), JoinType.InnerJoin, outer.From, table, condition);
+
+            LambdaExpression result = GetLambda(call.Arguments[4]);
+            Expression body = new ParameterReplacer(result.Parameters[0], outer.Current).Visit(result.Body);
+            outer.Current = new ParameterReplacer(result.Parameters[1], joined.Record).Visit(body);
+            return outer;
+        }
+
+        /// <summary>The keys' fields compared pairwise: a field, or the fields of an anonymous key.</summary>
+        private static Expression KeyCondition(Expression outerKey, Expression innerKey)
+        {
+            NewExpression outerNew = outerKey as NewExpression;
+            NewExpression innerNew = innerKey as NewExpression;
+            if (outerNew != null && innerNew != null && outerNew.Arguments.Count == innerNew.Arguments.Count)
+            {
+                Expression condition = null;
+                for (int i = 0; i < outerNew.Arguments.Count; i++)
+                {
+                    Expression equal = KeyCondition(outerNew.Arguments[i], innerNew.Arguments[i]);
+                    condition = condition == null ? equal : Expression.AndAlso(condition, equal);
+                }
+                return condition;
+            }
+            if (!(outerKey is ColumnExpression) || !(innerKey is ColumnExpression))
+                throw new NotSupportedException("Files are joined on fields only");
+            return Expression.Equal(outerKey, innerKey);
         }
 
         private static void CheckNoPartitioning(QueryState s, MethodCallExpression call)
@@ -392,8 +484,7 @@ namespace LINQToFileProvider
         /// <summary>The lambda's body over the record, through the projection chosen so far.</summary>
         private static Expression Compose(QueryState s, LambdaExpression lambda)
         {
-            Expression current = s.Selector == null ? (Expression)s.Record : s.Selector.Body;
-            return new ParameterReplacer(lambda.Parameters[0], current).Visit(lambda.Body);
+            return new ParameterReplacer(lambda.Parameters[0], s.Current).Visit(lambda.Body);
         }
 
         /// <summary>
@@ -422,8 +513,7 @@ namespace LINQToFileProvider
 
         private SelectExpression BuildSelect(QueryState s, IEnumerable<ColumnDeclaration> columns)
         {
-            TableExpression table = new TableExpression(s.Record.Type, s.Alias, s.FileName);
-            return new SelectExpression(s.ElementType, new TableAlias("s0"), columns, table, s.Where, s.Orders, null, s.Skip, s.Take);
+            return new SelectExpression(s.ElementType, new TableAlias("s0"), columns, s.From, s.Where, s.Orders, null, s.Skip, s.Take);
         }
 
         /// <summary>
@@ -437,23 +527,19 @@ namespace LINQToFileProvider
             string selectAlias = "s0";
             Expression body;
 
-            if (s.Selector == null)
+            QuerySource whole = s.SourceOf(s.Current);
+            if (whole != null)
             {
-                body = NewRecord(s, reader, selectAlias, columns);
+                body = NewRecord(whole, reader, selectAlias, columns);
             }
             else
             {
-                Expression selector = s.Selector.Body;
-                if (selector == s.Record)
+                Expression bound = BindColumns(s, s.Current);
+                body = new ProjectionBuilder(reader, selectAlias, columns).Visit(bound);
+                foreach (QuerySource source in s.Sources)
                 {
-                    body = NewRecord(s, reader, selectAlias, columns);
-                }
-                else
-                {
-                    Expression bound = BindColumns(s, selector);
-                    body = new ProjectionBuilder(reader, selectAlias, columns).Visit(bound);
-                    if (new ParameterFinder(s.Record).Contains(body))
-                        throw new NotSupportedException("The projection '" + selector + "' reads more than fields of the record");
+                    if (new ParameterFinder(source.Record).Contains(body))
+                        throw new NotSupportedException("The projection '" + s.Current + "' reads more than fields of the records");
                 }
             }
 
@@ -475,7 +561,7 @@ namespace LINQToFileProvider
         }
 
         /// <summary>A new record of the file's record type with every field read from the row.</summary>
-        private static Expression NewRecord(QueryState s, ParameterExpression reader, string selectAlias, List<ColumnDeclaration> columns)
+        private static Expression NewRecord(QuerySource s, ParameterExpression reader, string selectAlias, List<ColumnDeclaration> columns)
         {
             Type recordType = s.Record.Type;
             List<MemberBinding> bindings = new List<MemberBinding>();
@@ -484,10 +570,17 @@ namespace LINQToFileProvider
                 FieldInfo field = recordType.GetField(name);
                 if (field == null || field.IsInitOnly || field.IsStatic)
                     continue;
-                columns.Add(new ColumnDeclaration(name, new ColumnExpression(field.FieldType, s.Alias, name)));
-                bindings.Add(Expression.Bind(field, ReadValue(reader, selectAlias, name, field.FieldType)));
+                ColumnExpression column = new ColumnExpression(field.FieldType, s.Alias, name);
+                columns.Add(new ColumnDeclaration(ColumnName(column), column));
+                bindings.Add(Expression.Bind(field, ReadValue(reader, selectAlias, ColumnName(column), field.FieldType)));
             }
             return Expression.MemberInit(Expression.New(recordType), bindings);
+        }
+
+        /// <summary>The output name of a column, one per field of each file.</summary>
+        private static string ColumnName(ColumnExpression column)
+        {
+            return column.Alias + "_" + column.Name;
         }
 
         private static Expression ReadValue(ParameterExpression reader, string selectAlias, string name, Type type)
@@ -518,8 +611,8 @@ namespace LINQToFileProvider
         public FileDataView<T> GetDataView<T>(IQueryable<T> query) where T : CGroup
         {
             QueryState state = BindSequence(query.Expression);
-            if (state.Selector != null)
-                throw new NotSupportedException("A data view holds whole records; the query must not project them");
+            if (state.Sources.Count != 1 || state.Current != state.Sources[0].Record)
+                throw new NotSupportedException("A data view holds whole records of one file; the query must not join or project them");
             CFile file = state.File.File;
             List<KeyValuePair<ClaString, CGroup>> records = new List<KeyValuePair<ClaString, CGroup>>();
             FileQueryReader reader = OpenReader<T>(state, out Func<FileQueryReader, T> projector);
@@ -747,11 +840,26 @@ namespace LINQToFileProvider
 
             protected override Expression VisitMemberAccess(MemberExpression m)
             {
-                if (m.Expression == m_state.Record && m_state.File.ContainsField(m.Member.Name))
+                if (m.Expression == null)
+                    return m;
+                Expression inner = Visit(m.Expression);
+                QuerySource source = m_state.SourceOf(inner);
+                if (source != null && source.File.ContainsField(m.Member.Name))
                 {
-                    return new ColumnExpression(m.Type, m_state.Alias, m.Member.Name);
+                    return new ColumnExpression(m.Type, source.Alias, m.Member.Name);
                 }
-                return base.VisitMemberAccess(m);
+                // A member of an element made by a join or a projection (new { c, o }.o) is the
+                // expression it was made from.
+                NewExpression created = inner as NewExpression;
+                if (created != null && created.Members != null)
+                {
+                    for (int i = 0; i < created.Members.Count; i++)
+                    {
+                        if (created.Members[i].Name == m.Member.Name || created.Members[i].Name == "get_" + m.Member.Name)
+                            return created.Arguments[i];
+                    }
+                }
+                return inner == m.Expression ? m : Expression.MakeMemberAccess(inner, m.Member);
             }
         }
 
@@ -771,9 +879,10 @@ namespace LINQToFileProvider
 
             protected override Expression VisitColumn(ColumnExpression column)
             {
-                if (!m_columns.Exists(c => c.Name == column.Name))
-                    m_columns.Add(new ColumnDeclaration(column.Name, column));
-                return ReadValue(m_reader, m_selectAlias, column.Name, column.Type);
+                string name = ColumnName(column);
+                if (!m_columns.Exists(c => c.Name == name))
+                    m_columns.Add(new ColumnDeclaration(name, column));
+                return ReadValue(m_reader, m_selectAlias, name, column.Type);
             }
         }
 

@@ -86,6 +86,33 @@ namespace LINQToFileProvider.Tests
             Assert.Equal(new[] { "Bob", "Charlie", "Dora" }, all.Select(c => Trim(c.Name)));
         }
     
+        [Fact]
+        public void JoinReadsTheRelatedRecordsThroughTheirKey()
+        {
+            FileQueryProvider provider = new FileQueryProvider();
+            var rows = (from c in provider.GetQueryableFile<CustomerRecord>(m_customers)
+                        join o in provider.GetQueryableFile<OrderRecord>(m_orders) on c.ID equals o.CustID
+                        where o.ID > 10
+                        select c.Name.ToString().TrimEnd() + "/" + o.Item.ToString().TrimEnd()).ToList();
+
+            Assert.Equal(new[] { "alice/ink", "Charlie/pad" }, rows.OrderBy(r => r));
+        }
+
+        [Fact]
+        public void AggregatesAndElementsOfAFilteredFile()
+        {
+            FileQueryProvider provider = new FileQueryProvider();
+            IQueryable<CustomerRecord> customers = provider.GetQueryableFile<CustomerRecord>(m_customers);
+
+            Assert.Equal(3, customers.Count(c => c.Credit >= 100));
+            Assert.Equal(800, customers.Where(c => c.Credit >= 100).Sum(c => c.Credit));
+            Assert.Equal(50, customers.Min(c => c.Credit));
+            Assert.Equal(4, customers.Max(c => c.ID));
+            Assert.Equal("Bob", Trim(customers.First(c => c.Credit < 100).Name));
+            Assert.Null(customers.FirstOrDefault(c => c.Credit > 1000));
+            Assert.Throws<InvalidOperationException>(() => customers.Single(c => c.Credit > 100));
+        }
+
         List<string> Orders()
         {
             FileQueryProvider provider = new FileQueryProvider();
