@@ -11,7 +11,7 @@ namespace DevExpress.Data.Filtering
         object Visit(OperandProperty theOperand);
     }
 
-    public abstract class CriteriaOperator
+    public abstract partial class CriteriaOperator
     {
         public abstract object Accept(ICriteriaVisitor visitor);
 

@@ -1,0 +1,30 @@
+using System;
+using System.ComponentModel;
+using System.Data;
+using DevExpress.Data.Filtering.Helpers;
+using Xunit;
+
+public class ExpressionEvaluatorTests
+{
+    [Fact]
+    public void EvaluatesAgainstARowWithRuntimeProcedures()
+    {
+        var t = new DataTable();
+        t.Columns.Add("NAME");
+        t.Columns.Add("TOTAL", typeof(decimal));
+        t.Rows.Add("ann  ", 60m);
+        t.Rows.Add("bob", 40m);
+        var view = new DataView(t);
+        PropertyDescriptorCollection props = ((ITypedList)view).GetItemProperties(null);
+
+        var text = new ClaExpressionEvaluator(props, "UPPER(CLIP(NAME)) & '/' & LEN(CLIP(NAME))");
+        Assert.Equal("ANN/3", text.Evaluate(view[0]));
+
+        var filter = new ClaExpressionEvaluator(props, "TOTAL * 2 > 100 or NAME = 'BOB'", false);
+        Assert.True(filter.Fit(view[0]));
+        Assert.True(filter.Fit(view[1]));
+        Assert.False(new ClaExpressionEvaluator(props, "TOTAL * 2 > 100").Fit(view[1]));
+
+        Assert.Throws<InvalidPropertyPathException>(() => new ClaExpressionEvaluator(props, "CITY = 'Rome'"));
+    }
+}
