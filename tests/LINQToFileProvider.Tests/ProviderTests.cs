@@ -8,6 +8,7 @@ using Clarion;
 using Clarion.RTL;
 using LINQToFileProvider.QueryExtensions;
 using LINQToFileProvider.QueryExtensions.RIRelation;
+using LINQToFileProvider.QueryExtensions.Validation;
 using Xunit;
 
 namespace LINQToFileProvider.Tests
@@ -111,6 +112,29 @@ namespace LINQToFileProvider.Tests
             Assert.Equal("Bob", Trim(customers.First(c => c.Credit < 100).Name));
             Assert.Null(customers.FirstOrDefault(c => c.Credit > 1000));
             Assert.Throws<InvalidOperationException>(() => customers.Single(c => c.Credit > 100));
+        }
+
+        [Fact]
+        public void ValidationsReportTheRecordsOfADataView()
+        {
+            FileQueryProvider provider = new FileQueryProvider();
+            provider.AddValidation(m_customers.RECORD, (ColumnValidationEventHandler<CustomerRecord>)delegate(object sender, ColumnValidationEventArgs<CustomerRecord> e)
+            {
+                if (e.ColumnName == "Credit" && (int)e.Value > 350)
+                    e.ErrorText = "Credit over 350";
+            });
+            provider.AddValidation(m_customers.RECORD, (RecordValidationEventHandler<CustomerRecord>)delegate(object sender, RecordValidationEventArgs<CustomerRecord> e)
+            {
+                if (e.Record.Name.ToString().Trim().Length == 0)
+                    e.ErrorText = "No name";
+            });
+            FileDataView<CustomerRecord> view = provider.GetDataView(provider.GetQueryableFile<CustomerRecord>(m_customers).OrderBy(c => c.ID));
+
+            IDataErrorInfo dora = (IDataErrorInfo)((IList)view)[3];
+            Assert.Equal("Credit over 350", dora["Credit"]);
+            Assert.Null(dora["Name"]);
+            IDataErrorInfo added = (IDataErrorInfo)((IBindingList)view).AddNew();
+            Assert.Equal("No name", added.Error);
         }
 
         List<string> Orders()
