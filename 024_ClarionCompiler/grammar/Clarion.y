@@ -249,6 +249,7 @@ label       : %empty                                {label0}
             ;
 
 vtype       : typename
+            | arrtype
             | EQUATE                                {genrctype0}
             ;
 
@@ -271,6 +272,21 @@ typename    : gtype                                 {typename1}
             | typename DOT gtype                    {typename2}
             ;
 gtype       : ID                                    {genrctype0}
+            | ID _LT_ gargs _GT_                    {genrcargs1}
+            ;
+/* generic arguments: ID<T1, T2> */
+gargs       : garg
+            | gargs COMMA garg
+            ;
+garg        : ID                                    {genrcargs0}
+            | ID _LT_ gargs _GT_                    {genrcargs1}
+            ;
+/* array types: T[] and T[,] (commas counts the dimensions in the bracket's token) */
+arrtype     : typename LBRA commas RBRA             {genrctype1}
+            | arrtype LBRA commas RBRA              {genrctype2}
+            ;
+commas      : %empty                                {commas0}
+            | commas COMMA                          {commas1}
             ;
 
 /* ---- MAP ---- */
@@ -328,6 +344,7 @@ param       : partype
             | partype ID EQ expr                    {omittype1}
             ;
 partype     : typename                              {vartype0}
+            | arrtype                               {vartype0}
             | MUL typename                          {vartype2}
             | CAT typename                          {vartype1}
             ;
@@ -390,8 +407,11 @@ stmtline    : sep
 
 stmt        : name asgnop expr                      {stmtasgn}
             | name arglist                          {stmtcall}
-            | RETURN                                {stmtreturn0}
-            | RETURN expr                           {stmtreturn1}
+            | retkw                                 {stmtreturn0}
+            | retkw expr                            {stmtreturn1}
+            | yieldkw expr                          {stmtyield2}
+            | yieldkw BREAK                         {stmtyield1}
+            | lockhd sep stmts END                  {stmtlock}
             | BREAK                                 {stmtbreak}
             | CYCLE                                 {stmtcycle}
             | EXIT                                  {stmtexit}
@@ -420,6 +440,14 @@ stmt        : name asgnop expr                      {stmtasgn}
 asgnop      : EQ | AEQ | DAS | PLUS EQ | MINUS EQ | MUL EQ | DIV EQ
             ;
 
+retkw       : RETURN                                {return0}
+            ;
+yieldkw     : YIELD                                 {yield0}
+            ;
+lockhd      : lockkw LPAR expr RPAR                 {lockhd0}
+            ;
+lockkw      : LOCK                                  {lock0}
+            ;
 exechd      : EXECUTE expr sep                      {execute1}
             ;
 execstmts   : %empty
