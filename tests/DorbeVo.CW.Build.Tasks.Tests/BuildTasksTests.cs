@@ -25,7 +25,19 @@ namespace CWBuildTasksTests
         public void LogWarningEvent(BuildWarningEventArgs e) { Warnings.Add(e.File + ": " + e.Message); }
         public void LogMessageEvent(BuildMessageEventArgs e) { Messages.Add(e.Message); }
         public void LogCustomEvent(CustomBuildEventArgs e) { }
-        public bool BuildProjectFile(string projectFileName, string[] targetNames, IDictionary globalProperties, IDictionary targetOutputs) { return false; }
+        /// <summary>Builds a referenced project the way its Build target would.</summary>
+        public Func<string, ITaskItem[]> Build;
+        public readonly List<string> Built = new List<string>();
+
+        public bool BuildProjectFile(string projectFileName, string[] targetNames, IDictionary globalProperties, IDictionary targetOutputs)
+        {
+            Built.Add(projectFileName);
+            ITaskItem[] outputs = Build == null ? null : Build(projectFileName);
+            if (outputs == null)
+                return false;
+            targetOutputs["Build"] = outputs;
+            return true;
+        }
     }
 
     // One class: the tasks share the ASL layer's start count and the host's settings folder.
@@ -128,6 +140,29 @@ namespace CWBuildTasksTests
             Assert.Equal(Path.Combine(dir, "Lib1.dll"), cw.OutputFile);
             Assert.Equal(Path.Combine(dir, "Lib1.lib"), cw.LibFile);
             Assert.Contains("pragma\tDEFINE\tmaincode\toff", File.ReadAllText(cw.OutputFile));
+        }
+
+        [Fact]
+        public void CWBuildsAReferencedProjectFirstLinksItsLibraryAndCopiesItsDll()
+        {
+            string libDir = Path.Combine(dir, "lib");
+            Directory.CreateDirectory(libDir);
+            File.WriteAllText(Path.Combine(libDir, "util.clw"), "  MEMBER\n");
+            File.WriteAllText(Path.Combine(dir, "app.clw"), "  PROGRAM\n  CODE\n");
+            Engine engine = new Engine();
+            engine.Build = delegate(string project)
+            {
+                CW lib = new CW { BuildEngine = engine, Sources = new ITaskItem[] { new TaskItem("util.clw") }, ProjectName = project,
+                    TargetName = "Util", TargetType = "Library", RedirectionFile = libDir, ConfigDir = config };
+                return lib.Execute() ? new ITaskItem[] { new TaskItem(lib.OutputFile), new TaskItem(lib.LibFile) } : null;
+            };
+            CW cw = NewCW(engine, "App", "app.clw");
+            cw.References = new ITaskItem[] { new TaskItem(Path.Combine(libDir, "Util.cwproj")) };
+
+            Assert.True(cw.Execute(), string.Join("\n", engine.Errors));
+            Assert.Equal(new[] { Path.Combine(libDir, "Util.cwproj") }, engine.Built);
+            Assert.Contains("link\t" + Path.Combine(libDir, "Util.lib"), File.ReadAllText(cw.OutputFile));
+            Assert.True(File.Exists(Path.Combine(dir, "Util.dll")));
         }
 
         [Fact]

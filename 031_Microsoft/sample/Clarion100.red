@@ -1,0 +1,3 @@
+-- folders of this build
+[Common]
+*.exe = bin
