@@ -23,6 +23,11 @@ namespace Clarion
 
         private unsafe ClaFile* NewClaFile(ClaFile* win32File, sbyte* driver)
         {
+            // A descriptor set handed in goes past the entry assembly check NewClaFile(byte[])
+            // makes for DCTFORMAT files, so such a file is refused here.
+            if (new String(driver).Equals("DCTFORMAT", StringComparison.CurrentCultureIgnoreCase))
+                throw new InvalidOperationException();
+
             ClaFile* pClaFile = (ClaFile*)mem.alloc((uint)sizeof(ClaFile));
             mem.set(pClaFile, 0, (uint)sizeof(ClaFile));
 
