@@ -8,13 +8,6 @@ namespace Clarion.Driver
 {
     public partial class ClaManagedDriver
     {
-        /// <summary>
-        /// EVALUATE hands the expression, bound names already rewritten by ParseExpr, to this
-        /// evaluator: the one of 028/src/Driver (EvaluateParsed). Without one, EVALUATE reports
-        /// error 80.
-        /// </summary>
-        public static Func<string, ClaManagedDriver, string> Evaluator = EvaluateParsed;
-
         [ThreadStatic]
         static ArrayList m_arrBinds;
 
@@ -36,13 +29,6 @@ namespace Clarion.Driver
             get { return (Hashtable)Binds[Binds.Count - 1]; }
         }
 
-        /// <summary>The object bound to the name in the innermost scope, or null.</summary>
-        public object BoundValue(string sName)
-        {
-            BindVal v = (BindVal)Scope[sName.ToUpper().Trim()];
-            return v == null ? null : v.m_o;
-        }
-
         public override void Bind(string i, object o, CFile pFile)
         {
             if (o == null)
@@ -60,14 +46,10 @@ namespace Clarion.Driver
 
         public override string Evaluate(string e)
         {
+            // the bound names rewritten by ParseExpr, then the evaluator of 028/src/Driver
             string s = ParseExpr(e, null, Binds);
-            if (Evaluator == null)
-            {
-                ErrData.SetError(ErrData.noDriverSupport);
-                return string.Empty;
-            }
             ErrData.ClearError();
-            return Evaluator(s, this);
+            return EvaluateParsed(s, this);
         }
 
         public override void PushBind(int nCopy)

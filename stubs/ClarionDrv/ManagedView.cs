@@ -244,11 +244,6 @@ namespace Clarion.Driver
                 }
             }
             bool bFilter = vs.Filter != null && vs.Filter.Trim().Length > 0;
-            if (bFilter && Evaluator == null)
-            {
-                ErrData.SetError(ErrData.noDriverSupport);
-                return false;
-            }
 
             ViewNode root = vs.Nodes[0];
             List<int[]> rows = new List<int[]>();
