@@ -1,10 +1,12 @@
 using System.Collections;
 using Clarion;
 using ClarionCompilerFile;
+using DorbeVo.Clarion.FileIO.Tests;
 
 namespace DorbeVo.Clarion.Runtime.Procedures.Tests
 {
-    // A FILE as the compiler emits it, with the declaration it hands to CFileInfo:
+    // A FILE as the compiler emits it, with the declaration it hands to CFileInfo (the
+    // declaration classes of the file layer's tests):
     //
     //   Customer FILE,DRIVER('TOPSPEED'),PRE(CUS),CREATE
     //   IdKey      KEY(CUS:ID),PRIMARY
@@ -14,95 +16,6 @@ namespace DorbeVo.Clarion.Runtime.Procedures.Tests
     //   Name         STRING(20)
     //              END
     //            END
-
-    class FieldDecl : IASTFileField
-    {
-        readonly FieldType m_type;
-        readonly string m_label;
-        readonly int m_length, m_number;
-
-        public FieldDecl(FieldType type, string label, int length, int number)
-        {
-            m_type = type; m_label = label; m_length = length; m_number = number;
-        }
-
-        FieldType IASTFileField.GetType() { return m_type; }
-        public string GetLabel() { return m_label; }
-        public string GetName() { return null; }
-        public string GetPict() { return null; }
-        public int GetLength() { return m_length; }
-        public int GetPrecision() { return 0; }
-        public int[] GetDim() { return null; }
-        public ICollection GetFields() { return null; }
-        public int GetOffset() { return m_number; }
-        public int GetRtlOffset() { return 0; }
-        public int GetGroupOffset() { return 0; }
-        public int GetElemSize() { return m_length; }
-        public int GetSize() { return m_length; }
-    }
-
-    class RecordDecl : IASTFileField
-    {
-        public ArrayList Fields = new ArrayList();
-
-        FieldType IASTFileField.GetType() { return FieldType.GROUP; }
-        public string GetLabel() { return "RECORD"; }
-        public string GetName() { return null; }
-        public string GetPict() { return null; }
-        public int GetLength() { return 0; }
-        public int GetPrecision() { return 0; }
-        public int[] GetDim() { return null; }
-        public ICollection GetFields() { return Fields; }
-        public int GetOffset() { return 0; }
-        public int GetRtlOffset() { return 0; }
-        public int GetGroupOffset() { return 0; }
-        public int GetElemSize() { return 0; }
-        public int GetSize() { return 0; }
-    }
-
-    class KeyDecl : IASTFileKey
-    {
-        public string Label;
-        public int Id;
-        public int[] Fields;
-        public bool Dup, Primary, NoCase;
-        public IASTFile File;
-
-        public bool IsIndex() { return false; }
-        public bool IsPrimary() { return Primary; }
-        public bool IsOpt() { return false; }
-        public bool IsDup() { return Dup; }
-        public string GetLabel() { return Label; }
-        public string GetName() { return null; }
-        public int[] GetFields() { return Fields; }
-        public bool[] GetSortOrderDesc() { return new bool[Fields.Length]; }
-        public int GetId() { return Id; }
-        public IASTFile GetFile() { return File; }
-        public bool IsSortNoCase() { return NoCase; }
-    }
-
-    class FileDecl : IASTFile
-    {
-        public string Label, Pre;
-        public RecordDecl Record = new RecordDecl();
-        public ArrayList Keys = new ArrayList();
-
-        public string GetLabel() { return Label; }
-        public string GetDriverName() { return "TOPSPEED"; }
-        public string GetDriverString() { return null; }
-        public string GetName() { return null; }
-        public string GetOwner() { return null; }
-        public string GetPre() { return Pre; }
-        public IASTFileField GetRecord() { return Record; }
-        public ICollection GetKeys() { return Keys; }
-        public ICollection GetBlobs() { return new ArrayList(); }
-        public bool IsCreate() { return true; }
-        public bool IsReclaim() { return false; }
-        public bool IsEncrypt() { return false; }
-        public bool IsBindable() { return false; }
-        public bool IsThread() { return false; }
-        public bool IsOem() { return false; }
-    }
 
     class CustomerRecord : CGroup, IClaClass
     {

@@ -4,6 +4,7 @@ using System.Data;
 using System.IO;
 using Clarion;
 using Clarion.Data;
+using Clarion.RTL;
 using Xunit;
 
 namespace DorbeVo.Clarion.Runtime.Procedures.Tests
@@ -12,7 +13,6 @@ namespace DorbeVo.Clarion.Runtime.Procedures.Tests
     public class FileTests : IDisposable
     {
         const int ReadWriteDenyNone = 0x42;
-        const int RecordNotFound = 33;
         readonly string m_dir;
 
         public FileTests()
@@ -58,7 +58,7 @@ namespace DorbeVo.Clarion.Runtime.Procedures.Tests
                     break;
                 names.Add(f.RECORD.Name.ToString().Trim());
             }
-            Assert.Equal(RecordNotFound, RTLProcs.ERRORCODE());
+            Assert.Equal(ErrData.noRecord, RTLProcs.ERRORCODE());
             Assert.Equal(new[] { "alice", "Bob", "Charlie" }, names);
             RTLProcs.CLOSE(f);
         }
