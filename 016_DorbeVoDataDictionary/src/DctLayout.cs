@@ -14,11 +14,12 @@ namespace DorbeVo.DataDictionary
     /// </summary>
     public abstract class DctGroup : CGroup
     {
-        internal CFile file;
+        // kept by CLEAR, as the runtime's own fields are
+        internal CFile __CLA____File;
 
         public override CFile __CLA____GetFile()
         {
-            return file;
+            return __CLA____File;
         }
 
         internal static FieldInfo[] FieldsOf(Type t)
@@ -172,10 +173,10 @@ namespace DorbeVo.DataDictionary
         readonly DctGroup record;
 
         protected DctFile(string label, DctGroup record, params KeySpec[] keys)
-            : base(Describe(label, record, keys), new ClaString(label), null, null)
+            : base(Describe(label, record, keys), null, null, null)
         {
             this.record = record;
-            record.file = this;
+            record.__CLA____File = this;
         }
 
         /// <summary>The key of that number (1 for the first key given).</summary>
@@ -246,8 +247,10 @@ namespace DorbeVo.DataDictionary
                     : t == typeof(ClaDate) ? FieldType.DATE
                     : t == typeof(ClaTime) ? FieldType.TIME
                     : FieldType.BYTE;
-                labels.Add(f.Name);
-                target.Fields.Add(new FieldDecl(type, f.Name, t == typeof(ClaString) ? DctGroup.SizeOf(f, group) : 1, labels.Count));
+                // a string's buffer field _name stands for its property Name
+                string label = f.Name.StartsWith("_") ? char.ToUpperInvariant(f.Name[1]) + f.Name.Substring(2) : f.Name;
+                labels.Add(label);
+                target.Fields.Add(new FieldDecl(type, label, t == typeof(ClaString) ? DctGroup.SizeOf(f, group) : 1, labels.Count));
             }
         }
 

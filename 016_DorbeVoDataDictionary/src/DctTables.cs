@@ -19,7 +19,7 @@ namespace DorbeVo.DataDictionary
     public class InitialValueGroup : DctGroup
     {
         [ClaOffset(1)] public short type;
-        [ClaOffset(2)] public ClaString _details = new ClaString(255);
+        [ClaOffset(2), FieldValueType(EFieldValueType.VALUE)] public ClaString _details = new ClaString(255);
         public ClaString details { get { return _details; } set { _details.AssignString(value); } }
         [ClaOffset(3)] public int seed;
         [ClaOffset(4)] public int increment;
@@ -28,19 +28,19 @@ namespace DorbeVo.DataDictionary
     public class ValidityGroup : DctGroup
     {
         [ClaOffset(1)] public byte ValidityChecks;
-        [ClaOffset(2)] public ClaString _choices = new ClaString(1024);
+        [ClaOffset(2), FieldValueType(EFieldValueType.VALUE)] public ClaString _choices = new ClaString(1024);
         public ClaString Choices { get { return _choices; } set { _choices.AssignString(value); } }
-        [ClaOffset(3)] public ClaString _values = new ClaString(1024);
+        [ClaOffset(3), FieldValueType(EFieldValueType.VALUE)] public ClaString _values = new ClaString(1024);
         public ClaString Values { get { return _values; } set { _values.AssignString(value); } }
         [ClaOffset(4)] public byte HasLow;
         [ClaOffset(5)] public double LowestValue;
         [ClaOffset(6)] public byte HasHigh;
         [ClaOffset(7)] public double HighestValue;
-        [ClaOffset(8)] public ClaString _trueValue = new ClaString(100);
+        [ClaOffset(8), FieldValueType(EFieldValueType.VALUE)] public ClaString _trueValue = new ClaString(100);
         public ClaString TrueValue { get { return _trueValue; } set { _trueValue.AssignString(value); } }
-        [ClaOffset(9)] public ClaString _falseValue = new ClaString(100);
+        [ClaOffset(9), FieldValueType(EFieldValueType.VALUE)] public ClaString _falseValue = new ClaString(100);
         public ClaString FalseValue { get { return _falseValue; } set { _falseValue.AssignString(value); } }
-        [ClaOffset(10)] public ClaString _idLookupTable = new ClaString(16);
+        [ClaOffset(10), FieldValueType(EFieldValueType.VALUE)] public ClaString _idLookupTable = new ClaString(16);
         public ClaString IdLookupTable { get { return _idLookupTable; } set { _idLookupTable.AssignString(value); } }
     }
 
@@ -48,15 +48,15 @@ namespace DorbeVo.DataDictionary
     {
         [ClaOffset(1)] public ClaDate CreateDate;
         [ClaOffset(2)] public ClaTime CreateTime;
-        [ClaOffset(3)] public ClaString _createUser = new ClaString(16);
+        [ClaOffset(3), FieldValueType(EFieldValueType.VALUE)] public ClaString _createUser = new ClaString(16);
         public ClaString CreateUser { get { return _createUser; } set { _createUser.AssignString(value); } }
-        [ClaOffset(4)] public ClaString _createVersionNumber = new ClaString(16);
+        [ClaOffset(4), FieldValueType(EFieldValueType.VALUE)] public ClaString _createVersionNumber = new ClaString(16);
         public ClaString CreateVersionNumber { get { return _createVersionNumber; } set { _createVersionNumber.AssignString(value); } }
         [ClaOffset(5)] public ClaDate ModifiedDate;
         [ClaOffset(6)] public ClaTime ModifiedTime;
-        [ClaOffset(7)] public ClaString _modifiedUser = new ClaString(16);
+        [ClaOffset(7), FieldValueType(EFieldValueType.VALUE)] public ClaString _modifiedUser = new ClaString(16);
         public ClaString ModifiedUser { get { return _modifiedUser; } set { _modifiedUser.AssignString(value); } }
-        [ClaOffset(8)] public ClaString _modifiedVersionNumber = new ClaString(16);
+        [ClaOffset(8), FieldValueType(EFieldValueType.VALUE)] public ClaString _modifiedVersionNumber = new ClaString(16);
         public ClaString ModifiedVersionNumber { get { return _modifiedVersionNumber; } set { _modifiedVersionNumber.AssignString(value); } }
     }
 
@@ -83,31 +83,31 @@ namespace DorbeVo.DataDictionary
 
         public class Record : DctGroup
         {
-            [ClaOffset(1)] public ClaString _idTable = new ClaString(16);
+            [ClaOffset(1), FieldValueType(EFieldValueType.VALUE)] public ClaString _idTable = new ClaString(16);
             public ClaString IdTable { get { return _idTable; } set { _idTable.AssignString(value); } }
             [ClaOffset(2)] public uint C6Ident;
             [ClaOffset(3)] public byte Usage;
-            [ClaOffset(4)] public ClaString _name = new ClaString(100);
+            [ClaOffset(4), FieldValueType(EFieldValueType.VALUE)] public ClaString _name = new ClaString(100);
             public ClaString Name { get { return _name; } set { _name.AssignString(value); } }
-            [ClaOffset(5)] public ClaString _description = new ClaString(255);
+            [ClaOffset(5), FieldValueType(EFieldValueType.VALUE)] public ClaString _description = new ClaString(255);
             public ClaString Description { get { return _description; } set { _description.AssignString(value); } }
-            [ClaOffset(6)] public ClaString _prefix = new ClaString(20);
+            [ClaOffset(6), FieldValueType(EFieldValueType.VALUE)] public ClaString _prefix = new ClaString(20);
             public ClaString Prefix { get { return _prefix; } set { _prefix.AssignString(value); } }
-            [ClaOffset(7)] public ClaString _idDriver = new ClaString(40);
+            [ClaOffset(7), FieldValueType(EFieldValueType.VALUE)] public ClaString _idDriver = new ClaString(40);
             public ClaString IdDriver { get { return _idDriver; } set { _idDriver.AssignString(value); } }
-            [ClaOffset(8)] public ClaString _driverOptions = new ClaString(255);
+            [ClaOffset(8), FieldValueType(EFieldValueType.VALUE)] public ClaString _driverOptions = new ClaString(255);
             public ClaString DriverOptions { get { return _driverOptions; } set { _driverOptions.AssignString(value); } }
-            [ClaOffset(9)] public ClaString _ownerName = new ClaString(255);
+            [ClaOffset(9), FieldValueType(EFieldValueType.VALUE)] public ClaString _ownerName = new ClaString(255);
             public ClaString OwnerName { get { return _ownerName; } set { _ownerName.AssignString(value); } }
-            [ClaOffset(10)] public ClaString _fullPathName = new ClaString(255);
+            [ClaOffset(10), FieldValueType(EFieldValueType.VALUE)] public ClaString _fullPathName = new ClaString(255);
             public ClaString FullPathName { get { return _fullPathName; } set { _fullPathName.AssignString(value); } }
             [ClaOffset(11)] public int Locale;
             [ClaOffset(12)] public int CodePage;
-            [ClaOffset(13)] public TableAttributesGroup TableAttributes = new TableAttributesGroup();
+            [ClaOffset(13), FieldValueType(EFieldValueType.VALUE)] public TableAttributesGroup TableAttributes = new TableAttributesGroup();
             [ClaOffset(14)] public byte DoNotAutoPopulate;
             [ClaOffset(15)] public byte Freeze;
             [ClaOffset(16)] public byte GenerateLast;
-            [ClaOffset(17)] public AuditGroup Audit = new AuditGroup();
+            [ClaOffset(17), FieldValueType(EFieldValueType.VALUE)] public AuditGroup Audit = new AuditGroup();
         }
     }
 
@@ -134,31 +134,31 @@ namespace DorbeVo.DataDictionary
 
         public class Record : DctGroup
         {
-            [ClaOffset(1)] public ClaString _idTable = new ClaString(16);
+            [ClaOffset(1), FieldValueType(EFieldValueType.VALUE)] public ClaString _idTable = new ClaString(16);
             public ClaString IdTable { get { return _idTable; } set { _idTable.AssignString(value); } }
             [ClaOffset(2)] public uint C6Ident;
             [ClaOffset(3)] public byte Usage;
-            [ClaOffset(4)] public ClaString _name = new ClaString(100);
+            [ClaOffset(4), FieldValueType(EFieldValueType.VALUE)] public ClaString _name = new ClaString(100);
             public ClaString Name { get { return _name; } set { _name.AssignString(value); } }
-            [ClaOffset(5)] public ClaString _description = new ClaString(255);
+            [ClaOffset(5), FieldValueType(EFieldValueType.VALUE)] public ClaString _description = new ClaString(255);
             public ClaString Description { get { return _description; } set { _description.AssignString(value); } }
-            [ClaOffset(6)] public ClaString _prefix = new ClaString(20);
+            [ClaOffset(6), FieldValueType(EFieldValueType.VALUE)] public ClaString _prefix = new ClaString(20);
             public ClaString Prefix { get { return _prefix; } set { _prefix.AssignString(value); } }
-            [ClaOffset(7)] public ClaString _idDriver = new ClaString(40);
+            [ClaOffset(7), FieldValueType(EFieldValueType.VALUE)] public ClaString _idDriver = new ClaString(40);
             public ClaString IdDriver { get { return _idDriver; } set { _idDriver.AssignString(value); } }
-            [ClaOffset(8)] public ClaString _driverOptions = new ClaString(255);
+            [ClaOffset(8), FieldValueType(EFieldValueType.VALUE)] public ClaString _driverOptions = new ClaString(255);
             public ClaString DriverOptions { get { return _driverOptions; } set { _driverOptions.AssignString(value); } }
-            [ClaOffset(9)] public ClaString _ownerName = new ClaString(255);
+            [ClaOffset(9), FieldValueType(EFieldValueType.VALUE)] public ClaString _ownerName = new ClaString(255);
             public ClaString OwnerName { get { return _ownerName; } set { _ownerName.AssignString(value); } }
-            [ClaOffset(10)] public ClaString _fullPathName = new ClaString(255);
+            [ClaOffset(10), FieldValueType(EFieldValueType.VALUE)] public ClaString _fullPathName = new ClaString(255);
             public ClaString FullPathName { get { return _fullPathName; } set { _fullPathName.AssignString(value); } }
             [ClaOffset(11)] public int Locale;
             [ClaOffset(12)] public int CodePage;
-            [ClaOffset(13)] public TableAttributesGroup TableAttributes = new TableAttributesGroup();
+            [ClaOffset(13), FieldValueType(EFieldValueType.VALUE)] public TableAttributesGroup TableAttributes = new TableAttributesGroup();
             [ClaOffset(14)] public byte DoNotAutoPopulate;
             [ClaOffset(15)] public byte Freeze;
             [ClaOffset(16)] public byte GenerateLast;
-            [ClaOffset(17)] public AuditGroup Audit = new AuditGroup();
+            [ClaOffset(17), FieldValueType(EFieldValueType.VALUE)] public AuditGroup Audit = new AuditGroup();
             [ClaOffset(18)] public byte Spare13;
         }
     }
@@ -186,29 +186,29 @@ namespace DorbeVo.DataDictionary
 
         public class Record : DctGroup
         {
-            [ClaOffset(1)] public ClaString _idTable = new ClaString(16);
+            [ClaOffset(1), FieldValueType(EFieldValueType.VALUE)] public ClaString _idTable = new ClaString(16);
             public ClaString IdTable { get { return _idTable; } set { _idTable.AssignString(value); } }
             [ClaOffset(2)] public uint C6Ident;
             [ClaOffset(3)] public byte Usage;
-            [ClaOffset(4)] public ClaString _name = new ClaString(100);
+            [ClaOffset(4), FieldValueType(EFieldValueType.VALUE)] public ClaString _name = new ClaString(100);
             public ClaString Name { get { return _name; } set { _name.AssignString(value); } }
-            [ClaOffset(5)] public ClaString _description = new ClaString(255);
+            [ClaOffset(5), FieldValueType(EFieldValueType.VALUE)] public ClaString _description = new ClaString(255);
             public ClaString Description { get { return _description; } set { _description.AssignString(value); } }
-            [ClaOffset(6)] public ClaString _prefix = new ClaString(20);
+            [ClaOffset(6), FieldValueType(EFieldValueType.VALUE)] public ClaString _prefix = new ClaString(20);
             public ClaString Prefix { get { return _prefix; } set { _prefix.AssignString(value); } }
-            [ClaOffset(7)] public ClaString _idDriver = new ClaString(40);
+            [ClaOffset(7), FieldValueType(EFieldValueType.VALUE)] public ClaString _idDriver = new ClaString(40);
             public ClaString IdDriver { get { return _idDriver; } set { _idDriver.AssignString(value); } }
-            [ClaOffset(8)] public ClaString _driverOptions = new ClaString(255);
+            [ClaOffset(8), FieldValueType(EFieldValueType.VALUE)] public ClaString _driverOptions = new ClaString(255);
             public ClaString DriverOptions { get { return _driverOptions; } set { _driverOptions.AssignString(value); } }
-            [ClaOffset(9)] public ClaString _ownerName = new ClaString(255);
+            [ClaOffset(9), FieldValueType(EFieldValueType.VALUE)] public ClaString _ownerName = new ClaString(255);
             public ClaString OwnerName { get { return _ownerName; } set { _ownerName.AssignString(value); } }
-            [ClaOffset(10)] public ClaString _fullPathName = new ClaString(255);
+            [ClaOffset(10), FieldValueType(EFieldValueType.VALUE)] public ClaString _fullPathName = new ClaString(255);
             public ClaString FullPathName { get { return _fullPathName; } set { _fullPathName.AssignString(value); } }
-            [ClaOffset(11)] public TableAttributesGroup TableAttributes = new TableAttributesGroup();
+            [ClaOffset(11), FieldValueType(EFieldValueType.VALUE)] public TableAttributesGroup TableAttributes = new TableAttributesGroup();
             [ClaOffset(12)] public byte DoNotAutoPopulate;
             [ClaOffset(13)] public byte Freeze;
             [ClaOffset(14)] public byte GenerateLast;
-            [ClaOffset(15)] public AuditGroup Audit = new AuditGroup();
+            [ClaOffset(15), FieldValueType(EFieldValueType.VALUE)] public AuditGroup Audit = new AuditGroup();
         }
     }
 
@@ -235,29 +235,29 @@ namespace DorbeVo.DataDictionary
 
         public class Record : DctGroup
         {
-            [ClaOffset(1)] public ClaString _idTable = new ClaString(16);
+            [ClaOffset(1), FieldValueType(EFieldValueType.VALUE)] public ClaString _idTable = new ClaString(16);
             public ClaString IdTable { get { return _idTable; } set { _idTable.AssignString(value); } }
             [ClaOffset(2)] public uint C6Ident;
             [ClaOffset(3)] public byte Usage;
-            [ClaOffset(4)] public ClaString _name = new ClaString(100);
+            [ClaOffset(4), FieldValueType(EFieldValueType.VALUE)] public ClaString _name = new ClaString(100);
             public ClaString Name { get { return _name; } set { _name.AssignString(value); } }
-            [ClaOffset(5)] public ClaString _description = new ClaString(255);
+            [ClaOffset(5), FieldValueType(EFieldValueType.VALUE)] public ClaString _description = new ClaString(255);
             public ClaString Description { get { return _description; } set { _description.AssignString(value); } }
-            [ClaOffset(6)] public ClaString _prefix = new ClaString(20);
+            [ClaOffset(6), FieldValueType(EFieldValueType.VALUE)] public ClaString _prefix = new ClaString(20);
             public ClaString Prefix { get { return _prefix; } set { _prefix.AssignString(value); } }
-            [ClaOffset(7)] public ClaString _idDriver = new ClaString(40);
+            [ClaOffset(7), FieldValueType(EFieldValueType.VALUE)] public ClaString _idDriver = new ClaString(40);
             public ClaString IdDriver { get { return _idDriver; } set { _idDriver.AssignString(value); } }
-            [ClaOffset(8)] public ClaString _driverOptions = new ClaString(255);
+            [ClaOffset(8), FieldValueType(EFieldValueType.VALUE)] public ClaString _driverOptions = new ClaString(255);
             public ClaString DriverOptions { get { return _driverOptions; } set { _driverOptions.AssignString(value); } }
-            [ClaOffset(9)] public ClaString _ownerName = new ClaString(255);
+            [ClaOffset(9), FieldValueType(EFieldValueType.VALUE)] public ClaString _ownerName = new ClaString(255);
             public ClaString OwnerName { get { return _ownerName; } set { _ownerName.AssignString(value); } }
-            [ClaOffset(10)] public ClaString _fullPathName = new ClaString(255);
+            [ClaOffset(10), FieldValueType(EFieldValueType.VALUE)] public ClaString _fullPathName = new ClaString(255);
             public ClaString FullPathName { get { return _fullPathName; } set { _fullPathName.AssignString(value); } }
-            [ClaOffset(11)] public TableAttributesGroup TableAttributes = new TableAttributesGroup();
+            [ClaOffset(11), FieldValueType(EFieldValueType.VALUE)] public TableAttributesGroup TableAttributes = new TableAttributesGroup();
             [ClaOffset(12)] public byte DoNotAutoPopulate;
             [ClaOffset(13)] public byte Freeze;
             [ClaOffset(14)] public byte GenerateLast;
-            [ClaOffset(15)] public AuditGroup Audit = new AuditGroup();
+            [ClaOffset(15), FieldValueType(EFieldValueType.VALUE)] public AuditGroup Audit = new AuditGroup();
             [ClaOffset(16)] public short Spare9;
         }
     }
@@ -285,27 +285,27 @@ namespace DorbeVo.DataDictionary
 
         public class Record : DctGroup
         {
-            [ClaOffset(1)] public ClaString _idField = new ClaString(16);
+            [ClaOffset(1), FieldValueType(EFieldValueType.VALUE)] public ClaString _idField = new ClaString(16);
             public ClaString IdField { get { return _idField; } set { _idField.AssignString(value); } }
-            [ClaOffset(2)] public ClaString _idParent = new ClaString(16);
+            [ClaOffset(2), FieldValueType(EFieldValueType.VALUE)] public ClaString _idParent = new ClaString(16);
             public ClaString IdParent { get { return _idParent; } set { _idParent.AssignString(value); } }
             [ClaOffset(3)] public byte IsTriggerData;
             [ClaOffset(4)] public uint C6Ident;
             [ClaOffset(5)] public int Order;
-            [ClaOffset(6)] public ClaString _idContainer = new ClaString(16);
+            [ClaOffset(6), FieldValueType(EFieldValueType.VALUE)] public ClaString _idContainer = new ClaString(16);
             public ClaString IdContainer { get { return _idContainer; } set { _idContainer.AssignString(value); } }
-            [ClaOffset(7)] public ClaString _columnName = new ClaString(100);
+            [ClaOffset(7), FieldValueType(EFieldValueType.VALUE)] public ClaString _columnName = new ClaString(100);
             public ClaString ColumnName { get { return _columnName; } set { _columnName.AssignString(value); } }
-            [ClaOffset(8)] public ClaString _shadowColumnName = new ClaString(100);
+            [ClaOffset(8), FieldValueType(EFieldValueType.VALUE)] public ClaString _shadowColumnName = new ClaString(100);
             public ClaString ShadowColumnName { get { return _shadowColumnName; } set { _shadowColumnName.AssignString(value); } }
-            [ClaOffset(9)] public ClaString _derivedFromIdField = new ClaString(16);
+            [ClaOffset(9), FieldValueType(EFieldValueType.VALUE)] public ClaString _derivedFromIdField = new ClaString(16);
             public ClaString DerivedFromIdField { get { return _derivedFromIdField; } set { _derivedFromIdField.AssignString(value); } }
-            [ClaOffset(10)] public ClaString _description = new ClaString(255);
+            [ClaOffset(10), FieldValueType(EFieldValueType.VALUE)] public ClaString _description = new ClaString(255);
             public ClaString Description { get { return _description; } set { _description.AssignString(value); } }
             [ClaOffset(11)] public byte DataType;
-            [ClaOffset(12)] public ClaString _baseType = new ClaString(100);
+            [ClaOffset(12), FieldValueType(EFieldValueType.VALUE)] public ClaString _baseType = new ClaString(100);
             public ClaString BaseType { get { return _baseType; } set { _baseType.AssignString(value); } }
-            [ClaOffset(13)] public ClaString _dataTypePrefix = new ClaString(40);
+            [ClaOffset(13), FieldValueType(EFieldValueType.VALUE)] public ClaString _dataTypePrefix = new ClaString(40);
             public ClaString DataTypePrefix { get { return _dataTypePrefix; } set { _dataTypePrefix.AssignString(value); } }
             [ClaOffset(14)] public byte CreateAsType;
             [ClaOffset(15)] public byte Threaded;
@@ -322,13 +322,13 @@ namespace DorbeVo.DataDictionary
             [ClaOffset(26)] public ushort Dimension2;
             [ClaOffset(27)] public ushort Dimension3;
             [ClaOffset(28)] public ushort Dimension4;
-            [ClaOffset(29)] public ClaString _rowPicture = new ClaString(64);
+            [ClaOffset(29), FieldValueType(EFieldValueType.VALUE)] public ClaString _rowPicture = new ClaString(64);
             public ClaString RowPicture { get { return _rowPicture; } set { _rowPicture.AssignString(value); } }
-            [ClaOffset(30)] public ClaString _screenPicture = new ClaString(64);
+            [ClaOffset(30), FieldValueType(EFieldValueType.VALUE)] public ClaString _screenPicture = new ClaString(64);
             public ClaString ScreenPicture { get { return _screenPicture; } set { _screenPicture.AssignString(value); } }
-            [ClaOffset(31)] public ClaString _promptText = new ClaString(100);
+            [ClaOffset(31), FieldValueType(EFieldValueType.VALUE)] public ClaString _promptText = new ClaString(100);
             public ClaString PromptText { get { return _promptText; } set { _promptText.AssignString(value); } }
-            [ClaOffset(32)] public ClaString _columnHeading = new ClaString(100);
+            [ClaOffset(32), FieldValueType(EFieldValueType.VALUE)] public ClaString _columnHeading = new ClaString(100);
             public ClaString ColumnHeading { get { return _columnHeading; } set { _columnHeading.AssignString(value); } }
             [ClaOffset(33)] public byte PictureLocked;
             [ClaOffset(34)] public byte FieldFreeze;
@@ -339,28 +339,28 @@ namespace DorbeVo.DataDictionary
             [ClaOffset(39)] public byte Password;
             [ClaOffset(40)] public byte ReadOnly;
             [ClaOffset(41)] public short Offset;
-            [ClaOffset(42)] public ClaString _idOver = new ClaString(16);
+            [ClaOffset(42), FieldValueType(EFieldValueType.VALUE)] public ClaString _idOver = new ClaString(16);
             public ClaString IdOver { get { return _idOver; } set { _idOver.AssignString(value); } }
-            [ClaOffset(43)] public ClaString _externalName = new ClaString(100);
+            [ClaOffset(43), FieldValueType(EFieldValueType.VALUE)] public ClaString _externalName = new ClaString(100);
             public ClaString ExternalName { get { return _externalName; } set { _externalName.AssignString(value); } }
-            [ClaOffset(44)] public InitialValueGroup initialValue = new InitialValueGroup();
+            [ClaOffset(44), FieldValueType(EFieldValueType.VALUE)] public InitialValueGroup initialValue = new InitialValueGroup();
             [ClaOffset(45)] public byte DoNotAutoPopulate;
             [ClaOffset(46)] public byte PopulationOrder;
-            [ClaOffset(47)] public ClaString _formTab = new ClaString(40);
+            [ClaOffset(47), FieldValueType(EFieldValueType.VALUE)] public ClaString _formTab = new ClaString(40);
             public ClaString FormTab { get { return _formTab; } set { _formTab.AssignString(value); } }
             [ClaOffset(48)] public byte AddVerticalSpace;
-            [ClaOffset(49)] public ClaString _helpID = new ClaString(100);
+            [ClaOffset(49), FieldValueType(EFieldValueType.VALUE)] public ClaString _helpID = new ClaString(100);
             public ClaString HelpID { get { return _helpID; } set { _helpID.AssignString(value); } }
-            [ClaOffset(50)] public ClaString _message = new ClaString(255);
+            [ClaOffset(50), FieldValueType(EFieldValueType.VALUE)] public ClaString _message = new ClaString(255);
             public ClaString Message { get { return _message; } set { _message.AssignString(value); } }
-            [ClaOffset(51)] public ClaString _toolTip = new ClaString(255);
+            [ClaOffset(51), FieldValueType(EFieldValueType.VALUE)] public ClaString _toolTip = new ClaString(255);
             public ClaString ToolTip { get { return _toolTip; } set { _toolTip.AssignString(value); } }
-            [ClaOffset(52)] public ValidityGroup Validity = new ValidityGroup();
-            [ClaOffset(53)] public ClaString _windowControls = new ClaString(2048);
+            [ClaOffset(52), FieldValueType(EFieldValueType.VALUE)] public ValidityGroup Validity = new ValidityGroup();
+            [ClaOffset(53), FieldValueType(EFieldValueType.VALUE)] public ClaString _windowControls = new ClaString(2048);
             public ClaString WindowControls { get { return _windowControls; } set { _windowControls.AssignString(value); } }
-            [ClaOffset(54)] public ClaString _reportControls = new ClaString(2048);
+            [ClaOffset(54), FieldValueType(EFieldValueType.VALUE)] public ClaString _reportControls = new ClaString(2048);
             public ClaString ReportControls { get { return _reportControls; } set { _reportControls.AssignString(value); } }
-            [ClaOffset(55)] public AuditGroup Audit = new AuditGroup();
+            [ClaOffset(55), FieldValueType(EFieldValueType.VALUE)] public AuditGroup Audit = new AuditGroup();
         }
     }
 
@@ -387,27 +387,27 @@ namespace DorbeVo.DataDictionary
 
         public class Record : DctGroup
         {
-            [ClaOffset(1)] public ClaString _idField = new ClaString(16);
+            [ClaOffset(1), FieldValueType(EFieldValueType.VALUE)] public ClaString _idField = new ClaString(16);
             public ClaString IdField { get { return _idField; } set { _idField.AssignString(value); } }
-            [ClaOffset(2)] public ClaString _idParent = new ClaString(16);
+            [ClaOffset(2), FieldValueType(EFieldValueType.VALUE)] public ClaString _idParent = new ClaString(16);
             public ClaString IdParent { get { return _idParent; } set { _idParent.AssignString(value); } }
             [ClaOffset(3)] public byte IsTriggerData;
             [ClaOffset(4)] public uint C6Ident;
             [ClaOffset(5)] public int Order;
-            [ClaOffset(6)] public ClaString _idContainer = new ClaString(16);
+            [ClaOffset(6), FieldValueType(EFieldValueType.VALUE)] public ClaString _idContainer = new ClaString(16);
             public ClaString IdContainer { get { return _idContainer; } set { _idContainer.AssignString(value); } }
-            [ClaOffset(7)] public ClaString _columnName = new ClaString(100);
+            [ClaOffset(7), FieldValueType(EFieldValueType.VALUE)] public ClaString _columnName = new ClaString(100);
             public ClaString ColumnName { get { return _columnName; } set { _columnName.AssignString(value); } }
-            [ClaOffset(8)] public ClaString _shadowColumnName = new ClaString(100);
+            [ClaOffset(8), FieldValueType(EFieldValueType.VALUE)] public ClaString _shadowColumnName = new ClaString(100);
             public ClaString ShadowColumnName { get { return _shadowColumnName; } set { _shadowColumnName.AssignString(value); } }
-            [ClaOffset(9)] public ClaString _derivedFromIdField = new ClaString(16);
+            [ClaOffset(9), FieldValueType(EFieldValueType.VALUE)] public ClaString _derivedFromIdField = new ClaString(16);
             public ClaString DerivedFromIdField { get { return _derivedFromIdField; } set { _derivedFromIdField.AssignString(value); } }
-            [ClaOffset(10)] public ClaString _description = new ClaString(255);
+            [ClaOffset(10), FieldValueType(EFieldValueType.VALUE)] public ClaString _description = new ClaString(255);
             public ClaString Description { get { return _description; } set { _description.AssignString(value); } }
             [ClaOffset(11)] public byte DataType;
-            [ClaOffset(12)] public ClaString _baseType = new ClaString(100);
+            [ClaOffset(12), FieldValueType(EFieldValueType.VALUE)] public ClaString _baseType = new ClaString(100);
             public ClaString BaseType { get { return _baseType; } set { _baseType.AssignString(value); } }
-            [ClaOffset(13)] public ClaString _dataTypePrefix = new ClaString(40);
+            [ClaOffset(13), FieldValueType(EFieldValueType.VALUE)] public ClaString _dataTypePrefix = new ClaString(40);
             public ClaString DataTypePrefix { get { return _dataTypePrefix; } set { _dataTypePrefix.AssignString(value); } }
             [ClaOffset(14)] public byte CreateAsType;
             [ClaOffset(15)] public byte Threaded;
@@ -424,13 +424,13 @@ namespace DorbeVo.DataDictionary
             [ClaOffset(26)] public ushort Dimension2;
             [ClaOffset(27)] public ushort Dimension3;
             [ClaOffset(28)] public ushort Dimension4;
-            [ClaOffset(29)] public ClaString _rowPicture = new ClaString(64);
+            [ClaOffset(29), FieldValueType(EFieldValueType.VALUE)] public ClaString _rowPicture = new ClaString(64);
             public ClaString RowPicture { get { return _rowPicture; } set { _rowPicture.AssignString(value); } }
-            [ClaOffset(30)] public ClaString _screenPicture = new ClaString(64);
+            [ClaOffset(30), FieldValueType(EFieldValueType.VALUE)] public ClaString _screenPicture = new ClaString(64);
             public ClaString ScreenPicture { get { return _screenPicture; } set { _screenPicture.AssignString(value); } }
-            [ClaOffset(31)] public ClaString _promptText = new ClaString(100);
+            [ClaOffset(31), FieldValueType(EFieldValueType.VALUE)] public ClaString _promptText = new ClaString(100);
             public ClaString PromptText { get { return _promptText; } set { _promptText.AssignString(value); } }
-            [ClaOffset(32)] public ClaString _columnHeading = new ClaString(100);
+            [ClaOffset(32), FieldValueType(EFieldValueType.VALUE)] public ClaString _columnHeading = new ClaString(100);
             public ClaString ColumnHeading { get { return _columnHeading; } set { _columnHeading.AssignString(value); } }
             [ClaOffset(33)] public byte PictureLocked;
             [ClaOffset(34)] public byte FieldFreeze;
@@ -441,28 +441,28 @@ namespace DorbeVo.DataDictionary
             [ClaOffset(39)] public byte Password;
             [ClaOffset(40)] public byte ReadOnly;
             [ClaOffset(41)] public short Offset;
-            [ClaOffset(42)] public ClaString _idOver = new ClaString(16);
+            [ClaOffset(42), FieldValueType(EFieldValueType.VALUE)] public ClaString _idOver = new ClaString(16);
             public ClaString IdOver { get { return _idOver; } set { _idOver.AssignString(value); } }
-            [ClaOffset(43)] public ClaString _externalName = new ClaString(100);
+            [ClaOffset(43), FieldValueType(EFieldValueType.VALUE)] public ClaString _externalName = new ClaString(100);
             public ClaString ExternalName { get { return _externalName; } set { _externalName.AssignString(value); } }
-            [ClaOffset(44)] public InitialValueGroup initialValue = new InitialValueGroup();
+            [ClaOffset(44), FieldValueType(EFieldValueType.VALUE)] public InitialValueGroup initialValue = new InitialValueGroup();
             [ClaOffset(45)] public byte DoNotAutoPopulate;
             [ClaOffset(46)] public byte PopulationOrder;
-            [ClaOffset(47)] public ClaString _formTab = new ClaString(40);
+            [ClaOffset(47), FieldValueType(EFieldValueType.VALUE)] public ClaString _formTab = new ClaString(40);
             public ClaString FormTab { get { return _formTab; } set { _formTab.AssignString(value); } }
             [ClaOffset(48)] public byte AddVerticalSpace;
-            [ClaOffset(49)] public ClaString _helpID = new ClaString(100);
+            [ClaOffset(49), FieldValueType(EFieldValueType.VALUE)] public ClaString _helpID = new ClaString(100);
             public ClaString HelpID { get { return _helpID; } set { _helpID.AssignString(value); } }
-            [ClaOffset(50)] public ClaString _message = new ClaString(255);
+            [ClaOffset(50), FieldValueType(EFieldValueType.VALUE)] public ClaString _message = new ClaString(255);
             public ClaString Message { get { return _message; } set { _message.AssignString(value); } }
-            [ClaOffset(51)] public ClaString _toolTip = new ClaString(255);
+            [ClaOffset(51), FieldValueType(EFieldValueType.VALUE)] public ClaString _toolTip = new ClaString(255);
             public ClaString ToolTip { get { return _toolTip; } set { _toolTip.AssignString(value); } }
-            [ClaOffset(52)] public ValidityGroup Validity = new ValidityGroup();
-            [ClaOffset(53)] public ClaString _windowControls = new ClaString(2048);
+            [ClaOffset(52), FieldValueType(EFieldValueType.VALUE)] public ValidityGroup Validity = new ValidityGroup();
+            [ClaOffset(53), FieldValueType(EFieldValueType.VALUE)] public ClaString _windowControls = new ClaString(2048);
             public ClaString WindowControls { get { return _windowControls; } set { _windowControls.AssignString(value); } }
-            [ClaOffset(54)] public ClaString _reportControls = new ClaString(2048);
+            [ClaOffset(54), FieldValueType(EFieldValueType.VALUE)] public ClaString _reportControls = new ClaString(2048);
             public ClaString ReportControls { get { return _reportControls; } set { _reportControls.AssignString(value); } }
-            [ClaOffset(55)] public AuditGroup Audit = new AuditGroup();
+            [ClaOffset(55), FieldValueType(EFieldValueType.VALUE)] public AuditGroup Audit = new AuditGroup();
             [ClaOffset(56)] public byte Spare11;
         }
     }
@@ -490,27 +490,27 @@ namespace DorbeVo.DataDictionary
 
         public class Record : DctGroup
         {
-            [ClaOffset(1)] public ClaString _idField = new ClaString(16);
+            [ClaOffset(1), FieldValueType(EFieldValueType.VALUE)] public ClaString _idField = new ClaString(16);
             public ClaString IdField { get { return _idField; } set { _idField.AssignString(value); } }
-            [ClaOffset(2)] public ClaString _idParent = new ClaString(16);
+            [ClaOffset(2), FieldValueType(EFieldValueType.VALUE)] public ClaString _idParent = new ClaString(16);
             public ClaString IdParent { get { return _idParent; } set { _idParent.AssignString(value); } }
             [ClaOffset(3)] public byte IsTriggerData;
             [ClaOffset(4)] public uint C6Ident;
             [ClaOffset(5)] public int Order;
-            [ClaOffset(6)] public ClaString _idContainer = new ClaString(16);
+            [ClaOffset(6), FieldValueType(EFieldValueType.VALUE)] public ClaString _idContainer = new ClaString(16);
             public ClaString IdContainer { get { return _idContainer; } set { _idContainer.AssignString(value); } }
-            [ClaOffset(7)] public ClaString _columnName = new ClaString(100);
+            [ClaOffset(7), FieldValueType(EFieldValueType.VALUE)] public ClaString _columnName = new ClaString(100);
             public ClaString ColumnName { get { return _columnName; } set { _columnName.AssignString(value); } }
-            [ClaOffset(8)] public ClaString _shadowColumnName = new ClaString(100);
+            [ClaOffset(8), FieldValueType(EFieldValueType.VALUE)] public ClaString _shadowColumnName = new ClaString(100);
             public ClaString ShadowColumnName { get { return _shadowColumnName; } set { _shadowColumnName.AssignString(value); } }
-            [ClaOffset(9)] public ClaString _derivedFromIdField = new ClaString(16);
+            [ClaOffset(9), FieldValueType(EFieldValueType.VALUE)] public ClaString _derivedFromIdField = new ClaString(16);
             public ClaString DerivedFromIdField { get { return _derivedFromIdField; } set { _derivedFromIdField.AssignString(value); } }
-            [ClaOffset(10)] public ClaString _description = new ClaString(255);
+            [ClaOffset(10), FieldValueType(EFieldValueType.VALUE)] public ClaString _description = new ClaString(255);
             public ClaString Description { get { return _description; } set { _description.AssignString(value); } }
             [ClaOffset(11)] public byte DataType;
-            [ClaOffset(12)] public ClaString _baseType = new ClaString(100);
+            [ClaOffset(12), FieldValueType(EFieldValueType.VALUE)] public ClaString _baseType = new ClaString(100);
             public ClaString BaseType { get { return _baseType; } set { _baseType.AssignString(value); } }
-            [ClaOffset(13)] public ClaString _dataTypePrefix = new ClaString(40);
+            [ClaOffset(13), FieldValueType(EFieldValueType.VALUE)] public ClaString _dataTypePrefix = new ClaString(40);
             public ClaString DataTypePrefix { get { return _dataTypePrefix; } set { _dataTypePrefix.AssignString(value); } }
             [ClaOffset(14)] public byte CreateAsType;
             [ClaOffset(15)] public byte Threaded;
@@ -527,13 +527,13 @@ namespace DorbeVo.DataDictionary
             [ClaOffset(26)] public ushort Dimension2;
             [ClaOffset(27)] public ushort Dimension3;
             [ClaOffset(28)] public ushort Dimension4;
-            [ClaOffset(29)] public ClaString _rowPicture = new ClaString(64);
+            [ClaOffset(29), FieldValueType(EFieldValueType.VALUE)] public ClaString _rowPicture = new ClaString(64);
             public ClaString RowPicture { get { return _rowPicture; } set { _rowPicture.AssignString(value); } }
-            [ClaOffset(30)] public ClaString _screenPicture = new ClaString(64);
+            [ClaOffset(30), FieldValueType(EFieldValueType.VALUE)] public ClaString _screenPicture = new ClaString(64);
             public ClaString ScreenPicture { get { return _screenPicture; } set { _screenPicture.AssignString(value); } }
-            [ClaOffset(31)] public ClaString _promptText = new ClaString(100);
+            [ClaOffset(31), FieldValueType(EFieldValueType.VALUE)] public ClaString _promptText = new ClaString(100);
             public ClaString PromptText { get { return _promptText; } set { _promptText.AssignString(value); } }
-            [ClaOffset(32)] public ClaString _columnHeading = new ClaString(100);
+            [ClaOffset(32), FieldValueType(EFieldValueType.VALUE)] public ClaString _columnHeading = new ClaString(100);
             public ClaString ColumnHeading { get { return _columnHeading; } set { _columnHeading.AssignString(value); } }
             [ClaOffset(33)] public byte PictureLocked;
             [ClaOffset(34)] public byte FieldFreeze;
@@ -544,28 +544,28 @@ namespace DorbeVo.DataDictionary
             [ClaOffset(39)] public byte Password;
             [ClaOffset(40)] public byte ReadOnly;
             [ClaOffset(41)] public short Offset;
-            [ClaOffset(42)] public ClaString _idOver = new ClaString(16);
+            [ClaOffset(42), FieldValueType(EFieldValueType.VALUE)] public ClaString _idOver = new ClaString(16);
             public ClaString IdOver { get { return _idOver; } set { _idOver.AssignString(value); } }
-            [ClaOffset(43)] public ClaString _externalName = new ClaString(100);
+            [ClaOffset(43), FieldValueType(EFieldValueType.VALUE)] public ClaString _externalName = new ClaString(100);
             public ClaString ExternalName { get { return _externalName; } set { _externalName.AssignString(value); } }
-            [ClaOffset(44)] public InitialValueGroup initialValue = new InitialValueGroup();
+            [ClaOffset(44), FieldValueType(EFieldValueType.VALUE)] public InitialValueGroup initialValue = new InitialValueGroup();
             [ClaOffset(45)] public byte DoNotAutoPopulate;
             [ClaOffset(46)] public byte PopulationOrder;
-            [ClaOffset(47)] public ClaString _formTab = new ClaString(40);
+            [ClaOffset(47), FieldValueType(EFieldValueType.VALUE)] public ClaString _formTab = new ClaString(40);
             public ClaString FormTab { get { return _formTab; } set { _formTab.AssignString(value); } }
             [ClaOffset(48)] public byte AddVerticalSpace;
-            [ClaOffset(49)] public ClaString _helpID = new ClaString(100);
+            [ClaOffset(49), FieldValueType(EFieldValueType.VALUE)] public ClaString _helpID = new ClaString(100);
             public ClaString HelpID { get { return _helpID; } set { _helpID.AssignString(value); } }
-            [ClaOffset(50)] public ClaString _message = new ClaString(255);
+            [ClaOffset(50), FieldValueType(EFieldValueType.VALUE)] public ClaString _message = new ClaString(255);
             public ClaString Message { get { return _message; } set { _message.AssignString(value); } }
-            [ClaOffset(51)] public ClaString _toolTip = new ClaString(255);
+            [ClaOffset(51), FieldValueType(EFieldValueType.VALUE)] public ClaString _toolTip = new ClaString(255);
             public ClaString ToolTip { get { return _toolTip; } set { _toolTip.AssignString(value); } }
-            [ClaOffset(52)] public ValidityGroup Validity = new ValidityGroup();
-            [ClaOffset(53)] public ClaString _windowControls = new ClaString(2048);
+            [ClaOffset(52), FieldValueType(EFieldValueType.VALUE)] public ValidityGroup Validity = new ValidityGroup();
+            [ClaOffset(53), FieldValueType(EFieldValueType.VALUE)] public ClaString _windowControls = new ClaString(2048);
             public ClaString WindowControls { get { return _windowControls; } set { _windowControls.AssignString(value); } }
-            [ClaOffset(54)] public ClaString _reportControls = new ClaString(2048);
+            [ClaOffset(54), FieldValueType(EFieldValueType.VALUE)] public ClaString _reportControls = new ClaString(2048);
             public ClaString ReportControls { get { return _reportControls; } set { _reportControls.AssignString(value); } }
-            [ClaOffset(55)] public AuditGroup Audit = new AuditGroup();
+            [ClaOffset(55), FieldValueType(EFieldValueType.VALUE)] public AuditGroup Audit = new AuditGroup();
             [ClaOffset(56)] public short Spare10;
         }
     }
@@ -591,17 +591,17 @@ namespace DorbeVo.DataDictionary
 
         public class Record : DctGroup
         {
-            [ClaOffset(1)] public ClaString _idKey = new ClaString(16);
+            [ClaOffset(1), FieldValueType(EFieldValueType.VALUE)] public ClaString _idKey = new ClaString(16);
             public ClaString IdKey { get { return _idKey; } set { _idKey.AssignString(value); } }
-            [ClaOffset(2)] public ClaString _idTable = new ClaString(16);
+            [ClaOffset(2), FieldValueType(EFieldValueType.VALUE)] public ClaString _idTable = new ClaString(16);
             public ClaString IdTable { get { return _idTable; } set { _idTable.AssignString(value); } }
             [ClaOffset(3)] public uint C6Ident;
             [ClaOffset(4)] public int Order;
-            [ClaOffset(5)] public ClaString _name = new ClaString(100);
+            [ClaOffset(5), FieldValueType(EFieldValueType.VALUE)] public ClaString _name = new ClaString(100);
             public ClaString Name { get { return _name; } set { _name.AssignString(value); } }
-            [ClaOffset(6)] public ClaString _externalName = new ClaString(100);
+            [ClaOffset(6), FieldValueType(EFieldValueType.VALUE)] public ClaString _externalName = new ClaString(100);
             public ClaString ExternalName { get { return _externalName; } set { _externalName.AssignString(value); } }
-            [ClaOffset(7)] public ClaString _description = new ClaString(255);
+            [ClaOffset(7), FieldValueType(EFieldValueType.VALUE)] public ClaString _description = new ClaString(255);
             public ClaString Description { get { return _description; } set { _description.AssignString(value); } }
             [ClaOffset(8)] public byte KeyType;
             [ClaOffset(9)] public byte AttributeUnique;
@@ -611,7 +611,7 @@ namespace DorbeVo.DataDictionary
             [ClaOffset(13)] public byte AttributeAutoNum;
             [ClaOffset(14)] public byte DoNotAutoPopulate;
             [ClaOffset(15)] public byte PopulationOrder;
-            [ClaOffset(16)] public AuditGroup Audit = new AuditGroup();
+            [ClaOffset(16), FieldValueType(EFieldValueType.VALUE)] public AuditGroup Audit = new AuditGroup();
         }
     }
 
@@ -636,15 +636,15 @@ namespace DorbeVo.DataDictionary
 
         public class Record : DctGroup
         {
-            [ClaOffset(1)] public ClaString _idKeyComponent = new ClaString(16);
+            [ClaOffset(1), FieldValueType(EFieldValueType.VALUE)] public ClaString _idKeyComponent = new ClaString(16);
             public ClaString IdKeyComponent { get { return _idKeyComponent; } set { _idKeyComponent.AssignString(value); } }
-            [ClaOffset(2)] public ClaString _idKey = new ClaString(16);
+            [ClaOffset(2), FieldValueType(EFieldValueType.VALUE)] public ClaString _idKey = new ClaString(16);
             public ClaString IdKey { get { return _idKey; } set { _idKey.AssignString(value); } }
-            [ClaOffset(3)] public ClaString _idField = new ClaString(16);
+            [ClaOffset(3), FieldValueType(EFieldValueType.VALUE)] public ClaString _idField = new ClaString(16);
             public ClaString IdField { get { return _idField; } set { _idField.AssignString(value); } }
             [ClaOffset(4)] public int Order;
             [ClaOffset(5)] public byte Ascending;
-            [ClaOffset(6)] public AuditGroup Audit = new AuditGroup();
+            [ClaOffset(6), FieldValueType(EFieldValueType.VALUE)] public AuditGroup Audit = new AuditGroup();
         }
     }
 
@@ -671,24 +671,24 @@ namespace DorbeVo.DataDictionary
 
         public class Record : DctGroup
         {
-            [ClaOffset(1)] public ClaString _idRelation = new ClaString(16);
+            [ClaOffset(1), FieldValueType(EFieldValueType.VALUE)] public ClaString _idRelation = new ClaString(16);
             public ClaString IdRelation { get { return _idRelation; } set { _idRelation.AssignString(value); } }
-            [ClaOffset(2)] public ClaString _idPrimaryTable = new ClaString(16);
+            [ClaOffset(2), FieldValueType(EFieldValueType.VALUE)] public ClaString _idPrimaryTable = new ClaString(16);
             public ClaString IdPrimaryTable { get { return _idPrimaryTable; } set { _idPrimaryTable.AssignString(value); } }
-            [ClaOffset(3)] public ClaString _idPrimaryAlias = new ClaString(16);
+            [ClaOffset(3), FieldValueType(EFieldValueType.VALUE)] public ClaString _idPrimaryAlias = new ClaString(16);
             public ClaString IdPrimaryAlias { get { return _idPrimaryAlias; } set { _idPrimaryAlias.AssignString(value); } }
-            [ClaOffset(4)] public ClaString _idPrimaryKey = new ClaString(16);
+            [ClaOffset(4), FieldValueType(EFieldValueType.VALUE)] public ClaString _idPrimaryKey = new ClaString(16);
             public ClaString IdPrimaryKey { get { return _idPrimaryKey; } set { _idPrimaryKey.AssignString(value); } }
-            [ClaOffset(5)] public ClaString _idForeignTable = new ClaString(16);
+            [ClaOffset(5), FieldValueType(EFieldValueType.VALUE)] public ClaString _idForeignTable = new ClaString(16);
             public ClaString IdForeignTable { get { return _idForeignTable; } set { _idForeignTable.AssignString(value); } }
-            [ClaOffset(6)] public ClaString _idForeignAlias = new ClaString(16);
+            [ClaOffset(6), FieldValueType(EFieldValueType.VALUE)] public ClaString _idForeignAlias = new ClaString(16);
             public ClaString IdForeignAlias { get { return _idForeignAlias; } set { _idForeignAlias.AssignString(value); } }
-            [ClaOffset(7)] public ClaString _idForeignKey = new ClaString(16);
+            [ClaOffset(7), FieldValueType(EFieldValueType.VALUE)] public ClaString _idForeignKey = new ClaString(16);
             public ClaString IdForeignKey { get { return _idForeignKey; } set { _idForeignKey.AssignString(value); } }
             [ClaOffset(8)] public byte OnUpdate;
             [ClaOffset(9)] public byte OnDelete;
             [ClaOffset(10)] public int Order;
-            [ClaOffset(11)] public AuditGroup Audit = new AuditGroup();
+            [ClaOffset(11), FieldValueType(EFieldValueType.VALUE)] public AuditGroup Audit = new AuditGroup();
         }
     }
 
@@ -713,14 +713,14 @@ namespace DorbeVo.DataDictionary
 
         public class Record : DctGroup
         {
-            [ClaOffset(1)] public ClaString _idMapping = new ClaString(16);
+            [ClaOffset(1), FieldValueType(EFieldValueType.VALUE)] public ClaString _idMapping = new ClaString(16);
             public ClaString IdMapping { get { return _idMapping; } set { _idMapping.AssignString(value); } }
-            [ClaOffset(2)] public ClaString _idRelation = new ClaString(16);
+            [ClaOffset(2), FieldValueType(EFieldValueType.VALUE)] public ClaString _idRelation = new ClaString(16);
             public ClaString IdRelation { get { return _idRelation; } set { _idRelation.AssignString(value); } }
             [ClaOffset(3)] public byte IsFromPrimaryFile;
-            [ClaOffset(4)] public ClaString _idKeyComponent = new ClaString(16);
+            [ClaOffset(4), FieldValueType(EFieldValueType.VALUE)] public ClaString _idKeyComponent = new ClaString(16);
             public ClaString IdKeyComponent { get { return _idKeyComponent; } set { _idKeyComponent.AssignString(value); } }
-            [ClaOffset(5)] public ClaString _idField = new ClaString(16);
+            [ClaOffset(5), FieldValueType(EFieldValueType.VALUE)] public ClaString _idField = new ClaString(16);
             public ClaString IdField { get { return _idField; } set { _idField.AssignString(value); } }
         }
     }
@@ -746,19 +746,19 @@ namespace DorbeVo.DataDictionary
 
         public class Record : DctGroup
         {
-            [ClaOffset(1)] public ClaString _idAlias = new ClaString(16);
+            [ClaOffset(1), FieldValueType(EFieldValueType.VALUE)] public ClaString _idAlias = new ClaString(16);
             public ClaString IdAlias { get { return _idAlias; } set { _idAlias.AssignString(value); } }
-            [ClaOffset(2)] public ClaString _idTable = new ClaString(16);
+            [ClaOffset(2), FieldValueType(EFieldValueType.VALUE)] public ClaString _idTable = new ClaString(16);
             public ClaString IdTable { get { return _idTable; } set { _idTable.AssignString(value); } }
             [ClaOffset(3)] public uint C6Ident;
             [ClaOffset(4)] public int Order;
-            [ClaOffset(5)] public ClaString _name = new ClaString(100);
+            [ClaOffset(5), FieldValueType(EFieldValueType.VALUE)] public ClaString _name = new ClaString(100);
             public ClaString Name { get { return _name; } set { _name.AssignString(value); } }
-            [ClaOffset(6)] public ClaString _prefix = new ClaString(20);
+            [ClaOffset(6), FieldValueType(EFieldValueType.VALUE)] public ClaString _prefix = new ClaString(20);
             public ClaString Prefix { get { return _prefix; } set { _prefix.AssignString(value); } }
-            [ClaOffset(7)] public ClaString _description = new ClaString(255);
+            [ClaOffset(7), FieldValueType(EFieldValueType.VALUE)] public ClaString _description = new ClaString(255);
             public ClaString Description { get { return _description; } set { _description.AssignString(value); } }
-            [ClaOffset(8)] public AuditGroup Audit = new AuditGroup();
+            [ClaOffset(8), FieldValueType(EFieldValueType.VALUE)] public AuditGroup Audit = new AuditGroup();
         }
     }
 
@@ -783,15 +783,15 @@ namespace DorbeVo.DataDictionary
 
         public class Record : DctGroup
         {
-            [ClaOffset(1)] public ClaString _idOption = new ClaString(16);
+            [ClaOffset(1), FieldValueType(EFieldValueType.VALUE)] public ClaString _idOption = new ClaString(16);
             public ClaString IdOption { get { return _idOption; } set { _idOption.AssignString(value); } }
-            [ClaOffset(2)] public ClaString _idParent = new ClaString(16);
+            [ClaOffset(2), FieldValueType(EFieldValueType.VALUE)] public ClaString _idParent = new ClaString(16);
             public ClaString IdParent { get { return _idParent; } set { _idParent.AssignString(value); } }
             [ClaOffset(3)] public byte ParentType;
             [ClaOffset(4)] public int Order;
-            [ClaOffset(5)] public ClaString _property = new ClaString(255);
+            [ClaOffset(5), FieldValueType(EFieldValueType.VALUE)] public ClaString _property = new ClaString(255);
             public ClaString Property { get { return _property; } set { _property.AssignString(value); } }
-            [ClaOffset(6)] public ClaString _optionValue = new ClaString(1024);
+            [ClaOffset(6), FieldValueType(EFieldValueType.VALUE)] public ClaString _optionValue = new ClaString(1024);
             public ClaString OptionValue { get { return _optionValue; } set { _optionValue.AssignString(value); } }
             [ClaOffset(7)] public byte Type;
         }
@@ -820,15 +820,15 @@ namespace DorbeVo.DataDictionary
 
         public class Record : DctGroup
         {
-            [ClaOffset(1)] public ClaString _idUser = new ClaString(16);
+            [ClaOffset(1), FieldValueType(EFieldValueType.VALUE)] public ClaString _idUser = new ClaString(16);
             public ClaString IdUser { get { return _idUser; } set { _idUser.AssignString(value); } }
             [ClaOffset(2)] public int Order;
-            [ClaOffset(3)] public ClaString _name = new ClaString(100);
+            [ClaOffset(3), FieldValueType(EFieldValueType.VALUE)] public ClaString _name = new ClaString(100);
             public ClaString Name { get { return _name; } set { _name.AssignString(value); } }
-            [ClaOffset(4)] public ClaString _password = new ClaString(100);
+            [ClaOffset(4), FieldValueType(EFieldValueType.VALUE)] public ClaString _password = new ClaString(100);
             public ClaString Password { get { return _password; } set { _password.AssignString(value); } }
             [ClaOffset(5)] public byte ReadOnly;
-            [ClaOffset(6)] public AuditGroup Audit = new AuditGroup();
+            [ClaOffset(6), FieldValueType(EFieldValueType.VALUE)] public AuditGroup Audit = new AuditGroup();
         }
     }
 
@@ -853,14 +853,14 @@ namespace DorbeVo.DataDictionary
 
         public class Record : DctGroup
         {
-            [ClaOffset(1)] public ClaString _idCategory = new ClaString(16);
+            [ClaOffset(1), FieldValueType(EFieldValueType.VALUE)] public ClaString _idCategory = new ClaString(16);
             public ClaString IdCategory { get { return _idCategory; } set { _idCategory.AssignString(value); } }
             [ClaOffset(2)] public int Order;
-            [ClaOffset(3)] public ClaString _name = new ClaString(100);
+            [ClaOffset(3), FieldValueType(EFieldValueType.VALUE)] public ClaString _name = new ClaString(100);
             public ClaString Name { get { return _name; } set { _name.AssignString(value); } }
-            [ClaOffset(4)] public ClaString _description = new ClaString(255);
+            [ClaOffset(4), FieldValueType(EFieldValueType.VALUE)] public ClaString _description = new ClaString(255);
             public ClaString Description { get { return _description; } set { _description.AssignString(value); } }
-            [ClaOffset(5)] public AuditGroup Audit = new AuditGroup();
+            [ClaOffset(5), FieldValueType(EFieldValueType.VALUE)] public AuditGroup Audit = new AuditGroup();
         }
     }
 
@@ -885,12 +885,12 @@ namespace DorbeVo.DataDictionary
 
         public class Record : DctGroup
         {
-            [ClaOffset(1)] public ClaString _idTrigger = new ClaString(16);
+            [ClaOffset(1), FieldValueType(EFieldValueType.VALUE)] public ClaString _idTrigger = new ClaString(16);
             public ClaString IdTrigger { get { return _idTrigger; } set { _idTrigger.AssignString(value); } }
-            [ClaOffset(2)] public ClaString _idTable = new ClaString(16);
+            [ClaOffset(2), FieldValueType(EFieldValueType.VALUE)] public ClaString _idTable = new ClaString(16);
             public ClaString IdTable { get { return _idTable; } set { _idTable.AssignString(value); } }
             [ClaOffset(3)] public byte Type;
-            [ClaOffset(4)] public AuditGroup Audit = new AuditGroup();
+            [ClaOffset(4), FieldValueType(EFieldValueType.VALUE)] public AuditGroup Audit = new AuditGroup();
         }
     }
 
@@ -913,10 +913,10 @@ namespace DorbeVo.DataDictionary
 
         public class Record : DctGroup
         {
-            [ClaOffset(1)] public ClaString _idTrigger = new ClaString(16);
+            [ClaOffset(1), FieldValueType(EFieldValueType.VALUE)] public ClaString _idTrigger = new ClaString(16);
             public ClaString IdTrigger { get { return _idTrigger; } set { _idTrigger.AssignString(value); } }
             [ClaOffset(2)] public uint LineNumber;
-            [ClaOffset(3)] public ClaString _line = new ClaString(1024);
+            [ClaOffset(3), FieldValueType(EFieldValueType.VALUE)] public ClaString _line = new ClaString(1024);
             public ClaString Line { get { return _line; } set { _line.AssignString(value); } }
         }
     }
@@ -942,9 +942,9 @@ namespace DorbeVo.DataDictionary
 
         public class Record : DctGroup
         {
-            [ClaOffset(1)] public ClaString _idCategory = new ClaString(16);
+            [ClaOffset(1), FieldValueType(EFieldValueType.VALUE)] public ClaString _idCategory = new ClaString(16);
             public ClaString IdCategory { get { return _idCategory; } set { _idCategory.AssignString(value); } }
-            [ClaOffset(2)] public ClaString _idTable = new ClaString(16);
+            [ClaOffset(2), FieldValueType(EFieldValueType.VALUE)] public ClaString _idTable = new ClaString(16);
             public ClaString IdTable { get { return _idTable; } set { _idTable.AssignString(value); } }
             [ClaOffset(3)] public byte Usage;
             [ClaOffset(4)] public int Order;
@@ -972,9 +972,9 @@ namespace DorbeVo.DataDictionary
 
         public class Record : DctGroup
         {
-            [ClaOffset(1)] public ClaString _idCategory = new ClaString(16);
+            [ClaOffset(1), FieldValueType(EFieldValueType.VALUE)] public ClaString _idCategory = new ClaString(16);
             public ClaString IdCategory { get { return _idCategory; } set { _idCategory.AssignString(value); } }
-            [ClaOffset(2)] public ClaString _idTable = new ClaString(16);
+            [ClaOffset(2), FieldValueType(EFieldValueType.VALUE)] public ClaString _idTable = new ClaString(16);
             public ClaString IdTable { get { return _idTable; } set { _idTable.AssignString(value); } }
             [ClaOffset(3)] public byte Usage;
         }
@@ -1001,9 +1001,9 @@ namespace DorbeVo.DataDictionary
 
         public class Record : DctGroup
         {
-            [ClaOffset(1)] public ClaString _idCategory = new ClaString(16);
+            [ClaOffset(1), FieldValueType(EFieldValueType.VALUE)] public ClaString _idCategory = new ClaString(16);
             public ClaString IdCategory { get { return _idCategory; } set { _idCategory.AssignString(value); } }
-            [ClaOffset(2)] public ClaString _idTable = new ClaString(16);
+            [ClaOffset(2), FieldValueType(EFieldValueType.VALUE)] public ClaString _idTable = new ClaString(16);
             public ClaString IdTable { get { return _idTable; } set { _idTable.AssignString(value); } }
         }
     }
@@ -1029,12 +1029,12 @@ namespace DorbeVo.DataDictionary
 
         public class Record : DctGroup
         {
-            [ClaOffset(1)] public ClaString _idDictVersion = new ClaString(16);
+            [ClaOffset(1), FieldValueType(EFieldValueType.VALUE)] public ClaString _idDictVersion = new ClaString(16);
             public ClaString IdDictVersion { get { return _idDictVersion; } set { _idDictVersion.AssignString(value); } }
             [ClaOffset(2)] public int VersionNumber;
-            [ClaOffset(3)] public ClaString _description = new ClaString(255);
+            [ClaOffset(3), FieldValueType(EFieldValueType.VALUE)] public ClaString _description = new ClaString(255);
             public ClaString Description { get { return _description; } set { _description.AssignString(value); } }
-            [ClaOffset(4)] public AuditGroup Audit = new AuditGroup();
+            [ClaOffset(4), FieldValueType(EFieldValueType.VALUE)] public AuditGroup Audit = new AuditGroup();
         }
     }
 
@@ -1059,14 +1059,14 @@ namespace DorbeVo.DataDictionary
 
         public class Record : DctGroup
         {
-            [ClaOffset(1)] public ClaString _idComment = new ClaString(16);
+            [ClaOffset(1), FieldValueType(EFieldValueType.VALUE)] public ClaString _idComment = new ClaString(16);
             public ClaString IdComment { get { return _idComment; } set { _idComment.AssignString(value); } }
-            [ClaOffset(2)] public ClaString _idParent = new ClaString(16);
+            [ClaOffset(2), FieldValueType(EFieldValueType.VALUE)] public ClaString _idParent = new ClaString(16);
             public ClaString IdParent { get { return _idParent; } set { _idParent.AssignString(value); } }
             [ClaOffset(3)] public int Order;
-            [ClaOffset(4)] public ClaString _comment = new ClaString(1024);
+            [ClaOffset(4), FieldValueType(EFieldValueType.VALUE)] public ClaString _comment = new ClaString(1024);
             public ClaString Comment { get { return _comment; } set { _comment.AssignString(value); } }
-            [ClaOffset(5)] public AuditGroup Audit = new AuditGroup();
+            [ClaOffset(5), FieldValueType(EFieldValueType.VALUE)] public AuditGroup Audit = new AuditGroup();
         }
     }
 
@@ -1089,9 +1089,9 @@ namespace DorbeVo.DataDictionary
 
         public class Record : DctGroup
         {
-            [ClaOffset(1)] public ClaString _idDict = new ClaString(16);
+            [ClaOffset(1), FieldValueType(EFieldValueType.VALUE)] public ClaString _idDict = new ClaString(16);
             public ClaString IdDict { get { return _idDict; } set { _idDict.AssignString(value); } }
-            [ClaOffset(2)] public AuditGroup Audit = new AuditGroup();
+            [ClaOffset(2), FieldValueType(EFieldValueType.VALUE)] public AuditGroup Audit = new AuditGroup();
         }
     }
 
@@ -1114,9 +1114,9 @@ namespace DorbeVo.DataDictionary
 
         public class Record : DctGroup
         {
-            [ClaOffset(1)] public ClaString _id = new ClaString(64);
+            [ClaOffset(1), FieldValueType(EFieldValueType.VALUE)] public ClaString _id = new ClaString(64);
             public ClaString Id { get { return _id; } set { _id.AssignString(value); } }
-            [ClaOffset(2)] public ClaString _optionValue = new ClaString(1024);
+            [ClaOffset(2), FieldValueType(EFieldValueType.VALUE)] public ClaString _optionValue = new ClaString(1024);
             public ClaString OptionValue { get { return _optionValue; } set { _optionValue.AssignString(value); } }
         }
     }

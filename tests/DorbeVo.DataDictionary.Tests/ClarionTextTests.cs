@@ -1,0 +1,60 @@
+using System;
+using System.Collections.Generic;
+using DorbeVo.DataDictionary.Design;
+using Xunit;
+
+namespace DorbeVo.DataDictionary.Tests
+{
+    // Clarion declaration text read into dictionary fields and written back.
+    public class ClarionTextTests
+    {
+        const string Declarations =
+            "Name      STRING(20)\r\n" +
+            "Age       LONG\r\n" +
+            "Address   GROUP\r\n" +
+            "Street      STRING(30)\r\n" +
+            "          END\r\n" +
+            "Price     DECIMAL(9,2)\r\n";
+
+        [Fact]
+        public void DeclarationsBecomeFields()
+        {
+            List<DataDictionaryItem> fields = DDField.GetFields(Declarations);
+
+            Assert.Equal(new[] { "Name", "Age", "Address", "Price" }, fields.ConvertAll(f => ((DDField)f).Label).ToArray());
+            DDField name = (DDField)fields[0];
+            Assert.Equal(FieldType.STRING, name.DataType);
+            Assert.Equal(20u, name.Characters);
+            DDField price = (DDField)fields[3];
+            Assert.Equal(FieldType.DECIMAL, price.DataType);
+            Assert.Equal(9u, price.Characters);
+            Assert.Equal((ushort)2, price.Places);
+            DDContainerField address = Assert.IsType<DDContainerField>(fields[2]);
+            Assert.Equal("Street", ((DDField)address.Fields[0]).Label);
+        }
+
+        [Fact]
+        public void FieldWrittenAsTextReadsBackTheSame()
+        {
+            DDField price = (DDField)DDField.GetFields("Price DECIMAL(9,2)")[0];
+
+            string text = price.ToDetailedString(0, DictionaryItemClipboardFormat.Text, false);
+            DDField again = (DDField)DDField.GetFields(text)[0];
+
+            Assert.Equal("Price", again.Label);
+            Assert.Equal(FieldType.DECIMAL, again.DataType);
+            Assert.Equal(9u, again.Characters);
+            Assert.Equal((ushort)2, again.Places);
+        }
+
+        [Fact]
+        public void BadDeclarationsAreRefusedWithTheirLine()
+        {
+            ParsingException open = Assert.Throws<ParsingException>(() =>
+                DDField.GetFields(null, new[] { "Name STRING(20)", "Age LONG(" }, 10));
+            Assert.Equal(11, open.Line);
+
+            Assert.Throws<ParsingException>(() => DDField.GetFields(null, new[] { "Name STRING(20)", "END" }, 0));
+        }
+    }
+}
