@@ -295,6 +295,10 @@ namespace LINQToFileProvider
             public PartitioningChainUnit Take;
             /// <summary>The element so far, over the records' parameters: a record, or a projection.</summary>
             public Expression Current;
+            /// <summary>GroupBy: the key field, the grouped query and its key selector.</summary>
+            public ColumnExpression GroupKey;
+            public Expression GroupSource;
+            public LambdaExpression GroupKeySelector;
 
             /// <summary>The first (for a single file query, the only) file.</summary>
             public FileProperties File
@@ -304,7 +308,7 @@ namespace LINQToFileProvider
 
             public Type ElementType
             {
-                get { return Current.Type; }
+                get { return GroupKey == null ? Current.Type : typeof(IGrouping<,>).MakeGenericType(GroupKey.Type, Current.Type); }
             }
 
             public QuerySource SourceOf(Expression record)
@@ -346,8 +350,20 @@ namespace LINQToFileProvider
 
             QueryState s = BindSequence(call.Arguments[0]);
             LambdaExpression lambda = call.Arguments.Count > 1 ? GetLambda(call.Arguments[1]) : null;
+            if (s.GroupKey != null)
+                throw new NotSupportedException("The method '" + call.Method.Name + "' after GroupBy is not supported");
             switch (call.Method.Name)
             {
+                case "GroupBy":
+                    CheckNoPartitioning(s, call);
+                    if (call.Arguments.Count != 2 || s.Sources.Count != 1)
+                        throw new NotSupportedException("GroupBy is supported with a key selector over one file");
+                    s.GroupKey = BindColumns(s, Compose(s, lambda)) as ColumnExpression;
+                    if (s.GroupKey == null)
+                        throw new NotSupportedException("Only a field can be a group key");
+                    s.GroupSource = call.Arguments[0];
+                    s.GroupKeySelector = lambda;
+                    return s;
                 case "Where":
                     CheckNoPartitioning(s, call);
                     if (lambda.Parameters.Count != 1)
@@ -513,7 +529,8 @@ namespace LINQToFileProvider
 
         private SelectExpression BuildSelect(QueryState s, IEnumerable<ColumnDeclaration> columns)
         {
-            return new SelectExpression(s.ElementType, new TableAlias("s0"), columns, s.From, s.Where, s.Orders, null, s.Skip, s.Take);
+            List<Expression> groupBy = s.GroupKey == null ? null : new List<Expression> { s.GroupKey };
+            return new SelectExpression(s.ElementType, new TableAlias("s0"), columns, s.From, s.Where, s.Orders, groupBy, s.Skip, s.Take);
         }
 
         /// <summary>
@@ -528,7 +545,18 @@ namespace LINQToFileProvider
             Expression body;
 
             QuerySource whole = s.SourceOf(s.Current);
-            if (whole != null)
+            if (s.GroupKey != null)
+            {
+                // One row per key value (the view's grouping filter steps from one value to the
+                // next); its records come from the grouped query filtered on the value.
+                string name = ColumnName(s.GroupKey);
+                columns.Add(new ColumnDeclaration(name, s.GroupKey));
+                MethodInfo group = typeof(FileQueryProvider).GetMethod("NewGrouping", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .MakeGenericMethod(s.GroupKey.Type, s.Current.Type);
+                body = Expression.Call(Expression.Constant(this), group, ReadValue(reader, selectAlias, name, s.GroupKey.Type),
+                    Expression.Constant(s.GroupSource, typeof(Expression)), Expression.Constant(s.GroupKeySelector));
+            }
+            else if (whole != null)
             {
                 body = NewRecord(whole, reader, selectAlias, columns);
             }
@@ -558,6 +586,18 @@ namespace LINQToFileProvider
                 m_parameters[value.Name] = ((ConstantExpression)value.Value).Value;
             }
             return new FileQueryCommand<T>((SelectExpression)select, names, projector);
+        }
+
+        private IGrouping<TKey, TElement> NewGrouping<TKey, TElement>(TKey key, Expression source, LambdaExpression keySelector)
+        {
+            Expression condition;
+            if (key is ClaString)
+                condition = Expression.Equal(Expression.Convert(keySelector.Body, typeof(string)), Expression.Constant(key.ToString()));
+            else
+                condition = Expression.Equal(keySelector.Body, Expression.Constant(key, typeof(TKey)));
+            Expression members = Expression.Call(typeof(Queryable), "Where", new Type[] { typeof(TElement) }, source,
+                Expression.Quote(Expression.Lambda(condition, keySelector.Parameters[0])));
+            return new Grouping<TKey, TElement>(key, CreateQuery<TElement>(members));
         }
 
         /// <summary>A new record of the file's record type with every field read from the row.</summary>

@@ -137,6 +137,17 @@ namespace LINQToFileProvider.Tests
             Assert.Equal("No name", added.Error);
         }
 
+        [Fact]
+        public void GroupByGivesEachKeyWithItsRecords()
+        {
+            FileQueryProvider provider = new FileQueryProvider();
+            var groups = provider.GetQueryableFile<OrderRecord>(m_orders).GroupBy(o => o.CustID).ToList();
+
+            Assert.Equal(new[] { 3, 1 }, groups.Select(g => g.Key));
+            Assert.Equal(new[] { 10, 12 }, groups[0].Select(o => o.ID).OrderBy(id => id));
+            Assert.Equal(new[] { 11 }, groups[1].Select(o => o.ID));
+        }
+
         List<string> Orders()
         {
             FileQueryProvider provider = new FileQueryProvider();
