@@ -342,8 +342,12 @@ param       : partype
             | _LT_ partype _GT_                     {omittype2}
             | _LT_ partype ID _GT_                  {omittype2}
             | partype ID EQ expr                    {omittype1}
+            | PARAMS param                          {params1}
             ;
-partype     : typename                              {vartype0}
+partype     : REF typename                          {vartype1}
+            | OUT typename                          {vartype1}
+            | CONST CAT typename                    {vartype3}
+            | typename                              {vartype0}
             | arrtype                               {vartype0}
             | MUL typename                          {vartype2}
             | CAT typename                          {vartype1}
@@ -527,7 +531,11 @@ loopkw      : LOOP                                  {loop0}
 
 exprs       : %empty                                {param0}
             | expr                                  {exprs1}
+            | REF expr                              {param2}
+            | OUT expr                              {param2}
             | exprs COMMA expr                      {exprs2}
+            | exprs COMMA REF expr                  {param2}
+            | exprs COMMA OUT expr                  {param2}
             | exprs COLON expr                      {exprs2}
             | exprs COMMA                           {param0}
             ;
