@@ -148,6 +148,17 @@ namespace LINQToFileProvider.Tests
             Assert.Equal(new[] { 11 }, groups[1].Select(o => o.ID));
         }
 
+        [Fact]
+        public void SkipWhileAndTakeWhileReadTheRecordsInOrder()
+        {
+            FileQueryProvider provider = new FileQueryProvider();
+            IQueryable<CustomerRecord> byId = provider.GetQueryableFile<CustomerRecord>(m_customers).OrderBy(c => c.ID);
+
+            Assert.Equal(new[] { 3, 4 }, byId.SkipWhile(c => c.Credit < 200).Select(c => c.ID).ToList());
+            Assert.Equal(new[] { 1 }, byId.TakeWhile(c => c.Credit >= 100).Select(c => c.ID).ToList());
+            Assert.Equal(new[] { 1, 2 }, byId.TakeWhile((c, i) => i < 2).Select(c => c.ID).ToList());
+        }
+
         List<string> Orders()
         {
             FileQueryProvider provider = new FileQueryProvider();
