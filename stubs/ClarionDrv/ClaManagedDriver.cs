@@ -1220,23 +1220,10 @@ namespace Clarion.Driver
             Ok();
         }
 
-        public override void Commit()
-        {
-            lock (m_oLock)
-            {
-                if (m_arrLogout == null)
-                {
-                    ErrData.SetError(ErrData.noLogout);
-                    return;
-                }
-                foreach (ManagedTable t in m_arrLogout)
-                    t.Commit();
-                m_arrLogout = null;
-            }
-            Ok();
-        }
+        public override void Commit() { EndLogout(true); }
+        public override void Rollback() { EndLogout(false); }
 
-        public override void Rollback()
+        void EndLogout(bool bCommit)
         {
             lock (m_oLock)
             {
@@ -1246,7 +1233,12 @@ namespace Clarion.Driver
                     return;
                 }
                 foreach (ManagedTable t in m_arrLogout)
-                    t.Rollback();
+                {
+                    if (bCommit)
+                        t.Commit();
+                    else
+                        t.Rollback();
+                }
                 m_arrLogout = null;
             }
             Ok();

@@ -126,7 +126,7 @@ namespace Clarion.Driver
                     fd.Info = *(int*)m_p; m_p += 4;
                     break;
                 default:
-                    fd.Size = CFileTypeSize(fd.Type);
+                    fd.Size = CFile.TypeSize(fd.Type);
                     break;
             }
             if ((props & PROP_NAME) != 0)
@@ -142,19 +142,6 @@ namespace Clarion.Driver
                     fd.Elements *= GetSized();
             }
             return fd;
-        }
-
-        static int CFileTypeSize(eClaType type)
-        {
-            switch (type)
-            {
-                case eClaType.TYP_BYTE: return 1;
-                case eClaType.TYP_SHORT:
-                case eClaType.TYP_USHORT: return 2;
-                case eClaType.TYP_REAL:
-                case eClaType.TYP_BFLOAT8: return 8;
-                default: return 4;
-            }
         }
 
         unsafe int GetSized()
