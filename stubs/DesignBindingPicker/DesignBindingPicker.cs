@@ -66,7 +66,7 @@ namespace Clarion.Windows.Forms.Design
             m_tree.Height = 200;
             m_tree.Nodes.Add(new TreeNode("(none)") { Tag = string.Empty });
             string prefix = string.IsNullOrEmpty(rootDataMember) ? string.Empty : rootDataMember + ".";
-            foreach (PropertyDescriptor prop in ListBindingHelper.GetListItemProperties(rootDataSource, rootDataMember, null))
+            foreach (PropertyDescriptor prop in DataMemberFieldConverter.GetItemProperties(rootDataSource, rootDataMember))
             {
                 bool isList = typeof(IList).IsAssignableFrom(prop.PropertyType) || typeof(IListSource).IsAssignableFrom(prop.PropertyType);
                 if (selectListMembers != isList || (!showDataMembers && isList))

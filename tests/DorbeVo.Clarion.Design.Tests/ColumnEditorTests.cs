@@ -80,5 +80,34 @@ namespace DorbeVo.Clarion.Design.Tests
                 Assert.IsType<ListColumnGroup>(list.Columns[0]);
             }
         }
+
+        [Fact]
+        public void ColumnDataPropertyOffersTheFieldsOfTheBoundTable()
+        {
+            System.Data.DataTable table = new System.Data.DataTable();
+            table.Columns.Add("Id", typeof(int));
+            table.Columns.Add("Customer", typeof(string));
+            using (List list = new List())
+            {
+                list.DataSource = table;
+                EntryListColumn column = new EntryListColumn();
+                list.Columns.Add(column);
+
+                PropertyDescriptor property = TypeDescriptor.GetProperties(column)["DataPropertyName"];
+                Assert.IsType<DataMemberFieldConverter>(property.Converter);
+                Assert.Contains("Customer", property.Converter.GetStandardValues(new Context(column, property)).Cast<string>());
+            }
+        }
+
+        class Context : ITypeDescriptorContext
+        {
+            public Context(object instance, PropertyDescriptor property) { Instance = instance; PropertyDescriptor = property; }
+            public IContainer Container { get { return null; } }
+            public object Instance { get; private set; }
+            public PropertyDescriptor PropertyDescriptor { get; private set; }
+            public void OnComponentChanged() { }
+            public bool OnComponentChanging() { return true; }
+            public object GetService(Type serviceType) { return null; }
+        }
     }
 }
