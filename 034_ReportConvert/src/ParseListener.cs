@@ -22,6 +22,7 @@ using DorbeVo.DataDictionary.Design;
 using DorbeVo.DataDictionary.Editor;
 using SchemaType = System.Data.SchemaType;
 using FieldType = ReportConvert.TxrParser.FieldType;
+using Alignment = ReportConvert.TxrParser.Alignment;
 using DdFieldType = DorbeVo.DataDictionary.Design.FieldType;
 
 namespace ReportConvert
@@ -573,7 +574,7 @@ namespace ReportConvert
 					path.IsRelative = false;
 					paths.Add(path);
 					
-					string clipboardData = currTable.ToClipBoard((int)DictionaryItemType.Table, DictionaryItemClipboardFormat.FULL, false, null);
+					string clipboardData = currTable.ToClipBoard((int)DictionaryItemType.Table, DictionaryItemClipboardFormat.Win32FileStructure, false, null);
 					if (clipboardData != null) {
 						usedFilenames.Add(filename);
 						descriptors.Add(clipboardData);
@@ -793,8 +794,8 @@ namespace ReportConvert
 			if (over != null && over.StartsWith(overPrefix)) {
 				over = over.Substring(overPrefix.Length);
 			}
-			// Field types that are not mapped stay UNKNOWN.
-			DdFieldType type = DdFieldType.UNKNOWN;
+			// Field types that are not mapped stay Undefined.
+			DdFieldType type = DdFieldType.Undefined;
 			switch (fieldType) {
 				case FieldType.Bfloat4:
 					type = DdFieldType.BFLOAT4;

@@ -64,6 +64,13 @@ namespace Clarion.Dct
             throw NoConverter("Importing");
         }
 
+        /// <summary>Creating a new dictionary file is the native converter's work: null and the reason.</summary>
+        public static IDisposable Create(string fileName, string versionName, ref string errorMessage)
+        {
+            errorMessage = "Creating " + fileName + " needs the native dictionary converter, which is not available";
+            return null;
+        }
+
         public bool CreateConversionProgram()
         {
             throw NoConverter("A conversion program");

@@ -16,6 +16,7 @@ using System.Text;
 using System.Windows.Forms;
 using System.Xml;
 using DevExpress.XtraPrinting;
+using DevExpress.XtraPrinting.Shape;
 using DevExpress.XtraReports.Parameters;
 
 namespace DevExpress.XtraReports.UI
@@ -31,7 +32,7 @@ namespace DevExpress.XtraReports.UI
         public Type Type { get; private set; }
     }
 
-    public class XRControl : Component
+    public class XRControl : Component, IBrickOwner
     {
         XRControlCollection controls;
         XRBindingCollection bindings = new XRBindingCollection();
@@ -47,6 +48,25 @@ namespace DevExpress.XtraReports.UI
         public int Top { get; set; }
         public int Width { get; set; }
         public int Height { get; set; }
+        public object Tag { get; set; }
+        public Font Font { get; set; }
+        public Color ForeColor { get; set; }
+        public Color BackColor { get; set; }
+        public float Dpi { get { return GraphicsDpi.HundredthsOfAnInch; } }
+        public virtual TextAlignment TextAlignment { get; set; }
+        public virtual bool WordWrap { get; set; }
+        public virtual bool CanGrow { get; set; }
+        public virtual bool CanHaveChildren { get { return false; } }
+        protected virtual bool NeedCalcContainerHeight { get { return false; } }
+
+        /// <summary>The printed form of the control with its children's bricks inside.</summary>
+        protected virtual VisualBrick CreateBrick(VisualBrick[] childrenBricks)
+        {
+            VisualBrick brick = new VisualBrick(this);
+            brick.Bricks.AddRange(childrenBricks);
+            return brick;
+        }
+
         public XRControl Parent { get; internal set; }
         public XRControlCollection Controls { get { return controls; } }
         public XRBindingCollection DataBindings { get { return bindings; } }
@@ -79,7 +99,60 @@ namespace DevExpress.XtraReports.UI
         }
     }
 
+    public enum SummaryFunc
+    {
+        Sum,
+        Avg,
+        Count,
+        Min,
+        Max
+    }
+
+    public class XRSummary
+    {
+        public SummaryFunc Func { get; set; }
+        public string FormatString { get; set; }
+        public SummaryRunning Running { get; set; }
+    }
+
     public class XRLabel : XRControl
+    {
+        readonly XRSummary summary = new XRSummary();
+
+        public XRSummary Summary { get { return summary; } }
+    }
+
+    public class XRCheckBox : XRControl
+    {
+    }
+
+    /// <summary>Prints the page number.</summary>
+    public class XRPageInfo : XRControl
+    {
+    }
+
+    public class XRShape : XRControl
+    {
+        public ShapeBase Shape { get; set; }
+        public int Angle { get; set; }
+        public int LineWidth { get; set; }
+    }
+
+    public class XRPictureBox : XRControl
+    {
+        public string ImageUrl { get; set; }
+        public ImageSizeMode Sizing { get; set; }
+    }
+
+    public class CalculatedField
+    {
+        public string Name { get; set; }
+        public string Expression { get; set; }
+        public object DataSource { get; set; }
+        public string DataMember { get; set; }
+    }
+
+    public class CalculatedFieldCollection : Collection<CalculatedField>
     {
     }
 
@@ -137,7 +210,11 @@ namespace DevExpress.XtraReports.UI
     public class PageFooterBand : Band { public override BandKind BandKind { get { return BandKind.PageFooter; } } }
     public class ReportHeaderBand : Band { public override BandKind BandKind { get { return BandKind.ReportHeader; } } }
     public class ReportFooterBand : Band { public override BandKind BandKind { get { return BandKind.ReportFooter; } } }
-    public class GroupFooterBand : Band { public override BandKind BandKind { get { return BandKind.GroupFooter; } } }
+    public abstract class GroupBand : Band
+    {
+    }
+
+    public class GroupFooterBand : GroupBand { public override BandKind BandKind { get { return BandKind.GroupFooter; } } }
     public class DetailReportBand : Band { public override BandKind BandKind { get { return BandKind.DetailReport; } } }
 
     public class DetailBand : Band
@@ -148,7 +225,7 @@ namespace DevExpress.XtraReports.UI
         public GroupFieldCollection SortFields { get { return sortFields; } }
     }
 
-    public class GroupHeaderBand : Band
+    public class GroupHeaderBand : GroupBand
     {
         readonly GroupFieldCollection groupFields = new GroupFieldCollection();
 
@@ -222,6 +299,23 @@ namespace DevExpress.XtraReports.UI
         readonly ParameterCollection parameters = new ParameterCollection();
         readonly ExportOptions exportOptions = new ExportOptions();
 
+        readonly CalculatedFieldCollection calculatedFields = new CalculatedFieldCollection();
+        readonly PrintingSystem printingSystem = new PrintingSystem();
+
+        public XtraReport()
+        {
+            Margins = new Margins(100, 100, 100, 100);
+            PaperKind = PaperKind.Letter;
+            PageWidth = 850;
+            PageHeight = 1100;
+        }
+
+        public Margins Margins { get; set; }
+        public PaperKind PaperKind { get; set; }
+        public int PageWidth { get; set; }
+        public int PageHeight { get; set; }
+        public CalculatedFieldCollection CalculatedFields { get { return calculatedFields; } }
+        public PrintingSystem PrintingSystem { get { return printingSystem; } }
         public ParameterCollection Parameters { get { return parameters; } }
         public string FilterString { get; set; }
         public ReportLibrary Library { get; set; }
@@ -658,12 +752,18 @@ namespace DevExpress.XtraReports.UI
         public string FileName { get; set; }
         public ReportLibraryItemCollection LibraryItems { get { return items; } }
 
-        public ReportLibraryItem Add(string name, XtraReport report)
+        readonly ClaExternalFunctionCollection externals = new ClaExternalFunctionCollection();
+
+        /// <summary>The native functions and variables the library's reports may call.</summary>
+        public ClaExternalFunctionCollection Externals { get { return externals; } }
+
+        /// <summary>Adds the report's layout under the report's name.</summary>
+        public ReportLibraryItem AddReport(XtraReport report)
         {
             MemoryStream ms = new MemoryStream();
             report.SaveLayout(ms);
             ReportLibraryItem item = new ReportLibraryItem();
-            item.Name = name;
+            item.Name = report.Name;
             item.Report = Encoding.UTF8.GetString(ms.ToArray()).TrimStart('\uFEFF');
             items.Add(item);
             return item;
@@ -676,6 +776,18 @@ namespace DevExpress.XtraReports.UI
             using (XmlWriter w = XmlWriter.Create(fileName, settings))
             {
                 w.WriteStartElement("ReportLibrary");
+                foreach (ClaExternalFunctionBase ext in externals)
+                {
+                    w.WriteStartElement("External");
+                    w.WriteAttributeString("Name", ext.Name ?? "");
+                    w.WriteAttributeString("Path", ext.Path ?? "");
+                    w.WriteAttributeString("EntryPoint", ext.EntryPoint ?? "");
+                    if (ext is ClaExternalVariable)
+                        w.WriteAttributeString("Length", ((ClaExternalVariable)ext).Length.ToString(CultureInfo.InvariantCulture));
+                    else
+                        w.WriteAttributeString("Parameters", ((ClaExternalFunction)ext).ParametersCount.ToString(CultureInfo.InvariantCulture));
+                    w.WriteEndElement();
+                }
                 foreach (ReportLibraryItem item in items)
                 {
                     w.WriteStartElement("Report");
@@ -694,6 +806,18 @@ namespace DevExpress.XtraReports.UI
             doc.Load(fileName);
             ReportLibrary lib = new ReportLibrary();
             lib.FileName = fileName;
+            foreach (XmlElement e in doc.DocumentElement.SelectNodes("External"))
+            {
+                ClaExternalFunctionBase ext;
+                if (e.HasAttribute("Length"))
+                    ext = new ClaExternalVariable { Length = int.Parse(e.GetAttribute("Length"), CultureInfo.InvariantCulture) };
+                else
+                    ext = new ClaExternalFunction { ParametersCount = int.Parse(e.GetAttribute("Parameters"), CultureInfo.InvariantCulture) };
+                ext.Name = e.GetAttribute("Name");
+                ext.Path = e.GetAttribute("Path");
+                ext.EntryPoint = e.GetAttribute("EntryPoint");
+                lib.Externals.Add(ext);
+            }
             foreach (XmlElement e in doc.DocumentElement.SelectNodes("Report"))
             {
                 ReportLibraryItem item = new ReportLibraryItem();

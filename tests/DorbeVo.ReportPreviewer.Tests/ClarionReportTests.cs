@@ -35,8 +35,8 @@ public class ClarionReportTests
         report.Bands.Add(detail);
 
         var lib = new ReportLibrary();
-        lib.Add("Customers", report);
-        lib.Add("Empty", new XtraReport { Name = "Empty" });
+        lib.AddReport(report);
+        lib.AddReport(new XtraReport { Name = "Empty" });
         string path = Path.Combine(Path.GetTempPath(), "rpt" + Guid.NewGuid().ToString("N") + ".repxl");
         lib.Save(path);
         return path;
