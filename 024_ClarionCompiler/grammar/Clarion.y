@@ -82,6 +82,31 @@ datadecl    : simpdecl                              {simpdecl0}
             | rptdecl
             | enumdecl
             | itemizedecl
+            | viewdecl
+            ;
+
+/* VIEW(file): view0 opens it, view1 takes the file, PROJECT(fields) (project0, project1) and
+   JOIN(...) blocks (join0, join1, joinend) follow, viewdecl at END closes it. */
+viewdecl    : viewfull sep viewitems END            {viewdecl}
+            | viewfull COMMA dataattrs sep viewitems END   {viewdecl}
+            ;
+viewfull    : viewhd arglist                        {view1}
+            ;
+viewhd      : LABEL VIEW                            {view0}
+            ;
+viewitems   : seps
+            | viewitems viewitem sep seps
+            ;
+viewitem    : projkw arglist                        {project1}
+            | joinfull sep viewitems END            {joinend}
+            | joinfull COMMA dataattrs sep viewitems END   {joinend}
+            ;
+projkw      : ID                                    {project0}
+            | PROJECT                               {project0}
+            ;
+joinfull    : joinhd arglist                        {join1}
+            ;
+joinhd      : label JOIN                            {join0}
             ;
 
 /* ENUM: enum0 opens it, items are "label ITEM[(value)]", enumdecl at END closes it.

@@ -98,8 +98,9 @@ namespace ClarionCompiler.AST
                 m_htModuleNames[s2] = String.Empty;
                 // Also registers the bare file name after the last backslash, e.g. "SRC\MAIN.CLW"
                 // also adds "MAIN.CLW".
-                if (s2.Contains("\\"))
-                    m_htModuleNames[s2.Substring(s2.LastIndexOf('\\') + 1)] = String.Empty;
+                // ('/' is the separator of the paths on Linux.)
+                if (s2.Contains("\\") || s2.Contains("/"))
+                    m_htModuleNames[s2.Substring(s2.LastIndexOfAny(new char[] { '\\', '/' }) + 1)] = String.Empty;
                 // Also registers the name minus its last extension, e.g. "SRC\MAIN.CLW" also adds
                 // "SRC\MAIN".
                 if (s2.Contains("."))
@@ -410,6 +411,7 @@ namespace ClarionCompiler.AST
                     // name that contains Program followed by a dot.
                     bNotRegistered = oCurrentProgram.Name.Equals(Program, StringComparison.CurrentCultureIgnoreCase)
                         || s.EndsWith("\\" + Program, StringComparison.CurrentCultureIgnoreCase)
+                        || s.EndsWith("/" + Program, StringComparison.CurrentCultureIgnoreCase)
                         || s.IndexOf(Program + ".", StringComparison.CurrentCultureIgnoreCase) >= 0;
                 }
                 // Also reported when no program module is loaded at all.
