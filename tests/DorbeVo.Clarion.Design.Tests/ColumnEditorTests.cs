@@ -10,6 +10,9 @@ using Clarion.Windows.Forms;
 using Clarion.Windows.Forms.Design;
 using Xunit;
 
+// Windows Forms under Mono runs one message loop at a time: the tests take turns.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace DorbeVo.Clarion.Design.Tests
 {
     // The column editor dialog as the designer opens it (Ctrl+E on a List), on a design surface.
