@@ -112,7 +112,6 @@ namespace Clarion {
 			return (__Cla_Class)m_htThis[o];
 		}
 
-		// 64-bit foo: works fine, as long as all allocations are < 4 GB
 		unsafe protected void _Enter(ulong _this) {
 			// remember that we're there
 			@this = (void *)_this;
@@ -130,7 +129,6 @@ namespace Clarion {
 			}
 		}
 
-		// 64-bit foo: works fine, as long as all allocations are < 4 GB
 		unsafe protected void _Leave() {
 			// stop tracking this
 			try {
@@ -149,7 +147,6 @@ namespace Clarion {
 		unsafe static public sbyte* C(string s) {
 			// Look for converted string in Hashtable
 			if (!m_htText.ContainsKey(s)) {
-				// The pointer is stored as an int, so the cached address is truncated to 32 bits.
 				m_htText[s] = (long)mem.ToBytes(s);
 			}
 			return (sbyte *)(long)m_htText[s];
