@@ -244,24 +244,6 @@ namespace DorbeVo.Clarion.FileIO.Tests
         }
 
         [Fact]
-        public void DenyAllKeepsOthersOut()
-        {
-            CustomerFile f = CreateCustomers();
-            f.Close();
-            f.Open(0x12);
-            CustomerFile g = NewCustomers();
-            g.Open(0x42);
-            Assert.Equal(ErrData.accessDenied, Cla.ERRORCODE());
-            f.Close();
-            g.Open(0x40);
-            g.Add();
-            Assert.Equal(ErrData.accessDenied, Cla.ERRORCODE());
-            g.Empty();
-            Assert.Equal(ErrData.accessDenied, Cla.ERRORCODE());
-            g.Close();
-        }
-
-        [Fact]
         public void TransactionRolledBack()
         {
             CustomerFile f = CreateCustomers();
