@@ -159,6 +159,16 @@ namespace LINQToFileProvider.Tests
             Assert.Equal(new[] { 1, 2 }, byId.TakeWhile((c, i) => i < 2).Select(c => c.ID).ToList());
         }
 
+        [Fact]
+        public void FilterWithMoreThanTenValues()
+        {
+            FileQueryProvider provider = new FileQueryProvider();
+            IQueryable<CustomerRecord> customers = provider.GetQueryableFile<CustomerRecord>(m_customers);
+            // the eleventh value must not be taken for the second one followed by a 0
+            Assert.Equal(1, customers.Count(c => c.ID == 20 || c.ID == 21 || c.ID == 22 || c.ID == 23 || c.ID == 24 || c.ID == 25
+                || c.ID == 26 || c.ID == 27 || c.ID == 28 || c.ID == 29 || c.ID == 1));
+        }
+
         List<string> Orders()
         {
             FileQueryProvider provider = new FileQueryProvider();

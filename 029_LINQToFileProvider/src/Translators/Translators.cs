@@ -35,7 +35,8 @@ namespace LINQToFileProvider.Translators
             // become parameters.
             if (c.Value == null || c.Value is bool)
                 return c;
-            return new NamedValueExpression("p" + (m_count++), c);
+            // The name ends in "_", so no name is the start of another (@p1_ and @p10_).
+            return new NamedValueExpression("p" + (m_count++) + "_", c);
         }
 
         protected override Expression VisitMethodCall(MethodCallExpression m)
