@@ -208,6 +208,7 @@ rptctl      : label ID                              {rptitem0}
    its attributes) and the RECORD (record1) follow; filedecl at the END of the file closes the
    record and the file. */
 filedecl    : filehd fileitems recordhd members END seps END          {filedecl}
+            | filehd fileitems END                  {file1}
             | filehd COMMA dataattrs fileitems recordhd members END seps END   {filedecl}
             ;
 filehd      : LABEL FILE                            {file0}
@@ -267,6 +268,8 @@ simpdecl    : vardecl                               {constraint}
             ;
 vardecl     : label vtype arglist                   {simpdecl1}
             | label CAT vtype                       {simpdecl3}
+            | label vtype LBRA commas RBRA          {simpdecl2}
+            | label CAT vtype LBRA commas RBRA      {simpdecl4}
             ;
 
 label       : %empty                                {label0}
@@ -274,7 +277,6 @@ label       : %empty                                {label0}
             ;
 
 vtype       : typename
-            | arrtype
             | EQUATE                                {genrctype0}
             ;
 
@@ -333,6 +335,9 @@ module1     : MODULE LPAR STR RPAR                  {module1}
 
 proto       : protohead params RPAR protoend
             | protohead2 protoend
+            | procid LPAR params RPAR protoend
+            ;
+procid      : ID                                    {procdecl0}
             ;
 protohead   : SLABEL PROCEDURE LPAR                 {procdecl1}
             | SLABEL FUNCTION LPAR                  {procdecl1}
@@ -350,8 +355,12 @@ protoparams : %empty                                {fullproto1}
 protoattrs  : COMMA protoattr
             | protoattrs COMMA protoattr
             ;
-protoattr   : typename                              {proctype1}
+protoattr   : protoret
+            | protoret LBRA commas RBRA             {proctype3}
+            | MUL typename                          {proctype2}
             | attrword arglist                      {dataattr0}
+            ;
+protoret    : typename                              {proctype1}
             ;
 
 /* ---- parameters ---- */
@@ -454,7 +463,7 @@ stmt        : name asgnop expr                      {stmtasgn}
             | exechd execstmts ELSE seps stmt seps END   {stmtexec2}
             | beginkw sep stmts END                 {stmtbegin}
             | trypart catches END                   {stmttry}
-            | trypart catches finallykw stmts END   {stmttry}
+            | trypart catches finallypart END       {stmttry}
             | iftrue noelse END                     {stmtif1}
             | ifelse stmts END                      {stmtif1}
             | ifelsifs noelse END                   {stmtif2}
@@ -492,10 +501,12 @@ trypart     : trykw stmts                           {try1}
 trykw       : TRY                                   {try0}
             ;
 catches     : %empty
+            | catches catchkw stmts                 {catch3}
             | catches catchhd stmts                 {catch2}
             ;
-catchhd     : catchkw
-            | catchkw LPAR param RPAR               {catch1}
+catchhd     : catchkw LPAR param RPAR               {catch1}
+            ;
+finallypart : finallykw stmts                       {finally1}
             ;
 catchkw     : CATCH                                 {catch0}
             ;
@@ -565,12 +576,18 @@ exprs       : %empty                                {param0}
             | exprs COMMA                           {param0}
             ;
 
-expr        : expr OR andexpr                       {expror}
-            | expr XOR andexpr                      {exprxor}
+expr        : expr orop andexpr                     {expror}
+            | expr xorop andexpr                    {exprxor}
             | andexpr
             ;
-andexpr     : andexpr AND notexpr                   {exprand}
+orop        : OR                                    {por}
+            ;
+xorop       : XOR                                   {pxor}
+            ;
+andexpr     : andexpr andop notexpr                 {exprand}
             | notexpr
+            ;
+andop       : AND                                   {pand}
             ;
 notexpr     : NOT notexpr                           {exprnot}
             | cmpexpr
@@ -624,10 +641,15 @@ prim        : INT                                   {primint}
             | LPAR expr RPAR                        {primpar}
             | name
             | newfull                               {expnew1}
+            | newarr                                {expnew2}
             | DEFAULTOF LPAR typename RPAR          {defaultof}
             ;
 newfull     : newkw typename arglist                {newtype1}
             | newkw CAT typename arglist            {newtype2}
+            ;
+newarr      : newkw typename LBRA exprs RBRA        {newarray0}
+            | newkw CAT typename LBRA exprs RBRA    {newarray0}
+            | newkw LBRA exprs RBRA                 {newarray0}
             ;
 newkw       : NEW                                   {new0}
             ;
