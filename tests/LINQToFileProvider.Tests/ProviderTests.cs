@@ -202,6 +202,22 @@ namespace LINQToFileProvider.Tests
         }
 
         [Fact]
+        public void DataViewBindsAndSortsByAColumn()
+        {
+            FileQueryProvider provider = new FileQueryProvider();
+            FileDataView<CustomerRecord> view = provider.GetDataView(provider.GetQueryableFile<CustomerRecord>(m_customers));
+            System.Windows.Forms.BindingSource binding = new System.Windows.Forms.BindingSource(view, null);
+            PropertyDescriptor credit = binding.GetItemProperties(null)["Credit"];
+            Assert.Equal(4, binding.Count);
+
+            // a click on a column header sorts ascending, the next one descending
+            ((IBindingList)view).ApplySort(credit, ListSortDirection.Ascending);
+            Assert.Equal(new object[] { 50, 100, 300, 400 }, view.Cast<object>().Select(r => credit.GetValue(r)));
+            ((IBindingList)view).ApplySort(credit, ListSortDirection.Ascending);
+            Assert.Equal(new object[] { 400, 300, 100, 50 }, binding.Cast<object>().Select(r => credit.GetValue(r)));
+        }
+
+        [Fact]
         public void RelationCascadesUpdatesAndDeletesToRelatedRecords()
         {
             FileQueryProvider provider = new FileQueryProvider();
