@@ -645,10 +645,10 @@ namespace Clarion
 		/// <summary>
 		/// Unlike the other setters, this one is not passed to dependant printers.
 		/// </summary>
-		/// <summary>
+		/// <remarks>
 		/// Without a valid printer the page settings cannot be read, so the orientation last set
 		/// is kept here as well.
-		/// </summary>
+		/// </remarks>
 		public bool Landscape
 		{
 			get{return m_Settings.IsValid ? m_Settings.DefaultPageSettings.Landscape : m_bLandscape;}
