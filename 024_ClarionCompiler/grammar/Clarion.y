@@ -36,6 +36,7 @@ datas       : %empty
             | datas dataline
             ;
 dataline    : sep
+            | nsdecl sep                            {namespacedecl}
             | usingdecl sep                         {usingdecl}
             | datadecl sep                          {decl1}
             | map sep
@@ -54,6 +55,11 @@ usingdecl   : USING nsid                            {using0}
             ;
 nsid        : ID
             | nsid DOT ID                           {nsid2}
+            ;
+/* NAMESPACE name / NAMESPACE(name) / NAMESPACE('name'): the namespace of what follows. */
+nsdecl      : NAMESPACE nsid                        {namespacedir0}
+            | NAMESPACE LPAR nsid RPAR              {namespacedir1}
+            | NAMESPACE LPAR STR RPAR               {namespacedir_}
             ;
 
 include     : inchd                                 {include}
