@@ -119,7 +119,7 @@ namespace Clarion.Driver
             BindVal v = (BindVal)Scope[sName];
             if (v == null)
             {
-                ErrData.SetError(801);
+                ErrData.SetError((int)node_status.NS_NOCONTEXTENTRY);
                 return string.Empty;
             }
             object o = v.m_o;

@@ -146,7 +146,7 @@ namespace DorbeVo.Clarion.Runtime.Procedures.Tests
             Assert.Equal("", RTLProcs.EVALUATE("1 +"));
             Assert.Equal(1010, RTLProcs.ERRORCODE());
             Assert.Equal("", RTLProcs.EVALUATE("NOSUCHNAME + 1"));
-            Assert.Equal(801, RTLProcs.ERRORCODE());
+            Assert.Equal(1011, RTLProcs.ERRORCODE());
             Assert.Equal("2", RTLProcs.EVALUATE("1 + 1"));
             Assert.Equal(0, RTLProcs.ERRORCODE());
         }

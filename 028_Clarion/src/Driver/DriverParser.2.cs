@@ -5,12 +5,13 @@ using System.Text;
 namespace Clarion.Driver
 {
     /// <summary>
-    /// The error numbers the evaluator sets for a name it cannot resolve.
+    /// The error numbers the evaluator sets for a name it cannot resolve: 1011, Variable Not
+    /// Found in the runtime's error texts (Cla.cs).
     /// </summary>
     public enum node_status
     {
-        NS_NOCONTEXT = 800,        // no names can be looked up
-        NS_NOCONTEXTENTRY = 801,   // the name is not bound
+        NS_NOCONTEXT = 1011,       // no names can be looked up
+        NS_NOCONTEXTENTRY = 1011,  // the name is not bound
     }
 
     // The tokens of the parser that read names, strings, numbers, pictures and SQL text.
