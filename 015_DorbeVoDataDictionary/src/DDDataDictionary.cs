@@ -3543,9 +3543,9 @@ namespace DorbeVo.DataDictionary
             string driverOptions,
             Dictionary<string, uint> columnsNameSize)
         {
-            // Appends at the end of the table list. The label and prefix are made unique first, so
+            // Appends at the end of the table list (positions count from 1). The label and prefix are made unique first, so
             // the requested name may come back with a number added.
-            DDFile result = this.InsertTable(this.Tables.Count, tableName, driverName, driverOptions, columnsNameSize);
+            DDFile result = this.InsertTable(this.Tables.Count + 1, tableName, driverName, driverOptions, columnsNameSize);
             return result;
         }
         /// <summary>

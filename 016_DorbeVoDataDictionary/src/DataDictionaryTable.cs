@@ -492,13 +492,13 @@ namespace DorbeVo.DataDictionary
 
         public override void Delete(object id)
         {
-            Delete(id, true);
+            Delete(id, false);
         }
 
-        /// <summary>Removes the row; with reorder set the rows after it move up one.</summary>
-        public void Delete(object id, bool reorder)
+        /// <summary>Removes the row; the rows after it move up one unless noReorder is set.</summary>
+        public void Delete(object id, bool noReorder)
         {
-            moveRecords = reorder;
+            moveRecords = !noReorder;
             TransactionedCode(id, DoDeleteOrderedRec);
         }
 
@@ -549,8 +549,9 @@ namespace DorbeVo.DataDictionary
         /// <summary>Moves the row to position (1 = first) among its own parent's rows.</summary>
         public void MoveTo(object id, int position)
         {
+            // a row not written yet has no place to move from
             if (!GetRecord(id))
-                throw DataException("GET", true);
+                return;
             MoveTo(id, CloneParent(), position);
         }
 
@@ -560,7 +561,7 @@ namespace DorbeVo.DataDictionary
             Dictionary.TransactionedCode(delegate
             {
                 if (!GetRecord(id))
-                    throw DataException("GET", true);
+                    return;
                 object oldParent = CloneParent();
                 long oldOrder = OrderField;
                 CGroup row = CloneFilesRecord();

@@ -12,7 +12,7 @@ namespace DorbeVo.DataDictionary
     /// ClaOffset, laid out in that order: BYTE, SHORT, USHORT, LONG, ULONG, REAL, DATE, TIME, STRING (a ClaString
     /// of fixed length), a BYTE for a bool, and inner groups inline.
     /// </summary>
-    public abstract class DctGroup : CGroup
+    public abstract class DctGroup : CGroup, IClaClass
     {
         // kept by CLEAR, as the runtime's own fields are
         internal CFile __CLA____File;
@@ -124,6 +124,12 @@ namespace DorbeVo.DataDictionary
                     f.SetValue(copy, ((DctGroup)v).__CLA____Clone());
             }
             return copy;
+        }
+
+        /// <summary>The group assigned from another (a = b in the language).</summary>
+        public void __CLA_CopyFrom(object grpFrom)
+        {
+            ___CLA_CopyFrom(grpFrom);
         }
 
         public override void ___CLA_CopyFrom(object grpFrom)

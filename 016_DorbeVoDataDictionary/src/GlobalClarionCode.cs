@@ -105,6 +105,22 @@ namespace DorbeVo.DataDictionary
             Assign(((DictionaryTable.Record)RTLSupport.AsGROUP(outRec,typeof(DictionaryTable.Record))), ((DictionaryTable.Record)RTLSupport.AsGROUP(inRec,typeof(DictionaryTable.Record))));
         }
 
+        /// <summary>
+        /// A new dictionary file starts with its header row: a new id, stamped now.
+        /// </summary>
+        [NonProc]
+        protected override void InitialiseTable()
+        {
+            RTLProcs.CLEAR(file.__CLA_CVar_Record);
+            file.__CLA_CVar_Record.IdDict = Convert.ToClaString(Guid.NewGuid());
+            SetAuditForInsert(Audit);
+            RTLProcs.ADD(file);
+            if (RTLSupport.CastNumToBool(RTLProcs.ERRORCODE()))
+            {
+                throw DataException("ADD", false);
+            }
+        }
+
         [NonProc]
         public void GetRec()
         {
