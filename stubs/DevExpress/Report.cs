@@ -716,10 +716,38 @@ namespace DevExpress.XtraReports.UI
     /// <summary>A named report layout kept in a report library.</summary>
     public class ReportLibraryItem
     {
-        public string Name { get; set; }
+        string name;
+
+        public event EventHandler NameChanged;
+
+        public string Name
+        {
+            get { return name; }
+            set
+            {
+                if (name == value)
+                    return;
+                name = value;
+                if (NameChanged != null)
+                    NameChanged(this, EventArgs.Empty);
+            }
+        }
+
         public string Report { get; set; }
         public ReportLibrary Library { get; internal set; }
     }
+
+    public class ReportLibraryItemEventArgs : EventArgs
+    {
+        public ReportLibraryItemEventArgs(ReportLibraryItem libraryItem)
+        {
+            LibraryItem = libraryItem;
+        }
+
+        public ReportLibraryItem LibraryItem { get; private set; }
+    }
+
+    public delegate void ReportLibraryItemEventHandler(object sender, ReportLibraryItemEventArgs eventArgs);
 
     public class ReportLibraryItemCollection : Collection<ReportLibraryItem>
     {
