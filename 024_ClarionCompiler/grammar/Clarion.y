@@ -1,10 +1,15 @@
 /* The grammar of the language, as CAnalyzer reads it. Each alternative names in braces the
    CAnalyzer action method (and CGrammarHandler class) run when it is reduced; the action reads
    the right-hand side through m_arrTokensStack[m_iStackPos - N], where the last symbol is at
-   m_iStackPos and a nonterminal's slot holds the token it started with.
-   grammar/gentables.py turns this file into src/SyntaxAnalyzer/CGrammarTables.cs.
-   Terminals are the members of LexemEnum. The first rule is production 0: CAnalyzer.Process
-   also runs its action when the input ends early. */
+   m_iStackPos and a nonterminal's slot holds the token it started with (an empty rule's slot is
+   the one above the symbol before it).
+   grammar/gentables.py turns this file into src/SyntaxAnalyzer/CGrammarTables.cs (bison builds
+   the LALR(1) automaton; shift is taken over reduce, and the earlier rule in a reduce/reduce
+   conflict, which gentables reports). Terminals are the members of LexemEnum. The first rule
+   is production 0: CAnalyzer.Process also runs its action when the input ends early.
+   Not written yet: the actions of properties, indexers, events, inline and .NET prototypes,
+   queries, lambdas, FOREACH and PRAGMA (their words, e.g. PROPERTY, GETTER, SETTER, IN,
+   PRAGMA, are no LexemEnum members), and the rarer forms of calls, arrays and attributes. */
 %%
 
 source      : module                                {finish}
@@ -663,4 +668,8 @@ name        : gtype                                 {sid}
             | name DOT gtype                        {bsid}
             | name LPAR exprs RPAR                  {primcall}
             | name LBRA exprs RBRA                  {name2}
+            | name propbody                         {cpropr}
+            ;
+/* property access: control{PROP:x[, index]} */
+propbody    : LCURL exprs RCURL                     {sprops}
             ;
