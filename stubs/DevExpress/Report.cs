@@ -737,18 +737,6 @@ namespace DevExpress.XtraReports.UI
         public ReportLibrary Library { get; internal set; }
     }
 
-    public class ReportLibraryItemEventArgs : EventArgs
-    {
-        public ReportLibraryItemEventArgs(ReportLibraryItem libraryItem)
-        {
-            LibraryItem = libraryItem;
-        }
-
-        public ReportLibraryItem LibraryItem { get; private set; }
-    }
-
-    public delegate void ReportLibraryItemEventHandler(object sender, ReportLibraryItemEventArgs eventArgs);
-
     public class ReportLibraryItemCollection : Collection<ReportLibraryItem>
     {
         readonly ReportLibrary owner;
