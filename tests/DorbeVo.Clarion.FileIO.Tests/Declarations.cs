@@ -61,6 +61,7 @@ namespace DorbeVo.Clarion.FileIO.Tests
         public int Id;
         public int[] Fields;
         public bool Dup, Primary, NoCase;
+        public bool[] Desc;
         public IASTFile File;
         public global::Clarion.CKey Runtime;
 
@@ -71,7 +72,7 @@ namespace DorbeVo.Clarion.FileIO.Tests
         public string GetLabel() { return Label; }
         public string GetName() { return null; }
         public int[] GetFields() { return Fields; }
-        public bool[] GetSortOrderDesc() { return new bool[Fields.Length]; }
+        public bool[] GetSortOrderDesc() { return Desc ?? new bool[Fields.Length]; }
         public int GetId() { return Id; }
         public IASTFile GetFile() { return File; }
         public bool IsSortNoCase() { return NoCase; }

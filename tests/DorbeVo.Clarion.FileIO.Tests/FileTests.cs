@@ -323,18 +323,20 @@ namespace DorbeVo.Clarion.FileIO.Tests
         }
 
         [Fact]
-        public void KeyOnAGroupMemberIsNotShiftedByALaterDateTime()
+        public void KeyComponentsFindTheirFieldsAroundADateTime()
         {
             StockFile f = new StockFile(Path.Combine(m_dir, "stock.dat"));
             f.Create();
             f.Open(ReadWriteDenyWrite);
             string[] codes = { "BBB", "AAA", "CCC" };
             int[] years = { 2020, 2021, 2019 };
+            int[] qtys = { 9, 5, 1 };
             for (int i = 0; i < codes.Length; i++)
             {
                 f.RECORD.ID = i + 1;
                 f.RECORD.Code.AssignString(codes[i]);
                 f.RECORD.Stamp = new DateTime(years[i], 1, 1, 10, 30, 0);
+                f.RECORD.Qty = qtys[i];
                 f.Add();
                 Assert.Equal(0, Cla.ERRORCODE());
             }
@@ -344,6 +346,13 @@ namespace DorbeVo.Clarion.FileIO.Tests
                 ids.Add(f.RECORD.ID);
             Assert.Equal(new[] { 2, 1, 3 }, ids);
             Assert.Equal(new DateTime(2019, 1, 1, 10, 30, 0), f.RECORD.Stamp);
+
+            // a descending component after the DATE_TIME
+            f.SetKey(f.QtyKey);
+            ids.Clear();
+            for (f.Next(); Cla.ERRORCODE() == 0; f.Next())
+                ids.Add(f.RECORD.ID);
+            Assert.Equal(new[] { 1, 2, 3 }, ids);
             f.Close();
         }
 

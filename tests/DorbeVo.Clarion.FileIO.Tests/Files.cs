@@ -184,12 +184,14 @@ namespace DorbeVo.Clarion.FileIO.Tests
 {
     //   Stock FILE,DRIVER('TOPSPEED'),PRE(STO)
     //   CodeKey    KEY(STO:Code),DUP
+    //   QtyKey     KEY(-STO:Qty),DUP
     //   RECORD     RECORD
     //   ID           LONG
     //   Part         GROUP
     //   Code           STRING(3)
     //              END
     //   Stamp        DATE_TIME
+    //   Qty          LONG
     //              END
     //            END
     class StockRecord : CGroup
@@ -201,12 +203,15 @@ namespace DorbeVo.Clarion.FileIO.Tests
         public ClaString Code = new ClaString(3);
         [ClaOffset(4)]
         public System.DateTime Stamp;
+        [ClaOffset(5)]
+        public int Qty;
 
         public override void __CLA___Store(CGroupBuffer __buf)
         {
             __buf.SetSystem_Int32(ID, 0);
             __buf.SetClarion_ClaString(Code, 4);
             __buf.SetSystem_DateTime(Stamp, 7);
+            __buf.SetSystem_Int32(Qty, 15);
         }
 
         public override void __CLA___Retrieve(CGroupBuffer __buf)
@@ -214,9 +219,10 @@ namespace DorbeVo.Clarion.FileIO.Tests
             __buf.GetSystem_Int32(ref ID, 0);
             __buf.GetClarion_ClaString(Code, 4);
             __buf.GetSystem_DateTime(ref Stamp, 7);
+            __buf.GetSystem_Int32(ref Qty, 15);
         }
 
-        public override int __CLA___GetSize() { return 15; }
+        public override int __CLA___GetSize() { return 19; }
     }
 
     class StockFile : CFile
@@ -225,6 +231,7 @@ namespace DorbeVo.Clarion.FileIO.Tests
 
         public StockRecord RECORD = new StockRecord();
         public CKey CodeKey;
+        public CKey QtyKey;
 
         static StockFile()
         {
@@ -234,13 +241,16 @@ namespace DorbeVo.Clarion.FileIO.Tests
             decl.Record.Fields.Add(new FieldDecl(FieldType.LONG, "ID", 1, 1));
             decl.Record.Fields.Add(part);
             decl.Record.Fields.Add(new FieldDecl(FieldType.DATE_TIME, "Stamp", 8, 4));
+            decl.Record.Fields.Add(new FieldDecl(FieldType.LONG, "Qty", 1, 5));
             decl.Keys.Add(new KeyDecl { Label = "CodeKey", Id = 1, Fields = new[] { 3 }, Dup = true, File = decl });
+            decl.Keys.Add(new KeyDecl { Label = "QtyKey", Id = 2, Fields = new[] { 5 }, Desc = new[] { true }, Dup = true, File = decl });
             Info = new CFileInfo(decl).m_arrFileInfo;
         }
 
         public StockFile(string name) : base(Info, new ClaString(name), null, null)
         {
             CodeKey = new CKey(1, this);
+            QtyKey = new CKey(2, this);
         }
 
         public override void __CLA_Store(CGroupBuffer __buf) { RECORD.__CLA___Store(__buf); }

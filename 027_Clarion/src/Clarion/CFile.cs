@@ -1142,8 +1142,11 @@ namespace Clarion
             // entries (the wrapping group, its date part and its time part), so the key component
             // id is shifted by three per such field. For example, two DATE_TIME fields before
             // field 7 give 2 * 3 + 7 = 13.
+            // A descending component is the negative field number; it keeps its sign.
             int nField = 0;
-            return CountDateTimesInGroup(typeDesc, ref nField, fieldId) * 3 + fieldId;
+            int nId = Math.Abs(fieldId);
+            nId += CountDateTimesInGroup(typeDesc, ref nField, nId) * 3;
+            return fieldId < 0 ? -nId : nId;
         }
 
         public unsafe ClaKey* NewClaKey(RtlFile* pRtlFile, ClaFile* pClaFile, RtlKey* pKey, int n)
