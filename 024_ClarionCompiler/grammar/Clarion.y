@@ -34,7 +34,7 @@ seps        : %empty
 /* ---- data sections ---- */
 
 globals     : datas
-            | datas codesec                         {body1}
+            | datas bodycode routines
             ;
 
 datas       : %empty
@@ -403,7 +403,11 @@ partype     : REF typename                          {vartype1}
 procs       : %empty
             | procs procedure
             ;
-procedure   : prochead datas codesec                {body1}
+procedure   : prochead datas bodycode routines
+            ;
+/* the CODE section of the program or a procedure; body1 moves its statements in before the
+   ROUTINEs that follow are read, so each routine is attached to its procedure */
+bodycode    : codesec                               {body1}
             ;
 prochead    : SLABEL genopt PROCEDURE profile rettype          {procdef}
             | SLABEL genopt FUNCTION profile rettype           {procdef}
@@ -427,7 +431,7 @@ rettype     : %empty
             | COMMA typename
             ;
 
-codesec     : codehd stmts routines
+codesec     : codehd stmts
             ;
 codehd      : codekw                                {code1}
             ;

@@ -79,8 +79,11 @@ A  LONG,DIM(3)
 Add PROCEDURE(LONG a, LONG b)
 T  LONG
   CODE
-  T = a + b
+  DO Sum
   RETURN T
+
+Sum ROUTINE
+  T = a + b
 
 Show PROCEDURE(STRING s)
   CODE
