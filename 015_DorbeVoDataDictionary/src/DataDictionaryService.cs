@@ -357,8 +357,8 @@ namespace DorbeVo.DataDictionary
 
             // The file name is passed by reference because redirection can change it. Callers then
             // register the resolved name.
-            if (redFile.Exists(fileName, Clarion.Core.Redirection.RedirectionFile.CurrentDirectory))
-                fileName = redFile.OpenName(fileName, Clarion.Core.Redirection.RedirectionFile.CurrentDirectory);
+            if (redFile.Exists(fileName, System.IO.Directory.GetCurrentDirectory()))
+                fileName = redFile.OpenName(fileName, System.IO.Directory.GetCurrentDirectory());
 
             DDDataDictionary dd = new DDDataDictionary(fileName);
             dd.DictionaryCausedWarning += new EventHandler<Clarion.Dct.DictionaryWarningEventArgs>(WarningHandler);
@@ -488,7 +488,7 @@ namespace DorbeVo.DataDictionary
 
         public static DDDataDictionary OpenDictionary(IDataDictionaryUser requester, string fileName, bool forceReadOnly)
         {
-            return OpenDictionary(requester, fileName, Clarion.Core.Redirection.RedirectionFile.CurrentDirectory, forceReadOnly);
+            return OpenDictionary(requester, fileName, System.IO.Directory.GetCurrentDirectory(), forceReadOnly);
         }
 
         /// <summary>
@@ -500,7 +500,7 @@ namespace DorbeVo.DataDictionary
         {
             lock (dctsByName)
             {
-                Clarion.Core.Redirection.RedirectionFile redFile = Clarion.Core.Redirection.RedirectionFile.GetRedirectionFile(directory, Clarion.Core.Options.Versions.GetActiveVersion(true), true, true);
+                Clarion.Core.Redirection.RedirectionFile redFile = Clarion.Core.Redirection.RedirectionFile.GetRedirectionFile(directory, Clarion.Core.Versions.GetVersion(null, true).Name, true, true);
 
                 if (redFile.Exists(fileName, directory))
                     fileName = redFile.OpenName(fileName, directory);
