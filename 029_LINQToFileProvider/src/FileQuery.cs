@@ -66,10 +66,5 @@ namespace LINQToFileProvider
         {
             return GetEnumerator();
         }
-
-        public override string ToString()
-        {
-            return m_file != null ? m_file.ToString() : m_provider.GetQueryText(m_expression);
-        }
     }
 }

@@ -97,15 +97,6 @@ namespace LINQToFileProvider
             return Call(read, new object[] { state });
         }
 
-        /// <summary>The filter and order text the query becomes.</summary>
-        public string GetQueryText(Expression expression)
-        {
-            QueryState state = BindSequence(expression);
-            SelectExpression select = BuildSelect(state, null);
-            ClaFilterFormatter formatter = new ClaFilterFormatter(new Dictionary<string, object>());
-            return select.Where == null ? "" : formatter.Format(select.Where);
-        }
-
         #endregion
 
         #region Running

@@ -17,7 +17,6 @@ namespace System.Linq.Data.Query
         Table = 1000,
         Column,
         Select,
-        Projection,
         Join,
         Aggregate,
         AggregateSubquery,

@@ -25,11 +25,7 @@ namespace LINQToFileProvider.Language
     {
         NoError = ErrData.noError,
         FileNotFound = ErrData.fileNotFound,
-        AccessDenied = ErrData.accessDenied,
         RecordNotAvailable = ErrData.noRecord,
-        RecordNotFound = ErrData.recordNotFound,
-        FileNotOpen = ErrData.notOpen,
-        DuplicateKey = ErrData.duplicateKey,
         FileNotAvailable = ErrData.badKey,
         FileAlreadyOpen = ErrData.isOpen
     }
