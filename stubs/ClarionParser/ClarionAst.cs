@@ -8,12 +8,8 @@ namespace DorbeVo.Common.Parser.Ast
     /// <summary>What a parsed structure declares.</summary>
     public enum ClarionType
     {
-        Class,
         File,
-        Record,
-        Group,
-        Queue,
-        View
+        Record
     }
 }
 
