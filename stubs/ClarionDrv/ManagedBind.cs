@@ -49,7 +49,7 @@ namespace Clarion.Driver
             // the bound names rewritten by ParseExpr, then the evaluator of 028/src/Driver
             string s = ParseExpr(e, null, Binds);
             ErrData.ClearError();
-            return EvaluateParsed(s, this);
+            return EvaluateParsed(s);
         }
 
         public override void PushBind(int nCopy)

@@ -29,7 +29,7 @@ namespace Clarion.Driver
         /// the expression is compiled and read as text, and the level is dropped again. A bad
         /// expression or an unknown name leaves its error set and gives an empty string.
         /// </summary>
-        public static unsafe string EvaluateParsed(string sExpr, ClaManagedDriver drv)
+        static unsafe string EvaluateParsed(string sExpr)
         {
             EVALUATOR* e = EVALUATOR.CURRENT();
             ICONTEXT* ctx = e->context;
