@@ -232,28 +232,10 @@ namespace Clarion.PRJ
     }
 
     /// <summary>
-    /// How far the compile of a source has come, in percent.
+    /// A step forward in the compile of a source (the build tasks only count it as a sign of life).
     /// </summary>
     public class ProjectProgress
     {
-        private string sourceFile;
-        private int percent;
-
-        public ProjectProgress(string sourceFile, int percent)
-        {
-            this.sourceFile = sourceFile;
-            this.percent = percent;
-        }
-
-        public string SourceFile
-        {
-            get { return sourceFile; }
-        }
-
-        public int Percent
-        {
-            get { return percent; }
-        }
     }
 
     /// <summary>

@@ -24,11 +24,6 @@ namespace Clarion.Core
             get { return name; }
         }
 
-        public string FilePostFix
-        {
-            get { return filePostFix; }
-        }
-
         /// <summary>The name of this version's redirection file.</summary>
         public string RedirectionFileName
         {
@@ -40,11 +35,6 @@ namespace Clarion.Core
             if (text == null)
                 return null;
             return Regex.Replace(text, "%V%", filePostFix.Replace("$", "$$"), RegexOptions.IgnoreCase);
-        }
-
-        public override string ToString()
-        {
-            return name;
         }
     }
 

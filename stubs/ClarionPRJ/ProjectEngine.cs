@@ -111,7 +111,7 @@ namespace Clarion.PRJ
                     if (!cb.MakingSource(node, true))
                         return result | MakeResult.Canceled;
                     cb.OpeningFile(red.OpenName(pc.FileName, baseDir));
-                    cb.CompilerProgress(new ProjectProgress(pc.FileName, 100));
+                    cb.CompilerProgress(new ProjectProgress());
                     cb.MakingSource(node, false);
                 }
                 cb.CompilerFrontFinished();
