@@ -65,5 +65,14 @@ namespace DorbeVo.DataDictionary.Tests
             Assert.Equal(35, RTLProcs.ERRORCODE());
             RTLProcs.CLOSE(keys);
         }
+
+        [Fact]
+        public void MissingDictionaryIsRefused()
+        {
+            string name = Path.Combine(dir, "none.dct");
+            FileNotFoundException e = Assert.Throws<FileNotFoundException>(() => new DataDictionaryFile().Open(name, false, false));
+            Assert.Equal(name, e.FileName);
+            Assert.Throws<ArgumentNullException>(() => new DataDictionaryFile().Open());
+        }
     }
 }
