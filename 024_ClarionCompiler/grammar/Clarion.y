@@ -383,11 +383,13 @@ paramlist   : param
             | paramlist COMMA param
             ;
 param       : partype
-            | partype ID                            {namedtype}
+            | namedparam
             | _LT_ partype _GT_                     {omittype2}
-            | _LT_ partype ID _GT_                  {omittype2}
-            | partype ID EQ expr                    {omittype1}
+            | _LT_ namedparam _GT_                  {omittype2}
+            | namedparam EQ expr                    {omittype1}
             | PARAMS param                          {params1}
+            ;
+namedparam  : partype ID                            {namedtype}
             ;
 partype     : REF typename                          {vartype1}
             | OUT typename                          {vartype1}
