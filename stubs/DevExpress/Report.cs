@@ -110,6 +110,11 @@ namespace DevExpress.XtraReports.UI
 
     public class XRSummary
     {
+        /// <summary>The methods of a summary whose bodies a script may give.</summary>
+        public class EventMethods
+        {
+        }
+
         public SummaryFunc Func { get; set; }
         public string FormatString { get; set; }
         public SummaryRunning Running { get; set; }
@@ -144,8 +149,9 @@ namespace DevExpress.XtraReports.UI
         public ImageSizeMode Sizing { get; set; }
     }
 
-    public class CalculatedField
+    public class CalculatedField : Component
     {
+        public XtraReport Report { get; internal set; }
         public string Name { get; set; }
         public string Expression { get; set; }
         public object DataSource { get; set; }
@@ -154,6 +160,18 @@ namespace DevExpress.XtraReports.UI
 
     public class CalculatedFieldCollection : Collection<CalculatedField>
     {
+        readonly XtraReport owner;
+
+        public CalculatedFieldCollection(XtraReport owner)
+        {
+            this.owner = owner;
+        }
+
+        protected override void InsertItem(int index, CalculatedField item)
+        {
+            item.Report = owner;
+            base.InsertItem(index, item);
+        }
     }
 
     public class XRBinding
@@ -299,11 +317,12 @@ namespace DevExpress.XtraReports.UI
         readonly ParameterCollection parameters = new ParameterCollection();
         readonly ExportOptions exportOptions = new ExportOptions();
 
-        readonly CalculatedFieldCollection calculatedFields = new CalculatedFieldCollection();
+        readonly CalculatedFieldCollection calculatedFields;
         readonly PrintingSystem printingSystem = new PrintingSystem();
 
         public XtraReport()
         {
+            calculatedFields = new CalculatedFieldCollection(this);
             Margins = new Margins(100, 100, 100, 100);
             PaperKind = PaperKind.Letter;
             PageWidth = 850;
@@ -320,6 +339,12 @@ namespace DevExpress.XtraReports.UI
         public string FilterString { get; set; }
         public ReportLibrary Library { get; set; }
         public ExportOptions ExportOptions { get { return exportOptions; } }
+        public ScriptLanguage ScriptLanguage { get; set; }
+
+        internal ScriptLanguage GetScriptLanguage()
+        {
+            return ScriptLanguage;
+        }
 
         #region layout
         public void SaveLayout(Stream stream)
