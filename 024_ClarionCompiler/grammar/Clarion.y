@@ -361,7 +361,9 @@ noprofile   : %empty
 protoend    : protoparams
             | protoparams protoattrs
             ;
-protoparams : %empty                                {fullproto1}
+protoparams : fullproto                             {profile0}
+            ;
+fullproto   : %empty                                {fullproto1}
             ;
 protoattrs  : COMMA protoattr
             | protoattrs COMMA protoattr

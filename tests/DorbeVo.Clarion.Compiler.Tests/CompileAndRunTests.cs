@@ -138,9 +138,12 @@ T  LONG
 Counter  CLASS,TYPE
 Value      LONG
 Add        PROCEDURE(LONG n)
-Get        PROCEDURE(),LONG
+Get        PROCEDURE(),LONG,VIRTUAL
          END
-C  Counter()
+Doubler  CLASS(Counter),TYPE
+Get        PROCEDURE(),LONG,VIRTUAL
+         END
+C  Doubler()
   CODE
   C.Add(5)
   C.Add(7)
@@ -153,8 +156,12 @@ Counter.Add PROCEDURE(LONG n)
 Counter.Get PROCEDURE()
   CODE
   RETURN SELF.Value
+
+Doubler.Get PROCEDURE()
+  CODE
+  RETURN PARENT.Get() * 2
 ");
-            Assert.Equal("12\n", output);
+            Assert.Equal("24\n", output);
         }
 
         [Fact]
