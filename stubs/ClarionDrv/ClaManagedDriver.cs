@@ -1,7 +1,8 @@
 // Stands in for the native driver library (ClarionDrv.dll) that is not in the tree: a managed
 // file driver compiled into DorbeVo.Clarion.FileIO. CDriver.GetDriver hands it out when the native
 // library is missing. Each FILE is kept on disk in the plain format ManagedTable describes; keys are
-// ordered from the record layout, and errors are the runtime's error codes (ErrData).
+// ordered from the record layout, and errors are the runtime's error codes (ErrData). A name
+// "file\!table" is the table "table" inside the disk file "file", which holds many tables.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -106,8 +107,19 @@ namespace Clarion.Driver
             return PathOf(ShownName(st));
         }
 
+        /// <summary>The table a name "file\!table" names inside its file; null for a file of one table.</summary>
+        static string TableOf(FileState st)
+        {
+            string sName = ShownName(st);
+            int i = sName.IndexOf("\\!");
+            return i < 0 ? null : sName.Substring(i + 2);
+        }
+
         static string PathOf(string sName)
         {
+            int i = sName.IndexOf("\\!");
+            if (i >= 0)
+                sName = sName.Substring(0, i);
             if (Path.DirectorySeparatorChar != '\\')
                 sName = sName.Replace('\\', Path.DirectorySeparatorChar);
             if (!Path.HasExtension(sName))
@@ -351,17 +363,23 @@ namespace Clarion.Driver
                 return;
             }
             string sPath = PathOf(st);
+            string sTable = TableOf(st);
             if (!File.Exists(sPath))
             {
                 Err(ErrData.fileNotFound, st);
                 return;
             }
-            if (!ManagedTable.IsTableFile(sPath))
+            if (!ManagedTable.IsTableFile(sPath, sTable))
             {
                 Err(ErrData.badFile, st);
                 return;
             }
-            ManagedTable t = ManagedTable.Get(sPath);
+            if (sTable != null && !ManagedTable.HasTable(sPath, sTable))
+            {
+                Err(ErrData.fileNotFound, st);
+                return;
+            }
+            ManagedTable t = ManagedTable.Get(sPath, sTable);
             lock (t)
             {
                 foreach (FileState other in t.Openers)
@@ -410,7 +428,8 @@ namespace Clarion.Driver
         {
             FileState st = State(o);
             string sPath = PathOf(st);
-            ManagedTable t = ManagedTable.Get(sPath);
+            string sTable = TableOf(st);
+            ManagedTable t = ManagedTable.Get(sPath, sTable);
             if (t.Openers.Count > 0)
             {
                 Err(t.Openers.Contains(st) ? ErrData.isOpen : ErrData.accessDenied, st);
@@ -424,7 +443,7 @@ namespace Clarion.Driver
                     Err(ErrData.pathNotFound, st);
                     return;
                 }
-                ManagedTable.CreateEmpty(sPath, st.Layout.RecLen, st.Blobs.Length);
+                ManagedTable.CreateEmpty(sPath, sTable, st.Layout.RecLen, st.Blobs.Length);
                 Ok();
             }
             catch (UnauthorizedAccessException)
@@ -460,17 +479,21 @@ namespace Clarion.Driver
         {
             FileState st = State(o);
             string sPath = PathOf(st);
-            if (ManagedTable.Get(sPath).Openers.Count > 0)
+            string sTable = TableOf(st);
+            if (sTable == null ? ManagedTable.InUse(sPath) : ManagedTable.Get(sPath, sTable).Openers.Count > 0)
             {
                 Err(ErrData.accessDenied, st);
                 return;
             }
-            if (!File.Exists(sPath))
+            if (!File.Exists(sPath) || sTable != null && !ManagedTable.HasTable(sPath, sTable))
             {
                 Err(ErrData.fileNotFound, st);
                 return;
             }
-            File.Delete(sPath);
+            if (sTable == null)
+                File.Delete(sPath);
+            else
+                ManagedTable.RemoveTable(sPath, sTable);
             Ok();
         }
 

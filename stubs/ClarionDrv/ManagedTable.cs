@@ -4,6 +4,9 @@
 // Format: the 8 bytes "CLAFLAT1", then Int32 record length, Int32 memo count, Int32 slot count;
 // then per slot a byte (1 = record, 0 = deleted) and for a record its bytes and, per memo, an Int32
 // length and that many bytes.
+// A file of several tables (named "file\!table", one disk file holding many tables): the 8 bytes
+// "CLAMULT1", Int32 table count, then per table its name (a BinaryWriter string), an Int32 length
+// and that many bytes: the table's section, laid out as a one-table file after its magic.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -14,10 +17,12 @@ namespace Clarion.Driver
     public class ManagedTable
     {
         const string MAGIC = "CLAFLAT1";
+        const string MULTI_MAGIC = "CLAMULT1";
 
         static readonly Dictionary<string, ManagedTable> m_htTables = new Dictionary<string, ManagedTable>();
 
         public readonly string Path;
+        public readonly string TableName;                    // the table inside Path; null when Path holds one table
         public int RecLen;
         public int NumMemos;
         public List<byte[]> Recs = new List<byte[]>();      // slot n holds record number n + 1
@@ -33,23 +38,39 @@ namespace Clarion.Driver
         List<byte[]> m_savedRecs;
         List<byte[][]> m_savedMemos;
 
-        ManagedTable(string sPath)
+        ManagedTable(string sPath, string sTable)
         {
             Path = sPath;
+            TableName = sTable;
         }
 
         public static ManagedTable Get(string sPath)
         {
+            return Get(sPath, null);
+        }
+
+        public static ManagedTable Get(string sPath, string sTable)
+        {
+            string sKey = sTable == null ? sPath : sPath + "\\!" + sTable.ToUpperInvariant();
             lock (m_htTables)
             {
                 ManagedTable t;
-                if (!m_htTables.TryGetValue(sPath, out t))
+                if (!m_htTables.TryGetValue(sKey, out t))
                 {
-                    t = new ManagedTable(sPath);
-                    m_htTables[sPath] = t;
+                    t = new ManagedTable(sPath, sTable);
+                    m_htTables[sKey] = t;
                 }
                 return t;
             }
+        }
+
+        /// <summary>True when a table kept in the disk file sPath is open.</summary>
+        public static bool InUse(string sPath)
+        {
+            foreach (ManagedTable t in All())
+                if (t.Path == sPath && t.Openers.Count > 0)
+                    return true;
+            return false;
         }
 
         public static List<ManagedTable> All()
@@ -62,15 +83,77 @@ namespace Clarion.Driver
 
         public bool InTransaction { get { return m_savedRecs != null; } }
 
-        public static bool IsTableFile(string sPath)
+        /// <summary>True when sPath is a file of one table (sTable null) or of several tables.</summary>
+        public static bool IsTableFile(string sPath, string sTable)
         {
             if (!File.Exists(sPath))
                 return false;
             using (FileStream fs = File.OpenRead(sPath))
             {
                 byte[] b = new byte[MAGIC.Length];
-                return fs.Read(b, 0, b.Length) == b.Length && Encoding.ASCII.GetString(b) == MAGIC;
+                return fs.Read(b, 0, b.Length) == b.Length && Encoding.ASCII.GetString(b) == (sTable == null ? MAGIC : MULTI_MAGIC);
             }
+        }
+
+        /// <summary>The tables of a file of several tables, each with its section, in file order.</summary>
+        static List<KeyValuePair<string, byte[]>> ReadSections(string sPath)
+        {
+            List<KeyValuePair<string, byte[]>> l = new List<KeyValuePair<string, byte[]>>();
+            if (!IsTableFile(sPath, ""))
+                return l;
+            using (BinaryReader r = new BinaryReader(File.OpenRead(sPath)))
+            {
+                r.ReadBytes(MULTI_MAGIC.Length);
+                int n = r.ReadInt32();
+                for (int i = 0; i < n; i++)
+                {
+                    string sName = r.ReadString();
+                    l.Add(new KeyValuePair<string, byte[]>(sName, r.ReadBytes(r.ReadInt32())));
+                }
+            }
+            return l;
+        }
+
+        static int IndexOf(List<KeyValuePair<string, byte[]>> l, string sTable)
+        {
+            for (int i = 0; i < l.Count; i++)
+                if (string.Equals(l[i].Key, sTable, StringComparison.OrdinalIgnoreCase))
+                    return i;
+            return -1;
+        }
+
+        /// <summary>Writes the tables of a file of several tables; none left removes the file.</summary>
+        static void WriteSections(string sPath, List<KeyValuePair<string, byte[]>> l)
+        {
+            string sTemp = sPath + ".tmp";
+            using (BinaryWriter w = new BinaryWriter(File.Create(sTemp)))
+            {
+                w.Write(Encoding.ASCII.GetBytes(MULTI_MAGIC));
+                w.Write(l.Count);
+                foreach (KeyValuePair<string, byte[]> kv in l)
+                {
+                    w.Write(kv.Key);
+                    w.Write(kv.Value.Length);
+                    w.Write(kv.Value);
+                }
+            }
+            if (File.Exists(sPath))
+                File.Delete(sPath);
+            File.Move(sTemp, sPath);
+        }
+
+        /// <summary>True when the file of several tables sPath holds the table sTable.</summary>
+        public static bool HasTable(string sPath, string sTable)
+        {
+            return IndexOf(ReadSections(sPath), sTable) >= 0;
+        }
+
+        /// <summary>Drops the table sTable from the file of several tables sPath.</summary>
+        public static void RemoveTable(string sPath, string sTable)
+        {
+            List<KeyValuePair<string, byte[]>> l = ReadSections(sPath);
+            l.RemoveAt(IndexOf(l, sTable));
+            WriteSections(sPath, l);
         }
 
         /// <summary>Reads the file unless the table is already open in this process.</summary>
@@ -80,30 +163,44 @@ namespace Clarion.Driver
                 return;
             Recs.Clear();
             Memos.Clear();
-            using (BinaryReader r = new BinaryReader(File.OpenRead(Path)))
+            if (TableName != null)
             {
-                string sMagic = Encoding.ASCII.GetString(r.ReadBytes(MAGIC.Length));
-                if (sMagic != MAGIC)
-                    throw new InvalidDataException(Path);
-                RecLen = r.ReadInt32();
-                NumMemos = r.ReadInt32();
-                int n = r.ReadInt32();
-                for (int i = 0; i < n; i++)
+                List<KeyValuePair<string, byte[]>> l = ReadSections(Path);
+                using (BinaryReader r = new BinaryReader(new MemoryStream(l[IndexOf(l, TableName)].Value)))
+                    ReadBody(r);
+            }
+            else
+            {
+                using (BinaryReader r = new BinaryReader(File.OpenRead(Path)))
                 {
-                    if (r.ReadByte() == 0)
-                    {
-                        Recs.Add(null);
-                        Memos.Add(null);
-                        continue;
-                    }
-                    Recs.Add(r.ReadBytes(RecLen));
-                    byte[][] m = new byte[NumMemos][];
-                    for (int j = 0; j < NumMemos; j++)
-                        m[j] = r.ReadBytes(r.ReadInt32());
-                    Memos.Add(m);
+                    string sMagic = Encoding.ASCII.GetString(r.ReadBytes(MAGIC.Length));
+                    if (sMagic != MAGIC)
+                        throw new InvalidDataException(Path);
+                    ReadBody(r);
                 }
             }
             Version++;
+        }
+
+        void ReadBody(BinaryReader r)
+        {
+            RecLen = r.ReadInt32();
+            NumMemos = r.ReadInt32();
+            int n = r.ReadInt32();
+            for (int i = 0; i < n; i++)
+            {
+                if (r.ReadByte() == 0)
+                {
+                    Recs.Add(null);
+                    Memos.Add(null);
+                    continue;
+                }
+                Recs.Add(r.ReadBytes(RecLen));
+                byte[][] m = new byte[NumMemos][];
+                for (int j = 0; j < NumMemos; j++)
+                    m[j] = r.ReadBytes(r.ReadInt32());
+                Memos.Add(m);
+            }
         }
 
         /// <summary>Writes the table; inside a transaction the file waits for COMMIT.</summary>
@@ -112,38 +209,58 @@ namespace Clarion.Driver
             Version++;
             if (InTransaction)
                 return;
+            if (TableName != null)
+            {
+                MemoryStream ms = new MemoryStream();
+                using (BinaryWriter w = new BinaryWriter(ms))
+                    WriteBody(w);
+                List<KeyValuePair<string, byte[]>> l = ReadSections(Path);
+                KeyValuePair<string, byte[]> kv = new KeyValuePair<string, byte[]>(TableName, ms.ToArray());
+                int i = IndexOf(l, TableName);
+                if (i >= 0)
+                    l[i] = kv;
+                else
+                    l.Add(kv);
+                WriteSections(Path, l);
+                return;
+            }
             string sTemp = Path + ".tmp";
             using (BinaryWriter w = new BinaryWriter(File.Create(sTemp)))
             {
                 w.Write(Encoding.ASCII.GetBytes(MAGIC));
-                w.Write(RecLen);
-                w.Write(NumMemos);
-                w.Write(Recs.Count);
-                for (int i = 0; i < Recs.Count; i++)
-                {
-                    if (Recs[i] == null)
-                    {
-                        w.Write((byte)0);
-                        continue;
-                    }
-                    w.Write((byte)1);
-                    w.Write(Recs[i]);
-                    for (int j = 0; j < NumMemos; j++)
-                    {
-                        byte[] m = Memos[i] == null || Memos[i][j] == null ? new byte[0] : Memos[i][j];
-                        w.Write(m.Length);
-                        w.Write(m);
-                    }
-                }
+                WriteBody(w);
             }
             if (File.Exists(Path))
                 File.Delete(Path);
             File.Move(sTemp, Path);
         }
 
-        public static void CreateEmpty(string sPath, int nRecLen, int nMemos)
+        void WriteBody(BinaryWriter w)
         {
-            ManagedTable t = Get(sPath);
+            w.Write(RecLen);
+            w.Write(NumMemos);
+            w.Write(Recs.Count);
+            for (int i = 0; i < Recs.Count; i++)
+            {
+                if (Recs[i] == null)
+                {
+                    w.Write((byte)0);
+                    continue;
+                }
+                w.Write((byte)1);
+                w.Write(Recs[i]);
+                for (int j = 0; j < NumMemos; j++)
+                {
+                    byte[] m = Memos[i] == null || Memos[i][j] == null ? new byte[0] : Memos[i][j];
+                    w.Write(m.Length);
+                    w.Write(m);
+                }
+            }
+        }
+
+        public static void CreateEmpty(string sPath, string sTable, int nRecLen, int nMemos)
+        {
+            ManagedTable t = Get(sPath, sTable);
             t.RecLen = nRecLen;
             t.NumMemos = nMemos;
             t.Recs.Clear();

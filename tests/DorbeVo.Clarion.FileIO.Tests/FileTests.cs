@@ -220,6 +220,56 @@ namespace DorbeVo.Clarion.FileIO.Tests
         }
 
         [Fact]
+        public void TwoTablesKeptInOneFile()
+        {
+            string shop = Path.Combine(m_dir, "shop.tps");
+            CustomerFile f = new CustomerFile(shop + "\\!Customers");
+            f.Create();
+            f.Open(ReadWriteDenyWrite);
+            AddCustomer(f, 1, "alice");
+            AddCustomer(f, 2, "Bob");
+            OrderFile o = new OrderFile(shop + "\\!Orders");
+            o.Open(ReadWriteDenyWrite);
+            Assert.Equal(ErrData.fileNotFound, Cla.ERRORCODE());
+            o.Create();
+            Assert.Equal(0, Cla.ERRORCODE());
+            o.Open(ReadWriteDenyWrite);
+            o.RECORD.ID = 7;
+            o.RECORD.CustID = 2;
+            o.Notes.AssignString("rush");
+            o.Add();
+            Assert.Equal(0, Cla.ERRORCODE());
+            f.RECORD.ID = 1;
+            f.Get(f.IdKey);
+            f.Delete();
+            f.Close();
+            o.Close();
+            Assert.Equal(new[] { shop }, Directory.GetFiles(m_dir));
+
+            CustomerFile g = new CustomerFile(shop + "\\!customers");
+            g.Open(ReadWriteDenyWrite);
+            Assert.Equal(0, Cla.ERRORCODE());
+            g.SetKey(g.IdKey);
+            Assert.Equal(new[] { "2:Bob" }, ReadAll(g, true));
+            g.Remove();
+            Assert.Equal(ErrData.accessDenied, Cla.ERRORCODE());
+            g.Close();
+            g.Remove();
+            Assert.Equal(0, Cla.ERRORCODE());
+            g.Open(ReadWriteDenyWrite);
+            Assert.Equal(ErrData.fileNotFound, Cla.ERRORCODE());
+
+            o.Open(ReadWriteDenyWrite);
+            o.RECORD.ID = 7;
+            o.Get(o.IdKey);
+            Assert.Equal("rush", o.Notes.ToString().TrimEnd());
+            o.Close();
+            new CustomerFile(shop).Remove();
+            Assert.Equal(0, Cla.ERRORCODE());
+            Assert.False(File.Exists(shop));
+        }
+
+        [Fact]
         public void DuplicateKeyAndMissingFileErrors()
         {
             CustomerFile f = CreateCustomers();
