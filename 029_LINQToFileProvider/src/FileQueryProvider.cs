@@ -465,6 +465,10 @@ namespace LINQToFileProvider
 
         private static void AddWhere(QueryState s, Expression predicate)
         {
+            // The VIEW filters before it skips and takes: a condition on the records left after
+            // Skip or Take (Count(p), First(p), Any(p), All(p)...) would be applied to all of them.
+            if (s.Skip != null || s.Take != null)
+                throw new NotSupportedException("A condition after Skip or Take is not supported");
             s.Where = s.Where == null ? predicate : Expression.AndAlso(s.Where, predicate);
         }
 
