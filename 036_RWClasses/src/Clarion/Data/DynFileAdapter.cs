@@ -2,6 +2,8 @@ using System;
 using System.Data;
 using System.Data.Common;
 using System.IO;
+using System.Windows.Forms;
+using System.Xml.Serialization;
 
 namespace Clarion.Data
 {
@@ -9,7 +11,7 @@ namespace Clarion.Data
   /// DynFileAdapter is the data adapter of a report: a ClaFileDataAdapter whose view is described
   /// by an RWViewDescriptor (files, joins, paths, pictures) instead of being compiled in.
   /// </summary>
-  public class DynFileAdapter : ClaFileDataAdapter
+  public class DynFileAdapter : ClaFileDataAdapter, IDbDataAdapter
   {
     private static bool m_bRTLReady;
     private static string m_sBasePath;
@@ -63,6 +65,45 @@ namespace Clarion.Data
     public DbCommand InsertCommand { get; set; }
     public DbCommand UpdateCommand { get; set; }
     public DbCommand DeleteCommand { get; set; }
+
+    IDbCommand IDbDataAdapter.SelectCommand { get { return SelectCommand; } set { SelectCommand = (DbCommand)value; } }
+    IDbCommand IDbDataAdapter.InsertCommand { get { return InsertCommand; } set { InsertCommand = (DbCommand)value; } }
+    IDbCommand IDbDataAdapter.UpdateCommand { get { return UpdateCommand; } set { UpdateCommand = (DbCommand)value; } }
+    IDbCommand IDbDataAdapter.DeleteCommand { get { return DeleteCommand; } set { DeleteCommand = (DbCommand)value; } }
+
+    private static readonly XmlSerializer m_ser = new XmlSerializer(typeof(RWClasses.RWViewDescriptor));
+
+    /// <summary>The view descriptor as XML; empty when there is none.</summary>
+    public string XmlViewDescriptor
+    {
+      get
+      {
+        if (m_ViewDescriptor == null)
+          return "";
+        StringWriter sw = new StringWriter();
+        m_ser.Serialize(sw, m_ViewDescriptor);
+        return sw.ToString();
+      }
+      set
+      {
+        m_ViewDescriptor = string.IsNullOrEmpty(value) ? null : (RWClasses.RWViewDescriptor)m_ser.Deserialize(new StringReader(value));
+      }
+    }
+
+    /// <summary>
+    /// Lets the user choose the view in the schema dialog; OK keeps the chosen view.
+    /// </summary>
+    public DialogResult ShowConfigDialog()
+    {
+      using (RWClasses.SchemaDlg dlg = new RWClasses.SchemaDlg())
+      {
+        dlg.View = m_ViewDescriptor ?? new RWClasses.RWViewDescriptor();
+        DialogResult result = dlg.ShowDialog();
+        if (result == DialogResult.OK)
+          m_ViewDescriptor = dlg.View;
+        return result;
+      }
+    }
 
     /// <summary>
     /// The full path of a file of the view: the path given for its mask, read from the base path
