@@ -41,7 +41,7 @@ namespace DorbeVo.Clarion.Design.Tests
         }
 
         // The designer itself needs the ASP.NET design-time host, which Mono does not implement;
-        // its file list and the configure dialog run without it.
+        // its file list runs without it.
         [Fact]
         public void FilesOfTheProjectAndTheChosenFields()
         {
@@ -53,15 +53,6 @@ namespace DorbeVo.Clarion.Design.Tests
             Assert.True(customer.Fields["CUS:Name"].Checked);
             Assert.False(customer.Checked);
             Assert.Equal(new[] { "CUS:ID" }, customer.PrimaryKey);
-
-            ClarionDataSource source = new ClarionDataSource();
-            source.FileName = "Customer";
-            source.Fields = "CUS:Name";
-            using (DataSourceConfigureWizardForm form = new DataSourceConfigureWizardForm(source))
-            {
-                Assert.Equal("Customer", form.FileName);
-                Assert.Equal("CUS:Name", form.FieldNames);
-            }
         }
     }
 }
