@@ -144,7 +144,7 @@ namespace LINQToFileProvider
         private static readonly HashSet<string> s_terminals = new HashSet<string>
         {
             "First", "FirstOrDefault", "Single", "SingleOrDefault", "Last", "LastOrDefault", "ElementAt", "ElementAtOrDefault",
-            "Any", "All", "Count", "LongCount", "Sum", "Min", "Max", "Average"
+            "Any", "Count", "LongCount", "Sum", "Min", "Max", "Average"
         };
 
         private object ExecuteTerminal(MethodCallExpression call)
@@ -172,10 +172,6 @@ namespace LINQToFileProvider
                     state.Skip = new PartitioningChainUnit(PartitioningChainType.Skip, Expression.Constant(Convert.ToInt32(Evaluate(call.Arguments[1]))));
                     lambda = null;
                     break;
-                case "All":
-                    // All(p) is "not Any(not p)".
-                    AddWhere(state, Expression.Not(BindColumns(state, Compose(state, lambda))));
-                    return !(bool)RunElement<bool>(state, "Any", false);
                 case "Count":
                 case "LongCount":
                     if (lambda != null)
@@ -466,7 +462,7 @@ namespace LINQToFileProvider
         private static void AddWhere(QueryState s, Expression predicate)
         {
             // The VIEW filters before it skips and takes: a condition on the records left after
-            // Skip or Take (Count(p), First(p), Any(p), All(p)...) would be applied to all of them.
+            // Skip or Take (Count(p), First(p), Any(p)...) would be applied to all of them.
             if (s.Skip != null || s.Take != null)
                 throw new NotSupportedException("A condition after Skip or Take is not supported");
             s.Where = s.Where == null ? predicate : Expression.AndAlso(s.Where, predicate);
