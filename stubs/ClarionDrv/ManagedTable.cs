@@ -20,6 +20,7 @@ namespace Clarion.Driver
         const string MULTI_MAGIC = "CLAMULT1";
 
         static readonly Dictionary<string, ManagedTable> m_htTables = new Dictionary<string, ManagedTable>();
+        static readonly object m_oSections = new object();      // one table at a time rewrites a file of several
 
         public readonly string Path;
         public readonly string TableName;                    // the table inside Path; null when Path holds one table
@@ -151,9 +152,12 @@ namespace Clarion.Driver
         /// <summary>Drops the table sTable from the file of several tables sPath.</summary>
         public static void RemoveTable(string sPath, string sTable)
         {
-            List<KeyValuePair<string, byte[]>> l = ReadSections(sPath);
-            l.RemoveAt(IndexOf(l, sTable));
-            WriteSections(sPath, l);
+            lock (m_oSections)
+            {
+                List<KeyValuePair<string, byte[]>> l = ReadSections(sPath);
+                l.RemoveAt(IndexOf(l, sTable));
+                WriteSections(sPath, l);
+            }
         }
 
         /// <summary>Reads the file unless the table is already open in this process.</summary>
@@ -214,14 +218,17 @@ namespace Clarion.Driver
                 MemoryStream ms = new MemoryStream();
                 using (BinaryWriter w = new BinaryWriter(ms))
                     WriteBody(w);
-                List<KeyValuePair<string, byte[]>> l = ReadSections(Path);
-                KeyValuePair<string, byte[]> kv = new KeyValuePair<string, byte[]>(TableName, ms.ToArray());
-                int i = IndexOf(l, TableName);
-                if (i >= 0)
-                    l[i] = kv;
-                else
-                    l.Add(kv);
-                WriteSections(Path, l);
+                lock (m_oSections)
+                {
+                    List<KeyValuePair<string, byte[]>> l = ReadSections(Path);
+                    KeyValuePair<string, byte[]> kv = new KeyValuePair<string, byte[]>(TableName, ms.ToArray());
+                    int i = IndexOf(l, TableName);
+                    if (i >= 0)
+                        l[i] = kv;
+                    else
+                        l.Add(kv);
+                    WriteSections(Path, l);
+                }
                 return;
             }
             string sTemp = Path + ".tmp";

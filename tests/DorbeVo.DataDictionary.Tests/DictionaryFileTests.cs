@@ -1,0 +1,118 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace DorbeVo.DataDictionary.Tests
+{
+    // A dictionary (.DCT) made new and opened through the service as the IDE's editors open it:
+    // its tables live as name\!table inside the one disk file.
+    public class DictionaryFileTests : IDisposable
+    {
+        readonly string dir = Path.Combine(Path.GetTempPath(), "dctfile-" + Guid.NewGuid().ToString("N"));
+        readonly string name;
+
+        public DictionaryFileTests()
+        {
+            Directory.CreateDirectory(dir);
+            name = Path.Combine(dir, "shop.dct");
+            new DataDictionaryFile(name);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(dir, true);
+        }
+
+        static DDKey AddKey(DDFile table, string label, DDField field)
+        {
+            DDKey key = new DDKey(table);
+            key.Label = label;
+            table.AddKey(key);
+            DDKeyComponent component = new DDKeyComponent(key);
+            component.Field = field;
+            key.KeyComponents.Add(component);
+            key.Insert(table.Keys.Count);
+            return key;
+        }
+
+        static string Describe(DDFile t)
+        {
+            return t.Label + "(" + string.Join(",", t.Fields.Select(f => f.Label + ":" + f.Characters))
+                + ";" + string.Join(",", t.Keys.Select(k => k.Label + ":" + k.KeyComponents[0].Field.Label)) + ")";
+        }
+
+        [Fact]
+        public void NewDictionaryOpensSharedThroughTheService()
+        {
+            Assert.Equal(new[] { name }, Directory.GetFiles(dir));
+
+            DataDictionaryUser first = new DataDictionaryUser(name, false);
+            DataDictionaryUser second = new DataDictionaryUser(name, false);
+            DDDataDictionary dd = (DDDataDictionary)first.DataDictionary;
+            Assert.True(dd.IsOpen);
+            Assert.False(dd.ReadOnly);
+            Assert.Empty(dd.Tables);
+            Assert.Same(dd, second.DataDictionary);
+
+            first.Close();
+            Assert.True(dd.IsOpen);
+            second.Close();
+            Assert.False(dd.IsOpen);
+            Assert.Equal(new[] { name }, Directory.GetFiles(dir));
+        }
+
+        [Fact]
+        public void TablesKeysAndRelationsAreSavedAndReadBack()
+        {
+            DataDictionaryUser user = new DataDictionaryUser(name, false);
+            DDDataDictionary dd = (DDDataDictionary)user.DataDictionary;
+            DDFile customer = dd.AddTable("Customer", "TOPSPEED", "", new Dictionary<string, uint> { { "Code", 8 }, { "Name", 20 } });
+            customer.Insert(1);
+            DDFile orders = dd.AddTable("Orders", "TOPSPEED", "", new Dictionary<string, uint> { { "Number", 8 }, { "CustCode", 8 } });
+            orders.Insert(2);
+            DDKey codeKey = AddKey(customer, "CodeKey", customer.Fields[0]);
+            DDKey custKey = AddKey(orders, "CustKey", orders.Fields[1]);
+            DDRelation relation = new DDRelation(dd);
+            relation.ParentFile = customer;
+            relation.ChildFile = orders;
+            relation.ParentKey = codeKey;
+            relation.ChildKey = custKey;
+            relation.ParentMappings[0].Field = orders.Fields[1];
+            relation.ChildMappings[0].Field = customer.Fields[0];
+            dd.AddRelation(relation);
+            relation.Insert(1);
+            dd.IsDirty = true;      // the editor marks the dictionary changed
+            dd.Save();
+            user.Close();
+
+            user = new DataDictionaryUser(name, true);
+            dd = (DDDataDictionary)user.DataDictionary;
+            Assert.Equal(new[] { "Customer(Code:8,Name:20;CodeKey:Code)", "Orders(Number:8,CustCode:8;CustKey:CustCode)" },
+                dd.Tables.Cast<DDFile>().Select(Describe).ToArray());
+            DDRelation back = ((DDFile)dd.Tables[0]).Relations.Single();
+            Assert.Same(dd.Tables[1], back.ChildFile);
+            Assert.Equal("CustKey", back.ChildKey.Label);
+            Assert.Equal("CustCode", back.ParentMappings[0].Field.Label);
+            user.Close();
+        }
+
+        [Fact]
+        public void KeyWithoutComponentsIsRefused()
+        {
+            DataDictionaryUser user = new DataDictionaryUser(name, false);
+            DDDataDictionary dd = (DDDataDictionary)user.DataDictionary;
+            DDFile customer = dd.AddTable("Customer", "TOPSPEED", "", new Dictionary<string, uint> { { "Code", 8 } });
+            customer.Insert(1);
+            DDKey key = new DDKey(customer);
+            key.Label = "NoFields";
+            customer.AddKey(key);
+
+            InvalidItemException e = Assert.Throws<InvalidItemException>(() => key.Insert(1));
+            Assert.Same(key, e.Item);
+            Assert.Equal(0, dd.CountOfKeys);
+            user.Close();
+        }
+    }
+}
