@@ -1,8 +1,9 @@
 // Stand-in for the report model of the report library (DevExpress.XtraReports.UI): controls and
 // bands as plain objects, a report laid out as XML, and a report library file holding named report
-// layouts. A report prints as lines, one for each printed band, into text, CSV, HTML, RTF, MHT or
-// an image; its rows come from its DataSource, sorted by the detail band's sort fields and filtered
-// by FilterString (data-view expression syntax). Only the members the project calls are here.
+// layouts. A report prints as lines, one for each printed band, into text, CSV, HTML, RTF, MHT,
+// an XML spreadsheet, PDF or an image; its rows come from its DataSource, sorted by the detail
+// band's sort fields and filtered by FilterString (data-view expression syntax). Only the members
+// the project calls are here.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -666,16 +667,92 @@ namespace DevExpress.XtraReports.UI
             }
         }
 
-        /// <summary>The spreadsheet writer of the library is not part of the stand-in.</summary>
+        /// <summary>A worksheet in the XML spreadsheet format: a row for each printed band.</summary>
         public void ExportToXls(string path)
         {
-            throw new NotSupportedException("XLS export is not available in this build");
+            XmlWriterSettings settings = new XmlWriterSettings();
+            settings.Indent = true;
+            const string ns = "urn:schemas-microsoft-com:office:spreadsheet";
+            using (XmlWriter w = XmlWriter.Create(path, settings))
+            {
+                w.WriteProcessingInstruction("mso-application", "progid=\"Excel.Sheet\"");
+                w.WriteStartElement("Workbook", ns);
+                w.WriteAttributeString("xmlns", "ss", null, ns);
+                w.WriteStartElement("Worksheet", ns);
+                w.WriteAttributeString("Name", ns, string.IsNullOrEmpty(Name) ? "Report" : Name);
+                w.WriteStartElement("Table", ns);
+                foreach (string[] line in CreateDocument())
+                {
+                    w.WriteStartElement("Row", ns);
+                    foreach (string cell in line)
+                    {
+                        w.WriteStartElement("Cell", ns);
+                        w.WriteStartElement("Data", ns);
+                        w.WriteAttributeString("Type", ns, "String");
+                        w.WriteString(cell);
+                        w.WriteEndElement();
+                        w.WriteEndElement();
+                    }
+                    w.WriteEndElement();
+                }
+                w.WriteEndElement();
+                w.WriteEndElement();
+                w.WriteEndElement();
+            }
         }
 
-        /// <summary>The PDF writer of the library is not part of the stand-in.</summary>
+        /// <summary>
+        /// A PDF of the printed lines in Courier, 60 lines a page, with the document options as
+        /// its information (written uncompressed).
+        /// </summary>
         public void ExportToPdf(string path)
         {
-            throw new NotSupportedException("PDF export is not available in this build");
+            string[] lines = ToText().TrimEnd().Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
+            int pages = Math.Max(1, (lines.Length + 59) / 60);
+            List<string> objects = new List<string>();
+            StringBuilder kids = new StringBuilder();
+            for (int p = 0; p < pages; p++)
+                kids.Append(5 + 2 * p).Append(" 0 R ");
+            PdfDocumentOptions doc = exportOptions.Pdf.DocumentOptions;
+            objects.Add("<< /Type /Catalog /Pages 2 0 R >>");
+            objects.Add("<< /Type /Pages /Kids [" + kids + "] /Count " + pages + " >>");
+            objects.Add("<< /Type /Font /Subtype /Type1 /BaseFont /Courier >>");
+            objects.Add("<< /Title " + PdfString(doc.Title) + " /Author " + PdfString(doc.Author) + " /Subject " + PdfString(doc.Subject) +
+                " /Keywords " + PdfString(doc.Keywords) + " /Creator " + PdfString(doc.Application) + " >>");
+            for (int p = 0; p < pages; p++)
+            {
+                StringBuilder content = new StringBuilder("BT /F1 10 Tf 12 TL 40 750 Td\n");
+                for (int i = p * 60; i < Math.Min(lines.Length, p * 60 + 60); i++)
+                    content.Append(PdfString(lines[i])).Append(" Tj T*\n");
+                content.Append("ET");
+                objects.Add("<< /Type /Page /Parent 2 0 R /MediaBox [0 0 612 792] /Resources << /Font << /F1 3 0 R >> >> /Contents " + (6 + 2 * p) + " 0 R >>");
+                objects.Add("<< /Length " + Encoding.ASCII.GetByteCount(content.ToString()) + " >>\nstream\n" + content + "\nendstream");
+            }
+            StringBuilder pdf = new StringBuilder("%PDF-1.4\n");
+            List<int> offsets = new List<int>();
+            for (int i = 0; i < objects.Count; i++)
+            {
+                offsets.Add(Encoding.ASCII.GetByteCount(pdf.ToString()));
+                pdf.Append(i + 1).Append(" 0 obj\n").Append(objects[i]).Append("\nendobj\n");
+            }
+            int xref = Encoding.ASCII.GetByteCount(pdf.ToString());
+            pdf.Append("xref\n0 ").Append(objects.Count + 1).Append("\n0000000000 65535 f \n");
+            foreach (int offset in offsets)
+                pdf.Append(offset.ToString("D10")).Append(" 00000 n \n");
+            pdf.Append("trailer\n<< /Size ").Append(objects.Count + 1).Append(" /Root 1 0 R /Info 4 0 R >>\nstartxref\n").Append(xref).Append("\n%%EOF\n");
+            File.WriteAllText(path, pdf.ToString(), Encoding.ASCII);
+        }
+
+        static string PdfString(string text)
+        {
+            StringBuilder sb = new StringBuilder("(");
+            foreach (char ch in text ?? "")
+            {
+                if (ch == '(' || ch == ')' || ch == '\\')
+                    sb.Append('\\');
+                sb.Append(ch < 128 ? ch : '?');
+            }
+            return sb.Append(')').ToString();
         }
 
         /// <summary>The preview: the printed lines in a read-only window.</summary>

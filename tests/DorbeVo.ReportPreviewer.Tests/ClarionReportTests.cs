@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.IO;
+using DevExpress.XtraPrinting;
 using DevExpress.XtraReports.Parameters;
 using DevExpress.XtraReports.UI;
 using RptPreviewer;
@@ -58,6 +59,13 @@ public class ClarionReportTests
         rpt.ExportText(output, false);
 
         Assert.Equal(new[] { "Rome customers", "Cid Rome", "Ann Rome" }, File.ReadAllLines(output));
+
+        string pdf = Path.ChangeExtension(lib, ".pdf");
+        rpt.ExportPDF(pdf, false, "app", "me", "", "", "Customers", PdfJpegImageQuality.High, "", false);
+        string pdfText = File.ReadAllText(pdf);
+        Assert.StartsWith("%PDF-", pdfText);
+        Assert.Contains("(Cid Rome) Tj", pdfText);
+        Assert.Contains("/Title (Customers)", pdfText);
         Assert.False(rpt.LoadLibrary(lib + ".missing"));
     }
 }
