@@ -123,7 +123,7 @@ namespace Clarion.Driver
             return -1;
         }
 
-        /// <summary>Writes the tables of a file of several tables; none left removes the file.</summary>
+        /// <summary>Writes the tables of a file of several tables.</summary>
         static void WriteSections(string sPath, List<KeyValuePair<string, byte[]>> l)
         {
             string sTemp = sPath + ".tmp";
