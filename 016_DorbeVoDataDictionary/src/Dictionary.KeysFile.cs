@@ -1,7 +1,6 @@
 using System;
 using ICSharpCode.Core;
 using Clarion;
-using Clarion;
 using Dictionary=DorbeVo.DataDictionary.DataDictionaryFile;
 
 namespace DorbeVo.DataDictionary
@@ -84,7 +83,7 @@ namespace DorbeVo.DataDictionary
 			}
 			set
 			{
-				// The owner string is the dictionary path followed by "\!Keys". The getter always
+				// The file name is the dictionary path followed by "\!Keys". The getter always
 				// returns the bare table name.
 				this.file[Clarion.PROP.NAME] = value + @"\!Keys";
 				base.FileName = value;

@@ -1,7 +1,6 @@
 using System;
 using ICSharpCode.Core;
 using Clarion;
-using Clarion;
 using Dictionary=DorbeVo.DataDictionary.DataDictionaryFile;
 
 namespace DorbeVo.DataDictionary
@@ -80,7 +79,7 @@ namespace DorbeVo.DataDictionary
 			}
 			set
 			{
-				// The owner string is the dictionary path followed by "\!Mappings". The getter
+				// The file name is the dictionary path followed by "\!Mappings". The getter
 				// always returns the bare table name.
 				this.file[Clarion.PROP.NAME] = value + @"\!Mappings";
 				base.FileName = value;
