@@ -3,7 +3,6 @@ using ICSharpCode.SharpDevelop;
 using ICSharpCode.SharpDevelop.Gui;
 using ICSharpCode.SharpDevelop.Project;
 using DorbeVo.Ide.Core;
-using ICSharpCode.SharpDevelop.Services;
 
 namespace Clarion.ASL
 {
