@@ -65,10 +65,10 @@ namespace ReportConvert
                         }
                     }
 
-                    // Read back before OnParseFinished, since the listener may have chosen a file
-                    // name other than the one passed in.
-                    newLibFilename = listener.LibraryFilename;
+                    // Read back after OnParseFinished, since the listener chooses the file name
+                    // there when none was passed in.
                     listener.OnParseFinished();
+                    newLibFilename = listener.LibraryFilename;
                 }
             }
 
