@@ -20,7 +20,6 @@ namespace Clarion.Dct
         public object Item { get; private set; }
         public string Change { get; private set; }
         public string Cause { get; private set; }
-        public bool Cancel { get; set; }
     }
 
     public class Win32Dictionary
@@ -32,11 +31,6 @@ namespace Clarion.Dct
         public Win32Dictionary(string fileName)
         {
             this.fileName = fileName;
-        }
-
-        public string FileName
-        {
-            get { return fileName; }
         }
 
         public void Renamed(string newName)

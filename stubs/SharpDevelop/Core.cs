@@ -216,8 +216,6 @@ namespace ICSharpCode.Core
     /// <summary>A command the host runs from an add-in entry.</summary>
     public abstract class AbstractCommand
     {
-        public object Owner { get; set; }
-
         public abstract void Run();
     }
 

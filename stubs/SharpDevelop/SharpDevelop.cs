@@ -328,7 +328,6 @@ namespace ICSharpCode.SharpDevelop.Gui
 
         public string Name { get; private set; }
         public string Description { get; set; }
-        public string Category { get; set; }
     }
 }
 
