@@ -6,6 +6,9 @@ using DevExpress.XtraReports.Design;
 using RWClasses;
 using Xunit;
 
+// the window tests take turns: one Windows Forms loop under Mono
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 public class WizardPageTests
 {
     [Fact]
