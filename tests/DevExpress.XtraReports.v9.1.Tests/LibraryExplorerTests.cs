@@ -1,5 +1,7 @@
 using System.Linq;
 using System.Windows.Forms;
+using DevExpress.XtraBars.Docking;
+using DevExpress.XtraReports.Native;
 using DevExpress.XtraReports.UI;
 using DevExpress.XtraReports.UserDesigner;
 using Xunit;
@@ -21,19 +23,18 @@ public class LibraryExplorerTests
         {
             var panel = new XRDesignPanel { Dock = DockStyle.Fill };
             var manager = new ReportLibraryManager { XRDesignPanel = panel };
-            var explorer = new LibraryExplorerControl { ReportLibraryManager = manager, Dock = DockStyle.Left };
             form.Controls.Add(panel);
-            form.Controls.Add(explorer);
+            var dock = new LibraryExplorerDockPanel(new DockManager(form), DockingStyle.Left) { ReportLibraryManager = manager };
             form.Show();
             manager.ReportLibrary = lib;
 
-            var tree = explorer.Controls.OfType<LibraryExplorerTreeView>().Single();
+            // the designer opens a report of the library with its name ready to edit
+            Assert.True(dock.Init(lib.LibraryItems[0]));
+            var tree = dock.Controls.OfType<LibraryExplorerControl>().Single().Controls.OfType<LibraryExplorerTreeView>().Single();
             Assert.Equal(new[] { "Invoices", "Customers" }, tree.RootLibraryNode.Nodes.Cast<TreeNode>().Select(n => n.Text));
-
-            explorer.SelectReportLibraryItem(lib.LibraryItems[0]);
-            explorer.OpenSelectedItem();
             Assert.Equal("Invoices", panel.Report.Name);
             Assert.Contains("Invoice list", panel.Controls.OfType<TextBox>().Single().Text);
+            Assert.Equal("Invoices", tree.Controls.OfType<TextBoxEditor>().Single().Text);
 
             manager.CopyReport(lib.LibraryItems[1]);
             manager.PasteReport();
