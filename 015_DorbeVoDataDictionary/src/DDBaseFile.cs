@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Clarion;
-using Clarion;
 using DorbeVo.DataDictionary.Design;
 using ICSharpCode.Core;
 using ICSharpCode.SharpDevelop.Gui;

@@ -563,7 +563,7 @@ namespace DorbeVo.DataDictionary
 	    protected string DataTypeToString(Design.DictionaryItemClipboardFormat format)
 	    {
 	        string initialValue = null;
-	        // Only ClarionCode and Default include the initial value. They are then mapped to
+	        // Only ClarionCode and Simple include the initial value. They are then mapped to
 	        // ClarionCodeOtherFormat and Name when passed to the static builder.
 	        if (format == Design.DictionaryItemClipboardFormat.ClarionCode ||
 	            format == Design.DictionaryItemClipboardFormat.Simple)

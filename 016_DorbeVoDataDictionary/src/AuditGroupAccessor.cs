@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using ICSharpCode.Core;
 using Clarion;
-using Clarion;
 using Dictionary=DorbeVo.DataDictionary.DataDictionaryFile;
 
 namespace DorbeVo.DataDictionary

@@ -1,6 +1,5 @@
 using ICSharpCode.Core;
 using Clarion;
-using Clarion;
 using Dictionary=DorbeVo.DataDictionary.DataDictionaryFile;
 
 namespace DorbeVo.DataDictionary

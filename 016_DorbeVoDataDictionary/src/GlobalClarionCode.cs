@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Clarion;
-using Clarion;
 
 namespace DorbeVo.DataDictionary
 {
