@@ -36,11 +36,12 @@ namespace DevExpress.XtraReports.UI
     public class XRControl : Component, IBrickOwner
     {
         XRControlCollection controls;
-        XRBindingCollection bindings = new XRBindingCollection();
+        XRBindingCollection bindings;
 
         public XRControl()
         {
             controls = new XRControlCollection(this);
+            bindings = new XRBindingCollection(this);
         }
 
         public string Name { get; set; }
@@ -154,6 +155,7 @@ namespace DevExpress.XtraReports.UI
     {
         public XtraReport Report { get; internal set; }
         public string Name { get; set; }
+        public string DisplayName { get; set; }
         public string Expression { get; set; }
         public object DataSource { get; set; }
         public string DataMember { get; set; }
@@ -177,6 +179,8 @@ namespace DevExpress.XtraReports.UI
 
     public class XRBinding
     {
+        public XRControl Control { get; internal set; }
+
         public XRBinding(string propertyName, object dataSource, string dataMember, string formatString)
         {
             PropertyName = propertyName;
@@ -201,6 +205,19 @@ namespace DevExpress.XtraReports.UI
 
     public class XRBindingCollection : Collection<XRBinding>
     {
+        readonly XRControl owner;
+
+        public XRBindingCollection(XRControl owner)
+        {
+            this.owner = owner;
+        }
+
+        protected override void InsertItem(int index, XRBinding item)
+        {
+            item.Control = owner;
+            base.InsertItem(index, item);
+        }
+
         public void Add(string propertyName, object dataSource, string dataMember, string formatString)
         {
             Add(new XRBinding(propertyName, dataSource, dataMember, formatString));

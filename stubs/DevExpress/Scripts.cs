@@ -1,8 +1,10 @@
 // Stand-in for the script holders of the report library (the property-grid objects that keep the
-// script code of a control's events) and their design-time attributes and editors.
+// script code of a control's events), their design-time attributes and editors, and the property
+// descriptors the designer shows for expressions and data bindings.
 using System;
 using System.ComponentModel;
 using System.Drawing.Design;
+using DevExpress.XtraReports.UI;
 
 namespace DevExpress.XtraReports.UI
 {
@@ -123,5 +125,96 @@ namespace DevExpress.Utils.Design
 {
     public class UniversalTypeConverterEx : ExpandableObjectConverter
     {
+    }
+}
+
+namespace DevExpress.XtraReports.Design
+{
+    /// <summary>A property edited as a report expression: the wrapped property with a text editor.</summary>
+    public class ExpressionPropertyDescriptor : PropertyDescriptor
+    {
+        readonly PropertyDescriptor inner;
+
+        public ExpressionPropertyDescriptor(PropertyDescriptor inner)
+            : base(inner, new Attribute[] { new EditorAttribute(typeof(ScriptEditor), typeof(UITypeEditor)) })
+        {
+            this.inner = inner;
+        }
+
+        public override Type ComponentType { get { return inner.ComponentType; } }
+        public override bool IsReadOnly { get { return inner.IsReadOnly; } }
+        public override Type PropertyType { get { return inner.PropertyType; } }
+        public override bool CanResetValue(object component) { return inner.CanResetValue(component); }
+        public override object GetValue(object component) { return inner.GetValue(component); }
+        public override void ResetValue(object component) { inner.ResetValue(component); }
+        public override void SetValue(object component, object value) { inner.SetValue(component, value); }
+        public override bool ShouldSerializeValue(object component) { return inner.ShouldSerializeValue(component); }
+    }
+
+    /// <summary>The binding of one bindable property of a control, shown under its data bindings.</summary>
+    public class DataBindingPropertyDescriptor : PropertyDescriptor
+    {
+        readonly XRControl control;
+
+        public DataBindingPropertyDescriptor(XRControl control, PropertyDescriptor property, Attribute[] attributes)
+            : base(property.Name, attributes)
+        {
+            this.control = control;
+        }
+
+        public override Type ComponentType { get { return typeof(XRBindingCollection); } }
+        public override bool IsReadOnly { get { return false; } }
+        public override Type PropertyType { get { return typeof(XRBinding); } }
+        public override bool CanResetValue(object component) { return GetValue(component) != null; }
+        public override object GetValue(object component) { return control.DataBindings[Name]; }
+
+        public override void ResetValue(object component)
+        {
+            XRBinding binding = control.DataBindings[Name];
+            if (binding != null)
+                control.DataBindings.Remove(binding);
+        }
+
+        public override void SetValue(object component, object value)
+        {
+            ResetValue(component);
+            if (value != null)
+                control.DataBindings.Add((XRBinding)value);
+        }
+
+        public override bool ShouldSerializeValue(object component) { return false; }
+    }
+
+    /// <summary>Shows a binding as its data member.</summary>
+    public class DataBindingConverter : TypeConverter
+    {
+        public override object ConvertTo(ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value, Type destinationType)
+        {
+            XRBinding binding = value as XRBinding;
+            if (destinationType == typeof(string))
+                return binding == null ? "(none)" : binding.DataMember;
+            return base.ConvertTo(context, culture, value, destinationType);
+        }
+    }
+
+    public static class ReportDesigner
+    {
+        /// <summary>True when the host is the end-user designer rather than the IDE's designer.</summary>
+        public static bool IsEndUserDesigner(System.ComponentModel.Design.IDesignerHost host)
+        {
+            return host is DevExpress.XtraReports.UserDesigner.Native.XRDesignerHost;
+        }
+    }
+}
+
+namespace DevExpress.Serialization.CodeDom
+{
+    public static class SerializationUtils
+    {
+        /// <summary>A component that stands in for a data source while a report is loaded; none here.</summary>
+        public static bool IsFakedComponent(object component)
+        {
+            return false;
+        }
     }
 }
