@@ -9,7 +9,7 @@ namespace DorbeVo.Clarion.Compiler.Tests
     /// Programs of the language compiled by clc through the parser tables (grammar/Clarion.y) and
     /// run under Mono: one per construct family, and the two ways a compile fails.
     /// </summary>
-    public class CompileAndRunTests : IDisposable
+    public partial class CompileAndRunTests : IDisposable
     {
         readonly string m_dir = Path.Combine(Path.GetTempPath(), "cla" + Guid.NewGuid().ToString("N"));
 

@@ -405,7 +405,7 @@ namespace ClarionCompiler.AST
 				CASTModule  oModule = CurrentModule;
 				if(oModule != null)
 				{
-					if(oModule.Name.Equals(result, StringComparison.CurrentCultureIgnoreCase) || oModule.Name.EndsWith("\\" + result, StringComparison.CurrentCultureIgnoreCase))
+					if(oModule.Name.Equals(result, StringComparison.CurrentCultureIgnoreCase) || oModule.Name.EndsWith("\\" + result, StringComparison.CurrentCultureIgnoreCase) || oModule.Name.EndsWith("/" + result, StringComparison.CurrentCultureIgnoreCase))
 						result = null;
 				}
 			}

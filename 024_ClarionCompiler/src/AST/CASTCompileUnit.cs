@@ -2023,7 +2023,7 @@ namespace ClarionCompiler.AST
                                 // prrx holds when the MAP entry names no external file, or names
                                 // the current module either exactly or as a path suffix, compared
                                 // without case.
-                                bool prrx = sExt == null || (sExt.Equals(oModuleX.Name, StringComparison.CurrentCultureIgnoreCase) || oModuleX.Name.EndsWith("\\" + sExt, StringComparison.CurrentCultureIgnoreCase));
+                                bool prrx = sExt == null || (sExt.Equals(oModuleX.Name, StringComparison.CurrentCultureIgnoreCase) || oModuleX.Name.EndsWith("\\" + sExt, StringComparison.CurrentCultureIgnoreCase) || oModuleX.Name.EndsWith("/" + sExt, StringComparison.CurrentCultureIgnoreCase));
 
                                 if (oModule.ProcPrototypesExists)
                                 {

@@ -1149,6 +1149,9 @@ namespace ClarionCompiler.AST
 						StringComparison.CurrentCultureIgnoreCase))
 						||
 				        (oModule.Name.EndsWith(@"\"+sourceFile,
+						StringComparison.CurrentCultureIgnoreCase))
+						||
+				        (oModule.Name.EndsWith("/"+sourceFile,
 						StringComparison.CurrentCultureIgnoreCase)))
 					{
 						sourceFile= null;

@@ -239,10 +239,11 @@ namespace ClarionCompiler.AST
                 if (oModule != null)
                 {
                     // The external module counts as the current one when it matches the whole
-                    // module name or the file part after a backslash. In that case null is
+                    // module name or the file part after a backslash (or slash). In that case null is
                     // returned, as for a non-external variable.
                     if (oModule.Name.Equals(strModule, StringComparison.CurrentCultureIgnoreCase) ||
-                        oModule.Name.EndsWith("\\" + strModule, StringComparison.CurrentCultureIgnoreCase))
+                        oModule.Name.EndsWith("\\" + strModule, StringComparison.CurrentCultureIgnoreCase) ||
+                        oModule.Name.EndsWith("/" + strModule, StringComparison.CurrentCultureIgnoreCase))
                     {
                         strModule = null;
                     }

@@ -145,8 +145,10 @@ namespace ClarionCompiler.ASTCodeGenerator
 				if (decl.ParentObject is CASTModuleDecl)
 				{
 					// Procedures of a module with an external source file are emitted only when
-					// they are DLL imports.
-					if (((CASTModuleDecl)decl.ParentObject).ExternalSourceFile != null)
+					// they are DLL imports, or when that file is the module being generated (the
+					// MEMBER module's copy of the program's MAP entry).
+					if (((CASTModuleDecl)decl.ParentObject).ExternalSourceFile != null &&
+						((CASTProcedureDecl)decl).GetDeclModule() != null)
 					{
 						CASTProcedureDecl procDecl = (CASTProcedureDecl)decl;
 
