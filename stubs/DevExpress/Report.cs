@@ -2,8 +2,8 @@
 // bands as plain objects, a report laid out as XML, and a report library file holding named report
 // layouts. A report prints as lines, one for each printed band, into text, CSV, HTML, RTF, MHT,
 // an XML spreadsheet, PDF or an image; its rows come from its DataSource, sorted by the detail
-// band's sort fields and filtered by FilterString (data-view expression syntax). Only the members
-// the project calls are here.
+// band's sort fields and filtered by FilterString (a report expression, read by the project's
+// expression evaluator). Only the members the project calls are here.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -16,6 +16,7 @@ using System.IO;
 using System.Text;
 using System.Windows.Forms;
 using System.Xml;
+using DevExpress.Data.Filtering.Helpers;
 using DevExpress.XtraPrinting;
 using DevExpress.XtraPrinting.Shape;
 using DevExpress.XtraReports.Parameters;
@@ -558,9 +559,15 @@ namespace DevExpress.XtraReports.UI
             foreach (GroupField f in detail.SortFields)
                 sort.Add(SortItem(f));
             view.Sort = string.Join(", ", sort.ToArray());
-            view.RowFilter = FilterString ?? "";
+            ClaExpressionEvaluator filter = null;
+            if (!string.IsNullOrEmpty(FilterString))
+            {
+                filter = new ClaExpressionEvaluator(((ITypedList)view).GetItemProperties(null), FilterString);
+                filter.Report = this;
+            }
             foreach (DataRowView row in view)
-                yield return row;
+                if (filter == null || filter.Fit(row))
+                    yield return row;
         }
 
         static string SortItem(GroupField f)

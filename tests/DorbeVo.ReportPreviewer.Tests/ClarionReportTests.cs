@@ -53,7 +53,7 @@ public class ClarionReportTests
         Assert.True(rpt.LoadLibrary(lib));
         Assert.Equal(new[] { "Customers", "Empty" }, rpt.GetReportList());
         Assert.True(rpt.OpenReport("customers"));
-        rpt.SetReportFilter("[CITY] = 'Rome'");
+        rpt.SetReportFilter("UPPER(CITY) = 'ROME'");
         rpt.SetOrder("CITY,NAME-");
         rpt.SetParameter("Title", "Rome customers", "The title", false);
         rpt.ExportText(output, false);
