@@ -63,12 +63,7 @@ namespace DevExpress.XtraReports.Parameters
 {
     public enum ParameterType
     {
-        String,
-        DateTime,
-        Int32,
-        Double,
-        Decimal,
-        Boolean
+        String
     }
 
     public class Parameter

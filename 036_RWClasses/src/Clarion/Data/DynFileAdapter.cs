@@ -42,17 +42,12 @@ namespace Clarion.Data
     }
 
     /// <summary>
-    /// Relative file paths of a view are read from the directory of this file (a report library);
-    /// null goes back to the current directory.
+    /// Keeps the directory of this file (a report library) for the relative file paths of a view;
+    /// null goes back to the current directory. This adapter opens no file by those paths.
     /// </summary>
     public static void SetBasePath(string fileName)
     {
       m_sBasePath = string.IsNullOrEmpty(fileName) ? null : Path.GetDirectoryName(Path.GetFullPath(fileName));
-    }
-
-    public static string BasePath
-    {
-      get { return m_sBasePath; }
     }
 
     public RWClasses.RWViewDescriptor ViewDescriptor
@@ -103,29 +98,6 @@ namespace Clarion.Data
           m_ViewDescriptor = dlg.View;
         return result;
       }
-    }
-
-    /// <summary>
-    /// The full path of a file of the view: the path given for its mask, read from the base path
-    /// when relative, else the file name itself.
-    /// </summary>
-    public string GetFilePath(string file)
-    {
-      string path = file;
-      if (m_ViewDescriptor != null && m_ViewDescriptor.FilePaths != null)
-      {
-        foreach (RWClasses.RWPath p in m_ViewDescriptor.FilePaths)
-        {
-          if (string.Equals(p.Mask, file, StringComparison.OrdinalIgnoreCase))
-          {
-            path = p.Path;
-            if (p.IsRelative && m_sBasePath != null)
-              path = Path.Combine(m_sBasePath, path);
-            break;
-          }
-        }
-      }
-      return path;
     }
 
     /// <summary>
