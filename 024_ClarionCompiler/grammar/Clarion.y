@@ -272,6 +272,26 @@ member      : sep
             | include sep
             | datadecl sep
             | proto sep
+            | propdecl sep
+            | propdecl sep accessors END
+            ;
+
+/* Name PROPERTY, type: propertydecl0 makes the property at the word, propertydecl1 gives it the
+   type; GETTER / SETTER (getter0, setter0) open the accessor procedures of the class, whose
+   data and CODE follow; getter1 / setter1 close each, END closes the property. */
+propdecl    : prophd COMMA partype                  {propertydecl1}
+            ;
+prophd      : LABEL PROPERTY                        {propertydecl0}
+            ;
+accessors   : accessor
+            | accessors accessor
+            ;
+accessor    : getterkw datas codesec                {getter1}
+            | setterkw datas codesec                {setter1}
+            ;
+getterkw    : GETTER                                {getter0}
+            ;
+setterkw    : SETTER                                {setter0}
             ;
 
 simpdecl    : vardecl                               {constraint}
@@ -446,6 +466,12 @@ routines    : %empty
             | routines routine
             ;
 routine     : routinehd stmts                       {body2}
+            | routinehd stmts routdata codekw stmts {body2}
+            ;
+/* a routine's DATA section: code0 at DATA, routine2 moves the declarations into the routine */
+routdata    : datakw datas                          {routine2}
+            ;
+datakw      : DATA                                  {code0}
             ;
 routinehd   : RLABEL ROUTINE                        {routine1}
             ;
@@ -492,6 +518,7 @@ stmt        : name asgnop expr                      {stmtasgn}
             | loophead stmts END                    {stmtloop}
             | loophead stmts UNTIL expr             {stmtloopuntil}
             | loophead stmts WHILE expr             {stmtloopwhile}
+            | foreachhd stmts END                   {stmtforeach}
             ;
 
 asgnop      : EQ | AEQ | DAS | PLUS EQ | MINUS EQ | MUL EQ | DIV EQ
@@ -580,6 +607,11 @@ loophead    : loopkw
 loopto      : loopkw name EQ expr TO expr           {loophd3}
             ;
 loopkw      : LOOP                                  {loop0}
+            ;
+/* FOREACH variable IN collection: foreach0 opens it, foreachhd takes both expressions */
+foreachhd   : foreachkw name IN expr                {foreachhd}
+            ;
+foreachkw   : FOREACH                               {foreach0}
             ;
 
 /* ---- expressions ---- */

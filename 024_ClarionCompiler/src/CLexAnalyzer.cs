@@ -362,6 +362,11 @@ namespace ClarionCompiler
                                 if (m_iInQuery == 0)
                                     m_oTokenNext.Kind = LexemEnum.ID;
                             }
+                            else if ((m_oTokenNext.Kind == LexemEnum.DATA) || (m_oTokenNext.Kind == LexemEnum.CODE))
+                            {
+                                // alone on their line (see the scanner) they open a routine's
+                                // DATA section and its CODE
+                            }
                             else if ((m_iInQuery <= 0) || ((m_oTokenNext.Kind != LexemEnum.GROUP) && (m_oTokenNext.Kind != LexemEnum.JOIN)))
                                 m_oTokenNext.Kind = LexemEnum.ID;
                         }

@@ -8,8 +8,9 @@
 //  - ACTION .. DATA: structure words; after DATA, before PUBLIC: words a dot or the C7 mode demotes;
 //  - PUBLIC .. before SLAB: attribute words (kept only right after a comma in an attribute list);
 //  - in a PRAGMA string every word up to RLAB is an identifier;
-//  - CAnalyzer.2.cs: kinds 38..140 (less the gap 83..106) may restart the parse after an error,
-//    RECORD .. INSTANCE are reported as reserved keywords, kinds from 201 on only after 3 tokens;
+//  - CAnalyzer.2.cs: kinds _GT_ .. FORM (less the gap XOR .. EQUALS) may restart the parse after
+//    an error, RECORD .. INSTANCE are reported as reserved keywords, kinds from MAX_ID on only
+//    after 3 tokens;
 //  - MIN_STMTS .. MAX_ID bound the words an EQUATE may not alias; OR .. QSTNG the words an
 //    equate value may not name; the preprocessor reads an expression up to _AMPERSAND_.
 namespace ClarionCompiler
@@ -100,6 +101,8 @@ namespace ClarionCompiler
         UNTIL,
         WHILE,
         YIELD,
+        GETTER,
+        SETTER,
         NOT,
         OR,
         XOR,
@@ -116,6 +119,7 @@ namespace ClarionCompiler
         PARAMS,
         OUT,
         REF,
+        IN,
 
         // Words of the data sections and of queries
         PROGRAM,
@@ -123,6 +127,7 @@ namespace ClarionCompiler
         MAP,
         SECTION,
         EQUATE,
+        PROPERTY,
         FROM,
         WHERE,
         SELECT,

@@ -185,20 +185,21 @@ namespace ClarionCompiler.AST
         }
 
         /// <summary>
-        /// When no setter modifier was given, the one from the resolved setter procedure is copied
-        /// in once; later calls reuse the stored value.
+        /// When no setter modifier was given, the one of the resolved setter procedure is taken.
         /// </summary>
         public EAccessModifier GetSetterAccessModifier()
         {
             CASTProcedureDefinition prop = GetResolvedSetter();
-            if (prop != null && SetterAccessModifier == EAccessModifier.NA)   //for overriden member, such as Type MyProperty,DERIVED  property
+            // The resolved accessor's modifier is read, not stored: the stored one is the given one.
+            EAccessModifier mod = SetterAccessModifier;
+            if (prop != null && mod == EAccessModifier.NA)   //for overriden member, such as Type MyProperty,DERIVED  property
             {
                 prop.ProcessAccessModifiers();
-                this.SetterAccessModifier = prop.AccessModifier;
+                mod = prop.AccessModifier;
             }
             // Falls back to the property's modifier when neither the declaration nor the resolved
             // setter supplies one.
-            return SetterAccessModifier == EAccessModifier.NA ? this.AccessModifier : SetterAccessModifier;
+            return mod == EAccessModifier.NA ? this.AccessModifier : mod;
         }
 
         /// <summary>
@@ -207,12 +208,14 @@ namespace ClarionCompiler.AST
         public EAccessModifier GetGetterAccessModifier()
         {
             CASTProcedureDefinition prop = GetResolvedGetter();
-            if (prop != null && GetterAccessModifier == EAccessModifier.NA)   //for overriden member, such as  Type MyProperty,DERIVED property
+            // The resolved accessor's modifier is read, not stored: the stored one is the given one.
+            EAccessModifier mod = GetterAccessModifier;
+            if (prop != null && mod == EAccessModifier.NA)   //for overriden member, such as  Type MyProperty,DERIVED property
             {
                 prop.ProcessAccessModifiers();
-                this.GetterAccessModifier = prop.AccessModifier;
+                mod = prop.AccessModifier;
             }
-            return GetterAccessModifier == EAccessModifier.NA ? this.AccessModifier : GetterAccessModifier;
+            return mod == EAccessModifier.NA ? this.AccessModifier : mod;
         }
 
         public EAccessModifier GetterAccessModifier

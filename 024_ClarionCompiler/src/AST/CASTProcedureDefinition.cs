@@ -643,6 +643,14 @@ namespace ClarionCompiler.AST{
 							if(m_oResolvedName is CASTPropertyDecl){
 								CASTPropertyDecl oProp = (CASTPropertyDecl)m_oResolvedName;
 								ProcessAccessModifiers();
+								// An accessor with no access attribute takes the property's
+								// (NA), so only a given one is checked against it.
+								EAccessModifier eAccessorMod = EAccessModifier.NA;
+								if(AttributesExists)
+									foreach(CASTAttribute oAttr in Attributes)
+										if(oAttr.AttrType == EASTAttributeType.PUBLIC || oAttr.AttrType == EASTAttributeType.PRIVATE
+											|| oAttr.AttrType == EASTAttributeType.PROTECTED || oAttr.AttrType == EASTAttributeType.INTERNAL)
+											eAccessorMod = AccessModifier;
 								if(isGet){
 									CASTProcedureDefinition oGetter = oProp.GetResolvedGetter();
 									// A second getter is reported at the later of the two
@@ -654,7 +662,7 @@ namespace ClarionCompiler.AST{
 									}else{
 										oProp.SetResolvedGetter(this);
 									}
-									oProp.GetterAccessModifier = AccessModifier;
+									oProp.GetterAccessModifier = eAccessorMod;
 								}else if(isSet){
 									CASTProcedureDefinition oSetter = oProp.GetResolvedSetter();
 									if(oSetter!=null && !Inline){
@@ -663,7 +671,7 @@ namespace ClarionCompiler.AST{
 									}else{
 										oProp.SetResolvedSetter(this);
 									}
-									oProp.SetterAccessModifier = AccessModifier;
+									oProp.SetterAccessModifier = eAccessorMod;
 								}else if(!Inline){
 									string strType;
 									if(oProp.GetOnly)

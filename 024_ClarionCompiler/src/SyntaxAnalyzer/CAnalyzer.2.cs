@@ -9,13 +9,13 @@ namespace ClarionCompiler.SyntaxAnalyzer
 	public partial class CAnalyzer : CASTElement
 	{
 		// Границы кодов лексем, используемые при восстановлении после ошибок
-		private const int RECOVERY_FIRST_KIND = 38;
-		private const int RECOVERY_LAST_KIND = 140;
-		private const int RECOVERY_GAP_LOW = 82;
-		private const int RECOVERY_GAP_HIGH = 107;
+		private const int RECOVERY_FIRST_KIND = (int)LexemEnum._GT_;
+		private const int RECOVERY_LAST_KIND = (int)LexemEnum.FORM;
+		private const int RECOVERY_GAP_LOW = (int)LexemEnum.OR;
+		private const int RECOVERY_GAP_HIGH = (int)LexemEnum.ORDERBY;
 
 		// Граница кодов лексем при выдаче сообщения об ошибке
-		private const int REPORT_KIND_LIMIT = 201;
+		private const int REPORT_KIND_LIMIT = (int)LexemEnum.MAX_ID;
 
 		//**********************************************************************
 		// Метод:		Analyzer::Process
