@@ -23,7 +23,7 @@ namespace ClarionCompiler
                 Console.Error.WriteLine("clc: " + ex.Message);
                 return 1;
             }
-            bool bHelp = list.Count == 1 && (list[0] == "/?" || list[0] == "-?" ||
+            bool bHelp = list.Count == 1 && (list[0] == "/?" ||
                 list[0].Equals("/help", StringComparison.OrdinalIgnoreCase));
             CompilerResults results = new Compiler().CompileFilesAndSources(list.ToArray(), null, true, false);
             if (bHelp)

@@ -1030,7 +1030,7 @@ namespace ClarionCompiler.ASTCodeGenerator
 			string pathToSetting = System.Configuration.ConfigurationManager.AppSettings["CSharpCompiler"];
 			if (!String.IsNullOrEmpty(pathToSetting))
 				return pathToSetting;
-			// The compiler is always the .NET Framework 4.0 csc.exe, whatever framework the tool
+			// Otherwise the compiler is the .NET Framework 4.0 csc.exe, whatever framework the tool
 			// itself runs on. If it is not installed, a plain Exception is thrown.
 			string pathToCompiler = Microsoft.Build.Utilities.ToolLocationHelper.GetPathToDotNetFrameworkFile("Csc.exe", Microsoft.Build.Utilities.TargetDotNetFrameworkVersion.Version40);
 			if (pathToCompiler == null) 
