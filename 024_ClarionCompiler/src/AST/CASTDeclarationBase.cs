@@ -561,30 +561,25 @@ namespace ClarionCompiler.AST
         /// </summary>
         public static CASTDeclaration Preload(Type oType, CASTCompileUnit oUnit)
         {
-            CASTDeclaration oDecl;
-            if (oType.IsEnum)
-                oDecl = new CASTEnumDecl(oType.Name, null);
-            else if (oType.IsValueType)
-                oDecl = new CASTStructDecl();
-            else
-                oDecl = new CASTClassDecl(oType.IsInterface);
-            oDecl.m_strOriginalName = oType.Name;
-            oDecl.m_strName = oType.Name;
-            oDecl.Imported = true;
-            return oDecl;
+            return Preload(oType.Name, oType.IsEnum, oType.IsValueType, oType.IsInterface);
         }
 
         public static CASTDeclaration Preload(M.TypeDefinition oType, CASTCompileUnit oUnit)
         {
+            return Preload(oType.Name, oType.IsEnum, oType.IsValueType, oType.IsInterface);
+        }
+
+        static CASTDeclaration Preload(string strName, bool bEnum, bool bValueType, bool bInterface)
+        {
             CASTDeclaration oDecl;
-            if (oType.IsEnum)
-                oDecl = new CASTEnumDecl(oType.Name, null);
-            else if (oType.IsValueType)
+            if (bEnum)
+                oDecl = new CASTEnumDecl(strName, null);
+            else if (bValueType)
                 oDecl = new CASTStructDecl();
             else
-                oDecl = new CASTClassDecl(oType.IsInterface);
-            oDecl.m_strOriginalName = oType.Name;
-            oDecl.m_strName = oType.Name;
+                oDecl = new CASTClassDecl(bInterface);
+            oDecl.m_strOriginalName = strName;
+            oDecl.m_strName = strName;
             oDecl.Imported = true;
             return oDecl;
         }
@@ -605,12 +600,15 @@ namespace ClarionCompiler.AST
             return oType;
         }
 
-        /// <summary>Binds generic parameters to the given arguments, in order, on top of context.</summary>
+        /// <summary>
+        /// Binds generic parameters to the given arguments, in order, in a copy of context (the
+        /// caller's context stays as it is).
+        /// </summary>
         public static CASTGenericContext GenGenericContext(CASTGenericContext context, CASTGenericArgCollection args, CASTGenericParamCollection pars)
         {
             if (args == null || pars == null || args.Count == 0)
                 return context;
-            CASTGenericContext res = context == null ? new CASTGenericContext() : context;
+            CASTGenericContext res = context == null ? new CASTGenericContext() : (CASTGenericContext)context.Clone();
             int n = Math.Min(args.Count, pars.Count);
             for (int i = 0; i < n; i++)
                 res[pars[i]] = args[i];
