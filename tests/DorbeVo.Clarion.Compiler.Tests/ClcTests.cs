@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using Xunit;
 
@@ -23,19 +22,7 @@ namespace DorbeVo.Clarion.Compiler.Tests
         int Run(out string output, params string[] args)
         {
             string clc = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "clc.exe");
-            string line = "\"" + string.Join("\" \"", args) + "\"";
-            ProcessStartInfo psi = Type.GetType("Mono.Runtime") != null
-                ? new ProcessStartInfo("mono", "\"" + clc + "\" " + line)
-                : new ProcessStartInfo(clc, line);
-            psi.UseShellExecute = false;
-            psi.RedirectStandardOutput = true;
-            psi.WorkingDirectory = m_dir;
-            using (Process p = Process.Start(psi))
-            {
-                output = p.StandardOutput.ReadToEnd();
-                p.WaitForExit();
-                return p.ExitCode;
-            }
+            return CompileAndRunTests.Exec(clc, "\"" + string.Join("\" \"", args) + "\"", m_dir, out output);
         }
 
         [Fact]

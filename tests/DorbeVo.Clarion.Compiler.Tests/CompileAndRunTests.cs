@@ -25,7 +25,7 @@ namespace DorbeVo.Clarion.Compiler.Tests
             Directory.Delete(m_dir, true);
         }
 
-        static int Exec(string exe, string args, string dir, out string output)
+        internal static int Exec(string exe, string args, string dir, out string output)
         {
             ProcessStartInfo psi = Type.GetType("Mono.Runtime") != null
                 ? new ProcessStartInfo("mono", "\"" + exe + "\" " + args)
