@@ -727,8 +727,6 @@ namespace ClarionCompiler.AST
 			else if (met.Name.IndexOf("Implicit") == -1)
 				return false;
 
-			// Mono.Cecil keeps the return type on a separate return-type object, so it is read
-			// through that object here.
 			TypeReference tRes = met.ReturnType;
 			if (tRes == null)
 				return false;

@@ -93,7 +93,7 @@ namespace ClarionCompiler.AST
             }
 
             // Runs even when Parent is null, so a queue with no parent throws here; when the
-            // parent is not itself a queue it is replaced by a plain GROUP type with the same name
+            // parent is not itself a queue it is replaced by a plain QUEUE type with the same name
             // and position.
             if (!(Parent.ResolvedElement is CASTQueueDecl))
             {
