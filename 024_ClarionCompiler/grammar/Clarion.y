@@ -274,6 +274,12 @@ member      : sep
             | proto sep
             | propdecl sep
             | propdecl sep accessors END
+            | eventhd COMMA typename sep            {eventdecl1}
+            ;
+
+/* Name EVENT, delegate type: eventdecl0 makes the event at the word, eventdecl1 gives it the
+   type on top of the elements. */
+eventhd     : LABEL EVENT                           {eventdecl0}
             ;
 
 /* Name PROPERTY, type: propertydecl0 makes the property at the word, propertydecl1 gives it the
@@ -694,6 +700,8 @@ prim        : INT                                   {primint}
             | newfull                               {expnew1}
             | newarr                                {expnew2}
             | DEFAULTOF LPAR typename RPAR          {defaultof}
+            | TYPEOF partype                        {exptypeof1}
+            | TYPEOF LPAR partype RPAR              {exptypeof2}
             ;
 newfull     : newkw typename arglist                {newtype1}
             | newkw CAT typename arglist            {newtype2}

@@ -120,6 +120,7 @@ namespace ClarionCompiler
         OUT,
         REF,
         IN,
+        TYPEOF,
 
         // Words of the data sections and of queries
         PROGRAM,
@@ -128,6 +129,7 @@ namespace ClarionCompiler
         SECTION,
         EQUATE,
         PROPERTY,
+        EVENT,
         FROM,
         WHERE,
         SELECT,

@@ -3,7 +3,7 @@ using Xunit;
 namespace DorbeVo.Clarion.Compiler.Tests
 {
     /// <summary>
-    /// The rarer families of grammar/Clarion.y (properties, FOREACH, routine DATA sections),
+    /// The rarer families of grammar/Clarion.y (properties, events, TYPEOF, FOREACH, routine DATA sections),
     /// compiled by clc and run like the programs of CompileAndRunTests.
     /// </summary>
     public partial class CompileAndRunTests
@@ -70,6 +70,28 @@ N  LONG
   T = N * 2
 ");
             Assert.Equal("18\n", output);
+        }
+
+        [Fact]
+        public void TypeOfAndAClassEventOfADelegateType()
+        {
+            string output = CompileAndRun(
+@"  PROGRAM
+  MAP
+Notified  PROCEDURE(LONG n),DELEGATE
+  END
+Counter  CLASS,TYPE
+Changed    EVENT,Notified
+v          LONG
+         END
+T  &System.Type
+  CODE
+  T &= TYPEOF(Counter)
+  System.Console.WriteLine(T.GetEvent('Changed').Name)
+  T &= TYPEOF System.Text.StringBuilder
+  System.Console.WriteLine(T.FullName)
+");
+            Assert.Equal("Changed\nSystem.Text.StringBuilder\n", output);
         }
     }
 }
