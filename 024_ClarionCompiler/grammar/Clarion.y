@@ -134,6 +134,7 @@ enumitem    : itemid                                {itemvalue0}
             | itemid LPAR expr RPAR                 {itemvalue1}
             ;
 itemid      : LABEL ITEM                            {itemid1}
+            | ID                                    {itemid0}
             ;
 itemizedecl : itemizehd itemizeattrs sep itemlines END   {itemizedecl}
             ;
@@ -426,6 +427,11 @@ partype     : REF typename                          {vartype1}
             | arrtype                               {vartype0}
             | MUL typename                          {vartype2}
             | CAT typename                          {vartype1}
+            | REF typename LBRA commas RBRA         {vartype4}
+            | OUT typename LBRA commas RBRA         {vartype4}
+            | REF CAT typename LBRA commas RBRA     {vartype5}
+            | OUT CAT typename LBRA commas RBRA     {vartype5}
+            | CAT typename LBRA commas RBRA         {vartype7}
             ;
 
 /* ---- procedures ---- */

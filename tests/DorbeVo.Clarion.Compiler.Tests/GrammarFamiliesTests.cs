@@ -3,7 +3,7 @@ using Xunit;
 namespace DorbeVo.Clarion.Compiler.Tests
 {
     /// <summary>
-    /// The rarer families of grammar/Clarion.y (properties, events, TYPEOF, FOREACH, routine DATA sections),
+    /// The rarer families of grammar/Clarion.y (properties, events, TYPEOF, FOREACH, routine DATA sections, array parameters, enum items),
     /// compiled by clc and run like the programs of CompileAndRunTests.
     /// </summary>
     public partial class CompileAndRunTests
@@ -92,6 +92,55 @@ T  &System.Type
   System.Console.WriteLine(T.FullName)
 ");
             Assert.Equal("Changed\nSystem.Text.StringBuilder\n", output);
+        }
+
+        [Fact]
+        public void ArrayParametersByReferenceAndOut()
+        {
+            string output = CompileAndRun(
+@"  PROGRAM
+  MAP
+Grow  PROCEDURE(REF LONG[] a)
+Make  PROCEDURE(OUT LONG[] a)
+  END
+A  LONG[]
+  CODE
+  Make(A)
+  Grow(A)
+  System.Console.WriteLine(A.Length & ' ' & A[0] & ' ' & A[2])
+
+Make PROCEDURE(OUT LONG[] a)
+  CODE
+  a = NEW LONG[2]
+  a[0] = 5
+
+Grow PROCEDURE(REF LONG[] a)
+B  LONG[]
+  CODE
+  B = NEW LONG[3]
+  B[0] = a[0]
+  B[2] = 9
+  a = B
+");
+            Assert.Equal("3 5 9\n", output);
+        }
+
+        [Fact]
+        public void EnumWithAnItemWrittenAsItsNameAlone()
+        {
+            string output = CompileAndRun(
+@"  PROGRAM
+Color  ENUM
+Red      ITEM
+         Green
+Blue     ITEM(7)
+       END
+C  Color
+  CODE
+  C = Color.Green
+  System.Console.WriteLine(C & ' ' & Color.Blue + 0)
+");
+            Assert.Equal("1 7\n", output);
         }
     }
 }
