@@ -308,6 +308,7 @@ vardecl     : label vtype arglist                   {simpdecl1}
             | label CAT vtype                       {simpdecl3}
             | label vtype LBRA commas RBRA          {simpdecl2}
             | label CAT vtype LBRA commas RBRA      {simpdecl4}
+            | vardecl LBRA commas RBRA              {dim1}
             ;
 
 label       : %empty                                {label0}
@@ -346,7 +347,9 @@ gargs       : garg
 garg        : ID                                    {genrcargs0}
             | ID _LT_ gargs _GT_                    {genrcargs1}
             ;
-/* array types: T[] and T[,] (commas counts the dimensions in the bracket's token) */
+/* array types: T[] and T[,] (commas counts the dimensions in the bracket's token); each further
+   bracket of a jagged array adds an extent (genrctype2; dim0 for a parameter, dim1 for a
+   variable, newarray1 for NEW T[n][]) */
 arrtype     : typename LBRA commas RBRA             {genrctype1}
             | arrtype LBRA commas RBRA              {genrctype2}
             ;
@@ -432,6 +435,7 @@ partype     : REF typename                          {vartype1}
             | REF CAT typename LBRA commas RBRA     {vartype5}
             | OUT CAT typename LBRA commas RBRA     {vartype5}
             | CAT typename LBRA commas RBRA         {vartype7}
+            | partype LBRA commas RBRA              {dim0}
             ;
 
 /* ---- procedures ---- */
@@ -715,6 +719,7 @@ newfull     : newkw typename arglist                {newtype1}
 newarr      : newkw typename LBRA exprs RBRA        {newarray0}
             | newkw CAT typename LBRA exprs RBRA    {newarray0}
             | newkw LBRA exprs RBRA                 {newarray0}
+            | newarr LBRA commas RBRA               {newarray1}
             ;
 newkw       : NEW                                   {new0}
             ;

@@ -3,7 +3,7 @@ using Xunit;
 namespace DorbeVo.Clarion.Compiler.Tests
 {
     /// <summary>
-    /// The rarer families of grammar/Clarion.y (properties, events, TYPEOF, FOREACH, routine DATA sections, array parameters, enum items),
+    /// The rarer families of grammar/Clarion.y (properties, events, TYPEOF, FOREACH, routine DATA sections, array parameters, jagged arrays, enum items),
     /// compiled by clc and run like the programs of CompileAndRunTests.
     /// </summary>
     public partial class CompileAndRunTests
@@ -141,6 +141,30 @@ C  Color
   System.Console.WriteLine(C & ' ' & Color.Blue + 0)
 ");
             Assert.Equal("1 7\n", output);
+        }
+
+        [Fact]
+        public void JaggedArrayVariableNewAndParameter()
+        {
+            string output = CompileAndRun(
+@"  PROGRAM
+  MAP
+Total  PROCEDURE(REF LONG[][] j),LONG
+  END
+J  LONG[][]
+  CODE
+  J = NEW LONG[2][]
+  J[0] = NEW LONG[3]
+  J[1] = NEW LONG[1]
+  J[0][2] = 4
+  J[1][0] = 6
+  System.Console.WriteLine(Total(J) & ' ' & J[0].Length)
+
+Total PROCEDURE(REF LONG[][] j)
+  CODE
+  RETURN j[0][2] + j[1][0]
+");
+            Assert.Equal("10 3\n", output);
         }
     }
 }
