@@ -506,6 +506,7 @@ stmtline    : sep
 
 stmt        : name asgnop expr                      {stmtasgn}
             | name arglist                          {stmtcall}
+            | LPAR expr RPAR LPAR exprs RPAR        {stmtcall2}
             | retkw                                 {stmtreturn0}
             | retkw expr                            {stmtreturn1}
             | yieldkw expr                          {stmtyield2}
@@ -706,6 +707,8 @@ prim        : INT                                   {primint}
             | TRUE                                  {primtrue}
             | FALSE                                 {primfalse}
             | LPAR expr RPAR                        {primpar}
+            | LPAR expr RPAR LPAR exprs RPAR        {primcall1}
+            | LPAR expr RPAR LBRA exprs RBRA        {name5}
             | name
             | newfull                               {expnew1}
             | newarr                                {expnew2}

@@ -3,7 +3,7 @@ using Xunit;
 namespace DorbeVo.Clarion.Compiler.Tests
 {
     /// <summary>
-    /// The rarer families of grammar/Clarion.y (properties, events, TYPEOF, FOREACH, routine DATA sections, array parameters, jagged arrays, enum items),
+    /// The rarer families of grammar/Clarion.y (properties, events, TYPEOF, FOREACH, routine DATA sections, array parameters, jagged arrays, calls and indices on a parenthesized expression, enum items),
     /// compiled by clc and run like the programs of CompileAndRunTests.
     /// </summary>
     public partial class CompileAndRunTests
@@ -165,6 +165,23 @@ Total PROCEDURE(REF LONG[][] j)
   RETURN j[0][2] + j[1][0]
 ");
             Assert.Equal("10 3\n", output);
+        }
+
+        [Fact]
+        public void CallsAndIndicesOnAParenthesizedExpression()
+        {
+            string output = CompileAndRun(
+@"  PROGRAM
+A  LONG[]
+S  &System.Text.StringBuilder
+  CODE
+  A = NEW LONG[3]
+  A[1] = 7
+  S &= NEW System.Text.StringBuilder()
+  (S.Append('ab').Append)('cd')
+  System.Console.WriteLine((A)[1] & ' ' & (S.ToString)() & ' ' & (S.ToString().Substring)(1, 2))
+");
+            Assert.Equal("7 abcd bc\n", output);
         }
     }
 }
