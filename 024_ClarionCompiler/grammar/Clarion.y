@@ -506,6 +506,7 @@ stmtline    : sep
 
 stmt        : name asgnop expr                      {stmtasgn}
             | name arglist                          {stmtcall}
+            | name LBRA exprs RBRA LPAR exprs RPAR  {stmtcall1}
             | LPAR expr RPAR LPAR exprs RPAR        {stmtcall2}
             | retkw                                 {stmtreturn0}
             | retkw expr                            {stmtreturn1}
@@ -730,6 +731,8 @@ name        : gtype                                 {sid}
             | name DOT gtype                        {bsid}
             | name LPAR exprs RPAR                  {primcall}
             | name LBRA exprs RBRA                  {name2}
+            | name LPAR exprs RPAR LBRA exprs RBRA  {name3}
+            | name LBRA exprs RBRA LPAR exprs RPAR  {name4}
             | name propbody                         {cpropr}
             ;
 /* property access: control{PROP:x[, index]} */

@@ -168,7 +168,7 @@ Total PROCEDURE(REF LONG[][] j)
         }
 
         [Fact]
-        public void CallsAndIndicesOnAParenthesizedExpression()
+        public void CallsAndIndicesOnAParenthesizedExpressionAndOnACallResult()
         {
             string output = CompileAndRun(
 @"  PROGRAM
@@ -179,9 +179,34 @@ S  &System.Text.StringBuilder
   A[1] = 7
   S &= NEW System.Text.StringBuilder()
   (S.Append('ab').Append)('cd')
-  System.Console.WriteLine((A)[1] & ' ' & (S.ToString)() & ' ' & (S.ToString().Substring)(1, 2))
+  System.Console.WriteLine((A)[1] & ' ' & (S.ToString)() & ' ' & (S.ToString().Substring)(1, 2) & ' ' & S.ToString().ToCharArray()[2])
 ");
-            Assert.Equal("7 abcd bc\n", output);
+            Assert.Equal("7 abcd bc c\n", output);
+        }
+
+        [Fact]
+        public void DelegateArrayElementCalledAsExpressionAndAsStatement()
+        {
+            string output = CompileAndRun(
+@"  PROGRAM
+  MAP
+Fn   PROCEDURE(LONG n),LONG,DELEGATE
+Dbl  PROCEDURE(LONG n),LONG
+  END
+F  Fn[]
+T  LONG
+  CODE
+  F = NEW Fn[1]
+  F[0] = NEW Fn(Dbl)
+  F[0](5)
+  System.Console.WriteLine(F[0](4) & ' ' & T)
+
+Dbl PROCEDURE(LONG n)
+  CODE
+  T += n
+  RETURN n * 2
+");
+            Assert.Equal("8 9\n", output);
         }
     }
 }
