@@ -452,6 +452,7 @@ bodycode    : codesec                               {body1}
 prochead    : SLABEL genopt PROCEDURE profile rettype          {procdef}
             | SLABEL genopt FUNCTION profile rettype           {procdef}
             | SLABEL genopt DOT ID genopt PROCEDURE profmeth rettype   {procdef}
+            | SLABEL genopt DOT ID genopt DOT ID genopt PROCEDURE profmeth3 rettype   {procdef}
             ;
 genopt      : %empty
             ;
@@ -466,6 +467,13 @@ profmeth    : procdefkw2                            {profile0}
             | procdefkw2 LPAR params RPAR           {profile2}
             ;
 procdefkw2  : %empty                                {procdef2}
+            ;
+/* Outer.Class.Method PROCEDURE: procdef3 reads the three names */
+profmeth3   : procdefkw3                            {profile0}
+            | procdefkw3 LPAR RPAR                  {profile1}
+            | procdefkw3 LPAR params RPAR           {profile2}
+            ;
+procdefkw3  : %empty                                {procdef3}
             ;
 rettype     : %empty
             | COMMA typename

@@ -3,8 +3,10 @@ using Xunit;
 namespace DorbeVo.Clarion.Compiler.Tests
 {
     /// <summary>
-    /// The rarer families of grammar/Clarion.y (properties, events, TYPEOF, FOREACH, routine DATA sections, array parameters, jagged arrays, calls and indices on a parenthesized expression, enum items),
-    /// compiled by clc and run like the programs of CompileAndRunTests.
+    /// The rarer families of grammar/Clarion.y (properties, events, TYPEOF, FOREACH, routine DATA
+    /// sections, array parameters, jagged arrays, calls and indices on a parenthesized expression,
+    /// enum items, interface method implementations), compiled by clc and run like the programs
+    /// of CompileAndRunTests.
     /// </summary>
     public partial class CompileAndRunTests
     {
@@ -207,6 +209,31 @@ Dbl PROCEDURE(LONG n)
   RETURN n * 2
 ");
             Assert.Equal("8 9\n", output);
+        }
+
+        [Fact]
+        public void InterfaceMethodImplementedAsClassInterfaceMethod()
+        {
+            string output = CompileAndRun(
+@"  PROGRAM
+IShape  INTERFACE,TYPE
+Area      PROCEDURE(),LONG
+        END
+Box  CLASS,IMPLEMENTS(IShape),TYPE
+W      LONG
+     END
+B  Box()
+S  &IShape
+  CODE
+  B.W = 6
+  S &= B
+  System.Console.WriteLine(S.Area())
+
+Box.IShape.Area PROCEDURE()
+  CODE
+  RETURN SELF.W * 2
+");
+            Assert.Equal("12\n", output);
         }
     }
 }

@@ -614,6 +614,9 @@ namespace ClarionCompiler.ASTCodeGenerator
         if (m_def.Interface == null) return;
         tpr = CASTTypeConverter.ConvertType(m_def.Interface);
         tpr = FixGeneric(tpr);
+        // the interface name is written without global:: (Mono's C# compiler takes no alias
+        // qualifier in an explicit implementation's name)
+        tpr.Options &= ~CodeTypeReferenceOptions.GlobalReference;
 
         met.PrivateImplementationType = tpr;
       }
