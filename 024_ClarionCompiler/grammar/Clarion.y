@@ -672,9 +672,13 @@ notexpr     : NOT notexpr                           {exprnot}
 cmpexpr     : cmpexpr relop asexpr                  {exprcond}
             | asexpr
             ;
-/* expr AS type (conversion), TRYAS (strict), IS (type test); &type for a reference. */
+/* expr AS type (conversion), TRYAS (strict), IS (type test); &type for a reference; T[] for an
+   array type, each further [] of a jagged one added by expas5. */
 asexpr      : asexpr askw typename                  {expas1}
             | asexpr askw CAT typename              {expas2}
+            | asexpr askw typename LBRA commas RBRA {expas3}
+            | asexpr askw CAT typename LBRA commas RBRA   {expas4}
+            | asexpr LBRA commas RBRA               {expas5}
             | catexpr
             ;
 askw        : AS | TRYAS | IS

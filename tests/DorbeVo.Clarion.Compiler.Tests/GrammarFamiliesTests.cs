@@ -4,7 +4,7 @@ namespace DorbeVo.Clarion.Compiler.Tests
 {
     /// <summary>
     /// The rarer families of grammar/Clarion.y (properties, events, TYPEOF, FOREACH, routine DATA
-    /// sections, array parameters, jagged arrays, calls and indices on a parenthesized expression,
+    /// sections, array parameters, jagged arrays, AS to an array type, calls and indices on a parenthesized expression,
     /// enum items, interface method implementations), compiled by clc and run like the programs
     /// of CompileAndRunTests.
     /// </summary>
@@ -234,6 +234,24 @@ Box.IShape.Area PROCEDURE()
   RETURN SELF.W * 2
 ");
             Assert.Equal("12\n", output);
+        }
+
+        [Fact]
+        public void ObjectConvertedToArrayAndJaggedArrayWithAs()
+        {
+            string output = CompileAndRun(
+@"  PROGRAM
+O  &System.Object
+A  LONG[]
+J  LONG[][]
+  CODE
+  O &= NEW LONG[3]
+  A = O AS LONG[]
+  O &= NEW LONG[2][]
+  J = O AS LONG[][]
+  System.Console.WriteLine(A.Length & ' ' & J.Length)
+");
+            Assert.Equal("3 2\n", output);
         }
     }
 }
