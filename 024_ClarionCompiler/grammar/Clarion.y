@@ -732,10 +732,30 @@ prim        : INT                                   {primint}
 newfull     : newkw typename arglist                {newtype1}
             | newkw CAT typename arglist            {newtype2}
             ;
-newarr      : newkw typename LBRA exprs RBRA        {newarray0}
+newarr      : newkw typename LBRA commas RBRA       {newarray0}
+            | newkw CAT typename LBRA commas RBRA   {newarray0}
+            | newkw typename LBRA exprs RBRA        {newarray0}
             | newkw CAT typename LBRA exprs RBRA    {newarray0}
             | newkw LBRA exprs RBRA                 {newarray0}
             | newarr LBRA commas RBRA               {newarray1}
+            | newarr initlist
+            ;
+/* NEW T[] and NEW T[,] take commas (counted in m_iCommas; the reduce/reduce conflict with an
+   empty size list goes to them), NEW T[n, m] its sizes. NEW T[] {a, b, {c, d}}: newlist0 opens
+   a list at its brace, newlist closes the outer one and hands it to the NEW, newlist1 closes a
+   nested one */
+initlist    : listopen initems RCURL                {newlist}
+            ;
+sublist     : listopen initems RCURL                {newlist1}
+            ;
+listopen    : LCURL                                 {newlist0}
+            ;
+initems     : %empty
+            | initem
+            | initems COMMA initem
+            ;
+initem      : expr
+            | sublist
             ;
 newkw       : NEW                                   {new0}
             ;

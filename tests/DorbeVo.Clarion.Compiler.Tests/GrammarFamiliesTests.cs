@@ -4,9 +4,9 @@ namespace DorbeVo.Clarion.Compiler.Tests
 {
     /// <summary>
     /// The rarer families of grammar/Clarion.y (properties, events, TYPEOF, FOREACH, routine DATA
-    /// sections, array parameters, jagged arrays, AS to an array type, calls and indices on a parenthesized expression,
-    /// enum items, interface method implementations), compiled by clc and run like the programs
-    /// of CompileAndRunTests.
+    /// sections, array parameters, jagged arrays, initializer lists, AS to an array type, calls
+    /// and indices on a parenthesized expression, enum items, interface method implementations),
+    /// compiled by clc and run like the programs of CompileAndRunTests.
     /// </summary>
     public partial class CompileAndRunTests
     {
@@ -252,6 +252,21 @@ J  LONG[][]
   System.Console.WriteLine(A.Length & ' ' & J.Length)
 ");
             Assert.Equal("3 2\n", output);
+        }
+
+        [Fact]
+        public void ArraysCreatedWithInitializerLists()
+        {
+            string output = CompileAndRun(
+@"  PROGRAM
+A  LONG[]
+M  LONG[,]
+  CODE
+  A = NEW LONG[] {4, 5, 6}
+  M = NEW LONG[,] {{1, 2}, {3, 4}}
+  System.Console.WriteLine(A.Length & ' ' & A[2] & ' ' & M.Length & ' ' & M[1, 0])
+");
+            Assert.Equal("3 6 4 3\n", output);
         }
     }
 }
