@@ -7,9 +7,11 @@
    the LALR(1) automaton; shift is taken over reduce, and the earlier rule in a reduce/reduce
    conflict, which gentables reports). Terminals are the members of LexemEnum. The first rule
    is production 0: CAnalyzer.Process also runs its action when the input ends early.
-   Not written yet: the actions of properties, indexers, events, inline and .NET prototypes,
-   queries, lambdas, FOREACH and PRAGMA (their words, e.g. PROPERTY, GETTER, SETTER, IN,
-   PRAGMA, are no LexemEnum members), and the rarer forms of calls, arrays and attributes. */
+   Not written yet: the actions of indexers, inline and .NET prototypes and attributes,
+   queries (FROM ... SELECT, re-read as a BEGIN block in QUERY mode), lambdas, PRAGMA and its
+   LINE lines, generic constraints, name OF type declarations, report/window controls built
+   as statements, prefix assignments; words they need that LexemEnum lacks (INDEXER, INLINE,
+   PRAGMA) shift the kinds after them, which CAnalyzer.2.cs and the lexer compare by name. */
 %%
 
 source      : module                                {finish}
