@@ -46,6 +46,7 @@ dataline    : sep
             | nsdecl sep                            {namespacedecl}
             | usingdecl sep                         {usingdecl}
             | datadecl sep                          {decl1}
+            | LABEL sep                             {labldecl}
             | map sep
             | include sep
             ;

@@ -5,7 +5,8 @@ namespace DorbeVo.Clarion.Compiler.Tests
     /// <summary>
     /// The rarer families of grammar/Clarion.y (properties, events, TYPEOF, FOREACH, routine DATA
     /// sections, array parameters, jagged arrays, initializer lists, AS to an array type, calls
-    /// and indices on a parenthesized expression, enum items, interface method implementations),
+    /// and indices on a parenthesized expression, enum items, interface method implementations,
+    /// bare data labels),
     /// compiled by clc and run like the programs of CompileAndRunTests.
     /// </summary>
     public partial class CompileAndRunTests
@@ -267,6 +268,17 @@ M  LONG[,]
   System.Console.WriteLine(A.Length & ' ' & A[2] & ' ' & M.Length & ' ' & M[1, 0])
 ");
             Assert.Equal("3 6 4 3\n", output);
+        }
+
+        [Fact]
+        public void BareDataLabelIsTakenAndOneWithTheCompilersMarkIsReported()
+        {
+            string output;
+            Assert.Equal(1, Compile("  PROGRAM\nHere\nX  LONG\nA__CLN__B\n  CODE\n  X = 2\n", out output));
+            Assert.Contains("prog.cln(4,1)", output);
+            Assert.Contains("A__CLN__B", output);
+            Assert.DoesNotContain("(2,", output);
+            Assert.False(System.IO.File.Exists(System.IO.Path.Combine(m_dir, "prog.exe")));
         }
     }
 }
