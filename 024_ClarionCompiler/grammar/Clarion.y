@@ -7,11 +7,11 @@
    the LALR(1) automaton; shift is taken over reduce, and the earlier rule in a reduce/reduce
    conflict, which gentables reports). Terminals are the members of LexemEnum. The first rule
    is production 0: CAnalyzer.Process also runs its action when the input ends early.
-   Not written yet: the actions of indexers, inline and .NET prototypes and attributes,
+   Not written yet: the actions of inline and .NET prototypes and attributes,
    queries (FROM ... SELECT, re-read as a BEGIN block in QUERY mode), lambdas, PRAGMA and its
    LINE lines, generic constraints, name OF type declarations, report/window controls built
-   as statements, prefix assignments; words they need that LexemEnum lacks (INDEXER, INLINE,
-   PRAGMA) shift the kinds after them, which CAnalyzer.2.cs and the lexer compare by name. */
+   as statements, prefix assignments; words they need that LexemEnum lacks (INLINE, PRAGMA)
+   shift the kinds after them, which CAnalyzer.2.cs and the lexer compare by name. */
 %%
 
 source      : module                                {finish}
@@ -279,6 +279,14 @@ member      : sep
             | propdecl sep
             | propdecl sep accessors END
             | eventhd COMMA typename sep            {eventdecl1}
+            | indexdecl sep accessors END
+            ;
+
+/* [label] INDEXER(parameters), type: indexerdecl0 makes the indexer at the word, indexerdecl1
+   gives it the type and the parameters; its GETTER / SETTER take the parameters too. */
+indexdecl   : indexhd LPAR params RPAR COMMA partype   {indexerdecl1}
+            ;
+indexhd     : label INDEXER                         {indexerdecl0}
             ;
 
 /* Name EVENT, delegate type: eventdecl0 makes the event at the word, eventdecl1 gives it the

@@ -130,6 +130,7 @@ namespace ClarionCompiler
         EQUATE,
         PROPERTY,
         EVENT,
+        INDEXER,
         FROM,
         WHERE,
         SELECT,

@@ -3,11 +3,11 @@ using Xunit;
 namespace DorbeVo.Clarion.Compiler.Tests
 {
     /// <summary>
-    /// The rarer families of grammar/Clarion.y (properties, events, TYPEOF, FOREACH, routine DATA
-    /// sections, array parameters, jagged arrays, initializer lists, AS to an array type, calls
-    /// and indices on a parenthesized expression, enum items, interface method implementations,
-    /// bare data labels),
-    /// compiled by clc and run like the programs of CompileAndRunTests.
+    /// The rarer families of grammar/Clarion.y (properties, indexers, events, TYPEOF, FOREACH,
+    /// routine DATA sections, array parameters, jagged arrays, initializer lists, AS to an array
+    /// type, calls and indices on a parenthesized expression, enum items, interface method
+    /// implementations, bare data labels), compiled by clc and run like the programs of
+    /// CompileAndRunTests.
     /// </summary>
     public partial class CompileAndRunTests
     {
@@ -279,6 +279,30 @@ M  LONG[,]
             Assert.Contains("A__CLN__B", output);
             Assert.DoesNotContain("(2,", output);
             Assert.False(System.IO.File.Exists(System.IO.Path.Combine(m_dir, "prog.exe")));
+        }
+
+        [Fact]
+        public void ClassIndexerWrittenAndRead()
+        {
+            string output = CompileAndRun(
+@"  PROGRAM
+Bag  CLASS,TYPE
+last   LONG
+       INDEXER(LONG i),LONG
+         GETTER
+           CODE
+           RETURN i * 10 + SELF.last
+         SETTER
+           CODE
+           SELF.last = VALUE + i
+         END
+     END
+B  Bag()
+  CODE
+  B[2] = 5
+  System.Console.WriteLine(B[3])
+");
+            Assert.Equal("37\n", output);
         }
     }
 }

@@ -646,10 +646,14 @@ namespace ClarionCompiler.SyntaxAnalyzer
 			if (m_arrElements[m_iElementsNum - 1] is CASTParameterDecl)
 			{
 				CASTParameterDecl oCASTParam = ((CASTParameterDecl)m_arrElements[m_iElementsNum - 1]);
-				if (m_arrElements[m_iElementsNum - 2] is CASTIndexerDecl)
+				// the indexer lies below its parameters
+				int iIndexer = m_iElementsNum - 2;
+				while (iIndexer > 0 && m_arrElements[iIndexer] is CASTParameterDecl)
+					iIndexer--;
+				if (m_arrElements[iIndexer] is CASTIndexerDecl)
 				{
 					CASTType oReturn = oCASTParam.Type;
-					CASTIndexerDecl oCASTIndexer = ((CASTIndexerDecl)m_arrElements[m_iElementsNum - 2]);
+					CASTIndexerDecl oCASTIndexer = ((CASTIndexerDecl)m_arrElements[iIndexer]);
 
 					if (oCASTParam.ByRef)
 					{
