@@ -8,10 +8,12 @@
    conflict, which gentables reports). Terminals are the members of LexemEnum. The first rule
    is production 0: CAnalyzer.Process also runs its action when the input ends early.
    Not written yet: the actions of inline and .NET prototypes and attributes,
-   queries (FROM ... SELECT, re-read as a BEGIN block in QUERY mode), lambdas, PRAGMA and its
-   LINE lines, generic constraints, name OF type declarations, report/window controls built
-   as statements, prefix assignments; words they need that LexemEnum lacks (INLINE, PRAGMA)
-   shift the kinds after them, which CAnalyzer.2.cs and the lexer compare by name. */
+   queries (FROM ... SELECT, re-read as a BEGIN block in QUERY mode), lambdas, generic
+   constraints, name OF type declarations; words they need that LexemEnum lacks (INLINE)
+   shift the kinds after them, which CAnalyzer.2.cs and the lexer compare by name.
+   Left out: prefix assignments (stmtpref, stmtrefpref read no operator token, so nothing
+   shows their form, and the code generator has no case for EASTAssignType.Prefix/RefPrefix)
+   and mcode (the MEMBER helper of program1-3; alone it would repeat program1). */
 %%
 
 source      : module                                {finish}
@@ -49,6 +51,9 @@ dataline    : sep
             | LABEL sep                             {labldecl}
             | map sep
             | include sep
+            | pragma
+            | pragmaline
+            | modblock END sep                      {moduledecl}
             ;
 
 /* INCLUDE('file'[, 'section'])[, ONCE]: include0/include1 take the names, include opens the
@@ -68,6 +73,7 @@ nsid        : ID
 nsdecl      : NAMESPACE nsid                        {namespacedir0}
             | NAMESPACE LPAR nsid RPAR              {namespacedir1}
             | NAMESPACE LPAR STR RPAR               {namespacedir_}
+            | nsdecl COMMA attrname arglist         {namespacedir2}
             ;
 
 include     : inchd                                 {include}
@@ -102,7 +108,9 @@ datadecl    : simpdecl                              {simpdecl0}
 /* VIEW(file): view0 opens it, view1 takes the file, PROJECT(fields) (project0, project1) and
    JOIN(...) blocks (join0, join1, joinend) follow, viewdecl at END closes it. */
 viewdecl    : viewfull sep viewitems END            {viewdecl}
-            | viewfull COMMA dataattrs sep viewitems END   {viewdecl}
+            | viewattrd sep viewitems END           {viewdecl}
+            ;
+viewattrd   : viewfull COMMA dataattrs              {view2}
             ;
 viewfull    : viewhd arglist                        {view1}
             ;
@@ -155,7 +163,9 @@ itemline    : LABEL EQUATE arglist                  {itemline}
 /* WINDOW / APPLICATION: apphead (winhead) opens it with its arguments, dataattr1 gives it
    its attributes; controls are made by winitem0 at their type, winitem1 after their
    arguments and dataattr2 per attribute; GROUP, OPTION, SHEET, TAB, MENUBAR, MENU and
-   TOOLBAR are containers (wcid ... groupend); appdecl at END closes the window. */
+   TOOLBAR are containers (wcid at the word, wincntrl0 after their arguments ... groupend);
+   appdecl at END closes the window. The word of a control or container is the symbol before
+   its arguments, so an empty argument list (arglist0) reads it and not the empty label. */
 windecl     : winhd winattrs sep winitems END       {appdecl}
             ;
 winhd       : LABEL WINDOW arglist                  {apphead}
@@ -171,29 +181,31 @@ winitems    : seps
             | winitems winitem sep seps
             ;
 winitem     : ctlitem ctlattrs
-            | cnthd arglist winattrs sep winitems END      {groupend}
+            | cntfull winattrs sep winitems END     {groupend}
             ;
-ctlitem     : ctlhd arglist                         {winitem1}
+ctlitem     : label ctlhd arglist                   {winitem1}
             ;
-ctlhd       : label ID                              {winitem0}
+ctlhd       : ID                                    {winitem0}
             ;
 ctlattrs    : %empty
             | ctlattrs COMMA attrname arglist       {dataattr2}
             ;
-cnthd       : label GROUP                           {wcid}
-            | label OPTION                          {wcid}
-            | label SHEET                           {wcid}
-            | label TAB                             {wcid}
-            | label MENUBAR                         {wcid}
-            | label MENU                            {wcid}
-            | label TOOLBAR                         {wcid}
+cntfull     : label cntkw arglist                   {wincntrl0}
+            ;
+cntkw       : GROUP                                 {wcid}
+            | OPTION                                {wcid}
+            | SHEET                                 {wcid}
+            | TAB                                   {wcid}
+            | MENUBAR                               {wcid}
+            | MENU                                  {wcid}
+            | TOOLBAR                               {wcid}
             ;
 
-/* REPORT: rpthead opens it, bands (bandid0 ... groupend) hold the controls (rptitem0,
+/* REPORT: rpthead opens it (report0 at the word), bands (bandid0 ... groupend) hold the controls (rptitem0,
    rptitem1, dataattr2), rptdecl at END closes it. */
 rptdecl     : rpthd winattrs sep bands END          {rptdecl}
             ;
-rpthd       : LABEL REPORT arglist                  {rpthead}
+rpthd       : LABEL rptkw arglist                   {rpthead}
             ;
 bands       : seps
             | bands band sep seps
@@ -213,10 +225,11 @@ rptitems    : seps
             ;
 rptitem     : rptctlitem ctlattrs
             | band
+            | rptcnt winattrs sep rptitems END      {groupend}
             ;
-rptctlitem  : rptctl arglist                        {rptitem1}
+rptctlitem  : label rptctl arglist                  {rptitem1}
             ;
-rptctl      : label ID                              {rptitem0}
+rptctl      : ID                                    {rptitem0}
             ;
 
 /* FILE: file0 opens it, keys (keyid0 at the KEY word, key0 after its components, key1 after
@@ -274,6 +287,8 @@ members     : %empty
             ;
 member      : sep
             | include sep
+            | pragma
+            | pragmaline
             | datadecl sep
             | proto sep
             | propdecl sep
@@ -379,6 +394,8 @@ mapitems    : %empty
             ;
 mapitem     : sep
             | include sep
+            | pragma
+            | pragmaline
             | proto sep
             | module1 mapitems END sep              {map1}
             ;
@@ -518,6 +535,8 @@ stmts       : %empty
             ;
 stmtline    : sep
             | include sep
+            | pragma
+            | pragmaline
             | stmt sep
             | LABEL sep                             {stmtlabel}
             | LABEL stmt sep                        {lablstmt}
@@ -531,6 +550,7 @@ stmt        : name asgnop expr                      {stmtasgn}
             | retkw expr                            {stmtreturn1}
             | yieldkw expr                          {stmtyield2}
             | yieldkw BREAK                         {stmtyield1}
+            | yieldkw retkw expr                    {stmtyield0}
             | lockhd sep stmts END                  {stmtlock}
             | BREAK                                 {stmtbreak}
             | CYCLE                                 {stmtcycle}
@@ -780,4 +800,37 @@ name        : gtype                                 {sid}
             ;
 /* property access: control{PROP:x[, index]} */
 propbody    : LCURL exprs RCURL                     {sprops}
+            ;
+
+/* ---- PRAGMA, report/window containers, modules (misc) ---- */
+
+/* PRAGMA('text'): pragma re-reads the text as source in PRAGMA mode, after the line break that
+   follows (so the PRAGMA is a line of its own and its text is the next one). There only LINE
+   stays a word: LINE (line0) lets the line actions run; LINE(DEFAULT) / LINE(HIDDEN) (line1),
+   LINE(n) (line2) and LINE(n, file), whose comma and last parenthesis pragma turned into quotes
+   (line3), set the line mapping of the source that follows. Any other text is reported once as
+   an unknown pragma by CAnalyzer.Process, which drops it. */
+pragma      : PRAGMA LPAR STR RPAR                  {pragma}
+            ;
+pragmaline  : linekw LPAR ID RPAR                   {line1}
+            | linekw LPAR INT RPAR                  {line2}
+            | linekw LPAR INT STR                   {line3}
+            ;
+linekw      : LINE                                  {line0}
+            ;
+
+/* [label] REPORT: report0 at the word (the report designer's cursor check). A GROUP or OPTION
+   in a band: rcid makes the container at its word, rptctrl0 gives it the arguments, groupend
+   at END closes it. */
+rptkw       : REPORT                                {report0}
+            ;
+rptcnt      : label rcntkw arglist                  {rptctrl0}
+            ;
+rcntkw      : GROUP                                 {rcid}
+            | OPTION                                {rcid}
+            ;
+
+/* A MODULE outside a MAP: module2 gives it its prototypes, moduledecl puts it in a MAP of its
+   own and reports the missing MAP. */
+modblock    : module1 mapitems                      {module2}
             ;

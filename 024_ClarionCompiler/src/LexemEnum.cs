@@ -7,7 +7,7 @@
 //  - PROGRAM .. before ACTION: words of the data sections and of queries (in code only in a query);
 //  - ACTION .. DATA: structure words; after DATA, before PUBLIC: words a dot or the C7 mode demotes;
 //  - PUBLIC .. before SLAB: attribute words (kept only right after a comma in an attribute list);
-//  - in a PRAGMA string every word up to RLAB is an identifier;
+//  - in a PRAGMA string every word up to RLAB is an identifier (LINE, after it, stays a word);
 //  - CAnalyzer.2.cs: kinds _GT_ .. FORM (less the gap XOR .. EQUALS) may restart the parse after
 //    an error, RECORD .. INSTANCE are reported as reserved keywords, kinds from MAX_ID on only
 //    after 3 tokens;
@@ -89,6 +89,7 @@ namespace ClarionCompiler
         OMIT,
         COMPILE,
         OROF,
+        PRAGMA,
         PROCEDURE,
         RETURN,
         ROUTINE,
@@ -237,6 +238,8 @@ namespace ClarionCompiler
         ONCE,
         INSTANCE,
         RLAB,
+        // Kept as a word only inside a PRAGMA string: PRAGMA('line(n[, file])')
+        LINE,
 
         // End of the reserved words; kinds the lexer never gives a word
         SLAB,
