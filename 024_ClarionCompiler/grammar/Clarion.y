@@ -8,9 +8,9 @@
    conflict, which gentables reports). Terminals are the members of LexemEnum. The first rule
    is production 0: CAnalyzer.Process also runs its action when the input ends early.
    Not written yet: the actions of inline and .NET prototypes and attributes,
-   queries (FROM ... SELECT, re-read as a BEGIN block in QUERY mode), lambdas, generic
-   constraints, name OF type declarations; words they need that LexemEnum lacks (INLINE)
-   shift the kinds after them, which CAnalyzer.2.cs and the lexer compare by name.
+   queries (FROM ... SELECT, re-read as a BEGIN block in QUERY mode), lambdas; words they need
+   that LexemEnum lacks (INLINE) shift the kinds after them, which CAnalyzer.2.cs and the
+   lexer compare by name.
    Left out: prefix assignments (stmtpref, stmtrefpref read no operator token, so nothing
    shows their form, and the code generator has no case for EASTAssignType.Prefix/RefPrefix)
    and mcode (the MEMBER helper of program1-3; alone it would repeat program1). */
@@ -134,12 +134,13 @@ joinhd      : label JOIN                            {join0}
 /* ENUM: enum0 opens it, items are "label ITEM[(value)]", enumdecl at END closes it.
    ITEMIZE[(start)][,PRE(prefix)]: items are "label EQUATE[(value)]", each made an equate by
    itemline; itemizedecl closes it. */
-enumdecl    : enumhd sep enumitems END              {enumdecl}
+enumdecl    : enumtop sep enumitems END             {enumdecl}
+            | enumtop COMMA dataattrs sep enumitems END   {enumdecl}
             ;
 enumhd      : LABEL ENUM                            {enum0}
             ;
 enumitems   : seps
-            | enumitems enumitem sep seps
+            | enumitems itemdecl sep seps
             ;
 enumitem    : itemid                                {itemvalue0}
             | itemid LPAR expr RPAR                 {itemvalue1}
@@ -265,13 +266,17 @@ recordkw    : label RECORD                          {record1}
 classdecl   : classhd members END                   {datadecl2}
             | classhd members END COMMA dataattrs   {datadecl2}
             ;
-classhd     : classkw classgen basespec
-            | classkw classgen basespec COMMA dataattrs
+classhd     : classkw classgen basespec wheres
+            | classkw classgen basespec wheres COMMA dataattrs
+            | gclasskw basespec wheres
+            | gclasskw basespec wheres COMMA dataattrs
             ;
-classkw     : label CLASS                           {class0}
-            | label QUEUE                           {class0}
-            | label GROUP                           {class0}
-            | label INTERFACE                       {class0}
+classkw     : label clsword
+            ;
+clsword     : CLASS                                 {class0}
+            | QUEUE                                 {class0}
+            | GROUP                                 {class0}
+            | INTERFACE                             {class0}
             ;
 classgen    : %empty                                {genrctype0}
             ;
@@ -372,6 +377,7 @@ gargs       : garg
             ;
 garg        : ID                                    {genrcargs0}
             | ID _LT_ gargs _GT_                    {genrcargs1}
+            | garg DOT gtype                        {typename2}
             ;
 /* array types: T[] and T[,] (commas counts the dimensions in the bracket's token); each further
    bracket of a jagged array adds an extent (genrctype2; dim0 for a parameter, dim1 for a
@@ -442,12 +448,13 @@ params      : %empty
 paramlist   : param
             | paramlist COMMA param
             ;
-param       : partype
-            | namedparam
+param       : partype                               {omittype0}
+            | namedparam                            {omittype0}
             | _LT_ partype _GT_                     {omittype2}
             | _LT_ namedparam _GT_                  {omittype2}
             | namedparam EQ expr                    {omittype1}
-            | PARAMS param                          {params1}
+            | PARAMS partype                        {params1}
+            | PARAMS namedparam                     {params1}
             ;
 namedparam  : partype ID                            {namedtype}
             ;
@@ -482,7 +489,8 @@ prochead    : SLABEL genopt PROCEDURE profile rettype          {procdef}
             | SLABEL genopt DOT ID genopt PROCEDURE profmeth rettype   {procdef}
             | SLABEL genopt DOT ID genopt DOT ID genopt PROCEDURE profmeth3 rettype   {procdef}
             ;
-genopt      : %empty
+genopt      : %empty                                {genrctype0}
+            | _LT_ gargs _GT_                       {genrcargs1}
             ;
 profile     : procdefkw                             {profile0}
             | procdefkw LPAR RPAR                   {profile1}
@@ -747,7 +755,7 @@ prim        : INT                                   {primint}
             | REAL                                  {primreal}
             | DECIMAL                               {primdec}
             | STR                                   {primstr}
-            | PICT                                  {primint}
+            | PICT                                  {param1}
             | TRUE                                  {primtrue}
             | FALSE                                 {primfalse}
             | LPAR expr RPAR                        {primpar}
@@ -833,4 +841,61 @@ rcntkw      : GROUP                                 {rcid}
 /* A MODULE outside a MAP: module2 gives it its prototypes, moduledecl puts it in a MAP of its
    own and reports the missing MAP. */
 modblock    : module1 mapitems                      {module2}
+
+/* ---- generic classes and their constraints, name OF type, NEW(type), CONST array
+   parameters, enum headers ---- */
+
+/* Name CLASS<T, U>(Base) WHERE(T = Type, NEW) WHERE(U = CLASS): genrcargs1 makes the generic
+   type below the class (the basetype actions turn its arguments into the class's generic
+   parameters). The lexer gives WHERE there as an identifier (profile words are identifiers);
+   where0 reads the clause in profile mode, constraint leaves it. In a clause each constraint
+   reads the parameter name two tokens down (the name, or the list that starts with it):
+   cnstype2 takes a type (NEW, CLASS and STRUCT as words set flags), cnstype1 the NEW keyword
+   (dropping the creation new0 opened). */
+gclasskw    : label clsword _LT_ gargs _GT_         {genrcargs1}
+            ;
+wheres      : %empty
+            | wheres wherecl
+            ;
+wherecl     : wherekw LPAR cnslist RPAR             {constraint}
+            ;
+wherekw     : ID                                    {where0}
+            ;
+cnslist     : ID EQ cnstype                         {cnstypes0}
+            | cnslist COMMA cnstype                 {cnstypes1}
+            ;
+cnstype     : typename                              {cnstype2}
+            | newkw                                 {cnstype1}
+            ;
+
+/* name OF type[(args)] / name OF &type[(args)] in code: declares the variable in the procedure
+   (nameof1, nameof3) and reads it as a name; name OF type[] / name OF &type[] declares an array
+   reference (nameof2, nameof4), each further [] adds an extent (nameof2_). */
+name        : ID OF typename arglist                {nameof1}
+            | ID OF CAT typename arglist            {nameof3}
+            | nameofarr
+            ;
+nameofarr   : ID OF typename LBRA commas RBRA       {nameof2}
+            | ID OF CAT typename LBRA commas RBRA   {nameof4}
+            | nameofarr LBRA commas RBRA            {nameof2_}
+            ;
+
+/* NEW(type[(args)]) and NEW(&type[(args)]): newtype0 at the parenthesis; newtype3 / newtype4
+   read the type two tokens down and the arguments above it. */
+newfull     : newkw newpar typename arglist RPAR    {newtype3}
+            | newkw newpar CAT typename arglist RPAR   {newtype4}
+            ;
+newpar      : LPAR                                  {newtype0}
+            ;
+
+/* CONST *type[] and CONST &type[] parameters: an array reference, the second a reference. */
+partype     : CONST MUL typename LBRA commas RBRA   {vartype8}
+            | CONST CAT typename LBRA commas RBRA   {vartype9}
+            ;
+
+/* ENUM[(args)][, attributes]: enum1 drops the header's arguments (the items are its only
+   children); item0 closes an item made a statement (none is one here). */
+enumtop     : enumhd arglist                        {enum1}
+            ;
+itemdecl    : enumitem                              {item0}
             ;

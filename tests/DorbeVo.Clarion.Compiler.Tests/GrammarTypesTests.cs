@@ -1,0 +1,137 @@
+using Xunit;
+
+namespace DorbeVo.Clarion.Compiler.Tests
+{
+    /// <summary>
+    /// The type families of grammar/Clarion.y: generic classes with WHERE constraints and dotted
+    /// generic arguments, name OF type declarations in code, NEW(type), CONST array parameters,
+    /// parameters named only in the definition, ENUM headers and picture arguments; compiled by
+    /// clc and run like the programs of CompileAndRunTests.
+    /// </summary>
+    public partial class CompileAndRunTests
+    {
+        [Fact]
+        public void GenericClassWithConstraintsAndDottedTypeArguments()
+        {
+            string output = CompileAndRun(
+@"  PROGRAM
+Named    CLASS,TYPE
+Name       PROCEDURE(),STRING,VIRTUAL
+         END
+Dog      CLASS(Named),TYPE
+Name       PROCEDURE(),STRING,DERIVED
+         END
+Maker    CLASS<T> WHERE(T = Named) WHERE(T = NEW),TYPE
+Make       PROCEDURE(),STRING
+         END
+M  Maker<Dog>()
+L  System.Collections.Generic.List<System.Collections.Generic.List<System.Text.StringBuilder>>()
+  CODE
+  System.Console.WriteLine(M.Make() & ' ' & L.Count)
+Named.Name PROCEDURE()
+  CODE
+  RETURN 'named'
+Dog.Name PROCEDURE()
+  CODE
+  RETURN 'dog'
+Maker<T>.Make PROCEDURE()
+X  &T
+  CODE
+  X = NEW T()
+  RETURN X.Name()
+");
+            Assert.Equal("dog 0\n", output);
+        }
+
+        [Fact]
+        public void NameOfTypeDeclaresVariablesInCode()
+        {
+            string output = CompileAndRun(
+@"  PROGRAM
+  MAP
+Show PROCEDURE
+  END
+  CODE
+  Show()
+Show PROCEDURE
+T  LONG
+  CODE
+  N OF LONG = 6
+  LOOP I OF LONG = 1 TO 3
+    T += I
+  END
+  A OF LONG[][] = NEW LONG[2][]
+  A[1] = NEW LONG[3]
+  FOREACH K OF LONG IN A[1]
+    T += 1
+  END
+  R OF &System.Text.StringBuilder = NEW System.Text.StringBuilder('x')
+  System.Console.WriteLine(N + T & ' ' & A[1].Length & R.ToString())
+");
+            Assert.Equal("15 3x\n", output);
+        }
+
+        [Fact]
+        public void NewOfAParenthesizedTypeAndConstArrayParameters()
+        {
+            string output = CompileAndRun(
+@"  PROGRAM
+  MAP
+Sum PROCEDURE(LONG k, CONST *LONG[] a),LONG
+Cnt PROCEDURE(LONG k, CONST &System.Text.StringBuilder[] a),LONG
+Add PROCEDURE(LONG, LONG),LONG
+  END
+Pt      CLASS,TYPE
+X         LONG
+Construct PROCEDURE(LONG x)
+Construct PROCEDURE()
+        END
+P  &Pt
+Q  &Pt
+B  &System.Text.StringBuilder
+A  LONG[]
+  CODE
+  P &= NEW(Pt(7))
+  Q &= NEW(Pt)
+  B &= NEW(&System.Text.StringBuilder('q'))
+  A = NEW LONG[2]
+  A[1] = 4
+  System.Console.WriteLine(P.X & Q.X & B.ToString() & Sum(1, A) & Cnt(0, NEW System.Text.StringBuilder[3]) & Add(2, 3))
+Pt.Construct PROCEDURE(LONG x)
+  CODE
+  SELF.X = x
+Pt.Construct PROCEDURE()
+  CODE
+  SELF.X = -1
+Sum PROCEDURE(LONG k, CONST *LONG[] a)
+  CODE
+  RETURN a[1] + k
+Cnt PROCEDURE(LONG k, CONST &System.Text.StringBuilder[] a)
+  CODE
+  RETURN a.Length
+Add PROCEDURE(a, b)
+  CODE
+  RETURN a * 10 + b
+");
+            Assert.Equal("7-1q5323\n", output);
+        }
+
+        [Fact]
+        public void EnumWithHeaderArgumentsAndAttributesAndAPictureArgument()
+        {
+            string output = CompileAndRun(
+@"  PROGRAM
+Color   ENUM(BYTE),PUBLIC
+Red       ITEM
+Green     ITEM(5)
+          Blue
+        END
+C  Color
+  CODE
+  C = Color.Blue
+  System.Console.WriteLine(C + 0 & FORMAT(1234, @n6))
+");
+            Assert.Equal("6 1,234\n", output);
+        }
+    }
+}
