@@ -841,6 +841,7 @@ rcntkw      : GROUP                                 {rcid}
 /* A MODULE outside a MAP: module2 gives it its prototypes, moduledecl puts it in a MAP of its
    own and reports the missing MAP. */
 modblock    : module1 mapitems                      {module2}
+            ;
 
 /* ---- generic classes and their constraints, name OF type, NEW(type), CONST array
    parameters, enum headers ---- */
