@@ -7,8 +7,7 @@
    the LALR(1) automaton; shift is taken over reduce, and the earlier rule in a reduce/reduce
    conflict, which gentables reports). Terminals are the members of LexemEnum. The first rule
    is production 0: CAnalyzer.Process also runs its action when the input ends early.
-   Not written yet: the actions of inline and .NET prototypes and attributes,
-   queries (FROM ... SELECT, re-read as a BEGIN block in QUERY mode), lambdas; words they need
+   Not written yet: the actions of inline and .NET prototypes and attributes; words they need
    that LexemEnum lacks (INLINE) shift the kinds after them, which CAnalyzer.2.cs and the
    lexer compare by name.
    Left out: prefix assignments (stmtpref, stmtrefpref read no operator token, so nothing
@@ -899,4 +898,83 @@ partype     : CONST MUL typename LBRA commas RBRA   {vartype8}
 enumtop     : enumhd arglist                        {enum1}
             ;
 itemdecl    : enumitem                              {item0}
+            ;
+
+/* ---- queries ---- */
+/* FROM x IN source [clauses] SELECT expr | GROUP expr BY expr [INTO y clauses SELECT ...]:
+   from0 at FROM puts the lexer in query mode (the words from FROM to DESCENDING, GROUP and JOIN
+   stay words), from takes the range variable (typeopt0; "FROM type x IN" is typeopt1, a cast)
+   and the source; queryfrom opens a statement frame at the first FROM, the clauses after it
+   (FROM, LET, WHERE, JOIN, ORDERBY) are gathered by selectorgroup into the SELECT or GROUP,
+   querybody0 makes the body, querybody1 chains an INTO continuation, and query joins FROM and
+   body. An outermost query is then written back as its method-call text with lambdas
+   (source.Where([x] -> ...).Select([x] -> ...)) and read again: query turns the token after it
+   into BEGIN and pushes " text;END" plus that token, queryexpr (the only action QUERY mode
+   runs first) starts the text, queryend hangs the expression read on the query as its Result.
+   A query nested in another one (still in query mode) is not written back. */
+qexpr       : query
+            | query BEGIN qexprkw expr SEMICOLON END   {queryend}
+            ;
+qexprkw     : %empty                                {queryexpr}
+            ;
+query       : queryfrom querybody                   {query}
+            ;
+queryfrom   : from                                  {queryfrom}
+            ;
+from        : fromkw qtype IN expr                  {from}
+            ;
+fromkw      : FROM                                  {from0}
+            ;
+qtype       : gtype                                 {typeopt0}
+            | partype gtype                         {typeopt1}
+            ;
+querybody   : selorgroup                            {querybody0}
+            | querybody INTO gtype selorgroup       {querybody1}
+            ;
+selorgroup  : qclauses selclause                    {selectorgroup}
+            ;
+selclause   : SELECT expr                           {selectclause}
+            | GROUP expr BY expr                    {groupclause}
+            ;
+qclauses    : %empty
+            | qclauses qclause
+            ;
+qclause     : from
+            | LET gtype EQ expr                     {let}
+            | WHERE expr                            {where}
+            | JOIN qtype IN expr ON expr EQUALS expr   {joinin}
+            | JOIN qtype IN expr ON expr EQUALS expr INTO gtype   {joininto}
+            | ORDERBY orderings                     {orderby}
+            ;
+orderings   : ordering
+            | orderings COMMA ordering
+            ;
+ordering    : expr                                  {ordering0}
+            | expr ASCENDING                        {ordering1}
+            | expr DESCENDING                       {ordering2}
+            ;
+/* a query stands where a value is assigned, passed, returned or put in parentheses */
+stmt        : name asgnop qexpr                     {stmtasgn}
+            | retkw qexpr                           {stmtreturn1}
+            ;
+exprs       : qexpr                                 {exprs1}
+            | exprs COMMA qexpr                     {exprs2}
+            ;
+prim        : LPAR qexpr RPAR                       {primpar}
+            ;
+
+/* ---- lambdas ---- */
+/* [parameters] -> expr: lambda0 marks the bracket (a parameter below it is a lambda's, see
+   omittype0), exprlambda takes the parameters after the bracket and the body; a parameter
+   written without a type is its name. Lambdas stand where a value is assigned or passed, and
+   as the body of a lambda. */
+lambda      : lambdakw params RBRA LAMBDA expr      {exprlambda}
+            | lambdakw params RBRA LAMBDA lambda    {exprlambda}
+            ;
+lambdakw    : LBRA                                  {lambda0}
+            ;
+stmt        : name asgnop lambda                    {stmtasgn}
+            ;
+exprs       : lambda                                {exprs1}
+            | exprs COMMA lambda                    {exprs2}
             ;

@@ -122,6 +122,7 @@ namespace ClarionCompiler
         REF,
         IN,
         TYPEOF,
+        FROM,
 
         // Words of the data sections and of queries
         PROGRAM,
@@ -132,7 +133,6 @@ namespace ClarionCompiler
         PROPERTY,
         EVENT,
         INDEXER,
-        FROM,
         WHERE,
         SELECT,
         LET,

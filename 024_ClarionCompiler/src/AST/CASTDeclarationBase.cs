@@ -280,6 +280,9 @@ namespace ClarionCompiler.AST
             string sParent = oDecl.FullName;
             if (String.IsNullOrEmpty(sParent))
                 return Name;
+            // a reflected delegate type is named by its full .NET name (CASTProcedureDecl.LoadFrom)
+            if (Name != null && Name.StartsWith(sParent + ".", StringComparison.Ordinal))
+                return Name;
             return sParent + "." + Name;
         }
 
@@ -561,18 +564,23 @@ namespace ClarionCompiler.AST
         /// </summary>
         public static CASTDeclaration Preload(Type oType, CASTCompileUnit oUnit)
         {
-            return Preload(oType.Name, oType.IsEnum, oType.IsValueType, oType.IsInterface);
+            return Preload(oType.Name, oType.IsEnum, oType.IsValueType, oType.IsInterface,
+                oType.IsSubclassOf(typeof(MulticastDelegate)));
         }
 
         public static CASTDeclaration Preload(M.TypeDefinition oType, CASTCompileUnit oUnit)
         {
-            return Preload(oType.Name, oType.IsEnum, oType.IsValueType, oType.IsInterface);
+            return Preload(oType.Name, oType.IsEnum, oType.IsValueType, oType.IsInterface,
+                oType.BaseType != null && oType.BaseType.FullName == "System.MulticastDelegate");
         }
 
-        static CASTDeclaration Preload(string strName, bool bEnum, bool bValueType, bool bInterface)
+        /// <summary>A delegate type is a delegate procedure (CASTProcedureDecl.LoadFrom reads its Invoke).</summary>
+        static CASTDeclaration Preload(string strName, bool bEnum, bool bValueType, bool bInterface, bool bDelegate)
         {
             CASTDeclaration oDecl;
-            if (bEnum)
+            if (bDelegate)
+                oDecl = new CASTProcedureDecl();
+            else if (bEnum)
                 oDecl = new CASTEnumDecl(strName, null);
             else if (bValueType)
                 oDecl = new CASTStructDecl();
@@ -597,6 +605,7 @@ namespace ClarionCompiler.AST
         {
             CASTType oType = new CASTType(EClarType.INFER_TYPE);
             oType.InitParent = oParam;
+            oType.ResolvedElement = new CASTInferType();
             return oType;
         }
 
@@ -611,7 +620,7 @@ namespace ClarionCompiler.AST
             CASTGenericContext res = context == null ? new CASTGenericContext() : (CASTGenericContext)context.Clone();
             int n = Math.Min(args.Count, pars.Count);
             for (int i = 0; i < n; i++)
-                res[pars[i]] = args[i];
+                res[pars.Items[i]] = args[i];
             return res;
         }
 

@@ -847,8 +847,8 @@ namespace ClarionCompiler.AST
       {
         // For the same delegate declaration, arguments not yet inferred are inferred pairwise. A
         // source with exactly one candidate procedure infers from that procedure's parameters and
-        // return type.
-        if ( tp.InternalType == EClarType.DELEGATE )
+        // return type (a lambda's type is such a candidate).
+        if ( tp.InternalType == EClarType.DELEGATE && tp.DelegateCandidates == null )
         {
           if ( ( ( CASTDeclaration ) ResolvedElement ).FullName == ( ( CASTDeclaration ) tp.ResolvedElement ).FullName )
           {
@@ -2646,7 +2646,7 @@ namespace ClarionCompiler.AST
           proc = proc.GetConstructed( MakeGenericContext(), null );
           if ( oType.InternalType == EClarType.OBJECT ) bRes = true; else
           if ( oType.ClassDecl != null && ( oType.ClassDecl.FullNameUp == "SYSTEM.DELEGATE" || oType.ClassDecl.FullNameUp == "SYSTEM.MULTICASTDELEGATE" ) ) bRes = true; else
-            if ( oType.InternalType == EClarType.DELEGATE )
+            if ( oType.InternalType == EClarType.DELEGATE && oType.DelegateCandidates == null )
             {
               bRes = DotNetName() == oType.DotNetName();
               if ( bRes && oType.ResolvedElement != null && oType.ResolvedElement is CASTProcedureDecl )

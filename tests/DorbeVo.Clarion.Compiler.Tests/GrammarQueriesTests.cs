@@ -1,0 +1,60 @@
+using System.IO;
+using Xunit;
+
+namespace DorbeVo.Clarion.Compiler.Tests
+{
+    /// <summary>
+    /// Queries (FROM ... SELECT, written back as method calls with lambdas and read again) and
+    /// lambdas ([x] -> expr) of grammar/Clarion.y, compiled by clc and run.
+    /// </summary>
+    public partial class CompileAndRunTests
+    {
+        [Fact]
+        public void QueryOverAListFiltersOrdersAndProjects()
+        {
+            File.WriteAllText(Path.Combine(m_dir, "prog.cln"),
+@"  PROGRAM
+  USING System.Linq
+  MAP
+  END
+L  System.Collections.Generic.List<LONG>
+R  System.Collections.Generic.IEnumerable<LONG>
+  CODE
+  L = NEW System.Collections.Generic.List<LONG>()
+  L.Add(4)
+  L.Add(1)
+  L.Add(5)
+  R = FROM x IN L WHERE x > 1 ORDERBY x DESCENDING SELECT x * 10
+  FOREACH N# IN R
+    System.Console.WriteLine(N#)
+  END
+");
+            string output;
+            Assert.True(Exec(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "clc.exe"),
+                "prog.cln /r:System.Core.dll", m_dir, out output) == 0, output);
+            Exec(Path.Combine(m_dir, "prog.exe"), "", m_dir, out output);
+            Assert.Equal("50\n40\n", output.Replace("\r\n", "\n"));
+        }
+
+        [Fact]
+        public void LambdasAssignedToADelegateAndPassedToAProcedure()
+        {
+            string output = CompileAndRun(
+@"  PROGRAM
+  MAP
+Twice  PROCEDURE(LONG n),LONG,DELEGATE
+Apply  PROCEDURE(Twice f, LONG v),LONG
+  END
+F  Twice
+  CODE
+  F = [x] -> x * 2 + 1
+  System.Console.WriteLine(F(10) & ' ' & Apply([y] -> y * y, 7))
+
+Apply PROCEDURE(Twice f, LONG v)
+  CODE
+  RETURN f(v)
+");
+            Assert.Equal("21 49\n", output);
+        }
+    }
+}
