@@ -7,9 +7,6 @@
    the LALR(1) automaton; shift is taken over reduce, and the earlier rule in a reduce/reduce
    conflict, which gentables reports). Terminals are the members of LexemEnum. The first rule
    is production 0: CAnalyzer.Process also runs its action when the input ends early.
-   Not written yet: the actions of inline and .NET prototypes and attributes; words they need
-   that LexemEnum lacks (INLINE) shift the kinds after them, which CAnalyzer.2.cs and the
-   lexer compare by name.
    Left out: prefix assignments (stmtpref, stmtrefpref read no operator token, so nothing
    shows their form, and the code generator has no case for EASTAssignType.Prefix/RefPrefix)
    and mcode (the MEMBER helper of program1-3; alone it would repeat program1). */
@@ -977,4 +974,90 @@ stmt        : name asgnop lambda                    {stmtasgn}
             ;
 exprs       : lambda                                {exprs1}
             | exprs COMMA lambda                    {exprs2}
+
+/* ---- inline and .NET prototypes, .NET attributes, attribute arguments and properties ---- */
+
+/* A class method's prototype followed by INLINE, its data, CODE and END: inline0 makes the
+   class's procedure definition at the word (its data go in by decl1, body1 closes the CODE),
+   inlineproto1 at END links the definition and the prototype. A PROPERTY or INDEXER with INLINE
+   before its GETTER / SETTER: inline0 leaves it alone, inlinednetproto1 at END marks it inline.
+   IFace.Method PROCEDURE(...) in a class: procdecl2 declares the method of the interface (the
+   empty ifacetype makes the interface's type from the label, gtype the method's). */
+member      : proto sep inlinebody
+            | dnetproto sep                         {dnetprocdecl1}
+            | dnetdecl sep
+            | propdecl sep inlinekw sep accessors END    {inlinednetproto1}
+            | indexdecl sep inlinekw sep accessors END   {inlinednetproto1}
+            ;
+inlinebody  : inlinekw datas bodycode END           {inlineproto1}
+            ;
+inlinekw    : INLINE                                {inline0}
+            ;
+protohead   : SLABEL ifacetype DOT gtype PROCEDURE LPAR    {procdecl2}
+            ;
+ifacetype   : %empty                                {genrctype0}
+            ;
+
+/* .NET attributes: [Name], [Name(arguments)], several in one bracket or in brackets on lines of
+   their own before a declaration: dnetattr0 makes each at its name, dnetattr1 takes its
+   arguments (atrargs closes them), dnetattrdecl gives them to the declaration that follows
+   (before a class member's prototype dnetprocdecl0 ends the profile mode at the line break,
+   dnetprocdecl1 closes the member). [ASSEMBLY: Name(arguments)[, Name(arguments)]] and
+   [RETURN: ...] on a line of their own: asmattr1 takes the target and the first name, asmattr0
+   each further name under the target the list started with (two below it); dnetattr1 hands an
+   assembly attribute to the module. */
+dataline    : dnetdecl sep                          {decl1}
+            | asmattr sep
+            ;
+dnetdecl    : dnetattrs sep datadecl                {dnetattrdecl}
+            ;
+dnetproto   : dnetattrs dnetsep lproto              {dnetattrdecl}
+            ;
+lproto      : protohead params RPAR protoend
+            | protohead2 protoend
+            ;
+dnetsep     : sep                                   {dnetprocdecl0}
+            ;
+dnetattrs   : dnetattr
+            | dnetattrs sep dnetattr
+            ;
+dnetattr    : LBRA dnetlist RBRA
+            ;
+dnetlist    : dnetone
+            | dnetlist COMMA dnetone
+            ;
+dnetone     : dnethd
+            | dnethd LPAR atrlist RPAR              {dnetattr1}
+            ;
+dnethd      : gtype                                 {dnetattr0}
+            ;
+atrlist     : exprs                                 {atrargs}
+            ;
+asmattr     : LBRA asmlist RBRA
+            ;
+asmlist     : asmhd LPAR atrlist RPAR               {dnetattr1}
+            | asmnext LPAR atrlist RPAR             {dnetattr1}
+            ;
+asmhd       : ID gtype                              {asmattr1}
+            ;
+asmnext     : asmlist COMMA gtype                   {asmattr0}
+            ;
+
+/* A container's OLE property written as a string: ,'Name'(arguments) (dataattrs1). */
+winattrs    : winattrs COMMA STR arglist            {dataattrs1}
+            ;
+
+/* Name$ is the implicit REAL variable Name$ (psid). target$?Control{PROP:x[, index]}: pseprop0
+   takes the '$' off the target again (a name$ followed by a name is read so), aprops ends the
+   braces, apropr makes the property access of the control in that window or report. */
+pstarget    : psname                                {pseprop0}
+            ;
+name        : psname
+            | pstarget psctl apropbody              {apropr}
+            ;
+psname      : name PSEP                             {psid}
+            ;
+psctl       : gtype                                 {sid}
+            ;
+apropbody   : LCURL exprs RCURL                     {aprops}
             ;

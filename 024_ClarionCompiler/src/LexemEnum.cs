@@ -131,6 +131,7 @@ namespace ClarionCompiler
         SECTION,
         EQUATE,
         PROPERTY,
+        INLINE,
         EVENT,
         INDEXER,
         WHERE,

@@ -94,6 +94,14 @@ namespace ClarionCompiler.AST
                 return;
             foreach (CASTAttribute attribute in Attributes)
             {
+                // A .NET attribute ([Name(...)]) is resolved to its attribute class here, as the
+                // module does with its own, so the code generator can emit it.
+                if (attribute.DotNetStyle && !attribute.Processed)
+                {
+                    attribute.ResolveNames(this, null, null);
+                    attribute.Processed = true;
+                    continue;
+                }
                 switch (attribute.AttrType)
                 {
                     case EASTAttributeType.STATIC:
