@@ -864,6 +864,20 @@ cnslist     : ID EQ cnstype                         {cnstypes0}
 cnstype     : typename                              {cnstype2}
             | newkw                                 {cnstype1}
             ;
+/* Name<T> PROCEDURE(...) WHERE(...)[, attributes] (a method; a definition is Class.Name<T> or
+   Class<T>.Name<U> PROCEDURE through genopt): procdecl1 makes the generic type's arguments the
+   prototype's generic parameters; its WHERE clauses follow the parameters. */
+protohead   : gslabel PROCEDURE LPAR                {procdecl1}
+            | gslabel FUNCTION LPAR                 {procdecl1}
+            ;
+gslabel     : SLABEL _LT_ gargs _GT_                {genrcargs1}
+            ;
+protoend    : protoparams wherecls
+            | protoparams wherecls protoattrs
+            ;
+wherecls    : wherecl
+            | wherecls wherecl
+            ;
 
 /* name OF type[(args)] / name OF &type[(args)] in code: declares the variable in the procedure
    (nameof1, nameof3) and reads it as a name; name OF type[] / name OF &type[] declares an array

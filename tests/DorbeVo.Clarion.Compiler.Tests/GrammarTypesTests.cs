@@ -3,15 +3,15 @@ using Xunit;
 namespace DorbeVo.Clarion.Compiler.Tests
 {
     /// <summary>
-    /// The type families of grammar/Clarion.y: generic classes with WHERE constraints and dotted
-    /// generic arguments, name OF type declarations in code, NEW(type), CONST array parameters,
+    /// The type families of grammar/Clarion.y: generic classes and methods with WHERE constraints
+    /// and dotted generic arguments, name OF type declarations in code, NEW(type), CONST array parameters,
     /// parameters named only in the definition, ENUM headers and picture arguments; compiled by
     /// clc and run like the programs of CompileAndRunTests.
     /// </summary>
     public partial class CompileAndRunTests
     {
         [Fact]
-        public void GenericClassWithConstraintsAndDottedTypeArguments()
+        public void GenericClassAndMethodWithConstraintsAndDottedTypeArguments()
         {
             string output = CompileAndRun(
 @"  PROGRAM
@@ -23,11 +23,12 @@ Name       PROCEDURE(),STRING,DERIVED
          END
 Maker    CLASS<T> WHERE(T = Named) WHERE(T = NEW),TYPE
 Make       PROCEDURE(),STRING
+Pick<U>    PROCEDURE(U a, U b) WHERE(U = System.IComparable<U>),U
          END
 M  Maker<Dog>()
 L  System.Collections.Generic.List<System.Collections.Generic.List<System.Text.StringBuilder>>()
   CODE
-  System.Console.WriteLine(M.Make() & ' ' & L.Count)
+  System.Console.WriteLine(M.Make() & ' ' & L.Count & M.Pick<LONG>(3, 9))
 Named.Name PROCEDURE()
   CODE
   RETURN 'named'
@@ -39,8 +40,12 @@ X  &T
   CODE
   X = NEW T()
   RETURN X.Name()
+Maker<T>.Pick<U> PROCEDURE(U a, U b)
+  CODE
+  IF a.CompareTo(b) > 0 THEN RETURN a.
+  RETURN b
 ");
-            Assert.Equal("dog 0\n", output);
+            Assert.Equal("dog 09\n", output);
         }
 
         [Fact]
