@@ -238,6 +238,26 @@ Box.IShape.Area PROCEDURE()
         }
 
         [Fact]
+        public void NetInterfaceMethodRealizedByAPublicClassMethod()
+        {
+            string output = CompileAndRun(
+@"  PROGRAM
+Res  CLASS(System.IDisposable),TYPE
+Dispose  PROCEDURE()
+     END
+D  &System.IDisposable
+  CODE
+  D &= NEW Res()
+  D.Dispose()
+
+Res.Dispose PROCEDURE()
+  CODE
+  System.Console.WriteLine('disposed')
+");
+            Assert.Equal("disposed\n", output);
+        }
+
+        [Fact]
         public void ObjectConvertedToArrayAndJaggedArrayWithAs()
         {
             string output = CompileAndRun(

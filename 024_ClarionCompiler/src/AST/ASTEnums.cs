@@ -244,19 +244,22 @@ namespace ClarionCompiler.AST
 
     /// <summary>
     /// Access modifiers. From PUBLIC on, a larger value is more restricted
-    /// (CASTPropertyDecl.IsLessAccessMod); INTERNAL is compared apart.
+    /// (CASTPropertyDecl.IsLessAccessMod); INTERNAL is compared apart. The values also answer the
+    /// bit tests of the class checks: bit 0 or bit 2 set is not public enough to realize an
+    /// interface method, bit 2 alone marks PRIVATE; DOTNETASSEMBLY is a flag of its own, masked
+    /// out of imported members.
     /// </summary>
     public enum EAccessModifier
     {
         NA = 0,
-        NONE,
-        DEFAULT,
-        DOTNETASSEMBLY,
-        PUBLIC,
-        PROTINTERNAL,
-        PROTECTED,
-        INTERNAL,
-        PRIVATE,
+        NONE = 1,
+        PUBLIC = 2,
+        PROTINTERNAL = 3,
+        DEFAULT = 8,
+        PROTECTED = 9,
+        INTERNAL = 11,
+        PRIVATE = 12,
+        DOTNETASSEMBLY = 16,
     }
 
     public enum EASTAssignType
