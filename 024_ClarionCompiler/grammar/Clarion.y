@@ -899,6 +899,12 @@ newfull     : newkw newpar typename arglist RPAR    {newtype3}
 newpar      : LPAR                                  {newtype0}
             ;
 
+/* [Attribute] type [name]: a parameter with .NET attributes; types2 moves the attributes above
+   the bracket into the parameter, which starts at the bracket. */
+param       : dnetattr partype                      {types2}
+            | dnetattr namedparam                   {types2}
+            ;
+
 /* CONST *type[] and CONST &type[] parameters: an array reference, the second a reference. */
 partype     : CONST MUL typename LBRA commas RBRA   {vartype8}
             | CONST CAT typename LBRA commas RBRA   {vartype9}

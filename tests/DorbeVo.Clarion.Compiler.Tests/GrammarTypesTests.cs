@@ -3,10 +3,11 @@ using Xunit;
 namespace DorbeVo.Clarion.Compiler.Tests
 {
     /// <summary>
-    /// The type families of grammar/Clarion.y: generic classes and methods with WHERE constraints
-    /// and dotted generic arguments, name OF type declarations in code, NEW(type), CONST array parameters,
-    /// parameters named only in the definition, ENUM headers and picture arguments; compiled by
-    /// clc and run like the programs of CompileAndRunTests.
+    /// The type families of grammar/Clarion.y: generic classes and methods with WHERE
+    /// constraints and dotted generic arguments, name OF type declarations in code, NEW(type),
+    /// CONST array parameters, parameters named only in the definition, parameters with .NET
+    /// attributes, ENUM headers and picture arguments; compiled by clc and run like the programs
+    /// of CompileAndRunTests.
     /// </summary>
     public partial class CompileAndRunTests
     {
@@ -119,6 +120,28 @@ Add PROCEDURE(a, b)
   RETURN a * 10 + b
 ");
             Assert.Equal("7-1q5323\n", output);
+        }
+
+        [Fact]
+        public void PrototypeParametersWithDotNetAttributesSeenByReflection()
+        {
+            string output = CompileAndRun(
+@"  PROGRAM
+  USING('System.ComponentModel')
+  MAP
+Show PROCEDURE(LONG k, [Description('first')] LONG a, [Description('second'), Category('c')] LONG b)
+  END
+  CODE
+  Show(1, 2, 3)
+Show PROCEDURE(LONG k, LONG a, LONG b)
+P  &System.Reflection.ParameterInfo[]
+D  &DescriptionAttribute
+  CODE
+  P = System.Reflection.MethodBase.GetCurrentMethod().GetParameters()
+  D &= System.Attribute.GetCustomAttribute(P[2], TYPEOF(DescriptionAttribute))
+  System.Console.WriteLine(P[0].GetCustomAttributes(FALSE).Length & P[2].GetCustomAttributes(FALSE).Length & D.Description & a + b + k)
+");
+            Assert.Equal("02second6\n", output);
         }
 
         [Fact]
