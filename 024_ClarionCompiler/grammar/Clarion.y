@@ -979,6 +979,11 @@ exprs       : qexpr                                 {exprs1}
             ;
 prim        : LPAR qexpr RPAR                       {primpar}
             ;
+/* NEW {a, b = expr}: an anonymous object, as the written-back text of LET, of a second FROM and
+   of JOIN ... INTO pairs the range variables; its class is made at name resolution from source
+   text with INLINE procedure bodies (CASTNamespace.GenAnonymClass) */
+newarr      : newkw initlist
+            ;
 
 /* ---- lambdas ---- */
 /* [parameters] -> expr: lambda0 marks the bracket (a parameter below it is a lambda's, see

@@ -10,24 +10,27 @@ namespace DorbeVo.Clarion.Compiler.Tests
     public partial class CompileAndRunTests
     {
         [Fact]
-        public void QueryOverAListFiltersOrdersAndProjects()
+        public void QueryOverAListReturnedFromAProcedure()
         {
             File.WriteAllText(Path.Combine(m_dir, "prog.cln"),
 @"  PROGRAM
   USING System.Linq
   MAP
+Big  PROCEDURE(System.Collections.Generic.List<LONG> l),System.Collections.Generic.IEnumerable<LONG>
   END
 L  System.Collections.Generic.List<LONG>
-R  System.Collections.Generic.IEnumerable<LONG>
   CODE
   L = NEW System.Collections.Generic.List<LONG>()
   L.Add(4)
   L.Add(1)
   L.Add(5)
-  R = FROM x IN L WHERE x > 1 ORDERBY x DESCENDING SELECT x * 10
-  FOREACH N# IN R
+  FOREACH N# IN Big(L)
     System.Console.WriteLine(N#)
   END
+
+Big PROCEDURE(System.Collections.Generic.List<LONG> l)
+  CODE
+  RETURN FROM x IN l WHERE x > 1 ORDERBY x DESCENDING SELECT x * 10
 ");
             string output;
             Assert.True(Exec(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "clc.exe"),

@@ -734,6 +734,10 @@ namespace ClarionCompiler.SyntaxAnalyzer
                 {
                     string Query = " " + query.ToString(null) + ";END" + m_oToken.ToString();
                     m_oToken.Kind = LexemEnum.BEGIN;
+                    // Process checked the old token's reductions on arrCheckStack; the states it
+                    // wrote there below this one no longer hold for BEGIN.
+                    for (int j = 0; j <= m_iStackPos; j++)
+                        arrCheckStack[j] = arrStatesStack[j];
                     m_oMod.CompileMode = ECompileMode.QUERY;
                     m_oPre.Include(query.Pos, m_sFile, Query, null, false, false, query.Pos.Line);
                     m_oPre.Lex.InQuery = true;
