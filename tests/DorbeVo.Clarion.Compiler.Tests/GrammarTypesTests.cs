@@ -72,9 +72,10 @@ T  LONG
     T += 1
   END
   R OF &System.Text.StringBuilder = NEW System.Text.StringBuilder('x')
-  System.Console.WriteLine(N + T & ' ' & A[1].Length & R.ToString())
+  S OF CLASTRING(2) = 'yz!'
+  System.Console.WriteLine(N + T & ' ' & A[1].Length & R.ToString() & S)
 ");
-            Assert.Equal("15 3x\n", output);
+            Assert.Equal("15 3xyz\n", output);
         }
 
         [Fact]
