@@ -984,6 +984,10 @@ prim        : LPAR qexpr RPAR                       {primpar}
    text with INLINE procedure bodies (CASTNamespace.GenAnonymClass) */
 newarr      : newkw initlist
             ;
+/* its properties are declared "name PROPERTY, type, GETONLY, PUBLIC": dataattr0 gives each
+   attribute to the property on top */
+propdecl    : propdecl COMMA dataattr
+            ;
 
 /* ---- lambdas ---- */
 /* [parameters] -> expr: lambda0 marks the bracket (a parameter below it is a lambda's, see
