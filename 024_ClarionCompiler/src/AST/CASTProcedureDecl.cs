@@ -692,7 +692,8 @@ namespace ClarionCompiler.AST
 					}
 					else if (ePType==EParamType.AsAnyRef)
 					{
-						oCType= new CASTType(EClarType.ANY);
+						// a variable by reference, like *? (BIND's variable): passed as a ClaAny over it
+						oCType= new CASTType(EClarType.QUEST);
 						bIsRef= true;
 					}
 					else if (ePType==EParamType.AsString)
@@ -887,7 +888,8 @@ namespace ClarionCompiler.AST
 					}
 					else if (ePType==EParamType.AsAnyRef)
 					{
-						oCType= new CASTType(EClarType.ANY);
+						// a variable by reference, like *? (BIND's variable): passed as a ClaAny over it
+						oCType= new CASTType(EClarType.QUEST);
 						bIsRef= true;
 					}
 					else if (ePType==EParamType.AsString)
