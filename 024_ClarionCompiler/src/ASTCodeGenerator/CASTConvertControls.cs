@@ -11,7 +11,7 @@ namespace ClarionCompiler.ASTCodeGenerator
 {
     internal class CASTConvertControls
     {
-        internal static void ConvertReport(CASTReportContainerDecl oReport, CodeTypeDeclaration declClass, CodeStatementCollection collParentStatements)
+        internal static void ConvertReport(CASTControlContainerDecl oReport, CodeTypeDeclaration declClass, CodeStatementCollection collParentStatements)
         {
             CASTReportConverter oReportConverter = new CASTReportConverter(oReport, declClass, collParentStatements);
             oReportConverter.Process();
@@ -20,7 +20,7 @@ namespace ClarionCompiler.ASTCodeGenerator
         /*
          * Parameter declClass is null for example inside of methods. In such cases generate local variables.
          */
-        internal static void ConvertReport(CASTReportContainerDecl oReport, CodeStatementCollection collParentStatements)
+        internal static void ConvertReport(CASTControlContainerDecl oReport, CodeStatementCollection collParentStatements)
         {
             CASTReportConverter oReportConverter = new CASTReportConverter(oReport, null, collParentStatements);
             oReportConverter.Process();
@@ -34,11 +34,12 @@ namespace ClarionCompiler.ASTCodeGenerator
             private const string m_strControlIdPropName = "ControlID";
             private const string m_strUSEPropName = "USE";
 
-            CASTReportContainerDecl m_oReport;
+            CASTControlContainerDecl m_oReport;
             CodeTypeDeclaration m_declClass;
             CodeStatementCollection m_collParentStatements;
             CodeStatementCollection m_collSubControls;
             CodeStatementCollection m_collInitProperties;
+            MemberAttributes m_eFieldAttrs = MemberAttributes.Public | MemberAttributes.Final;
 
             /// <summary>
             /// Converter initialization.
@@ -47,13 +48,16 @@ namespace ClarionCompiler.ASTCodeGenerator
             /// <param name="declClass">C# class declaration where to generate report container member variable, 
             /// if null generate local variable.</param>
             /// <param name="collParentStatements">C# code where to add statements creating this report.</param>
-            public CASTReportConverter(CASTReportContainerDecl oReport, CodeTypeDeclaration declClass, CodeStatementCollection collParentStatements)
+            public CASTReportConverter(CASTControlContainerDecl oReport, CodeTypeDeclaration declClass, CodeStatementCollection collParentStatements)
             {
                 m_oReport = oReport;
                 m_declClass = declClass;
                 m_collParentStatements = collParentStatements;
                 m_collInitProperties = new CodeStatementCollection();
                 m_collSubControls = new CodeStatementCollection();
+                // The member fields are static when the init method that assigns them is (global reports).
+                if (declClass != null && (((CodeMemberMethod)declClass.UserData[CASTCompileUnitConverter.CLAINITREPORTS]).Attributes & MemberAttributes.ScopeMask) == MemberAttributes.Static)
+                    m_eFieldAttrs |= MemberAttributes.Static;
             }
 
             /// <summary>
@@ -88,7 +92,7 @@ namespace ClarionCompiler.ASTCodeGenerator
             /// Generate C# code for Clarion report container component.
             /// </summary>
             /// <param name="oReportContainer">Clarion report container component definition.</param>
-            private void CreateControl(CASTReportContainerDecl oReportContainer)
+            private void CreateControl(CASTControlContainerDecl oReportContainer)
             {
                 // REPORT and its containers are typed from Parent.ResolvedDecl, not from a Type as
                 // ordinary controls are.
@@ -98,7 +102,7 @@ namespace ClarionCompiler.ASTCodeGenerator
                     CodeMemberField declControl = new CodeMemberField();
                     declControl.Name = oReportContainer.Orig_Name;
                     declControl.Type = new ClaCodeTypeReference(oReportContainer.Parent.ResolvedDecl.FullName);
-                    declControl.Attributes = MemberAttributes.Public | MemberAttributes.Final;
+                    declControl.Attributes = m_eFieldAttrs;
                     //Add variable declaration to the class where this report is used
                     m_declClass.Members.Add(declControl);
                 }
@@ -118,7 +122,7 @@ namespace ClarionCompiler.ASTCodeGenerator
             /// Generate C# code for Clarion report control component.
             /// </summary>
             /// <param name="oReportControl">Clarion report control component definition.</param>
-            private void CreateControl(CASTReportControlDecl oReportControl)
+            private void CreateControl(CASTControlDecl oReportControl)
             {
                 if (m_declClass != null)
                 {
@@ -126,7 +130,7 @@ namespace ClarionCompiler.ASTCodeGenerator
                     CodeMemberField declControl = new CodeMemberField();
                     declControl.Name = oReportControl.Orig_Name;
                     declControl.Type = new ClaCodeTypeReference(oReportControl.Type.ResolvedDecl.FullName);
-                    declControl.Attributes = MemberAttributes.Public | MemberAttributes.Final;
+                    declControl.Attributes = m_eFieldAttrs;
                     m_declClass.Members.Add(declControl);
                 }
                 else
@@ -193,18 +197,18 @@ namespace ClarionCompiler.ASTCodeGenerator
             {
                 CodeAssignStatement assignVariable = new CodeAssignStatement();
                 assignVariable.Left = new CodeVariableReferenceExpression(oControl.Orig_Name);
-                if (oControl is CASTReportControlDecl)
+                if (oControl is CASTControlDecl)
                 {
-                    assignVariable.Right = GetInitExpr((CASTReportControlDecl)(oControl));
+                    assignVariable.Right = GetInitExpr((CASTControlDecl)(oControl));
                 } 
                 else
                 {
-                    assignVariable.Right = GetInitExpr((CASTReportContainerDecl)(oControl));
+                    assignVariable.Right = GetInitExpr((CASTControlContainerDecl)(oControl));
                 }
                 m_collParentStatements.Add(assignVariable);
             }
 
-            private CodeExpression GetInitExpr(CASTReportContainerDecl oReportContainer)
+            private CodeExpression GetInitExpr(CASTControlContainerDecl oReportContainer)
             {
                 ClaCodeTypeReference createType = new ClaCodeTypeReference(oReportContainer.Parent.ResolvedDecl.FullName);
                 // ResolvedElement must already hold the resolved constructor, or this cast throws.
@@ -213,7 +217,7 @@ namespace ClarionCompiler.ASTCodeGenerator
                 return GetCreateObjectExpr(createType, oProcDecl, oReportContainer.Arguments, m_collParentStatements, ref oCheckNullExpr);
             }
 
-            private CodeExpression GetInitExpr(CASTReportControlDecl oReportControl)
+            private CodeExpression GetInitExpr(CASTControlDecl oReportControl)
             {
                 ClaCodeTypeReference createType = new ClaCodeTypeReference(oReportControl.Type.ResolvedDecl.FullName);
                 CASTProcedureDecl oProcDecl = (CASTProcedureDecl)(oReportControl.ResolvedElement);
@@ -226,7 +230,7 @@ namespace ClarionCompiler.ASTCodeGenerator
             /// Add report component to its container and initialize properties.
             /// </summary>
             /// <param name="oReportContainer">Clarion report, report container or report control.</param>
-            private void AddSubControls(CASTReportContainerDecl oReportContainer)
+            private void AddSubControls(CASTControlContainerDecl oReportContainer)
             {
                 // Controls are created, initialized and given USE statements in declaration order.
                 // Their Add calls are collected into m_collSubControls for Process to emit later.
@@ -234,23 +238,23 @@ namespace ClarionCompiler.ASTCodeGenerator
                 {
                     foreach (CASTDeclaration oControl in oReportContainer.Declarations.Items)
                     {
-                        if (oControl is CASTReportContainerDecl)
+                        if (oControl is CASTControlContainerDecl)
                         {
-                            CreateControl((CASTReportContainerDecl)oControl);
+                            CreateControl((CASTControlContainerDecl)oControl);
                             if (m_declClass != null)
                             {
-                                InitControl((CASTReportContainerDecl)oControl);
+                                InitControl((CASTControlContainerDecl)oControl);
                             }
                             // Recursing here, before the Add below, keeps a container's children
                             // registered ahead of the container itself.
-                            AddSubControls((CASTReportContainerDecl)oControl);
+                            AddSubControls((CASTControlContainerDecl)oControl);
                         } 
                         else
                         {
-                            CreateControl((CASTReportControlDecl)oControl);
+                            CreateControl((CASTControlDecl)oControl);
                             if (m_declClass != null)
                             {
-                                InitControl((CASTReportControlDecl)oControl);
+                                InitControl((CASTControlDecl)oControl);
                             }
                         }
                         InitUSE((IASTControl)oControl);

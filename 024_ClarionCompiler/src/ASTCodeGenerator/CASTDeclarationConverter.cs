@@ -82,7 +82,8 @@ namespace ClarionCompiler.ASTCodeGenerator
 			{
 				return;
 			}
-			if (decl is CASTReportContainerDecl)
+			// REPORT and WINDOW structures alike become fields of the runtime's control types.
+			if (decl is CASTControlContainerDecl)
 			{
 				if (m_dcType == EDeclType.DT_GLOBAL || m_dcType == EDeclType.DT_CLASS)
 				{
@@ -105,11 +106,11 @@ namespace ClarionCompiler.ASTCodeGenerator
 						else
 							((CodeMemberMethod)m_cdClass.UserData["CLAINIT"]).Statements.Add(methInvoke);
 					}
-					CASTConvertControls.ConvertReport((CASTReportContainerDecl)decl, m_cdClass, ((CodeMemberMethod)m_cdClass.UserData[CASTCompileUnitConverter.CLAINITREPORTS]).Statements);
+					CASTConvertControls.ConvertReport((CASTControlContainerDecl)decl, m_cdClass, ((CodeMemberMethod)m_cdClass.UserData[CASTCompileUnitConverter.CLAINITREPORTS]).Statements);
 				}
 				else if (m_dcType == EDeclType.DT_LOCAL)
 				{
-					CASTConvertControls.ConvertReport((CASTReportContainerDecl)decl, m_cdMethodBody);
+					CASTConvertControls.ConvertReport((CASTControlContainerDecl)decl, m_cdMethodBody);
 				}
 				return;
 			}
