@@ -402,11 +402,11 @@ namespace ClarionCompiler.AST
 
 			if (m_oType.IsReference)
 			{
-				// A reference to QUEST or ANY is retyped as VOID, and its name is refreshed to
-				// match.
+				// A reference to QUEST or ANY is retyped as ANY (the runtime's ClaAny, which the
+				// call sites build over the argument), and its name is refreshed to match.
 				if (isQuest)
 				{
-					m_oType.ResolvedElement = CASTType.GetResolvedCachedType(EClarType.VOID);
+					m_oType.ResolvedElement = CASTType.GetResolvedCachedType(EClarType.ANY);
 					m_oType.Name = m_oType.DotNetName();
 				}
 			}
