@@ -252,7 +252,7 @@ namespace ClarionCompiler.AST
             // access errors do not hide type errors.
             bSuccess = m_oRightExpr.RequireReadAccess(false) && m_oLeftExpr.RequireWriteAccess();
 
-            if (oLType == null || oRType == null || !oLType.IsResolvedFull || !oRType.IsResolvedFull)
+            if (oLType == null || oRType == null || !oLType.IsResolvedFull || !oRType.IsResolvedFull && oRType.DelegateCandidates == null)
             {
                 return false;
             }

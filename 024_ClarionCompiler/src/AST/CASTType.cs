@@ -154,11 +154,11 @@ namespace ClarionCompiler.AST
       // Reverse map keyed by upper-cased runtime names. Several kinds share a runtime class: REAL,
       // BFLOAT4 and BFLOAT8 all map to System.Double, and the Clarion string kinds and PICTURE to
       // Clarion.ClaString. Only one kind survives per name, and which one depends on Hashtable
-      // enumeration order. Null entries are skipped.
+      // enumeration order. Null entries are skipped, and so is QUEST: System.Object gives OBJECT.
       m_htSysTypesToETypes = new System.Collections.Hashtable();
       foreach ( EClarType eType in m_htETypesToSysTypes.Keys )
       {
-        if ( ( string ) m_htETypesToSysTypes[eType] != null )
+        if ( ( string ) m_htETypesToSysTypes[eType] != null && eType != EClarType.QUEST )
           m_htSysTypesToETypes[CLexAnalyzer.GetID( ( string ) m_htETypesToSysTypes[eType] ).NameUp] = eType;
       }
 

@@ -565,6 +565,7 @@ namespace ClarionCompiler.SyntaxAnalyzer
 				CASTEventDecl oCASTEvent = ((CASTEventDecl)m_arrElements[m_iElementsNum - 2]);
 				oCASTEvent.Type = ((CASTType)m_arrElements[m_iElementsNum - 1]);
 				oCASTEvent.Type.InitParent = oCASTEvent;
+				m_iElementsNum--;
 
 				((CASTRegion)oCASTEvent.BodyReg).PositionEnd = m_iPositionEnd;
 				((CASTRegion)oCASTEvent.BodyReg).LineEnd = m_iLineRPAR;
