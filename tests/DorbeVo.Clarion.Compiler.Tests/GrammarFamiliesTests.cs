@@ -238,6 +238,21 @@ Box.IShape.Area PROCEDURE()
         }
 
         [Fact]
+        public void StringSlicesAndSingleCharacters()
+        {
+            string output = CompileAndRun(
+@"  PROGRAM
+S  CLASTRING(20)
+I  SIGNED
+  CODE
+  S = 'abcdef'
+  I = 1
+  System.Console.WriteLine(S[2 : 3] & '|' & S[I] & '|' & S[I + 1 : I + 3])
+");
+            Assert.Equal("cd|b|cde\n", output);
+        }
+
+        [Fact]
         public void NetInterfaceMethodRealizedByAPublicClassMethod()
         {
             string output = CompileAndRun(

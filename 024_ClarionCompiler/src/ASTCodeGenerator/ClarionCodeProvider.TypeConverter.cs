@@ -744,9 +744,10 @@ namespace ClarionCompiler.ASTCodeGenerator
 
         /// <summary>
         /// Produces a half-open [begin, end) pair of 0-based offsets for a string slice or
-        /// single-character index, with both ends cast to LONG first. When Index1 is set on the
-        /// compile unit and the target is a ClaString kind other than PSTRING, source indices are
-        /// treated as 1-based. Otherwise they are used as 0-based.
+        /// single-character index, with both ends cast to SIGNED (Int32, as the runtime's slice
+        /// methods take) first. When Index1 is set on the compile unit and the target is a
+        /// ClaString kind other than PSTRING, source indices are treated as 1-based. Otherwise they
+        /// are used as 0-based.
         /// </summary>
         internal static void
         GetIndicesForStrSlicing(CASTExpression oIndexExpr, EClarType eWithIndExprType,
@@ -763,7 +764,7 @@ namespace ClarionCompiler.ASTCodeGenerator
                 CASTSliceExpr oSliceExpr = (CASTSliceExpr)oIndexExpr;
                 CASTType oFromExprType = oSliceExpr.From.GetExprType();
                 CASTType oToExprType = oSliceExpr.To.GetExprType();
-                CASTType oLongType = new CASTType(EClarType.LONG);
+                CASTType oLongType = new CASTType(EClarType.SIGNED);
 
                 CodeExpression oFromCode = CASTExprConverter.Convert(oSliceExpr.From);
                 CodeExpression oToCode = CASTExprConverter.Convert(oSliceExpr.To);
@@ -789,7 +790,7 @@ namespace ClarionCompiler.ASTCodeGenerator
 
                 // The same converted expression object is placed in both outputs, so begin and end
                 // share one CodeDom node.
-                CodeExpression oIndexConv = TypeConverter.ConvertExpr(new CASTType(EClarType.LONG),
+                CodeExpression oIndexConv = TypeConverter.ConvertExpr(new CASTType(EClarType.SIGNED),
                     oIndexExpr.GetExprType(), oIndex);
 
                 // A single index covers one character: under 1-based indexing, index 3 gives [2,

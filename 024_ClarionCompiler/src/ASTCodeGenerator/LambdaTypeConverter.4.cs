@@ -402,9 +402,9 @@ namespace ClarionCompiler.ASTCodeGenerator
                 CASTSliceExpr oSliceExpr = (CASTSliceExpr)oIndexExpr;
                 CASTType oTypeFrom = oSliceExpr.From.GetExprType();
                 CASTType oTypeTo = oSliceExpr.To.GetExprType();
-                // Both slice bounds are brought to LONG before any arithmetic, so Subtract and Add
-                // always see the same integer type as the constant 1.
-                CASTType oTypeRight = new CASTType(EClarType.LONG);
+                // Both slice bounds are brought to SIGNED (Int32, as the runtime's slice methods
+                // take) before any arithmetic, so Subtract and Add see the type of the constant 1.
+                CASTType oTypeRight = new CASTType(EClarType.SIGNED);
                 CASTLambdaConverter.ICodeLinqExpression oIndexFromVal = CASTLambdaConverter.Convert(oSliceExpr.From);
                 CASTLambdaConverter.ICodeLinqExpression oIndexToVal = CASTLambdaConverter.Convert(oSliceExpr.To);
                 CASTLambdaConverter.ICodeLinqExpression oIdxFrom = ConvertExpr(oTypeRight, oTypeFrom, oIndexFromVal);
@@ -424,7 +424,7 @@ namespace ClarionCompiler.ASTCodeGenerator
             else
             {
                 CASTLambdaConverter.ICodeLinqExpression oIndexVal = CASTLambdaConverter.Convert(oIndexExpr);
-                CASTLambdaConverter.ICodeLinqExpression oIndex = ConvertExpr(new CASTType(EClarType.LONG),
+                CASTLambdaConverter.ICodeLinqExpression oIndex = ConvertExpr(new CASTType(EClarType.SIGNED),
                     oIndexExpr.GetExprType(), oIndexVal);
 
                 if (bDecrementIndex)
