@@ -380,7 +380,7 @@ namespace ClarionCompiler.ASTCodeGenerator
             CodeExpression oLeftExpr = CASTExprConverter.Convert(m_oLeftExpr);
             CodeExpression oRightExpr = CASTExprConverter.Convert(m_oRightExpr);
 
-            oRightExpr = TypeConverter.ConvertExpr(new CASTType(EClarType.OBJECT), m_oRightType, oRightExpr, true);
+            oRightExpr = TypeConverter.ConvertExpr(new CASTType(EClarType.STRING), m_oRightType, oRightExpr, true);
 
             return new CodeAssignStatement(oLeftExpr, oRightExpr);
         }

@@ -217,7 +217,7 @@ namespace ClarionCompiler.ASTCodeGenerator
                             break;
 
                         case EClarType.SHORT:
-                            sName = "CastObjectToByte";
+                            sName = "CastObjectToShort";
                             break;
 
                         case EClarType.USHORT:

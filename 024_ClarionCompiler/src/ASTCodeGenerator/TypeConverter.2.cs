@@ -219,7 +219,7 @@ namespace ClarionCompiler.ASTCodeGenerator
                             convMethod = "CastObjectToSByte";
                             break;
                         case EClarType.SHORT:
-                            convMethod = "CastObjectToByte";
+                            convMethod = "CastObjectToShort";
                             break;
                         case EClarType.USHORT:
                             convMethod = "CastObjectToUShort";

@@ -1,0 +1,35 @@
+using Xunit;
+
+namespace DorbeVo.Clarion.Compiler.Tests
+{
+    /// <summary>
+    /// The main data types assigned into one another and the runtime's built-ins on them.
+    /// </summary>
+    public partial class CompileAndRunTests
+    {
+        [Fact]
+        public void AssignmentsIntoStringAndShort()
+        {
+            string output = CompileAndRun(
+@"  PROGRAM
+CS  CLASTRING(5)
+S   STRING
+L   LONG
+SH  SHORT
+A   ANY
+  CODE
+  CS = 'ab'
+  S = CS
+  System.Console.WriteLine('[' & S & ']')
+  L = 42
+  S = L
+  A = 1000
+  SH = A
+  System.Console.WriteLine(S & ' ' & SH)
+");
+            // A STRING takes a CLASTRING's text with its padding and a number as its digits; a
+            // SHORT keeps 1000 from an ANY.
+            Assert.Equal("[ab   ]\n42 1000\n", output);
+        }
+    }
+}
