@@ -1931,8 +1931,9 @@ namespace ClarionCompiler.ASTCodeGenerator
                         else
                         {
                             // When the argument is not a parameter reference it is taken as a
-                            // position number and converted to LONG, for example OMITTED(2).
-                            oInvoke.Parameters.Add(TypeConverter.ConvertExpr(new CASTType(EClarType.LONG), ((CASTExpression)oExpr.Arguments[0]).GetExprType(), Convert((CASTExpression)oExpr.Arguments[0])));
+                            // position number and converted to SIGNED (Int32, as the runtime's
+                            // OMITTED takes), for example OMITTED(2).
+                            oInvoke.Parameters.Add(TypeConverter.ConvertExpr(new CASTType(EClarType.SIGNED), ((CASTExpression)oExpr.Arguments[0]).GetExprType(), Convert((CASTExpression)oExpr.Arguments[0])));
                         }
                         oInvoke.Parameters.Add(new CodePrimitiveExpression(bEmbedded));
                         return oInvoke;

@@ -1389,7 +1389,7 @@ namespace ClarionCompiler.ASTCodeGenerator
                         }
                         else
 						{
-							oReturn.Parameters.Add(LambdaTypeConverter.ConvertExpr(new CASTType(EClarType.LONG), ((CASTExpression)oExpr.Arguments[0]).GetExprType(), Convert((CASTExpression)oExpr.Arguments[0])).Expression);
+							oReturn.Parameters.Add(LambdaTypeConverter.ConvertExpr(new CASTType(EClarType.SIGNED), ((CASTExpression)oExpr.Arguments[0]).GetExprType(), Convert((CASTExpression)oExpr.Arguments[0])).Expression);
 						}
 						CASTElement par = proc.ParentObject;
                         // The last argument tells the runtime whether the procedure is a class
