@@ -232,6 +232,12 @@ namespace Clarion
             get { return m_Digits >= 0; }
         }
 
+        /// <summary>Bytes the value takes in a record buffer: a sign nibble and Precision digit nibbles.</summary>
+        public int ClaSize()
+        {
+            return (Precision >> 1) + 1;
+        }
+
         #endregion
 
         #region Assignment

@@ -44,6 +44,9 @@ namespace Clarion
         /// </summary>
         public static void GetTime(int iHundredths, ref int iHours, ref int iMinutes, ref int iSeconds, ref int iCentiSeconds)
         {
+            // TIME 0 (no time) less one: every part 0, as a date's parts out of range are 0
+            if (iHundredths < 0)
+                iHundredths = 0;
             iHours = iHundredths / 360000;
             iMinutes = iHundredths / 6000 % 60;
             iSeconds = iHundredths / 100 % 60;

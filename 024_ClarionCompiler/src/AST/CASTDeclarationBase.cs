@@ -279,6 +279,9 @@ namespace ClarionCompiler.AST
 
         public virtual string GetFullName()
         {
+            // a local type takes the name the code generator gave it, nested in its procedure's class
+            if (m_strCodeGenName != null && (IsClassDecl || this is CASTEnumDecl))
+                return m_strCodeGenName;
             CASTElement oParent = ParentObject;
             while (oParent != null && !(oParent is CASTDeclaration) && oParent != oParent.ParentObject)
                 oParent = oParent.ParentObject;

@@ -477,7 +477,7 @@ namespace ClarionCompiler.ASTCodeGenerator
 			{
                 // A primitive source value is replaced by a null literal, so only non-primitive
                 // expressions are assigned to the file's static fields.
-                CodeExpression convertExpr = TypeConverter.ConvertExpr(new CASTType(EClarType.STRING), file.Owner);
+                CodeExpression convertExpr = TypeConverter.ConvertExpr(new CASTType(EClarType.CLASTRING), file.Owner);
                 if (file.Owner is CASTPrimitiveExpr)
                     convertExpr = new CodePrimitiveExpression(null);
                 AddInitStmt(new CodeAssignStatement(
@@ -486,7 +486,7 @@ namespace ClarionCompiler.ASTCodeGenerator
 			}
 			if (file.FileName != null)
 			{
-                CodeExpression convertExpr = TypeConverter.ConvertExpr(new CASTType(EClarType.STRING), file.FileName);
+                CodeExpression convertExpr = TypeConverter.ConvertExpr(new CASTType(EClarType.CLASTRING), file.FileName);
                 if (file.FileName is CASTPrimitiveExpr)
                     convertExpr = new CodePrimitiveExpression(null);
                 AddInitStmt(new CodeAssignStatement(
@@ -495,7 +495,7 @@ namespace ClarionCompiler.ASTCodeGenerator
 			}
 			if (file.DriverString != null)
 			{
-                CodeExpression convertExpr = TypeConverter.ConvertExpr(new CASTType(EClarType.STRING), file.DriverString);
+                CodeExpression convertExpr = TypeConverter.ConvertExpr(new CASTType(EClarType.CLASTRING), file.DriverString);
                 if (file.DriverString is CASTPrimitiveExpr)
                     convertExpr = new CodePrimitiveExpression(null);
 				AddInitStmt(new CodeAssignStatement(

@@ -1,0 +1,96 @@
+using Xunit;
+
+namespace DorbeVo.Clarion.Compiler.Tests
+{
+    /// <summary>
+    /// FILEs through the runtime's driver and QUEUEs, compiled by clc like the programs of
+    /// CompileAndRunTests.
+    /// </summary>
+    public partial class CompileAndRunTests
+    {
+        [Fact]
+        public void QueueAndFileDeclaredInAProcedure()
+        {
+            string output = CompileAndRun(
+@"  PROGRAM
+  MAP
+Loc  PROCEDURE
+  END
+  CODE
+  Loc()
+
+Loc PROCEDURE
+LQ   QUEUE
+V      SIGNED
+     END
+Tmp  FILE,DRIVER('TOPSPEED'),CREATE,PRE(TMP),NAME('tmp.dat')
+Record  RECORD
+V         SIGNED
+        END
+      END
+  CODE
+  LQ.V = 3
+  ADD(LQ)
+  CREATE(Tmp)
+  OPEN(Tmp)
+  TMP:V = 4
+  ADD(Tmp)
+  System.Console.WriteLine(RECORDS(LQ) & ' ' & RECORDS(Tmp))
+  CLOSE(Tmp)
+");
+            Assert.Equal("1 1\n", output);
+        }
+
+        [Fact]
+        public void DecimalAndTimeFieldsOfARecordKeepTheirValues()
+        {
+            string output = CompileAndRun(
+@"  PROGRAM
+Items  FILE,DRIVER('TOPSPEED'),CREATE,PRE(ITM),NAME('items.dat')
+Record    RECORD
+Price       CLADECIMAL(9,2)
+At          TIME
+          END
+        END
+  CODE
+  CREATE(Items)
+  OPEN(Items)
+  ITM:Price = 10.25
+  ADD(Items)
+  CLEAR(ITM:Record)
+  SET(Items)
+  NEXT(Items)
+  System.Console.WriteLine(ITM:Price)
+  CLOSE(Items)
+");
+            Assert.Equal("10.25\n", output);
+        }
+
+        [Fact]
+        public void FileNamedByAVariableOpensTheNameItHoldsAtOpen()
+        {
+            string output = CompileAndRun(
+@"  PROGRAM
+FName  CLASTRING(20)
+Log  FILE,DRIVER('TOPSPEED'),CREATE,PRE(LOG),NAME(FName)
+Record  RECORD
+T         SIGNED
+        END
+      END
+  CODE
+  FName = 'log1.dat'
+  CREATE(Log)
+  OPEN(Log)
+  LOG:T = 1
+  ADD(Log)
+  CLOSE(Log)
+  FName = 'log2.dat'
+  CREATE(Log)
+  OPEN(Log)
+  System.Console.WriteLine(RECORDS(Log) & ' ' & NAME(Log))
+  CLOSE(Log)
+");
+            Assert.Equal("0 log2.dat\n", output);
+        }
+    }
+}
