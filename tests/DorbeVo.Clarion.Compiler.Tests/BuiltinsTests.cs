@@ -31,5 +31,21 @@ A   ANY
             // SHORT keeps 1000 from an ANY.
             Assert.Equal("[ab   ]\n42 1000\n", output);
         }
+
+        [Fact]
+        public void PowerOfIntegerConstants()
+        {
+            string output = CompileAndRun(
+@"  PROGRAM
+L   LONG
+R   REAL
+  CODE
+  L = 2 ^ 40
+  R = 2 ^ -1
+  System.Console.WriteLine(L & ' ' & R)
+");
+            // Folded at compile time like the CLADECIMAL it is typed as, not through an Int32.
+            Assert.Equal("1099511627776 0.5\n", output);
+        }
     }
 }

@@ -1004,8 +1004,8 @@ PostOperatorSwitch:
                             oResult = LeftDecimal / RightDecimal;
                         break;
 
-                    // Power with integer operands goes through double and is truncated back. For
-                    // example, 2 ^ 10 gives 1024, and a negative exponent truncates to 0.
+                    // Power with integer operands is a CLADECIMAL, as its type says: 2 ^ 10 gives
+                    // 1024, 2 ^ 40 and 2 ^ -1 keep their values.
                     case EASTBinaryOperatorType.Power:
                         if (Decimal)
                             oResult = ClaDecimal.Power(LeftDecimal, (double)RightDecimal);
@@ -1013,12 +1013,8 @@ PostOperatorSwitch:
                            oResult = ClaDecimal.Power((ClaDecimal)LeftDecimal2, (double)RightDecimal2);
                         else if (FloatingPoint)
                             oResult = Math.Pow(LeftDouble, RightDouble);
-                        else if (Integral)
-                            oResult = (long)System.Math.Pow((double)LeftLong, (double)RightLong);
-                        else if (Unsigned)
-                            oResult = (ulong)System.Math.Pow((double)LeftULong, (double)RightULong);
                         else
-                            oResult = (int)System.Math.Pow((double)LeftInt, (double)RightInt);
+                            oResult = ClaDecimal.Power((ClaDecimal)RTLSupport.CastObjectToClaDecimal(oLeft, 0), (double)RTLSupport.CastObjectToReal(oRight));
                         break;
 
                     case EASTBinaryOperatorType.Modulus:
