@@ -758,12 +758,22 @@ namespace Clarion.Driver
                 Err(ErrData.badParameter, State(o));
                 return;
             }
-            Get(o, PtrFromBytes(b, b.Length - 4));
+            Get(o, PtrFromBytes(b, 0));
         }
 
+        // a position is read from its start: stored in a longer string it ends in padding
         public override void Reget(CFile o, CKey pKey, ClaString sPosition)
         {
-            Reget(o, sPosition);
+            FileState st = State(o);
+            ManagedKey key = KeyOf(st, pKey);
+            int n = key == null ? 0 : st.Layout.KeyBytes(key, new byte[st.Layout.RecLen]).Length;
+            byte[] b = sPosition.GetBytes();
+            if (b.Length < n + 4)
+            {
+                Err(ErrData.badParameter, st);
+                return;
+            }
+            Get(o, PtrFromBytes(b, n));
         }
 
         public override int Pointer(CFile o)
@@ -931,7 +941,7 @@ namespace Clarion.Driver
             if (!CheckOpen(st))
                 return;
             byte[] b = sPosition.GetBytes();
-            int nPtr = b.Length >= 4 ? PtrFromBytes(b, b.Length - 4) : 0;
+            int nPtr = b.Length >= 4 ? PtrFromBytes(b, 0) : 0;
             StartSequence(st, st.SeqKey, false, new object[0], nPtr, nPtr);
             if (st.SeqKey != null)
                 st.SeqImg = st.Table.IsLive(nPtr) ? st.Layout.KeyImage(st.SeqKey, st.Table.Recs[nPtr - 1]) : new object[0];
@@ -946,13 +956,14 @@ namespace Clarion.Driver
                 return;
             ManagedKey key = KeyOf(st, pKey);
             byte[] b = sPosition.GetBytes();
-            if (key == null || b.Length < 4)
+            int n = key == null ? 0 : st.Layout.KeyBytes(key, new byte[st.Layout.RecLen]).Length;
+            if (key == null || b.Length < n + 4)
             {
                 Err(ErrData.badParameter, st);
                 return;
             }
-            int nPtr = PtrFromBytes(b, b.Length - 4);
-            byte[] kb = new byte[b.Length - 4];
+            int nPtr = PtrFromBytes(b, n);
+            byte[] kb = new byte[n];
             Array.Copy(b, kb, kb.Length);
             object[] img = st.Layout.KeyImage(key, st.Layout.RecordFromKeyBytes(key, kb));
             StartSequence(st, key, false, img, nPtr, nPtr);

@@ -92,5 +92,38 @@ T         SIGNED
 ");
             Assert.Equal("0 log2.dat\n", output);
         }
+
+        [Fact]
+        public void PositionKeptInALongerStringFindsItsRecordAgain()
+        {
+            string output = CompileAndRun(
+@"  PROGRAM
+Items  FILE,DRIVER('TOPSPEED'),CREATE,PRE(ITM),NAME('items.dat')
+ByCode    KEY(ITM:Code)
+Record    RECORD
+Code        CLASTRING(8)
+          END
+        END
+Pos   CLASTRING(64)
+  CODE
+  CREATE(Items)
+  OPEN(Items)
+  ITM:Code = 'a'
+  ADD(Items)
+  ITM:Code = 'b'
+  ADD(Items)
+  Pos = POSITION(ITM:ByCode)
+  CLEAR(ITM:Record)
+  REGET(ITM:ByCode, Pos)
+  System.Console.WriteLine(ERRORCODE() & ' ' & CLIP(ITM:Code))
+  Pos = POSITION(Items)
+  SET(Items)
+  RESET(Items, Pos)
+  NEXT(Items)
+  System.Console.WriteLine(ERRORCODE() & ' ' & CLIP(ITM:Code))
+  CLOSE(Items)
+");
+            Assert.Equal("0 b\n0 b\n", output);
+        }
     }
 }
