@@ -3904,7 +3904,7 @@ namespace Clarion
                     case EChaType.C_UNIV: return EChaType.C_UNIV;
                 }
             }
-            if (val is string)
+            if (val is string || val is ClaString)
             {
                 switch (inTp)
                 {

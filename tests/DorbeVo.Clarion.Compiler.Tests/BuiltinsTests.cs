@@ -47,5 +47,21 @@ R   REAL
             // Folded at compile time like the CLADECIMAL it is typed as, not through an Int32.
             Assert.Equal("1099511627776 0.5\n", output);
         }
+
+        [Fact]
+        public void ChooseAmongClarionStrings()
+        {
+            string output = CompileAndRun(
+@"  PROGRAM
+CS  CLASTRING(3)
+CZ  CSTRING(5)
+  CODE
+  CS = 'ab'
+  CZ = 'cd'
+  System.Console.WriteLine(CHOOSE(2, CS, CZ) & CHOOSE(1 > 2, CZ, CS) & '|')
+");
+            // The chosen CLASTRING/CSTRING keeps its text (it was read as a number, 0).
+            Assert.Equal("cdab |\n", output);
+        }
     }
 }
