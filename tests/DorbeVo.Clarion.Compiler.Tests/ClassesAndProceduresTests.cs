@@ -25,5 +25,35 @@ Opt PROCEDURE(<LONG a>, <LONG b>)
 ");
             Assert.Equal("ba\n", output);
         }
+
+        [Fact]
+        public void ProcedureLocalQueueInARecursiveProcedure()
+        {
+            string output = CompileAndRun(
+@"  PROGRAM
+  MAP
+P  PROCEDURE(LONG n),LONG
+  END
+  CODE
+  System.Console.WriteLine(P(3))
+
+P PROCEDURE(LONG n)
+Q  QUEUE
+V    LONG
+   END
+I  LONG
+T  LONG
+  CODE
+  LOOP I = 1 TO n
+    Q.V = I
+    ADD(Q)
+  END
+  IF n > 1 THEN T = P(n - 1).
+  SORT(Q, -Q.V)
+  GET(Q, 1)
+  RETURN T * 10 + Q.V
+");
+            Assert.Equal("123\n", output);
+        }
     }
 }

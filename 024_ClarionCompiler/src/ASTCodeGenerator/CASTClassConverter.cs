@@ -384,7 +384,9 @@ namespace ClarionCompiler.ASTCodeGenerator
 					CodeAssignStatement assgnRec			= new CodeAssignStatement(recMem, createRec);
 					init.Statements.Add(assgnRec);
 
-					CodeTypeReference enumerType	= new CodeTypeReference(FixCol(((CASTQueueDecl)m_decl).GetInnerGroup().FullName));
+					// The record of a procedure-local queue is named through the queue's local class.
+					CodeTypeReference enumerType	= new CodeTypeReference(m_decl.ParentObject is CASTProcedureDefinition || m_decl.ParentObject is CASTRoutineDefinition
+						? m_decl.CodeGenName + "." + tp.BaseType : FixCol(((CASTQueueDecl)m_decl).GetInnerGroup().FullName));
 					MakeEnumerable(decl, enumerType);
 				}
 

@@ -58,6 +58,14 @@ namespace ClarionCompiler.ASTCodeGenerator
 					bGbl = false;
 					return tp.ResolvedDecl.CodeGenName;
 				}
+				// A type inside such a class (the record of a local QUEUE) is named through it.
+				CASTElement oOuter = tp.ResolvedElement.ParentObject;
+				if (oOuter.IsClassDecl && (oOuter.ParentObject is CASTProcedureDefinition ||
+						oOuter.ParentObject is CASTRoutineDefinition))
+				{
+					bGbl = false;
+					return ((CASTDeclaration)oOuter).CodeGenName + "." + tp.ResolvedDecl.CodeGenName;
+				}
 			}
 			// A generic parameter is referred to by its bare name and is never global.
 			if(tp.ResolvedElement != null && tp.ResolvedElement is CASTGenericParam)
