@@ -125,5 +125,34 @@ Pos   CLASTRING(64)
 ");
             Assert.Equal("0 b\n0 b\n", output);
         }
+
+        [Fact]
+        public void QueueSortedByTheNamesOfItsFields()
+        {
+            string output = CompileAndRun(
+@"  PROGRAM
+Q  QUEUE
+Name  CLASTRING(8),NAME('Name')
+Age   SIGNED,NAME('Age')
+   END
+I  SIGNED
+  CODE
+  Q.Name = 'b'
+  Q.Age = 1
+  ADD(Q)
+  Q.Name = 'a'
+  Q.Age = 1
+  ADD(Q)
+  Q.Name = 'c'
+  Q.Age = 2
+  ADD(Q)
+  SORT(Q, '-Age,+Name')
+  LOOP I = 1 TO RECORDS(Q)
+    GET(Q, I)
+    System.Console.Write(Q.Age & CLIP(Q.Name) & ' ')
+  END
+");
+            Assert.Equal("2c 1a 1b ", output);
+        }
     }
 }

@@ -124,6 +124,11 @@ namespace ClarionCompiler.AST
                         attribute.Processed = true;
                         IsNew = true;
                         break;
+                    case EASTAttributeType.NAME:
+                        // the external name the generator and the runtime read (ExtName); a FILE takes its own
+                        if (!attribute.Processed)
+                            ExtName = attribute.GetStringFromAttribute(false, 1, 1, 0);
+                        break;
                 }
             }
         }
