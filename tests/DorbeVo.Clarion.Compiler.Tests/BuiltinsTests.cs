@@ -63,5 +63,24 @@ CZ  CSTRING(5)
             // The chosen CLASTRING/CSTRING keeps its text (it was read as a number, 0).
             Assert.Equal("cdab |\n", output);
         }
+
+        [Fact]
+        public void SliceTakesClarionStringNumberAndChar()
+        {
+            string output = CompileAndRun(
+@"  PROGRAM
+CS  CLASTRING(8)
+CZ  CSTRING(5)
+  CODE
+  CS = 'abcdefgh'
+  CZ = 'XY'
+  CS[0:1] = CZ
+  CS[3:4] = 42
+  CS[6] = CHR(90)
+  System.Console.WriteLine(CS)
+");
+            // The right side reaches ReplaceSlice as a System.String (as object it gave C# errors).
+            Assert.Equal("XYc42fZh\n", output);
+        }
     }
 }

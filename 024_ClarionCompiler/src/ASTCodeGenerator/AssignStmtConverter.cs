@@ -365,12 +365,12 @@ namespace ClarionCompiler.ASTCodeGenerator
 
             CodeMethodInvokeExpression oInvokeExpr = TypeConverter.GetSlicingMethod((CASTWithIndicesExpr)m_oLeftExpr, "ReplaceSlice");
 
-            // A byte array goes to ReplaceSlice as it is; any other value is converted to object
-            // first.
+            // A byte array goes to ReplaceSlice as it is; any other value is converted to the
+            // System.String its other overload takes.
             if (m_eRightType == EClarType.BYTE && m_oRightType.Dimensions > 0)
                 oInvokeExpr.Parameters.Add(CASTExprConverter.Convert(m_oRightExpr));
             else
-                oInvokeExpr.Parameters.Add(TypeConverter.ConvertExpr(new CASTType(EClarType.OBJECT), m_oRightType, CASTExprConverter.Convert(m_oRightExpr), true));
+                oInvokeExpr.Parameters.Add(TypeConverter.ConvertExpr(new CASTType(EClarType.STRING), m_oRightType, CASTExprConverter.Convert(m_oRightExpr), true));
 
             return new CodeExpressionStatement(oInvokeExpr);
         }
