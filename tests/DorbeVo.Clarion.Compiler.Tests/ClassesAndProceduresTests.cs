@@ -55,5 +55,29 @@ T  LONG
 ");
             Assert.Equal("123\n", output);
         }
+
+        [Fact]
+        public void ProcedureLocalClassCreatedWithNew()
+        {
+            string output = CompileAndRun(
+@"  PROGRAM
+  MAP
+P  PROCEDURE(),LONG
+  END
+  CODE
+  System.Console.WriteLine(P())
+
+P PROCEDURE()
+A  CLASS,TYPE
+V    LONG
+   END
+X  &A
+  CODE
+  X &= NEW A
+  X.V = 4
+  RETURN X.V
+");
+            Assert.Equal("4\n", output);
+        }
     }
 }

@@ -44,7 +44,7 @@ namespace ClarionCompiler.ASTCodeGenerator
 			m_SqlTypes[EClarType.DATE] = "System.Data.SqlTypes.SqlDateTime";
 			m_SqlTypes[EClarType.TIME] = "System.Data.SqlTypes.SqlDateTime";
 		}
-		private static string GetTypeName(CASTType tp, out bool bGbl)
+		internal static string GetTypeName(CASTType tp, out bool bGbl)
 		{
 			if (tp.ResolvedElement != null &&
 					 tp.ResolvedElement.IsClassDecl &&

@@ -349,8 +349,9 @@ namespace ClarionCompiler.ASTCodeGenerator
 
         /// <summary>
         /// Builds the CodeDom type for an AST type. Reference-able legacy types become
-        /// Clarion.RefWraps wrappers, generic parameters keep their bare name, and everything else
-        /// uses the resolved declaration's full name. bArrDimSensitive controls whether array rank
+        /// Clarion.RefWraps wrappers, generic parameters keep their bare name, types local to a
+        /// procedure the name of their class, and everything else uses the resolved declaration's
+        /// full name. bArrDimSensitive controls whether array rank
         /// is emitted at all. bRemoveParamsDim drops the last jagged rank, or all rank when there
         /// are no extra dims.
         /// </summary>
@@ -378,8 +379,10 @@ namespace ClarionCompiler.ASTCodeGenerator
                 if(!CASTTypeConverter.IsGlobal(oType))
                 {
                     // Clearing GlobalReference lets CodeDom emit the name without a global::
-                    // prefix for non-global types.
+                    // prefix for non-global types, which are named as their classes are declared.
                     oCodeType.Options &= ~CodeTypeReferenceOptions.GlobalReference;
+                    bool bGbl;
+                    strType = CASTTypeConverter.GetTypeName(oType, out bGbl);
                 }
             }
 
