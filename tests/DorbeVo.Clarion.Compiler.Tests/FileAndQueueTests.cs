@@ -42,6 +42,34 @@ V         SIGNED
         }
 
         [Fact]
+        public void QueueWithAGroupInAProcedureThatHasRoutines()
+        {
+            string output = CompileAndRun(
+@"  PROGRAM
+  MAP
+Loc  PROCEDURE
+  END
+  CODE
+  Loc()
+
+Loc PROCEDURE
+LQ   QUEUE
+G      GROUP
+W        SIGNED
+       END
+     END
+  CODE
+  DO Fill
+  System.Console.WriteLine(RECORDS(LQ) & ' ' & LQ.G.W)
+
+Fill ROUTINE
+  LQ.G.W = 2
+  ADD(LQ)
+");
+            Assert.Equal("1 2\n", output);
+        }
+
+        [Fact]
         public void DecimalAndTimeFieldsOfARecordKeepTheirValues()
         {
             string output = CompileAndRun(

@@ -154,6 +154,9 @@ namespace ClarionCompiler.ASTCodeGenerator
 			else
 			{
 				decl = new CodeTypeDeclaration(MakePrefix(CASTElement.GetStripName(m_decl.CodeGenName)));										
+				// a local type of a procedure made a class (it has ROUTINEs) is nested in that class
+				if (m_decl.ParentObject is CASTProcedureDefinition || m_decl.ParentObject is CASTRoutineDefinition)
+					m_decl.CodeGenName = decl.Name;
 			}
 			if (m_decl is CASTStructDecl)
 				decl.IsStruct	= true;
