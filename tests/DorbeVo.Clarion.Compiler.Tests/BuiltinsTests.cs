@@ -82,5 +82,25 @@ CZ  CSTRING(5)
             // The right side reaches ReplaceSlice as a System.String (as object it gave C# errors).
             Assert.Equal("XYc42fZh\n", output);
         }
+
+        [Fact]
+        public void DateTimeAndDecimalAssignedToEachOther()
+        {
+            string output = CompileAndRun(
+@"  PROGRAM
+DT  DATE
+TM  TIME
+D   CLADECIMAL(9,2)
+  CODE
+  DT = 80000
+  TM = DT
+  D = TM
+  D += 1
+  DT = D
+  System.Console.WriteLine(TM & ' ' & DT)
+");
+            // The generated direct casts between ClaDate, ClaTime and ClaDecimal exist.
+            Assert.Equal("80000 80001\n", output);
+        }
     }
 }

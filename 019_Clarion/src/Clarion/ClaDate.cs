@@ -153,6 +153,9 @@ namespace Clarion
         public static explicit operator ClaDate(decimal d) { return new ClaDate((int)d); }
         public static explicit operator double(ClaDate d) { return d.m_Date; }
         public static explicit operator ClaDate(double d) { return new ClaDate((int)d); }
+        public static explicit operator ClaDate(ClaTime t) { return new ClaDate((int)t); }
+        public static explicit operator ClaDecimal(ClaDate d) { return new ClaDecimal(d.m_Date); }
+        public static explicit operator ClaDate(ClaDecimal d) { return new ClaDate((int)d); }
         public static explicit operator DateTime(ClaDate d) { return ToDateTime(d.m_Date); }
         public static explicit operator ClaDate(DateTime dt) { return new ClaDate(dt); }
 

@@ -80,6 +80,9 @@ namespace Clarion
         public static explicit operator ClaTime(decimal d) { return new ClaTime((int)d); }
         public static explicit operator double(ClaTime t) { return t.m_Time; }
         public static explicit operator ClaTime(double d) { return new ClaTime((int)d); }
+        public static explicit operator ClaTime(ClaDate d) { return new ClaTime((int)d); }
+        public static explicit operator ClaDecimal(ClaTime t) { return new ClaDecimal(t.m_Time); }
+        public static explicit operator ClaTime(ClaDecimal d) { return new ClaTime((int)d); }
 
         /// <summary>
         /// The time of day on 1 January of year 1; 0 (no time) gives midnight too.
