@@ -79,5 +79,23 @@ X  &A
 ");
             Assert.Equal("4\n", output);
         }
+
+        [Fact]
+        public void InterfaceMethodOfAClassThatDoesNotImplementItIsReported()
+        {
+            string output;
+            Assert.Equal(1, Compile(
+@"  PROGRAM
+IA  INTERFACE
+M     PROCEDURE()
+    END
+K   CLASS,TYPE
+    END
+  CODE
+K.IA.M PROCEDURE()
+  CODE
+", out output));
+            Assert.Contains("'NS.IA' is not an interface that 'NS.K' implements.", output);
+        }
     }
 }
