@@ -81,6 +81,39 @@ X  &A
         }
 
         [Fact]
+        public void ProcedureLocalClassDerivedFromAnotherLocalClass()
+        {
+            string output = CompileAndRun(
+@"  PROGRAM
+  MAP
+P  PROCEDURE(),STRING
+  END
+  CODE
+  System.Console.WriteLine(P())
+
+P PROCEDURE()
+A  CLASS,TYPE
+N    PROCEDURE(),STRING,VIRTUAL
+   END
+B  CLASS(A),TYPE
+N    PROCEDURE(),STRING,DERIVED
+   END
+X  &A
+  CODE
+  X &= NEW B
+  RETURN X.N()
+
+A.N PROCEDURE()
+  CODE
+  RETURN 'a'
+B.N PROCEDURE()
+  CODE
+  RETURN 'b' & PARENT.N()
+");
+            Assert.Equal("ba\n", output);
+        }
+
+        [Fact]
         public void InterfaceMethodOfAClassThatDoesNotImplementItIsReported()
         {
             string output;

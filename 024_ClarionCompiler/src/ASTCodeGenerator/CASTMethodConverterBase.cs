@@ -140,6 +140,9 @@ namespace ClarionCompiler.ASTCodeGenerator
           meth.Parameters.Add(par1);
           CodeAssignStatement cas = new CodeAssignStatement(new CodeFieldReferenceExpression(null, "__Parent"), new CodeArgumentReferenceExpression(varname));
           meth.Statements.Add(cas);
+          // a parent class that has one too takes it first in its constructor
+          if (meth is CodeConstructor && cls.Parent != null && cls.Parent.ClassDecl != null && cls.Parent.ClassDecl.HasImplicitParent)
+            ((CodeConstructor)meth).BaseConstructorArgs.Add(new CodeArgumentReferenceExpression(varname));
         }
       }
 
