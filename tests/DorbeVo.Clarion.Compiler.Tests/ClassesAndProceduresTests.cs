@@ -114,6 +114,44 @@ B.N PROCEDURE()
         }
 
         [Fact]
+        public void InterfaceMethodOfALocalClassDefinedAfterAnotherLocalMethod()
+        {
+            string output = CompileAndRun(
+@"  PROGRAM
+  MAP
+P  PROCEDURE(),STRING
+  END
+IT  INTERFACE
+Tell  PROCEDURE(),STRING
+    END
+  CODE
+  System.Console.WriteLine(P())
+
+P PROCEDURE()
+A    CLASS,TYPE
+X      PROCEDURE(),STRING
+     END
+Imp  CLASS,TYPE,IMPLEMENTS(IT)
+     END
+IA   A()
+II   Imp()
+T    &IT
+  CODE
+  T &= II.IT
+  RETURN IA.X() & T.Tell()
+
+A.X PROCEDURE()
+  CODE
+  RETURN 'x'
+
+Imp.IT.Tell PROCEDURE()
+  CODE
+  RETURN 'told'
+");
+            Assert.Equal("xtold\n", output);
+        }
+
+        [Fact]
         public void InterfaceMethodOfAClassThatDoesNotImplementItIsReported()
         {
             string output;

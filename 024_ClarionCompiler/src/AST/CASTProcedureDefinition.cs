@@ -512,15 +512,16 @@ namespace ClarionCompiler.AST{
 					// taken directly from the prototype's parent object.
 					if(m_oResolvedName==null){
 						m_oClass.ResolveNames(this, oOwnerClass, this);
-						// A class declared inside another procedure's data marks this method as
-						// local derived, which gives it access to the parent object's fields.
-						if((m_oClass.ResolvedDecl!=null) && (m_oClass.ResolvedDecl.ParentObject is CASTProcedureDefinition))
-							IsLocalDerivedMethod = true;
 					}else{
 						m_oClass.InternalType = EClarType.CLASS;
 						m_oClass.ResolvedElement = ((CASTProcedureDecl)m_oResolvedName).ParentObject;
 						m_oClass.Resolved = true;
 					}
+					// A class declared inside another procedure's data marks this method as
+					// local derived, which gives it access to the parent object's fields (and lets
+					// the methods after it find that procedure's local classes).
+					if((m_oClass.ResolvedDecl!=null) && (m_oClass.ResolvedDecl.ParentObject is CASTProcedureDefinition))
+						IsLocalDerivedMethod = true;
 					if(m_oClass.ResolvedDecl is CASTClassDecl && ((CASTClassDecl)m_oClass.ResolvedDecl).IsInterface){
 						CError.Report(ErrorCode.E423_InterfaceCantbeImplemented, m_oClass.Pos);
 					}
