@@ -182,5 +182,26 @@ I  SIGNED
 ");
             Assert.Equal("2c 1a 1b ", output);
         }
+
+        [Fact]
+        public void ClearOfANumberAndOfARecordField()
+        {
+            string output = CompileAndRun(
+@"  PROGRAM
+P  FILE,DRIVER('TOPSPEED'),CREATE,PRE(P),NAME('p.dat')
+Record RECORD
+N        SIGNED
+       END
+     END
+X  SIGNED
+  CODE
+  X = 5
+  CLEAR(X)
+  P:N = 5
+  CLEAR(P:N, -1)
+  System.Console.WriteLine(X & ' ' & P:N)
+");
+            Assert.Equal("0 -2147483648\n", output);
+        }
     }
 }

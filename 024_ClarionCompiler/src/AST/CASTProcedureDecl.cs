@@ -670,6 +670,9 @@ namespace ClarionCompiler.AST
 					oPar.ByRef= true;
 
 				Type oType= info.ParameterType;
+				// a by-ref parameter is typed by the type it refers to, as the Cecil form strips its "&"
+				if (oType.IsByRef)
+					oType= oType.GetElementType();
 				// The reference flag starts from the .NET type and may be overridden by a
 				// ParamType attribute below.
 				bool bIsRef= !oType.IsValueType;
