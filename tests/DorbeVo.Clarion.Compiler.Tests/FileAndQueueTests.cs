@@ -122,6 +122,39 @@ T         SIGNED
         }
 
         [Fact]
+        public void FileNamedByAVariableInAProcedureThatHasRoutines()
+        {
+            string output = CompileAndRun(
+@"  PROGRAM
+  MAP
+Loc  PROCEDURE
+  END
+  CODE
+  Loc()
+
+Loc PROCEDURE
+FN   CLASTRING(20)
+T    FILE,DRIVER('TOPSPEED'),CREATE,PRE(T),NAME(FN)
+Record RECORD
+V        SIGNED
+       END
+     END
+  CODE
+  FN = 'loc.dat'
+  CREATE(T)
+  OPEN(T)
+  DO AddOne
+  System.Console.WriteLine(RECORDS(T) & ' ' & NAME(T))
+  CLOSE(T)
+
+AddOne ROUTINE
+  T:V = 1
+  ADD(T)
+");
+            Assert.Equal("1 loc.dat\n", output);
+        }
+
+        [Fact]
         public void PositionKeptInALongerStringFindsItsRecordAgain()
         {
             string output = CompileAndRun(

@@ -452,11 +452,17 @@ namespace ClarionCompiler.ASTCodeGenerator
 
 		private void AddInitStmt(CodeStatement stmt)
 		{
-			// Statements go to the method body for locals and to the static constructor for
+			// Statements go to the method body for locals, to the init method for class members
+			// (the locals of a procedure made a class too) and to the static constructor for
 			// globals; at any other level, or when no static constructor exists, they are dropped.
 			if (m_dcType == EDeclType.DT_LOCAL && m_cdMethodBody != null)
 			{
 				m_cdMethodBody.Add(stmt);
+				return;
+			}
+			if (m_dcType == EDeclType.DT_CLASS && m_cdClass.UserData["CLAINIT"] != null)
+			{
+				((CodeMemberMethod)m_cdClass.UserData["CLAINIT"]).Statements.Add(stmt);
 				return;
 			}
 			if (m_dcType == EDeclType.DT_GLOBAL)
