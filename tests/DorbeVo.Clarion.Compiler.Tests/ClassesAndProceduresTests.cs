@@ -168,5 +168,34 @@ K.IA.M PROCEDURE()
 ", out output));
             Assert.Contains("'NS.IA' is not an interface that 'NS.K' implements.", output);
         }
+
+        [Fact]
+        public void MethodMatchingAVirtualParentMethodIsCalledThroughTheParent()
+        {
+            string output = CompileAndRun(
+@"  PROGRAM
+Base  CLASS,TYPE
+Name    PROCEDURE(),STRING,VIRTUAL
+Show    PROCEDURE()
+      END
+Kid   CLASS(Base),TYPE
+Name    PROCEDURE(),STRING
+      END
+K  Kid()
+  CODE
+  K.Show()
+
+Base.Name PROCEDURE()
+  CODE
+  RETURN 'base'
+Base.Show PROCEDURE()
+  CODE
+  System.Console.WriteLine(SELF.Name())
+Kid.Name PROCEDURE()
+  CODE
+  RETURN 'kid'
+");
+            Assert.Equal("kid\n", output);
+        }
     }
 }

@@ -350,11 +350,12 @@ namespace ClarionCompiler.AST
                   // succeeds because the branch above catches any peParent of a different type. So
                   // ppParent is null exactly when peParent is null.
                   CASTProcedureDecl ppParent = (CASTProcedureDecl)peParent;
+                  bool bMadeVirtual = false;
                   if (peParent != null)
                   {
                     // AccessModifier is tested as a bit set. When bit 4 is set on the parent
                     // procedure, the warning is suppressed.
-                    if (!IsInterface && !((((byte)(ppParent.AccessModifier)) & 4) == 4 || pp.Derived || pp.Virtual || pp.IsDTOR() || pp.IsCTOR() || pp.IsNew))
+                    if (bMadeVirtual = !IsInterface && !((((byte)(ppParent.AccessModifier)) & 4) == 4 || pp.Derived || pp.Virtual || pp.IsDTOR() || pp.IsCTOR() || pp.IsNew))
                       //Implementation of member '%1' not found in parent class. Assuming automatically generated member (VIRTUAL will be applied)
                       CWarning.Report(ErrorCode.PossibleInheritanceError, pp.Pos, pp.GetReportName(null));
                   }
@@ -367,9 +368,10 @@ namespace ClarionCompiler.AST
                   {
                     pp.ImplicitInherited = pp.Implicit;
                     pcThisType.CheckInheritance(ppParent, "class '" + m_oParentType.ClassDecl.FullName + "'");
-                    // An overriding method that is VIRTUAL and not abstract is treated as DERIVED
-                    // from here on. The continue then skips the non-virtual overload checks below.
-                    pp.Derived = pp.Derived || (pp.Virtual & !pp.IsAbstract);
+                    // An overriding method that is VIRTUAL, or that the warning above made VIRTUAL,
+                    // and not abstract is treated as DERIVED from here on. The continue then skips
+                    // the non-virtual overload checks below.
+                    pp.Derived = pp.Derived || ((pp.Virtual || bMadeVirtual) & !pp.IsAbstract);
                     continue;
                   }
 
