@@ -449,6 +449,7 @@ param       : partype                               {omittype0}
             | _LT_ partype _GT_                     {omittype2}
             | _LT_ namedparam _GT_                  {omittype2}
             | namedparam EQ expr                    {omittype1}
+            | partype EQ expr                       {omittype1}
             | PARAMS partype                        {params1}
             | PARAMS namedparam                     {params1}
             ;

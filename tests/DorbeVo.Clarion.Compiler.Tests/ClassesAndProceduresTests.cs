@@ -170,6 +170,25 @@ K.IA.M PROCEDURE()
         }
 
         [Fact]
+        public void DefaultValueOnAnUnnamedPrototypeParameter()
+        {
+            string output = CompileAndRun(
+@"  PROGRAM
+  MAP
+Show  PROCEDURE(SIGNED=5)
+  END
+  CODE
+  Show()
+  Show(2)
+
+Show PROCEDURE(SIGNED n)
+  CODE
+  System.Console.WriteLine(n)
+");
+            Assert.Equal("5\n2\n", output);
+        }
+
+        [Fact]
         public void MethodMatchingAVirtualParentMethodIsCalledThroughTheParent()
         {
             string output = CompileAndRun(
