@@ -157,5 +157,13 @@ namespace DorbeVo.Clarion.Runtime.Procedures.Tests
                 Assert.Equal(2000.5m, Convert.ToDecimal(entry.Value));
             }
         }
+
+        [Fact]
+        public void EntryWithAStringPictureStartsBlank()
+        {
+            Entry entry = new Entry();
+            entry.Picture = "@s20";
+            Assert.Equal("", entry.Text);
+        }
     }
 }

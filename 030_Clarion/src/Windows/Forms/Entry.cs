@@ -83,7 +83,7 @@ namespace Clarion.Windows.Forms
                         return "";
                 }
             }
-            if (m_pict == null)
+            if (m_pict == null || m_bSPict)
                 return m_val;
             if (m_temp != null)
                 return m_temp.Format(m_val);
