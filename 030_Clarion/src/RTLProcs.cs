@@ -1997,14 +1997,13 @@ namespace Clarion
             keyName = (keyName == null) ? "" : keyName;
             valueName = (valueName == null) ? "" : valueName;
 
-            uint regKey;
-            RegistryWrap.RegOpenKeyEx(root, keyName, 0,
-                RegistryWrap.KEY_QUERY_VALUE, out regKey);
-
-            byte[] buf = new byte[255];
-            uint size = 255, type;
-
-            RegistryWrap.RegQueryValueEx(regKey, valueName, 0, out type, buf, out size);
+            uint type = 0;
+            try
+            {
+                using (RegistryKey key = RegistryKey.OpenBaseKey((RegistryHive)root, RegistryView.Default).OpenSubKey(keyName))
+                    type = (uint)key.GetValueKind(valueName);
+            }
+            catch (Exception) { }
             valueType.Value = type;
             return GETREG(root, keyName, valueName);
         }
@@ -2061,15 +2060,13 @@ namespace Clarion
             valueName = (valueName == null) ? "" : valueName;
             value = (value == null) ? "" : value;
 
-            uint regKey;
-            RegistryWrap.RegOpenKeyEx(root, keyName, 0,
-                RegistryWrap.KEY_SET_VALUE, out regKey);
-
-            byte[] buf = System.Text.Encoding.ASCII.GetBytes(value);
-            uint size = (uint)value.Length;
-
-            if (RegistryWrap.RegSetValueEx(regKey, valueName, 0, RTLSupport.CastObjectToUInt(valueType.Value), buf, size) != 0)
-                return 1;
+            RegistryValueKind kind = (RegistryValueKind)RTLSupport.CastObjectToUInt(valueType.Value);
+            try
+            {
+                using (RegistryKey key = RegistryKey.OpenBaseKey((RegistryHive)root, RegistryView.Default).OpenSubKey(keyName, true))
+                    key.SetValue(valueName, kind == RegistryValueKind.Binary ? (object)System.Text.Encoding.ASCII.GetBytes(value) : value, kind);
+            }
+            catch (Exception) { return 1; }
             return 0;
         }
 

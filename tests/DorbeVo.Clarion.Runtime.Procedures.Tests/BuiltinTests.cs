@@ -70,6 +70,28 @@ namespace DorbeVo.Clarion.Runtime.Procedures.Tests
         }
 
         [Fact]
+        public void RegistryWriteThenReadWithValueType()
+        {
+            const uint currentUser = 0x80000001;
+            string key = @"Software\ProcsTests-" + Guid.NewGuid().ToString("N");
+            try
+            {
+                Assert.Equal(0, RTLProcs.PUTREG(currentUser, key, "Title", "Orders"));
+                // REG_DWORD (4): the text is kept as a number and read back with its type.
+                Assert.Equal(0, RTLProcs.PUTREG(currentUser, key, "Width", "640", new ClaAny(4)));
+                ClaAny type = new ClaAny(0);
+                Assert.Equal("640", RTLProcs.GETREG(currentUser, key, "Width", type));
+                Assert.Equal(4u, type.Value);
+                Assert.Equal("Orders", RTLProcs.GETREG(currentUser, key, "Title", type));
+                Assert.Equal(1u, type.Value);
+            }
+            finally
+            {
+                RTLProcs.DELETEREG(currentUser, key);
+            }
+        }
+
+        [Fact]
         public void StartRunsTheProcedureOnItsOwnThread()
         {
             int startedId = 0, idInside = -1;
