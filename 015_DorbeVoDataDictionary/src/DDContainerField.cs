@@ -485,6 +485,8 @@ namespace DorbeVo.DataDictionary
             switch(format)
 			{
 				case DataDictionaryItemClipboardFormat.Field:
+				case DataDictionaryItemClipboardFormat.Text:
+				case DataDictionaryItemClipboardFormat.Win32FileStructure:
 				case DataDictionaryItemClipboardFormat.Txa:
 				case DataDictionaryItemClipboardFormat.TransferAscii:
 				case DataDictionaryItemClipboardFormat.FullControl:

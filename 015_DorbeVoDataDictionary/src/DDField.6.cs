@@ -602,6 +602,7 @@ namespace DorbeVo.DataDictionary
         {
             switch (format) {
                 case DictionaryItemClipboardFormat.Text:
+                case DictionaryItemClipboardFormat.Win32FileStructure:
                 case DictionaryItemClipboardFormat.Author:
                 case DictionaryItemClipboardFormat.CSharp:
                 case DictionaryItemClipboardFormat.VBNet:

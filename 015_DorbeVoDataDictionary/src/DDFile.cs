@@ -1547,6 +1547,10 @@ namespace DorbeVo.DataDictionary
         return ToXML(label, withCreate, name);
       }
 
+      if (indent == 0)
+      {
+        indent = FileOutPosition;
+      }
       StringBuilder s = Struct(label, indent, format, withCreate);
 
       if (!string.IsNullOrEmpty(Description))

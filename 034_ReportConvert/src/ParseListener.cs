@@ -574,7 +574,7 @@ namespace ReportConvert
 					path.IsRelative = false;
 					paths.Add(path);
 					
-					string clipboardData = currTable.ToClipBoard((int)DictionaryItemType.Table, DictionaryItemClipboardFormat.Win32FileStructure, false, null);
+					string clipboardData = currTable.ToClipBoard(0, DictionaryItemClipboardFormat.Win32FileStructure, false, null);
 					if (clipboardData != null) {
 						usedFilenames.Add(filename);
 						descriptors.Add(clipboardData);

@@ -48,6 +48,17 @@ namespace DorbeVo.DataDictionary.Tests
         }
 
         [Fact]
+        public void GroupWrittenAsTextKeepsItsMembers()
+        {
+            DDField address = (DDField)DDField.GetFields(Declarations)[2];
+
+            string text = address.ToDetailedString(0, DictionaryItemClipboardFormat.Text, false);
+            DDContainerField again = Assert.IsType<DDContainerField>(Assert.Single(DDField.GetFields(text)));
+
+            Assert.Equal("Street", ((DDField)again.Fields[0]).Label);
+        }
+
+        [Fact]
         public void BadDeclarationsAreRefusedWithTheirLine()
         {
             ParsingException open = Assert.Throws<ParsingException>(() =>

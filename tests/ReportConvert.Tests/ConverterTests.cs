@@ -53,4 +53,26 @@ public class ConverterTests
         Assert.Equal("@s20", name.DataBindings["Text"].FormatString);
         Assert.Equal("Customer list", report.Bands[BandKind.PageHeader].Controls.Single().Text);
     }
+
+    [Fact]
+    public void AReportViewBecomesTheReportsTableFromTheDictionary()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "txr" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        string dct = Path.Combine(dir, "SHOP.DCT");
+        new DataDictionaryFile(dct);
+        var user = new DataDictionaryUser(dct, false);
+        var dd = (DDDataDictionary)user.DataDictionary;
+        dd.AddTable("Customer", "TOPSPEED", "", new Dictionary<string, uint> { { "Name", 20 } }).Insert(1);
+        dd.IsDirty = true;
+        dd.Save();
+        user.Close();
+        string txr = Path.Combine(dir, "OLD.TXR");
+        File.WriteAllText(txr, Txr + "\r\n[REPORTVIEWS]\r\nCustomers VIEW(Customer)\r\n  END\r\n");
+        string newLib = null;
+
+        Assert.True(new Converter().Convert(txr, dct, false, ref newLib));
+
+        Assert.Contains("name=\"Cus_x003A_Name\"", ReportLibrary.Load(newLib, null).LibraryItems.Single().Report);
+    }
 }
