@@ -3,7 +3,8 @@
 // layouts. A report prints as lines, one for each printed band, into text, CSV, HTML, RTF, MHT,
 // an XML spreadsheet, PDF or an image; its rows come from its DataSource, sorted by the detail
 // band's sort fields and filtered by FilterString (a report expression, read by the project's
-// expression evaluator). Only the members the project calls are here.
+// expression evaluator, naming the row's columns and the report's parameters). Only the members
+// the project calls are here.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -562,12 +563,44 @@ namespace DevExpress.XtraReports.UI
             ClaExpressionEvaluator filter = null;
             if (!string.IsNullOrEmpty(FilterString))
             {
-                filter = new ClaExpressionEvaluator(((ITypedList)view).GetItemProperties(null), FilterString);
+                filter = new ClaExpressionEvaluator(GetItemProperties(view), FilterString);
                 filter.Report = this;
             }
             foreach (DataRowView row in view)
                 if (filter == null || filter.Fit(row))
                     yield return row;
+        }
+
+        /// <summary>What an expression of the report may name: the row's columns and the report's parameters.</summary>
+        PropertyDescriptorCollection GetItemProperties(DataView view)
+        {
+            List<PropertyDescriptor> list = new List<PropertyDescriptor>();
+            foreach (PropertyDescriptor pd in ((ITypedList)view).GetItemProperties(null))
+                list.Add(pd);
+            foreach (Parameter p in parameters)
+                list.Add(new ParameterPropertyDescriptor(p));
+            return new PropertyDescriptorCollection(list.ToArray());
+        }
+
+        /// <summary>A parameter of the report as a property of every row: its value.</summary>
+        class ParameterPropertyDescriptor : PropertyDescriptor
+        {
+            readonly Parameter parameter;
+
+            public ParameterPropertyDescriptor(Parameter parameter)
+                : base(parameter.Name, null)
+            {
+                this.parameter = parameter;
+            }
+
+            public override object GetValue(object component) { return parameter.Value; }
+            public override void SetValue(object component, object value) { parameter.Value = value; }
+            public override bool CanResetValue(object component) { return false; }
+            public override void ResetValue(object component) { }
+            public override bool ShouldSerializeValue(object component) { return false; }
+            public override bool IsReadOnly { get { return false; } }
+            public override Type ComponentType { get { return typeof(DataRowView); } }
+            public override Type PropertyType { get { return typeof(object); } }
         }
 
         static string SortItem(GroupField f)

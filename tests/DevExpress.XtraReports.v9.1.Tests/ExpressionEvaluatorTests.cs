@@ -27,4 +27,19 @@ public class ExpressionEvaluatorTests
 
         Assert.Throws<InvalidPropertyPathException>(() => new ClaExpressionEvaluator(props, "CITY = 'Rome'"));
     }
+
+    [Fact]
+    public void UnaryMinusBracketedLogicAndReportWriterFunctions()
+    {
+        var t = new DataTable();
+        t.Columns.Add("QTY", typeof(int));
+        t.Columns.Add("PRICE", typeof(decimal));
+        t.Rows.Add(2, 0.5m);
+        var view = new DataView(t);
+        PropertyDescriptorCollection props = ((ITypedList)view).GetItemProperties(null);
+
+        Assert.Equal(1m, new ClaExpressionEvaluator(props, "-2 + 3").Evaluate(view[0]));
+        Assert.True(new ClaExpressionEvaluator(props, "(QTY > 1 and PRICE < 1)").Fit(view[0]));
+        Assert.Equal(System.DateTime.Today.Year, System.Convert.ToInt32(new ClaExpressionEvaluator(props, "YEAR(TODAY())").Evaluate(view[0])));
+    }
 }

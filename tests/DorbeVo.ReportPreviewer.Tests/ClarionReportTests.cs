@@ -66,6 +66,12 @@ public class ClarionReportTests
         Assert.StartsWith("%PDF-", pdfText);
         Assert.Contains("(Cid Rome) Tj", pdfText);
         Assert.Contains("/Title (Customers)", pdfText);
+
+        // a report parameter in the filter
+        rpt.SetReportFilter("CITY = Title");
+        rpt.SetParameter("Title", "Oslo", "The title", false);
+        rpt.ExportText(output, false);
+        Assert.Equal(new[] { "Oslo", "Bob Oslo" }, File.ReadAllLines(output));
         Assert.False(rpt.LoadLibrary(lib + ".missing"));
     }
 }

@@ -141,10 +141,8 @@ namespace Dorbevo.ReportWriter.Parser
 		private CriteriaOperator Parse3(Lexer lexer)
 		{
 			CriteriaOperator res		= null;
-			// Brackets re-enter at the comparison level, so "and" or "or" inside brackets is never
-			// consumed there and the closing-bracket check fails.
 			if (lexer.MatchToken(Tokens.LeftBracket)) {
-				res = Parse4(lexer);
+				res = Parse6(lexer);
 				lexer.AssertToken(Tokens.RightBracket);
 			} else if (lexer.MatchToken(Tokens.Identifier)) {
 				Token tok            = lexer.MatchedToken;
@@ -164,11 +162,11 @@ namespace Dorbevo.ReportWriter.Parser
 					res = new OperandProperty(tok.Text);
 				}
 			} else if (lexer.MatchToken(Tokens.Not)) {  
-				// Unary operators take a whole logical expression, so "-a + b" parses as "-(a +
-				// b)" and "not a and b" as "not (a and b)".
+				// "not" and a unary "+" take a whole logical expression, so "not a and b" parses
+				// as "not (a and b)"; a unary "-" takes one operand, so "-a + b" is "(-a) + b".
 				res = new ClaUnaryOperator(EASTUnaryOperatorType.Not, Parse6(lexer));
 			} else if (lexer.MatchToken(Tokens.Minus)) {
-				res = new ClaUnaryOperator(EASTUnaryOperatorType.Minus, Parse6(lexer));
+				res = new ClaUnaryOperator(EASTUnaryOperatorType.Minus, Parse3(lexer));
 			} else if (lexer.MatchToken(Tokens.Plus)) {
 				res = new ClaUnaryOperator(EASTUnaryOperatorType.Plus, Parse6(lexer));
 			} else if (lexer.MatchToken(Tokens.String)) {

@@ -10,7 +10,7 @@ namespace DevExpress.Data.Filtering.Helpers
     /// <summary>
     /// Evaluates a parsed report expression against the row of an evaluator context. Names are read
     /// from the row, then from the report's parameters; functions are the runtime's procedures
-    /// (Clarion.RTLProcs) marked Evaluatable, the overload chosen by the argument types. A value is true when it is a
+    /// (Clarion.RTLProcs) marked Evaluatable or ReportWriterFun, the overload chosen by the argument types. A value is true when it is a
     /// non-zero number or a non-blank string.
     /// </summary>
     public class ClaExpressionEvaluatorCore : IClaCriteriaVisitor
@@ -149,7 +149,7 @@ namespace DevExpress.Data.Filtering.Helpers
                     Dictionary<string, ProcedureList> map = new Dictionary<string, ProcedureList>();
                     foreach (MethodInfo m in typeof(Clarion.RTLProcs).GetMethods(BindingFlags.Public | BindingFlags.Static))
                     {
-                        if (!m.IsDefined(typeof(Clarion.EvaluatableAttribute), false))
+                        if (!m.IsDefined(typeof(Clarion.EvaluatableAttribute), false) && !m.IsDefined(typeof(Clarion.ReportWriterFunAttribute), false))
                             continue;
                         ProcedureList list;
                         if (!map.TryGetValue(m.Name.ToUpperInvariant(), out list))
