@@ -270,9 +270,11 @@ namespace BriroRia
                 // Error entries carry the fixed fourth field AABBCCDD, where a successful read
                 // writes the card identifier in that position.
                 objLogicaArchIni.GrabarIni(archivoRespuesta, codErrorTxt, descError, "AABBCCDD");
+                // As on the busy path, load-mode polling stops before the box, which would run it again.
+                timerImpresoraOcupada.Enabled = false;
                 MessageBox.Show("Hubo un Error, se guardó el error en el archivo: " + archivoRespuesta);
-                // Close returns to the caller, which carries on with its remaining steps, such as
-                // the rest of a command sequence.
+                // Close returns to the caller; cargarYLeerCredencial stops there, other callers
+                // carry on with their remaining steps, such as the rest of a command sequence.
                 Close();
             }
             
@@ -453,6 +455,7 @@ namespace BriroRia
             {
                
                 cargarCredencial();
+                if (IsDisposed) return;
                 string retorno = leerCredencial();
                 if ((retorno == CapaEntidades.CodErrores.ERRSLE.ToString()) ||
                     (retorno == CapaEntidades.CodErrores.ERRLEE.ToString()))

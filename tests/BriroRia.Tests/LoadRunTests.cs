@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Runtime.InteropServices;
 using System.Threading;
 using EvolisPrinter;
 using Xunit;
@@ -54,6 +55,42 @@ namespace BriroRia.Tests
             return File.ReadAllLines(ini);
         }
 
+        [DllImport("libX11.so.6")] private static extern IntPtr XOpenDisplay(IntPtr name);
+        [DllImport("libX11.so.6")] private static extern IntPtr XDefaultRootWindow(IntPtr display);
+        [DllImport("libX11.so.6")] private static extern int XQueryTree(IntPtr display, IntPtr w, out IntPtr root, out IntPtr parent, out IntPtr children, out int count);
+        [DllImport("libX11.so.6")] private static extern byte XKeysymToKeycode(IntPtr display, IntPtr keysym);
+        [DllImport("libX11.so.6")] private static extern int XSendEvent(IntPtr display, IntPtr w, bool propagate, IntPtr mask, long[] xKeyEvent);
+        [DllImport("libX11.so.6")] private static extern int XCloseDisplay(IntPtr display);
+
+        /// <summary>
+        /// Answers the program's message boxes with Enter (a key press and release sent to each top
+        /// window of the display) until it ends, as the person at the ERP does.
+        /// </summary>
+        private static bool AnswerUntilEnd(Process run)
+        {
+            for (int i = 0; i < 15 && !run.WaitForExit(1000); i++)
+            {
+                IntPtr d = XOpenDisplay(IntPtr.Zero), root = XDefaultRootWindow(d), r, p, windows;
+                int n;
+                XQueryTree(d, root, out r, out p, out windows, out n);
+                for (int w = 0; w < n; w++)
+                {
+                    IntPtr window = Marshal.ReadIntPtr(windows, w * IntPtr.Size);
+                    foreach (long type in new long[] { 2, 3 })
+                    {
+                        // XKeyEvent (64-bit): type, serial, send_event, display, window, root, subwindow,
+                        // time, x|y, x_root|y_root, state|keycode, same_screen; padded to an XEvent.
+                        long[] key = new long[24];
+                        key[0] = type; key[3] = (long)d; key[4] = (long)window; key[5] = (long)root;
+                        key[10] = (long)XKeysymToKeycode(d, (IntPtr)0xff0d) << 32; key[11] = 1;
+                        XSendEvent(d, window, false, IntPtr.Zero, key);
+                    }
+                }
+                XCloseDisplay(d);
+            }
+            return run.HasExited;
+        }
+
         [Fact]
         public void LoadsTheCardAndAnswersItsUid()
         {
@@ -77,7 +114,9 @@ namespace BriroRia.Tests
             {
                 try
                 {
-                    // The program then waits on its message box; the answer is already written.
+                    // The answer is written before the message box; once it is answered the run ends there.
+                    WaitForIni(run);
+                    Assert.True(AnswerUntilEnd(run), "BriroRia /LOAD did not end");
                     string[] ini = WaitForIni(run);
                     Assert.Equal("Err_Code=ERRBVA", ini[1]);
                     Assert.Equal("Err_Descr=" + new CapaEntidades.ArchivoIni().descrErrorCmd_IMP_BandejaVacia, ini[2]);
