@@ -125,5 +125,24 @@ namespace BriroRia.Tests
                 finally { if (!run.HasExited) run.Kill(); }
             }
         }
+
+        [Fact]
+        public void UnsupportedCardProtocolAnswersItsErrorCode()
+        {
+            File.WriteAllLines(Path.Combine(dir, "readers.txt"), new[] {
+                "HID Global OMNIKEY 5421 Smart Card Reader 0||T1", "HID Global OMNIKEY 5421 Smart Card Reader 1||RAW" });
+            using (Process run = Start("04A1B2C3"))
+            {
+                try
+                {
+                    WaitForIni(run);
+                    Assert.True(AnswerUntilEnd(run), "BriroRia /LOAD did not end");
+                    string[] ini = WaitForIni(run);
+                    Assert.Equal("Err_Code=ERRPNS", ini[1]);
+                    Assert.Equal("Tag=AABBCCDD", ini[3]);
+                }
+                finally { if (!run.HasExited) run.Kill(); }
+            }
+        }
     }
 }
