@@ -531,12 +531,13 @@ namespace DorbeVo.DataDictionary
       }
       if (Keys.Count > newDriver.Keys)
       {
-        for (int i = newDriver.Keys; i < Keys.Count; ++i)
+        for (int i = Keys.Count - 1; i >= newDriver.Keys; --i)
         {
           DDKey key = Keys[i];
           key.Delete();
         }
       }
+      driver = newDriver;
       // These two exception types from saving are ignored, so the in-memory changes stand even
       // when the write is refused.
       try
@@ -566,8 +567,8 @@ namespace DorbeVo.DataDictionary
           DataDictionaryItem copy = GetTouchCopy();
           if (!quiet)
           {
-            // The conversion runs while the old driver is still set, and the new one is stored
-            // only after it.
+            // The conversion runs while the old driver is still set; the new one is stored
+            // before the table is written.
             ChangeDriver(value);
           }
           driver = value;

@@ -99,6 +99,30 @@ namespace DorbeVo.DataDictionary.Tests
         }
 
         [Fact]
+        public void DriverChangeDropsTheKeysItAnnouncesAndIsSaved()
+        {
+            DataDictionaryUser user = new DataDictionaryUser(name, false);
+            DDDataDictionary dd = (DDDataDictionary)user.DataDictionary;
+            DDFile orders = dd.AddTable("Orders", "TOPSPEED", "", new Dictionary<string, uint> { { "Number", 8 }, { "CustCode", 8 } });
+            orders.Insert(1);
+            AddKey(orders, "NumKey", orders.Fields[0]);
+            AddKey(orders, "CustKey", orders.Fields[1]);
+            FileDriver ascii = FileDriver.Instance("ASCII", true);
+            Assert.Equal(2, orders.DriverChangeList(ascii).Keys.OfType<DDKey>().Count());
+
+            orders.FileDriver = ascii;
+            dd.IsDirty = true;
+            dd.Save();
+            user.Close();
+
+            user = new DataDictionaryUser(name, true);
+            DDFile back = (DDFile)((DDDataDictionary)user.DataDictionary).Tables[0];
+            Assert.Equal("ASCII", back.FileDriverName);
+            Assert.Empty(back.Keys);
+            user.Close();
+        }
+
+        [Fact]
         public void KeyWithoutComponentsIsRefused()
         {
             DataDictionaryUser user = new DataDictionaryUser(name, false);
