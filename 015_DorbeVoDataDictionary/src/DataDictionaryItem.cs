@@ -9,6 +9,7 @@ using DorbeVo.DataDictionary.Schema;
 using System.Windows.Forms;
 using System.Reflection;
 using System.Text;
+using System.Text.RegularExpressions;
 
 namespace DorbeVo.DataDictionary
 {
@@ -1368,14 +1369,16 @@ namespace DorbeVo.DataDictionary
             }
             else
             {
-                // Every other property type is assigned the raw string. For a non-string property,
-                // SetValue throws, and the exception is caught by the interface wrapper, which
-                // shows it and cancels.
-                prop.SetValue(this, nValue, null);
+                // In a string property findWhat is replaced by the new text, case ignored as the
+                // search conditions ignore it. For a non-string property the cast throws, and the
+                // exception is caught by the interface wrapper, which shows it and cancels.
+                prop.SetValue(this, Regex.Replace((string)prop.GetValue(this, null) ?? string.Empty, Regex.Escape(findWhat),
+                    m => nValue, RegexOptions.IgnoreCase), null);
             }
 
-            // Any successful replace marks the owning dictionary dirty. This needs a non-null
-            // DataDictionary, so the item must be attached to a dictionary.
+            // Any successful replace is written and marks the owning dictionary dirty. This needs
+            // a non-null DataDictionary, so the item must be attached to a dictionary.
+            Update();
             DataDictionary.IsDirty = true;
             
             return true;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using DorbeVo.DataDictionary.Design;
 using Xunit;
 
 namespace DorbeVo.DataDictionary.Tests
@@ -119,6 +120,26 @@ namespace DorbeVo.DataDictionary.Tests
             DDFile back = (DDFile)((DDDataDictionary)user.DataDictionary).Tables[0];
             Assert.Equal("ASCII", back.FileDriverName);
             Assert.Empty(back.Keys);
+            user.Close();
+        }
+
+        [Fact]
+        public void ReplaceChangesTheFoundTextAndIsSaved()
+        {
+            DataDictionaryUser user = new DataDictionaryUser(name, false);
+            DDDataDictionary dd = (DDDataDictionary)user.DataDictionary;
+            DDFile customer = dd.AddTable("Customer", "TOPSPEED", "", new Dictionary<string, uint> { { "Code", 8 } });
+            customer.Description = "customer name";
+            customer.Insert(1);
+            SearchFilter filter = new SearchFilter("Tables");
+            filter.AddCondition("Description", "Contains", "customer", "");
+
+            Assert.Single(dd.SearchAndReplace(filter, "Description", "customer", "client", new SearchCancelEventArgs()).ToList());
+            dd.Save();
+            user.Close();
+
+            user = new DataDictionaryUser(name, true);
+            Assert.Equal("client name", ((DDFile)((DDDataDictionary)user.DataDictionary).Tables[0]).Description);
             user.Close();
         }
 
