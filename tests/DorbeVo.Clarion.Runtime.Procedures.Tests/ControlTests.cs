@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
@@ -115,6 +116,45 @@ namespace DorbeVo.Clarion.Runtime.Procedures.Tests
                 Application.DoEvents();
                 list.Key(Keys.Home);
                 Assert.Equal("Delta", selected());
+            }
+        }
+
+        [Fact]
+        public void DropDownColumnOverAQueueOffersItsRecords()
+        {
+            OrderQueue q = Orders(3);
+            OrderQueue sizes = new OrderQueue();
+            sizes.Add("Small", 10, false);
+            sizes.Add("Large", 30, false);
+            using (Form form = new Form())
+            {
+                TestList list = new TestList();
+                list.Dock = DockStyle.Fill;
+                list.AutogenerateColumns = false;
+                list.AllowEditRows = true;
+                ComboBoxListColumn qty = new ComboBoxListColumn();
+                qty.DataPropertyName = "Qty";
+                qty.DataSource = sizes;
+                qty.DisplayMember = "Customer";
+                qty.ValueMember = "Qty";
+                list.Columns.Add(qty);
+                list.DataSource = q;
+                form.Controls.Add(list);
+                form.Show();
+                Application.DoEvents();
+
+                // Enter opens the drop-down over the lookup queue; a click on another row writes
+                // the pick back to the edited row alone.
+                Func<int, Point> row = i => new Point(20, list.HeaderHeight + i * list.RowHeight + 10);
+                list.Key(Keys.Enter);
+                ComboBox combo = list.Controls.OfType<ComboBox>().Single();
+                Assert.Equal(2, combo.Items.Count);
+                combo.SelectedIndex = 1;
+                list.Click(row(2));
+                list.Key(Keys.Enter);
+                combo.SelectedIndex = 0;
+                list.Click(row(0));
+                Assert.Equal(new[] { 30, 20, 10 }, q.Cast<OrderQueue.Record>().Select(r => r.Qty));
             }
         }
 

@@ -195,6 +195,9 @@ namespace Clarion.Windows.Forms
                 // member names in place, and they may not exist on the new source.
                 m_comboBoxControl.DisplayMember = null; // changing data source doesn't reset these properties
                 m_comboBoxControl.ValueMember = null;
+                // Parented before it is bound: an unparented combo box has no binding context
+                // and gets no items from its data source.
+                m_comboBoxControl.Parent = this;
                 m_comboBoxControl.DataSource = comboColumn.DataSource;
                 m_comboBoxControl.DisplayMember = comboColumn.DisplayMember;
                 m_comboBoxControl.ValueMember = comboColumn.ValueMember;

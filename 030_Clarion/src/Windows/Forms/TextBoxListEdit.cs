@@ -293,8 +293,9 @@ namespace Clarion.Windows.Forms
             if (Focus())
             {
                 // The binding is created per edit and removed in OnValidated, so each edit binds
-                // to its own row.
-                m_editBinding = DataBindings.Add("SelectedValue", editingObject, listColumn.DataPropertyName);
+                // to its own row. It writes only through WriteValue: a removed binding still
+                // handles the combo box's Validating under Mono and wrote later edits to its row.
+                m_editBinding = DataBindings.Add("SelectedValue", editingObject, listColumn.DataPropertyName, false, DataSourceUpdateMode.Never);
                 m_editBinding.ReadValue();
                 SelectAll();
                 m_editMode = true;
