@@ -4054,20 +4054,23 @@ namespace Clarion
             throw new ArgumentException("button must be a combination of the BUTTON: equates supported by MESSAGE", "buttons");
         }
 
-        private static MessageBoxDefaultButton GetDefaultButton(int defaultButton)
+        private static MessageBoxDefaultButton GetDefaultButton(int defaultButton, int buttons)
         {
             switch (defaultButton)
             {
                 case 1:
                 case 2:
-                case 8:
-                    return MessageBoxDefaultButton.Button1;
                 case 4:
+                case 8:
                 case 16:
-                case 64:
-                    return MessageBoxDefaultButton.Button2;
                 case 32:
-                    return MessageBoxDefaultButton.Button3;
+                case 64:
+                    // The buttons show in the order of their BUTTON: values: the default's place
+                    // is the number of buttons shown before it.
+                    int place = 0;
+                    for (int b = 1; b < defaultButton; b <<= 1)
+                        if ((buttons & b) != 0) place++;
+                    return place == 0 ? MessageBoxDefaultButton.Button1 : place == 1 ? MessageBoxDefaultButton.Button2 : MessageBoxDefaultButton.Button3;
             }
             throw new ArgumentException("defaultButton must be a one of the BUTTON: equates", "button");
         }
@@ -4122,7 +4125,7 @@ namespace Clarion
             MessageBoxButtons button = GetButton(iButtons, out showHelpButton);
             if (showHelpButton)
             {
-                return MapReturn(MessageBox.Show(text, caption, button, GetIcon(icon), GetDefaultButton(defaultButton), 0, showHelpButton));
+                return MapReturn(MessageBox.Show(text, caption, button, GetIcon(icon), GetDefaultButton(defaultButton, iButtons), 0, showHelpButton));
             }
             else
             {
@@ -4141,9 +4144,9 @@ namespace Clarion
                     wnd = frm;
                 }
                 if (wnd == null)
-                    return MapReturn(MessageBox.Show(text, caption, button, GetIcon(icon), GetDefaultButton(defaultButton), 0, showHelpButton));
+                    return MapReturn(MessageBox.Show(text, caption, button, GetIcon(icon), GetDefaultButton(defaultButton, iButtons), 0, showHelpButton));
                 else
-                    return MapReturn(MessageBox.Show(wnd, text, caption, button, GetIcon(icon), GetDefaultButton(defaultButton)));
+                    return MapReturn(MessageBox.Show(wnd, text, caption, button, GetIcon(icon), GetDefaultButton(defaultButton, iButtons)));
             }
         }
 

@@ -12,7 +12,8 @@ namespace DorbeVo.Clarion.Runtime.Procedures.Tests
         private const int ButtonNo = 4;
         private const string IconQuestion = "\u00FF\x03\0\0";
 
-        private static int AnswerWith(string buttonText, string text)
+        // buttonText null presses the button that has the focus, as Enter does.
+        private static int AnswerWith(string buttonText, string text, string buttons = Buttons, int defaultButton = ButtonNo)
         {
             Timer timer = new Timer();
             timer.Interval = 200;
@@ -22,6 +23,12 @@ namespace DorbeVo.Clarion.Runtime.Procedures.Tests
                 {
                     if (f.Text != "Orders")
                         continue;
+                    if (buttonText == null)
+                    {
+                        timer.Stop();
+                        ((Button)f.ActiveControl).PerformClick();
+                        return;
+                    }
                     foreach (Control c in AllControls(f))
                     {
                         Button b = c as Button;
@@ -35,7 +42,7 @@ namespace DorbeVo.Clarion.Runtime.Procedures.Tests
                 }
             };
             timer.Start();
-            int result = RTLProcs.MESSAGE(text, "Orders", IconQuestion, Buttons, ButtonNo);
+            int result = RTLProcs.MESSAGE(text, "Orders", IconQuestion, buttons, defaultButton);
             timer.Dispose();
             return result;
         }
@@ -55,6 +62,14 @@ namespace DorbeVo.Clarion.Runtime.Procedures.Tests
         {
             Assert.Equal(ButtonNo, AnswerWith("No", "Delete the order?"));
             Assert.Equal(2, AnswerWith("Yes", "Delete the order?"));
+        }
+
+        [Fact]
+        public void DefaultButtonHasTheFocus()
+        {
+            // BUTTON:Cancel as default of Yes/No/Cancel, BUTTON:Retry of Retry/Cancel.
+            Assert.Equal(64, AnswerWith(null, "Save the order?", "70", 64));
+            Assert.Equal(16, AnswerWith(null, "Disk not ready.", "80", 16));
         }
 
         [Fact]
