@@ -4255,7 +4255,7 @@ namespace Clarion
                             {
                                 string dir = dlg.FileName;
                                 int ind = dir.Length - 1;
-                                while (ind >= 0 && dir[ind] != '\\') ind--;
+                                while (ind >= 0 && dir[ind] != '\\' && dir[ind] != Path.DirectorySeparatorChar) ind--;
                                 dir = dir.Substring(0, ind);
                                 RTLProcs.SETPATH(dir);
                             }
@@ -4302,7 +4302,7 @@ namespace Clarion
                                 for (int i = 1; i < names.Length; i++)
                                 {
                                     int ind = names[i].Length - 1;
-                                    while (ind >= 0 && names[i][ind] != '\\') ind--;
+                                    while (ind >= 0 && names[i][ind] != '\\' && names[i][ind] != Path.DirectorySeparatorChar) ind--;
                                     strFNs += " " + names[i].Substring(ind + 1, names[i].Length - ind - 1);
                                 }
                             }
@@ -4313,7 +4313,7 @@ namespace Clarion
                             {
                                 string dir = dlg.FileName;
                                 int ind = dir.Length - 1;
-                                while (ind >= 0 && dir[ind] != '\\') ind--;
+                                while (ind >= 0 && dir[ind] != '\\' && dir[ind] != Path.DirectorySeparatorChar) ind--;
                                 dir = dir.Substring(0, ind);
                                 RTLProcs.SETPATH(dir);
                             }
