@@ -4228,6 +4228,7 @@ namespace Clarion
                     }
                 }
             }
+			else
 			{
 				if ((flag & 1) == 1)
                 {

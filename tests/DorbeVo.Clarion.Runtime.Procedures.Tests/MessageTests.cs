@@ -134,6 +134,18 @@ namespace DorbeVo.Clarion.Runtime.Procedures.Tests
         }
 
         [Fact]
+        public void FolderDialogCancelledOpensNoOther()
+        {
+            // FILE:Directory cancelled gives 0 and an empty name.
+            ClaString names = new ClaString(500);
+            names.AssignString("x");
+            int dialogs;
+            Assert.Equal(0, AnswerFileDialog("", "Cancel", 32, ref names, out dialogs));
+            Assert.Equal(1, dialogs);
+            Assert.Equal("", names.ToString().TrimEnd());
+        }
+
+        [Fact]
         public void RefusesButtonsItCannotShow()
         {
             // BUTTON:Ok + BUTTON:Yes is no button set of the message box.
