@@ -1,7 +1,8 @@
 // Stands in for the native dictionary converter behind Clarion.Dct (not in the tree): older
 // dictionary formats, text import/export, SQL import and synchronising and the conversion
 // program generator all run in the native runtime, which this build has not. Each of them
-// reports that it cannot run here; the rename bookkeeping works.
+// reports that it cannot run here; the rename bookkeeping works, and a new empty dictionary is
+// made by the data dictionary's own file layer (016's DataDictionaryFile).
 using System;
 using System.Collections.Generic;
 
@@ -22,7 +23,7 @@ namespace Clarion.Dct
         public string Cause { get; private set; }
     }
 
-    public class Win32Dictionary
+    public class Win32Dictionary : IDisposable
     {
         string fileName;
 
@@ -58,11 +59,26 @@ namespace Clarion.Dct
             throw NoConverter("Importing");
         }
 
-        /// <summary>Creating a new dictionary file is the native converter's work: null and the reason.</summary>
+        /// <summary>
+        /// A new empty dictionary file, made by 016's DataDictionaryFile (found by name: that layer
+        /// builds on this one), which seeds the first version itself; null and the reason when it fails.
+        /// </summary>
         public static IDisposable Create(string fileName, string versionName, ref string errorMessage)
         {
-            errorMessage = "Creating " + fileName + " needs the native dictionary converter, which is not available";
-            return null;
+            try
+            {
+                Activator.CreateInstance(Type.GetType("DorbeVo.DataDictionary.DataDictionaryFile, DorbeVo.DataDictionary", true), fileName);
+                return new Win32Dictionary(fileName);
+            }
+            catch (Exception e)
+            {
+                errorMessage = "Creating " + fileName + ": " + (e.InnerException ?? e).Message;
+                return null;
+            }
+        }
+
+        public void Dispose()
+        {
         }
 
         public bool CreateConversionProgram()

@@ -75,4 +75,22 @@ public class ConverterTests
 
         Assert.Contains("name=\"Cus_x003A_Name\"", ReportLibrary.Load(newLib, null).LibraryItems.Single().Report);
     }
+
+    [Fact]
+    public void ANewDictionaryIsMadeFromTheLibrarysFiles()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "txr" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        string txr = Path.Combine(dir, "SHOP.TXR");
+        File.WriteAllText(txr, "[LIBRARY]\r\n  VERSION(1)\r\n\r\n[FILES]\r\n" +
+            "Product FILE,DRIVER('TOPSPEED'),PRE(PRO),CREATE\r\nrecord RECORD\r\nName STRING(20)\r\nPrice DECIMAL(7,2)\r\n  END\r\n  END\r\n");
+        string dct = Path.Combine(dir, "SHOP.DCT");
+        string newLib = null;
+
+        Assert.True(new Converter().Convert(txr, dct, true, ref newLib));
+
+        var user = new DataDictionaryUser(dct, true);
+        Assert.Equal(new[] { "Name", "Price" }, ((DDDataDictionary)user.DataDictionary).Tables.Find("Product").Fields.Select(f => f.Label));
+        user.Close();
+    }
 }
