@@ -1,6 +1,7 @@
 // Stands in for Microsoft SQL Server's T-SQL dialect: turns the T-SQL forms the programs send into
 // PostgreSQL before the stand-in runs them. ISNULL, CONVERT (with a date style), CHAR(n),
-// INSERT without INTO and UPDATE ... FROM whose target stands in the FROM list are rewritten here;
+// INSERT without INTO and UPDATE ... FROM whose target stands in the FROM list are rewritten here,
+// and the column names a SELECT writes are read for the result (PostgreSQL folds them to lower case);
 // GETDATE(), date +/- days and '+' joining strings are functions and operators that start.sh
 // loads into each database from tsql.sql.
 using System;
@@ -58,6 +59,79 @@ namespace SqlServerStandIn
                 start = i + 1;
             }
             return sb.ToString();
+        }
+
+        // Words that end a SELECT's column list.
+        static readonly HashSet<string> ListEnd = new HashSet<string>
+        {
+            "FROM", "INTO", "WHERE", "GROUP", "HAVING", "ORDER", "UNION", "EXCEPT", "INTERSECT"
+        };
+
+        // Words that start a table constraint, not a column, in CREATE TABLE.
+        static readonly HashSet<string> Constraints = new HashSet<string>
+        {
+            "CONSTRAINT", "PRIMARY", "FOREIGN", "UNIQUE", "CHECK", "EXCLUDE", "LIKE"
+        };
+
+        // For each statement that starts with SELECT, the names its column list writes, as SQL Server
+        // hands them back (PostgreSQL folds them to lower case): an item's alias or the column it
+        // names, both its last word; "*" for a star item and null for an item that names none.
+        public static List<List<string>> SelectNames(string sql)
+        {
+            var toks = Tokenize(sql);
+            var result = new List<List<string>>();
+            int start = 0;
+            for (int i = 0; i < toks.Count; i++)
+            {
+                int s = NextSig(toks, i, toks.Count);
+                if (s < toks.Count && toks[s].Up == "SELECT" && i == start)
+                {
+                    int depth = 0, end = s + 1;
+                    for (; end < toks.Count; end++)
+                    {
+                        if (toks[end].Text == "(") depth++;
+                        else if (toks[end].Text == ")") depth--;
+                        else if (depth == 0 && (toks[end].Text == ";" || ListEnd.Contains(toks[end].Up))) break;
+                    }
+                    var names = new List<string>();
+                    foreach (var r in Split(toks, s + 1, end))
+                    {
+                        int last = PrevSig(toks, r[1] - 1, r[0]);
+                        Tok k = last >= r[0] ? toks[last] : null;
+                        names.Add(k == null ? null : k.Text == "*" ? "*" : k.Kind == K.Word ? k.Text.Trim('"') : null);
+                    }
+                    result.Add(names);
+                }
+                if (toks[i].Text == "(") { i = Match(toks, i); continue; }
+                if (toks[i].Text == ";") start = i + 1;
+            }
+            return result;
+        }
+
+        // The columns of the tables a schema script creates, by name as written there.
+        public static Dictionary<string, string> CreatedColumns(string script)
+        {
+            var toks = Tokenize(script);
+            var cols = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+            for (int i = 0; i < toks.Count; i++)
+            {
+                int t = NextSig(toks, i + 1, toks.Count);
+                if (toks[i].Up != "CREATE" || t >= toks.Count || toks[t].Up != "TABLE")
+                    continue;
+                int open = t;
+                while (open < toks.Count && toks[open].Text != "(" && toks[open].Text != ";" && toks[open].Up != "AS") open++;
+                if (open >= toks.Count || toks[open].Text != "(")
+                    continue;
+                int close = Match(toks, open);
+                foreach (var r in Split(toks, open + 1, close))
+                {
+                    int c = NextSig(toks, r[0], r[1]);
+                    if (c < r[1] && toks[c].Kind == K.Word && !Constraints.Contains(toks[c].Up) && !cols.ContainsKey(toks[c].Text.Trim('"')))
+                        cols.Add(toks[c].Text.Trim('"'), toks[c].Text.Trim('"'));
+                }
+                i = close;
+            }
+            return cols;
         }
 
         static List<Tok> Tokenize(string s)

@@ -29,6 +29,9 @@ namespace SqlServerStandIn
         int packetSize = 4096;
         string database = "";
         NpgsqlConnection pg;
+        // The schema script's column names as written (start.sh keeps the script as the comment of
+        // schema dbo), for the columns a SELECT * hands back.
+        Dictionary<string, string> created;
         MemoryStream outBuf = new MemoryStream();
         BinaryWriter w;
 
@@ -200,6 +203,8 @@ namespace SqlServerStandIn
             b.Database = database.Length > 0 ? database : "postgres";
             var c = new NpgsqlConnection(b.ConnectionString);
             c.Open();
+            using (var cmd = new NpgsqlCommand("SELECT obj_description(oid, 'pg_namespace') FROM pg_namespace WHERE nspname = 'dbo'", c))
+                created = Dialect.CreatedColumns(cmd.ExecuteScalar() as string ?? "");
             return c;
         }
 
@@ -441,6 +446,8 @@ namespace SqlServerStandIn
                     pg = OpenPg();
                 }
                 sql = Dialect.Translate(tsql);
+                var names = Dialect.SelectNames(tsql);
+                int result = 0;
                 using (var cmd = new NpgsqlCommand(sql, pg))
                 {
                     foreach (var p in pars) cmd.Parameters.Add(p);
@@ -450,7 +457,8 @@ namespace SqlServerStandIn
                         {
                             if (reader.FieldCount > 0)
                             {
-                                int rows = ResultSet(reader);
+                                int rows = ResultSet(reader, result < names.Count ? names[result] : null);
+                                result++;
                                 Done(inner, DoneMore | DoneCount, 0xC1, rows);
                             }
                         } while (reader.NextResult());
@@ -488,8 +496,10 @@ namespace SqlServerStandIn
 
         enum Kind { Int, Bit, Float, Decimal, Date, DateTime, Time, Binary, Text }
 
-        // Writes COLMETADATA and the rows of the current result; returns the row count.
-        int ResultSet(NpgsqlDataReader reader)
+        // Writes COLMETADATA and the rows of the current result; returns the row count. A column is
+        // named as its SELECT wrote it (by position, else any item of the same name), a star's
+        // columns as the schema script created them, and others as PostgreSQL names them.
+        int ResultSet(NpgsqlDataReader reader, List<string> written)
         {
             int n = reader.FieldCount;
             var kinds = new Kind[n];
@@ -547,7 +557,13 @@ namespace SqlServerStandIn
                     case Kind.Binary: w.Write((byte)0xA5); w.Write(sizes[i] < 0 ? (ushort)0xFFFF : (ushort)8000); break;
                     default: w.Write((byte)0xE7); w.Write(sizes[i] < 0 ? (ushort)0xFFFF : (ushort)8000); w.Write(Collation); break;
                 }
-                BVarChar(reader.GetName(i));
+                string name = reader.GetName(i), shown = null;
+                if (written != null)
+                    shown = written.Count == n && string.Equals(written[i], name, StringComparison.OrdinalIgnoreCase) ? written[i]
+                        : written.Find(x => string.Equals(x, name, StringComparison.OrdinalIgnoreCase));
+                if (shown == null && (written == null || written.Contains("*")))
+                    created.TryGetValue(name, out shown);
+                BVarChar(shown ?? name);
             }
             foreach (var row in rows)
             {

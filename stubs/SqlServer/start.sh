@@ -42,6 +42,8 @@ for f in "${files[@]}"; do
   "${psql[@]}" -d "$db" -c "ALTER DATABASE \"$db\" SET search_path = dbo, public"
   "${psql[@]}" -d "$db" <"$here/tsql.sql"
   "${psql[@]}" -d "$db" <"$f"
+  # kept as the comment of schema dbo: the stand-in names a SELECT *'s columns as the script wrote them
+  "${psql[@]}" -d "$db" -v script="$(cat "$f")" <<<"COMMENT ON SCHEMA dbo IS :'script';"
 done
 
 # TDS server

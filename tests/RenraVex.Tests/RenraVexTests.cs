@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
@@ -86,6 +87,14 @@ namespace RenraVex.Tests
             Assert.Equal(2, Convert.ToInt32(Leer("SELECT Id_estado_Mov_Caja FROM Cajas_Mov WHERE Id_Trans = 1003")));
             Assert.Equal(0, Convert.ToInt32(Leer("SELECT COUNT(*) FROM Cbtes_Procesos WHERE Id_Trans = 1003")));
             Assert.Equal(0, fx.Principal.Codigo);
+        }
+
+        [Fact]
+        public void ApprovedListNamesItsColumnsAsItsQueryDoes()
+        {
+            var lista = new Cbtes().TraerTodos(1);
+            Assert.Equal(new[] { "Trans", "Fecha", "Tipo", "Pto_Venta", "Nro", "Cliente", "Cuit", "CAE" },
+                lista.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
         }
 
         [Fact]
