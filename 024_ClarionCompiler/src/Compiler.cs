@@ -11,13 +11,13 @@ namespace ClarionCompiler
 	public class Compiler : ICodeCompiler
 	{
 		/// <summary>
-		/// Writes the code model to a new temp file as source text and returns its path. The file
-		/// is not deleted here.
+		/// Writes the code model to a new temp .cln file (sources must end in .cln or .clw) as
+		/// source text and returns its path. The file is not deleted here.
 		/// </summary>
 		string GenFile(CodeCompileUnit unit)
 		{
 			ClarionCodeGenerator g = new ClarionCodeGenerator();
-            string strInFile = Path.GetTempFileName();
+            string strInFile = Path.Combine(Path.GetTempPath(), Path.ChangeExtension(Path.GetRandomFileName(), ".cln"));
 			StreamWriter sw = new StreamWriter(strInFile);
 			((ICodeGenerator)g).GenerateCodeFromCompileUnit( unit, sw, new CodeGeneratorOptions() );
 			sw.Close();
@@ -936,8 +936,9 @@ namespace ClarionCompiler
                 else
                 {
                     // A switch that is not recognised stops the compile at once, and so does a
-                    // plain argument that appears after the file list has ended.
-                    if (args[i].StartsWith("/"))
+                    // plain argument that appears after the file list has ended. An absolute path
+                    // of an existing file in the file list is a file, not a switch.
+                    if (args[i].StartsWith("/") && !(bFiles && File.Exists(args[i])))
                     {
                         OutString(CError.GetErrMsg(ErrorCode.UnknownOption, args[i]));
                         CError.LogoutErrors(bCommandLine);

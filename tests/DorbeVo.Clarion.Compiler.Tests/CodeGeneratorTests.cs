@@ -1,3 +1,4 @@
+using System;
 using System.CodeDom;
 using System.CodeDom.Compiler;
 using System.IO;
@@ -45,6 +46,33 @@ namespace DorbeVo.Clarion.Compiler.Tests
             Assert.Matches(@"Add\s+PROCEDURE\(SIGNED n\), SIGNED,PUBLIC", text);
             Assert.Contains("SELF.Count = SELF.Count + n", text);
             Assert.Matches(@"IF n > 10\s+RETURN 0\s+END\s+RETURN SELF.Count", text);
+        }
+
+        [Fact]
+        public void CompileUnitCompiledByTheProviderGivesAWorkingAssembly()
+        {
+            CodeCompileUnit unit = new CodeCompileUnit();
+            CodeNamespace ns = new CodeNamespace("Demo");
+            unit.Namespaces.Add(ns);
+            CodeTypeDeclaration cls = new CodeTypeDeclaration("Doubler");
+            ns.Types.Add(cls);
+            CodeMemberMethod met = new CodeMemberMethod();
+            met.Name = "Twice";
+            met.Attributes = MemberAttributes.Public | MemberAttributes.Final;
+            met.Parameters.Add(new CodeParameterDeclarationExpression(typeof(int), "n"));
+            met.ReturnType = new CodeTypeReference(typeof(int));
+            met.Statements.Add(new CodeMethodReturnStatement(new CodeBinaryOperatorExpression(
+                new CodeArgumentReferenceExpression("n"), CodeBinaryOperatorType.Multiply, new CodePrimitiveExpression(2))));
+            cls.Members.Add(met);
+
+            CompilerParameters p = new CompilerParameters();
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "dom" + Guid.NewGuid().ToString("N"))).FullName;
+            p.OutputAssembly = Path.Combine(dir, "Demo");
+            CompilerResults res = new CodeProvider().CompileAssemblyFromDom(p, unit);
+            Assert.False(res.Errors.HasErrors, res.Errors.Count > 0 ? res.Errors[0].ToString() : "");
+            Type t = res.CompiledAssembly.GetType("Demo.Doubler");
+            Assert.Equal(42, t.GetMethod("Twice").Invoke(Activator.CreateInstance(t), new object[] { 21 }));
+            Directory.Delete(dir, true);
         }
     }
 }
