@@ -3,14 +3,31 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
 
 namespace ICSharpCode.Core
 {
-    /// <summary>The host's string tables: those registered by RegisterStrings; a key none of them holds stands for its own text.</summary>
+    /// <summary>The host's string tables: those registered by RegisterStrings and those of the add-ins; a key none of them holds stands for its own text.</summary>
     public static partial class ResourceService
     {
+        /// <summary>As the host registers an add-in's string table when it loads the add-in, each
+        /// assembly loaded that holds the table Resources.StringResources has it registered.</summary>
+        static ResourceService()
+        {
+            AppDomain.CurrentDomain.AssemblyLoad += delegate(object sender, AssemblyLoadEventArgs e) { RegisterAddInStrings(e.LoadedAssembly); };
+            foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+                RegisterAddInStrings(assembly);
+        }
+
+        static void RegisterAddInStrings(Assembly assembly)
+        {
+            string baseName = assembly.GetName().Name + ".Resources.StringResources";
+            if (!assembly.IsDynamic && Array.IndexOf(assembly.GetManifestResourceNames(), baseName + ".resources") >= 0)
+                RegisterStrings(baseName, assembly);
+        }
+
         public static string GetString(string name)
         {
             return LookUp(name) ?? name;

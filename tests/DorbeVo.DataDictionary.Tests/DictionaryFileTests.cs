@@ -156,6 +156,7 @@ namespace DorbeVo.DataDictionary.Tests
 
             InvalidItemException e = Assert.Throws<InvalidItemException>(() => key.Insert(1));
             Assert.Same(key, e.Item);
+            Assert.Equal("A key must have at least one field.", e.Message);
             Assert.Equal(0, dd.CountOfKeys);
             user.Close();
         }
