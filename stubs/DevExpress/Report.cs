@@ -1,10 +1,12 @@
 // Stand-in for the report model of the report library (DevExpress.XtraReports.UI): controls and
 // bands as plain objects, a report laid out as XML, and a report library file holding named report
-// layouts. A report prints as lines, one for each printed band, into text, CSV, HTML, RTF, MHT,
-// an XML spreadsheet, PDF or an image; its rows come from its DataSource, sorted by the detail
-// band's sort fields and filtered by FilterString (a report expression, read by the project's
-// expression evaluator, naming the row's columns and the report's parameters). Only the members
-// the project calls are here.
+// layouts. A report prints as lines, one for each printed band, on pages as the bands' heights
+// fill them, into text, CSV, HTML, RTF, MHT, an XML spreadsheet, PDF or an image; its rows come
+// from its DataSource, sorted by the detail band's sort fields and filtered by FilterString (a
+// report expression, read by the project's expression evaluator, naming the row's columns, the
+// calculated fields, evaluated the same way, and the report's parameters). A bound value prints
+// by its format (a language picture through the runtime's FORMAT), a summary over the rows its
+// running takes, a page info the page number. Only the members the project calls are here.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -387,6 +389,15 @@ namespace DevExpress.XtraReports.UI
                     w.WriteAttributeString("Value", Convert.ToString(p.Value, CultureInfo.InvariantCulture));
                     w.WriteEndElement();
                 }
+                foreach (CalculatedField f in calculatedFields)
+                {
+                    w.WriteStartElement("CalculatedField");
+                    w.WriteAttributeString("Name", f.Name ?? "");
+                    w.WriteAttributeString("DisplayName", f.DisplayName ?? "");
+                    w.WriteAttributeString("Expression", f.Expression ?? "");
+                    w.WriteAttributeString("DataMember", f.DataMember ?? "");
+                    w.WriteEndElement();
+                }
                 foreach (Band b in Bands)
                     WriteControl(w, b);
                 DataSet ds = DataSource as DataSet;
@@ -416,6 +427,15 @@ namespace DevExpress.XtraReports.UI
                     w.WriteAttributeString("Order", f.SortOrder.ToString());
                     w.WriteEndElement();
                 }
+            XRLabel label = c as XRLabel;
+            if (label != null && label.Summary.Running != SummaryRunning.None)
+            {
+                w.WriteStartElement("Summary");
+                w.WriteAttributeString("Func", label.Summary.Func.ToString());
+                w.WriteAttributeString("Running", label.Summary.Running.ToString());
+                w.WriteAttributeString("Format", label.Summary.FormatString ?? "");
+                w.WriteEndElement();
+            }
             foreach (XRBinding b in c.DataBindings)
             {
                 w.WriteStartElement("Binding");
@@ -460,6 +480,16 @@ namespace DevExpress.XtraReports.UI
                     ds.ReadXml(r, XmlReadMode.ReadSchema);
                 report.DataSource = ds;
             }
+            foreach (XmlElement e in root.SelectNodes("CalculatedField"))
+            {
+                CalculatedField f = new CalculatedField();
+                f.Name = e.GetAttribute("Name");
+                f.DisplayName = e.GetAttribute("DisplayName");
+                f.Expression = e.GetAttribute("Expression");
+                f.DataSource = report.DataSource;
+                f.DataMember = e.GetAttribute("DataMember");
+                report.CalculatedFields.Add(f);
+            }
             foreach (XmlElement e in root.SelectNodes("Control"))
                 report.Bands.Add((Band)ReadControl(e, report));
             return report;
@@ -485,6 +515,14 @@ namespace DevExpress.XtraReports.UI
                 else
                     ((GroupHeaderBand)c).GroupFields.Add(gf);
             }
+            XmlElement summary = (XmlElement)e.SelectSingleNode("Summary");
+            if (summary != null)
+            {
+                XRSummary sum = ((XRLabel)c).Summary;
+                sum.Func = (SummaryFunc)Enum.Parse(typeof(SummaryFunc), summary.GetAttribute("Func"));
+                sum.Running = (SummaryRunning)Enum.Parse(typeof(SummaryRunning), summary.GetAttribute("Running"));
+                sum.FormatString = summary.GetAttribute("Format");
+            }
             foreach (XmlElement b in e.SelectNodes("Binding"))
             {
                 if (b.HasAttribute("Parameter"))
@@ -502,38 +540,52 @@ namespace DevExpress.XtraReports.UI
         /// <summary>
         /// The printed document: for each printed band, the texts of its controls from left to
         /// right. Report header, page header, then for each row the group header when the group
-        /// changes and the detail, then group footer, report footer and page footer.
+        /// changes and the detail, then group footer, report footer and page footer. A band that
+        /// does not fit on the page (its height less the margins and the page footer) goes on a new
+        /// page, after the page footer, a page break (null) and the page header.
         /// </summary>
         public List<string[]> CreateDocument()
         {
-            List<string[]> lines = new List<string[]>();
             DetailBand detail = (DetailBand)Bands[BandKind.Detail];
             GroupHeaderBand groupHeader = (GroupHeaderBand)Bands[BandKind.GroupHeader];
-            AddBand(lines, Bands[BandKind.ReportHeader], null);
-            AddBand(lines, Bands[BandKind.PageHeader], null);
-            string lastGroup = null;
-            DataRowView lastRow = null;
-            foreach (DataRowView row in GetRows(detail, groupHeader))
+            Printing p = new Printing();
+            p.Rows = GetRows(detail, groupHeader, out p.Properties);
+            AddBand(p, Bands[BandKind.ReportHeader]);
+            AddBand(p, Bands[BandKind.PageHeader]);
+            p.HeaderHeight = p.Used;
+            for (p.Row = 0; p.Row < p.Rows.Count; p.Row++)
             {
-                if (groupHeader != null)
+                if (groupHeader != null && (p.Row == 0 || GroupKey(groupHeader, p.Rows[p.Row]) != GroupKey(groupHeader, p.Rows[p.Row - 1])))
                 {
-                    string key = GroupKey(groupHeader, row);
-                    if (key != lastGroup)
+                    if (p.Row > 0)
                     {
-                        if (lastGroup != null)
-                            AddBand(lines, Bands[BandKind.GroupFooter], lastRow);
-                        AddBand(lines, groupHeader, row);
-                        lastGroup = key;
+                        p.Row--;
+                        AddBand(p, Bands[BandKind.GroupFooter]);
+                        p.Row++;
                     }
+                    p.GroupStart = p.Row;
+                    for (p.GroupEnd = p.Row + 1; p.GroupEnd < p.Rows.Count && GroupKey(groupHeader, p.Rows[p.GroupEnd]) == GroupKey(groupHeader, p.Rows[p.Row]); p.GroupEnd++)
+                    {
+                    }
+                    AddBand(p, groupHeader);
                 }
-                AddBand(lines, detail, row);
-                lastRow = row;
+                AddBand(p, detail);
             }
-            if (lastGroup != null)
-                AddBand(lines, Bands[BandKind.GroupFooter], lastRow);
-            AddBand(lines, Bands[BandKind.ReportFooter], lastRow);
-            AddBand(lines, Bands[BandKind.PageFooter], lastRow);
-            return lines;
+            p.Row = p.Rows.Count - 1;
+            if (groupHeader != null && p.Rows.Count > 0)
+                AddBand(p, Bands[BandKind.GroupFooter]);
+            AddBand(p, Bands[BandKind.ReportFooter]);
+            PrintBand(p, Bands[BandKind.PageFooter]);
+            return p.Lines;
+        }
+
+        /// <summary>A document being printed: its rows and what names them, the current row (-1 before the first), group and page.</summary>
+        class Printing
+        {
+            public List<string[]> Lines = new List<string[]>();
+            public List<DataRowView> Rows;
+            public PropertyDescriptorCollection Properties;
+            public int Row = -1, GroupStart, GroupEnd, Page = 1, PageStart, Used, HeaderHeight;
         }
 
         static string GroupKey(GroupHeaderBand band, DataRowView row)
@@ -544,14 +596,16 @@ namespace DevExpress.XtraReports.UI
             return sb.ToString();
         }
 
-        IEnumerable<DataRowView> GetRows(DetailBand detail, GroupHeaderBand groupHeader)
+        List<DataRowView> GetRows(DetailBand detail, GroupHeaderBand groupHeader, out PropertyDescriptorCollection properties)
         {
+            List<DataRowView> rows = new List<DataRowView>();
+            properties = null;
             DataTable table = DataSource as DataTable;
             DataSet ds = DataSource as DataSet;
             if (ds != null && ds.Tables.Count > 0)
                 table = string.IsNullOrEmpty(DataMember) ? ds.Tables[0] : ds.Tables[DataMember];
             if (table == null || detail == null)
-                yield break;
+                return rows;
             DataView view = new DataView(table);
             List<string> sort = new List<string>();
             if (groupHeader != null)
@@ -560,26 +614,38 @@ namespace DevExpress.XtraReports.UI
             foreach (GroupField f in detail.SortFields)
                 sort.Add(SortItem(f));
             view.Sort = string.Join(", ", sort.ToArray());
+            properties = GetItemProperties(view);
             ClaExpressionEvaluator filter = null;
             if (!string.IsNullOrEmpty(FilterString))
             {
-                filter = new ClaExpressionEvaluator(GetItemProperties(view), FilterString);
+                filter = new ClaExpressionEvaluator(properties, FilterString);
                 filter.Report = this;
             }
             foreach (DataRowView row in view)
                 if (filter == null || filter.Fit(row))
-                    yield return row;
+                    rows.Add(row);
+            return rows;
         }
 
-        /// <summary>What an expression of the report may name: the row's columns and the report's parameters.</summary>
+        /// <summary>
+        /// What an expression or a binding of the report may name: the row's columns, the
+        /// report's calculated fields and its parameters.
+        /// </summary>
         PropertyDescriptorCollection GetItemProperties(DataView view)
         {
             List<PropertyDescriptor> list = new List<PropertyDescriptor>();
             foreach (PropertyDescriptor pd in ((ITypedList)view).GetItemProperties(null))
                 list.Add(pd);
+            List<CalculatedFieldPropertyDescriptor> fields = new List<CalculatedFieldPropertyDescriptor>();
+            foreach (CalculatedField f in calculatedFields)
+                fields.Add(new CalculatedFieldPropertyDescriptor(f));
+            list.AddRange(fields.ToArray());
             foreach (Parameter p in parameters)
                 list.Add(new ParameterPropertyDescriptor(p));
-            return new PropertyDescriptorCollection(list.ToArray());
+            PropertyDescriptorCollection properties = new PropertyDescriptorCollection(list.ToArray());
+            foreach (CalculatedFieldPropertyDescriptor f in fields)
+                f.Properties = properties;
+            return properties;
         }
 
         /// <summary>A parameter of the report as a property of every row: its value.</summary>
@@ -603,12 +669,64 @@ namespace DevExpress.XtraReports.UI
             public override Type PropertyType { get { return typeof(object); } }
         }
 
+        /// <summary>A calculated field as a property of a row: its expression evaluated against the row.</summary>
+        class CalculatedFieldPropertyDescriptor : PropertyDescriptor
+        {
+            readonly CalculatedField field;
+            ClaExpressionEvaluator evaluator;
+
+            public CalculatedFieldPropertyDescriptor(CalculatedField field)
+                : base(field.Name, null)
+            {
+                this.field = field;
+            }
+
+            public PropertyDescriptorCollection Properties { get; set; }
+
+            public override object GetValue(object component)
+            {
+                if (evaluator == null)
+                {
+                    evaluator = new ClaExpressionEvaluator(Properties, field.Expression);
+                    evaluator.Report = field.Report;
+                }
+                return evaluator.Evaluate(component);
+            }
+
+            public override void SetValue(object component, object value) { throw new NotSupportedException(); }
+            public override bool CanResetValue(object component) { return false; }
+            public override void ResetValue(object component) { }
+            public override bool ShouldSerializeValue(object component) { return false; }
+            public override bool IsReadOnly { get { return true; } }
+            public override Type ComponentType { get { return typeof(DataRowView); } }
+            public override Type PropertyType { get { return typeof(object); } }
+        }
+
         static string SortItem(GroupField f)
         {
             return "[" + f.FieldName + "]" + (f.SortOrder == XRColumnSortOrder.Descending ? " DESC" : " ASC");
         }
 
-        static void AddBand(List<string[]> lines, Band band, DataRowView row)
+        void AddBand(Printing p, Band band)
+        {
+            if (band == null)
+                return;
+            Band footer = Bands[BandKind.PageFooter];
+            int room = PageHeight - Margins.Top - Margins.Bottom - (footer == null ? 0 : footer.Height);
+            if (!(band is PageHeaderBand) && p.Used > p.HeaderHeight && p.Used + band.Height > room)
+            {
+                PrintBand(p, footer);
+                p.Lines.Add(null);
+                p.Page++;
+                p.Used = 0;
+                p.PageStart = Math.Max(p.Row, 0);
+                PrintBand(p, Bands[BandKind.PageHeader]);
+                p.HeaderHeight = p.Used;
+            }
+            PrintBand(p, band);
+        }
+
+        static void PrintBand(Printing p, Band band)
         {
             if (band == null)
                 return;
@@ -616,34 +734,108 @@ namespace DevExpress.XtraReports.UI
             controls.Sort(delegate(XRControl a, XRControl b) { return a.Top != b.Top ? a.Top.CompareTo(b.Top) : a.Left.CompareTo(b.Left); });
             List<string> texts = new List<string>();
             foreach (XRControl c in controls)
-                texts.Add(GetText(c, row));
-            lines.Add(texts.ToArray());
+                texts.Add(GetText(p, band, c));
+            p.Lines.Add(texts.ToArray());
+            p.Used += band.Height;
         }
 
-        static string GetText(XRControl c, DataRowView row)
+        /// <summary>
+        /// A control's text: a page info prints the page number; a bound one its parameter, its
+        /// summary or the value of the current row, formatted by the binding's format, where a
+        /// language picture (@...) formats through the runtime's FORMAT.
+        /// </summary>
+        static string GetText(Printing p, Band band, XRControl c)
         {
+            if (c is XRPageInfo)
+                return p.Page.ToString(CultureInfo.CurrentCulture);
             XRBinding b = c.DataBindings["Text"];
             if (b == null)
                 return c.Text ?? "";
             object value = null;
+            string format = b.FormatString;
             if (b.Parameter != null)
                 value = b.Parameter.Value;
-            else if (row != null && !string.IsNullOrEmpty(b.DataMember))
+            else if (p.Properties != null && !string.IsNullOrEmpty(b.DataMember))
             {
-                string column = b.DataMember.Substring(b.DataMember.LastIndexOf('.') + 1);
-                if (row.Row.Table.Columns.Contains(column))
-                    value = row[column];
+                PropertyDescriptor pd = p.Properties.Find(b.DataMember.Substring(b.DataMember.LastIndexOf('.') + 1), true);
+                XRLabel label = c as XRLabel;
+                if (pd != null && label != null && label.Summary.Running != SummaryRunning.None)
+                {
+                    value = Summarize(p, band, label.Summary, pd);
+                    format = label.Summary.FormatString;
+                }
+                else if (pd != null && p.Row >= 0 && p.Row < p.Rows.Count)
+                    value = pd.GetValue(p.Rows[p.Row]);
             }
             if (value == null || value == DBNull.Value)
                 return "";
-            return string.IsNullOrEmpty(b.FormatString) ? Convert.ToString(value, CultureInfo.CurrentCulture) : string.Format(CultureInfo.CurrentCulture, b.FormatString, value);
+            if (!string.IsNullOrEmpty(format) && format[0] == '@')
+                return Clarion.ClaFormat.Format(value, format);
+            return string.IsNullOrEmpty(format) ? Convert.ToString(value, CultureInfo.CurrentCulture) : string.Format(CultureInfo.CurrentCulture, format, value);
+        }
+
+        /// <summary>
+        /// A summary of a property over the rows its running takes: the page's so far, the
+        /// report's so far, or the group's (all of it in a group header, so far in the group's
+        /// detail and footer); a band outside the groups takes the report as its group, and the
+        /// report header all the report's rows. Values that all read as numbers are summed and
+        /// compared as numbers, others compared as text.
+        /// </summary>
+        static object Summarize(Printing p, Band band, XRSummary summary, PropertyDescriptor pd)
+        {
+            int first = 0, last = band is ReportHeaderBand ? p.Rows.Count : p.Row + 1;
+            if (summary.Running == SummaryRunning.Page)
+                first = p.PageStart;
+            else if (summary.Running == SummaryRunning.Group && band is GroupHeaderBand)
+            {
+                first = p.GroupStart;
+                last = p.GroupEnd;
+            }
+            else if (summary.Running == SummaryRunning.Group && (band is GroupFooterBand || band is DetailBand))
+                first = p.GroupStart;
+            List<object> values = new List<object>();
+            List<decimal> numbers = new List<decimal>();
+            for (int i = first; i < last; i++)
+            {
+                object v = pd.GetValue(p.Rows[i]);
+                if (v == null || v == DBNull.Value)
+                    continue;
+                values.Add(v);
+                decimal d;
+                if (decimal.TryParse(Convert.ToString(v, CultureInfo.InvariantCulture).Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out d))
+                    numbers.Add(d);
+            }
+            if (summary.Func == SummaryFunc.Count)
+                return values.Count;
+            if (values.Count == 0)
+                return null;
+            bool numeric = numbers.Count == values.Count;
+            decimal sum = 0;
+            foreach (decimal d in numbers)
+                sum += d;
+            switch (summary.Func)
+            {
+                case SummaryFunc.Sum:
+                    return sum;
+                case SummaryFunc.Avg:
+                    return sum / numbers.Count;
+                default:
+                    if (numeric)
+                    {
+                        numbers.Sort();
+                        return summary.Func == SummaryFunc.Min ? numbers[0] : numbers[numbers.Count - 1];
+                    }
+                    List<string> texts = values.ConvertAll(delegate(object v) { return Convert.ToString(v, CultureInfo.CurrentCulture); });
+                    texts.Sort(StringComparer.CurrentCulture);
+                    return summary.Func == SummaryFunc.Min ? texts[0] : texts[texts.Count - 1];
+            }
         }
 
         string ToText()
         {
             StringBuilder sb = new StringBuilder();
             foreach (string[] line in CreateDocument())
-                sb.AppendLine(string.Join(" ", line).TrimEnd());
+                sb.AppendLine(line == null ? "\f" : string.Join(" ", line).TrimEnd());
             return sb.ToString();
         }
 
@@ -655,7 +847,7 @@ namespace DevExpress.XtraReports.UI
         public void ExportToCsv(string path)
         {
             StringBuilder sb = new StringBuilder();
-            foreach (string[] line in CreateDocument())
+            foreach (string[] line in CreateDocument().FindAll(delegate(string[] l) { return l != null; }))
             {
                 string[] cells = new string[line.Length];
                 for (int i = 0; i < line.Length; i++)
@@ -669,7 +861,7 @@ namespace DevExpress.XtraReports.UI
         {
             StringBuilder sb = new StringBuilder();
             sb.Append("<html><head><meta charset=\"utf-8\"><title>").Append(System.Net.WebUtility.HtmlEncode(Name ?? "")).AppendLine("</title></head><body><table>");
-            foreach (string[] line in CreateDocument())
+            foreach (string[] line in CreateDocument().FindAll(delegate(string[] l) { return l != null; }))
             {
                 sb.Append("<tr>");
                 foreach (string cell in line)
@@ -738,7 +930,7 @@ namespace DevExpress.XtraReports.UI
                 w.WriteStartElement("Worksheet", ns);
                 w.WriteAttributeString("Name", ns, string.IsNullOrEmpty(Name) ? "Report" : Name);
                 w.WriteStartElement("Table", ns);
-                foreach (string[] line in CreateDocument())
+                foreach (string[] line in CreateDocument().FindAll(delegate(string[] l) { return l != null; }))
                 {
                     w.WriteStartElement("Row", ns);
                     foreach (string cell in line)
@@ -759,13 +951,21 @@ namespace DevExpress.XtraReports.UI
         }
 
         /// <summary>
-        /// A PDF of the printed lines in Courier, 60 lines a page, with the document options as
-        /// its information (written uncompressed).
+        /// A PDF of the printed lines in Courier, a page for each page of the report (of at most 60
+        /// lines), with the document options as its information (written uncompressed).
         /// </summary>
         public void ExportToPdf(string path)
         {
-            string[] lines = ToText().TrimEnd().Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
-            int pages = Math.Max(1, (lines.Length + 59) / 60);
+            // a page ends at a page break of the report or after 60 lines
+            List<List<string>> pageLines = new List<List<string>> { new List<string>() };
+            foreach (string line in ToText().TrimEnd().Split(new string[] { Environment.NewLine }, StringSplitOptions.None))
+            {
+                if (line == "\f" || pageLines[pageLines.Count - 1].Count == 60)
+                    pageLines.Add(new List<string>());
+                if (line != "\f")
+                    pageLines[pageLines.Count - 1].Add(line);
+            }
+            int pages = pageLines.Count;
             List<string> objects = new List<string>();
             StringBuilder kids = new StringBuilder();
             for (int p = 0; p < pages; p++)
@@ -779,8 +979,8 @@ namespace DevExpress.XtraReports.UI
             for (int p = 0; p < pages; p++)
             {
                 StringBuilder content = new StringBuilder("BT /F1 10 Tf 12 TL 40 750 Td\n");
-                for (int i = p * 60; i < Math.Min(lines.Length, p * 60 + 60); i++)
-                    content.Append(PdfString(lines[i])).Append(" Tj T*\n");
+                foreach (string line in pageLines[p])
+                    content.Append(PdfString(line)).Append(" Tj T*\n");
                 content.Append("ET");
                 objects.Add("<< /Type /Page /Parent 2 0 R /MediaBox [0 0 612 792] /Resources << /Font << /F1 3 0 R >> >> /Contents " + (6 + 2 * p) + " 0 R >>");
                 objects.Add("<< /Length " + Encoding.ASCII.GetByteCount(content.ToString()) + " >>\nstream\n" + content + "\nendstream");
