@@ -4,7 +4,8 @@ namespace DorbeVo.Clarion.Compiler.Tests
 {
     /// <summary>
     /// += and -= of procedures on events and delegate variables (EASTAssignType.AddDelegate /
-    /// RemoveDelegate), and System.Object parameters matched against .NET signatures.
+    /// RemoveDelegate), a procedure with parameters passed for a delegate parameter (START), and
+    /// System.Object parameters matched against .NET signatures.
     /// </summary>
     public partial class CompileAndRunTests
     {
@@ -106,6 +107,26 @@ Show PROCEDURE(LONG n)
   System.Console.WriteLine('show ' & n)
 ");
             Assert.Equal("show 3\nnone 4\n", output);
+        }
+
+        [Fact]
+        public void StartedProcedureGetsItsStringParameter()
+        {
+            string output = CompileAndRun(
+@"  PROGRAM
+  MAP
+Worker  PROCEDURE(*CSTRING Name)
+  END
+N  CSTRING(20)
+  CODE
+  N = 'Customers'
+  START(Worker, 0, N)
+
+Worker PROCEDURE(*CSTRING Name)
+  CODE
+  System.Console.WriteLine('worker ' & CLIP(Name))
+");
+            Assert.Equal("worker Customers\n", output);
         }
 
         [Fact]

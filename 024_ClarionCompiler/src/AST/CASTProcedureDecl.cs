@@ -685,7 +685,7 @@ namespace ClarionCompiler.AST
 					EParamType ePType= ((ParamTypeAttribute)obj).ParamType;
 					// The Optional bit is read and then cleared, so the remaining value can be
 					// compared against exactly one of the As... kinds. Example: AsString|Optional
-					// gives optional and a STRING type.
+					// gives optional and a CLASTRING type.
 					bOptional= ((ePType&EParamType.Optional)==EParamType.Optional);
 					ePType &= ~EParamType.Optional;
 					if (ePType==EParamType.AsAny)
@@ -699,9 +699,11 @@ namespace ClarionCompiler.AST
 						oCType= new CASTType(EClarType.QUEST);
 						bIsRef= true;
 					}
-					else if (ePType==EParamType.AsString)
+					else if (ePType==EParamType.AsString || ePType==EParamType.StringRef)
 					{
-						oCType= new CASTType(EClarType.STRING);
+						// PT_CLASTRINGBYVAL, which the generator writes for a CLASTRING by value;
+						// START's passed values (StringRef) take any string the same way
+						oCType= new CASTType(EClarType.CLASTRING);
 						bIsRef= false;
 					}
 					else if (ePType==EParamType.AsCstring)
@@ -895,9 +897,11 @@ namespace ClarionCompiler.AST
 						oCType= new CASTType(EClarType.QUEST);
 						bIsRef= true;
 					}
-					else if (ePType==EParamType.AsString)
+					else if (ePType==EParamType.AsString || ePType==EParamType.StringRef)
 					{
-						oCType= new CASTType(EClarType.STRING);
+						// PT_CLASTRINGBYVAL, which the generator writes for a CLASTRING by value;
+						// START's passed values (StringRef) take any string the same way
+						oCType= new CASTType(EClarType.CLASTRING);
 						bIsRef= false;
 					}
 					else if (ePType==EParamType.AsCstring)
@@ -1680,7 +1684,7 @@ namespace ClarionCompiler.AST
 						if (!(oParm.IsOptional))
 							bResult= false;
 					}
-					else if ((oPassedType == null) || (!oPassedType.ResolvedOrNull()))
+					else if ((oPassedType == null) || (!oPassedType.ResolvedOrNull() && oPassedType.DelegateCandidates == null))
 					{
 						bResult= false;
 					}

@@ -142,13 +142,13 @@ namespace ClarionCompiler.AST
 
                 // Check whether some parameters are null - possibly error occured
                 bool bReturn = false;
-                // A null argument, or one whose type is missing or unresolved, means an earlier
-                // error. Resolution is then skipped, and errors at this position are suppressed to
-                // avoid a cascade.
+                // A null argument, or one whose type is missing or unresolved (other than a
+                // procedure name offered as a delegate), means an earlier error. Resolution is
+                // then skipped, and errors at this position are suppressed to avoid a cascade.
                 if (e != null)
                 {
                     for (int i = 0; i < e.Count; i++)
-                        if (e[i] == null || !(e[i] is CASTEmptyExpr) && (((CASTExpression)e[i]).GetExprType() == null || !((CASTExpression)e[i]).GetExprType().ResolvedOrNull()))
+                        if (e[i] == null || !(e[i] is CASTEmptyExpr) && (((CASTExpression)e[i]).GetExprType() == null || !((CASTExpression)e[i]).GetExprType().ResolvedOrNull() && ((CASTExpression)e[i]).GetExprType().DelegateCandidates == null))
                             bReturn = true;
                 }
 
