@@ -2,11 +2,12 @@
 // bands as plain objects, a report laid out as XML, and a report library file holding named report
 // layouts. A report prints as lines, one for each printed band, on pages as the bands' heights
 // fill them, into text, CSV, HTML, RTF, MHT, an XML spreadsheet, PDF or an image; its rows come
-// from its DataSource, sorted by the detail band's sort fields and filtered by FilterString (a
-// report expression, read by the project's expression evaluator, naming the row's columns, the
-// calculated fields, evaluated the same way, and the report's parameters). A bound value prints
-// by its format (a language picture through the runtime's FORMAT), a summary over the rows its
-// running takes, a page info the page number. Only the members the project calls are here.
+// from its DataSource (filled first by its DataAdapter when it has one), sorted by the detail
+// band's sort fields and filtered by FilterString (a report expression, read by the project's
+// expression evaluator, naming the row's columns, the calculated fields, evaluated the same way,
+// and the report's parameters). A bound value prints by its format (a language picture through
+// the runtime's FORMAT), a summary over the rows its running takes, a page info the page number.
+// Only the members the project calls are here.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -407,6 +408,21 @@ namespace DevExpress.XtraReports.UI
                     ds.WriteXml(w, XmlWriteMode.WriteSchema);
                     w.WriteEndElement();
                 }
+                if (DataAdapter != null)
+                {
+                    // the adapter's type and its properties that are written as text
+                    w.WriteStartElement("DataAdapter");
+                    w.WriteAttributeString("Type", DataAdapter.GetType().AssemblyQualifiedName);
+                    foreach (PropertyDescriptor pd in TypeDescriptor.GetProperties(DataAdapter))
+                        if (!pd.IsReadOnly && pd.Converter.CanConvertFrom(typeof(string)) && pd.Converter.CanConvertTo(typeof(string)))
+                        {
+                            w.WriteStartElement("Property");
+                            w.WriteAttributeString("Name", pd.Name);
+                            w.WriteAttributeString("Value", pd.Converter.ConvertToInvariantString(pd.GetValue(DataAdapter)) ?? "");
+                            w.WriteEndElement();
+                        }
+                    w.WriteEndElement();
+                }
                 w.WriteEndElement();
             }
         }
@@ -480,6 +496,17 @@ namespace DevExpress.XtraReports.UI
                     ds.ReadXml(r, XmlReadMode.ReadSchema);
                 report.DataSource = ds;
             }
+            XmlElement adapter = (XmlElement)root.SelectSingleNode("DataAdapter");
+            if (adapter != null)
+            {
+                report.DataAdapter = Activator.CreateInstance(Type.GetType(adapter.GetAttribute("Type"), true));
+                PropertyDescriptorCollection props = TypeDescriptor.GetProperties(report.DataAdapter);
+                foreach (XmlElement e in adapter.SelectNodes("Property"))
+                {
+                    PropertyDescriptor pd = props[e.GetAttribute("Name")];
+                    pd.SetValue(report.DataAdapter, pd.Converter.ConvertFromInvariantString(e.GetAttribute("Value")));
+                }
+            }
             foreach (XmlElement e in root.SelectNodes("CalculatedField"))
             {
                 CalculatedField f = new CalculatedField();
@@ -542,10 +569,18 @@ namespace DevExpress.XtraReports.UI
         /// right. Report header, page header, then for each row the group header when the group
         /// changes and the detail, then group footer, report footer and page footer. A band that
         /// does not fit on the page (its height less the margins and the page footer) goes on a new
-        /// page, after the page footer, a page break (null) and the page header.
+        /// page, after the page footer, a page break (null) and the page header. A report with a
+        /// data adapter reads its data set through it first.
         /// </summary>
         public List<string[]> CreateDocument()
         {
+            IDataAdapter adapter = DataAdapter as IDataAdapter;
+            DataSet data = DataSource as DataSet;
+            if (adapter != null && data != null)
+            {
+                data.Clear();
+                adapter.Fill(data);
+            }
             DetailBand detail = (DetailBand)Bands[BandKind.Detail];
             GroupHeaderBand groupHeader = (GroupHeaderBand)Bands[BandKind.GroupHeader];
             Printing p = new Printing();

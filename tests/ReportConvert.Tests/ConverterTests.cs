@@ -93,4 +93,44 @@ public class ConverterTests
         Assert.Equal(new[] { "Name", "Price" }, ((DDDataDictionary)user.DataDictionary).Tables.Find("Product").Fields.Select(f => f.Label));
         user.Close();
     }
+
+    static void Run(string exe, string args, string dir)
+    {
+        var psi = new System.Diagnostics.ProcessStartInfo("mono", "\"" + exe + "\" " + args) { UseShellExecute = false, WorkingDirectory = dir };
+        psi.EnvironmentVariables["MONO_PATH"] = AppDomain.CurrentDomain.BaseDirectory;
+        using (var p = System.Diagnostics.Process.Start(psi))
+            p.WaitForExit();
+    }
+
+    [Fact]
+    public void AConvertedReportPrintsTheRecordsOfItsViewsDataFile()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "txr" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        string txr = Path.Combine(dir, "SHOP.TXR");
+        File.WriteAllText(txr, string.Join("\r\n", "[LIBRARY]", "  VERSION(1)", "", "[FILES]",
+            "Product FILE,DRIVER('TOPSPEED'),PRE(PRO),CREATE", "record RECORD", "Name STRING(20)", "Price DECIMAL(7,2)", "  END", "  END", "",
+            "[REPORTS]", "Products REPORT,AT(1000,1000,6000,9000)", "Total TOTAL(@n10.2),USE(PRO:Price),SUM",
+            "  DETAIL,AT(0,0,6000,300)", "    STRING(@s20),AT(0,0,2000,200),USE(PRO:Name)", "    STRING(@n10.2),AT(2000,0,1000,200),USE(PRO:Price)", "  END",
+            "  FOOTER,AT(0,10000,6000,300)", "    STRING(@n10.2),AT(2000,0,1000,200),USE(Total)", "  END", "  END", "",
+            "[REPORTVIEWS]", "Products VIEW(Product),FILTER('PRO:Price > 1'),ORDER('PRO:Name')", "  END", ""));
+        // the view's data file, written by a program compiled with clc
+        File.WriteAllText(Path.Combine(dir, "prog.cln"), string.Join("\r\n", "  PROGRAM", "  MAP", "  END",
+            "Product FILE,DRIVER('TOPSPEED'),NAME('Product.TPS'),PRE(PRO),CREATE", "record RECORD", "Name CLASTRING(20)", "Price CLADECIMAL(7,2)", "  END", "  END",
+            "  CODE", "  CREATE(Product)", "  OPEN(Product)", "  PRO:Name = 'Plum'", "  PRO:Price = 110.5", "  ADD(Product)",
+            "  PRO:Name = 'Fig'", "  PRO:Price = 0.75", "  ADD(Product)", "  PRO:Name = 'Apple'", "  PRO:Price = 12.5", "  ADD(Product)", "  CLOSE(Product)", ""));
+        string bin = AppDomain.CurrentDomain.BaseDirectory;
+        Run(Path.Combine(bin, "../../../../../024_ClarionCompiler/clc/bin", new DirectoryInfo(bin).Parent.Name, "net48/clc.exe"), "prog.cln", dir);
+        Run(Path.Combine(dir, "prog.exe"), "", dir);
+        string newLib = null;
+
+        Assert.True(new Converter().Convert(txr, Path.Combine(dir, "SHOP.DCT"), true, ref newLib));
+
+        XtraReport report;
+        using (var ms = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(ReportLibrary.Load(newLib, null).LibraryItems[0].Report)))
+            report = XtraReport.FromStream(ms, true);
+        string output = Path.Combine(dir, "products.txt");
+        report.ExportToText(output);
+        Assert.Equal(new[] { "Apple      12.50", "Plum     110.50", "    123.00" }, File.ReadAllLines(output));
+    }
 }

@@ -43,7 +43,7 @@ namespace Clarion.Data
 
     /// <summary>
     /// Keeps the directory of this file (a report library) for the relative file paths of a view;
-    /// null goes back to the current directory. This adapter opens no file by those paths.
+    /// null goes back to the current directory.
     /// </summary>
     public static void SetBasePath(string fileName)
     {
@@ -98,6 +98,41 @@ namespace Clarion.Data
           m_ViewDescriptor = dlg.View;
         return result;
       }
+    }
+
+    /// <summary>
+    /// The view's primary file becomes the source: declared by its structure in the descriptor,
+    /// named by its path there (a relative one from the base path), opened to read, its fields
+    /// bound for the view's filter, which is kept with the view's order.
+    /// </summary>
+    private void OpenView()
+    {
+      if (Source != null || m_ViewDescriptor == null)
+        return;
+      int i = Array.FindIndex(m_ViewDescriptor.DescrFileNames ?? new string[0], delegate(string f) { return string.Equals(f, m_ViewDescriptor.File, StringComparison.OrdinalIgnoreCase); });
+      if (i < 0)
+        throw new InvalidOperationException("The view descriptor holds no structure of file " + m_ViewDescriptor.File);
+      RWClasses.RWPath path = Array.Find(m_ViewDescriptor.FilePaths ?? new RWClasses.RWPath[0], delegate(RWClasses.RWPath p) { return string.Equals(p.Mask, m_ViewDescriptor.File, StringComparison.OrdinalIgnoreCase); });
+      string name = path == null ? null : path.IsRelative ? Path.Combine(m_sBasePath ?? Directory.GetCurrentDirectory(), path.Path) : path.Path;
+      DynFile file = new DynFile(m_ViewDescriptor.FileDescriptors[i], name);
+      RTLProcs.OPEN(file, 0x40);
+      CheckError();
+      RTLProcs.BIND(file.__CLA_GetRecord());
+      Source = file;
+      Filter = m_ViewDescriptor.Filter;
+      Order = m_ViewDescriptor.Order;
+    }
+
+    public override int Fill(DataSet dataSet, int nRowCount)
+    {
+      OpenView();
+      return base.Fill(dataSet, nRowCount);
+    }
+
+    public override int Fill(DataTable table, int nRowCount)
+    {
+      OpenView();
+      return base.Fill(table, nRowCount);
     }
 
     /// <summary>
