@@ -1,12 +1,13 @@
 // Stands in for the IDE's forms designer host: a design surface holding a form with a List
 // control. Its menu carries the List designer's commands (Edit columns..., the style editors) and
-// the List's component editor (Ctrl+E), as the IDE offers them. "--edit-columns" opens the column
-// editor dialog at start.
+// the List's component editor (Ctrl+E), as the IDE offers them, and a cancelled designer transaction
+// is undone, as the IDE's undo engine does. "--edit-columns" opens the column editor dialog at start.
 using System;
 using System.Collections;
 using System.ComponentModel;
 using System.ComponentModel.Design;
 using System.Drawing;
+using System.Reflection;
 using System.Windows.Forms;
 using System.Windows.Forms.Design;
 using Clarion.Windows.Forms;
@@ -34,6 +35,62 @@ namespace FormsDesignerHost
         public bool ShowToolWindow(Guid toolWindow) { return false; }
     }
 
+    /// <summary>The host's undo of a cancelled transaction: each member announced as changing inside
+    /// a transaction has its state recorded before its first change, and put back when the outermost
+    /// transaction is cancelled. A collection is recorded with its items and the collections of the
+    /// same kind those items hold, so columns added, removed or moved inside groups go back too.</summary>
+    public class TransactionUndo
+    {
+        readonly System.Collections.Generic.List<MethodInvoker> restore = new System.Collections.Generic.List<MethodInvoker>();
+        readonly System.Collections.Generic.HashSet<object> recorded = new System.Collections.Generic.HashSet<object>();
+
+        public TransactionUndo(IDesignerHost host, IComponentChangeService changes)
+        {
+            changes.ComponentChanging += delegate(object sender, ComponentChangingEventArgs e)
+            {
+                PropertyDescriptor property = e.Member as PropertyDescriptor;
+                if (host.InTransaction && property != null && recorded.Add(Tuple.Create(e.Component, property.Name)))
+                    Record(e.Component, property);
+            };
+            host.TransactionClosed += delegate(object sender, DesignerTransactionCloseEventArgs e)
+            {
+                if (host.InTransaction)
+                    return;
+                if (!e.TransactionCommitted)
+                    foreach (MethodInvoker undo in restore)
+                        undo();
+                restore.Clear();
+                recorded.Clear();
+            };
+        }
+
+        void Record(object component, PropertyDescriptor property)
+        {
+            object value = property.GetValue(component);
+            IList list = value as IList;
+            if (list != null)
+                RecordList(list);
+            else
+                restore.Add(delegate { property.SetValue(component, value); });
+        }
+
+        void RecordList(IList list)
+        {
+            object[] items = new object[list.Count];
+            list.CopyTo(items, 0);
+            restore.Add(delegate
+            {
+                list.Clear();
+                foreach (object item in items)
+                    list.Add(item);
+            });
+            foreach (object item in items)
+                foreach (PropertyDescriptor property in TypeDescriptor.GetProperties(item))
+                    if (property.PropertyType == list.GetType())
+                        RecordList((IList)property.GetValue(item));
+        }
+    }
+
     static class Program
     {
         [STAThread]
@@ -46,6 +103,7 @@ namespace FormsDesignerHost
             IDesignerHost host = (IDesignerHost)surface.GetService(typeof(IDesignerHost));
             UIService ui = new UIService();
             ((IServiceContainer)surface.GetService(typeof(IServiceContainer))).AddService(typeof(IUIService), ui);
+            new TransactionUndo(host, (IComponentChangeService)surface.GetService(typeof(IComponentChangeService)));
 
             Form root = (Form)host.RootComponent;
             root.Text = "Form1";
@@ -86,7 +144,10 @@ namespace FormsDesignerHost
                         if (method == null)
                             continue;
                         ToolStripMenuItem menuItem = new ToolStripMenuItem(method.DisplayName);
-                        menuItem.Click += delegate { method.Invoke(); };
+                        // The item's own Invoke is not implemented under Mono: the action list's
+                        // method of that name is called, as Invoke does.
+                        DesignerActionList owner = actions;
+                        menuItem.Click += delegate { owner.GetType().GetMethod(method.MemberName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(owner, null); };
                         listMenu.DropDownItems.Add(menuItem);
                     }
                 }

@@ -85,6 +85,37 @@ namespace DorbeVo.Clarion.Design.Tests
         }
 
         [Fact]
+        public void CancelLeavesTheColumnsAsTheyWere()
+        {
+            using (DesignSurface surface = new DesignSurface())
+            {
+                surface.BeginLoad(typeof(Form));
+                IDesignerHost host = (IDesignerHost)surface.GetService(typeof(IDesignerHost));
+                UIService ui = new UIService();
+                ((IServiceContainer)surface.GetService(typeof(IServiceContainer))).AddService(typeof(IUIService), ui);
+                new FormsDesignerHost.TransactionUndo(host, (IComponentChangeService)surface.GetService(typeof(IComponentChangeService)));
+                List list = (List)host.CreateComponent(typeof(List), "list1");
+                ((Form)host.RootComponent).Controls.Add(list);
+                ListColumnGroup address = new ListColumnGroup();
+                address.CaptionText = "Address";
+                list.Columns.Add(address);
+
+                ui.OnShown = delegate(Form dialog)
+                {
+                    TreeView tree = Field<TreeView>(dialog, "columnsTreeView");
+                    Field<ToolStripButton>(dialog, "btnAddGroup").PerformClick();   // a group on the top level
+                    tree.SelectedNode = tree.Nodes[0].Nodes[0];                      // Address
+                    Field<ToolStripButton>(dialog, "btnAddGroup").PerformClick();   // ... and one inside it
+                    dialog.DialogResult = DialogResult.Cancel;
+                };
+                new ListEditor().EditComponent(list);
+
+                Assert.Same(address, Assert.Single(list.Columns.Cast<BaseListColumn>()));
+                Assert.Empty(address.SubColumns);
+            }
+        }
+
+        [Fact]
         public void ColumnDataPropertyOffersTheFieldsOfTheBoundTable()
         {
             System.Data.DataTable table = new System.Data.DataTable();
