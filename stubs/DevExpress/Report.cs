@@ -614,13 +614,16 @@ namespace DevExpress.XtraReports.UI
             return p.Lines;
         }
 
-        /// <summary>A document being printed: its rows and what names them, the current row (-1 before the first), group and page.</summary>
+        /// <summary>
+        /// A document being printed: its rows and what names them, the current row (-1 before the
+        /// first), the rows whose detail is printed, the group and the page.
+        /// </summary>
         class Printing
         {
             public List<string[]> Lines = new List<string[]>();
             public List<DataRowView> Rows;
             public PropertyDescriptorCollection Properties;
-            public int Row = -1, GroupStart, GroupEnd, Page = 1, PageStart, Used, HeaderHeight;
+            public int Row = -1, Done, GroupStart, GroupEnd, Page = 1, PageStart, Used, HeaderHeight;
         }
 
         static string GroupKey(GroupHeaderBand band, DataRowView row)
@@ -754,10 +757,12 @@ namespace DevExpress.XtraReports.UI
                 p.Lines.Add(null);
                 p.Page++;
                 p.Used = 0;
-                p.PageStart = Math.Max(p.Row, 0);
+                p.PageStart = p.Done;
                 PrintBand(p, Bands[BandKind.PageHeader]);
                 p.HeaderHeight = p.Used;
             }
+            if (band is DetailBand)
+                p.Done = p.Row + 1;
             PrintBand(p, band);
         }
 
@@ -810,7 +815,7 @@ namespace DevExpress.XtraReports.UI
         }
 
         /// <summary>
-        /// A summary of a property over the rows its running takes: the page's so far, the
+        /// A summary of a property over the rows its running takes: the page's printed so far, the
         /// report's so far, or the group's (all of it in a group header, so far in the group's
         /// detail and footer); a band outside the groups takes the report as its group, and the
         /// report header all the report's rows. Values that all read as numbers are summed and
@@ -818,7 +823,7 @@ namespace DevExpress.XtraReports.UI
         /// </summary>
         static object Summarize(Printing p, Band band, XRSummary summary, PropertyDescriptor pd)
         {
-            int first = 0, last = band is ReportHeaderBand ? p.Rows.Count : p.Row + 1;
+            int first = 0, last = band is ReportHeaderBand ? p.Rows.Count : p.Done;
             if (summary.Running == SummaryRunning.Page)
                 first = p.PageStart;
             else if (summary.Running == SummaryRunning.Group && band is GroupHeaderBand)
