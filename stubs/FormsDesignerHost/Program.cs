@@ -1,7 +1,9 @@
 // Stands in for the IDE's forms designer host: a design surface holding a form with a List
-// control. Its menu carries the List designer's commands (Edit columns..., the style editors) and
-// the List's component editor (Ctrl+E), as the IDE offers them, and a cancelled designer transaction
-// is undone, as the IDE's undo engine does. "--edit-columns" opens the column editor dialog at start.
+// control. Its menu carries the List designer's commands (Edit columns..., the Allow... toggles, the
+// style editors) and the List's component editor (Ctrl+E), as the IDE offers them, and a cancelled
+// designer transaction is undone, as the IDE's undo engine does. An action list's GetService answers
+// from its component's site, as the IDE's framework does (Mono's returns null: the host patches it).
+// "--edit-columns" opens the column editor dialog at start.
 using System;
 using System.Collections;
 using System.ComponentModel;
@@ -91,14 +93,34 @@ namespace FormsDesignerHost
         }
     }
 
-    static class Program
+    public static class Program
     {
+        static IServiceProvider services;
+
+        /// <summary>Makes DesignerActionList.GetService answer as the framework does: the service of the
+        /// list's component's site, or of the host's own services if the component has no site. Mono's
+        /// returns null. The patch marks it not to be inlined, so it reaches callers compiled after it.</summary>
+        public static void AnswerActionListServices(IServiceProvider hostServices)
+        {
+            services = hostServices;
+            new HarmonyLib.Harmony("FormsDesignerHost").Patch(typeof(DesignerActionList).GetMethod("GetService"),
+                new HarmonyLib.HarmonyMethod(typeof(Program).GetMethod("ActionListGetService", BindingFlags.Static | BindingFlags.NonPublic)));
+        }
+
+        static bool ActionListGetService(DesignerActionList __instance, Type serviceType, ref object __result)
+        {
+            IComponent component = __instance.Component;
+            __result = component != null && component.Site != null ? component.Site.GetService(serviceType) : services.GetService(serviceType);
+            return false;
+        }
+
         [STAThread]
         static void Main(string[] args)
         {
             Application.EnableVisualStyles();
 
             DesignSurface surface = new DesignSurface();
+            AnswerActionListServices(surface);
             surface.BeginLoad(typeof(Form));
             IDesignerHost host = (IDesignerHost)surface.GetService(typeof(IDesignerHost));
             UIService ui = new UIService();
@@ -141,13 +163,25 @@ namespace FormsDesignerHost
                     foreach (DesignerActionItem item in actions.GetSortedActionItems())
                     {
                         DesignerActionMethodItem method = item as DesignerActionMethodItem;
-                        if (method == null)
-                            continue;
-                        ToolStripMenuItem menuItem = new ToolStripMenuItem(method.DisplayName);
-                        // The item's own Invoke is not implemented under Mono: the action list's
-                        // method of that name is called, as Invoke does.
+                        DesignerActionPropertyItem property = item as DesignerActionPropertyItem;
                         DesignerActionList owner = actions;
-                        menuItem.Click += delegate { owner.GetType().GetMethod(method.MemberName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(owner, null); };
+                        PropertyDescriptor member = property != null ? TypeDescriptor.GetProperties(owner)[property.MemberName] : null;
+                        ToolStripMenuItem menuItem = new ToolStripMenuItem(item.DisplayName);
+                        if (method != null)
+                        {
+                            // The item's own Invoke is not implemented under Mono: the action list's
+                            // method of that name is called, as Invoke does.
+                            menuItem.Click += delegate { owner.GetType().GetMethod(method.MemberName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(owner, null); };
+                        }
+                        else if (member != null && member.PropertyType == typeof(bool))
+                        {
+                            // A bool property of the action list is a toggle: checked as the list
+                            // reads it, set through the list when clicked.
+                            listMenu.DropDownOpening += delegate { menuItem.Checked = (bool)member.GetValue(owner); };
+                            menuItem.Click += delegate { member.SetValue(owner, !menuItem.Checked); };
+                        }
+                        else
+                            continue;
                         listMenu.DropDownItems.Add(menuItem);
                     }
                 }

@@ -116,6 +116,28 @@ namespace DorbeVo.Clarion.Design.Tests
         }
 
         [Fact]
+        public void ListActionsRunWithTheHostsServices()
+        {
+            using (DesignSurface surface = new DesignSurface())
+            {
+                FormsDesignerHost.Program.AnswerActionListServices(surface);
+                surface.BeginLoad(typeof(Form));
+                IDesignerHost host = (IDesignerHost)surface.GetService(typeof(IDesignerHost));
+                UIService ui = new UIService();
+                ((IServiceContainer)surface.GetService(typeof(IServiceContainer))).AddService(typeof(IUIService), ui);
+                List list = (List)host.CreateComponent(typeof(List), "list1");
+                ListDesigner.ListControlDesignerActionList actions = (ListDesigner.ListControlDesignerActionList)((ListDesigner)host.GetDesigner(list)).ActionLists[0];
+
+                Form shown = null;
+                ui.OnShown = delegate(Form dialog) { shown = dialog; dialog.DialogResult = DialogResult.Cancel; };
+                actions.EditListControl();                    // Edit columns...
+                Assert.IsType<ListComponentEditor>(shown);
+                actions.AllowDragColumns = true;              // Allow Drag Columns
+                Assert.True(list.AllowDragColumns);
+            }
+        }
+
+        [Fact]
         public void ColumnDataPropertyOffersTheFieldsOfTheBoundTable()
         {
             System.Data.DataTable table = new System.Data.DataTable();
