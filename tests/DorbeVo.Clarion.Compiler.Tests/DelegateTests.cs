@@ -130,6 +130,28 @@ Worker PROCEDURE(*CSTRING Name)
         }
 
         [Fact]
+        public void StartedProcedureGetsItsParameterAsAString()
+        {
+            // STRING is a .NET String: the procedure is called from a lambda that converts the
+            // runtime's CLASTRING.
+            string output = CompileAndRun(
+@"  PROGRAM
+  MAP
+Worker  PROCEDURE(*STRING Name)
+  END
+N  STRING
+  CODE
+  N = 'Customers'
+  START(Worker, 0, N)
+
+Worker PROCEDURE(*STRING Name)
+  CODE
+  System.Console.WriteLine('worker ' & Name)
+");
+            Assert.Equal("worker Customers\n", output);
+        }
+
+        [Fact]
         public void NetInterfaceMethodWithASystemObjectParameterRealizedAndCalled()
         {
             string output = CompileAndRun(

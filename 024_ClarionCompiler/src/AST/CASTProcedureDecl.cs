@@ -2791,7 +2791,7 @@ namespace ClarionCompiler.AST
 		/// <summary>
 		/// True when a procedure of this signature can take oProc: equal parameter count, a result
 		/// that is equal, derived, or an array assignable to a scalar, and parameters that match
-		/// or, when neither is by-ref, derive.
+		/// or, when neither is by-ref, derive or take a Clarion string as a STRING.
 		/// </summary>
 		public bool CanReceive(CASTProcedureDecl oProc)
 		{
@@ -2822,9 +2822,21 @@ namespace ClarionCompiler.AST
 					((oParm.Type.IsEqualTo(oTestParm.Type, false)) &&
 					(oParm.ByRef == oTestParm.ByRef) ||
 					((!(oParm.ByRef)) && (!(oTestParm.ByRef)) &&
-					 (oParm.Type.IsInheritedFrom(oTestParm.Type)))));
+					 (oParm.Type.IsInheritedFrom(oTestParm.Type))) ||
+					 PassesClaStringAsString(oParm, oTestParm)));
 			}
 			return bResult;
+		}
+
+		/// <summary>
+		/// A Clarion string parameter of a procedure type, by value, takes a procedure whose
+		/// parameter is a STRING (by value or *); the generator wraps that procedure in a lambda
+		/// that converts the value. Example: START(Worker, 0, Name) with Worker(STRING Name).
+		/// </summary>
+		public static bool PassesClaStringAsString(CASTParameterDecl oParm, CASTParameterDecl oTestParm)
+		{
+			return !oParm.ByRef && !oTestParm.ByRef && oParm.Type.IsClaString() && oParm.Type.Dimensions == 0 &&
+				oTestParm.Type.InternalType == EClarType.STRING && oTestParm.Type.Dimensions == 0;
 		}
 
 		/// <summary>

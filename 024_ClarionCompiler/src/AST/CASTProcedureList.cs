@@ -855,8 +855,11 @@ namespace ClarionCompiler.AST
                             {
                                 CASTType type1 = prmCall.Type.GetConstructed(ctx2);
                                 CASTType type2 = prmDecl.Type.GetConstructed(ctx1);
+                                // Matched against a procedure type (oToResolve is then the
+                                // CASTType of ResolveDelegate), a STRING takes a Clarion string.
                                 allow = (type1.IsEqualTo(type2, false) ||
-                                       type1.IsClaString() && type2.IsClaString()) && prmCall.ByRef == prmDecl.ByRef &&
+                                       type1.IsClaString() && type2.IsClaString() ||
+                                       oToResolve is CASTType && CASTProcedureDecl.PassesClaStringAsString(prmCall, prmDecl)) && prmCall.ByRef == prmDecl.ByRef &&
                                        (prmCall.IsOut == prmDecl.IsOut || !(oToResolve is CASTProcedureDefinition)) &&
                                        (prmCall.IsOptional == prmDecl.IsOptional ||
                                        !prmDecl.IsOptional && decl is CASTProcedureDefinition || !prmCall.IsOptional && oToResolve is CASTProcedureDefinition);

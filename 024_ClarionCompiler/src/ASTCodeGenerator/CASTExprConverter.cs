@@ -2389,7 +2389,7 @@ namespace ClarionCompiler.ASTCodeGenerator
             return Convert(oExpr);
         }
 
-        internal static CodeDelegateCreateExpression GetCreateDelegateExpr(CASTExpression oExpr)
+        internal static CodeExpression GetCreateDelegateExpr(CASTExpression oExpr)
         {
             CodeDelegateCreateExpression oDelegateExpr = new CodeDelegateCreateExpression();
 
@@ -2421,6 +2421,32 @@ namespace ClarionCompiler.ASTCodeGenerator
 
             oDelegateExpr.MethodName = strName;
             oDelegateExpr.TargetObject = oTargetObject;
+
+            // A procedure whose STRING parameter takes the procedure type's Clarion string
+            // (CASTProcedureDecl.PassesClaStringAsString) is called from a lambda that converts
+            // it, e.g. new ThreadProc1((__CLA_p0) => Worker(((string)(__CLA_p0)))).
+            CASTProcedureDecl oDelegate = (CASTProcedureDecl)oExpr.GetExprType().ResolvedElement;
+            CASTProcedureDecl oProc = (CASTProcedureDecl)oExpr.ResolvedElement;
+            CodeMethodInvokeExpression oCall = new CodeMethodInvokeExpression(oTargetObject, strName);
+            string strParams = "";
+            bool bConvert = false;
+            for (int i = 0; i < oDelegate.Parameters.Count && i < oProc.Parameters.Count; i++)
+            {
+                CASTParameterDecl oParm = (CASTParameterDecl)oDelegate.Parameters.Items[i];
+                CASTParameterDecl oProcParm = (CASTParameterDecl)oProc.Parameters.Items[i];
+                CodeExpression oArg = new CodeVariableReferenceExpression(CASTCodeGenerator.m_Tag + "p" + i);
+                strParams += (i > 0 ? ", " : "") + CASTCodeGenerator.m_Tag + "p" + i;
+                if (CASTProcedureDecl.PassesClaStringAsString(oParm, oProcParm))
+                {
+                    oArg = TypeConverter.ConvertExpr(oProcParm.Type, oParm.Type, oArg);
+                    bConvert = true;
+                }
+                oCall.Parameters.Add(oArg);
+            }
+            if (bConvert)
+            {
+                return new CodeObjectCreateExpression(oDelegateExpr.DelegateType, new CodeSnippetExpression("(" + strParams + ") => " + GetCSRepresentation(oCall)));
+            }
             return oDelegateExpr;
         }
 
