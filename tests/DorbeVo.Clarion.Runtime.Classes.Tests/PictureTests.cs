@@ -59,6 +59,14 @@ namespace DorbeVo.Clarion.Runtime.Classes.Tests
         }
 
         [Fact]
+        public void DateTextWithoutADateDeformatsToZero()
+        {
+            bool valid;
+            Assert.Equal("0", Deformat("", "@D2", out valid));
+            Assert.Equal("0", Deformat("none", "@D6", out valid));
+        }
+
+        [Fact]
         public void DateEntriesAreReadInThePicturesFieldOrder()
         {
             bool valid;

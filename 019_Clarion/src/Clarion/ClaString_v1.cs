@@ -1527,9 +1527,10 @@ namespace Clarion
                             }
 
                             // Marked valid before ClaDate.Date builds the serial value, so an
-                            // impossible day or month still counts as valid here.
+                            // impossible day or month still counts as valid here. Text without a
+                            // month (blank or no digits) is no date, 0.
                             bValid = true;
-                            iDateOutput = ClaDate.Date(iDateOutMonthDay, iDateOutDay, iDateOutYear);
+                            iDateOutput = iDateOutMonthDay == 0 ? 0 : ClaDate.Date(iDateOutMonthDay, iDateOutDay, iDateOutYear);
                             return iDateOutput.ToString();
                         }
                         else
@@ -1756,7 +1757,7 @@ namespace Clarion
                                     bValid = true;
                                 }
 
-                                iDateOutput = ClaDate.Date(iDateOutMonthDay, iDateOutDay, iDateOutYear);
+                                iDateOutput = iDateOutMonthDay == 0 ? 0 : ClaDate.Date(iDateOutMonthDay, iDateOutDay, iDateOutYear);
                                 return iDateOutput.ToString();
                             }
                         }
