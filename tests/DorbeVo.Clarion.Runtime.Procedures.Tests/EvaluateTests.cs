@@ -145,8 +145,10 @@ namespace DorbeVo.Clarion.Runtime.Procedures.Tests
         {
             Assert.Equal("", RTLProcs.EVALUATE("1 +"));
             Assert.Equal(1010, RTLProcs.ERRORCODE());
+            Assert.Equal("Illegal Expression at pos 3", RTLProcs.ERROR());
             Assert.Equal("", RTLProcs.EVALUATE("NOSUCHNAME + 1"));
             Assert.Equal(1011, RTLProcs.ERRORCODE());
+            Assert.Equal("Variable Not Found NOSUCHNAME", RTLProcs.ERROR());
             Assert.Equal("2", RTLProcs.EVALUATE("1 + 1"));
             Assert.Equal(0, RTLProcs.ERRORCODE());
         }

@@ -64,6 +64,18 @@ namespace Clarion.RTL.Resources {
             }
         }
         
+        internal static string CLAMSG1010 {
+            get {
+                return ResourceManager.GetString("CLAMSG1010", resourceCulture);
+            }
+        }
+        
+        internal static string CLAMSG1011 {
+            get {
+                return ResourceManager.GetString("CLAMSG1011", resourceCulture);
+            }
+        }
+        
         internal static string CLAMSG15 {
             get {
                 return ResourceManager.GetString("CLAMSG15", resourceCulture);
