@@ -23,10 +23,10 @@ public class ConverterTests
         "  END\r\n" +
         "  END\r\n";
 
-    [Fact]
-    public void ConvertsATextLibraryIntoAReportLibrary()
+    // A new dictionary SHOP.DCT in a folder of its own, with the table Customer(Name).
+    static string CustomerDictionary(out string dir)
     {
-        string dir = Path.Combine(Path.GetTempPath(), "txr" + Guid.NewGuid().ToString("N"));
+        dir = Path.Combine(Path.GetTempPath(), "txr" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir);
         string dct = Path.Combine(dir, "SHOP.DCT");
         new DataDictionaryFile(dct);
@@ -36,6 +36,13 @@ public class ConverterTests
         dd.IsDirty = true;
         dd.Save();
         user.Close();
+        return dct;
+    }
+
+    [Fact]
+    public void ConvertsATextLibraryIntoAReportLibrary()
+    {
+        string dir, dct = CustomerDictionary(out dir);
         string txr = Path.Combine(dir, "OLD.TXR");
         File.WriteAllText(txr, Txr);
         string newLib = null;
@@ -57,16 +64,7 @@ public class ConverterTests
     [Fact]
     public void AReportViewBecomesTheReportsTableFromTheDictionary()
     {
-        string dir = Path.Combine(Path.GetTempPath(), "txr" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        string dct = Path.Combine(dir, "SHOP.DCT");
-        new DataDictionaryFile(dct);
-        var user = new DataDictionaryUser(dct, false);
-        var dd = (DDDataDictionary)user.DataDictionary;
-        dd.AddTable("Customer", "TOPSPEED", "", new Dictionary<string, uint> { { "Name", 20 } }).Insert(1);
-        dd.IsDirty = true;
-        dd.Save();
-        user.Close();
+        string dir, dct = CustomerDictionary(out dir);
         string txr = Path.Combine(dir, "OLD.TXR");
         File.WriteAllText(txr, Txr + "\r\n[REPORTVIEWS]\r\nCustomers VIEW(Customer)\r\n  END\r\n");
         string newLib = null;
