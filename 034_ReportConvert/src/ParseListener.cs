@@ -215,7 +215,7 @@ namespace ReportConvert
 				}
 
 				// Totals bind to the field named in Use, not to the total's own label. Only
-				// XRLabel controls also get a summary, and it runs per group.
+				// XRLabel controls also get a summary.
 				if (m_totalFields != null) {
 					foreach (KeyValuePair<string, TotalDescriptor> item in m_totalFields)	{
 						SummaryFunc func;
@@ -251,7 +251,8 @@ namespace ReportConvert
 								if (label != null) {
 									label.Summary.Func = func;
 									label.Summary.FormatString = control.Tag as string;
-									label.Summary.Running = SummaryRunning.Group;
+									// PAGE resets it on each page, RESET at its break; without either it runs over the report
+									label.Summary.Running = item.Value.Page ? SummaryRunning.Page : item.Value.Reset != null ? SummaryRunning.Group : SummaryRunning.Report;
 								}
 
 								control.Tag = null;

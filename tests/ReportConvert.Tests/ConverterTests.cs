@@ -92,6 +92,26 @@ public class ConverterTests
         user.Close();
     }
 
+    [Fact]
+    public void ATotalWithPageOrResetRunsOverThePageOrItsBreak()
+    {
+        string dir, dct = CustomerDictionary(out dir);
+        string txr = Path.Combine(dir, "OLD.TXR");
+        File.WriteAllText(txr, string.Join("\r\n", "[LIBRARY]", "  VERSION(1)", "", "[REPORTS]", "Customers REPORT,AT(1000,1000,6000,9000)",
+            "PerPage TOTAL(@n3),USE(Name),CNT,PAGE", "PerBreak TOTAL(@n3),USE(Name),CNT,RESET(Brk)",
+            "Brk BREAK(Name)", "  DETAIL,AT(0,0,6000,300)", "  END", "  FOOTER,AT(0,0,6000,300)", "    STRING(@n3),AT(0,0,500,200),USE(PerBreak)", "  END", "  END",
+            "  FOOTER,AT(0,10000,6000,300)", "    STRING(@n3),AT(0,0,500,200),USE(PerPage)", "  END", "  END", ""));
+        string newLib = null;
+
+        Assert.True(new Converter().Convert(txr, dct, false, ref newLib));
+
+        XtraReport report;
+        using (var ms = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(ReportLibrary.Load(newLib, null).LibraryItems[0].Report)))
+            report = XtraReport.FromStream(ms, true);
+        Assert.Equal(SummaryRunning.Page, ((XRLabel)report.Bands[BandKind.PageFooter].Controls.Single()).Summary.Running);
+        Assert.Equal(SummaryRunning.Group, ((XRLabel)report.Bands[BandKind.GroupFooter].Controls.Single()).Summary.Running);
+    }
+
     static void Run(string exe, string args, string dir)
     {
         var psi = new System.Diagnostics.ProcessStartInfo("mono", "\"" + exe + "\" " + args) { UseShellExecute = false, WorkingDirectory = dir };
