@@ -129,7 +129,8 @@ public class ConverterTests
         File.WriteAllText(txr, string.Join("\r\n", "[LIBRARY]", "  VERSION(1)", "", "[FILES]",
             "Product FILE,DRIVER('TOPSPEED'),PRE(PRO),CREATE", "record RECORD", "Name STRING(20)", "Price DECIMAL(7,2)", "  END", "  END", "",
             "[REPORTS]", "Products REPORT,AT(1000,1000,6000,9000)", "Total TOTAL(@n10.2),USE(PRO:Price),SUM",
-            "  DETAIL,AT(0,0,6000,300)", "    STRING(@s20),AT(0,0,2000,200),USE(PRO:Name)", "    STRING(@n10.2),AT(2000,0,1000,200),USE(PRO:Price)", "  END",
+            "Brk BREAK(PRO:Price)", "  HEADER,AT(0,0,6000,300)", "    STRING(@n10.2),AT(2000,0,1000,200),USE(PRO:Price)", "  END", "  DETAIL,AT(0,0,6000,300)", "    STRING(@s20),AT(0,0,2000,200),USE(PRO:Name)", "    STRING(@n10.2),AT(2000,0,1000,200),USE(PRO:Price)", "  END",
+            "  FOOTER,AT(0,0,6000,300)", "    STRING(@n10.2),AT(2000,0,1000,200),USE(Total)", "  END", "  END",
             "  FOOTER,AT(0,10000,6000,300)", "    STRING(@n10.2),AT(2000,0,1000,200),USE(Total)", "  END", "  END", "",
             "[REPORTVIEWS]", "Products VIEW(Product),FILTER('PRO:Price > 1'),ORDER('PRO:Name')", "  END", ""));
         // the view's data file, written by a program compiled with clc
@@ -149,6 +150,7 @@ public class ConverterTests
             report = XtraReport.FromStream(ms, true);
         string output = Path.Combine(dir, "products.txt");
         report.ExportToText(output);
-        Assert.Equal(new[] { "Apple      12.50", "Plum     110.50", "    123.00" }, File.ReadAllLines(output));
+        // groups in the order of the prices' numbers; a total without RESET runs on over the breaks
+        Assert.Equal(new[] { "     12.50", "Apple      12.50", "     12.50", "    110.50", "Plum     110.50", "    123.00", "    123.00" }, File.ReadAllLines(output));
     }
 }

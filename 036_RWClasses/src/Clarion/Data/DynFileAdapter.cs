@@ -132,6 +132,11 @@ namespace Clarion.Data
     public override int Fill(DataTable table, int nRowCount)
     {
       OpenView();
+      // the descriptor's columns are text: before they hold rows they take the types of the file's fields
+      if (table.Rows.Count == 0)
+        foreach (DataColumn typed in base.FillSchema(new DataSet(), SchemaType.Mapped)[0].Columns)
+          if (table.Columns.Contains(typed.ColumnName))
+            table.Columns[typed.ColumnName].DataType = typed.DataType;
       return base.Fill(table, nRowCount);
     }
 
