@@ -40,6 +40,7 @@ public class ExpressionEvaluatorTests
 
         Assert.Equal(1m, new ClaExpressionEvaluator(props, "-2 + 3").Evaluate(view[0]));
         Assert.True(new ClaExpressionEvaluator(props, "(QTY > 1 and PRICE < 1)").Fit(view[0]));
+        Assert.Equal("y", System.Convert.ToString(new ClaExpressionEvaluator(props, "CHOOSE(QTY > 1 and PRICE < 1, 'y', 'n')").Evaluate(view[0])));
         Assert.Equal(System.DateTime.Today.Year, System.Convert.ToInt32(new ClaExpressionEvaluator(props, "YEAR(TODAY())").Evaluate(view[0])));
     }
 }

@@ -151,7 +151,7 @@ namespace Dorbevo.ReportWriter.Parser
 					// An immediate ")" gives a call with no operands; after a comma another
 					// operand is always parsed, so "f(a,)" is an error.
 					while (!lexer.MatchToken(Tokens.RightBracket)) {
-						func.Operands.Add(Parse4(lexer));
+						func.Operands.Add(Parse6(lexer));
 						if (!lexer.MatchToken(Tokens.Comma)) {
 							lexer.AssertToken(Tokens.RightBracket);
 							break;
