@@ -1031,12 +1031,15 @@ namespace DorbeVo.DataDictionary
 		{
 			if (propertyName.Equals("DerivedFromField", StringComparison.CurrentCultureIgnoreCase))
 			{
-				// The value is accepted only when it names a field. Any other item, or no match,
-				// returns false and DerivedFromField is left as it was.
+				// The value is accepted only when it names a field, and is then written and marks
+				// the dictionary dirty. Any other item, or no match, returns false and
+				// DerivedFromField is left as it was.
 				DataDictionaryItem ddItem = this.DataDictionary.Find(newValue);
 				if (ddItem != null && ddItem is DDField)
 				{
 					DerivedFromField = (DDField)ddItem;
+					Update();
+					DataDictionary.IsDirty = true;
 					return true;
 				}
 				return false;

@@ -1635,6 +1635,7 @@ namespace DorbeVo.DataDictionary
         if (driver == null)
           return false;
         FileDriver = DorbeVo.DataDictionary.FileDriver.Instance(newValue, true);
+        DataDictionary.IsDirty = true;
         return true;
       }
 

@@ -1370,10 +1370,11 @@ namespace DorbeVo.DataDictionary
             else
             {
                 // In a string property findWhat is replaced by the new text, case ignored as the
-                // search conditions ignore it. For a non-string property the cast throws, and the
-                // exception is caught by the interface wrapper, which shows it and cancels.
-                prop.SetValue(this, Regex.Replace((string)prop.GetValue(this, null) ?? string.Empty, Regex.Escape(findWhat),
-                    m => nValue, RegexOptions.IgnoreCase), null);
+                // search conditions ignore it; with no findWhat the new text is the whole value.
+                // For a non-string property the cast throws, and the exception is caught by the
+                // interface wrapper, which shows it and cancels.
+                prop.SetValue(this, string.IsNullOrEmpty(findWhat) ? nValue : Regex.Replace((string)prop.GetValue(this, null) ?? string.Empty,
+                    Regex.Escape(findWhat), m => nValue, RegexOptions.IgnoreCase), null);
             }
 
             // Any successful replace is written and marks the owning dictionary dirty. This needs

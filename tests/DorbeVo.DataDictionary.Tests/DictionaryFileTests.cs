@@ -144,6 +144,41 @@ namespace DorbeVo.DataDictionary.Tests
         }
 
         [Fact]
+        public void ReplaceOfTheDriverOrDerivedFromAndOfAWholeValueIsSaved()
+        {
+            DataDictionaryUser user = new DataDictionaryUser(name, false);
+            DDDataDictionary dd = (DDDataDictionary)user.DataDictionary;
+            DDFile customer = dd.AddTable("Customer", "TOPSPEED", "", new Dictionary<string, uint> { { "Code", 8 }, { "Name", 20 } });
+            customer.Description = "customer name";
+            customer.Insert(1);
+            dd.IsDirty = true;
+            dd.Save();
+            user.Close();
+            SearchFilter tables = new SearchFilter("Tables");
+            tables.AddCondition("Description", "Is Not Empty", "", "");
+            SearchFilter nameColumn = new SearchFilter("Columns");
+            nameColumn.AddCondition("Label", "=", "Name", "");
+
+            // each replace alone in a session, so no other change writes or saves it
+            foreach (var r in new[] { Tuple.Create(nameColumn, "DerivedFromField", "", "Cus:Code"),
+                Tuple.Create(tables, "FileDriver", "TOPSPEED", "ASCII"), Tuple.Create(tables, "Description", "", "client list") })
+            {
+                user = new DataDictionaryUser(name, false);
+                dd = (DDDataDictionary)user.DataDictionary;
+                Assert.Single(dd.SearchAndReplace(r.Item1, r.Item2, r.Item3, r.Item4, new SearchCancelEventArgs()).ToList());
+                dd.Save();
+                user.Close();
+            }
+
+            user = new DataDictionaryUser(name, true);
+            DDFile back = (DDFile)((DDDataDictionary)user.DataDictionary).Tables[0];
+            Assert.Equal("Code", back.Fields[1].DerivedFromField.Label);
+            Assert.Equal("ASCII", back.FileDriverName);
+            Assert.Equal("client list", back.Description);
+            user.Close();
+        }
+
+        [Fact]
         public void KeyWithoutComponentsIsRefused()
         {
             DataDictionaryUser user = new DataDictionaryUser(name, false);
