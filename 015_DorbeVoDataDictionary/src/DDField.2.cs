@@ -790,13 +790,13 @@ namespace DorbeVo.DataDictionary
         { 
        		get 
 	        {
-	       		// These types are always references. Inside a field, BLOB, MEMO, CLASS and GROUP
-	       		// must be references. Elsewhere, BLOB and MEMO must be references except directly
-	       		// in a DDFile.
+	       		// These types are always references. Inside a field, BLOB, MEMO and CLASS must be
+	       		// references (a GROUP there is a nested group). Elsewhere, BLOB and MEMO must be
+	       		// references except directly in a DDFile.
 	       		if (FieldTypeMustBeReference(DataType))
 	       			return true;
 	       		if (this.Parent is DDField)
-	       			return (IsBLOBorMEMO || DataType == Design.FieldType.CLASS || DataType == Design.FieldType.GROUP);
+	       			return (IsBLOBorMEMO || DataType == Design.FieldType.CLASS);
 	            return (this.Parent is DDFile == false && IsBLOBorMEMO);
 	        }
         }

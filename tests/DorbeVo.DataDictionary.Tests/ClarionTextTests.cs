@@ -59,6 +59,18 @@ namespace DorbeVo.DataDictionary.Tests
         }
 
         [Fact]
+        public void NestedGroupWrittenAsTextStaysAGroup()
+        {
+            DDField origin = (DDField)DDField.GetFields("Origin GROUP\r\nGeo GROUP\r\nLat DECIMAL(9,6)\r\nEND\r\nEND\r\n")[0];
+
+            string text = origin.ToDetailedString(0, DictionaryItemClipboardFormat.Text, false);
+            DDContainerField again = Assert.IsType<DDContainerField>(Assert.Single(DDField.GetFields(text)));
+            DDContainerField geo = Assert.IsType<DDContainerField>(Assert.Single(again.Fields));
+
+            Assert.Equal("Lat", ((DDField)geo.Fields[0]).Label);
+        }
+
+        [Fact]
         public void BadDeclarationsAreRefusedWithTheirLine()
         {
             ParsingException open = Assert.Throws<ParsingException>(() =>
