@@ -2,8 +2,8 @@
 // control. Its menu carries the List designer's commands (Edit columns..., the Allow... toggles, the
 // style editors) and the List's component editor (Ctrl+E), as the IDE offers them, and a cancelled
 // designer transaction is undone, as the IDE's undo engine does. An action list's GetService answers
-// from its component's site, as the IDE's framework does (Mono's returns null: the host patches it).
-// "--edit-columns" opens the column editor dialog at start.
+// from its component's site, and a property grid announces the values it sets, as the IDE's framework
+// does (Mono's do not: the host patches them). "--edit-columns" opens the column editor dialog at start.
 using System;
 using System.Collections;
 using System.ComponentModel;
@@ -114,6 +114,38 @@ namespace FormsDesignerHost
             return false;
         }
 
+        /// <summary>Makes a property grid announce a value it sets through the change service of the grid's
+        /// site, as the framework's grid does; Mono's sets it unannounced. So the column editor's tree
+        /// follows a caption typed in its grid, and a change made there is undone on Cancel.</summary>
+        public static void AnnounceGridChanges()
+        {
+            MethodInfo setValue = typeof(PropertyGrid).Assembly.GetType("System.Windows.Forms.PropertyGridInternal.GridEntry")
+                .GetMethod("SetValueCore", BindingFlags.Instance | BindingFlags.NonPublic);
+            new HarmonyLib.Harmony("FormsDesignerHost").Patch(setValue,
+                new HarmonyLib.HarmonyMethod(typeof(Program).GetMethod("GridValueChanging", BindingFlags.Static | BindingFlags.NonPublic)),
+                new HarmonyLib.HarmonyMethod(typeof(Program).GetMethod("GridValueChanged", BindingFlags.Static | BindingFlags.NonPublic)));
+        }
+
+        static object[] GridOwners(GridItem entry)
+        {
+            return (object[])entry.GetType().GetProperty("PropertyOwners", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(entry, null);
+        }
+
+        static void GridValueChanging(GridItem __instance, PropertyGrid ___property_grid, out IComponentChangeService __state)
+        {
+            __state = ___property_grid.Site != null ? (IComponentChangeService)___property_grid.Site.GetService(typeof(IComponentChangeService)) : null;
+            if (__state != null)
+                foreach (object owner in GridOwners(__instance))
+                    __state.OnComponentChanging(owner, __instance.PropertyDescriptor);
+        }
+
+        static void GridValueChanged(GridItem __instance, IComponentChangeService __state)
+        {
+            if (__state != null)
+                foreach (object owner in GridOwners(__instance))
+                    __state.OnComponentChanged(owner, __instance.PropertyDescriptor, null, __instance.PropertyDescriptor.GetValue(owner));
+        }
+
         [STAThread]
         static void Main(string[] args)
         {
@@ -121,6 +153,7 @@ namespace FormsDesignerHost
 
             DesignSurface surface = new DesignSurface();
             AnswerActionListServices(surface);
+            AnnounceGridChanges();
             surface.BeginLoad(typeof(Form));
             IDesignerHost host = (IDesignerHost)surface.GetService(typeof(IDesignerHost));
             UIService ui = new UIService();

@@ -116,6 +116,47 @@ namespace DorbeVo.Clarion.Design.Tests
         }
 
         [Fact]
+        public void CaptionTypedInTheGridShowsInTheTreeAndCancelPutsItBack()
+        {
+            using (DesignSurface surface = new DesignSurface())
+            {
+                FormsDesignerHost.Program.AnnounceGridChanges();
+                surface.BeginLoad(typeof(Form));
+                IDesignerHost host = (IDesignerHost)surface.GetService(typeof(IDesignerHost));
+                UIService ui = new UIService();
+                ((IServiceContainer)surface.GetService(typeof(IServiceContainer))).AddService(typeof(IUIService), ui);
+                new FormsDesignerHost.TransactionUndo(host, (IComponentChangeService)surface.GetService(typeof(IComponentChangeService)));
+                List list = (List)host.CreateComponent(typeof(List), "list1");
+                ((Form)host.RootComponent).Controls.Add(list);
+                EntryListColumn name = new EntryListColumn();
+                name.CaptionText = "Name";
+                list.Columns.Add(name);
+
+                string shown = null;
+                ui.OnShown = delegate(Form dialog)
+                {
+                    TreeView tree = Field<TreeView>(dialog, "columnsTreeView");
+                    tree.SelectedNode = tree.Nodes[0].Nodes[0];
+                    GridItem item = Field<PropertyGrid>(dialog, "columnPropertyGrid").SelectedGridItem;
+                    while (item.Parent != null)
+                        item = item.Parent;
+                    Func<GridItem, GridItem> find = null;
+                    find = i => i.Label == "CaptionText" ? i : i.GridItems.Cast<GridItem>().Select(find).FirstOrDefault(c => c != null);
+                    GridItem caption = find(item);
+                    // the grid's own setting of a typed value
+                    caption.GetType().GetMethod("SetValue", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                        .Invoke(caption, new object[] { "Full name", null });
+                    shown = tree.Nodes[0].Nodes[0].Text;
+                    dialog.DialogResult = DialogResult.Cancel;
+                };
+                new ListEditor().EditComponent(list);
+
+                Assert.Equal("Full name", shown);
+                Assert.Equal("Name", name.CaptionText);
+            }
+        }
+
+        [Fact]
         public void ListActionsRunWithTheHostsServices()
         {
             using (DesignSurface surface = new DesignSurface())
