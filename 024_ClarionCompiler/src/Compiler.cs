@@ -120,7 +120,11 @@ namespace ClarionCompiler
 
                 if (options.OutputAssembly != null && options.OutputAssembly.Trim() != String.Empty)
                 {
-                    cmds.Add("/out:\"" + options.OutputAssembly.Trim() + "\"");
+                    // OutputAssembly names the file; /out: takes it without the extension it adds.
+                    string outName = options.OutputAssembly.Trim();
+                    if (outName.EndsWith(options.GenerateExecutable ? ".exe" : ".dll", StringComparison.OrdinalIgnoreCase))
+                        outName = outName.Substring(0, outName.Length - 4);
+                    cmds.Add("/out:\"" + outName + "\"");
                 }
 
                 if (options.GenerateExecutable)

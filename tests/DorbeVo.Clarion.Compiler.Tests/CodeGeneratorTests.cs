@@ -67,9 +67,10 @@ namespace DorbeVo.Clarion.Compiler.Tests
 
             CompilerParameters p = new CompilerParameters();
             string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "dom" + Guid.NewGuid().ToString("N"))).FullName;
-            p.OutputAssembly = Path.Combine(dir, "Demo");
+            p.OutputAssembly = Path.Combine(dir, "Demo.dll");
             CompilerResults res = new CodeProvider().CompileAssemblyFromDom(p, unit);
             Assert.False(res.Errors.HasErrors, res.Errors.Count > 0 ? res.Errors[0].ToString() : "");
+            Assert.Equal(p.OutputAssembly, res.PathToAssembly);
             Type t = res.CompiledAssembly.GetType("Demo.Doubler");
             Assert.Equal(42, t.GetMethod("Twice").Invoke(Activator.CreateInstance(t), new object[] { 21 }));
             Directory.Delete(dir, true);
