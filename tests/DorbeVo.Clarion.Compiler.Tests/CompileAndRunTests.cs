@@ -297,6 +297,38 @@ Det    DETAIL,AT(0,0,6000,300)
         }
 
         [Fact]
+        public void DecimalLocalsUsedByAReportRoundAndCompareByValue()
+        {
+            string output = CompileAndRun(
+@"  PROGRAM
+  MAP
+Sum  PROCEDURE
+  END
+  CODE
+  Sum()
+
+Sum PROCEDURE
+A  CLADECIMAL(9,2)
+B  CLADECIMAL(9,2)
+Rpt  REPORT,AT(1000,1000,6000,9000),THOUS
+Det    DETAIL,AT(0,0,6000,300)
+         STRING(@n12.2),AT(0,0),USE(A)
+         STRING(@n12.2),AT(2000,0),USE(B)
+       END
+     END
+  CODE
+  A = 1.5
+  B = 1.25
+  B = A * B
+  System.Console.WriteLine('B ' & B)
+  A = 1.88
+  IF A = B THEN System.Console.WriteLine('A = B').
+  IF A < B + 1 THEN System.Console.WriteLine('A < B + 1').
+");
+            Assert.Equal("B 1.88\nA = B\nA < B + 1\n", output);
+        }
+
+        [Fact]
         public void SyntaxErrorIsReportedWithItsLineAndNothingIsMade()
         {
             string output;

@@ -38,6 +38,12 @@ namespace ClarionCompiler.ASTCodeGenerator
 			
 			oCodeMethInvExpr.Left = TypeConverter.ConvertArgument(oLeftParameter, oExpr.LeftExpr);
 			oCodeMethInvExpr.Right = TypeConverter.ConvertArgument(oRightParameter, oExpr.RightExpr);
+			// A wrapped local (one a REPORT or WINDOW uses) is cast to the parameter's type: C# finds
+			// no operator of the value type through the wrapper's conversion.
+			if (TypeConverter.IsWrappedReferenceExpr(oExpr.LeftExpr))
+				oCodeMethInvExpr.Left = new CodeCastExpression(CASTTypeConverter.ConvertType(oLeftParameter.Type), oCodeMethInvExpr.Left);
+			if (TypeConverter.IsWrappedReferenceExpr(oExpr.RightExpr))
+				oCodeMethInvExpr.Right = new CodeCastExpression(CASTTypeConverter.ConvertType(oRightParameter.Type), oCodeMethInvExpr.Right);
 
 			// Concat maps to Add. Equality and InEquality map to the identity operators, which the
 			// C# generator writes as == and !=, and these still bind to the overload. An unlisted

@@ -1214,9 +1214,10 @@ namespace Clarion.RefWraps
             return m_decValue;
         }
 
+        // Stored as an assignment to the declared variable: rounded to its places.
         public override void SetValue(ClaDecimal decValue)
         {
-            m_decValue = decValue;
+            m_decValue.Assign(decValue);
         }
 
         public override bool RefEqual(IClaReference refVar)
