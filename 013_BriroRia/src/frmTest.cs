@@ -441,6 +441,7 @@ namespace BriroRia
                 codError = objLogicaArchIni.devolverCodError(codErrorTxt);
                 descError = objLogicaArchIni.devolverDescripcionError(codError);
                 objLogicaArchIni.GrabarIni(archivoRespuesta, codErrorTxt, descError, "AABBCCDD");
+                timerImpresoraOcupada.Enabled = false;
                 MessageBox.Show("Hubo un Error, se guardó el error en el archivo: " + archivoRespuesta + ". Se expulsa Credencial.");
                 expulsarCredencial();
                 Close();

@@ -136,6 +136,10 @@ namespace BriroRia.Tests
                 try
                 {
                     WaitForIni(run);
+                    // While the box waits, the printer is polled no more (busy polls would end as ERROCU).
+                    int sent = printer.Received.Count;
+                    Thread.Sleep(5000);
+                    Assert.Equal(sent, printer.Received.Count);
                     Assert.True(AnswerUntilEnd(run), "BriroRia /LOAD did not end");
                     string[] ini = WaitForIni(run);
                     Assert.Equal("Err_Code=ERRPNS", ini[1]);
