@@ -1984,7 +1984,8 @@ namespace Clarion
             valueName = (valueName == null) ? "" : valueName;
             try
             {
-                retval = regKey.OpenSubKey(keyName).GetValue(valueName, "").ToString();
+                object value = regKey.OpenSubKey(keyName).GetValue(valueName, "");
+                retval = value is byte[] ? System.Text.Encoding.ASCII.GetString((byte[])value) : value.ToString();
             }
             catch (Exception) { retval = ""; }
             return retval;

@@ -84,6 +84,9 @@ namespace DorbeVo.Clarion.Runtime.Procedures.Tests
                 Assert.Equal(4u, type.Value);
                 Assert.Equal("Orders", RTLProcs.GETREG(currentUser, key, "Title", type));
                 Assert.Equal(1u, type.Value);
+                // REG_BINARY (3): the text's bytes, read back as that text.
+                Assert.Equal(0, RTLProcs.PUTREG(currentUser, key, "Logo", "XYZ", new ClaAny(3)));
+                Assert.Equal("XYZ", RTLProcs.GETREG(currentUser, key, "Logo", type));
             }
             finally
             {
