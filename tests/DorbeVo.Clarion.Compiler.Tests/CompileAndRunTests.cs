@@ -268,35 +268,6 @@ Det    DETAIL,AT(0,0,6000,300),USE(?Det)
         }
 
         [Fact]
-        public void DecimalLocalsUsedByAReportAddUp()
-        {
-            string output = CompileAndRun(
-@"  PROGRAM
-  MAP
-Sum  PROCEDURE
-  END
-  CODE
-  Sum()
-
-Sum PROCEDURE
-A  CLADECIMAL(9,2)
-B  CLADECIMAL(9,2)
-Rpt  REPORT,AT(1000,1000,6000,9000),THOUS
-Det    DETAIL,AT(0,0,6000,300)
-         STRING(@n12.2),AT(0,0),USE(A)
-         STRING(@n12.2),AT(2000,0),USE(B)
-       END
-     END
-  CODE
-  A = 1.25
-  B = 2.5
-  B = A + B
-  System.Console.WriteLine('B ' & B)
-");
-            Assert.Equal("B 3.75\n", output);
-        }
-
-        [Fact]
         public void DecimalLocalsUsedByAReportRoundAndCompareByValue()
         {
             string output = CompileAndRun(

@@ -1152,28 +1152,6 @@ namespace Clarion.RefWraps
             return rVar.GetValue();
         }
 
-        // C# looks for operators only in the operand types, so two wrappers find none of
-        // ClaDecimal's through the conversion above.
-        public static ClaDecimal operator +(Clarion_ClaDecimalRef a, Clarion_ClaDecimalRef b)
-        {
-            return a.GetValue() + b.GetValue();
-        }
-
-        public static ClaDecimal operator -(Clarion_ClaDecimalRef a, Clarion_ClaDecimalRef b)
-        {
-            return a.GetValue() - b.GetValue();
-        }
-
-        public static ClaDecimal operator *(Clarion_ClaDecimalRef a, Clarion_ClaDecimalRef b)
-        {
-            return a.GetValue() * b.GetValue();
-        }
-
-        public static ClaDecimal operator /(Clarion_ClaDecimalRef a, Clarion_ClaDecimalRef b)
-        {
-            return a.GetValue() / b.GetValue();
-        }
-
         public override string ToString()
         {
             return GetValue().ToString();
