@@ -47,17 +47,26 @@ namespace DorbeVo.Clarion.Design.Tests
             return (T)form.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
         }
 
+        // a List on a form in the designer, with the UI service and (undo) the host's undo of a cancelled transaction
+        static List NewList(DesignSurface surface, UIService ui, bool undo)
+        {
+            surface.BeginLoad(typeof(Form));
+            IDesignerHost host = (IDesignerHost)surface.GetService(typeof(IDesignerHost));
+            ((IServiceContainer)surface.GetService(typeof(IServiceContainer))).AddService(typeof(IUIService), ui);
+            if (undo)
+                new FormsDesignerHost.TransactionUndo(host, (IComponentChangeService)surface.GetService(typeof(IComponentChangeService)));
+            List list = (List)host.CreateComponent(typeof(List), "list1");
+            ((Form)host.RootComponent).Controls.Add(list);
+            return list;
+        }
+
         [Fact]
         public void AddedAndMovedColumnsReachTheListOnOk()
         {
             using (DesignSurface surface = new DesignSurface())
             {
-                surface.BeginLoad(typeof(Form));
-                IDesignerHost host = (IDesignerHost)surface.GetService(typeof(IDesignerHost));
                 UIService ui = new UIService();
-                ((IServiceContainer)surface.GetService(typeof(IServiceContainer))).AddService(typeof(IUIService), ui);
-                List list = (List)host.CreateComponent(typeof(List), "list1");
-                ((Form)host.RootComponent).Controls.Add(list);
+                List list = NewList(surface, ui, false);
                 EntryListColumn name = new EntryListColumn();
                 name.CaptionText = "Name";
                 list.Columns.Add(name);
@@ -89,13 +98,8 @@ namespace DorbeVo.Clarion.Design.Tests
         {
             using (DesignSurface surface = new DesignSurface())
             {
-                surface.BeginLoad(typeof(Form));
-                IDesignerHost host = (IDesignerHost)surface.GetService(typeof(IDesignerHost));
                 UIService ui = new UIService();
-                ((IServiceContainer)surface.GetService(typeof(IServiceContainer))).AddService(typeof(IUIService), ui);
-                new FormsDesignerHost.TransactionUndo(host, (IComponentChangeService)surface.GetService(typeof(IComponentChangeService)));
-                List list = (List)host.CreateComponent(typeof(List), "list1");
-                ((Form)host.RootComponent).Controls.Add(list);
+                List list = NewList(surface, ui, true);
                 ListColumnGroup address = new ListColumnGroup();
                 address.CaptionText = "Address";
                 list.Columns.Add(address);
@@ -121,13 +125,8 @@ namespace DorbeVo.Clarion.Design.Tests
             using (DesignSurface surface = new DesignSurface())
             {
                 FormsDesignerHost.Program.AnnounceGridChanges();
-                surface.BeginLoad(typeof(Form));
-                IDesignerHost host = (IDesignerHost)surface.GetService(typeof(IDesignerHost));
                 UIService ui = new UIService();
-                ((IServiceContainer)surface.GetService(typeof(IServiceContainer))).AddService(typeof(IUIService), ui);
-                new FormsDesignerHost.TransactionUndo(host, (IComponentChangeService)surface.GetService(typeof(IComponentChangeService)));
-                List list = (List)host.CreateComponent(typeof(List), "list1");
-                ((Form)host.RootComponent).Controls.Add(list);
+                List list = NewList(surface, ui, true);
                 EntryListColumn name = new EntryListColumn();
                 name.CaptionText = "Name";
                 list.Columns.Add(name);
