@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using DorbeVo.DataDictionary.Design;
 using Xunit;
 
@@ -175,6 +176,38 @@ namespace DorbeVo.DataDictionary.Tests
             Assert.Equal("Code", back.Fields[1].DerivedFromField.Label);
             Assert.Equal("ASCII", back.FileDriverName);
             Assert.Equal("client list", back.Description);
+            user.Close();
+        }
+
+        [Fact]
+        public void UsersAreReadAfterReopenOnceTheAdministratorHasAPassword()
+        {
+            DataDictionaryUser user = new DataDictionaryUser(name, false);
+            DDDataDictionary dd = (DDDataDictionary)user.DataDictionary;
+            DDUser admin = dd.Users.Cast<DDUser>().Single();
+            admin.Password = "secret";
+            admin.Update();
+            dd.IsDirty = true;
+            dd.Save();
+            user.Close();
+
+            // the login form is answered as the user would
+            EventHandler login = delegate
+            {
+                Form form = Application.OpenForms.OfType<LoginForm>().FirstOrDefault(f => f.Visible);
+                if (form == null)
+                    return;
+                form.Controls["userNameTextBox"].Text = "Administrator";
+                form.Controls["passwordTextBox"].Text = "secret";
+                form.DialogResult = DialogResult.OK;
+            };
+            Application.Idle += login;
+            try { user = new DataDictionaryUser(name, false); }
+            finally { Application.Idle -= login; }
+            dd = (DDDataDictionary)user.DataDictionary;
+            Assert.Equal("Administrator", dd.Users.Cast<DDUser>().Single().Name);
+            Assert.Equal("Administrator", dd.CurrentUser.Name);
+            dd.AddTable("Customer", "TOPSPEED", "", new Dictionary<string, uint> { { "Code", 8 } }).Insert(1);
             user.Close();
         }
 

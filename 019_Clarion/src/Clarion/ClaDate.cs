@@ -40,6 +40,8 @@ namespace Clarion
 
         private static int FromDateTime(DateTime dt)
         {
+            if (dt == DateTime.MinValue)
+                return 0;   // no date
             return (int)(dt.Date - s_Base).TotalDays;
         }
 
