@@ -460,7 +460,6 @@ namespace BriroRia
                 string retorno = leerCredencial();
                 if (IsDisposed) return;
                 if ((retorno == CapaEntidades.CodErrores.ERRSLE.ToString()) ||
-                    (retorno == CapaEntidades.CodErrores.ERRPNS.ToString()) ||
                     (retorno == CapaEntidades.CodErrores.ERRLEE.ToString()))
                      
                 {
@@ -478,7 +477,7 @@ namespace BriroRia
                 else
                 {
 
-                    // Any result other than ERRSLE, ERRPNS or ERRLEE is written with code "0",
+                    // Any result other than ERRSLE or ERRLEE is written with code "0",
                     // description "0" and the result itself as the fourth field.
                     objLogicaArchIni.GrabarIni(archivoRespuesta, "0", "0", retorno);
                 }
