@@ -64,6 +64,7 @@ namespace DorbeVo.Clarion.Runtime.Classes.Tests
             bool valid;
             Assert.Equal("0", Deformat("", "@D2", out valid));
             Assert.Equal("0", Deformat("none", "@D6", out valid));
+            Assert.Equal("0", Deformat("none", "@D3", out valid));
         }
 
         [Fact]
