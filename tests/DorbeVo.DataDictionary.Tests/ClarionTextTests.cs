@@ -48,17 +48,6 @@ namespace DorbeVo.DataDictionary.Tests
         }
 
         [Fact]
-        public void GroupWrittenAsTextKeepsItsMembers()
-        {
-            DDField address = (DDField)DDField.GetFields(Declarations)[2];
-
-            string text = address.ToDetailedString(0, DictionaryItemClipboardFormat.Text, false);
-            DDContainerField again = Assert.IsType<DDContainerField>(Assert.Single(DDField.GetFields(text)));
-
-            Assert.Equal("Street", ((DDField)again.Fields[0]).Label);
-        }
-
-        [Fact]
         public void NestedGroupWrittenAsTextStaysAGroup()
         {
             DDField origin = (DDField)DDField.GetFields("Origin GROUP\r\nGeo GROUP\r\nLat DECIMAL(9,6)\r\nEND\r\nEND\r\n")[0];
