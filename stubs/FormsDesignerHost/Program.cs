@@ -95,14 +95,11 @@ namespace FormsDesignerHost
 
     public static class Program
     {
-        static IServiceProvider services;
-
         /// <summary>Makes DesignerActionList.GetService answer as the framework does: the service of the
-        /// list's component's site, or of the host's own services if the component has no site. Mono's
+        /// list's component's site, or null if the component has no site. Mono's
         /// returns null. The patch marks it not to be inlined, so it reaches callers compiled after it.</summary>
-        public static void AnswerActionListServices(IServiceProvider hostServices)
+        public static void AnswerActionListServices()
         {
-            services = hostServices;
             new HarmonyLib.Harmony("FormsDesignerHost").Patch(typeof(DesignerActionList).GetMethod("GetService"),
                 new HarmonyLib.HarmonyMethod(typeof(Program).GetMethod("ActionListGetService", BindingFlags.Static | BindingFlags.NonPublic)));
         }
@@ -110,7 +107,7 @@ namespace FormsDesignerHost
         static bool ActionListGetService(DesignerActionList __instance, Type serviceType, ref object __result)
         {
             IComponent component = __instance.Component;
-            __result = component != null && component.Site != null ? component.Site.GetService(serviceType) : services.GetService(serviceType);
+            __result = component != null && component.Site != null ? component.Site.GetService(serviceType) : null;
             return false;
         }
 
@@ -152,7 +149,7 @@ namespace FormsDesignerHost
             Application.EnableVisualStyles();
 
             DesignSurface surface = new DesignSurface();
-            AnswerActionListServices(surface);
+            AnswerActionListServices();
             AnnounceGridChanges();
             surface.BeginLoad(typeof(Form));
             IDesignerHost host = (IDesignerHost)surface.GetService(typeof(IDesignerHost));

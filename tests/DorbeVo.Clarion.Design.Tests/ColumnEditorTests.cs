@@ -160,7 +160,7 @@ namespace DorbeVo.Clarion.Design.Tests
         {
             using (DesignSurface surface = new DesignSurface())
             {
-                FormsDesignerHost.Program.AnswerActionListServices(surface);
+                FormsDesignerHost.Program.AnswerActionListServices();
                 surface.BeginLoad(typeof(Form));
                 IDesignerHost host = (IDesignerHost)surface.GetService(typeof(IDesignerHost));
                 UIService ui = new UIService();
