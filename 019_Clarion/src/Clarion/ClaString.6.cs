@@ -204,9 +204,9 @@ namespace Clarion
 					nDouble = -nDouble;
 				}
 				// Math.Round only accepts 0 to 15 digits, so any wider precision is left
-				// unrounded.
+				// unrounded. Halves round away from zero, as ROUND and decimals do.
 				if (nDec >= 0 && nDec <= 15)
-					nDouble = Math.Round(nDouble, nDec);
+					nDouble = Math.Round(nDouble, nDec, MidpointRounding.AwayFromZero);
 				strNumber = nDouble.ToString(new CultureInfo("en-US"));
 				if (nDec > 0) {
 					int nDiff = (int)Math.Floor(nDouble);
