@@ -426,5 +426,20 @@ namespace DorbeVo.Clarion.FileIO.Tests
             other.__CLA_CopyFrom(r);
             Assert.Equal(r.ID, other.ID);
         }
+
+        [Fact]
+        public unsafe void ZeroBytesReadAsNoDateAndNoTime()
+        {
+            ClaDate d = new ClaDate(80000);
+            ClaTime t = new ClaTime(360001);
+            fixed (sbyte* p = new sbyte[8])
+            {
+                CGroupBuffer buf = new CGroupBuffer(p, 8);
+                buf.GetClarion_ClaDate(ref d, 0);
+                buf.GetClarion_ClaTime(ref t, 4);
+            }
+            Assert.Equal(0, (int)d);
+            Assert.Equal(0, (int)t);
+        }
     }
 }

@@ -560,8 +560,8 @@ namespace Clarion
         unsafe public void GetClarion_ClaDate(ref ClaDate o, int iOffset)
         {
             // The bytes are day, month, year low, year high. Month is passed first, then day, then
-            // year. For 2024, bytes 2 and 3 hold 232 and 7.
-            o = new ClaDate(ClaDate.Date(((int)*(byte *)(m_Record + iOffset + 1)),
+            // year. For 2024, bytes 2 and 3 hold 232 and 7. No month is no date, 0.
+            o = new ClaDate(*(byte *)(m_Record + iOffset + 1) == 0 ? 0 : ClaDate.Date(((int)*(byte *)(m_Record + iOffset + 1)),
                 (int)*(byte *)(m_Record + iOffset), (int)((*(byte *)(m_Record + iOffset + 2)) + (*(byte *)(m_Record + iOffset + 3) << 8))));
 
         }
@@ -578,8 +578,9 @@ namespace Clarion
             int hundredth = *(byte *)(m_Record + iOffset);
 
             // Reverses the +1 removed on write. For example, 10:30:15.25 becomes 25 + 1500 +
-            // 180000 + 3600000 + 1 = 3781526.
-            o = new ClaTime(hundredth + (second * 100) + (minute * 60 * 100) + (hour * 60 * 60 * 100) + 1);
+            // 180000 + 3600000 + 1 = 3781526. Zero bytes are no time, 0.
+            int time = hundredth + (second * 100) + (minute * 60 * 100) + (hour * 60 * 60 * 100);
+            o = new ClaTime(time == 0 ? 0 : time + 1);
         }
 
         unsafe public void GetSystem_DateTime(ref DateTime o, int iOffset)
