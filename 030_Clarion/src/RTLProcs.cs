@@ -1985,7 +1985,7 @@ namespace Clarion
             try
             {
                 object value = regKey.OpenSubKey(keyName).GetValue(valueName, "");
-                retval = value is byte[] ? System.Text.Encoding.ASCII.GetString((byte[])value) : value.ToString();
+                retval = value is byte[] ? System.Text.Encoding.ASCII.GetString((byte[])value) : value is string[] ? String.Join("\0", (string[])value) : value.ToString();
             }
             catch (Exception) { retval = ""; }
             return retval;
@@ -2065,7 +2065,8 @@ namespace Clarion
             try
             {
                 using (RegistryKey key = RegistryKey.OpenBaseKey((RegistryHive)root, RegistryView.Default).OpenSubKey(keyName, true))
-                    key.SetValue(valueName, kind == RegistryValueKind.Binary ? (object)System.Text.Encoding.ASCII.GetBytes(value) : value, kind);
+                    key.SetValue(valueName, kind == RegistryValueKind.Binary ? (object)System.Text.Encoding.ASCII.GetBytes(value)
+                        : kind == RegistryValueKind.MultiString ? value.Split(new char[] { '\0' }, StringSplitOptions.RemoveEmptyEntries) : value, kind);
             }
             catch (Exception) { return 1; }
             return 0;

@@ -87,6 +87,9 @@ namespace DorbeVo.Clarion.Runtime.Procedures.Tests
                 // REG_BINARY (3): the text's bytes, read back as that text.
                 Assert.Equal(0, RTLProcs.PUTREG(currentUser, key, "Logo", "XYZ", new ClaAny(3)));
                 Assert.Equal("XYZ", RTLProcs.GETREG(currentUser, key, "Logo", type));
+                // REG_MULTI_SZ (7): strings parted by <0>, read back so.
+                Assert.Equal(0, RTLProcs.PUTREG(currentUser, key, "Towns", "Rome\0Oslo", new ClaAny(7)));
+                Assert.Equal("Rome\0Oslo", RTLProcs.GETREG(currentUser, key, "Towns", type));
             }
             finally
             {
