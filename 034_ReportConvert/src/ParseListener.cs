@@ -172,6 +172,7 @@ namespace ReportConvert
 						param.Name = item.Key;
 						param.ParameterType = ParameterType.String;
 						param.Description = item.Value.PromptMessage;
+						param.Value = item.Value.DefValue;
 						m_report.Parameters.Add(param);
 						IList<XRControl> controls;
 						if (m_bindings.TryGetValue(item.Key, out controls)) {

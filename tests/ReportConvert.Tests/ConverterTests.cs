@@ -120,20 +120,15 @@ public class ConverterTests
             p.WaitForExit();
     }
 
-    [Fact]
-    public void AConvertedReportPrintsTheRecordsOfItsViewsDataFile()
+    // What the first report of these reports and views prints, converted with Product of [FILES] over
+    // its data file, written by a program compiled with clc (Plum 110.50, Fig 0.75, Apple 12.50).
+    static string[] Print(params string[] reportsAndViews)
     {
         string dir = Path.Combine(Path.GetTempPath(), "txr" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir);
         string txr = Path.Combine(dir, "SHOP.TXR");
-        File.WriteAllText(txr, string.Join("\r\n", "[LIBRARY]", "  VERSION(1)", "", "[FILES]",
-            "Product FILE,DRIVER('TOPSPEED'),PRE(PRO),CREATE", "record RECORD", "Name STRING(20)", "Price DECIMAL(7,2)", "  END", "  END", "",
-            "[REPORTS]", "Products REPORT,AT(1000,1000,6000,9000)", "Total TOTAL(@n10.2),USE(PRO:Price),SUM",
-            "Brk BREAK(PRO:Price)", "  HEADER,AT(0,0,6000,300)", "    STRING(@n10.2),AT(2000,0,1000,200),USE(PRO:Price)", "  END", "  DETAIL,AT(0,0,6000,300)", "    STRING(@s20),AT(0,0,2000,200),USE(PRO:Name)", "    STRING(@n10.2),AT(2000,0,1000,200),USE(PRO:Price)", "  END",
-            "  FOOTER,AT(0,0,6000,300)", "    STRING(@n10.2),AT(2000,0,1000,200),USE(Total)", "  END", "  END",
-            "  FOOTER,AT(0,10000,6000,300)", "    STRING(@n10.2),AT(2000,0,1000,200),USE(Total)", "  END", "  END", "",
-            "[REPORTVIEWS]", "Products VIEW(Product),FILTER('PRO:Price > 1'),ORDER('PRO:Name')", "  END", ""));
-        // the view's data file, written by a program compiled with clc
+        File.WriteAllText(txr, string.Join("\r\n", new[] { "[LIBRARY]", "  VERSION(1)", "", "[FILES]",
+            "Product FILE,DRIVER('TOPSPEED'),PRE(PRO),CREATE", "record RECORD", "Name STRING(20)", "Price DECIMAL(7,2)", "  END", "  END", "" }.Concat(reportsAndViews)));
         File.WriteAllText(Path.Combine(dir, "prog.cln"), string.Join("\r\n", "  PROGRAM", "  MAP", "  END",
             "Product FILE,DRIVER('TOPSPEED'),NAME('Product.TPS'),PRE(PRO),CREATE", "record RECORD", "Name CLASTRING(20)", "Price CLADECIMAL(7,2)", "  END", "  END",
             "  CODE", "  CREATE(Product)", "  OPEN(Product)", "  PRO:Name = 'Plum'", "  PRO:Price = 110.5", "  ADD(Product)",
@@ -150,7 +145,30 @@ public class ConverterTests
             report = XtraReport.FromStream(ms, true);
         string output = Path.Combine(dir, "products.txt");
         report.ExportToText(output);
+        return File.ReadAllLines(output);
+    }
+
+    [Fact]
+    public void AConvertedReportPrintsTheRecordsOfItsViewsDataFile()
+    {
+        string[] lines = Print("[REPORTS]", "Products REPORT,AT(1000,1000,6000,9000)", "Total TOTAL(@n10.2),USE(PRO:Price),SUM",
+            "Brk BREAK(PRO:Price)", "  HEADER,AT(0,0,6000,300)", "    STRING(@n10.2),AT(2000,0,1000,200),USE(PRO:Price)", "  END", "  DETAIL,AT(0,0,6000,300)", "    STRING(@s20),AT(0,0,2000,200),USE(PRO:Name)", "    STRING(@n10.2),AT(2000,0,1000,200),USE(PRO:Price)", "  END",
+            "  FOOTER,AT(0,0,6000,300)", "    STRING(@n10.2),AT(2000,0,1000,200),USE(Total)", "  END", "  END",
+            "  FOOTER,AT(0,10000,6000,300)", "    STRING(@n10.2),AT(2000,0,1000,200),USE(Total)", "  END", "  END", "",
+            "[REPORTVIEWS]", "Products VIEW(Product),FILTER('PRO:Price > 1'),ORDER('PRO:Name')", "  END", "");
+
         // groups in the order of the prices' numbers; a total without RESET runs on over the breaks
-        Assert.Equal(new[] { "     12.50", "Apple      12.50", "     12.50", "    110.50", "Plum     110.50", "    123.00", "    123.00" }, File.ReadAllLines(output));
+        Assert.Equal(new[] { "     12.50", "Apple      12.50", "     12.50", "    110.50", "Plum     110.50", "    123.00", "    123.00" }, lines);
+    }
+
+    [Fact]
+    public void ARuntimeParametersValuePrintsAndFiltersTheView()
+    {
+        string[] lines = Print("[REPORTS]", "Products REPORT,AT(1000,1000,6000,9000)", "MaxPrice RUNTIME(@n10.2),VALUE('20')",
+            "  HEADER,AT(0,0,6000,300)", "    STRING(@n10.2),AT(0,0,1000,200),USE(MaxPrice)", "    STRING(@n3),AT(5000,0,500,200),PAGENO", "  END",
+            "  DETAIL,AT(0,0,6000,300)", "    STRING(@s20),AT(0,0,2000,200),USE(PRO:Name)", "  END", "  END", "",
+            "[REPORTVIEWS]", "Products VIEW(Product),FILTER('PRO:Price << MaxPrice'),ORDER('PRO:Name')", "  END", "");
+
+        Assert.Equal(new[] { "     20.00 1", "Apple", "Fig" }, lines);
     }
 }
