@@ -70,6 +70,8 @@ namespace Clarion
 					double r;
 					if(value is System.Double)
 						r = (double) value;
+					else if (value is bool) // a logical value is 1 or 0, as the language's comparisons give
+						r = (bool) value ? 1 : 0;
 					else
 						r = RTLSupport.CastStringToReal(Convert.ToString(value, CultureInfo.InvariantCulture));
 					return ClaString.Format(r, pict);

@@ -199,7 +199,8 @@ namespace ReportConvert
 						// for this report must already have been parsed.
 						field.DataSource = m_report.DataSource;
 						field.DataMember = m_report.DataMember;
-						field.Expression = item.Value.ValueExpression;
+						// a conditional formula (IF, THEN, ELSE) gives the THEN value where IF holds, else the ELSE value
+						field.Expression = item.Value.ValueExpression ?? "CHOOSE(" + item.Value.IfExpression + ", " + item.Value.ThenExpression + ", " + (item.Value.ElseExpression ?? "''") + ")";
 						field.Name = item.Key;
 						m_report.CalculatedFields.Add(field);
 						IList<XRControl> controls;
