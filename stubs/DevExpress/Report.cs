@@ -380,6 +380,8 @@ namespace DevExpress.XtraReports.UI
                 w.WriteAttributeString("Name", Name ?? "");
                 w.WriteAttributeString("FilterString", FilterString ?? "");
                 w.WriteAttributeString("DataMember", DataMember ?? "");
+                w.WriteAttributeString("PaperKind", PaperKind.ToString());
+                w.WriteAttributeString("Page", string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3},{4},{5}", PageWidth, PageHeight, Margins.Left, Margins.Right, Margins.Top, Margins.Bottom));
                 foreach (Parameter p in parameters)
                 {
                     w.WriteStartElement("Parameter");
@@ -478,6 +480,11 @@ namespace DevExpress.XtraReports.UI
             report.Name = root.GetAttribute("Name");
             report.FilterString = root.GetAttribute("FilterString");
             report.DataMember = root.GetAttribute("DataMember");
+            report.PaperKind = (PaperKind)Enum.Parse(typeof(PaperKind), root.GetAttribute("PaperKind"));
+            int[] page = Array.ConvertAll(root.GetAttribute("Page").Split(','), delegate(string n) { return int.Parse(n, CultureInfo.InvariantCulture); });
+            report.PageWidth = page[0];
+            report.PageHeight = page[1];
+            report.Margins = new Margins(page[2], page[3], page[4], page[5]);
             foreach (XmlElement e in root.SelectNodes("Parameter"))
             {
                 Parameter p = new Parameter();

@@ -14,7 +14,7 @@ public class ConverterTests
         "  VERSION(1)\r\n" +
         "\r\n" +
         "[REPORTS]\r\n" +
-        "Customers REPORT,AT(1000,1000,6000,9000)\r\n" +
+        "Customers REPORT,AT(1000,1000,6000,9000),PAPER(9),MARGINS(500,600,700,800)\r\n" +
         "  HEADER,AT(1000,1000,6000,500)\r\n" +
         "    STRING('Customer list'),AT(0,0,3000,200)\r\n" +
         "  END\r\n" +
@@ -59,6 +59,8 @@ public class ConverterTests
         Assert.Equal("Table.Name", name.DataBindings["Text"].DataMember);
         Assert.Equal("@s20", name.DataBindings["Text"].FormatString);
         Assert.Equal("Customer list", report.Bands[BandKind.PageHeader].Controls.Single().Text);
+        Assert.Equal(System.Drawing.Printing.PaperKind.A4, report.PaperKind);
+        Assert.Equal(new System.Drawing.Printing.Margins(50, 70, 60, 80), report.Margins);
     }
 
     [Fact]
