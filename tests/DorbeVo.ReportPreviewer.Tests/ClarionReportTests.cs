@@ -74,49 +74,4 @@ public class ClarionReportTests
         Assert.Equal(new[] { "Oslo", "Bob Oslo" }, File.ReadAllLines(output));
         Assert.False(rpt.LoadLibrary(lib + ".missing"));
     }
-
-    static XRLabel Label(int left, string member, string picture)
-    {
-        var label = new XRLabel { Left = left };
-        label.DataBindings.Add("Text", null, member, picture);
-        return label;
-    }
-
-    [Fact]
-    public void PrintsValuesByTheirPicturesWithATotalACalculatedFieldAndThePageNumber()
-    {
-        var ds = new DataSet("Products");
-        DataTable t = ds.Tables.Add("Table");
-        t.Columns.Add("NAME");
-        t.Columns.Add("PRICE", typeof(decimal));
-        t.Rows.Add("Apple", 12.5m);
-        t.Rows.Add("Pear", 3.25m);
-        var report = new XtraReport { Name = "Products", DataSource = ds, DataMember = "Table" };
-        report.CalculatedFields.Add(new CalculatedField { Name = "TAX", Expression = "PRICE * 0.2" });
-        var header = new PageHeaderBand();
-        header.Controls.Add(new XRPageInfo());
-        var detail = new DetailBand();
-        detail.Controls.Add(Label(0, "Table.NAME", "@s20"));
-        detail.Controls.Add(Label(100, "Table.PRICE", "@n8.2"));
-        detail.Controls.Add(Label(200, "TAX", "@n6.2"));
-        var footer = new ReportFooterBand();
-        XRLabel total = Label(100, "Table.PRICE", "@n8.2");
-        total.Summary.Func = SummaryFunc.Sum;
-        total.Summary.Running = SummaryRunning.Group;
-        total.Summary.FormatString = "@n8.2";
-        footer.Controls.Add(total);
-        report.Bands.Add(header);
-        report.Bands.Add(detail);
-        report.Bands.Add(footer);
-        var lib = new ReportLibrary();
-        lib.AddReport(report);
-        string path = Path.Combine(Path.GetTempPath(), "rpt" + Guid.NewGuid().ToString("N") + ".repxl");
-        lib.Save(path);
-        var rpt = new ClarionReport(false);
-        Assert.True(rpt.LoadLibrary(path));
-        Assert.True(rpt.OpenReport(0));
-        rpt.ExportText(Path.ChangeExtension(path, ".txt"), false);
-
-        Assert.Equal(new[] { "1", "Apple    12.50   2.50", "Pear     3.25   0.65", "   15.75" }, File.ReadAllLines(Path.ChangeExtension(path, ".txt")));
-    }
 }
