@@ -555,49 +555,12 @@ namespace ReportConvert
 			descr.Joins = m_joins;
 			m_joins = null;
 
-			List<string> usedFilenames = new List<string>();
-			List<string> descriptors = new List<string>();
-			List<RWPictureInfo> pictures = new List<RWPictureInfo>();
-			
-			List<RWPath> paths = new List<RWPath>();
 			// Table files are expected next to the dictionary, or next to the old library when no
 			// dictionary name is given. Each file's path is the directory plus the table label
 			// plus ".TPS".
 			string directory = Path.GetDirectoryName(string.IsNullOrEmpty(m_dictFileName) ? m_oldLibFileName : m_dictFileName);
 
-			foreach (string filename in descr.GetUsedFiles()) {
-				// Count is read before Find, and the value itself is not used.
-				int count = m_dictFile.Tables.Count; //to warm dictionary
-				DDFile currTable = m_dictFile.Tables.Find(filename) as DDFile;
-				if (currTable != null) {
-					RWPath path = new RWPath();
-					string relPath = filename + ".TPS";
-					path.Mask = filename;
-					path.Path = Path.Combine(directory, relPath);
-					path.IsRelative = false;
-					paths.Add(path);
-					
-					string clipboardData = currTable.ToClipBoard(0, DictionaryItemClipboardFormat.Win32FileStructure, false, null);
-					if (clipboardData != null) {
-						usedFilenames.Add(filename);
-						descriptors.Add(clipboardData);
-					}
-
-					FillPictures(pictures, currTable.Fields);
-				}
-				else {
-					// Every file used by the view must exist in the dictionary. Otherwise the
-					// conversion stops.
-					throw new InvalidDataException("File : " + filename + " is not found in the dictionary");
-				}
-			}
-			
-			descr.FilePaths = paths.ToArray();
-			descr.DictName = m_dictFileName;
-			descr.DescrFileNames = usedFilenames.ToArray();
-			descr.FileDescriptors = descriptors.ToArray();
-			descr.Pictures = pictures.ToArray();
-			descr.Modified = m_dictFile.Audit.Modified;
+			descr.FillFiles(m_dictFile, m_dictFileName, directory);
 			descr.Filter = filter;
 			descr.Order = order;
 			DynFileAdapter tableAdapter = new DynFileAdapter
@@ -1488,21 +1451,6 @@ namespace ReportConvert
 			}
 		}
 
-		/// <summary>
-		/// This walks GROUP fields recursively and collects the screen picture of every leaf field
-		/// that has one.
-		/// </summary>
-		private void FillPictures(List<RWPictureInfo> pictures,  IEnumerable<DDField> fields)
-		{
-			foreach (DDField field in fields) {
-				if (field.DataType == DdFieldType.GROUP) {
-					FillPictures(pictures, ((IFieldContainer)field).Fields);
-				}
-				else if (!string.IsNullOrEmpty(field.ScreenPicture)) {
-					pictures.Add(new RWPictureInfo(field.Name, field.ScreenPicture));
-				}
-			}
-		}
 		#endregion
 
 		#region private fields

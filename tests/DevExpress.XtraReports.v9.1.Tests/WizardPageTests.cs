@@ -29,7 +29,7 @@ public class WizardPageTests
                 if (dlg == null)
                     return;
                 timer.Stop();
-                dlg.Controls.OfType<TextBox>().First().Text = "CUSTOMER";
+                dlg.Controls.OfType<ComboBox>().Single().Text = "CUSTOMER";
                 dlg.Controls.OfType<Button>().First(b => b.Text == "OK").PerformClick();
             };
             timer.Start();

@@ -33,8 +33,9 @@ public class RWClassesTests
                 return;
             timer.Stop();
             TextBox[] boxes = dlg.Controls.OfType<TextBox>().ToArray();
-            seenOldFile = boxes[0].Text == "ORDERS";
-            boxes[0].Text = "CUSTOMER";
+            ComboBox file = dlg.Controls.OfType<ComboBox>().Single();
+            seenOldFile = file.Text == "ORDERS";
+            file.Text = "CUSTOMER";
             boxes[1].Text = "CUS:City = 'Rome'";
             dlg.Controls.OfType<Button>().First(b => b.Text == "OK").PerformClick();
         };

@@ -1,7 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
+using DevExpress.Utils;
+using DevExpress.XtraEditors;
+using DevExpress.XtraReports.Design;
 using DevExpress.XtraReports.UI;
 using DorbeVo.DataDictionary;
 using ReportConvert;
@@ -183,5 +188,50 @@ public class ConverterTests
             "[REPORTVIEWS]", "Products VIEW(Product),ORDER('PRO:Name')", "  END", "");
 
         Assert.Equal(new[] { "Apple dear   1", "Fig cheap   0", "Plum dear   0" }, lines);
+    }
+
+    [Fact]
+    public void TheWizardsDataSourceReadsTheFileOfTheTablePickedInItsDictionary()
+    {
+        string dir, dct = CustomerDictionary(out dir);
+        // the table's data file, written by a program compiled with clc
+        File.WriteAllText(Path.Combine(dir, "prog.cln"), string.Join("\r\n", "  PROGRAM", "  MAP", "  END",
+            "Customer FILE,DRIVER('TOPSPEED'),NAME('Customer.TPS'),PRE(CUS),CREATE", "record RECORD", "Name CLASTRING(20)", "  END", "  END",
+            "  CODE", "  CREATE(Customer)", "  OPEN(Customer)", "  CUS:Name = 'Ann'", "  ADD(Customer)", "  CUS:Name = 'Bob'", "  ADD(Customer)", "  CLOSE(Customer)", ""));
+        string bin = AppDomain.CurrentDomain.BaseDirectory;
+        Run(Path.Combine(bin, "../../../../../024_ClarionCompiler/clc/bin", new DirectoryInfo(bin).Parent.Name, "net48/clc.exe"), "prog.cln", dir);
+        Run(Path.Combine(dir, "prog.exe"), "", dir);
+        var runner = new XRWizardRunnerBase();
+
+        // The schema dialog opens modally: a timer names the dictionary and its table and presses OK,
+        // then closes whatever else opens (a message box).
+        bool configured = false;
+        using (var timer = new Timer { Interval = 100 })
+        using (var wizard = new WizardForm { Page = new WizPageConfigClarion(runner) })
+        {
+            timer.Tick += delegate
+            {
+                Form dlg = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal);
+                if (dlg == null)
+                    return;
+                if (configured)
+                {
+                    dlg.Close();
+                    return;
+                }
+                configured = true;
+                dlg.Controls.OfType<TextBox>().First().Text = dct;
+                foreach (ComboBox file in dlg.Controls.OfType<ComboBox>())
+                    file.Text = "Customer";
+                dlg.Controls.OfType<Button>().First(b => b.Text == "OK").PerformClick();
+            };
+            wizard.Show();
+            timer.Start();
+            wizard.Page.Controls.OfType<SimpleButton>().Single().PerformClick();
+            wizard.Controls.OfType<FlowLayoutPanel>().Single().Controls.OfType<Button>().First(b => b.Text == "Next >").PerformClick();
+        }
+
+        DataSet ds = ((NewXtraReportStandardBuilderWizard)runner.Wizard).Dataset;
+        Assert.Equal(new[] { "Ann", "Bob" }, ds.Tables[0].Rows.Cast<DataRow>().Select(r => r[0].ToString().Trim()));
     }
 }

@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Xml.Serialization;
+using DorbeVo.DataDictionary;
+using DdFieldType = DorbeVo.DataDictionary.Design.FieldType;
 
 namespace RWClasses
 {
@@ -31,6 +34,69 @@ namespace RWClasses
         files.Add(File);
       AddJoinFiles(Joins, files);
       return files.ToArray();
+    }
+
+    /// <summary>
+    /// Describes every file the view uses from the dictionary dictName names: its structure as the
+    /// dictionary writes it for a FILE, its path (the file's label plus ".TPS" in directory) and
+    /// the pictures of its fields.
+    /// </summary>
+    public void FillFiles(DDDataDictionary dict, string dictName, string directory)
+    {
+      List<string> usedFilenames = new List<string>();
+      List<string> descriptors = new List<string>();
+      List<RWPictureInfo> pictures = new List<RWPictureInfo>();
+      List<RWPath> paths = new List<RWPath>();
+
+      foreach (string filename in GetUsedFiles()) {
+        // Count is read before Find, and the value itself is not used.
+        int count = dict.Tables.Count; //to warm dictionary
+        DDFile currTable = dict.Tables.Find(filename) as DDFile;
+        if (currTable != null) {
+          RWPath path = new RWPath();
+          string relPath = filename + ".TPS";
+          path.Mask = filename;
+          path.Path = Path.Combine(directory, relPath);
+          path.IsRelative = false;
+          paths.Add(path);
+
+          string clipboardData = currTable.ToClipBoard(0, DorbeVo.DataDictionary.Design.DictionaryItemClipboardFormat.Win32FileStructure, false, null);
+          if (clipboardData != null) {
+            usedFilenames.Add(filename);
+            descriptors.Add(clipboardData);
+          }
+
+          FillPictures(pictures, currTable.Fields);
+        }
+        else {
+          // Every file used by the view must exist in the dictionary. Otherwise the
+          // conversion stops (the schema dialog says so and stays open).
+          throw new InvalidDataException("File : " + filename + " is not found in the dictionary");
+        }
+      }
+
+      FilePaths = paths.ToArray();
+      DictName = dictName;
+      DescrFileNames = usedFilenames.ToArray();
+      FileDescriptors = descriptors.ToArray();
+      Pictures = pictures.ToArray();
+      Modified = dict.Audit.Modified;
+    }
+
+    /// <summary>
+    /// This walks GROUP fields recursively and collects the screen picture of every leaf field
+    /// that has one.
+    /// </summary>
+    private static void FillPictures(List<RWPictureInfo> pictures,  IEnumerable<DDField> fields)
+    {
+      foreach (DDField field in fields) {
+        if (field.DataType == DdFieldType.GROUP) {
+          FillPictures(pictures, ((IFieldContainer)field).Fields);
+        }
+        else if (!string.IsNullOrEmpty(field.ScreenPicture)) {
+          pictures.Add(new RWPictureInfo(field.Name, field.ScreenPicture));
+        }
+      }
     }
 
     private static void AddJoinFiles(List<RWJoin> joins, List<string> files)

@@ -1,17 +1,21 @@
 using System;
 using System.Drawing;
+using System.IO;
 using System.Windows.Forms;
+using DorbeVo.DataDictionary;
 
 namespace RWClasses
 {
   /// <summary>
-  /// SchemaDlg edits a view descriptor: its primary file, filter and order.
+  /// SchemaDlg edits a view descriptor: its dictionary, primary file, filter and order.
   /// </summary>
   public class SchemaDlg : Form
   {
     private RWViewDescriptor m_View;
     private bool m_MayEmpty;
-    private TextBox txtFile = new TextBox();
+    private TextBox txtDict = new TextBox();
+    private Button btnDict = new Button();
+    private ComboBox txtFile = new ComboBox();
     private TextBox txtFilter = new TextBox();
     private TextBox txtOrder = new TextBox();
     private Button btnOK = new Button();
@@ -23,15 +27,22 @@ namespace RWClasses
       FormBorderStyle = FormBorderStyle.FixedDialog;
       MinimizeBox = MaximizeBox = false;
       StartPosition = FormStartPosition.CenterParent;
-      ClientSize = new Size(360, 150);
-      AddRow("&File:", txtFile, 12);
-      AddRow("F&ilter:", txtFilter, 42);
-      AddRow("&Order:", txtOrder, 72);
+      ClientSize = new Size(360, 180);
+      AddRow("&Dictionary:", txtDict, 12);
+      txtDict.Validated += new EventHandler(txtDict_Validated);
+      txtDict.Width -= 30;
+      btnDict.Text = "...";
+      btnDict.SetBounds(324, 11, 24, 22);
+      btnDict.Click += new EventHandler(btnDict_Click);
+      Controls.Add(btnDict);
+      AddRow("&File:", txtFile, 42);
+      AddRow("F&ilter:", txtFilter, 72);
+      AddRow("&Order:", txtOrder, 102);
       btnOK.Text = "OK";
-      btnOK.SetBounds(192, 112, 75, 25);
+      btnOK.SetBounds(192, 142, 75, 25);
       btnOK.Click += new EventHandler(btnOK_Click);
       btnCancel.Text = "Cancel";
-      btnCancel.SetBounds(273, 112, 75, 25);
+      btnCancel.SetBounds(273, 142, 75, 25);
       btnCancel.DialogResult = DialogResult.Cancel;
       Controls.Add(btnOK);
       Controls.Add(btnCancel);
@@ -39,7 +50,7 @@ namespace RWClasses
       CancelButton = btnCancel;
     }
 
-    private void AddRow(string caption, TextBox box, int top)
+    private void AddRow(string caption, Control box, int top)
     {
       Label label = new Label();
       label.Text = caption;
@@ -55,6 +66,7 @@ namespace RWClasses
       set
       {
         m_View = value;
+        txtDict.Text = value == null ? "" : value.DictName;
         txtFile.Text = value == null ? "" : value.File;
         txtFilter.Text = value == null ? "" : value.Filter;
         txtOrder.Text = value == null ? "" : value.Order;
@@ -66,6 +78,49 @@ namespace RWClasses
     {
       get { return m_MayEmpty; }
       set { m_MayEmpty = value; }
+    }
+
+    private void btnDict_Click(object sender, EventArgs e)
+    {
+      using (OpenFileDialog dlg = new OpenFileDialog())
+      {
+        dlg.Filter = "Dictionary (*.dct)|*.dct;*.DCT|All files (*.*)|*.*";
+        if (dlg.ShowDialog(this) == DialogResult.OK)
+        {
+          txtDict.Text = dlg.FileName;
+          txtDict_Validated(sender, e);
+        }
+      }
+    }
+
+    /// <summary>The dictionary named in the dialog, opened to read; null (and said when asked) when it cannot be.</summary>
+    private DataDictionaryUser OpenDictionary(bool say)
+    {
+      DataDictionaryUser user = null;
+      try
+      {
+        user = new DataDictionaryUser(Path.GetFullPath(txtDict.Text.Trim()), true);
+      }
+      catch (Exception)
+      {
+      }
+      if (user != null && user.IsOpen)
+        return user;
+      if (say)
+        MessageBox.Show(CRWErr.GetStr(RWErrorMsg.ER_OpenDict), CRWErr.GetStr(RWErrorMsg.ER_Error), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+      return null;
+    }
+
+    /// <summary>The file is picked from the tables of the dictionary.</summary>
+    private void txtDict_Validated(object sender, EventArgs e)
+    {
+      txtFile.Items.Clear();
+      DataDictionaryUser user = txtDict.Text.Trim().Length == 0 ? null : OpenDictionary(false);
+      if (user == null)
+        return;
+      foreach (DDBaseFile table in ((DDDataDictionary)user.DataDictionary).Tables)
+        txtFile.Items.Add(table.Name);
+      user.Close();
     }
 
     private void btnOK_Click(object sender, EventArgs e)
@@ -80,6 +135,27 @@ namespace RWClasses
       m_View.File = txtFile.Text.Trim();
       m_View.Filter = txtFilter.Text;
       m_View.Order = txtOrder.Text;
+      // with a dictionary the view gets what the converter gives it: each file's structure, path and pictures
+      if (txtDict.Text.Trim().Length > 0)
+      {
+        DataDictionaryUser user = OpenDictionary(true);
+        if (user == null)
+          return;
+        try
+        {
+          string dictName = Path.GetFullPath(txtDict.Text.Trim());
+          m_View.FillFiles((DDDataDictionary)user.DataDictionary, dictName, Path.GetDirectoryName(dictName));
+        }
+        catch (InvalidDataException err)
+        {
+          MessageBox.Show(err.Message, CRWErr.GetStr(RWErrorMsg.ER_Error), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+          return;
+        }
+        finally
+        {
+          user.Close();
+        }
+      }
       DialogResult = DialogResult.OK;
     }
   }
