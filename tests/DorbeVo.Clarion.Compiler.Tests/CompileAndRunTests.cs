@@ -300,6 +300,41 @@ Det    DETAIL,AT(0,0,6000,300)
         }
 
         [Fact]
+        public void DecimalLocalsUsedByAReportAreReadAsTheirValues()
+        {
+            string output = CompileAndRun(
+@"  PROGRAM
+  MAP
+Sum  PROCEDURE
+  END
+  CODE
+  Sum()
+
+Sum PROCEDURE
+A  CLADECIMAL(9,2)
+B  CLADECIMAL(9,2)
+R  REAL
+N  LONG
+Rpt  REPORT,AT(1000,1000,6000,9000),THOUS
+Det    DETAIL,AT(0,0,6000,300)
+         STRING(@n12.2),AT(0,0),USE(A)
+         STRING(@n12.2),AT(2000,0),USE(B)
+         STRING(@n5),AT(4000,0),USE(N)
+       END
+     END
+  CODE
+  A = 12.75
+  R = 10.5
+  IF A > R THEN System.Console.WriteLine('A > R').
+  N = A
+  R = A
+  B = -A
+  System.Console.WriteLine(N & ' ' & R & ' ' & B & ' ' & FORMAT(A, @n6.2))
+");
+            Assert.Equal("A > R\n12 12.75 -12.75  12.75\n", output);
+        }
+
+        [Fact]
         public void SyntaxErrorIsReportedWithItsLineAndNothingIsMade()
         {
             string output;

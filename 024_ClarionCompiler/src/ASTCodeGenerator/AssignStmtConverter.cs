@@ -349,6 +349,8 @@ namespace ClarionCompiler.ASTCodeGenerator
         {
             CodeExpression oLeftExpr = CASTExprConverter.Convert(m_oLeftExpr);
             CodeExpression oRightExpr = CASTExprConverter.Convert(m_oRightExpr);
+            if (TypeConverter.IsWrappedReferenceExpr(m_oRightExpr))
+                oRightExpr = new CodeCastExpression(new ClaCodeTypeReference(TypeConverter.GetSysTypeByClaType(m_eRightType)), oRightExpr);
 
             CodeExpression oEqualsExpr = TypeConverter.ConvertExpr(m_oLeftType, m_oRightType, oRightExpr, true);
 

@@ -357,6 +357,8 @@ namespace ClarionCompiler.ASTCodeGenerator
 
             oInner = Convert(oExpr.Expr);
             oInnerType = oExpr.Expr.GetExprType();
+            if (TypeConverter.IsWrappedReferenceExpr(oExpr.Expr))
+                oInner = new CodeCastExpression(new ClaCodeTypeReference(TypeConverter.GetSysTypeByClaType(oInnerType.InternalType)), oInner);
             oResType = oExpr.GetExprType();
 
             switch (oExpr.Operator)
