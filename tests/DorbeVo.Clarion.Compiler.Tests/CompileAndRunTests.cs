@@ -335,6 +335,49 @@ Det    DETAIL,AT(0,0,6000,300)
         }
 
         [Fact]
+        public void ReportTotalWithResetRestartsAtItsBreak()
+        {
+            string output = CompileAndRun(
+@"  PROGRAM
+  MAP
+PrintIt  PROCEDURE
+  END
+PrevQ  QUEUE
+File     CLASTRING(260)
+       END
+  CODE
+  PrintIt()
+
+PrintIt PROCEDURE
+Cust  CLASTRING(10)
+Amt   CLADECIMAL(9,2)
+Tot   ANY
+I     SIGNED
+Rpt  REPORT,AT(1000,1000,6000,9000),THOUS,PREVIEW(PrevQ)
+Brk    BREAK(Cust)
+Det      DETAIL,AT(0,0,6000,300),USE(?Det)
+           STRING(@n12.2),AT(0,0),USE(Amt)
+         END
+         FOOTER,AT(0,0,6000,300)
+           STRING(@n12.2),AT(0,0),USE(Amt),SUM(Tot),TALLY(Det),RESET(Brk)
+         END
+       END
+     END
+  CODE
+  OPEN(Rpt)
+  LOOP I = 1 TO 3
+    Cust = CHOOSE(I = 1, 'Acme', 'Bolt')
+    Amt = I * 1.25
+    PRINT(Det)
+  END
+  ENDPAGE(Rpt)
+  System.Console.WriteLine('Bolt ' & Tot)
+  CLOSE(Rpt)
+");
+            Assert.Equal("Bolt 6.25\n", output);
+        }
+
+        [Fact]
         public void SyntaxErrorIsReportedWithItsLineAndNothingIsMade()
         {
             string output;

@@ -241,7 +241,14 @@ public class CASTDeclarationCollection : Hashtable, IComparable
 						// A property and a non-property may not share one overload list; mixing
 						// them in either direction is reported as already defined.
 						if (oProcs[0] is CASTPropertyDecl && !(oDecl is CASTPropertyDecl))
+						{
+							// A reflected method named as a reflected property but for its case (a
+							// report STRING's Reset and its attribute RESET) is left out: the
+							// language does not tell them apart, and the property, loaded first, stays.
+							if (oDecl.Pos == null && ((CASTElement)oProcs[0]).Pos == null)
+								return ;
 							oDecl.HandleAlreadyDefined(strName, oProcs[0] as CASTElement) ;
+						}
 						if (!(oProcs[0] is CASTPropertyDecl) && oDecl is CASTPropertyDecl) 
 							oDecl.HandleAlreadyDefined(strName, oProcs[0] as CASTElement) ;
 					}
