@@ -22,8 +22,9 @@ namespace DorbeVo.Clarion.Runtime.Classes.Tests
             Assert.Equal(" $1,234.50", ClaString.Format(1234.5, "@N$10.2"));
             Assert.Equal("00005", ClaString.Format(5, "@N05"));
             Assert.Equal("          ", ClaString.Format(0, "@N10.2B"));
-            // halves round away from zero, as ROUND does
-            Assert.Equal("      0.13", ClaString.Format(0.125, "@N10.2"));
+            // halves of the decimal shown (1.005 is 1.00499... as a double) round away from zero,
+            // as ROUND and decimals do
+            Assert.Equal("      1.01", ClaString.Format(1.005, "@N10.2"));
         }
 
         [Fact]

@@ -204,9 +204,10 @@ namespace Clarion
 					nDouble = -nDouble;
 				}
 				// Math.Round only accepts 0 to 15 digits, so any wider precision is left
-				// unrounded. Halves round away from zero, as ROUND and decimals do.
-				if (nDec >= 0 && nDec <= 15)
-					nDouble = Math.Round(nDouble, nDec, MidpointRounding.AwayFromZero);
+				// unrounded; a value past decimal's range has no fraction. Halves of the decimal the
+				// value shows round away from zero, as ROUND and decimals do (1.005 gives 1.01).
+				if (nDec >= 0 && nDec <= 15 && nDouble < 1e28)
+					nDouble = (double)Math.Round((decimal)nDouble, nDec, MidpointRounding.AwayFromZero);
 				strNumber = nDouble.ToString(new CultureInfo("en-US"));
 				if (nDec > 0) {
 					int nDiff = (int)Math.Floor(nDouble);
