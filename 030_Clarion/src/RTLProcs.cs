@@ -2064,7 +2064,7 @@ namespace Clarion
             RegistryValueKind kind = (RegistryValueKind)RTLSupport.CastObjectToUInt(valueType.Value);
             try
             {
-                using (RegistryKey key = RegistryKey.OpenBaseKey((RegistryHive)root, RegistryView.Default).OpenSubKey(keyName, true))
+                using (RegistryKey key = RegistryKey.OpenBaseKey((RegistryHive)root, RegistryView.Default).CreateSubKey(keyName))
                     key.SetValue(valueName, kind == RegistryValueKind.Binary ? (object)System.Text.Encoding.ASCII.GetBytes(value)
                         : kind == RegistryValueKind.MultiString ? value.Split(new char[] { '\0' }, StringSplitOptions.RemoveEmptyEntries) : value, kind);
             }

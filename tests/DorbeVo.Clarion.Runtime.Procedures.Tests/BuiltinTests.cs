@@ -76,9 +76,10 @@ namespace DorbeVo.Clarion.Runtime.Procedures.Tests
             string key = @"Software\ProcsTests-" + Guid.NewGuid().ToString("N");
             try
             {
-                Assert.Equal(0, RTLProcs.PUTREG(currentUser, key, "Title", "Orders"));
-                // REG_DWORD (4): the text is kept as a number and read back with its type.
+                // REG_DWORD (4), into a key not there yet: the key is made, the text is kept as a
+                // number and read back with its type.
                 Assert.Equal(0, RTLProcs.PUTREG(currentUser, key, "Width", "640", new ClaAny(4)));
+                Assert.Equal(0, RTLProcs.PUTREG(currentUser, key, "Title", "Orders"));
                 ClaAny type = new ClaAny(0);
                 Assert.Equal("640", RTLProcs.GETREG(currentUser, key, "Width", type));
                 Assert.Equal(4u, type.Value);
