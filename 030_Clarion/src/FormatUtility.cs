@@ -42,6 +42,8 @@ namespace Clarion
                 if (!bSuppor)
                     throw new System.NotSupportedException(sMsg);
 
+				if (value is bool) // a logical value is 1 or 0, as the language's comparisons give, under any picture
+					value = (bool) value ? 1 : 0;
 				if(ClaString.IsStringPicture(pict))
 				{
 					string s = Convert.ToString(value, CultureInfo.InvariantCulture);
@@ -70,8 +72,6 @@ namespace Clarion
 					double r;
 					if(value is System.Double)
 						r = (double) value;
-					else if (value is bool) // a logical value is 1 or 0, as the language's comparisons give
-						r = (bool) value ? 1 : 0;
 					else
 						r = RTLSupport.CastStringToReal(Convert.ToString(value, CultureInfo.InvariantCulture));
 					return ClaString.Format(r, pict);

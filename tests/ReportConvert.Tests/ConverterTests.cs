@@ -184,10 +184,10 @@ public class ConverterTests
     {
         string[] lines = Print("[REPORTS]", "Products REPORT,AT(1000,1000,6000,9000)",
             "Kind FORMULA(@s5),IF('PRO:Price > 10'),THEN('''dear'''),ELSE('''cheap''')", "Mid FORMULA(@n3),VALUE('PRO:Price > 1 and PRO:Price << 100')",
-            "  DETAIL,AT(0,0,6000,300)", "    STRING(@s20),AT(0,0,2000,200),USE(PRO:Name)", "    STRING(@s5),AT(2000,0,500,200),USE(Kind)", "    STRING(@n3),AT(2500,0,500,200),USE(Mid)", "  END", "  END", "",
+            "  DETAIL,AT(0,0,6000,300)", "    STRING(@s20),AT(0,0,2000,200),USE(PRO:Name)", "    STRING(@s5),AT(2000,0,500,200),USE(Kind)", "    STRING(@n3),AT(2500,0,500,200),USE(Mid)", "    STRING(@s3),AT(3000,0,500,200),USE(Mid)", "  END", "  END", "",
             "[REPORTVIEWS]", "Products VIEW(Product),ORDER('PRO:Name')", "  END", "");
 
-        Assert.Equal(new[] { "Apple dear   1", "Fig cheap   0", "Plum dear   0" }, lines);
+        Assert.Equal(new[] { "Apple dear   1 1", "Fig cheap   0 0", "Plum dear   0 0" }, lines);
     }
 
     [Fact]
