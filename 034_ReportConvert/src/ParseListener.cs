@@ -131,6 +131,7 @@ namespace ReportConvert
 			m_report.PaperKind = paper.GetPaperKind();
 			m_report.PageWidth = paper.width.HasValue ? paper.width.Value / 10 : m_report.PageWidth;
 			m_report.PageHeight = paper.height.HasValue ? paper.height.Value / 10 : m_report.PageHeight;
+			m_report.Landscape = landscape;
 			if (fontInfo.Color.HasValue) {
 				m_report.ForeColor = ColorTranslator.FromWin32((int)fontInfo.Color);
 			}

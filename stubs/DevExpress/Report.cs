@@ -353,7 +353,47 @@ namespace DevExpress.XtraReports.UI
         }
 
         public Margins Margins { get; set; }
-        public PaperKind PaperKind { get; set; }
+
+        // the sizes of the kinds of paper 1 to 41 (Letter to German legal fanfold), width and height in hundredths of an inch
+        static readonly int[] PaperSizes = { 850, 1100, 850, 1100, 1100, 1700, 1700, 1100, 850, 1400, 550, 850, 725, 1050, 1169, 1654, 827, 1169, 827, 1169,
+            583, 827, 984, 1394, 717, 1012, 850, 1300, 846, 1083, 1000, 1400, 1100, 1700, 850, 1100, 388, 888, 413, 950, 450, 1038, 475, 1100, 500, 1150,
+            1700, 2200, 2200, 3400, 3400, 4400, 433, 866, 638, 902, 1276, 1803, 902, 1276, 449, 638, 449, 902, 984, 1390, 693, 984, 693, 492, 433, 906,
+            388, 750, 363, 650, 1488, 1100, 850, 1200, 850, 1300 };
+        PaperKind paperKind;
+        bool landscape;
+
+        /// <summary>A kind of paper gives the page its size, turned when the page is landscape.</summary>
+        public PaperKind PaperKind
+        {
+            get { return paperKind; }
+            set
+            {
+                paperKind = value;
+                int k = (int)value - 1;
+                if (k >= 0 && k < PaperSizes.Length / 2)
+                {
+                    PageWidth = PaperSizes[2 * k + (landscape ? 1 : 0)];
+                    PageHeight = PaperSizes[2 * k + (landscape ? 0 : 1)];
+                }
+            }
+        }
+
+        /// <summary>A landscape page turns the paper: its width and height change places.</summary>
+        public bool Landscape
+        {
+            get { return landscape; }
+            set
+            {
+                if (value != landscape)
+                {
+                    int width = PageWidth;
+                    PageWidth = PageHeight;
+                    PageHeight = width;
+                }
+                landscape = value;
+            }
+        }
+
         public int PageWidth { get; set; }
         public int PageHeight { get; set; }
         public CalculatedFieldCollection CalculatedFields { get { return calculatedFields; } }
@@ -381,6 +421,7 @@ namespace DevExpress.XtraReports.UI
                 w.WriteAttributeString("FilterString", FilterString ?? "");
                 w.WriteAttributeString("DataMember", DataMember ?? "");
                 w.WriteAttributeString("PaperKind", PaperKind.ToString());
+                w.WriteAttributeString("Landscape", Landscape.ToString());
                 w.WriteAttributeString("Page", string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3},{4},{5}", PageWidth, PageHeight, Margins.Left, Margins.Right, Margins.Top, Margins.Bottom));
                 foreach (Parameter p in parameters)
                 {
@@ -480,6 +521,7 @@ namespace DevExpress.XtraReports.UI
             report.Name = root.GetAttribute("Name");
             report.FilterString = root.GetAttribute("FilterString");
             report.DataMember = root.GetAttribute("DataMember");
+            report.landscape = root.GetAttribute("Landscape") == bool.TrueString;
             report.PaperKind = (PaperKind)Enum.Parse(typeof(PaperKind), root.GetAttribute("PaperKind"));
             int[] page = Array.ConvertAll(root.GetAttribute("Page").Split(','), delegate(string n) { return int.Parse(n, CultureInfo.InvariantCulture); });
             report.PageWidth = page[0];
@@ -1001,16 +1043,18 @@ namespace DevExpress.XtraReports.UI
         }
 
         /// <summary>
-        /// A PDF of the printed lines in Courier, a page for each page of the report (of at most 60
-        /// lines), with the document options as its information (written uncompressed).
+        /// A PDF of the printed lines in Courier, a page for each page of the report (of at most the
+        /// lines of 12 points its margins leave), on its paper, with the document options as its
+        /// information (written uncompressed).
         /// </summary>
         public void ExportToPdf(string path)
         {
-            // a page ends at a page break of the report or after 60 lines
+            // a page ends at a page break of the report or when its lines fill the room between the margins
+            int pageRoom = (PageHeight - Margins.Top - Margins.Bottom) * 72 / 1200;
             List<List<string>> pageLines = new List<List<string>> { new List<string>() };
             foreach (string line in ToText().TrimEnd().Split(new string[] { Environment.NewLine }, StringSplitOptions.None))
             {
-                if (line == "\f" || pageLines[pageLines.Count - 1].Count == 60)
+                if (line == "\f" || pageLines[pageLines.Count - 1].Count == pageRoom)
                     pageLines.Add(new List<string>());
                 if (line != "\f")
                     pageLines[pageLines.Count - 1].Add(line);
@@ -1028,11 +1072,11 @@ namespace DevExpress.XtraReports.UI
                 " /Keywords " + PdfString(doc.Keywords) + " /Creator " + PdfString(doc.Application) + " >>");
             for (int p = 0; p < pages; p++)
             {
-                StringBuilder content = new StringBuilder("BT /F1 10 Tf 12 TL 40 750 Td\n");
+                StringBuilder content = new StringBuilder("BT /F1 10 Tf 12 TL " + Margins.Left * 72 / 100 + " " + ((PageHeight - Margins.Top) * 72 / 100 - 10) + " Td\n");
                 foreach (string line in pageLines[p])
                     content.Append(PdfString(line)).Append(" Tj T*\n");
                 content.Append("ET");
-                objects.Add("<< /Type /Page /Parent 2 0 R /MediaBox [0 0 612 792] /Resources << /Font << /F1 3 0 R >> >> /Contents " + (6 + 2 * p) + " 0 R >>");
+                objects.Add("<< /Type /Page /Parent 2 0 R /MediaBox [0 0 " + PageWidth * 72 / 100 + " " + PageHeight * 72 / 100 + "] /Resources << /Font << /F1 3 0 R >> >> /Contents " + (6 + 2 * p) + " 0 R >>");
                 objects.Add("<< /Length " + Encoding.ASCII.GetByteCount(content.ToString()) + " >>\nstream\n" + content + "\nendstream");
             }
             StringBuilder pdf = new StringBuilder("%PDF-1.4\n");

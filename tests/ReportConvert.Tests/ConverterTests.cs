@@ -19,7 +19,7 @@ public class ConverterTests
         "  VERSION(1)\r\n" +
         "\r\n" +
         "[REPORTS]\r\n" +
-        "Customers REPORT,AT(1000,1000,6000,9000),PAPER(9),MARGINS(500,600,700,800)\r\n" +
+        "Customers REPORT,AT(1000,1000,6000,9000),PAPER(9),MARGINS(500,600,700,800),LANDSCAPE\r\n" +
         "  HEADER,AT(1000,1000,6000,500)\r\n" +
         "    STRING('Customer list'),AT(0,0,3000,200)\r\n" +
         "  END\r\n" +
@@ -66,6 +66,12 @@ public class ConverterTests
         Assert.Equal("Customer list", report.Bands[BandKind.PageHeader].Controls.Single().Text);
         Assert.Equal(System.Drawing.Printing.PaperKind.A4, report.PaperKind);
         Assert.Equal(new System.Drawing.Printing.Margins(50, 70, 60, 80), report.Margins);
+        // an A4 page, turned, and the PDF printed on it within the margins
+        Assert.Equal(new object[] { true, 1169, 827 }, new object[] { report.Landscape, report.PageWidth, report.PageHeight });
+        report.ExportToPdf(Path.Combine(dir, "OLD.pdf"));
+        string pdf = File.ReadAllText(Path.Combine(dir, "OLD.pdf"));
+        Assert.Contains("/MediaBox [0 0 841 595]", pdf);
+        Assert.Contains(" 36 542 Td", pdf);
     }
 
     [Fact]
