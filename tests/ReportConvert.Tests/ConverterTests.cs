@@ -208,10 +208,13 @@ public class ConverterTests
         Run(Path.Combine(bin, "../../../../../024_ClarionCompiler/clc/bin", new DirectoryInfo(bin).Parent.Name, "net48/clc.exe"), "prog.cln", dir);
         Run(Path.Combine(dir, "prog.exe"), "", dir);
         var runner = new XRWizardRunnerBase();
+        var chosen = (NewXtraReportStandardBuilderWizard)runner.Wizard;
+        Func<string[]> names = () => chosen.Dataset.Tables[0].Rows.Cast<DataRow>().Select(r => r[0].ToString().Trim()).ToArray();
 
-        // The schema dialog opens modally: a timer names the dictionary and its table and presses OK,
-        // then closes whatever else opens (a message box).
+        // The schema dialog opens modally: a timer names the dictionary, its table and the filter and
+        // presses OK, then closes whatever else opens (a message box).
         bool configured = false;
+        string filter = "", first;
         using (var timer = new Timer { Interval = 100 })
         using (var wizard = new WizardForm { Page = new WizPageConfigClarion(runner) })
         {
@@ -229,15 +232,23 @@ public class ConverterTests
                 dlg.Controls.OfType<TextBox>().First().Text = dct;
                 foreach (ComboBox file in dlg.Controls.OfType<ComboBox>())
                     file.Text = "Customer";
+                dlg.Controls.OfType<TextBox>().ElementAt(1).Text = filter;
                 dlg.Controls.OfType<Button>().First(b => b.Text == "OK").PerformClick();
             };
             wizard.Show();
             timer.Start();
             wizard.Page.Controls.OfType<SimpleButton>().Single().PerformClick();
-            wizard.Controls.OfType<FlowLayoutPanel>().Single().Controls.OfType<Button>().First(b => b.Text == "Next >").PerformClick();
+            Button next = wizard.Controls.OfType<FlowLayoutPanel>().Single().Controls.OfType<Button>().First(b => b.Text == "Next >");
+            next.PerformClick();
+            first = string.Join(",", names());
+            // the view changed in the dialog (the page keeps its adapter when asked) is read anew by the next Next
+            configured = false;
+            filter = "CUS:Name = 'Bob'";
+            ((Clarion.Data.DynFileAdapter)chosen.DataAdapters[0]).ShowConfigDialog();
+            next.PerformClick();
         }
 
-        DataSet ds = ((NewXtraReportStandardBuilderWizard)runner.Wizard).Dataset;
-        Assert.Equal(new[] { "Ann", "Bob" }, ds.Tables[0].Rows.Cast<DataRow>().Select(r => r[0].ToString().Trim()));
+        Assert.Equal("Ann,Bob", first);
+        Assert.Equal(new[] { "Bob" }, names());
     }
 }

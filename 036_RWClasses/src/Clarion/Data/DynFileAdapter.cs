@@ -86,7 +86,8 @@ namespace Clarion.Data
     }
 
     /// <summary>
-    /// Lets the user choose the view in the schema dialog; OK keeps the chosen view.
+    /// Lets the user choose the view in the schema dialog; OK keeps the chosen view, which the next
+    /// fill opens.
     /// </summary>
     public DialogResult ShowConfigDialog()
     {
@@ -95,7 +96,10 @@ namespace Clarion.Data
         dlg.View = m_ViewDescriptor ?? new RWClasses.RWViewDescriptor();
         DialogResult result = dlg.ShowDialog();
         if (result == DialogResult.OK)
+        {
           m_ViewDescriptor = dlg.View;
+          Source = null;
+        }
         return result;
       }
     }
