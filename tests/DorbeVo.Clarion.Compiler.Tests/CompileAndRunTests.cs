@@ -305,10 +305,15 @@ Det    DETAIL,AT(0,0,6000,300)
             string output = CompileAndRun(
 @"  PROGRAM
   MAP
-Sum  PROCEDURE
+Sum  PROCEDURE(),REAL
+Show PROCEDURE(STRING s)
   END
   CODE
-  Sum()
+  Show(Sum())
+
+Show PROCEDURE(STRING s)
+  CODE
+  System.Console.WriteLine(s)
 
 Sum PROCEDURE
 A  CLADECIMAL(9,2)
@@ -330,8 +335,26 @@ Det    DETAIL,AT(0,0,6000,300)
   R = A
   B = -A
   System.Console.WriteLine(N & ' ' & R & ' ' & B & ' ' & FORMAT(A, @n6.2))
+  IF A AND R THEN Show(A).
+  IF A THEN R = A ^ 2.
+  N = 0
+  LOOP B = 1 TO 3
+    N += 1
+  END
+  LOOP B TIMES
+    N += 1
+  END
+  LOOP WHILE A
+    A -= 4.25
+  END
+  LOOP
+    B -= 2
+  WHILE B
+  Show(R & ' ' & N & ' ' & A & ' ' & B)
+  A = 1.5
+  RETURN A
 ");
-            Assert.Equal("A > R\n12 12.75 -12.75  12.75\n", output);
+            Assert.Equal("A > R\n12 12.75 -12.75  12.75\n12.75\n162.5625 7 0 0\n1.5\n", output);
         }
 
         [Fact]

@@ -147,6 +147,11 @@ namespace ClarionCompiler.ASTCodeGenerator
 			CASTType oLeftType = oExpr.LeftExpr.GetExprType();
 			CASTType oRightType = oExpr.RightExpr.GetExprType();
 
+			if (TypeConverter.IsWrappedReferenceExpr(oExpr.LeftExpr))
+				oLeftCodeExpr = new CodeCastExpression(new ClaCodeTypeReference(TypeConverter.GetSysTypeByClaType(oLeftType.InternalType)), oLeftCodeExpr);
+			if (TypeConverter.IsWrappedReferenceExpr(oExpr.RightExpr))
+				oRightCodeExpr = new CodeCastExpression(new ClaCodeTypeReference(TypeConverter.GetSysTypeByClaType(oRightType.InternalType)), oRightCodeExpr);
+
 			// Nullable operands skip the direct Power/Pow call and go through the general
 			// arithmetic conversion for the power operator.
 			if (TypeConverter.IsNullableType(oLeftType) || TypeConverter.IsNullableType(oRightType))
@@ -343,12 +348,9 @@ namespace ClarionCompiler.ASTCodeGenerator
 		public static CodeExpression ConvertLogicalExpr(CASTBinaryOperatorExpr oExpr)
 		{
 			CodeBinaryOperatorExpression oCodeLogExpr = new CodeBinaryOperatorExpression();
-			CodeExpression oLeftCodeExpr = CASTExprConverter.Convert(oExpr.LeftExpr);
-			CodeExpression oRightCodeExpr = CASTExprConverter.Convert(oExpr.RightExpr);
-
 			// Each operand is converted to LOGICAL before the boolean operator is applied.
-			oLeftCodeExpr = TypeConverter.ConvertExpr(new CASTType(EClarType.BOOL), oExpr.LeftExpr.GetExprType(), oLeftCodeExpr);
-			oRightCodeExpr = TypeConverter.ConvertExpr(new CASTType(EClarType.BOOL), oExpr.RightExpr.GetExprType(), oRightCodeExpr);
+			CodeExpression oLeftCodeExpr = TypeConverter.ConvertExpr(new CASTType(EClarType.BOOL), oExpr.LeftExpr);
+			CodeExpression oRightCodeExpr = TypeConverter.ConvertExpr(new CASTType(EClarType.BOOL), oExpr.RightExpr);
 
 			switch (oExpr.Operator)
 			{

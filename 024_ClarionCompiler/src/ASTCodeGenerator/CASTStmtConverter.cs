@@ -646,9 +646,13 @@ namespace ClarionCompiler.ASTCodeGenerator
                 String  strTempVar = m_strLoopTimesTempVarPrefix + oStmt.Pos.Line.ToString();
                 oLoop.InitStatement = new CodeVariableDeclarationStatement(new ClaCodeTypeReference("System.Int32"),
                     strTempVar, new CodePrimitiveExpression(0));
+                // A wrapped count or counter (a local a REPORT uses) is compared as its value.
+                CodeExpression oTimes = CASTExprConverter.Convert(oStmt.Times);
+                if (TypeConverter.IsWrappedReferenceExpr(oStmt.Times))
+                    oTimes = new CodeCastExpression(new ClaCodeTypeReference(TypeConverter.GetSysTypeByClaType(oStmt.Times.GetExprType().InternalType)), oTimes);
                 oLoop.TestExpression = TypeConverter.ConvertComparison(new CASTType(EClarType.SIGNED),
                     new CodeVariableReferenceExpression(strTempVar), EASTBinaryOperatorType.LessThan,
-                    oStmt.Times.GetExprType(), CASTExprConverter.Convert(oStmt.Times));
+                    oStmt.Times.GetExprType(), oTimes);
                 oLoop.IncrementStatement = new CodeAssignStatement(new CodeVariableReferenceExpression(strTempVar),
                     new CodeBinaryOperatorExpression(new CodeVariableReferenceExpression(strTempVar), 
                     CodeBinaryOperatorType.Add, new CodePrimitiveExpression(1)));
@@ -685,10 +689,13 @@ namespace ClarionCompiler.ASTCodeGenerator
                 // The step temp is declared only when BY is given, so loops without BY never
                 // reference it.
                 collParentStatements.Add(oLimit);
+                CodeExpression oCountExpr = CASTExprConverter.Convert(oStmt.LimitCompareExpr.LeftExpr);
+                if (TypeConverter.IsWrappedReferenceExpr(oStmt.LimitCompareExpr.LeftExpr))
+                    oCountExpr = new CodeCastExpression(new ClaCodeTypeReference(TypeConverter.GetSysTypeByClaType(oCountType.InternalType)), oCountExpr);
                 if (bSignedStep)
                 {
                     oLoop.TestExpression = TypeConverter.ConvertComparison(oCountType,
-                        CASTExprConverter.Convert(oStmt.LimitCompareExpr.LeftExpr), EASTBinaryOperatorType.LessThanOrEqual,
+                        oCountExpr, EASTBinaryOperatorType.LessThanOrEqual,
                         oStmt.Limit.GetExprType(), new CodeVariableReferenceExpression(strLimitVar));
                 }
                 else
@@ -708,7 +715,6 @@ namespace ClarionCompiler.ASTCodeGenerator
                     oNegativeStep = new CodeSnippetExpression(CASTExprConverter.GetCSRepresentation(oNegativeStep));
 
                     // compare the loop variable with the limit in both directions
-                    CodeExpression oCountExpr = CASTExprConverter.Convert(oStmt.LimitCompareExpr.LeftExpr);
                     CodeExpression oPositiveLimit = TypeConverter.ConvertComparison(oCountType, oCountExpr,
                         EASTBinaryOperatorType.LessThanOrEqual, oStmt.Limit.GetExprType(), new CodeVariableReferenceExpression(strLimitVar));
                     CodeExpression oNegativeLimit = TypeConverter.ConvertComparison(oCountType, oCountExpr,
@@ -734,19 +740,15 @@ namespace ClarionCompiler.ASTCodeGenerator
             else if(oStmt.PreWhileExpr != null)
             {
                 // convert pre-while
-                CodeExpression oPreWhileExpr = CASTExprConverter.Convert(oStmt.PreWhileExpr);
-                oLoop.TestExpression = TypeConverter.ConvertExpr(new CASTType(EClarType.BOOL),
-                    oStmt.PreWhileExpr.GetExprType(), oPreWhileExpr);
+                oLoop.TestExpression = TypeConverter.ConvertExpr(new CASTType(EClarType.BOOL), oStmt.PreWhileExpr);
                 oLoop.InitStatement = new CodeSnippetStatement(string.Empty);
                 oLoop.IncrementStatement = new CodeSnippetStatement(string.Empty);
             }
             else if (oStmt.PostWhileExpr != null)
             {
                 // convert post-while
-                CodeExpression oPostWhileExpr = CASTExprConverter.Convert(oStmt.PostWhileExpr);
                 CodeConditionStatement oLoopBreak = new CodeConditionStatement();
-                oLoopBreak.Condition = TypeConverter.ConvertExpr(new CASTType(EClarType.BOOL),
-                    oStmt.PostWhileExpr.GetExprType(), oPostWhileExpr);
+                oLoopBreak.Condition = TypeConverter.ConvertExpr(new CASTType(EClarType.BOOL), oStmt.PostWhileExpr);
                 oLoopBreak.Condition = new CodeBinaryOperatorExpression(oLoopBreak.Condition,
                     CodeBinaryOperatorType.IdentityEquality,
                     new CodePrimitiveExpression(false));
@@ -920,8 +922,7 @@ namespace ClarionCompiler.ASTCodeGenerator
 
             // The condition is converted after the branches. Helper statements it emits therefore
             // go to the restored parent, before the if.
-            oIf.Condition = TypeConverter.ConvertExpr(new CASTType(EClarType.BOOL),
-                oStmt.Condition.GetExprType(), CASTExprConverter.Convert(oStmt.Condition));
+            oIf.Condition = TypeConverter.ConvertExpr(new CASTType(EClarType.BOOL), oStmt.Condition);
 
             AddLinePragma(oStmt, oIf);
 

@@ -625,7 +625,7 @@ namespace ClarionCompiler.ASTCodeGenerator
                     codeExpr = CASTExprConverter.Convert(oFromExpr);
                 }
                 else
-                    codeExpr = ConvertExpr(typeTo, oFromExpr.GetExprType(), CASTExprConverter.Convert(oFromExpr), true);
+                    codeExpr = ConvertExpr(typeTo, oFromExpr, true);
                 // A by-value string return of the same kind, or NULL, is copied into a new
                 // ClaString carrying the declared string kind, so the caller does not share the
                 // source value.

@@ -51,7 +51,7 @@ namespace ClarionCompiler.ASTCodeGenerator
             }
             // A wrapped local (one a REPORT or WINDOW uses) is read as its value: C# does not chain
             // the wrapper's conversion to the value type with the value type's own conversions.
-            if (IsWrappedReferenceExpr(oExprFrom) && !typeTo.IsReference)
+            if (IsWrappedReferenceExpr(oExprFrom) && (!typeTo.IsReference || typeTo.InternalType == EClarType.STRING))
                 oExprFrom2 = new CodeCastExpression(new ClaCodeTypeReference(GetSysTypeByClaType(type.InternalType)), oExprFrom2);
             return ConvertExpr(typeTo, type, oExprFrom2, bValueAssign);
         }
