@@ -375,6 +375,7 @@ PrintIt PROCEDURE
 Cust  CLASTRING(10)
 Amt   CLADECIMAL(9,2)
 Tot   ANY
+Grand ANY
 I     SIGNED
 Rpt  REPORT,AT(1000,1000,6000,9000),THOUS,PREVIEW(PrevQ)
 Brk    BREAK(Cust)
@@ -385,6 +386,9 @@ Det      DETAIL,AT(0,0,6000,300),USE(?Det)
            STRING(@n12.2),AT(0,0),USE(Amt),SUM(Tot),TALLY(Det),RESET(Brk)
          END
        END
+       FOOTER,AT(1000,9500,6000,300)
+         STRING(@n12.2),AT(0,0),USE(Amt),SUM(Grand),TALLY(Det)
+       END
      END
   CODE
   OPEN(Rpt)
@@ -394,10 +398,10 @@ Det      DETAIL,AT(0,0,6000,300),USE(?Det)
     PRINT(Det)
   END
   ENDPAGE(Rpt)
-  System.Console.WriteLine('Bolt ' & Tot)
+  System.Console.WriteLine('Bolt ' & Tot & ' all ' & Grand)
   CLOSE(Rpt)
 ");
-            Assert.Equal("Bolt 6.25\n", output);
+            Assert.Equal("Bolt 6.25 all 7.5\n", output);
         }
 
         [Fact]

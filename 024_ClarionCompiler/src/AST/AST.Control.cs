@@ -314,6 +314,23 @@ namespace ClarionCompiler.AST
             if (Parent.Name.IndexOf('.') < 0)
                 Parent.Name = m_strReportNS + "." + Parent.Name;
 
+            // Top-level container: its nested containers are lifted before its names are resolved,
+            // so an attribute can name a DETAIL inside a BREAK from outside it (TALLY(Det) in an
+            // outer or the page FOOTER).
+            if (!(ParentObject is IASTControl))
+            {
+                // Add top level decls to the ownersmodule
+                // so it's visible from all other classes.
+                CASTDeclarationCollection oOwnerColl = null;
+                // If ParentObject is neither a namespace nor a procedure definition, oOwnerColl
+                // stays null when it is passed on.
+                if (ParentObject is CASTNamespace)
+                    oOwnerColl = ((CASTNamespace)ParentObject).Data;
+                else if (ParentObject is CASTProcedureDefinition)
+                    oOwnerColl = ((CASTProcedureDefinition)ParentObject).Data;
+                TranslateDeclsToTop(oOwnerColl);
+            }
+
             // resolve the rest of the decl:
             base.ResolveNames(oParent, oOwnerClass, oParams);
 
@@ -362,17 +379,6 @@ namespace ClarionCompiler.AST
             {
                 // Calculate UseID to generate ID's for code generation.
                 CalculateUseID(0);
-
-                // Add top level decls to the ownersmodule
-                // so it's visible from all other classes.
-                CASTDeclarationCollection oOwnerColl = null;
-                // If ParentObject is neither a namespace nor a procedure definition, oOwnerColl
-                // stays null when it is passed on.
-                if (ParentObject is CASTNamespace)
-                    oOwnerColl = ((CASTNamespace)ParentObject).Data;
-                else if (ParentObject is CASTProcedureDefinition)
-                    oOwnerColl = ((CASTProcedureDefinition)ParentObject).Data;
-                TranslateDeclsToTop(oOwnerColl);
 
                 if (CError.GetErrorCount() == iErrorCnt)
                 {
