@@ -8,6 +8,9 @@ using System.Net.Sockets;
 using System.Threading;
 using Xunit;
 
+// Mono on this machine can crash when test classes load assemblies on several threads at once.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace CapaLogica_COTWs.Tests
 {
     /// <summary>

@@ -4,6 +4,9 @@ using System.Threading;
 using Clarion.RTL;
 using Xunit;
 
+// Mono on this machine can crash when test classes load assemblies on several threads at once.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace DorbeVo.Clarion.Runtime.Classes.Tests
 {
     public class ErrDataTests

@@ -6,6 +6,9 @@ using System.Windows.Forms;
 using DorbeVo.DataDictionary.Design;
 using Xunit;
 
+// Mono on this machine can crash when test classes load assemblies on several threads at once.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace DorbeVo.DataDictionary.Tests
 {
     // A dictionary (.DCT) made new and opened through the service as the IDE's editors open it:

@@ -11,6 +11,9 @@ using LINQToFileProvider.QueryExtensions.RIRelation;
 using LINQToFileProvider.QueryExtensions.Validation;
 using Xunit;
 
+// Mono on this machine can crash when test classes load assemblies on several threads at once.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace LINQToFileProvider.Tests
 {
     public class ProviderTests : IDisposable

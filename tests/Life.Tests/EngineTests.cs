@@ -2,6 +2,9 @@ using System.Drawing;
 using Life;
 using Xunit;
 
+// Mono on this machine can crash when test classes load assemblies on several threads at once.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Life.Tests
 {
     public class EngineTests

@@ -10,6 +10,9 @@ using System.Text;
 using System.Xml.Linq;
 using Xunit;
 
+// Mono on this machine can crash when test classes load assemblies on several threads at once.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Logica_CWA.Tests
 {
     /// <summary>

@@ -7,6 +7,9 @@ using System.Reflection;
 using System.Threading.Tasks;
 using Xunit;
 
+// Mono on this machine can crash when test classes load assemblies on several threads at once.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace SqlServerStandIn.Tests
 {
     /// <summary>
