@@ -1333,7 +1333,7 @@ namespace DorbeVo.DataDictionary
         Item.Visit(visitor, info);
       }
       // The data-only trigger is visited even if it has to be created empty first.
-      Visit(visitor, DataOnlyTrigger);
+      DataOnlyTrigger.Visit(visitor, info);
       foreach (DDAlias alias in Aliases)
       {
         alias.Visit(visitor, info);

@@ -215,6 +215,25 @@ namespace DorbeVo.DataDictionary.Tests
         }
 
         [Fact]
+        public void UserIsDeletedFromADictionaryWithATable()
+        {
+            DataDictionaryUser user = new DataDictionaryUser(name, false);
+            DDDataDictionary dd = (DDDataDictionary)user.DataDictionary;
+            dd.AddTable("Customer", "TOPSPEED", "", new Dictionary<string, uint> { { "Code", 8 } }).Insert(1);
+            DDUser clerk = new DDUser(dd);
+            clerk.Label = "Clerk";
+            dd.Users.Add(clerk);
+            clerk.Insert(2);
+            bool canDelete;
+
+            clerk.RemoveSideEffects(out canDelete);
+            Assert.True(canDelete);
+            clerk.Delete();
+            Assert.Equal(new[] { "Administrator" }, dd.Users.Cast<DDUser>().Select(u => u.Name).ToArray());
+            user.Close();
+        }
+
+        [Fact]
         public void KeyWithoutComponentsIsRefused()
         {
             DataDictionaryUser user = new DataDictionaryUser(name, false);
