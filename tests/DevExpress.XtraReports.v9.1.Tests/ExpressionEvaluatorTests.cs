@@ -43,4 +43,19 @@ public class ExpressionEvaluatorTests
         Assert.Equal("y", System.Convert.ToString(new ClaExpressionEvaluator(props, "CHOOSE(QTY > 1 and PRICE < 1, 'y', 'n')").Evaluate(view[0])));
         Assert.Equal(System.DateTime.Today.Year, System.Convert.ToInt32(new ClaExpressionEvaluator(props, "YEAR(TODAY())").Evaluate(view[0])));
     }
+
+    [Fact]
+    public void ADateOrTimeFieldReadsAsTheRuntimesNumber()
+    {
+        // the data set of a view holds its DATE and TIME fields as DateTime
+        var t = new DataTable();
+        t.Columns.Add("RECEIVED", typeof(DateTime));
+        t.Columns.Add("AT", typeof(DateTime));
+        t.Rows.Add(new DateTime(2024, 3, 15), new DateTime(1, 1, 1, 10, 0, 0));
+        var view = new DataView(t);
+        PropertyDescriptorCollection props = ((ITypedList)view).GetItemProperties(null);
+
+        Assert.Equal("new 73 3", System.Convert.ToString(new ClaExpressionEvaluator(props, "CHOOSE(RECEIVED < 81460, 'old', 'new') & ' ' & (81600 - RECEIVED) & ' ' & MONTH(RECEIVED)").Evaluate(view[0])));
+        Assert.True(new ClaExpressionEvaluator(props, "AT = 3600001").Fit(view[0]));
+    }
 }

@@ -52,6 +52,9 @@ namespace DevExpress.Data.Filtering.Helpers
                         return p.Value;
             }
             object value = context.GetPropertyValue(name);
+            // a DATE or TIME field's column holds a DateTime (a TIME on the first day): it reads as the runtime's number
+            if (value is DateTime)
+                return ((DateTime)value).Year == 1 ? (int)new Clarion.ClaTime((DateTime)value) : (int)new Clarion.ClaDate((DateTime)value);
             return value == DBNull.Value ? null : value;
         }
 
