@@ -372,7 +372,7 @@ File     CLASTRING(260)
   PrintIt()
 
 PrintIt PROCEDURE
-Cust  CLASTRING(10)
+Cust  LONG
 Amt   CLADECIMAL(9,2)
 Tot   ANY
 Grand ANY
@@ -393,15 +393,15 @@ Det      DETAIL,AT(0,0,6000,300),USE(?Det)
   CODE
   OPEN(Rpt)
   LOOP I = 1 TO 3
-    Cust = CHOOSE(I = 1, 'Acme', 'Bolt')
+    Cust = CHOOSE(I = 1, 101, 102)
     Amt = I * 1.25
     PRINT(Det)
   END
   ENDPAGE(Rpt)
-  System.Console.WriteLine('Bolt ' & Tot & ' all ' & Grand)
+  System.Console.WriteLine(Cust & ' ' & Tot & ' all ' & Grand)
   CLOSE(Rpt)
 ");
-            Assert.Equal("Bolt 6.25 all 7.5\n", output);
+            Assert.Equal("102 6.25 all 7.5\n", output);
         }
 
         [Fact]

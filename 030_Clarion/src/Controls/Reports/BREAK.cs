@@ -24,7 +24,7 @@ namespace Clarion.Controls.Reports
 		int m_groupfooterheight = 0;
 		int m_groupfooterwidth = 0;
 
-		public BREAK([ParamType(EParamType.ET_ANY)]ClaAny var) { m_var = var; }
+		public BREAK([ParamType(EParamType.AnyRef)]ClaAny var) { m_var = var; }
 		public ClaAny Variable { get { return m_var; } set { m_var = value; } }
 
 		[ClaAttributeAttribute]
