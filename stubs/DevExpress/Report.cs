@@ -627,9 +627,6 @@ namespace DevExpress.XtraReports.UI
             DataSet data = DataSource as DataSet;
             if (adapter != null && data != null)
             {
-                // the view's filter, evaluated by the runtime, reads the parameters as bound names
-                foreach (Parameter param in parameters)
-                    Clarion.RTLProcs.BIND(param.Name, new Clarion.ClaAny(new Clarion.ClaString(Convert.ToString(param.Value, CultureInfo.InvariantCulture))));
                 data.Clear();
                 adapter.Fill(data);
             }

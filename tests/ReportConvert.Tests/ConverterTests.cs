@@ -133,9 +133,9 @@ public class ConverterTests
             p.WaitForExit();
     }
 
-    // What the first report of these reports and views prints, converted with Product of [FILES] over
-    // its data file, written by a program compiled with clc (Plum 110.50, Fig 0.75, Apple 12.50).
-    static string[] Print(params string[] reportsAndViews)
+    // The first report of these reports and views opened by ClarionReport, converted with Product of
+    // [FILES] over its data file, written by a program compiled with clc (Plum 110.50, Fig 0.75, Apple 12.50).
+    static RptPreviewer.ClarionReport Open(params string[] reportsAndViews)
     {
         string dir = Path.Combine(Path.GetTempPath(), "txr" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir);
@@ -153,45 +153,52 @@ public class ConverterTests
 
         Assert.True(new Converter().Convert(txr, Path.Combine(dir, "SHOP.DCT"), true, ref newLib));
 
-        XtraReport report;
-        using (var ms = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(ReportLibrary.Load(newLib, null).LibraryItems[0].Report)))
-            report = XtraReport.FromStream(ms, true);
-        string output = Path.Combine(dir, "products.txt");
-        report.ExportToText(output);
+        var report = new RptPreviewer.ClarionReport(false);
+        report.LoadLibrary(newLib);
+        report.OpenReport(0);
+        return report;
+    }
+
+    static string[] Print(RptPreviewer.ClarionReport report)
+    {
+        string output = Path.GetTempFileName();
+        report.ExportText(output, false);
         return File.ReadAllLines(output);
     }
 
     [Fact]
     public void AConvertedReportPrintsTheRecordsOfItsViewsDataFile()
     {
-        string[] lines = Print("[REPORTS]", "Products REPORT,AT(1000,1000,6000,9000)", "Total TOTAL(@n10.2),USE(PRO:Price),SUM",
+        string[] lines = Print(Open("[REPORTS]", "Products REPORT,AT(1000,1000,6000,9000)", "Total TOTAL(@n10.2),USE(PRO:Price),SUM",
             "Brk BREAK(PRO:Price)", "  HEADER,AT(0,0,6000,300)", "    STRING(@n10.2),AT(2000,0,1000,200),USE(PRO:Price)", "  END", "  DETAIL,AT(0,0,6000,300)", "    STRING(@s20),AT(0,0,2000,200),USE(PRO:Name)", "    STRING(@n10.2),AT(2000,0,1000,200),USE(PRO:Price)", "  END",
             "  FOOTER,AT(0,0,6000,300)", "    STRING(@n10.2),AT(2000,0,1000,200),USE(Total)", "  END", "  END",
             "  FOOTER,AT(0,10000,6000,300)", "    STRING(@n10.2),AT(2000,0,1000,200),USE(Total)", "  END", "  END", "",
-            "[REPORTVIEWS]", "Products VIEW(Product),FILTER('PRO:Price > 1'),ORDER('PRO:Name')", "  END", "");
+            "[REPORTVIEWS]", "Products VIEW(Product),FILTER('PRO:Price > 1'),ORDER('PRO:Name')", "  END", ""));
 
         // groups in the order of the prices' numbers; a total without RESET runs on over the breaks
         Assert.Equal(new[] { "     12.50", "Apple      12.50", "     12.50", "    110.50", "Plum     110.50", "    123.00", "    123.00" }, lines);
     }
 
     [Fact]
-    public void ARuntimeParametersValuePrintsAndFiltersTheView()
+    public void ARuntimeParametersValueOrTheValueSetPrintsAndFiltersTheView()
     {
-        string[] lines = Print("[REPORTS]", "Products REPORT,AT(1000,1000,6000,9000)", "MaxPrice RUNTIME(@n10.2),VALUE('20')",
+        var report = Open("[REPORTS]", "Products REPORT,AT(1000,1000,6000,9000)", "MaxPrice RUNTIME(@n10.2),VALUE('20')",
             "  HEADER,AT(0,0,6000,300)", "    STRING(@n10.2),AT(0,0,1000,200),USE(MaxPrice)", "    STRING(@n3),AT(5000,0,500,200),PAGENO", "  END",
             "  DETAIL,AT(0,0,6000,300)", "    STRING(@s20),AT(0,0,2000,200),USE(PRO:Name)", "  END", "  END", "",
             "[REPORTVIEWS]", "Products VIEW(Product),FILTER('PRO:Price << MaxPrice'),ORDER('PRO:Name')", "  END", "");
 
-        Assert.Equal(new[] { "     20.00 1", "Apple", "Fig" }, lines);
+        Assert.Equal(new[] { "     20.00 1", "Apple", "Fig" }, Print(report));
+        report.SetParameter("MaxPrice", 200, "", false);
+        Assert.Equal(new[] { "    200.00 1", "Apple", "Fig", "Plum" }, Print(report));
     }
 
     [Fact]
     public void AConditionalAndALogicalFormulaPrintTheirValues()
     {
-        string[] lines = Print("[REPORTS]", "Products REPORT,AT(1000,1000,6000,9000)",
+        string[] lines = Print(Open("[REPORTS]", "Products REPORT,AT(1000,1000,6000,9000)",
             "Kind FORMULA(@s5),IF('PRO:Price > 10'),THEN('''dear'''),ELSE('''cheap''')", "Mid FORMULA(@n3),VALUE('PRO:Price > 1 and PRO:Price << 100')",
             "  DETAIL,AT(0,0,6000,300)", "    STRING(@s20),AT(0,0,2000,200),USE(PRO:Name)", "    STRING(@s5),AT(2000,0,500,200),USE(Kind)", "    STRING(@n3),AT(2500,0,500,200),USE(Mid)", "    STRING(@s3),AT(3000,0,500,200),USE(Mid)", "  END", "  END", "",
-            "[REPORTVIEWS]", "Products VIEW(Product),ORDER('PRO:Name')", "  END", "");
+            "[REPORTVIEWS]", "Products VIEW(Product),ORDER('PRO:Name')", "  END", ""));
 
         Assert.Equal(new[] { "Apple dear   1 1", "Fig cheap   0 0", "Plum dear   0 0" }, lines);
     }

@@ -159,6 +159,10 @@ namespace RptPreviewer
 				// Links the report back to its library so that it can still use the library's
 				// contents after loading.
 				report.Library = rptLib;
+				// The view's filter, evaluated by the runtime, reads the parameters as bound names:
+				// their VALUE defaults from here, a value SetParameter gives from there.
+				foreach (DevExpress.XtraReports.Parameters.Parameter param in report.Parameters)
+					Clarion.RTLProcs.BIND (param.Name, new Clarion.ClaAny (new Clarion.ClaString (Convert.ToString (param.Value, System.Globalization.CultureInfo.InvariantCulture))));
 				DynFileAdapter.SetBasePath (null);
 			}
 			catch (Exception e)
@@ -313,6 +317,7 @@ namespace RptPreviewer
 					param.Value = val;
 					param.Description = description;
 					param.Visible = visible;
+					Clarion.RTLProcs.BIND (paramName, new Clarion.ClaAny (new Clarion.ClaString (Convert.ToString (val, System.Globalization.CultureInfo.InvariantCulture))));
 					break;
 				}
 			}
