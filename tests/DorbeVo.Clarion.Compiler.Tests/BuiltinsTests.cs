@@ -102,5 +102,21 @@ D   CLADECIMAL(9,2)
             // The generated direct casts between ClaDate, ClaTime and ClaDecimal exist.
             Assert.Equal("80000 80001\n", output);
         }
+
+        [Fact]
+        public void InRangeAndMaxTakeTheOverloadTheirArgumentsFit()
+        {
+            string output = CompileAndRun(
+@"  PROGRAM
+L   LONG
+D   CLADECIMAL(9,2)
+  CODE
+  L = 5
+  D = 7.25
+  System.Console.WriteLine(INRANGE(L, 6, 10) & INRANGE(D, 7.2, 7.3) & System.Math.Max(L, 10))
+");
+            // The long and ClaDecimal overloads: the int and double ones narrow L and D (CLA00075).
+            Assert.Equal("0110\n", output);
+        }
     }
 }

@@ -340,6 +340,12 @@ namespace ClarionCompiler.AST
                                 {
                                     // track parameter order
                                     int ifp = 1, ilp = 1;
+                                    // A side whose numeric parameter is narrower than both the
+                                    // argument and the other side's parameter (EClarType orders
+                                    // BYTE..PDECIMAL narrowest first, a text after them) takes that
+                                    // argument with a loss, as .NET finds no implicit conversion;
+                                    // it loses, whatever exact matches it has on other arguments.
+                                    bool bFirstNarrows = false, bLastNarrows = false;
                                     CASTParameterDecl fparam = (CASTParameterDecl)topProc.Parameters.GetFirst();
                                     CASTParameterDecl lparam = (CASTParameterDecl)idDecl.Parameters.GetFirst();
                                     for (int z = 0;z < e.Count;z++)
@@ -351,6 +357,9 @@ namespace ClarionCompiler.AST
                                         if(!(expr is CASTLambdaExpr)) // skip lambda expression -- because of the type is not clear
                                         {
                                             CASTType type = expr.GetExprType();
+                                            EClarType eArg = type.InternalType, eFirst = fparam.Type.InternalType, eLast = lparam.Type.InternalType;
+                                            bFirstNarrows |= eFirst >= EClarType.BYTE && eFirst < eLast && eLast <= EClarType.PDECIMAL && eFirst < eArg && eArg <= EClarType.PSTRING;
+                                            bLastNarrows |= eLast >= EClarType.BYTE && eLast < eFirst && eFirst <= EClarType.PDECIMAL && eLast < eArg && eArg <= EClarType.PSTRING;
                                             // An empty (omitted) argument gets a placeholder name
                                             // that matches no declared type. It is treated as an
                                             // exact match for both sides through the CASTEmptyExpr
@@ -492,6 +501,11 @@ namespace ClarionCompiler.AST
                                             else
                                                 lparam = null;
                                         }
+                                    }
+                                    if (bFirstNarrows != bLastNarrows)
+                                    {
+                                        bFirstWins = bLastNarrows;
+                                        bLastWins = bFirstNarrows;
                                     }
                                 }
 
