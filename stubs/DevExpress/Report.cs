@@ -664,15 +664,15 @@ namespace DevExpress.XtraReports.UI
         }
 
         /// <summary>
-        /// A document being printed: its rows and what names them, the current row (-1 before the
-        /// first), the rows whose detail is printed, the group and the page.
+        /// A document being printed: its rows and what names them, the current row (the first before
+        /// any is printed), the rows whose detail is printed, the group and the page.
         /// </summary>
         class Printing
         {
             public List<string[]> Lines = new List<string[]>();
             public List<DataRowView> Rows;
             public PropertyDescriptorCollection Properties;
-            public int Row = -1, Done, GroupStart, GroupEnd, Page = 1, PageStart, Used, HeaderHeight;
+            public int Row, Done, GroupStart, GroupEnd, Page = 1, PageStart, Used, HeaderHeight;
         }
 
         static string GroupKey(GroupHeaderBand band, DataRowView row)

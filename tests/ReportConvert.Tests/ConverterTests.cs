@@ -204,6 +204,16 @@ public class ConverterTests
     }
 
     [Fact]
+    public void APageHeadersFormulaAndFieldPrintOnTheFirstPage()
+    {
+        string[] lines = Print(Open("[REPORTS]", "Products REPORT,AT(1000,1000,6000,9000)", "Day FORMULA(@d6),VALUE('TODAY()')",
+            "  HEADER,AT(0,0,6000,300)", "    STRING(@d6),AT(0,0,1000,200),USE(Day)", "    STRING(@s20),AT(1000,0,2000,200),USE(PRO:Name)", "  END",
+            "  DETAIL,AT(0,0,6000,300)", "  END", "  END", "", "[REPORTVIEWS]", "Products VIEW(Product),ORDER('PRO:Name')", "  END", ""));
+
+        Assert.Equal(DateTime.Today.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture) + " Apple", lines[0]);
+    }
+
+    [Fact]
     public void TheWizardsDataSourceReadsTheFileOfTheTablePickedInItsDictionary()
     {
         string dir, dct = CustomerDictionary(out dir);
