@@ -619,7 +619,7 @@ namespace DevExpress.XtraReports.UI
         /// changes and the detail, then group footer, report footer and page footer. A band that
         /// does not fit on the page (its height less the margins and the page footer) goes on a new
         /// page, after the page footer, a page break (null) and the page header. A report with a
-        /// data adapter reads its data set through it first.
+        /// data adapter reads its data set through it first. Each page starts with the top margin band.
         /// </summary>
         public List<string[]> CreateDocument()
         {
@@ -634,7 +634,8 @@ namespace DevExpress.XtraReports.UI
             GroupHeaderBand groupHeader = (GroupHeaderBand)Bands[BandKind.GroupHeader];
             Printing p = new Printing();
             p.Rows = GetRows(detail, groupHeader, out p.Properties);
-            AddBand(p, Bands[BandKind.ReportHeader]);
+            PrintBand(p, Bands[BandKind.TopMargin]);
+            PrintBand(p, Bands[BandKind.ReportHeader]);
             AddBand(p, Bands[BandKind.PageHeader]);
             p.HeaderHeight = p.Used;
             for (p.Row = 0; p.Row < p.Rows.Count; p.Row++)
@@ -807,6 +808,7 @@ namespace DevExpress.XtraReports.UI
                 p.Page++;
                 p.Used = 0;
                 p.PageStart = p.Done;
+                PrintBand(p, Bands[BandKind.TopMargin]);
                 PrintBand(p, Bands[BandKind.PageHeader]);
                 p.HeaderHeight = p.Used;
             }

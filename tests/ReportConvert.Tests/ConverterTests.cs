@@ -214,6 +214,16 @@ public class ConverterTests
     }
 
     [Fact]
+    public void AFormPrintsAtTheTopOfEachPageInItsRoom()
+    {
+        string[] lines = Print(Open("[REPORTS]", "Products REPORT,AT(1000,1000,6000,9000)", "  FORM,AT(0,0,6000,2000)", "    STRING('Letterhead'),AT(0,0,2000,200)", "  END",
+            "  DETAIL,AT(0,0,6000,3000)", "    STRING(@s20),AT(0,0,2000,200),USE(PRO:Name)", "  END", "  END", "", "[REPORTVIEWS]", "Products VIEW(Product),ORDER('PRO:Name')", "  END", ""));
+
+        // an A4 page less its margins leaves 969: the FORM's 200 and two details of 300
+        Assert.Equal(new[] { "Letterhead", "Apple", "Fig", "\f", "Letterhead", "Plum" }, lines);
+    }
+
+    [Fact]
     public void TheWizardsDataSourceReadsTheFileOfTheTablePickedInItsDictionary()
     {
         string dir, dct = CustomerDictionary(out dir);
