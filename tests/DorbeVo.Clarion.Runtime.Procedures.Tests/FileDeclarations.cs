@@ -47,6 +47,19 @@ namespace DorbeVo.Clarion.Runtime.Procedures.Tests
         public override int __CLA___GetSize() { return 4 + Name.GetBufferSize(); }
     }
 
+    // A GROUP in a RECORD as the compiler emits it: the group is the field __CLA_CVar_<label>.
+    class AddressGroup : CGroup
+    {
+        public int Zip;
+    }
+
+    class CustomerWithAddress : CGroup
+    {
+        public int ID;
+        [FieldValueType(EFieldValueType.ChildFirst)]
+        public AddressGroup __CLA_CVar_Address = new AddressGroup();
+    }
+
     class CustomerFile : CFile
     {
         static byte[] Info;

@@ -78,5 +78,15 @@ namespace DorbeVo.Clarion.Runtime.Procedures.Tests
             Assert.Equal(new[] { "3:Bob", "5:alice", "7:Charlie" }, rows);
             RTLProcs.CLOSE(f);
         }
+
+        [Fact]
+        public void ClearOfARecordClearsItsGroupsFields()
+        {
+            CustomerWithAddress rec = new CustomerWithAddress { ID = 1 };
+            rec.__CLA_CVar_Address.Zip = 10100;
+            RTLProcs.CLEAR(rec);
+            Assert.Equal(0, rec.ID);
+            Assert.Equal(0, rec.__CLA_CVar_Address.Zip);
+        }
     }
 }

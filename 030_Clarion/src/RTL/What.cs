@@ -633,8 +633,9 @@ public class CClearSupport
 
   private static void ClearField(object obj, FieldInfo fi, int n)
   {
-    // Generated runtime fields keep their values across clears.
-    if (fi.Name.StartsWith("__CLA_")) {
+    // Generated runtime fields keep their values across clears; a nested GROUP (__CLA_CVar_<label>)
+    // is data and is cleared.
+    if (fi.Name.StartsWith("__CLA_") && !fi.Name.StartsWith("__CLA_CVar_")) {
       return;
     }
     
