@@ -28,6 +28,13 @@ namespace DorbeVo.Clarion.Runtime.Classes.Tests
         }
 
         [Fact]
+        public void NumericPicturesFormatAmountsPastALongAndTinyFractions()
+        {
+            Assert.Equal("2,147,483,648.25", ClaString.Format(2147483648.25, "@N16.2"));
+            Assert.Equal("   0.00005", ClaString.Format(0.00005, "@N10.5"));
+        }
+
+        [Fact]
         public void NumericPicturesDeformatWithTheirSign()
         {
             bool valid;

@@ -203,14 +203,14 @@ namespace Clarion
 					nSign = true;
 					nDouble = -nDouble;
 				}
-				// Math.Round only accepts 0 to 15 digits, so any wider precision is left
+				// Math.Round of a decimal only accepts 0 to 28 digits, so any wider precision is left
 				// unrounded; a value past decimal's range has no fraction. Halves of the decimal the
 				// value shows round away from zero, as ROUND and decimals do (1.005 gives 1.01).
-				if (nDec >= 0 && nDec <= 15 && nDouble < 1e28)
+				if (nDec >= 0 && nDec <= 28 && nDouble < 1e28)
 					nDouble = (double)Math.Round((decimal)nDouble, nDec, MidpointRounding.AwayFromZero);
-				strNumber = nDouble.ToString(new CultureInfo("en-US"));
+				strNumber = nDouble.ToString("F" + nDec, new CultureInfo("en-US"));
 				if (nDec > 0) {
-					int nDiff = (int)Math.Floor(nDouble);
+					string nDiff = strNumber.Substring(0, strNumber.IndexOf('.'));
 					// The fraction digits follow "integer part plus '.'" in the invariant text,
 					// and are padded with zeros to nDec. For example, 3.5 with two decimals gives
 					// "3" + "." + "50".
