@@ -300,6 +300,30 @@ Det    DETAIL,AT(0,0,6000,300)
         }
 
         [Fact]
+        public void CaseOnADecimalComparesItsOfValuesAsIfDoes()
+        {
+            string output = CompileAndRun(
+@"  PROGRAM
+A  CLADECIMAL(9,2)
+I  LONG
+  CODE
+  LOOP I = 1 TO 3
+    A = CHOOSE(I, 5.88, 7.25, 9.5)
+    CASE A
+    OF 5.88
+      System.Console.WriteLine('OF ' & A)
+    OF 1.5 TO 7.25
+      System.Console.WriteLine('TO ' & A)
+    OF 8
+    OROF 9.5
+      System.Console.WriteLine('OROF ' & A)
+    END
+  END
+");
+            Assert.Equal("OF 5.88\nTO 7.25\nOROF 9.5\n", output);
+        }
+
+        [Fact]
         public void DecimalLocalsUsedByAReportAreReadAsTheirValues()
         {
             string output = CompileAndRun(

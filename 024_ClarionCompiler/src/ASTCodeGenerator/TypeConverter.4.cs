@@ -575,12 +575,14 @@ namespace ClarionCompiler.ASTCodeGenerator
                     expr.Left = new CodeCastExpression(new ClaCodeTypeReference("System.Decimal"), oLeftExpr);
                 else
                     expr.Left = oLeftExpr;
-                expr.Right = oRightExpr;
+                // A ClaDecimal has no operator with a double: against a real it is compared as a
+                // double, as IF compares it (CASE R OF D).
+                expr.Right = eRight != EClarType.DECIMAL && IsBaseReal(eLeft) ? new CodeCastExpression(new ClaCodeTypeReference("System.Double"), oRightExpr) : oRightExpr;
             }
             else if (IsBaseDecimal(eLeft) && 
                 (IsBaseLong(eRight) || IsBaseReal(eRight)))
             {
-                expr.Left = oLeftExpr;
+                expr.Left = eLeft != EClarType.DECIMAL && IsBaseReal(eRight) ? new CodeCastExpression(new ClaCodeTypeReference("System.Double"), oLeftExpr) : oLeftExpr;
                 if (eLeft == EClarType.DECIMAL)
                     expr.Right = new CodeCastExpression(new ClaCodeTypeReference("System.Decimal"), oRightExpr);
                 else
