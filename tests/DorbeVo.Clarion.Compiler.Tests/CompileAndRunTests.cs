@@ -429,6 +429,49 @@ Det      DETAIL,AT(0,0,6000,300),USE(?Det)
         }
 
         [Fact]
+        public void ReportTotalsGoIntoTypedLocals()
+        {
+            string output = CompileAndRun(
+@"  PROGRAM
+  MAP
+PrintIt  PROCEDURE
+  END
+PrevQ  QUEUE
+File     CLASTRING(260)
+       END
+  CODE
+  PrintIt()
+
+PrintIt PROCEDURE
+Amt   CLADECIMAL(9,2)
+Tot   CLADECIMAL(11,2)
+RTot  REAL
+Cnt   LONG
+I     SIGNED
+Rpt  REPORT,AT(1000,1000,6000,9000),THOUS,PREVIEW(PrevQ)
+Det    DETAIL,AT(0,0,6000,300),USE(?Det)
+         STRING(@n12.2),AT(0,0),USE(Amt)
+       END
+       FOOTER,AT(1000,9500,6000,300)
+         STRING(@n12.2),AT(0,0),USE(Amt),SUM(Tot),TALLY(Det)
+         STRING(@n12.2),AT(2000,0),USE(Amt),SUM(RTot),TALLY(Det)
+         STRING(@n5),AT(4000,0),USE(Amt),CNT(Cnt),TALLY(Det)
+       END
+     END
+  CODE
+  OPEN(Rpt)
+  LOOP I = 1 TO 3
+    Amt = I * 1.25
+    PRINT(Det)
+  END
+  ENDPAGE(Rpt)
+  System.Console.WriteLine(Tot & ' ' & FORMAT(RTot, @n6.2) & ' ' & Cnt)
+  CLOSE(Rpt)
+");
+            Assert.Equal("7.5   7.50 3\n", output);
+        }
+
+        [Fact]
         public void SyntaxErrorIsReportedWithItsLineAndNothingIsMade()
         {
             string output;

@@ -259,7 +259,7 @@ namespace Clarion.Controls
     public class ClaVar {
         ClaAny m_var;
 
-        public ClaVar([ParamType(EParamType.eParamOut), ClaDefaultValue] ClaAny vr)
+        public ClaVar([ParamType(EParamType.AnyRef), ClaDefaultValue] ClaAny vr)
         {
             m_var = vr;
         }
