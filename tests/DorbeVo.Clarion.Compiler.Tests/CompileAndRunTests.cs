@@ -472,6 +472,36 @@ Det    DETAIL,AT(0,0,6000,300),USE(?Det)
         }
 
         [Fact]
+        public void RealLocalsAReportShowsJoinAString()
+        {
+            string output = CompileAndRun(
+@"  PROGRAM
+  MAP
+PrintIt  PROCEDURE
+  END
+  CODE
+  PrintIt()
+
+PrintIt PROCEDURE
+RTot  REAL
+STot  SREAL
+S     STRING
+Rpt  REPORT,AT(1000,1000,6000,9000),THOUS
+Det    DETAIL,AT(0,0,6000,300),USE(?Det)
+         STRING(@n10.2),AT(0,0),USE(RTot)
+         STRING(@n10.2),AT(2000,0),USE(STot)
+       END
+     END
+  CODE
+  RTot = 7.25
+  STot = 1.5
+  S = RTot
+  System.Console.WriteLine('x' & RTot & ' ' & STot & ' ' & S)
+");
+            Assert.Equal("x7.25 1.5 7.25\n", output);
+        }
+
+        [Fact]
         public void SyntaxErrorIsReportedWithItsLineAndNothingIsMade()
         {
             string output;

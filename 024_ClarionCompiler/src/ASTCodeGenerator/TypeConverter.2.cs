@@ -1574,9 +1574,11 @@ namespace ClarionCompiler.ASTCodeGenerator
                         {
                             CodeMethodInvokeExpression toString = new CodeMethodInvokeExpression();
                             CodeExpression localOExprFrom = oExprFrom;
-                            // A reference source is cast to its system type before ToString, so
+                            // A reference source, and a floating or decimal one (a local that a
+                            // REPORT or WINDOW uses is held in its wrapper, which has no
+                            // ToString(culture)), is cast to its system type before ToString, so
                             // the value is formatted rather than the reference.
-                            if (typeFrom.IsReference)
+                            if (typeFrom.IsReference || IsBaseReal(typeFromInternalType) || typeFromInternalType == EClarType.DECIMAL)
                             {
                                 localOExprFrom = new CodeCastExpression(new ClaCodeTypeReference(GetSysTypeByClaType(typeFrom.InternalType)),
                                     localOExprFrom);
@@ -1694,7 +1696,9 @@ namespace ClarionCompiler.ASTCodeGenerator
                             else
                             {
                                 CodeExpression localOExprFrom = oExprFrom;
-                                if (typeFrom.IsReference)
+                                // A floating or decimal source is cast too: a local that a REPORT
+                                // or WINDOW uses is held in its wrapper, which has no ToString(culture).
+                                if (typeFrom.IsReference || IsBaseReal(typeFromInternalType) || typeFromInternalType == EClarType.DECIMAL)
                                 {
                                     localOExprFrom = new CodeCastExpression(new ClaCodeTypeReference(GetSysTypeByClaType(typeFrom.InternalType)),
                                         localOExprFrom);
