@@ -324,6 +324,46 @@ I  LONG
         }
 
         [Fact]
+        public void CaseRangeOverDecimalsUsedByAReport()
+        {
+            string output = CompileAndRun(
+@"  PROGRAM
+  MAP
+Sum  PROCEDURE
+  END
+  CODE
+  Sum()
+
+Sum PROCEDURE
+Lo  CLADECIMAL(9,2)
+Hi  CLADECIMAL(9,2)
+R   REAL
+N   LONG
+Rpt  REPORT,AT(1000,1000,6000,9000),THOUS
+Det    DETAIL,AT(0,0,6000,300)
+         STRING(@n12.2),AT(0,0),USE(Lo)
+         STRING(@n12.2),AT(2000,0),USE(Hi)
+       END
+     END
+  CODE
+  Lo = 1.5
+  Hi = 7.25
+  LOOP N = 2 TO 8 BY 6
+    R = 9.25 - N
+    CASE R
+    OF Lo TO Hi
+      System.Console.WriteLine('R in ' & N)
+    END
+    CASE N
+    OF Lo TO Hi
+      System.Console.WriteLine('N in ' & N)
+    END
+  END
+");
+            Assert.Equal("R in 2\nN in 2\n", output);
+        }
+
+        [Fact]
         public void DecimalLocalsUsedByAReportAreReadAsTheirValues()
         {
             string output = CompileAndRun(

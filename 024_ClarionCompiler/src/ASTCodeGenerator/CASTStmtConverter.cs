@@ -1002,20 +1002,27 @@ namespace ClarionCompiler.ASTCodeGenerator
             // Example: OF 1 TO 5 matches 1 and 5.
             if (oCurrentOf.ToExpr != null) //From..To statement
             {
+                // Wrapped-reference bounds are cast to their system type, as the single OF's test value is.
+                CodeExpression oFrom = CASTExprConverter.Convert(oCurrentOf.TestExpr);
+                if (TypeConverter.IsWrappedReferenceExpr(oCurrentOf.TestExpr))
+                    oFrom = new CodeCastExpression(new ClaCodeTypeReference(TypeConverter.GetSysTypeByClaType(oCurrentOf.TestExpr.GetExprType().InternalType)), oFrom);
+                CodeExpression oTo = CASTExprConverter.Convert(oCurrentOf.ToExpr);
+                if (TypeConverter.IsWrappedReferenceExpr(oCurrentOf.ToExpr))
+                    oTo = new CodeCastExpression(new ClaCodeTypeReference(TypeConverter.GetSysTypeByClaType(oCurrentOf.ToExpr.GetExprType().InternalType)), oTo);
 
                 CodeExpression oComparisioFrom = TypeConverter.ConvertComparison(
                     oCaseStmt.Expr.GetExprType(),
                     new CodeVariableReferenceExpression(strTempVar),
                     EASTBinaryOperatorType.GreaterThanOrEqual,
                     oCurrentOf.TestExpr.GetExprType(),
-                    CASTExprConverter.Convert(oCurrentOf.TestExpr));
+                    oFrom);
 
                 CodeExpression oComparisioTo = TypeConverter.ConvertComparison(
                     oCaseStmt.Expr.GetExprType(),
                     new CodeVariableReferenceExpression(strTempVar),
                     EASTBinaryOperatorType.LessThanOrEqual,
                     oCurrentOf.ToExpr.GetExprType(),
-                    CASTExprConverter.Convert(oCurrentOf.ToExpr));
+                    oTo);
 
                 oNextStmt.Condition = new CodeBinaryOperatorExpression(
                     oComparisioFrom,
