@@ -358,9 +358,14 @@ Det    DETAIL,AT(0,0,6000,300)
     OF Lo TO Hi
       System.Console.WriteLine('N in ' & N)
     END
+    CASE N
+    OF 100
+    OROF Lo TO Hi
+      System.Console.WriteLine('OROF ' & N)
+    END
   END
 ");
-            Assert.Equal("R in 2\nN in 2\n", output);
+            Assert.Equal("R in 2\nN in 2\nOROF 2\n", output);
         }
 
         [Fact]

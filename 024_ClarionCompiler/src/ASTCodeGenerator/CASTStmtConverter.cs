@@ -1120,13 +1120,20 @@ namespace ClarionCompiler.ASTCodeGenerator
             // generate a fallsOf Statement into the FalseStatements of the next number statement
             if (oCurrentOrOf.ToExpr != null) //From..To statement
             {
+                // Wrapped-reference bounds are cast to their system type, as the single OROF's test value is.
+                CodeExpression oFrom = CASTExprConverter.Convert(oCurrentOrOf.TestExpr);
+                if (TypeConverter.IsWrappedReferenceExpr(oCurrentOrOf.TestExpr))
+                    oFrom = new CodeCastExpression(new ClaCodeTypeReference(TypeConverter.GetSysTypeByClaType(oCurrentOrOf.TestExpr.GetExprType().InternalType)), oFrom);
+                CodeExpression oTo = CASTExprConverter.Convert(oCurrentOrOf.ToExpr);
+                if (TypeConverter.IsWrappedReferenceExpr(oCurrentOrOf.ToExpr))
+                    oTo = new CodeCastExpression(new ClaCodeTypeReference(TypeConverter.GetSysTypeByClaType(oCurrentOrOf.ToExpr.GetExprType().InternalType)), oTo);
 
                 CodeExpression oComparisioFrom = TypeConverter.ConvertComparison(
                     oCaseReturnType,
                     new CodeVariableReferenceExpression(strTempVar),
                     EASTBinaryOperatorType.GreaterThanOrEqual,
                     oCurrentOrOf.TestExpr.GetExprType(),
-                    CASTExprConverter.Convert(oCurrentOrOf.TestExpr));
+                    oFrom);
 
 
                 CodeExpression oComparisioTo = TypeConverter.ConvertComparison(
@@ -1134,7 +1141,7 @@ namespace ClarionCompiler.ASTCodeGenerator
                     new CodeVariableReferenceExpression(strTempVar),
                     EASTBinaryOperatorType.LessThanOrEqual,
                     oCurrentOrOf.ToExpr.GetExprType(),
-                    CASTExprConverter.Convert(oCurrentOrOf.ToExpr));
+                    oTo);
 
                 oNextStmt.Condition = new CodeBinaryOperatorExpression(
                     oComparisioFrom,
