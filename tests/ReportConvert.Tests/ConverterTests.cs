@@ -193,6 +193,22 @@ public class ConverterTests
     }
 
     [Fact]
+    public void TwoReportsTakingTurnsEachFilterByTheirOwnParametersAndRecords()
+    {
+        string[] lines = { "[REPORTS]", "Products REPORT,AT(1000,1000,6000,9000)", "MinPrice RUNTIME(@n10.2),VALUE('1')",
+            "  HEADER,AT(0,0,6000,300)", "    STRING(@n10.2),AT(0,0,1000,200),USE(MinPrice)", "  END",
+            "  DETAIL,AT(0,0,6000,300)", "    STRING(@s20),AT(0,0,2000,200),USE(PRO:Name)", "  END", "  END", "",
+            "[REPORTVIEWS]", "Products VIEW(Product),FILTER('PRO:Price > MinPrice'),ORDER('PRO:Name')", "  END", "" };
+        var r1 = Open(lines);
+        r1.SetParameter("MinPrice", 50, "", false);
+        Assert.Equal(new[] { "     50.00", "Plum" }, Print(r1));
+        var r2 = Open(lines);
+        Assert.Equal(new[] { "      1.00", "Apple", "Plum" }, Print(r2));
+
+        Assert.Equal(new[] { "     50.00", "Plum" }, Print(r1));
+    }
+
+    [Fact]
     public void AConditionalAndALogicalFormulaPrintTheirValues()
     {
         string[] lines = Print(Open("[REPORTS]", "Products REPORT,AT(1000,1000,6000,9000)",

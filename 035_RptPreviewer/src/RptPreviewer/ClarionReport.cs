@@ -159,10 +159,6 @@ namespace RptPreviewer
 				// Links the report back to its library so that it can still use the library's
 				// contents after loading.
 				report.Library = rptLib;
-				// The view's filter, evaluated by the runtime, reads the parameters as bound names:
-				// their VALUE defaults from here, a value SetParameter gives from there.
-				foreach (DevExpress.XtraReports.Parameters.Parameter param in report.Parameters)
-					Clarion.RTLProcs.BIND (param.Name, new Clarion.ClaAny (new Clarion.ClaString (Convert.ToString (param.Value, System.Globalization.CultureInfo.InvariantCulture))));
 				DynFileAdapter.SetBasePath (null);
 			}
 			catch (Exception e)
@@ -218,7 +214,7 @@ namespace RptPreviewer
 		public void PreviewReport ()
 		{
 			if (activeReport)
-				report.ShowPreviewDialog ();
+				BindParameters ().ShowPreviewDialog ();
 		}
 
 		//-----------------------------------------------------------------------------  
@@ -317,7 +313,6 @@ namespace RptPreviewer
 					param.Value = val;
 					param.Description = description;
 					param.Visible = visible;
-					Clarion.RTLProcs.BIND (paramName, new Clarion.ClaAny (new Clarion.ClaString (Convert.ToString (val, System.Globalization.CultureInfo.InvariantCulture))));
 					break;
 				}
 			}
@@ -334,7 +329,7 @@ namespace RptPreviewer
 		public void PrintReport ()
 		{
 			if (activeReport)
-				report.Print ();
+				BindParameters ().Print ();
 		}
 
 		//-----------------------------------------------------------------------------  
@@ -348,7 +343,7 @@ namespace RptPreviewer
 		public void PrintReport (String printerName)
 		{
 			if (activeReport)
-				report.Print (printerName);
+				BindParameters ().Print (printerName);
 		}
 
 		//-----------------------------------------------------------------------------  
@@ -361,7 +356,7 @@ namespace RptPreviewer
 		public void PrintReportWithDialog ()
 		{
 			if (activeReport)
-				report.PrintDialog ();
+				BindParameters ().PrintDialog ();
 		}
 
 
@@ -377,7 +372,7 @@ namespace RptPreviewer
 		{
 			if (activeReport)
 			{
-				report.ExportToCsv (exportPathName);
+				BindParameters ().ExportToCsv (exportPathName);
 				// runIt hands the written file to StartProcess, which opens it with whatever
 				// application the shell associates with its extension.
 				if (runIt)
@@ -400,7 +395,7 @@ namespace RptPreviewer
 		{
 			if (activeReport)
 			{
-				report.ExportToHtml (exportPathName);
+				BindParameters ().ExportToHtml (exportPathName);
 				if (runIt)
 				{
 					StartProcess (exportPathName);
@@ -421,7 +416,7 @@ namespace RptPreviewer
 		{
 			if (activeReport)
 			{
-				report.ExportToRtf (exportPathName);
+				BindParameters ().ExportToRtf (exportPathName);
 				if (runIt)
 				{
 					StartProcess (exportPathName);
@@ -445,7 +440,7 @@ namespace RptPreviewer
 				// to later image exports of this report.
 				ImageExportOptions imageOptions = report.ExportOptions.Image;
 				imageOptions.Format = imageFormat;
-				report.ExportToImage (exportPathName, imageOptions);
+				BindParameters ().ExportToImage (exportPathName, imageOptions);
 				if (runIt)
 				{
 					StartProcess (exportPathName);
@@ -465,7 +460,7 @@ namespace RptPreviewer
 		{
 			if (activeReport)
 			{
-				report.ExportToMht (exportPathName);
+				BindParameters ().ExportToMht (exportPathName);
 				if (runIt)
 				{
 					StartProcess (exportPathName);
@@ -486,7 +481,7 @@ namespace RptPreviewer
 		{
 			if (activeReport)
 			{
-				report.ExportToText (exportPathName);
+				BindParameters ().ExportToText (exportPathName);
 				if (runIt)
 				{
 					StartProcess (exportPathName);
@@ -507,7 +502,7 @@ namespace RptPreviewer
 		{
 			if (activeReport)
 			{
-				report.ExportToXls (exportPathName);
+				BindParameters ().ExportToXls (exportPathName);
 				if (runIt)
 				{
 					StartProcess (exportPathName);
@@ -527,7 +522,7 @@ namespace RptPreviewer
 		{
 			if (activeReport)
 			{
-				report.ExportToPdf (exportPathName);
+				BindParameters ().ExportToPdf (exportPathName);
 				if (runIt)
 				{
 					StartProcess (exportPathName);
@@ -561,7 +556,7 @@ namespace RptPreviewer
 					options.PageRange = pageRange;
 					options.ImageQuality = imageQuality;
 
-					report.ExportToPdf (exportPathName);
+					BindParameters ().ExportToPdf (exportPathName);
 				}
 				catch
 				{
@@ -574,6 +569,18 @@ namespace RptPreviewer
 					StartProcess (exportPathName);
 				}
 			}
+		}
+
+		/// <summary>
+		/// The view's filter, evaluated by the runtime, reads the parameters as bound names, which
+		/// are the process's: the report binds its own values, the VALUE defaults or those that
+		/// SetParameter gave, each time it prints, over another report's.
+		/// </summary>
+		private XtraReport BindParameters ()
+		{
+			foreach (DevExpress.XtraReports.Parameters.Parameter param in report.Parameters)
+				Clarion.RTLProcs.BIND (param.Name, new Clarion.ClaAny (new Clarion.ClaString (Convert.ToString (param.Value, System.Globalization.CultureInfo.InvariantCulture))));
+			return report;
 		}
 
 		/// <summary>

@@ -107,10 +107,13 @@ namespace Clarion.Data
     /// <summary>
     /// The view's primary file becomes the source: declared by its structure in the descriptor,
     /// named by its path there (a relative one from the base path), opened to read, its fields
-    /// bound for the view's filter, which is kept with the view's order.
+    /// bound for the view's filter, which is kept with the view's order. The bound names are the
+    /// process's, so an open file's fields are bound again at each fill, over another view's.
     /// </summary>
     private void OpenView()
     {
+      if (Source is DynFile)
+        RTLProcs.BIND(((DynFile)Source).__CLA_GetRecord());
       if (Source != null || m_ViewDescriptor == null)
         return;
       int i = Array.FindIndex(m_ViewDescriptor.DescrFileNames ?? new string[0], delegate(string f) { return string.Equals(f, m_ViewDescriptor.File, StringComparison.OrdinalIgnoreCase); });
