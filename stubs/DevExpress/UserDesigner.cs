@@ -2,10 +2,13 @@
 // the designer panel, which here shows the opened report as its printed lines, the report library
 // manager behind the library explorer, the in-place name editor and the designer's message box.
 using System;
+using System.Data;
 using System.Drawing;
 using System.IO;
 using System.Text;
 using System.Windows.Forms;
+using DevExpress.Utils;
+using DevExpress.XtraReports.Design;
 using DevExpress.XtraReports.UI;
 
 namespace DevExpress.XtraReports.UserDesigner
@@ -48,10 +51,28 @@ namespace DevExpress.XtraReports.UserDesigner
             ReportLibraryManager.AddReport(new XtraReport { Name = "Report" + (++newReports) });
         }
 
-        /// <summary>The report wizard is not part of this build: a new empty report is added.</summary>
+        /// <summary>
+        /// The report wizard with its data-source page: on Finish the new report, over the data set
+        /// and adapter the page collected, lists the rows, a label for each column.
+        /// </summary>
         public void AddNewReportToLibraryWithWizard()
         {
-            AddNewReportToLibrary();
+            NewDataSourceWizardRunner runner = new NewDataSourceWizardRunner();
+            NewXtraReportStandardBuilderWizard wizard = (NewXtraReportStandardBuilderWizard)runner.Wizard;
+            using (WizardForm form = new WizardForm { Page = new WizPageConfigClarion(runner) })
+                if (form.ShowDialog() != DialogResult.OK)
+                    return;
+            DataTable table = wizard.Dataset.Tables[0];
+            XtraReport report = new XtraReport { Name = "Report" + (++newReports), DataSource = wizard.Dataset, DataMember = table.TableName, DataAdapter = wizard.DataAdapters[0] };
+            DetailBand detail = new DetailBand { Height = 25 };
+            foreach (DataColumn column in table.Columns)
+            {
+                XRLabel label = new XRLabel { Left = 150 * detail.Controls.Count, Width = 150, Height = 25 };
+                label.DataBindings.Add("Text", wizard.Dataset, table.TableName + "." + column.ColumnName, "");
+                detail.Controls.Add(label);
+            }
+            report.Bands.Add(detail);
+            ReportLibraryManager.AddReport(report);
         }
 
         public void AddExistingReportToLibrary()

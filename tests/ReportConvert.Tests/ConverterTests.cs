@@ -5,11 +5,14 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using DevExpress.Utils;
+using DevExpress.XtraBars.Docking;
 using DevExpress.XtraEditors;
 using DevExpress.XtraReports.Design;
 using DevExpress.XtraReports.UI;
+using DevExpress.XtraReports.UserDesigner;
 using DorbeVo.DataDictionary;
 using ReportConvert;
+using RWClasses;
 using Xunit;
 
 public class ConverterTests
@@ -293,5 +296,57 @@ public class ConverterTests
 
         Assert.Equal("Ann,Bob", first);
         Assert.Equal(new[] { "Bob" }, names());
+    }
+
+    [Fact]
+    public void TheLibraryExplorersNewReportWithTheWizardListsTheRowsOfTheFilePickedInTheDictionary()
+    {
+        string dir, dct = CustomerDictionary(out dir);
+        File.WriteAllText(Path.Combine(dir, "prog.cln"), string.Join("\r\n", "  PROGRAM", "  MAP", "  END",
+            "Customer FILE,DRIVER('TOPSPEED'),NAME('Customer.TPS'),PRE(CUS),CREATE", "record RECORD", "Name CLASTRING(20)", "  END", "  END",
+            "  CODE", "  CREATE(Customer)", "  OPEN(Customer)", "  CUS:Name = 'Cy'", "  ADD(Customer)", "  CUS:Name = 'Di'", "  ADD(Customer)", "  CLOSE(Customer)", ""));
+        string bin = AppDomain.CurrentDomain.BaseDirectory;
+        Run(Path.Combine(bin, "../../../../../024_ClarionCompiler/clc/bin", new DirectoryInfo(bin).Parent.Name, "net48/clc.exe"), "prog.cln", dir);
+        Run(Path.Combine(dir, "prog.exe"), "", dir);
+        var lib = new ReportLibrary();
+        string[] lines;
+        using (var timer = new Timer { Interval = 100 })
+        using (var form = new Form())
+        {
+            var panel = new XRDesignPanel { Dock = DockStyle.Fill };
+            var manager = new ReportLibraryManager { XRDesignPanel = panel };
+            form.Controls.Add(panel);
+            var dock = new LibraryExplorerDockPanel(new DockManager(form), DockingStyle.Left) { ReportLibraryManager = manager };
+            form.Show();
+            manager.ReportLibrary = lib;
+            // The wizard and its schema dialog open modally: a timer presses the page's button (once, posted),
+            // names the dictionary and its table in the dialog and presses OK, then presses Finish.
+            bool asked = false;
+            timer.Tick += delegate
+            {
+                Form dlg = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal);
+                if (dlg is SchemaDlg)
+                {
+                    dlg.Controls.OfType<TextBox>().First().Text = dct;
+                    dlg.Controls.OfType<ComboBox>().Single().Text = "Customer";
+                    dlg.Controls.OfType<Button>().First(b => b.Text == "OK").PerformClick();
+                }
+                else if (dlg is WizardForm)
+                {
+                    Button finish = dlg.Controls.OfType<FlowLayoutPanel>().Single().Controls.OfType<Button>().First(b => b.Text == "Finish");
+                    if (finish.Enabled)
+                        finish.PerformClick();
+                    else if (!asked)
+                        dlg.BeginInvoke((Action)((WizardForm)dlg).Page.Controls.OfType<SimpleButton>().Single().PerformClick);
+                    asked = true;
+                }
+            };
+            timer.Start();
+            dock.Controls.OfType<LibraryExplorerControl>().Single().ContextMenuStrip.Items.OfType<ToolStripMenuItem>().First(i => i.Text == "Add with wizard").PerformClick();
+            manager.OpenLibraryItemInEditor(lib.LibraryItems.Single());
+            lines = panel.Controls.OfType<TextBox>().Single().Lines;
+        }
+
+        Assert.Equal(new[] { "Cy", "Di" }, lines.Select(l => l.Trim()).Where(l => l.Length > 0));
     }
 }
