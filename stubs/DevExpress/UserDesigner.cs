@@ -40,7 +40,7 @@ namespace DevExpress.XtraReports.UserDesigner
             Report = report;
             StringBuilder sb = new StringBuilder();
             foreach (string[] line in report.CreateDocument())
-                sb.AppendLine(string.Join(" ", line));
+                sb.AppendLine(line == null ? "\f" : string.Join(" ", line));
             view.Text = sb.ToString();
         }
 

@@ -1,3 +1,4 @@
+using System.Data;
 using System.Linq;
 using System.Windows.Forms;
 using DevExpress.XtraBars.Docking;
@@ -41,6 +42,43 @@ public class LibraryExplorerTests
             Assert.Equal(3, tree.RootLibraryNode.Nodes.Count);
             lib.LibraryItems[2].Name = "Clients";
             Assert.Equal("Clients", tree.RootLibraryNode.Nodes[2].Text);
+        }
+    }
+
+    [Fact]
+    public void OpensAReportOfSeveralPagesPageAfterPage()
+    {
+        var data = new DataSet();
+        var towns = data.Tables.Add("Towns");
+        towns.Columns.Add("Name");
+        foreach (var town in new[] { "Aston", "Berwick", "Crewe" })
+            towns.Rows.Add(town);
+        // a page holds two details of 400 (1100 less the margins of 100): Crewe goes on page 2
+        var report = new XtraReport { Name = "Towns", DataSource = data };
+        var detail = new DetailBand { Height = 400 };
+        var name = new XRLabel();
+        name.DataBindings.Add("Text", null, "Towns.Name", "");
+        detail.Controls.Add(name);
+        report.Bands.Add(detail);
+        var lib = new ReportLibrary();
+        lib.AddReport(report);
+
+        using (var form = new Form())
+        {
+            var panel = new XRDesignPanel { Dock = DockStyle.Fill };
+            var manager = new ReportLibraryManager { XRDesignPanel = panel };
+            form.Controls.Add(panel);
+            var dock = new LibraryExplorerDockPanel(new DockManager(form), DockingStyle.Left) { ReportLibraryManager = manager };
+            form.Show();
+            manager.ReportLibrary = lib;
+
+            // an error box of a failed opening is closed, so that the test fails rather than waits
+            var timer = new Timer { Interval = 500 };
+            timer.Tick += delegate { foreach (var box in Application.OpenForms.OfType<Form>().Where(f => f != form).ToList()) box.Close(); };
+            timer.Start();
+            Assert.True(dock.Init(lib.LibraryItems[0]));
+            timer.Dispose();
+            Assert.Equal("Aston\nBerwick\n\f\nCrewe\n", panel.Controls.OfType<TextBox>().Single().Text.Replace("\r", ""));
         }
     }
 }
