@@ -1002,27 +1002,20 @@ namespace ClarionCompiler.ASTCodeGenerator
             // Example: OF 1 TO 5 matches 1 and 5.
             if (oCurrentOf.ToExpr != null) //From..To statement
             {
-                // Wrapped-reference bounds are cast to their system type, as the single OF's test value is.
-                CodeExpression oFrom = CASTExprConverter.Convert(oCurrentOf.TestExpr);
-                if (TypeConverter.IsWrappedReferenceExpr(oCurrentOf.TestExpr))
-                    oFrom = new CodeCastExpression(new ClaCodeTypeReference(TypeConverter.GetSysTypeByClaType(oCurrentOf.TestExpr.GetExprType().InternalType)), oFrom);
-                CodeExpression oTo = CASTExprConverter.Convert(oCurrentOf.ToExpr);
-                if (TypeConverter.IsWrappedReferenceExpr(oCurrentOf.ToExpr))
-                    oTo = new CodeCastExpression(new ClaCodeTypeReference(TypeConverter.GetSysTypeByClaType(oCurrentOf.ToExpr.GetExprType().InternalType)), oTo);
 
                 CodeExpression oComparisioFrom = TypeConverter.ConvertComparison(
                     oCaseStmt.Expr.GetExprType(),
                     new CodeVariableReferenceExpression(strTempVar),
                     EASTBinaryOperatorType.GreaterThanOrEqual,
                     oCurrentOf.TestExpr.GetExprType(),
-                    oFrom);
+                    ConvertUnwrapped(oCurrentOf.TestExpr));
 
                 CodeExpression oComparisioTo = TypeConverter.ConvertComparison(
                     oCaseStmt.Expr.GetExprType(),
                     new CodeVariableReferenceExpression(strTempVar),
                     EASTBinaryOperatorType.LessThanOrEqual,
                     oCurrentOf.ToExpr.GetExprType(),
-                    oTo);
+                    ConvertUnwrapped(oCurrentOf.ToExpr));
 
                 oNextStmt.Condition = new CodeBinaryOperatorExpression(
                     oComparisioFrom,
@@ -1105,6 +1098,18 @@ namespace ClarionCompiler.ASTCodeGenerator
         }
 
         /// <summary>
+        /// A range's bound converted; a wrapped reference (a local that a REPORT uses) is cast to its
+        /// system type, as a single OF's or OROF's test value is.
+        /// </summary>
+        private static CodeExpression ConvertUnwrapped(CASTExpression oExpr)
+        {
+            CodeExpression oConverted = CASTExprConverter.Convert(oExpr);
+            if (TypeConverter.IsWrappedReferenceExpr(oExpr))
+                oConverted = new CodeCastExpression(new ClaCodeTypeReference(TypeConverter.GetSysTypeByClaType(oExpr.GetExprType().InternalType)), oConverted);
+            return oConverted;
+        }
+
+        /// <summary>
         /// Builds the if for OR OF clause iIndexOrOf of OF clause iIndexOf. It uses the same
         /// comparison rules as GetNextCaseOfStmt.
         /// </summary>
@@ -1120,20 +1125,13 @@ namespace ClarionCompiler.ASTCodeGenerator
             // generate a fallsOf Statement into the FalseStatements of the next number statement
             if (oCurrentOrOf.ToExpr != null) //From..To statement
             {
-                // Wrapped-reference bounds are cast to their system type, as the single OROF's test value is.
-                CodeExpression oFrom = CASTExprConverter.Convert(oCurrentOrOf.TestExpr);
-                if (TypeConverter.IsWrappedReferenceExpr(oCurrentOrOf.TestExpr))
-                    oFrom = new CodeCastExpression(new ClaCodeTypeReference(TypeConverter.GetSysTypeByClaType(oCurrentOrOf.TestExpr.GetExprType().InternalType)), oFrom);
-                CodeExpression oTo = CASTExprConverter.Convert(oCurrentOrOf.ToExpr);
-                if (TypeConverter.IsWrappedReferenceExpr(oCurrentOrOf.ToExpr))
-                    oTo = new CodeCastExpression(new ClaCodeTypeReference(TypeConverter.GetSysTypeByClaType(oCurrentOrOf.ToExpr.GetExprType().InternalType)), oTo);
 
                 CodeExpression oComparisioFrom = TypeConverter.ConvertComparison(
                     oCaseReturnType,
                     new CodeVariableReferenceExpression(strTempVar),
                     EASTBinaryOperatorType.GreaterThanOrEqual,
                     oCurrentOrOf.TestExpr.GetExprType(),
-                    oFrom);
+                    ConvertUnwrapped(oCurrentOrOf.TestExpr));
 
 
                 CodeExpression oComparisioTo = TypeConverter.ConvertComparison(
@@ -1141,7 +1139,7 @@ namespace ClarionCompiler.ASTCodeGenerator
                     new CodeVariableReferenceExpression(strTempVar),
                     EASTBinaryOperatorType.LessThanOrEqual,
                     oCurrentOrOf.ToExpr.GetExprType(),
-                    oTo);
+                    ConvertUnwrapped(oCurrentOrOf.ToExpr));
 
                 oNextStmt.Condition = new CodeBinaryOperatorExpression(
                     oComparisioFrom,
