@@ -9,6 +9,18 @@ using Xunit;
 
 public class LibraryExplorerTests
 {
+    // the library explorer, the designer panel and its manager on a shown form, as a host joins them
+    static LibraryExplorerDockPanel Explorer(Form form, ReportLibrary lib, out ReportLibraryManager manager)
+    {
+        var panel = new XRDesignPanel { Dock = DockStyle.Fill };
+        manager = new ReportLibraryManager { XRDesignPanel = panel };
+        form.Controls.Add(panel);
+        var dock = new LibraryExplorerDockPanel(new DockManager(form), DockingStyle.Left) { ReportLibraryManager = manager };
+        form.Show();
+        manager.ReportLibrary = lib;
+        return dock;
+    }
+
     [Fact]
     public void ListsTheLibraryOpensAReportAndFollowsLibraryChanges()
     {
@@ -22,12 +34,9 @@ public class LibraryExplorerTests
 
         using (var form = new Form())
         {
-            var panel = new XRDesignPanel { Dock = DockStyle.Fill };
-            var manager = new ReportLibraryManager { XRDesignPanel = panel };
-            form.Controls.Add(panel);
-            var dock = new LibraryExplorerDockPanel(new DockManager(form), DockingStyle.Left) { ReportLibraryManager = manager };
-            form.Show();
-            manager.ReportLibrary = lib;
+            ReportLibraryManager manager;
+            var dock = Explorer(form, lib, out manager);
+            var panel = manager.XRDesignPanel;
 
             // the designer opens a report of the library with its name ready to edit
             Assert.True(dock.Init(lib.LibraryItems[0]));
@@ -65,12 +74,9 @@ public class LibraryExplorerTests
 
         using (var form = new Form())
         {
-            var panel = new XRDesignPanel { Dock = DockStyle.Fill };
-            var manager = new ReportLibraryManager { XRDesignPanel = panel };
-            form.Controls.Add(panel);
-            var dock = new LibraryExplorerDockPanel(new DockManager(form), DockingStyle.Left) { ReportLibraryManager = manager };
-            form.Show();
-            manager.ReportLibrary = lib;
+            ReportLibraryManager manager;
+            var dock = Explorer(form, lib, out manager);
+            var panel = manager.XRDesignPanel;
 
             // an error box of a failed opening is closed, so that the test fails rather than waits
             var timer = new Timer { Interval = 500 };
