@@ -524,26 +524,38 @@ Det    DETAIL,AT(0,0,6000,300),USE(?Det)
   MAP
 PrintIt  PROCEDURE
   END
+NoteFile  FILE,DRIVER('TOPSPEED'),PRE(NTS),NAME('notes.dat')
+Txt      MEMO(200)
+Record   RECORD
+Id         SIGNED
+         END
+       END
   CODE
   PrintIt()
 
 PrintIt PROCEDURE
 RTot  REAL
 STot  SREAL
+DVal  CLADECIMAL(9,2)
 S     STRING
+S2    STRING
 Rpt  REPORT,AT(1000,1000,6000,9000),THOUS
 Det    DETAIL,AT(0,0,6000,300),USE(?Det)
          STRING(@n10.2),AT(0,0),USE(RTot)
          STRING(@n10.2),AT(2000,0),USE(STot)
+         STRING(@n-10.2),AT(4000,0),USE(DVal)
        END
      END
   CODE
   RTot = 7.25
   STot = 1.5
+  DVal = -42.05
   S = RTot
-  System.Console.WriteLine('x' & RTot & ' ' & STot & ' ' & S)
+  S2 = DVal
+  NTS:Txt = RTot
+  System.Console.WriteLine('x' & RTot & ' ' & STot & ' ' & S & ' ' & S2 & ' ' & CLIP(NTS:Txt))
 ");
-            Assert.Equal("x7.25 1.5 7.25\n", output);
+            Assert.Equal("x7.25 1.5 7.25 -42.05 7.25\n", output);
         }
 
         [Fact]

@@ -381,6 +381,8 @@ namespace ClarionCompiler.ASTCodeGenerator
         {
             CodeExpression oLeftExpr = CASTExprConverter.Convert(m_oLeftExpr);
             CodeExpression oRightExpr = CASTExprConverter.Convert(m_oRightExpr);
+            if (TypeConverter.IsWrappedReferenceExpr(m_oRightExpr))
+                oRightExpr = new CodeCastExpression(new ClaCodeTypeReference(TypeConverter.GetSysTypeByClaType(m_eRightType)), oRightExpr);
 
             oRightExpr = TypeConverter.ConvertExpr(new CASTType(EClarType.STRING), m_oRightType, oRightExpr, true);
 

@@ -1756,7 +1756,8 @@ namespace ClarionCompiler.ASTCodeGenerator
                             else
                             {
                                 CodeExpression localOExprFrom = oExprFrom;
-                                if (typeFrom.IsReference)
+                                // A floating or decimal source is cast too, as for a STRING target.
+                                if (typeFrom.IsReference || IsBaseReal(typeFromInternalType) || typeFromInternalType == EClarType.DECIMAL)
                                 {
                                     localOExprFrom = new CodeCastExpression(new ClaCodeTypeReference(GetSysTypeByClaType(typeFrom.InternalType)),
                                         localOExprFrom);
