@@ -128,6 +128,17 @@ public class ConverterTests
         Assert.Equal(SummaryRunning.Group, ((XRLabel)report.Bands[BandKind.GroupFooter].Controls.Single()).Summary.Running);
     }
 
+    // the table's data file, written by a program compiled with clc
+    static void WriteCustomers(string dir, string first, string second)
+    {
+        File.WriteAllText(Path.Combine(dir, "prog.cln"), string.Join("\r\n", "  PROGRAM", "  MAP", "  END",
+            "Customer FILE,DRIVER('TOPSPEED'),NAME('Customer.TPS'),PRE(CUS),CREATE", "record RECORD", "Name CLASTRING(20)", "  END", "  END",
+            "  CODE", "  CREATE(Customer)", "  OPEN(Customer)", "  CUS:Name = '" + first + "'", "  ADD(Customer)", "  CUS:Name = '" + second + "'", "  ADD(Customer)", "  CLOSE(Customer)", ""));
+        string bin = AppDomain.CurrentDomain.BaseDirectory;
+        Run(Path.Combine(bin, "../../../../../024_ClarionCompiler/clc/bin", new DirectoryInfo(bin).Parent.Name, "net48/clc.exe"), "prog.cln", dir);
+        Run(Path.Combine(dir, "prog.exe"), "", dir);
+    }
+
     static void Run(string exe, string args, string dir)
     {
         var psi = new System.Diagnostics.ProcessStartInfo("mono", "\"" + exe + "\" " + args) { UseShellExecute = false, WorkingDirectory = dir };
@@ -246,13 +257,7 @@ public class ConverterTests
     public void TheWizardsDataSourceReadsTheFileOfTheTablePickedInItsDictionary()
     {
         string dir, dct = CustomerDictionary(out dir);
-        // the table's data file, written by a program compiled with clc
-        File.WriteAllText(Path.Combine(dir, "prog.cln"), string.Join("\r\n", "  PROGRAM", "  MAP", "  END",
-            "Customer FILE,DRIVER('TOPSPEED'),NAME('Customer.TPS'),PRE(CUS),CREATE", "record RECORD", "Name CLASTRING(20)", "  END", "  END",
-            "  CODE", "  CREATE(Customer)", "  OPEN(Customer)", "  CUS:Name = 'Ann'", "  ADD(Customer)", "  CUS:Name = 'Bob'", "  ADD(Customer)", "  CLOSE(Customer)", ""));
-        string bin = AppDomain.CurrentDomain.BaseDirectory;
-        Run(Path.Combine(bin, "../../../../../024_ClarionCompiler/clc/bin", new DirectoryInfo(bin).Parent.Name, "net48/clc.exe"), "prog.cln", dir);
-        Run(Path.Combine(dir, "prog.exe"), "", dir);
+        WriteCustomers(dir, "Ann", "Bob");
         var runner = new XRWizardRunnerBase();
         var chosen = (NewXtraReportStandardBuilderWizard)runner.Wizard;
         Func<string[]> names = () => chosen.Dataset.Tables[0].Rows.Cast<DataRow>().Select(r => r[0].ToString().Trim()).ToArray();
@@ -302,12 +307,7 @@ public class ConverterTests
     public void TheLibraryExplorersNewReportWithTheWizardListsTheRowsOfTheFilePickedInTheDictionary()
     {
         string dir, dct = CustomerDictionary(out dir);
-        File.WriteAllText(Path.Combine(dir, "prog.cln"), string.Join("\r\n", "  PROGRAM", "  MAP", "  END",
-            "Customer FILE,DRIVER('TOPSPEED'),NAME('Customer.TPS'),PRE(CUS),CREATE", "record RECORD", "Name CLASTRING(20)", "  END", "  END",
-            "  CODE", "  CREATE(Customer)", "  OPEN(Customer)", "  CUS:Name = 'Cy'", "  ADD(Customer)", "  CUS:Name = 'Di'", "  ADD(Customer)", "  CLOSE(Customer)", ""));
-        string bin = AppDomain.CurrentDomain.BaseDirectory;
-        Run(Path.Combine(bin, "../../../../../024_ClarionCompiler/clc/bin", new DirectoryInfo(bin).Parent.Name, "net48/clc.exe"), "prog.cln", dir);
-        Run(Path.Combine(dir, "prog.exe"), "", dir);
+        WriteCustomers(dir, "Cy", "Di");
         var lib = new ReportLibrary();
         string[] lines;
         using (var timer = new Timer { Interval = 100 })
