@@ -11,14 +11,16 @@ namespace Clarion
         public static unsafe CGroup CastClarion_ClaStringToClarion_CGroup(CGroup pGroup, ClaString pClaString)
         {
             byte[] __tempBuffer = pClaString.GetBytes(oEncoding);
-            sbyte[] __tempSbyteArray = new sbyte[__tempBuffer.Length];
+            // A text shorter than the group fills a buffer of the group's size, its rest spaces.
+            int __groupSize = pGroup.__CLA___GetSize();
+            sbyte[] __tempSbyteArray = new sbyte[__tempBuffer.Length > 0 && __tempBuffer.Length < __groupSize ? __groupSize : __tempBuffer.Length];
             if (__tempSbyteArray.Length > 0)
             {
                 fixed (sbyte* __tempSbytePointer = &__tempSbyteArray[0])
                 {
-                    for (int __tempIndex = 0; __tempIndex < __tempBuffer.Length; __tempIndex++)
+                    for (int __tempIndex = 0; __tempIndex < __tempSbyteArray.Length; __tempIndex++)
                     {
-                        __tempSbytePointer[__tempIndex] = (sbyte)__tempBuffer[__tempIndex];
+                        __tempSbytePointer[__tempIndex] = __tempIndex < __tempBuffer.Length ? (sbyte)__tempBuffer[__tempIndex] : (sbyte)' ';
                     }
 
                     CGroupBuffer __tempBuff = new CGroupBuffer(__tempSbytePointer, __tempSbyteArray.Length);

@@ -422,6 +422,11 @@ namespace DorbeVo.Clarion.FileIO.Tests
             Assert.Equal(r.ID, back.ID);
             Assert.Equal("Zed", back.Name.ToString().Trim());
 
+            // A shorter text fills the rest of the group with spaces.
+            RTLGroupSupport.CastClarion_ClaStringToClarion_CGroup(back, new ClaString("ABCDxy"));
+            Assert.Equal(0x44434241, back.ID);
+            Assert.Equal("xy" + new string(' ', 18), back.Name.ToString());
+
             OrderRecord other = new OrderRecord();
             other.__CLA_CopyFrom(r);
             Assert.Equal(r.ID, other.ID);
