@@ -68,10 +68,9 @@ namespace CapaLogica
             {
                 // A single Receive call reads at most 512 bytes; a reply arriving in several
                 // segments is returned only in part.
-                pSocket.Receive(buffer, 512, SocketFlags.None);
-                // The whole buffer is decoded, so a reply shorter than 512 bytes comes back padded
-                // with trailing '\0' characters.
-                strRespuesta = Encoding.ASCII.GetString(buffer);
+                int bytesRecibidos = pSocket.Receive(buffer, 512, SocketFlags.None);
+                // Only the bytes actually received are decoded.
+                strRespuesta = Encoding.ASCII.GetString(buffer, 0, bytesRecibidos);
                 pSocket.Shutdown(SocketShutdown.Both);
             }
             catch (SocketException)
