@@ -50,7 +50,7 @@ namespace CapaLogica
                 //traer lector
                 var readerNames = context.GetReaders();
 
-                if (readerNames.Length <= 0)
+                if (readerNames.Length <= 1)
                 {
                     return CodErrores.ERRSLE.ToString();
                 }
@@ -58,9 +58,8 @@ namespace CapaLogica
                 {
                     var isoReader = new SCardReader(context);
 
-                    // Index 1 is the second reader in the list, so at least two readers must be
-                    // present. With exactly one, this throws IndexOutOfRangeException, which the
-                    // PCSCException catch does not handle.
+                    // Index 1 is the second reader name, the contactless slot of the Omnikey 5421;
+                    // a list of fewer than two names is answered ERRSLE above.
                     var sc = isoReader.Connect(readerNames[1], SCardShareMode.Shared, SCardProtocol.T0 | SCardProtocol.T1);
                     verificarErrores(sc);
                     var activeProtocol = isoReader.ActiveProtocol;
