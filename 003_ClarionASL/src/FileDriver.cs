@@ -50,7 +50,7 @@ namespace Clarion.ASL
         }
 
         /// <summary>
-        /// Drivers are equal when their names match, ignoring case. GetHashCode is not overridden
+        /// Drivers are equal when their names match, ignoring case. GetHashCode is overridden
         /// to match.
         /// </summary>
         [return: MarshalAs(UnmanagedType.U1)]
@@ -61,6 +61,11 @@ namespace Clarion.ASL
                 return this.Name.Equals(fd.Name, StringComparison.InvariantCultureIgnoreCase);
             else
                 return base.Equals(other);
+        }
+
+        public override int GetHashCode()
+        {
+            return StringComparer.InvariantCultureIgnoreCase.GetHashCode(this.Name);
         }
 
         public virtual bool IsSQLDriver
