@@ -130,6 +130,8 @@ namespace TelteVo
                 //buscar listado lectores acs
                 string[] lectoresEncontrados = _lectorPCSC.obtenerListadoLectores();
 
+                liberarPollers();
+
                 // Branches on the number of reader names returned. One name is used only when the
                 // type is "U". Two names give a single reader, using the first. Four names give
                 // two readers, using the first and second. Any other count, including zero, leaves
@@ -222,6 +224,26 @@ namespace TelteVo
             }
 
             return retorno;
+        }
+
+        private void liberarPollers()
+        {
+            if (_pollingCredencialesLector1 != null)
+            {
+                _pollingCredencialesLector1.OnCardFound -= pollingCredencial_credencialEncontrada_Lect1;
+                _pollingCredencialesLector1.OnCardRemoved -= pollingCredencial_credencialRemovida_Lect1;
+                _pollingCredencialesLector1.OnError -= pollingCredencial_error_Lect1;
+                if (_pollingCredencialesLector1.isBusy()) { _pollingCredencialesLector1.stop(); }
+                _pollingCredencialesLector1 = null;
+            }
+            if (_pollingCredencialesLector2 != null)
+            {
+                _pollingCredencialesLector2.OnCardFound -= pollingCredencial_credencialEncontrada_Lect2;
+                _pollingCredencialesLector2.OnCardRemoved -= pollingCredencial_credencialRemovida_Lect2;
+                _pollingCredencialesLector2.OnError -= pollingCredencial_error_Lect2;
+                if (_pollingCredencialesLector2.isBusy()) { _pollingCredencialesLector2.stop(); }
+                _pollingCredencialesLector2 = null;
+            }
         }
         #endregion
 
