@@ -237,7 +237,7 @@ namespace RenraVex
                         // Amounts are divided by the document's exchange rate, so each tax is
                         // reported in the document currency. With a rate of 1, the stored amount
                         // passes through unchanged.
-                        Sql.Query("SELECT ISNULL(T.Id_Tributario,'') AS Id_Tributario, ISNULL(T.Descripcion,'') AS Descripcion, ISNULL(R.Imp_Base_Imponible,0) AS Imp_Base_Imponible, CAST(ISNULL(r.Porc,0) AS DECIMAL(5,2)) AS Porc, CONVERT(DECIMAL(13,2),ISNULL(R.Importe,0)/ISNULL(C.COTIZACION,0)) AS Importe, ISNULL(T.Origen,'') AS Origen, ISNULL(T.Tipo_Imp,'') AS Tipo_Imp FROM Cbtes_Reten R, Cbtes_Reten_Tipos T, Cbtes C WHERE R.Id_Tipo_Reten = T.Id_Tipo_Reten AND C.Id_Trans = R.Id_Trans AND R.Id_Trans = " + Codigo);
+                        Sql.Query("SELECT ISNULL(T.Id_Tributario,'') AS Id_Tributario, ISNULL(T.Descripcion,'') AS Descripcion, ISNULL(R.Imp_Base_Imponible,0) AS Imp_Base_Imponible, CAST(ISNULL(r.Porc,0) AS DECIMAL(5,2)) AS Porc, CONVERT(DECIMAL(13,2),ISNULL(R.Importe,0)/ISNULL(C.COTIZACION,1)) AS Importe, ISNULL(T.Origen,'') AS Origen, ISNULL(T.Tipo_Imp,'') AS Tipo_Imp FROM Cbtes_Reten R, Cbtes_Reten_Tipos T, Cbtes C WHERE R.Id_Tipo_Reten = T.Id_Tipo_Reten AND C.Id_Trans = R.Id_Trans AND R.Id_Trans = " + Codigo);
                         while (Sql.Next() == 0)
                         {
                             var wTributo = new wsfev1.Tributo();
@@ -499,6 +499,7 @@ namespace RenraVex
                                         // are treated as AFIP's own server fault.
                                         if (tmpFE.FeDetResp[0].Observaciones != null)
                                         {
+                                            Flag_Error_Interno_AFIP = false;
                                             lblDetalleError.Text = "Trans: " + listpend.Items[i].SubItems[0].Text.Trim() + ". ERROR: (" + tmpFE.FeDetResp[0].Observaciones[0].Code.ToString() + ") " + tmpFE.FeDetResp[0].Observaciones[0].Msg;
                                         }
                                         else
@@ -669,9 +670,12 @@ namespace RenraVex
                     listpend.Select();
                     listpend.Items[i].EnsureVisible();
                     Refresh();
+                    int wCantItems = listpend.Items.Count;
                     Aprobar_Click(sender, e);
                     if (Program.errorcode != 0)
                         i = listpend.Items.Count;
+                    else if (listpend.Items.Count < wCantItems)
+                        i--;
                 }
                 i++;
             }
@@ -1098,6 +1102,8 @@ namespace RenraVex
             {
                 Program.errorcode = 1;
                 Program.error = "Comprobante sin configurar.";
+                Cursor.Current = Cursors.Default;
+                flagNumerando = 0;
             }
             else
             {
@@ -1156,8 +1162,8 @@ namespace RenraVex
                     Refresh();
                 }
 
-                // The cursor and numbering flag are reset only in this branch; an unconfigured row
-                // leaves flagNumerando at 1, which blocks every later tick.
+                // The cursor and numbering flag are reset here, and also for an unconfigured row
+                // above, so later ticks are not blocked.
                 Cursor.Current = Cursors.Default;
                 flagNumerando = 0;
             }
