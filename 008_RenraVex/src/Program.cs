@@ -92,10 +92,8 @@ namespace RenraVex
                         MessageBox.Show("Error: no se especificó el cuit");
                         return -1; // error
                     }
-                    // Convert.ToInt64 throws on text that is not a number. Only a zero value is
-                    // rejected here with a message.
-                    cuit = Convert.ToInt64(args[i + 1]);
-                    if(cuit==0)
+                    // Text that is not a number, or a zero value, is rejected here with a message.
+                    if(!long.TryParse(args[i + 1], out cuit) || cuit==0)
                     {
                         MessageBox.Show("Error: cuit inválido.");
                         return -1;
@@ -171,7 +169,7 @@ namespace RenraVex
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
             // The process exit code is return_error, which ticket() may set to -3 if the ticket
-            // tool cannot be launched.
+            // tool cannot be launched or does not renew the ticket.
             Application.Run(new Form1(FlagApruebaFacturasCreditoElectronicasMiPyMEs));
             return return_error;
         }
@@ -187,14 +185,24 @@ namespace RenraVex
                 carpeta= ".";
             }
             expiration = DateTime.Parse("1950-01-01");
+            bool intentado = false;
             // Starting from a date in the past forces at least one read of the stored expiration.
-            // The loop keeps running the companion tool until the stored expiration is in the
-            // future, and it never ends if the tool never updates RECE_EXP_D.
+            // The loop runs the companion tool once, and ends with an error if the stored
+            // expiration is still not in the future afterwards.
             while(expiration  < DateTime.Now)
             {
                 expiration= Sql.LeerDate("SELECT Valor_Date FROM xParametros WHERE SetDatos = 1 AND IdParametro = 'RECE_EXP_D'");
                 if(expiration < DateTime.Now)
                 {
+                    if(intentado)
+                    {
+                        Sql.Cerrar();
+                        return_error = -3;
+                        MessageBox.Show("Error: no se pudo obtener un ticket vigente.");
+                        respuesta = -3;
+                        return respuesta;
+                    }
+                    intentado = true;
                     Process p = new Process();
                     try
                     {
