@@ -89,9 +89,12 @@ namespace CapaDatos_COTWs
                             objCbtes.Comprobante_Nro = Convert.ToInt32(MiLector["Comprobante_Nro"]); 
                             //Añado el registro a la lista
                             ListaCbtes.Add(objCbtes);
-                            //Actualizo cada registro que devolvió la consulta para pasarlo de Pendiente a En Proceso.
-                            ActualizarRemitoAEnProceso(objCbtes);                            
                         }
+                    }
+                    //Actualizo cada registro que devolvió la consulta para pasarlo de Pendiente a En Proceso.
+                    foreach (CapaEntidades_COTWs.Cbtes objCbtesLeido in ListaCbtes)
+                    {
+                        ActualizarRemitoAEnProceso(objCbtesLeido);
                     }
                     
                 }
