@@ -66,9 +66,14 @@ namespace SelleRel_Servicio
             // could overlap the next tick.
             ObjTimer.Enabled = false;   // Anular temporalmente el timer, mientras se procesa el pedido de TA.
 
-            pedirTicketAcceso();
-
-            ObjTimer.Enabled = true;    // Activar nuevamente el Timer.
+            try
+            {
+                pedirTicketAcceso();
+            }
+            finally
+            {
+                ObjTimer.Enabled = true;    // Activar nuevamente el Timer.
+            }
         }
 
         // Pedido de Ticket de Acceso.
