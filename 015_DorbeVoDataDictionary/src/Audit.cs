@@ -187,6 +187,9 @@ namespace DorbeVo.DataDictionary
             if(parent == null)
                 throw new ArgumentNullException("parent");
 
+            if(DataDictionary == null)
+                return new Audit(parent, creator.idVersion, creator.idUser, DateTime.Now, modifier.idVersion, modifier.idUser, DateTime.Now);
+
             // Goes through the getters, which may repair this instance and save its parent. The
             // two DateTime.Now calls can differ slightly.
             return new Audit(parent, CreatedVersion, Creator, DateTime.Now, ModifiedVersion, Modifier, DateTime.Now);
