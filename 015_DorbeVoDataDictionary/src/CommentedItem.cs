@@ -208,6 +208,7 @@ namespace DorbeVo.DataDictionary
 									i += 7;
 								} else if (optionsString[i+1+2] == 'i' || optionsString[i+1+2] == 'I') {
 									ddOpt.EIPType = OptionType.List;
+									ddOpt.Value = str;
 									i += 3;
 								} else {
 									ddOpt.EIPType = OptionType.Number;
@@ -331,7 +332,8 @@ namespace DorbeVo.DataDictionary
 			if (t == DictionaryItemType.Comment || t == DictionaryItemType.Any) {
 				if (this.Comments.Contains(id))
 					return this.Comments[id];
-			} else if (t == DictionaryItemType.Option || t == DictionaryItemType.Any) {
+			}
+			if (t == DictionaryItemType.Option || t == DictionaryItemType.Any) {
 				if (this.Options.Contains(id))
 					return this.Options[id];
 			}
