@@ -908,7 +908,7 @@ namespace DorbeVo.DataDictionary
                 field.Fields.Remove((DDField)item);
 
                 field = (IFieldContainer)parent;
-                field.Fields.Insert(pos + 1, ((DDField)item));
+                field.Fields.Insert(pos, ((DDField)item));
             }
         }
 
