@@ -88,8 +88,8 @@ namespace DorbeVo.DataDictionary
         switch (_ColumnToCompare)
         {
           case ColumnToCompareType.Label:
-            // Descending label order does no empty-label check; a null label throws here.
-            return rhsFile.Label.CompareTo(lhsFile.Label);
+            // Descending label order does no empty-label check; a null label sorts last here.
+            return String.Compare(rhsFile.Label, lhsFile.Label);
 
           case ColumnToCompareType.CreatedDate:
             // Descending on dates puts the oldest first, mirroring the swap above.
