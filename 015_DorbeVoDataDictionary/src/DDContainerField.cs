@@ -571,15 +571,21 @@ namespace DorbeVo.DataDictionary
             // recorded as separate edits on the new item.
             item.SuspendTouching();
             
-            if (!string.IsNullOrEmpty(item.Prefix))
+            string prefix = item.Prefix;
+            if (!string.IsNullOrEmpty(prefix))
             {
-                item.Prefix = item.EnsurePrefixIsUnique();
+                prefix = item.EnsurePrefixIsUnique();
             }
 
             // A new container replaces any one created by base.Copy, so the copy never shares a
             // child list with the source. Init copies the children deeply into the new owner.
             item.fields = new FieldContainer(item.BaseFile, item, "");
             item.fields.Init(fields, quiet);
+            item.fields.SizeHasChanged += item.GroupSizeHasChanged;
+            if (!string.IsNullOrEmpty(prefix))
+            {
+                item.Prefix = prefix;
+            }
 
             item.EnableTouching();
             
