@@ -1991,7 +1991,7 @@ namespace DorbeVo.DataDictionary
                     }
                     else
                     {
-                        result = conditionEvaluator.Evaluate(
+                        result = result && conditionEvaluator.Evaluate(
                             searchCondition.SearchProperty,
                             searchCondition.SearchOperation,
                             searchCondition.SearchValue,
@@ -2642,6 +2642,7 @@ namespace DorbeVo.DataDictionary
                         foreach (DDRelation relation in relations)
                         {
                             if (e.Cancel) break;
+                            if (!relation.IsOneToMany(file)) continue;
                             if (isSearchAndReplace)
                             {
                                 this.ReplaceValue(
