@@ -985,7 +985,7 @@ namespace DorbeVo.DataDictionary
             	}
             	
 	           case FieldValidationType.InFile:
-	                return FormatValidation(withName, "DorbeVo.DataDictionary.Field.Validation.InFile", ValidationLookupTable.Label);
+	                return FormatValidation(withName, "DorbeVo.DataDictionary.Field.Validation.InFile", ValidationLookupTable == null ? String.Empty : ValidationLookupTable.Label);
 	            
 	            case FieldValidationType.InList:
 				    // The ".WithValues" text is used only when separate stored values exist.
