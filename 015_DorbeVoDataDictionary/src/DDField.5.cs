@@ -385,7 +385,7 @@ namespace DorbeVo.DataDictionary
                 if (File != null)
                     foreach (DDRelation rel in File.Relations)
                     {
-                        DDFile parentFile = null;
+                        DDFile parentFile = rel.ParentFile;
                         if (rel.ChildFile == File)
                         {
                             if (rel.ParentKey != null && rel.ParentMappings.HasField(this))
