@@ -20,19 +20,40 @@ namespace DorbeVo.DataDictionary
         /// trailing blanks, and for DATETIME, whose fields are added here. Throws ParsingException
         /// with the line and column.
         /// </summary>
+        private static int FindCommentStart(string line)
+        {
+            bool inQuote = false;
+            int depth = 0;
+            for (int k = 0; k < line.Length; ++k) {
+                char c = line[k];
+                if (c == '\'') {
+                    inQuote = !inQuote;
+                } else if (!inQuote) {
+                    if (c == '(') {
+                        ++depth;
+                    } else if (c == ')') {
+                        --depth;
+                    } else if (c == '!' && depth <= 0) {
+                        return k;
+                    }
+                }
+            }
+            return -1;
+        }
+
         private static DDField ProcessFieldDescription(string line, IFieldContainer parent, int pos, string nextLine)
         {
             DataDictionaryItem parentItem = (DataDictionaryItem)parent;
             string origLine = line;
             // Look for description at the end
-            int excl = line.LastIndexOf('!');
+            int excl = FindCommentStart(line);
             int rightparentheses = line.LastIndexOf(')');
             Guid id = Guid.Empty;
             string desc = null;
 
-            // Only the last '!' counts, and only if no ')' follows it, so a '!' inside a quoted
-            // argument before the closing parenthesis does not start a description.
-            if (excl != -1 && excl > rightparentheses) {
+            // Only the first '!' outside quotes and parentheses counts, so a '!' inside a quoted
+            // argument or a detail does not start a description.
+            if (excl != -1) {
                 string description = line.Substring(excl + 1);
                 line = line.Substring(0, excl);
                 if (description.StartsWith(" ID:")) {
@@ -444,7 +465,9 @@ namespace DorbeVo.DataDictionary
                 DDField value = ProcessFieldDescription(line, parent, pos + lineOffset,
                         (pos < lines.Length - 1) ? lines[pos + 1] : null);
                 if (value == null) {
-                    return true;
+                    int commentStart = FindCommentStart(line);
+                    string code = commentStart == -1 ? line : line.Substring(0, commentStart);
+                    return code.Trim().Equals("END", StringComparison.InvariantCultureIgnoreCase);
                 }
                 // A GUID repeated in the same container gets a new Id instead of failing. A
                 // repeated label is an error.
