@@ -47,7 +47,7 @@ namespace DorbeVo.DataDictionary
 								if (pos == end - 1)
 									throw new ParsingException("Field definition missing", pos + 1 + lineOffset);
 
-								builder.AppendLine(lines[++pos].Substring(2));
+								builder.AppendLine(lines[pos++].Substring(2));
 							}
 							line = lines[pos];
 							char last = line[line.Length - 1];
