@@ -527,11 +527,12 @@ namespace DorbeVo.DataDictionary
 			{
 				foreach (DDField derFld in DerivedFields)
 				{
-					// Reaching a field already on the path means the derived links form a loop.
-					if (visitedParents.Contains(derFld))
+					// Reaching the new base, or a field already on the path, means the derived links
+					// would form a loop.
+					if (derFld == field || visitedParents.Contains(derFld))
 						return false;
-					visitedParents.Add(field);
-					ok = ok && IsNotRecursiveDerivedFromField(derFld, visitedParents);
+					visitedParents.Add(derFld);
+					ok = ok && derFld.IsNotRecursiveDerivedFromField(field, visitedParents);
 				}
 			}
 			return ok;
