@@ -35,6 +35,8 @@ namespace DorbeVo.DataDictionary
 			this.isAUserOption = isUserOption;
 			this.optionValue = value;
 			this.type = eipType;
+			if (eipType == OptionType.Boolean)
+				SetValue(eipType, value);
 		}
 		
 		public DDOption(DataDictionaryItem parent, Options.Record record) : base(parent, Convert.ToGuid(record.IdOption), new Audit(parent))
@@ -257,8 +259,8 @@ namespace DorbeVo.DataDictionary
 					ResourceService.GetString("DorbeVo.DataDictionary.Change.OptionTypeChanged"),
 					string.Format(ResourceService.GetString(exceptionMessage), this));
 
-				Value = record.OptionValue;
 				EIPType = OptionType.String;
+				Value = ((string)record.OptionValue).Trim();
 				if (DataDictionary == null || !DataDictionary.ReadOnly)
 					Update();
 			}
