@@ -106,9 +106,10 @@ namespace DorbeVo.DataDictionary {
         #region EventHandlers
         private void Field_ItemRemoved (object sender, DataDictionaryEventArgs e)
         {
-            // Only the subscription is released; the mapping keeps its reference to the removed
+            // The subscription is released and the mapping drops its reference to the removed
             // field.
             mappedField.ItemRemoved -= new EventHandler<DataDictionaryEventArgs>(Field_ItemRemoved);
+            Field = null;
         }
         private void KeyComponent_ItemRemoved (object sender, DataDictionaryEventArgs e)
         {
