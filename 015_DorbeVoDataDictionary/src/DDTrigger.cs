@@ -162,8 +162,8 @@ namespace DorbeVo.DataDictionary
 			DDTrigger newTrigger = (DDTrigger)base.Copy(parent, quiet);
 			newTrigger.SuspendTouching();
 			newTrigger.Code = Code;
-			if (!ParentFile.AvailableTriggers.Contains(newTrigger.Type))
-				newTrigger.Type = ParentFile.AvailableTriggers[0];
+			if (!newTrigger.ParentFile.AvailableTriggers.Contains(newTrigger.Type))
+				newTrigger.Type = newTrigger.ParentFile.AvailableTriggers[0];
 			newTrigger.EnableTouching();
 			return newTrigger;
 		}
