@@ -488,7 +488,7 @@ namespace DorbeVo.DataDictionary
 			for (int i = List.Count - 1; i >= index + 1; i--)
 			{
 				T tmp = List[i];
-				OnItemMoved(tmp, i, i + 1); // (new args for Moved(view only))
+				OnItemMoved(tmp, i - 1, i); // (new args for Moved(view only))
 			}
 			OnItemAdded(item);
 		}
@@ -504,9 +504,9 @@ namespace DorbeVo.DataDictionary
 			if (items != null)
 			{
 				// Items are removed from the end, which avoids shifting the remaining ones.
-				while (List.Count > 0)
+				for (int i = List.Count - 1; i >= 0; i = Math.Min(i - 1, List.Count - 1))
 				{
-					T item = List[List.Count - 1];
+					T item = List[i];
 					if (Equals(item, null))
 					{
 						continue;
