@@ -852,7 +852,15 @@ namespace DorbeVo.DataDictionary
 		    // restamp the audit. Touch can still set itemHasChanged.
 		    SuspendAudit();
 
+		    Guid keptGuid = itemGuid;
+		    Guid keptInternalId = internalId;
+		    bool keptRemoved = hasBeenRemoved;
+		    bool keptStored = stored;
 		    SetFields(itemCopied.GetType(), itemCopied); // copies all the simple value properties to this
+		    itemGuid = keptGuid;
+		    internalId = keptInternalId;
+		    hasBeenRemoved = keptRemoved;
+		    stored = keptStored;
             CopyReferences(itemCopied); // updates references as provided by this member
             
 			EnableAudit();
