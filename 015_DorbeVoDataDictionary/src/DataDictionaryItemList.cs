@@ -49,10 +49,9 @@ base( parent )
             : 
 base( parent, items )
         {
-            // This copy uses the default, case-sensitive comparer, unlike the other constructor,
-            // and no names are added here, so name lookups on this list find nothing until items
-            // are added by name.
-            this.names = new Dictionary<string, Guid>();
+            // Names compare case-insensitively, as in the other constructor, and each copied item
+            // is registered under its label.
+            this.names = new Dictionary<string, Guid>( StringComparer.InvariantCultureIgnoreCase );
             if( items != null )
             {
                 foreach( T item in items )
@@ -61,14 +60,18 @@ base( parent, items )
                     // are kept once.
                     if( !this.List.Contains( item.Id ) )
                     {
+                        T newItem;
                         if( copy )
                         {
-                            List.Add( (T)item.Copy( parent, false ) );
+                            newItem = (T)item.Copy( parent, false );
                         }
                         else
                         {
-                            List.Add( (T)item.Clone() );
+                            newItem = (T)item.Clone();
                         }
+                        List.Add( newItem );
+                        _names.Add( newItem.Label, newItem.Id );
+                        newItem.LabelChanged += new EventHandler( ItemLabelChanged );
                     }
                 }
             }
@@ -110,6 +113,7 @@ base( parent, items )
                 }
             }
             fileSchema = null;
+            _names.Clear();
             base.ClearInternal();
         }
 
@@ -128,6 +132,7 @@ base( parent, items )
                     AddItem( item );
                     parentItem.ChildListTouched();
                     names.Add( name, item.Id );
+                    item.LabelChanged += new EventHandler( ItemLabelChanged );
                     OnItemAdded( item );
                     return item;
                 }
