@@ -5,8 +5,8 @@ namespace DorbeVo.DataDictionary
 {
   /// <summary>
   /// Adapts a DataDictionaryItemList&lt;DDOption&gt; to IDictionary&lt;string, string&gt;, keyed by
-  /// each option's Property. The instance is also its own enumerator, so only one walk can run at a
-  /// time.
+  /// each option's Property. The instance also implements IEnumerator, but GetEnumerator hands out a
+  /// separate iterator for each walk.
   /// </summary>
   public  class DataDictionaryOptionsListIterator : IDictionary<string, string>, IEnumerator<KeyValuePair<string, string>>
     {
@@ -144,10 +144,12 @@ namespace DorbeVo.DataDictionary
 
         public IEnumerator<KeyValuePair<string, string>> GetEnumerator()
         {
-            // Returns this instance rather than a fresh enumerator, so nested or concurrent
-            // foreach loops share one index. No Reset happens here, so once a walk reaches the
-            // end, a second foreach yields nothing until Reset is called.
-            return this;
+            // Each call yields a fresh iterator over the list, so every foreach starts at the
+            // beginning and nested loops keep their own position.
+            foreach (DDOption option in this.list)
+            {
+                yield return new KeyValuePair<string, string>(option.Property, option.Value.ToString());
+            }
         }
 
         #endregion
