@@ -223,12 +223,13 @@ namespace DorbeVo.DataDictionary
         }
 
         /// <summary>
-        /// Same flow as Convert for the newer old format. It has no success flag, so only
-        /// exceptions from the dialog itself reach the outer catch.
+        /// Same flow as Convert for the newer old format, with its own success flag: a failed
+        /// upgrade reaches the outer catch as the original exception.
         /// </summary>
         static void ConvertC7(DDDataDictionary dct, string fileName, string bakFile, OldVersionException ex)
         {
             System.Threading.ThreadStart ts = null;
+            bool c7UpgradeOk = false;
             try
             {
                 ConversionStarted(fileName);
@@ -241,6 +242,7 @@ namespace DorbeVo.DataDictionary
                         {
                             Clarion.ASL.Commands.AttachToClarion();
                             DDDataDictionary.Upgrade(fileName, bakFile);
+                            c7UpgradeOk = true;
                         }
                         catch (Exception e)
                         {
@@ -249,6 +251,9 @@ namespace DorbeVo.DataDictionary
                     };
 
                 PleaseWaitDlg.OpenDlg(ts, ResourceService.GetString("DorbeVo.DataDictionary.Upgrading.Title"), String.Format(ResourceService.GetString("DorbeVo.DataDictionary.Upgrading.Message"), fileName, bakFile));
+
+                if (!c7UpgradeOk)
+                    throw ex;
             }
             catch (Exception)
             {
