@@ -106,10 +106,9 @@ namespace DorbeVo.DataDictionary
             this.childPrefixes = new Dictionary<string, string>();
             this.containerPrefix = other.Prefix;
             this.containerHasPrefix = other.HasPrefix;
-            // The size is copied directly, but each child added afterwards raises NewField, which
-            // adds its size again. As a result, the copy's total becomes the original size plus
-            // the sum of the children's sizes.
-            this.sz = other.sz;
+            // The size starts at zero, and each child added afterwards raises NewField, which
+            // adds its size. As a result, the copy's total becomes the sum of the children's sizes.
+            this.sz = 0;
 
             foreach (var f in other.Fields)
             {
