@@ -248,6 +248,11 @@ namespace DorbeVo.DataDictionary
 			get { return false; }
 		}
 
+		public override bool CanHaveLocaleAttribute
+		{
+			get { return false; }
+		}
+
 		public override short Keys
 		{
 			get { return 0; }
