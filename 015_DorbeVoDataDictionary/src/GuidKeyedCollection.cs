@@ -168,10 +168,12 @@ namespace DorbeVo.DataDictionary
         public void Sort(IComparer<T> comparer)
         {
             // The base collection cannot be sorted in place, so items are copied, sorted and
-            // re-added; Clear and Add go through RemoveItem and InsertItem, so event handlers are
-            // detached and reattached along the way.
+            // re-added; Clear bypasses RemoveItem, so event handlers are detached explicitly
+            // before it, and Add reattaches them through InsertItem.
             List<T> list = new List<T>(this.Items);
             list.Sort(comparer);
+            foreach (T item in list)
+                RemoveEventHandlers(item as DataDictionaryItem);
             this.Clear();
 
             foreach (T item in list) {
@@ -183,6 +185,8 @@ namespace DorbeVo.DataDictionary
         {
             List<T> list = new List<T>(this.Items);
             list.Sort(comparison);
+            foreach (T item in list)
+                RemoveEventHandlers(item as DataDictionaryItem);
             this.Clear();
 
             foreach (T item in list) {
