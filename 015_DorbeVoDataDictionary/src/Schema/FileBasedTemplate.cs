@@ -81,10 +81,12 @@ namespace DorbeVo.DataDictionary.Schema
             }
             // This runs while netView is still unset, so SetPrimary does not write back to the
             // view here. The write-back link is set up only at the end.
+            this.Schema = schema;
             this.SetPrimary((view.IsToDo) ? null : new PrimaryFile(schema, view, this));
             // When a key is required but the view has none, the first key is chosen. view.View is
             // dereferenced here, so it must not be null.
-            if (this.mustHaveKey && view.View.PrimaryTable != null && view.View.PrimaryKey == null)
+            if (this.mustHaveKey && view.View.PrimaryTable != null && view.View.PrimaryKey == null
+                && view.View.PrimaryTable.Keys.GetEnumerator().MoveNext())
             {
                 this.pf.ForceOrder();
             }
