@@ -75,8 +75,8 @@ namespace DorbeVo.DataDictionary.Schema
             if (proc != null)
             {
                 procedure = proc.Name;
-                // With no tables, templateList and otherFileList stay null. HasToDos would then
-                // throw, because it iterates templateList.
+                // With no tables, templateList and otherFileList stay null. HasToDos then
+                // returns false.
                 if (proc.DataDictionary.HasTables)
                 {
                     SetupTemplates(proc);
@@ -212,6 +212,7 @@ namespace DorbeVo.DataDictionary.Schema
         {
             get
             { 
+        		if (templateList == null) return false;
         		foreach(FileBasedTemplate temp in templateList)
         		{
         			if (temp.Primary.IsToDo) return true;
