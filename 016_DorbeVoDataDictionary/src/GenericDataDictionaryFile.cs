@@ -694,8 +694,9 @@ namespace DorbeVo.DataDictionary
       }
       this.OriginalFileName = fileName;
       // A leftover working copy with recover set to false is copied over the original, so unsaved
-      // edits from an earlier session win over the file on disk.
-      if (RTLProcs.EXISTS(this.TempFileName) != 0 && recover == false)
+      // edits from an earlier session win over the file on disk. An object already read-only has
+      // no working copy: its TempFileName is the original itself.
+      if (RTLProcs.EXISTS(this.TempFileName) != 0 && recover == false && this._readOnly == false)
       {
         RTLProcs.COPY(this.TempFileName, this.OriginalFileName);
       }
@@ -946,15 +947,29 @@ namespace DorbeVo.DataDictionary
         // The old working copy is deleted before the file is renamed, because the new name changes
         // TempFileName.
         String oldFileName = this.TempFileName;
-        System.IO.File.Delete(oldFileName);
+        if (this._readOnly == false)
+        {
+          System.IO.File.Delete(oldFileName);
+        }
 
         this.OriginalFileName = fileName;
-        System.IO.File.Delete(this.TempFileName);
-        RTLProcs.COPY(this.OriginalFileName, this.TempFileName);
+        if (this._readOnly == false)
+        {
+          System.IO.File.Delete(this.TempFileName);
+          RTLProcs.COPY(this.OriginalFileName, this.TempFileName);
+        }
         this.SetFilesName(this.TempFileName);
         // Reopening as a reopen keeps the current login and version. If the copy failed, the
-        // tables stay closed.
+        // tables are reopened on the current file instead.
         this.Open(fileName, false, this._readOnly, true);
+      }
+      else if (this._readOnly)
+      {
+        this.OpenFiles(false, 64);
+      }
+      else
+      {
+        this.OpenFiles(true, 0);
       }
     }
 
@@ -1126,44 +1141,49 @@ namespace DorbeVo.DataDictionary
       // Only the outermost call starts a LOGOUT. Nested calls run inside the transaction already
       // open, and this counter decides which one commits.
       this.transactionLevel++;
-      //check for transaction nesting.
-      if (this.transactionLevel == 1)
+      try
       {
-        tableCount = RTLProcs.RECORDS(this.transactableTables);
-        for (ndx = 1; ndx <= tableCount; ndx++)
+        //check for transaction nesting.
+        if (this.transactionLevel == 1)
         {
-          RTLProcs.GET(this.transactableTables, ndx);
-          // Each transactable table gets a distinct owner string, its position in the list, before
-          // LOGOUT is called on them.
-          this.transactableTables.__CLA_RECORD.table.DataFile[PROP.Owner] = ndx.ToString();
-        }
+          tableCount = RTLProcs.RECORDS(this.transactableTables);
+          for (ndx = 1; ndx <= tableCount; ndx++)
+          {
+            RTLProcs.GET(this.transactableTables, ndx);
+            // Each transactable table gets a distinct owner string, its position in the list, before
+            // LOGOUT is called on them.
+            this.transactableTables.__CLA_RECORD.table.DataFile[PROP.Owner] = ndx.ToString();
+          }
 
-        RTLProcs.LOGOUT(1);
-        if (RTLProcs.ERRORCODE() != 0)
-          throw new InvalidClarionOperationException("LOGOUT");
-        try
+          RTLProcs.LOGOUT(1);
+          if (RTLProcs.ERRORCODE() != 0)
+            throw new InvalidClarionOperationException("LOGOUT");
+          try
+          {
+            realCode();
+          }
+          catch
+          {
+            // Any exception from the wrapped code rolls back the whole transaction and is then
+            // rethrown. If the rollback itself fails, that failure replaces the original exception.
+            RTLProcs.ROLLBACK();
+            if (RTLProcs.ERRORCODE() != 0)
+              throw new InvalidClarionOperationException("ROLLBACK");
+            throw;
+          }
+          RTLProcs.COMMIT();
+        }
+        else
         {
           realCode();
         }
-        catch
-        {
-          // Any exception from the wrapped code rolls back the whole transaction and is then
-          // rethrown. If the rollback itself fails, that failure replaces the original exception.
-          RTLProcs.ROLLBACK();
-          if (RTLProcs.ERRORCODE() != 0)
-            throw new InvalidClarionOperationException("ROLLBACK");
-          throw;
-        }
-        RTLProcs.COMMIT();
       }
-      else
+      finally
       {
-        realCode();
+        // The counter is decremented even when an exception escapes, so later calls start their
+        // own LOGOUT.
+        this.transactionLevel--;
       }
-
-      // The counter is not decremented when an exception escapes, so after a failed transaction
-      // later calls count as nested and never start their own LOGOUT.
-      this.transactionLevel--;
     }
   }
 
