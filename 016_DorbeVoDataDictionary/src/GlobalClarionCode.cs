@@ -147,8 +147,10 @@ namespace DorbeVo.DataDictionary
             
             // The header is loaded first so that PUT rewrites that record; its fields are then
             // overwritten from rec.
+            DictionaryTable.Record tmpRec = new DictionaryTable.Record();
+            Assign(tmpRec, rec);
             GetRec();
-            Assign(this.file.__CLA_CVar_Record, rec);
+            Assign(this.file.__CLA_CVar_Record, tmpRec);
             RTLProcs.PUT(file);
             if (RTLSupport.CastNumToBool(RTLProcs.ERRORCODE()))
             {
