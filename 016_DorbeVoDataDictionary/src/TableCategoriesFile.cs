@@ -220,9 +220,9 @@ namespace DorbeVo.DataDictionary
                 return tmp.IdCategory;
             }
 
-            // Usage is turned into its decimal text, so this pair holds two strings while
-            // ParentField holds a string and a byte. Usage 2 becomes the string "2".
-            return new KeyValuePair<ClaString, ClaString>(tmp.IdCategory, new ClaString(tmp.Usage.ToString(), (ClaString.EStringKind)0));
+            // Usage is kept as a byte, so this pair has the same types as the one ParentField
+            // holds: a string and a byte.
+            return new KeyValuePair<ClaString, byte>(tmp.IdCategory, tmp.Usage);
         }
 
         [NonProc]
@@ -242,10 +242,11 @@ namespace DorbeVo.DataDictionary
         [NonProc]
         internal void Assign(TableCategories.Record outputRec, [ConstParam] TableCategories.Record inputRec)
         {
-            // Usage is not copied, so the output record keeps whatever usage it held before.
+            // Usage is copied along with the ids and the order.
             outputRec.IdCategory.AssignBytes(inputRec.IdCategory.GetBytes());
             outputRec.IdTable.AssignBytes(inputRec.IdTable.GetBytes());
             outputRec.Order = inputRec.Order;
+            outputRec.Usage = inputRec.Usage;
         }
 
         [NonProc]
