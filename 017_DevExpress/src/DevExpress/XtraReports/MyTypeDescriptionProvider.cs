@@ -42,10 +42,12 @@ namespace DevExpress.XtraReports {
 		}
 		/// <summary>
 		/// The replaced descriptor is moved to the end of the collection. If no property has that
-		/// name, props[m_propName] is null and CreateProperty is handed a null descriptor.
+		/// name, the collection is returned as it is.
 		/// </summary>
 		public override PropertyDescriptorCollection GetProperties() {
 			PropertyDescriptorCollection props = base.GetProperties();
+			if(props.Find(m_propName, false) == null)
+				return props;
 			PropertyDescriptor prop = TypeDescriptor.CreateProperty(props[m_propName].ComponentType, props[m_propName],
 				new Attribute[] { new EditorAttribute(m_editor, typeof(UITypeEditor)) });
 			// The rebuilt collection is a new one and not read-only, unlike the collection it came
