@@ -144,10 +144,9 @@ namespace Clarion
 
             try 
             {
-                // The decimal separator is checked against m_chDecimalSeparator but parsed under
-                // en-US. A separator other than '.' therefore fails to parse and leaves bValid
-                // false.
-                s = ClaString.Format(Double.Parse(strText, new CultureInfo("en-US")),Value);
+                // The decimal separator is checked against m_chDecimalSeparator and replaced with
+                // '.' before parsing under en-US.
+                s = ClaString.Format(Double.Parse(strText.Replace(m_chDecimalSeparator, '.'), new CultureInfo("en-US")),Value);
                 bValid = true;
             }
             catch
@@ -221,9 +220,8 @@ namespace Clarion
                         }
                         else
                         {
-                            // A '<' slot never shows the digit itself. It becomes a space for '0'
-                            // and keeps '<' otherwise.
-                            c = strText[ iPosText ] == '0' ? ' ' : chPattern;
+                            // A '<' slot becomes a space for '0' and shows the digit otherwise.
+                            c = strText[ iPosText ] == '0' ? ' ' : strText[ iPosText ];
                         }
                         --iPosText;
                     }
@@ -342,6 +340,8 @@ namespace Clarion
                 if( strSec.Length == 1 )
                 strSec = "0" + strSec;
 
+
+            iPos = SkipMiscDelims( iPos, strText );
 
             // AM/PM
             if( iPos + 1 < strText.Length ) 
