@@ -178,9 +178,9 @@ namespace Clarion
                             switch (m_eDeposit)
                             {
                                 case EStringDepository.CHARS:
-                                    // Decodes all of aRValue, not just nLen bytes, so the char
-                                    // count follows the array length.
-                                    m_swString.m_aChars = oEncoding.GetChars(aRValue);
+                                    // Decodes only the first nLen bytes of aRValue, so the char
+                                    // count follows nLen.
+                                    m_swString.m_aChars = oEncoding.GetChars(aRValue, 0, nLen);
                                     break;
                                 case EStringDepository.BYTES:
                                     m_swString.m_aBytes = new byte[nLen];
