@@ -592,9 +592,9 @@ namespace Clarion
             if (m_eMode == EStringMode.NULL)
                 throw new NullReferenceException();
 
-            // The hash uses the untrimmed text, so "ab" and "ab " are Equals-equal but can hash
-            // differently; using them as dictionary keys is affected by this.
-            return ((string)this).GetHashCode();
+            // The hash uses the text without trailing blanks, matching Equals, so "ab" and "ab "
+            // hash the same.
+            return ((string)this).TrimEnd(' ').GetHashCode();
         }
 
         /// <summary>
