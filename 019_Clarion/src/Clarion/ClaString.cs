@@ -280,11 +280,11 @@ namespace Clarion
                             break;
                         case EStringKind.PSTRING:
                             this.m_iUnsafeStoreLength = strInitial.Length - 1;
-                            for (int i = 0, iLength = strInitial.Length; i < iLength; i++)
+                            for (int i = 0, iLength = strInitial.Length - 1; i < iLength; i++)
                             {
-                                // For PSTRING, characters are written from offset 1. With this
-                                // loop and the stored length of strInitial.Length - 1, the area
-                                // written runs one byte past the reserved size.
+                                // For PSTRING, characters are written from offset 1. Only
+                                // strInitial.Length - 1 characters fit after the prefix, so the
+                                // last character is not written.
                                 this.m_pUnsafeStore[1 + i] = oEncoding.GetBytes(new char[] { strInitial[i] })[0];
                             }
                             // The prefix byte holds strInitial.Length truncated to a byte, so
@@ -427,6 +427,10 @@ namespace Clarion
             else
             {
                 this.m_eDeposit = original.m_eDeposit;
+                if (this.m_eDeposit == EStringDepository.BYTES)
+                {
+                    this.m_swString.m_aBytes = GetEncoding().GetBytes(this.m_swString.m_aChars);
+                }
             }
             
         }
@@ -823,8 +827,7 @@ namespace Clarion
                                 this.m_swString.m_aBytes[iValue] = 0;
                                 break;
                             case EStringDepository.UNSAFESTORE:
-                                this.m_iUnsafeStoreLength = iValue;
-                                this.m_pUnsafeStore[this.m_iUnsafeStoreLength] = (byte)0;
+                                this.m_pUnsafeStore[iValue] = (byte)0;
                                 break;
                         }
                     }
@@ -850,7 +853,6 @@ namespace Clarion
                                 this.m_swString.m_aBytes[0] = (byte)iValue;
                                 break;
                             case EStringDepository.UNSAFESTORE:
-                                this.m_iUnsafeStoreLength = iValue;
                                 this.m_pUnsafeStore[0] = (byte) iValue;
                                 break;
                         }
@@ -858,7 +860,7 @@ namespace Clarion
                     else
                     {
                         // A non-fixed PSTRING grows to the new length plus one prefix slot,
-                        // padding with spaces. The prefix itself is not updated on this path.
+                        // padding with spaces, and the prefix is set to the new length.
                         int iNewBufferSize = iValue + 1;
 
                         switch (this.m_eDeposit)
@@ -869,6 +871,7 @@ namespace Clarion
                                 char[] aSrcChars = new string(' ', iNewBufferSize - this.m_swString.m_aChars.Length).ToCharArray();
                                 Array.Copy(aSrcChars, 0, aChars, this.m_swString.m_aChars.Length, iNewBufferSize - this.m_swString.m_aChars.Length);
                                 this.m_swString.m_aChars = aChars;
+                                this.m_swString.m_aChars[0] = ClaString.GetEncoding().GetChars(new byte[] { (byte)iValue })[0];
                                 break;
                             case EStringDepository.BYTES:
                                 Encoding oEncoding = GetEncoding();
@@ -876,6 +879,7 @@ namespace Clarion
                                 this.m_swString.m_aBytes.CopyTo(aBytes, 0);
                                 Array.Copy(oEncoding.GetBytes(new string(' ', iNewBufferSize - this.m_swString.m_aBytes.Length)), 0, aBytes, this.m_swString.m_aBytes.Length, iNewBufferSize - this.m_swString.m_aBytes.Length);
                                 this.m_swString.m_aBytes = aBytes;
+                                this.m_swString.m_aBytes[0] = (byte)iValue;
                                 break;
                             case EStringDepository.UNSAFESTORE:
                                 this.m_iUnsafeStoreLength = iValue;
@@ -1044,6 +1048,9 @@ namespace Clarion
                 case EStringDepository.BYTES:
                     Encoding oEncoding = GetEncoding();
                     aChars = oEncoding.GetChars(this.m_swString.m_aBytes);
+                    break;
+                case EStringDepository.UNSAFESTORE:
+                    aChars = GetEncoding().GetChars(GetBytes());
                     break;
             }
 
