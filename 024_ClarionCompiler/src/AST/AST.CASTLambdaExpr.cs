@@ -364,15 +364,13 @@ namespace ClarionCompiler.AST
 
                 if (IsInferred == false)
                 {
-                    if (oPD.ParametersExists == false)
-                        return false;
-
-                    // Arity must match exactly; a delegate without parameters is rejected even for
-                    // a lambda with none, because Parameters is dereferenced below.
-                    if (oPD.Parameters.Count != Parameters.Count)
+                    // Arity must match exactly; a missing parameter list on either side counts as
+                    // no parameters.
+                    if ((oPD.ParametersExists ? oPD.Parameters.Count : 0) != (ParametersExists ? Parameters.Count : 0))
                         return false;
 
                     int i = 0;
+                    if (oPD.ParametersExists)
                     foreach (CASTParameterDecl oDeclParam in oPD.Parameters.Items)
                     {
 
