@@ -455,11 +455,11 @@ namespace ClarionCompiler.AST {
               if(bInvalidLocation)
                 CError.Report(ErrorCode.ERR_DOT_NET_ATTRIBUTE_INVALID_LOCATION, Pos, false, true, oClassDecl.FullName);
               // An executable must not declare a culture, so AssemblyCulture at module level is
-              // accepted only with an empty constant string. The first argument is read directly,
-              // so the attribute needs at least one argument here.
+              // accepted only with an empty constant string. A missing first argument is reported
+              // as an invalid value.
               if(oClassDecl.FullName.Equals("System.Reflection.AssemblyCultureAttribute", StringComparison.CurrentCultureIgnoreCase) &&
                 (ParentObject is CASTModule)) {
-                object oVal = ((CASTExpression)m_collArguments[0]).Evaluate();
+                object oVal = (Arguments.Count > 0) ? ((CASTExpression)m_collArguments[0]).Evaluate() : CASTExpression.NotAValue;
                 if(oVal == CASTExpression.NotAValue ||
                   !(oVal is System.String) ||
                   ((string)oVal) != "") {
