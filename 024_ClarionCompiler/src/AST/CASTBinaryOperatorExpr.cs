@@ -185,8 +185,12 @@ namespace ClarionCompiler.AST
             // expression is never bound to an op_Modulus method.
             if (Operator == EASTBinaryOperatorType.Modulus)
             {
-                CASTType LType = m_oExprLeft.GetExprType().StripNullable();
-                CASTType RType = m_oExprRight.GetExprType().StripNullable();
+                CASTType LType = m_oExprLeft.GetExprType();
+                CASTType RType = m_oExprRight.GetExprType();
+                if (LType == null || RType == null)
+                    return this;
+                LType = LType.StripNullable();
+                RType = RType.StripNullable();
                 if (LType.InternalType == EClarType.DECIMAL || LType.InternalType == EClarType.CLADECIMAL || LType.InternalType == EClarType.PDECIMAL ||
                    RType.InternalType == EClarType.DECIMAL || RType.InternalType == EClarType.CLADECIMAL || RType.InternalType == EClarType.PDECIMAL)
                     return this;
@@ -1062,11 +1066,13 @@ PostOperatorSwitch:
                             oResult = !(LeftInt == RightInt);
                         break;
 
-                    // Ordering comparisons have no decimal branches. ClaDecimal or decimal
-                    // operands fall to the int comparison, unless one side is floating point or
-                    // long.
+                    // Ordering comparisons use the same domain priority as the other cases.
                     case EASTBinaryOperatorType.LessThan:
-                        if (FloatingPoint)
+                        if (Decimal)
+                            oResult = LeftDecimal < RightDecimal;
+                        else if (Decimal2)
+                            oResult = LeftDecimal2 < RightDecimal2;
+                        else if (FloatingPoint)
                             oResult = LeftDouble < RightDouble;
                         else if (Integral)
                             oResult = LeftLong < RightLong;
@@ -1077,7 +1083,11 @@ PostOperatorSwitch:
                         break;
 
                     case EASTBinaryOperatorType.LessThanOrEqual:
-                        if (FloatingPoint)
+                        if (Decimal)
+                            oResult = LeftDecimal <= RightDecimal;
+                        else if (Decimal2)
+                            oResult = LeftDecimal2 <= RightDecimal2;
+                        else if (FloatingPoint)
                             oResult = LeftDouble <= RightDouble;
                         else if (Integral)
                             oResult = LeftLong <= RightLong;
@@ -1088,7 +1098,11 @@ PostOperatorSwitch:
                         break;
 
                     case EASTBinaryOperatorType.GreaterThan:
-                        if (FloatingPoint)
+                        if (Decimal)
+                            oResult = LeftDecimal > RightDecimal;
+                        else if (Decimal2)
+                            oResult = LeftDecimal2 > RightDecimal2;
+                        else if (FloatingPoint)
                             oResult = LeftDouble > RightDouble;
                         else if (Integral)
                             oResult = LeftLong > RightLong;
@@ -1099,7 +1113,11 @@ PostOperatorSwitch:
                         break;
 
                     case EASTBinaryOperatorType.GreaterThanOrEqual:
-                        if (FloatingPoint)
+                        if (Decimal)
+                            oResult = LeftDecimal >= RightDecimal;
+                        else if (Decimal2)
+                            oResult = LeftDecimal2 >= RightDecimal2;
+                        else if (FloatingPoint)
                             oResult = LeftDouble >= RightDouble;
                         else if (Integral)
                             oResult = LeftLong >= RightLong;
