@@ -26,7 +26,7 @@ namespace ClarionCompiler.AST {
             // property lives.
             MethodInfo getter = getters[0];
             MethodInfo baseGetter = getter.GetBaseDefinition();
-            if (baseGetter == null)
+            if (baseGetter == null || baseGetter.DeclaringType == getter.DeclaringType)
                 return prop;
 
             Type delcaringType = baseGetter.DeclaringType;
