@@ -608,8 +608,8 @@ namespace ClarionCompiler.AST
           CASTProcedureList plNext = null;
           if (i == 0 && m_oParentType != null && m_oParentType.ClassDecl != null)
           {
-            m_oParentType.GetConstructed(context);
-            CASTGenericContext pcInher = m_oParentType.MakeGenericContext();
+            CASTType ptInher = m_oParentType.GetConstructed(context);
+            CASTGenericContext pcInher = ptInher.MakeGenericContext();
             // The base class is searched only when it does not itself derive from this class,
             // which avoids endless recursion on circular derivation.
             if (!m_oParentType.ClassDecl.IsInheritedFrom(pcInher, this, context))
