@@ -254,11 +254,11 @@ namespace ClarionCompiler.AST {
               // The name is treated as a possible interface name, unless it is a member access on
               // an object that already resolved to a class. Reaching this code requires a non-null
               // oToResolve.
-              if (oToResolve == null || !(oToResolve is CASTMemberReferenceExpr) 
+              if (oToResolve != null && (!(oToResolve is CASTMemberReferenceExpr) 
               || ((CASTMemberReferenceExpr)oToResolve).TargetObject is CASTSelfReferenceExpr 
               || ((CASTMemberReferenceExpr)oToResolve).TargetObject is CASTParentReferenceExpr
               || ((CASTMemberReferenceExpr)oToResolve).TargetObject.ResolvedElement == null 
-              || !((CASTMemberReferenceExpr)oToResolve).TargetObject.ResolvedElement.IsClassDecl) {
+              || !((CASTMemberReferenceExpr)oToResolve).TargetObject.ResolvedElement.IsClassDecl)) {
                 CASTType itIndent = new CASTType(strName, null);
                 itIndent.InitParent =  this;
                 itIndent.GenericArgs = args;
