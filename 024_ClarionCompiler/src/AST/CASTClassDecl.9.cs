@@ -468,7 +468,7 @@ namespace ClarionCompiler.AST
                 CASTExpression oExpr = (CASTExpression)DimensionsValues[i];
                 if (oExpr.IsEvaluatable() && oExpr.GetEvalInt32() > 0)
                 {
-                    aiDims[i] = ((CASTPrimitiveExpr)oExpr).ToInt32();
+                    aiDims[i] = oExpr.GetEvalInt32();
                 }
                 else
                 {
