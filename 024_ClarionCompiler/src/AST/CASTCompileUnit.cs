@@ -22,6 +22,7 @@ namespace ClarionCompiler.AST
         private static Hashtable m_htAsm2Types = new Hashtable();
         private static Hashtable m_htAsm2GlobalClasses = new Hashtable();
         private static Hashtable m_htReflectedAssms = new Hashtable();
+        private static ResolveEventHandler m_oROResolveHandler;
         private bool m_bDebug;
         private bool m_bC7File;
         private bool m_bnetdrv;
@@ -1092,7 +1093,8 @@ namespace ClarionCompiler.AST
                         string dir = Path.GetDirectoryName(m_assCodeBase);
                         try
                         {
-                            oResult = LoadReflectedAssm(dir + "\\" + new AssemblyName(args.Name).Name);
+                            if (oResult == null)
+                                oResult = LoadReflectedAssm(dir + "\\" + new AssemblyName(args.Name).Name);
                         }
                         catch (System.Exception)
                         {
@@ -1159,8 +1161,9 @@ namespace ClarionCompiler.AST
                         int ipos;
 
                         // Walks to the first null slot in loaderEx.Types; the loop below writes
-                        // the types recovered from each loader exception from that index on. If no
-                        // slot is null, the index runs past the end of the array and throws.
+                        // the types recovered from each loader exception into the null slots from
+                        // that index on. If no slot is null, the index runs past the end of the
+                        // array and throws.
                         for (ipos = 0; loaderEx.Types[ipos] != null; ipos++)
                         {
                         }
@@ -1173,7 +1176,9 @@ namespace ClarionCompiler.AST
                                 // Each loader exception is cast to TypeLoadException. A failed
                                 // cast or a failed lookup is caught, and only the first failure
                                 // per assembly raises the IMPORT_FAILED warning.
-                                arrTypes[ipos + ii] = System.Type.GetType(((TypeLoadException)loaderEx.LoaderExceptions[ii]).TypeName);
+                                while (arrTypes[ipos] != null)
+                                    ipos++;
+                                arrTypes[ipos++] = System.Type.GetType(((TypeLoadException)loaderEx.LoaderExceptions[ii]).TypeName);
                             }
                             catch (System.Exception)
                             {
@@ -1542,9 +1547,11 @@ namespace ClarionCompiler.AST
 
             // The resolve handlers stay hooked during linking so dependent assemblies can be
             // found. Only AssemblyResolve is unhooked at the end; the reflection-only handler
-            // stays attached.
+            // stays attached until the next link replaces it.
             AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(ResolveHandler);
-            AppDomain.CurrentDomain.ReflectionOnlyAssemblyResolve += new ResolveEventHandler(ROResolveHandler);
+            AppDomain.CurrentDomain.ReflectionOnlyAssemblyResolve -= m_oROResolveHandler;
+            m_oROResolveHandler = new ResolveEventHandler(ROResolveHandler);
+            AppDomain.CurrentDomain.ReflectionOnlyAssemblyResolve += m_oROResolveHandler;
 
             // Собираем маппинг для Object, чтоб CLEANUP работал...
             LinkAssembly(typeof(System.ValueType).Assembly, arrExtensions);
@@ -2680,7 +2687,8 @@ namespace ClarionCompiler.AST
                             CASTElement oElem = GetDeclFromFullName(sNS);
                             string sName2 = strName.Substring(ipos + 1);
                             string sName2Up = CLexAnalyzer.GetID(sName2).NameUp;
-                            oResult = oElem.Lookup(sName2, sName2Up, oToResolve, EASTElementKind.MEMBERREF, oParams, null, null);
+                            if (oElem != null)
+                                oResult = oElem.Lookup(sName2, sName2Up, oToResolve, EASTElementKind.MEMBERREF, oParams, null, null);
                         }
                     }
                 }
