@@ -506,7 +506,7 @@ namespace ClarionCompiler.AST
           return this;
         }
         resultElem = SubstitutedNR.ResolveNames(oParent, oOwnerClass, oParams);
-        if (resultElem != this)
+        if (resultElem != null && resultElem != this)
         {
           // The substitution link is carried over to the new result, so OriginalElement still
           // reaches the first element after a chain of replacements.
