@@ -348,9 +348,9 @@ namespace ClarionCompiler.AST
                     CASTType oReturnType = oProc.ReturnType;
                     if (oReturnType != null)
                     {
-                        // Unlike the branch above, this type is not cloned, so setting Pos below
-                        // writes onto the declaration's return type object.
-                        m_oExprType = oProc.ReturnType;
+                        // As in the branch above, the return type is cloned so setting Pos below
+                        // does not change the declaration's return type object.
+                        m_oExprType = (CASTType)oProc.ReturnType.Clone();
                     }
                     else
                     {
