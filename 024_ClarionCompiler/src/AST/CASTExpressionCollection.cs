@@ -164,9 +164,12 @@ namespace ClarionCompiler.AST
         public override object Clone()
         {
             var oCollection = new CASTExpressionCollection();
-            foreach (CASTExpression oExpr in this)
+            foreach (object oElem in this)
             {
-                oCollection.Add(oExpr.Clone());
+                if (oElem is CASTExpressionCollection)
+                    oCollection.Add((CASTElementCollection)((CASTExpressionCollection)oElem).Clone());
+                else
+                    oCollection.Add(((CASTExpression)oElem).Clone());
             }
             return oCollection;
         }
