@@ -194,6 +194,7 @@ public class CASTForEachStmt : CASTStatement, IASTBreakable
 		//check VarExpr
 		if( m_oVarExpr != null )
 		{
+			bool bStmtsRes = bRes;
 			bRes = m_oVarExpr.RequireWriteAccess();
 
 			CASTType oType = m_oVarExpr.GetExprType();
@@ -214,6 +215,7 @@ public class CASTForEachStmt : CASTStatement, IASTBreakable
 				CError.Report( ErrorCode.FOR_REFERENCE_MUST_BE_VALUE_TYPE, m_oVarExpr.Pos );
 				bRes = false;
 			}
+			bRes = bRes && bStmtsRes;
 		}
 
 		//check ContainerExpr
