@@ -166,6 +166,7 @@ namespace ClarionCompiler.AST
                     // self-reference is caught on the next visit instead of recursing without end.
                     htPath[ResolvedElement] = "";
                     oEnumVal = ((CASTEnumItem)ResolvedElement).ValueExpr.Evaluate(htPath);
+                    htPath.Remove(ResolvedElement);
                     // Enum values are always returned as a long, whatever type the value
                     // expression yields.
                     if (oEnumVal != NotAValue)
