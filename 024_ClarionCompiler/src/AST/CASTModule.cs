@@ -672,6 +672,7 @@ namespace ClarionCompiler.AST
 							else if(oNodeClassDecl.Imported && !oResultClassDecl.Imported)
                             {
 								flag = false;
+								continue;
                             }
 							else if(oNodeClassDecl.Imported && oResultClassDecl.Imported)
                             {
