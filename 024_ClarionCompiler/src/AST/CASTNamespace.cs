@@ -737,12 +737,16 @@ namespace ClarionCompiler.AST
                     m_htCommonCanBeHere[k] = new Hashtable();
 
 				oNS.m_htCombined = m_htCombined;
+				oNS.m_htCommonNotInHere = m_htCommonNotInHere;
+				oNS.m_htCommonCanBeHere = m_htCommonCanBeHere;
 				m_htCombined[oNS] = string.Empty;
 				m_htCombined[this] = string.Empty;
 			}
 			else
 			{
 				m_htCombined = oNS.m_htCombined;
+				m_htCommonNotInHere = oNS.m_htCommonNotInHere;
+				m_htCommonCanBeHere = oNS.m_htCommonCanBeHere;
 				m_htCombined[this] = string.Empty;
 			}
 		}
@@ -1363,7 +1367,7 @@ namespace ClarionCompiler.AST
 
         /// <summary>
         /// Clears the cached misses and can-be-here entries for a newly declared name so lookups
-        /// see it. When NoCode is set, the outer can-be-here table is cleared directly. Otherwise
+        /// see it. When NoCode is set, the name is cleared from every kind's can-be-here table. Otherwise
         /// only the REFERENCE, VAR and LOCAL_ID tables are cleared.
         /// </summary>
         public void AllowInResolvingNewName(string strName)
@@ -1378,7 +1382,8 @@ namespace ClarionCompiler.AST
             {
                 if (CompileUnit.NoCode)
                 {
-                    m_htCommonCanBeHere.Remove(strNameUp);
+                    foreach (Hashtable htKind in m_htCommonCanBeHere.Values)
+                        htKind.Remove(strNameUp);
                 }
                 else
                 {
