@@ -2646,10 +2646,11 @@ namespace ClarionCompiler.AST
 					if ((oMyParam.IsOptional) && (oParentParam.IsOptional))
 					{
 						// Defaults differ when they are not the same object and their evaluated
-						// values are not equal; a missing default here against one in the parent
-						// counts as different.
+						// values are not equal; a default missing on only one side counts as
+						// different.
 						if ((!(oMyParam.DefaultValue == oParentParam.DefaultValue)) &&
 							((oMyParam.DefaultValue == null) ||
+							        (oParentParam.DefaultValue == null) ||
 							        !oMyParam.DefaultValue.Evaluate().Equals(
 							                oParentParam.DefaultValue.Evaluate())))
 						{
