@@ -792,8 +792,12 @@ namespace ClarionCompiler.AST
                                                 }
                                             }
                                         }
-                                        typ.ResolveDelegate(decl, (CASTExpression)oToResolve);
+                                        typ.ResolveDelegate(decl, exp);
                                         exp.ResolvedElement = decl;
+                                    }
+                                    else if (typ.DelegateCandidates.Count == 0)
+                                    {
+                                        CError.Report(ErrorCode.E273, exp.Pos);
                                     }
                                     else
                                     {
