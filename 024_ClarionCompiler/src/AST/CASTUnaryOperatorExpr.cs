@@ -395,7 +395,7 @@ namespace ClarionCompiler.AST
                                     if (oRes is long)
                                         oValue = -((long)oRes);
                                     else if (oRes is ulong)
-                                        oValue = unchecked((ulong)(-((long)(ulong)oRes)));
+                                        oValue = new decimal(0) - ((decimal)(ulong)oRes);
                                     else if (oRes is int)
                                         oValue = -((int)oRes);
                                     else if (oRes is uint)
