@@ -1191,12 +1191,12 @@ namespace ClarionCompiler.AST
             else if (Type.IsClaString())
             {
                 // A string with no size argument reports length 0. A string literal argument gives
-                // its character count as the length.
+                // its character count as the length, plus one byte for CSTRING and PSTRING.
                 if (Arguments.Count == 0)
                     return 0;
 
                 if (Arguments[0] is CASTPrimitiveExpr && ((CASTPrimitiveExpr)Arguments[0]).Value is string)
-                    return ((string)((CASTPrimitiveExpr)Arguments[0]).Value).Length;
+                    return ((string)((CASTPrimitiveExpr)Arguments[0]).Value).Length + ((this.m_oType.InternalType == EClarType.CSTRING || this.m_oType.InternalType == EClarType.PSTRING) ? 1 : 0);
                 else
                     return RTLSupport.CastObjectToInt(((CASTExpression)Arguments[0]).Evaluate());
             }
