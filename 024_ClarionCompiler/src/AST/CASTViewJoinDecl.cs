@@ -219,6 +219,7 @@ namespace ClarionCompiler.AST
                     {
                         // if filename is actually a key, resolve fields as the file's fields
                         cParam = (CASTExpression)cParam.ResolveNamesAndSubst(this, oOwnerClass, oParams);
+                        Params[i] = cParam;
 
                         if (cParam.ResolvedElement == null || 
                             !(cParam.ResolvedElement is IASTFileField))
