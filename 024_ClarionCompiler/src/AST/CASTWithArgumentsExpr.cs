@@ -195,7 +195,11 @@ namespace ClarionCompiler.AST
 				{
 					bool bArgCount = false;
 					CASTType type = m_oExpr.GetExprType();
-                    if (type.InternalType != EClarType.DELEGATE || (type.ResolvedElement != null && !(type.ResolvedElement is CASTProcedureDecl)))
+					if (type == null)
+					{
+						// The inner call is invalid, so this call's type stays unresolved.
+					}
+                    else if (type.InternalType != EClarType.DELEGATE || (type.ResolvedElement != null && !(type.ResolvedElement is CASTProcedureDecl)))
 					    Clarion.CError.Report( Clarion.ErrorCode.ERR_Calling_NonDelegate, Pos);
 					else if (type.ResolvedElement != null && !((CASTProcedureDecl) type.ResolvedElement).AcceptsArguments(Arguments, ref bArgCount))
 						Clarion.CError.Report(Clarion.ErrorCode.ERR_Arg_To_Delegate_Dont_Match, Pos, "Delegate ", type.GetReportName(), ((CASTProcedureDecl) type.ResolvedElement).FullName, bArgCount ? "(Wrong number of parameters)" : "(Invalid type of a parameter)" );
