@@ -609,10 +609,11 @@ namespace ClarionCompiler.AST
 					((CASTEnumItem)ResolvedElement).ValueExpr.ResolveNames(((CASTEnumItem)ResolvedElement).ParentObject, OwnerClass, null);
 				}
 				// The item is marked before its value expression is evaluated, so self-reference
-				// is caught on the way down. It is not removed afterwards, so every reuse within
-				// the same htPath is treated as circular.
+				// is caught on the way down. It is removed afterwards, so later reuse within
+				// the same htPath is not treated as circular.
 				htPath[ResolvedElement] = string.Empty;
 				object ret = ((CASTEnumItem)ResolvedElement).ValueExpr.Evaluate(htPath);
+				htPath.Remove(ResolvedElement);
 
 				if (ret != NotAValue)
 				{
