@@ -272,13 +272,16 @@ public class CASTDeclarationCollection : Hashtable, IComparable
 		{
 			bool bProcList = false;
 			string strKeyToRemove = null;
-			// Only the first procedure list found in the table is searched; removal always stops
-			// after it, whether or not the element was in it.
+			// Procedure lists that do not hold the element are skipped; the search stops at the
+			// first list that held it or at the key that maps directly to it.
 			foreach (string strKey in Keys)
 				if (this[strKey] is CASTProcedureList)
 				{
 					CASTProcedureList oList = (CASTProcedureList)this[strKey];
+					int iCount = oList.Count;
 					oList.Remove(oElement);
+					if (oList.Count == iCount)
+						continue;
 					if (oList.Count == 0)
 					{
 						strKeyToRemove = strKey;
@@ -575,8 +578,8 @@ public class CASTDeclarationCollection : Hashtable, IComparable
 			return -1 ;
 		// Collections order by size first, then item by item by type name and then by each
 		// declaration's own comparison.
-		if (this.Count != oColl.Count)
-			return this.Count.CompareTo(oColl.Count) ;
+		if (m_arrItems.Count != oColl.m_arrItems.Count)
+			return m_arrItems.Count.CompareTo(oColl.m_arrItems.Count) ;
 		else
 		{
 			int j = 0 ;
