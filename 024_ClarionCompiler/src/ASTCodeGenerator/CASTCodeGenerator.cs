@@ -303,7 +303,7 @@ namespace ClarionCompiler.ASTCodeGenerator
 				{
 					// The exporter rewrites the built .dll. Any exception it throws is swallowed,
 					// so _LIBCreated stays false.
-					CompilerErrorCollection errors = DllExporter.Process(lExportList, Path.ChangeExtension(m_compOpt.outFileName, ".dll"), m_compOpt.debug);
+					CompilerErrorCollection errors = DllExporter.Process(lExportList, m_compOpt.outFileName + ".dll", m_compOpt.debug);
 									
 					if (errors != null && errors.HasErrors)
 					{
