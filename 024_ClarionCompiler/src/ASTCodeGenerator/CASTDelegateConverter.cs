@@ -55,12 +55,9 @@ namespace ClarionCompiler.ASTCodeGenerator
             string code = sr.ReadToEnd();
             if (m_bInternal)
             {
-                // Only the first "public" in the generated text is removed.
-                int pos = code.IndexOf("public");
-                if (pos != -1)
-                    code = code.Remove(pos, "public".Length);
-                // The "internal" prefix is added even when no "public" was found.
-                code = "internal " + code;
+                // The generator writes no access keyword for a NotPublic delegate, so "internal"
+                // goes in front of the line that starts with "delegate", after any attribute lines.
+                code = code.Insert(code.IndexOf("\ndelegate ") + 1, "internal ");
             }
 
             CodeSnippetTypeMember cur = new CodeSnippetTypeMember(code);
