@@ -236,6 +236,10 @@ namespace ClarionCompiler.ASTCodeGenerator
             
             FixVirtual( cdProp );
             
+            // Applied before any snippet text is generated, so the attributes also reach the
+            // snippet form when one is built.
+            GenCustomAttributes(m_decl.Attributes, cdProp.CustomAttributes);
+            
             CodeTypeMember retMember = cdProp;
             
             // Getter/setter access levels cannot be expressed in CodeDom, so the property is
@@ -264,10 +268,6 @@ namespace ClarionCompiler.ASTCodeGenerator
 			    
                 retMember = new CodeSnippetTypeMember(strProp);
             }
-            
-            // Applied to the member that is actually returned, so the attributes also reach the
-            // snippet form when one was built.
-            GenCustomAttributes(m_decl.Attributes, retMember.CustomAttributes);
             
 			return( retMember );
 		}
