@@ -1069,6 +1069,7 @@ namespace ClarionCompiler.ASTCodeGenerator
                     }
                 }
             }
+            CASTExprConverter.m_collParentStatements = oNextStmt.FalseStatements;
             if (oCurrentOf.OrOfsExists && oCurrentOf.OrOfs.Count > 0)
             {
                 // With OR OF clauses, the false branch goes on to test the first OR OF. That chain
@@ -1172,6 +1173,7 @@ namespace ClarionCompiler.ASTCodeGenerator
                 }
             }
             // The remaining OR OFs come first, then the next OF clause, and finally the defaults.
+            CASTExprConverter.m_collParentStatements = oNextStmt.FalseStatements;
             if ((iIndexOrOf + 1) < ((CASTOfClause)oCaseStmt.Conditions[iIndexOf]).OrOfs.Count)
             {   //add next included Or of Statement
                 oNextStmt.FalseStatements.Add(GetNextCaseOrOfStmt(oCaseStmt, iIndexOf, iIndexOrOf + 1));
@@ -1365,7 +1367,7 @@ namespace ClarionCompiler.ASTCodeGenerator
 
                 // add the setting of the return value variable
                 if (!(oCur.ParentObject is CASTNamespace) && !(oCur is CASTModuleDecl) &&
-                    (!(oCur.ParentObject is CASTProcedureDefinition) ||
+                    (oCur.ParentObject is CASTProcedureDefinition &&
                     (((CASTProcedureDecl)((CASTProcedureDefinition)oCur.ParentObject).ResolvedElement).ReturnType != null &&
                     ((CASTProcedureDecl)((CASTProcedureDefinition)oCur.ParentObject).ResolvedElement).ReturnType.InternalType != EClarType.VOID)))
                 {
