@@ -127,7 +127,7 @@ namespace ClarionCompiler.ASTCodeGenerator
             // above goes through the general arithmetic path instead.
             CASTLambdaConverter.CodeLinqExpression ret = CASTLambdaConverter.GetExprFactoryMethod("Power");
             // Decimal bases convert the base to LONG and the exponent to BYTE and use
-            // Clarion.ClaDecimal.Power. Other bases convert both operands to BYTE and use
+            // Clarion.ClaDecimal.Power. Other bases convert both operands to REAL and use
             // System.Math.Pow.
             if (TypeConverter.IsClaDec(leftType.InternalType) || leftType.InternalType == EClarType.DECIMAL)
             {
@@ -137,8 +137,8 @@ namespace ClarionCompiler.ASTCodeGenerator
             }
             else
             {
-                ret.Parameters.Add(LambdaTypeConverter.ConvertExpr(new CASTType(EClarType.BYTE), leftType, left).Expression);
-                ret.Parameters.Add(LambdaTypeConverter.ConvertExpr(new CASTType(EClarType.BYTE), rightType, right).Expression);
+                ret.Parameters.Add(LambdaTypeConverter.ConvertExpr(new CASTType(EClarType.REAL), leftType, left).Expression);
+                ret.Parameters.Add(LambdaTypeConverter.ConvertExpr(new CASTType(EClarType.REAL), rightType, right).Expression);
                 ret.Parameters.Add(LambdaTypeConverter.GetUniqueMethodInfo(new ClaCodeTypeReference("System.Math"), "Pow"));
             }
 
