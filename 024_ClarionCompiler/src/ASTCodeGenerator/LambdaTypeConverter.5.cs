@@ -52,7 +52,7 @@ namespace ClarionCompiler.ASTCodeGenerator
                         // The target type is resolved against the right operand's parent object. A
                         // char operand is converted through it before equalizing and is then
                         // treated as SIGNED.
-                        CASTType typeNull = new CASTType((EClarType)EClarType.NULL);
+                        CASTType typeNull = new CASTType((EClarType)EClarType.SIGNED);
                         typeNull.InitParent = typeRight.ParentObject;
                         typeNull.ForceResolve();
                         if (typeExplicitLeft.InternalType == EClarType.CHAR)
@@ -462,7 +462,7 @@ namespace ClarionCompiler.ASTCodeGenerator
             else if (TypeConverter.IsBaseString(typeLeftErased) && TypeConverter.IsBaseBool(typeRightErased))
             {
                 codeConverterExprLeftMember = GetRTLSupportMethod("CastStringToReal", oLeftExpr);
-                codeConverterExprRightMember = ConvertComparisonCastToLong(oRightExpr, new ClaCodeTypeReference(TypeConverter.GetSysTypeByClaType(typeRightErased)));
+                codeConverterExprRightMember = ConvertComparisonCastBoolToLong(oRightExpr);
                 typeRightErased = EClarType.LONG;
                 typeLeftErased = EClarType.REAL;
             }
