@@ -19,8 +19,8 @@ namespace ClarionCompiler.ASTCodeGenerator
 		{
 			return
 				GetExprFactoryMethod("Condition", (CodeExpression)oExpr,
-				GetExprFactoryMethod("Constant", new CodePrimitiveExpression(1), new CodeTypeOfExpression(new ClaCodeTypeReference("System.Int64"))),
-				GetExprFactoryMethod("Constant", new CodePrimitiveExpression(0), new CodeTypeOfExpression(new ClaCodeTypeReference("System.Int64")))
+				GetExprFactoryMethod("Constant", new CodePrimitiveExpression(1L), new CodeTypeOfExpression(new ClaCodeTypeReference("System.Int64"))),
+				GetExprFactoryMethod("Constant", new CodePrimitiveExpression(0L), new CodeTypeOfExpression(new ClaCodeTypeReference("System.Int64")))
 		   );
 		}
 
