@@ -659,21 +659,27 @@ namespace ClarionCompiler.ASTCodeGenerator
             }
 
             // This applies after the type rules, to whatever they put on the other side. A signed,
-            // BOOL, TIME or DATE value compared with ULONG is widened to UInt64, so that the
-            // generated code has a single unsigned type on both sides. ULONG against ULONG gets no
-            // cast.
+            // BOOL, TIME or DATE value compared with ULONG is widened to Decimal, and so is the
+            // ULONG side, so that both sides hold every value of either type and a negative value
+            // stays below any ULONG. ULONG against ULONG gets no cast.
             if (eLeft == EClarType.ULONG && 
                 (eRight == EClarType.SBYTE || eRight == EClarType.SHORT ||
                 eRight == EClarType.SIGNED || eRight == EClarType.LONG ||
                 eRight == EClarType.BOOL || eRight == EClarType.TIME || eRight == EClarType.DATE))
-                expr.Right = new CodeCastExpression(new ClaCodeTypeReference("System.UInt64"), expr.Right);
+            {
+                expr.Left = new CodeCastExpression(new ClaCodeTypeReference("System.Decimal"), expr.Left);
+                expr.Right = new CodeCastExpression(new ClaCodeTypeReference("System.Decimal"), expr.Right);
+            }
             
             // This mirrors the cast above, with ULONG on the right side.
             if (eRight == EClarType.ULONG && 
                 (eLeft == EClarType.SBYTE || eLeft == EClarType.SHORT ||
                 eLeft == EClarType.SIGNED || eLeft == EClarType.LONG ||
                 eLeft == EClarType.BOOL || eLeft == EClarType.TIME || eLeft == EClarType.DATE))
-                expr.Left = new CodeCastExpression(new ClaCodeTypeReference("System.UInt64"), expr.Left);
+            {
+                expr.Left = new CodeCastExpression(new ClaCodeTypeReference("System.Decimal"), expr.Left);
+                expr.Right = new CodeCastExpression(new ClaCodeTypeReference("System.Decimal"), expr.Right);
+            }
 
             return expr;
         }
