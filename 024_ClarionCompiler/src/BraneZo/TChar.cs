@@ -794,7 +794,7 @@ namespace ClarionCompiler
                 case LexemEnum.MUL:
                     return "*";
                 case LexemEnum.DIV:
-                    return "//";
+                    return "/";
                 case LexemEnum.MOD:
                     return "%";
                 case LexemEnum.POW:
@@ -892,16 +892,15 @@ namespace ClarionCompiler
         }
 
         /// <summary>
-        /// Returns the comment text for output. The XML form goes through PadLeft; other comments
+        /// Returns the comment text for output. The XML form gets its "!!!" prefix back; other comments
         /// are returned unchanged.
         /// </summary>
         public String GenOriginComment()
         {
             if (IsXML)
             {
-                // PadLeft only pads to a total width of three characters. For example, "x" becomes
-                // "!!x", while a text of three or more characters is returned as it is.
-                return Text.PadLeft(3, '!');
+                // The three '!' characters stripped by the constructor are put back in front of the text.
+                return "!!!" + Text;
             }
 
             return Text;
