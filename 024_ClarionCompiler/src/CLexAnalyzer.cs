@@ -891,9 +891,9 @@ namespace ClarionCompiler
                                 if (m_iError == 0)
                                 {
                                     char cLastChar = m_oTokenNext.SBData[m_oTokenNext.SBData.Length - 1];
-                                    // iRepeats is unsigned; n = 0 inside '<>' makes iRepeats - 1
-                                    // wrap around.
-                                    for (uint n = 0; n < iRepeats - 1; n++)
+                                    // iRepeats is unsigned; a count of 0 inside '<>' adds no
+                                    // further copies.
+                                    for (uint n = 0; n + 1 < iRepeats; n++)
                                         m_oTokenNext.SBData.Append(cLastChar);
                                     i++;
                                 }
@@ -963,8 +963,8 @@ namespace ClarionCompiler
                         cChar = '\n';
                     else
                         cChar = '\r';
-                    // iRepeats is unsigned, so a count of 0 makes iRepeats - 1 wrap around.
-                    for (uint i = 0; i < iRepeats - 1; i++)
+                    // iRepeats is unsigned; a count of 0 adds no copies before the '\r'.
+                    for (uint i = 0; i + 1 < iRepeats; i++)
                         m_oTokenNext.SBData.Append(cChar);
                     m_oTokenNext.SBData.Append('\r');
                     return;
