@@ -436,9 +436,7 @@ namespace ClarionCompiler
 
         private void GeneratePrimitiveChar(char c)
         {
-            Output.Write('\'');
-            Output.Write(c);
-            Output.Write('\'');
+            Output.Write(QuoteSnippetStringClaStyle(c.ToString()));
         }
 
         protected override void GeneratePropertySetValueReferenceExpression(
@@ -906,7 +904,7 @@ namespace ClarionCompiler
             }
             OutputType(e.Type);
             Output.Write(" ");
-            Output.Write(e.Name);
+            OutputIdentifier(e.Name);
         }
 
         protected override void GenerateEntryPointMethod(
@@ -1035,9 +1033,9 @@ namespace ClarionCompiler
         }
         protected void GenerateMethodAux(CodeMemberMethod e, CodeTypeDeclaration c, bool bBody)
         {
-            if (!UseInLineCode() && !bBody)
+            if (!UseInLineCode() && !bBody && !c.IsInterface)
             {
-                /* Register the method body for later output (GenerateCompileUnitEnd) */
+                /* Register the method body for later output (GenerateCompileUnitEnd); an interface method has none */
                 this.m_arrMethodDefs.Add(new Object[2] { e, c });
             }
             if (e.CustomAttributes.Count > 0)
@@ -1109,7 +1107,7 @@ namespace ClarionCompiler
                 }
             }
 
-            if (!IsCurrentInterface)
+            if (!c.IsInterface)
             {
                 if (UseInLineCode() || bBody)
                 {
@@ -1507,6 +1505,14 @@ namespace ClarionCompiler
                     Output.WriteLine();
                 }
 
+                if (e.ChainedConstructorArgs.Count > 0)
+                {
+                    Output.Write("SELF.CONSTRUCT(");
+                    OutputExpressionList(e.ChainedConstructorArgs, false);
+                    Output.Write(")");
+                    Output.WriteLine();
+                }
+
                 GenerateStatements(e.Statements);
 
                 if (UseInLineCode())
@@ -1607,12 +1613,12 @@ namespace ClarionCompiler
             {
                 CodeTypeDelegate del = (CodeTypeDelegate)e;
                 OutputLabel(e.Name);
-                Output.Write("PROCEDURE");
+                Output.Write(" PROCEDURE");
                 Output.Write('(');
                 this.OutputParameters(del.Parameters);
-                Output.WriteLine(")");
+                Output.Write(")");
                 this.OutputReturnType(del.ReturnType);
-                Output.Write(",TYPE");
+                Output.WriteLine(",TYPE");
             }
             else
             {
