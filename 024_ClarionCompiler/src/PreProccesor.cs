@@ -588,8 +588,8 @@ namespace ClarionCompiler
 			while ((this.m_oTokens[0].Kind != LexemEnum.LINEBREAK) && (this.m_oTokens[0].Kind != LexemEnum.SEMICOLON) && (this.m_oTokens[0].Kind != LexemEnum.EOF))
 				this.GetToken();
 
-			this.Include(oPos, sEquates, null, null, true, false, 1);
-			this.Lex.IsEquates = true;
+			if (this.Include(oPos, sEquates, null, null, true, false, 1))
+				this.Lex.IsEquates = true;
 		}
 
 		public void IncludeBuiltIns(CASTPosition oPos)
