@@ -705,7 +705,7 @@ namespace ClarionCompiler.SyntaxAnalyzer
 										 ? ECompileMode.NORMAL
 										 : ECompileMode.REPORT;
 
-					if (m_bErrPragma || m_bErrQuery)
+					if ((m_bErrPragma || m_bErrQuery) && iBackupPos != 0)
 					{
 						// Ошибки в описании прагмы или запроса
 						//  Очищаем всё самостоятельно выделенное
