@@ -616,10 +616,10 @@ namespace ClarionCompiler.SyntaxAnalyzer
 						{
 							m_htMethods.Add(cASTProcedureDecl2.ChunkName, cASTProcedureDecl2);
 						}
-						// Inside a procedure, a new empty CASTMapDecl is added to the procedure
-						// for each prototype.
-						cASTProcedureDefinition2.AddChild(new CASTMapDecl());
+						// Inside a procedure, the prototype's module declaration is added to the
+						// procedure for each prototype.
 						cASTModuleDecl2.InitParent = cASTProcedureDefinition2;
+						cASTProcedureDefinition2.AddChild(cASTModuleDecl2);
 						this.AddComments(cASTProcedureDecl2);
 					}
 					else if (this.m_oMod.CompileMode == ECompileMode.NONE)
