@@ -397,10 +397,10 @@ namespace ClarionCompiler.SyntaxAnalyzer
                     }
 
                     // The recorded module region runs from the end of the module header to the
-                    // token that closes it. Its start and end positions both use
-                    // decl.Reg.PositionEnd.
+                    // token that closes it. Its start position uses decl.Reg.PositionEnd, and its
+                    // end position is that of the closing token.
                     m_oMod.ModuleRegions.Add(new Clarion.CASTRegion(decl.Reg.Index, decl.Reg.PositionEnd, decl.Reg.LineEnd, decl.Reg.ColumnEnd,
-                                                                        decl.Reg.PositionEnd, m_arrTokensStack[m_iStackPos].LineEnd, m_arrTokensStack[m_iStackPos].ColumnEnd, decl.Pos.File, decl.Pos.PragmaLine));
+                                                                        m_arrTokensStack[m_iStackPos].PositionEnd, m_arrTokensStack[m_iStackPos].LineEnd, m_arrTokensStack[m_iStackPos].ColumnEnd, decl.Pos.File, decl.Pos.PragmaLine));
 
                     decl.BodyReg.PositionEnd = m_arrTokensStack[m_iStackPos].PositionEnd;
                     decl.BodyReg.LineEnd = m_arrTokensStack[m_iStackPos].LineEnd;
