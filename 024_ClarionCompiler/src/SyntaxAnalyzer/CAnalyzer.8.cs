@@ -440,6 +440,7 @@ namespace ClarionCompiler.SyntaxAnalyzer
           {
             node.Type = (CASTType) this.m_arrElements[index + 1];
             node.Type.InitParent = (CASTElement) node;
+            node.Type.IsReference = true;
             node.Type.IsArrayReference = true;
             node.Type.Dimensions = this.m_arrTokensStack[this.m_iStackPos - 2].IntData;
             this.m_iElementsNum = index + 1;
