@@ -176,9 +176,9 @@ namespace Clarion
         // object.GetHashCode()
         public override int GetHashCode()
         {
-            // Adds the column to the line object's hash, so it inherits that hash's case
-            // sensitivity on the file name.
-            return m_Column.GetHashCode() + m_Start.GetHashCode();
+            // Combines column, line and file name, hashing the file name without case, to match Equals.
+            int iFileHash = File != null ? StringComparer.CurrentCultureIgnoreCase.GetHashCode(File) : 0;
+            return m_Column.GetHashCode() + Line.GetHashCode() * 31 + iFileHash;
         }
 
         //-----------------------------------------
