@@ -59,9 +59,9 @@ namespace Clarion
         // object.GetHashCode()
         public override int GetHashCode()
         {
-            // GetHashCode uses File's own hash, which is case-sensitive, while Equals ignores
-            // case. Two objects that compare equal can give different hash codes.
-            return (Line << 8) + File.GetHashCode();
+            // GetHashCode hashes File without case, as Equals compares it, so objects that
+            // compare equal give the same hash code.
+            return (Line << 8) + StringComparer.CurrentCultureIgnoreCase.GetHashCode(File);
         }
 
         public static CLineInfo GetPos(int iLine, string sFile, CASTPragma Pragma)
