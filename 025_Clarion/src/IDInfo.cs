@@ -35,9 +35,9 @@ namespace Clarion
                 // Looks the value up in the shared table first, so the stored spelling is the one
                 // the table holds for it.
                 m_strID = GetID(value).Name;
-                // Reads the table entry for the stored spelling, not an upper-cased copy, so
-                // NameUp keeps whatever spelling that entry holds.
-                m_strIDup = GetID(m_strID).Name;
+                // Reads the upper name from the table entry for the stored spelling, so
+                // NameUp holds the upper-case form that entry holds.
+                m_strIDup = GetID(m_strID).NameUp;
             }
         }
 
