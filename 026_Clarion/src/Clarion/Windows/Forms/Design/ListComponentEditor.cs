@@ -516,7 +516,7 @@ namespace Clarion.Windows.Forms.Design
                 {
                     // Dropping on a group moves the column into that group. Dropping it on its
                     // current parent does nothing.
-                    if (targetNode != node.Parent)
+                    if (targetNode != node.Parent && !IsParentOf(node, targetNode))
                     {
                         PropertyDescriptor pd = TypeDescriptor.GetProperties(this.m_listControl)["Columns"];
 
