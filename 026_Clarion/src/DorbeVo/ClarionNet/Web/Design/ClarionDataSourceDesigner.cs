@@ -122,10 +122,11 @@ namespace DorbeVo.ClarionNet.Web.Design
                                                 list2.Checked &= !info2.Checked;
                                                 list2.Fields.Add(strKey, info2);
                                             }
-                                            // Add throws if two files resolve to the same name,
-                                            // for example the same short name in the ASP
-                                            // namespace.
-                                            list.Add(strClassName, list2);
+                                            // If two files resolve to the same name, for example
+                                            // the same short name in the ASP namespace, the first
+                                            // one found is kept.
+                                            if (!list.ContainsKey(strClassName))
+                                                list.Add(strClassName, list2);
                                         }
                                     }
                                 }
