@@ -212,6 +212,8 @@ namespace Clarion
                     byte[] arr = (byte[])m_oFile.BlobYield(this.GetId(), iBegin, iDone, ref iSize);
                     if (arr != null)
                     {
+                        if (iSize < arr.Length)
+                            Array.Resize(ref arr, iSize);
                         System.IO.File.WriteAllBytes(fileName, arr);
                     }
                 }
