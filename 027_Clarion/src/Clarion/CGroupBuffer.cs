@@ -304,7 +304,9 @@ namespace Clarion
             // The upper 4 bytes take the BFLOAT4 form of the same value, which supplies the
             // converted sign and exponent. The mask below then keeps only that top byte and the
             // sign bit, and the full 52-bit double mantissa is shifted into the low 55 bits.
-            SetClarion_BFloat4(o, iOffset + 4);
+            // The mantissa bits below single precision are cleared first, so the float
+            // conversion is exact and cannot round up into the next exponent.
+            SetClarion_BFloat4(BitConverter.Int64BitsToDouble(v & unchecked((long)0xFFFFFFFFE0000000)), iOffset + 4);
             *(long *)(m_Record + iOffset) &= unchecked((long)0xFF80000000000000);
             *(long *)(m_Record + iOffset) += unchecked((long)Convert.ToUInt64((v & 0x000FFFFFFFFFFFFF) << 3));
         }
@@ -913,9 +915,9 @@ namespace Clarion
         /// <param name="ret">the length of the field that is being determined.</param>
         public static void AdjustForCurrency(string pictureString, ref int curPos, ref ushort ret)
         {
-            // '$' adds one character. A '~...~' currency string instead replaces the running width
-            // with the closing tilde's index minus 2, which discards anything counted before it,
-            // and leaves curPos just past that tilde.
+            // '$' adds one character. A '~...~' currency string instead adds the characters between
+            // the opening and the closing tilde to the running width, and leaves curPos just past
+            // the closing tilde.
             if (pictureString[curPos] == '$')
             {
                 curPos++;
@@ -923,14 +925,14 @@ namespace Clarion
             }
             else if (pictureString[curPos] == '~')
             {
-                // The search starts at index 1, so the opening tilde is expected at position 0 of
-                // the string passed in.
-                curPos = pictureString.IndexOf('~', 1);
-                if (curPos <= 0)
+                // The search starts just after the opening tilde at curPos.
+                int start = curPos;
+                curPos = pictureString.IndexOf('~', start + 1);
+                if (curPos <= start)
                 {
                     throw new System.ArgumentException("Invalid Numeric Picture ~ not terminated");
                 }
-                ret = (ushort)(curPos++ - 2);
+                ret += (ushort)(curPos++ - start - 1);
             }
 
         }
