@@ -1395,9 +1395,10 @@ namespace Clarion
 		[InternalProc]	public unsafe void InitParams(ClaData* p, eClaOp nOp, string s)
 		{
 			InitParams(p, nOp);
-			// Grows s1 to the string length before copying, then resets the length so the driver
-			// sees only the characters given.
-			mem.EnsureSize(ref str1, ref nAlloc1, s.Length);
+			// Grows s1 to the string and its terminator before copying, then resets the length so
+			// the driver sees only the characters given.
+			mem.EnsureSize(ref str1, ref nAlloc1, s.Length + 1);
+			p->s1 = str1;
 			StrCopy(p->s1, s);
 			p->nLen1 = s.Length;
 			p->maxLen1 = nAlloc1;
@@ -1409,7 +1410,9 @@ namespace Clarion
 			string sTemp = Convert.ToString(n, 10);
 			InitParams(p, nOp);
 			mem.EnsureSize(ref str1, ref nAlloc1, sTemp.Length);
-			mem.EnsureSize(ref str2, ref nAlloc2, s.Length);
+			mem.EnsureSize(ref str2, ref nAlloc2, s.Length + 1);
+			p->s1 = str1;
+			p->s2 = str2;
 			StrCopy(p->s1, sTemp);
 			p->nLen1 = sTemp.Length;
 			p->maxLen1 = nAlloc1;
@@ -1423,7 +1426,9 @@ namespace Clarion
 			string sTemp = Convert.ToString(n, 10);
 			InitParams(p, nOp);
 			mem.EnsureSize(ref str1, ref nAlloc1, sTemp.Length);
-			mem.EnsureSize(ref str2, ref nAlloc2, s.Length);
+			mem.EnsureSize(ref str2, ref nAlloc2, s.Length + 1);
+			p->s1 = str1;
+			p->s2 = str2;
 			StrCopy(p->s1, sTemp);
 			p->nLen1 = sTemp.Length;
 			p->maxLen1 = nAlloc1;
@@ -1435,8 +1440,10 @@ namespace Clarion
 		[InternalProc]	public unsafe void InitParams(ClaData* p, eClaOp nOp, string z1, string z2)
 		{
 			InitParams(p, nOp);
-			mem.EnsureSize(ref str1, ref nAlloc1, z1.Length);
-			mem.EnsureSize(ref str2, ref nAlloc2, z2.Length);
+			mem.EnsureSize(ref str1, ref nAlloc1, z1.Length + 1);
+			mem.EnsureSize(ref str2, ref nAlloc2, z2.Length + 1);
+			p->s1 = str1;
+			p->s2 = str2;
 			StrCopy(p->s1, z1);
 			p->nLen1 = z1.Length;
 			p->maxLen1 = nAlloc1;
