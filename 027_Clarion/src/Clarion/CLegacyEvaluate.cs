@@ -444,11 +444,13 @@ namespace Clarion {
         /// </summary>
         public void BindExpression(string s, string e) {
             ArrayList arr = m_arrBinds;
-            Hashtable h = arr[arr.Count-1] as Hashtable;
-            if (h.Contains(s)) h.Remove(s); // later additions should replace previous ones
-            // The removal just above makes this Add safe for duplicates. Hashtable.Add throws on
-            // an existing key, so rebinding a name replaces its value instead.
-            h.Add(s, e);
+            lock (arr) {
+                Hashtable h = arr[arr.Count-1] as Hashtable;
+                if (h.Contains(s)) h.Remove(s); // later additions should replace previous ones
+                // The removal just above makes this Add safe for duplicates. Hashtable.Add throws on
+                // an existing key, so rebinding a name replaces its value instead.
+                h.Add(s, e);
+            }
         }
 
         /// <summary>
