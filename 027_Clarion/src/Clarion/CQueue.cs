@@ -519,6 +519,7 @@ namespace Clarion
 			{
 				m_Sorts[i].QAdd(m_CurRecord);
 			}
+			m_nCurPos=-1;
 
 			m_nChanges++;
 		}
@@ -855,7 +856,10 @@ namespace Clarion
 
 		public void Clear()
 		{
+			DestroySorts(false);
 			m_Sorts[0].Clear();
+			m_CurRecord=null;
+			m_nCurPos=-1;
 		}
 
 		public System.Int32 IndexOf(System.Object value)
