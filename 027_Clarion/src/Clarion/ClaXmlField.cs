@@ -96,11 +96,12 @@ namespace Clarion
         public static uint GroupSize(XmlNode node)
         {
             uint size = 0;
-            // Fields declared with over are counted here too, even though they share storage with
+            // Fields declared with over are not counted here, because they share storage with
             // another field.
             XmlNodeList fields = node.SelectNodes("Field");
             foreach (XmlNode field in fields)
             {
+                if (field.Attributes["over"] != null) { continue; }
                 size += FieldSize(field);
             }
 
