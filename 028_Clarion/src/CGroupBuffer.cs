@@ -714,14 +714,15 @@ namespace Clarion
 			}
 			else if (pictureString[curPos] == '~')
 			{
-				// The currency text runs up to the next '~', searching from index 1, and its width
-				// is the characters between the tildes.
-				curPos = pictureString.IndexOf('~',1);
+				// The currency text runs up to the next '~', searching after the opening one, and its
+				// width is the characters between the tildes.
+				int startPos = curPos;
+				curPos = pictureString.IndexOf('~',startPos + 1);
 				if (curPos < 0)
 				{
 					throw new System.ArgumentException("Invalid Numeric Picture ~ not terminated");
 				}
-				ret = (ushort)(curPos++ - 2);
+				ret += (ushort)(curPos++ - startPos - 1);
 			}
 		}
 		private static ushort NumericFieldSize(string pictureString)
