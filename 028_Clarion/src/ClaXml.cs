@@ -132,7 +132,7 @@ namespace Clarion
 
 		public int GetLength()
 		{
-			FieldType type = (FieldType)Enum.Parse(typeof(FieldType), fieldAttributes["type"].Value);
+			FieldType type = FldType(fieldNode);
 			int length = Int32.Parse(fieldAttributes["size"].Value);
 			if (type == FieldType.PDECIMAL || type == FieldType.DECIMAL)
                 length = length / 2 + 1; // plus sign
