@@ -82,7 +82,7 @@ namespace Clarion.Driver
 
         #region Fields
 
-        private static sbyte* DUMMY = (sbyte*)mem.alloc(0);
+        private static sbyte* DUMMY = (sbyte*)mem.alloc(1);
 
         #endregion Fields
 
@@ -102,9 +102,8 @@ namespace Clarion.Driver
         }
         public void fill(sbyte c)
         {
-            // Convert.ToUInt32(-1) throws OverflowException at run time, so the uint.MaxValue
-            // "fill to capacity" path in fill(c, count) is not reached through this overload.
-            fill(c, Convert.ToUInt32(-1));
+            // uint.MaxValue selects the "fill to capacity" path in fill(c, count).
+            fill(c, uint.MaxValue);
         }
 
         public void fill(sbyte c, uint count)
