@@ -176,6 +176,9 @@ namespace Clarion.Driver
                         mem.sprintf(buf, "Connect to the server failed ({0:d})", m_nError);
                         SetFileError(buf, RC_ERROR_BAD_CONNECTION);
                     }
+                    closesocket(@_->m_Socket);
+                    lock (m_htSockets)
+                        m_htSockets.Remove(@_->m_Socket);
                     nRetCode = FILEERROR;
                 }
                 else
@@ -186,18 +189,25 @@ namespace Clarion.Driver
 
         private static Dictionary<nint, Socket> m_htSockets = new Dictionary<nint, Socket>();
 
+        private static Socket GetSocket(nint s)
+        {
+            lock (m_htSockets)
+                return m_htSockets[s];
+        }
+
         private nint socket(AddressFamily family, SocketType stream, ProtocolType protocol)
         {
             Socket sock = new Socket(family, stream, protocol);
             nint hSocket = sock.Handle;
-            m_htSockets[hSocket] = sock;
+            lock (m_htSockets)
+                m_htSockets[hSocket] = sock;
             return hSocket;
         }
 
         private int connect(nint s, IPAddress address, int nPort)
         {
             int nRes = 0;
-            Socket sock = m_htSockets[s];
+            Socket sock = GetSocket(s);
             try
             {
                 sock.Connect(new IPEndPoint(address, nPort));
@@ -245,7 +255,7 @@ namespace Clarion.Driver
             byte[] buffer = new byte[len];
             try
             {
-                nRes = m_htSockets[s].Receive(buffer, len, flags);
+                nRes = GetSocket(s).Receive(buffer, len, flags);
                 fixed (byte* pBuffer = &buffer[0])
                     mem.cpy(buf, pBuffer, (uint)nRes);
             }
@@ -269,7 +279,7 @@ namespace Clarion.Driver
                 mem.cpy(pBuffer, buf + off, (uint)len);
             try
             {
-                nRes = m_htSockets[s].Send(buffer, 0, len, flags);
+                nRes = GetSocket(s).Send(buffer, 0, len, flags);
             }
             catch (Exception e)
             {
@@ -285,12 +295,12 @@ namespace Clarion.Driver
 
         private void shutdown(nint s, SocketShutdown how)
         {
-            m_htSockets[s].Shutdown(how);
+            GetSocket(s).Shutdown(how);
         }
 
         private void closesocket(nint s)
         {
-            m_htSockets[s].Close();
+            GetSocket(s).Close();
         }
 
         public int Disconnect()
@@ -417,7 +427,7 @@ namespace Clarion.Driver
                             break;
 
                         list.Clear();
-                        list.Add(m_htSockets[@_->m_Socket]);
+                        list.Add(GetSocket(@_->m_Socket));
                         nSent = select(null, list, null, usTimeout);
                         if (nSent != SOCKET_ERROR && nSent != 0)
                         {
@@ -465,6 +475,8 @@ namespace Clarion.Driver
                         if (@_->m_bLostSession)
                             break;
                     }
+                    else
+                        break;
                 }
             }
             else
