@@ -110,8 +110,13 @@ namespace Clarion.Driver
 
       CIPDriver* pDrv = CIPDriver.@new( true );
       string host = new string( Fcb->ip.szHost );
-      System.Net.IPHostEntry phe = System.Net.Dns.GetHostEntry( host );
-      System.Net.IPAddress[] addr = phe.AddressList;
+      System.Net.IPHostEntry phe = null;
+      try {
+          phe = System.Net.Dns.GetHostEntry( host );
+          }
+      catch ( System.Net.Sockets.SocketException ) {
+          }
+      System.Net.IPAddress[] addr = phe == null ? new System.Net.IPAddress[ 0 ] : phe.AddressList;
       if ( addr.Length == 0 ) {
           this._->m_bLostSession = true;
           omResult = 90;
