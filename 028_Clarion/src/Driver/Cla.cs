@@ -216,7 +216,7 @@ namespace Clarion.Driver
         {
             int inc;
             int temp = (int)x;
-            if (temp < 0)
+            if (x < 0)
                 inc = temp - 1;
             else
                 inc = temp + 1;
