@@ -1,5 +1,6 @@
 using System;
 using System.Data.SqlTypes;
+using System.Globalization;
 using Clarion.RefWraps;
 
 namespace Clarion.Driver
@@ -147,8 +148,8 @@ namespace Clarion.Driver
                 Cla.PopString(s.str, s.len);
                 ((byte*)s.str)[s.len] = (byte)0;
 
-                // Convert.ToDecimal parses with the current culture's number format.
-                decimal d = Convert.ToDecimal(new string(s.str));
+                // Convert.ToDecimal parses with the invariant culture's number format.
+                decimal d = Convert.ToDecimal(new string(s.str), CultureInfo.InvariantCulture);
                 ((ClaDecimal)@object.Value).Assign(new ClaDecimal(-1, -1, d));
 
                 // The temporary text buffer is released only after the decimal has been built from
@@ -191,9 +192,9 @@ namespace Clarion.Driver
                 var data = val.Data;
                 // Only the low 64 bits of the SqlDecimal mantissa are used to build the digits.
                 var v = ((ulong)data[1] << 32) + (ulong)data[0];
-                // Slot 0 holds the sign nibble, with 0xF for negative, and slots 1..precision hold
+                // Slot 0 holds the sign nibble, with 0xF for negative, and the remaining slots hold
                 // the digits, most significant first.
-                var a = new byte[precision + 1];
+                var a = new byte[tlen + tlen];
                 if (val.IsPositive)
                 {
                     a[0] = 0;
@@ -205,7 +206,7 @@ namespace Clarion.Driver
 
                 // Fills the digits right to left. For example, 123 with precision 5 gives
                 // 0,0,1,2,3.
-                for (int i = precision; i > 0; i--)
+                for (int i = a.Length - 1; i > 0; i--)
                 {
                     a[i] = (byte)(v % 10);
                     v /= 10;
