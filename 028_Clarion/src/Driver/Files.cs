@@ -627,13 +627,14 @@ namespace Clarion.Driver
             }
             else {
                 pBlock = GetNext();
+                _->m_nReqNum = 0;
                 if (pBlock != null)
                     _->m_pAns = AnswerAt(_->m_pCurnt, (long)(pBlock + 1));
                 else
                     _->m_pAns = null;
             }
-            // m_nReqNum counts answers returned, and it is not reset when moving to the next
-            // block.
+            // m_nReqNum counts answers returned from the current block, and it is reset when
+            // moving to the next block.
             if (_->m_pAns != null)
                 _->m_nReqNum++;
             return _->m_pAns;
