@@ -80,7 +80,7 @@ namespace Clarion.Driver
 
 		unsafe void Clear()
 		{
-			mem.set(place ,(byte)(0),(uint)(sizeof(PicDesc)*MaxPicLen));
+			mem.set(place ,(byte)(0),(uint)(sizeof(PicPlaces)*MaxPicLen));
 		}
 
 		private unsafe void Init(sbyte* ptok)
@@ -136,11 +136,11 @@ namespace Clarion.Driver
 
 			// ltoa writes a leading '-' for negatives; n is 1 in that case so the digits passed on
 			// skip the sign and the sign goes as a flag. For -42, ls is "-42", the length passed
-			// is 3 and the digits are "42".
+			// is 2 and the digits are "42".
 			Cla.ltoa( v, ls, 10 );
 			n = (*ls == '-') ? 1 : 0;
 
-			FormatPict( s, l, (int)mem.strlen( ls ),
+			FormatPict( s, l, (int)mem.strlen( ls + n ),
 				n, ls + n );
 		}
 
