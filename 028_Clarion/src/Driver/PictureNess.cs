@@ -91,7 +91,7 @@ namespace Clarion.Driver
 			base.FromMem( ref  u,  ref  v) ;
 			// Releases the current picture before allocating the one read from v.
 			Free();
-			 sbyte l = (sbyte ) v.get_char();
+			 byte l = (byte ) v.get_char();
 			(*@_).picture = (sbyte  * ) Clarion.mem.alloc(l+1) ;
 			v.get_chars((void *)(*@_).picture,(uint ) l) ;
 			(*@_).picture[l] = 0;
