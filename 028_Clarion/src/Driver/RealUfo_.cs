@@ -4,8 +4,8 @@ using Clarion.RefWraps;
 namespace Clarion.Driver
 {
     /// <summary>
-    /// A double wrapper; every comparison is done in floating point, and a bound object overrides
-    /// the memory only when reading.
+    /// A double wrapper; every comparison is done in floating point, and a bound object is read in
+    /// place of the memory, while Assign writes to both.
     /// </summary>
     public class RealUfo_ : VarUfo_
     {
@@ -41,10 +41,13 @@ namespace Clarion.Driver
 		}
 
 		/// <summary>
-		/// Writes to memory only; a bound object does not receive the assigned value.
+		/// Writes to memory, and to the bound object when there is one.
 		/// </summary>
 		public override unsafe /*virtual*/  void Assign(double d) {
 			*((double *)(_->address)) = d;
+			if (@object != null) {
+				@object.Value = d;
+			}
 		}
 
 		public override void Assign(int l) {
