@@ -107,14 +107,14 @@ namespace Clarion.Driver {
 
         /// <summary>
         /// Reports the smallest DECIMAL(digits, precision) that holds this value. digits is a byte
-        /// count, so the digit total is made odd. Example: hi = 33 and lo = 30 give 3 integer
-        /// digits and 2 fraction digits; 3 | 1 = 3, so digits = 2 and precision = 2.
+        /// count, so the digit total is made odd. Example: hi = 33 and lo = 30 give 2 integer
+        /// digits and 2 fraction digits; 4 | 1 = 5, so digits = 3 and precision = 2.
         /// </summary>
         public unsafe void info(ref byte digits, ref byte precision) {
             // For example, hi = UNIT + 2 gives 3 integer digits.
             byte int_digits = (byte)((*@_).hi < UNIT ? 0 : (*@_).hi - (UNIT - 1));
             byte dec_digits = (byte)((*@_).lo >= UNIT ? 0 : UNIT - (*@_).lo);
-            byte digit_count = int_digits;
+            byte digit_count = (byte)(int_digits + dec_digits);
             // The integer part is capped at UNIT - 1 digits, and the excess is taken from the
             // fraction count, never below zero.
             if (digit_count > UNIT - 1) {
@@ -256,13 +256,13 @@ namespace Clarion.Driver {
             }
         }
         /// <summary>
-        /// Merges the low byte of a two-digit pair with ten times its high byte.
+        /// Merges the low byte of a two-digit pair with sixteen times its high byte.
         /// </summary>
         private byte combine(ushort s) {
-            return (byte)((s & 255) + ((s & 65280) >> 16) * 10);
+            return (byte)((s & 255) + ((s & 65280) >> 8) * 16);
         }
         private byte combine(byte lower_nibble, byte upper_nibble) {
-            return (byte)(lower_nibble + upper_nibble * 10);
+            return (byte)(lower_nibble + upper_nibble * 16);
         }
         /// <summary>
         /// Writes the value as a packed decimal field: digits from the high end, and the sign
@@ -951,6 +951,9 @@ namespace Clarion.Driver {
                 sbyte i_sign = (*@_).vsign;
                 if (i_sign == 0) {
                     //  This is just a copy
+                    (*@_).lo = other.lo;
+                    (*@_).hi = other.hi;
+                    (*@_).scale = other.scale;
                     (*@_).__Assign(ref other);
                     (*@_).vsign = (sbyte)(-o_sign);
                     return;
@@ -1016,11 +1019,15 @@ namespace Clarion.Driver {
                     return;
                 }
                 STACKEDDECIMAL o = default(STACKEDDECIMAL);
+                o.@const();
                 o.__Assign(1);
-                // This passes the power's value converted to uint as the exponent of 1. It does
-                // not divide by the power's value.
-                o.__XOR((*@_).__uint());
+                // Divides 1 by the positive power computed above.
+                o.__Divide(ref *@_);
+                (*@_).lo = o.lo;
+                (*@_).hi = o.hi;
+                (*@_).scale = o.scale;
                 (*@_).__Assign(ref o);
+                This((ulong)&o).delete();
             }
         }
         public unsafe int __int() {
