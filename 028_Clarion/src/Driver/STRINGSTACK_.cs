@@ -140,7 +140,7 @@ _->creator = THREAD.CREATOR (  ) ;
     for ( __Cla_unsigned i = n; i != 0; i-- ) { 
         STACKEDSTRING * sd = to . push (  );
         STACKEDSTRING * ss = pick(i-1);
-        if ( ss != null ) {
+        if ( sd != null && ss != null ) {
             *sd = *ss;
             sd->clone (  );
             // The source is reset before the drops below so that kill frees nothing the target now
