@@ -187,6 +187,8 @@ namespace Clarion.Driver
          _->kind = b.kind;
          _->type = b.type;
          cpy(_->fi, b.fi, (uint)sizeof(func_info));
+         if (b.kind == node_kind.nk_ufo)
+            _->u = b.u;
          b.u = null;
          }
 
