@@ -102,7 +102,8 @@ namespace Clarion.Driver
 				for(uint i = 0; i < tot; i++)
 				{
 					sbyte* fi = FieldName(i + 1);
-					if(0==mem.stricmp(fi, fldname))
+					sbyte* lb = FieldLabel(i + 1);
+					if(0==mem.stricmp(fi, fldname) || (null != lb && 0==mem.stricmp(lb, fldname)))
 					{
 						return i + 1;
 					}
@@ -235,6 +236,7 @@ namespace Clarion.Driver
 					pr.print_newline();
 					--lev;
 				}
+				lev = (byte)field->level;
 
 				uint nl = 0;
 				// Top-level names are not printed, matching entry 0 having no label.
@@ -263,6 +265,7 @@ namespace Clarion.Driver
 						break;
 					case TypeKind.TYP_GROUP:
 						pr.print_chars("GROUP");
+						margin += (uint)nested;
 						break;
 					case TypeKind.TYP_BYTE:
 						pr.print_chars("BYTE");
@@ -357,6 +360,15 @@ namespace Clarion.Driver
 					pr.print_char((sbyte)')');
 				}
 				pr.print_newline();
+			}
+			/* close the groups still open at the end */
+			while(lev > 0)
+			{
+				margin -= (uint)nested;
+				pr.print_chars((sbyte)' ', margin);
+				pr.print_chars("END");
+				pr.print_newline();
+				--lev;
 			}
 		}
 	}
