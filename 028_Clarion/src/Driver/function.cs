@@ -100,12 +100,16 @@ namespace Clarion.Driver
 
 
 	/// <summary>
-	/// The four byte fields come before s_addr and do not overlap it, so this is larger than a C
+	/// The four byte fields overlap s_addr, so this matches the size of a C
 	/// in_addr union.
 	/// </summary>
+	[StructLayout(LayoutKind.Explicit, Size = 4)]
 	public struct in_addr {
-   public byte s_b1,s_b2,s_b3,s_b4;
-   public uint s_addr;
+   [FieldOffset(0)] public byte s_b1;
+   [FieldOffset(1)] public byte s_b2;
+   [FieldOffset(2)] public byte s_b3;
+   [FieldOffset(3)] public byte s_b4;
+   [FieldOffset(0)] public uint s_addr;
 	};
 	
 	public unsafe struct hostent {
