@@ -238,7 +238,7 @@ namespace Clarion.Driver
 
                         var hostEntry = Dns.GetHostEntry(host);
                         IPAddress[] addresses = hostEntry.AddressList;
-                        if (addresses.Length == 0)
+                        if (addresses.Length > 0)
                         {
                             DrvFCB fcb;
                             CIPPacket* pPacket = CIPPacket.@new();
