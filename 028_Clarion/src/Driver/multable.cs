@@ -11,12 +11,15 @@ namespace Clarion.Driver
 
 		unsafe public MulTable(ref STACKEDDECIMAL dec)
 		{
-			// done[0] is set from the source value below, so clearing starts at 1.
+			// done[0] is set from the source value below, so clearing starts at 1. Each multiple
+			// gets its own row of 64 bytes.
 			for (int i = 1; i < 9; i++)
 				done[i] = 0;
+			for (int i = 0; i < 9; i++)
+				data[i] = (byte*)mem.alloc(64);
 			byte lo = dec.lo;
 			byte count = (byte)(dec.hi - lo + 1);
-			mem.cpy(data, &dec.value[lo], count);
+			mem.cpy(data[0], &dec.value[lo], count);
 			data[0][count] = 0;
 			*done = count;
 		}
@@ -50,7 +53,7 @@ namespace Clarion.Driver
 		{
 			byte len = length(digit);
 			sbyte top = (sbyte)(@base + len - 1);
-			if (top <= 0)
+			if (top < 0)
 				return 0;
 			byte* src = @get(digit);
 			if (@base < 0)
