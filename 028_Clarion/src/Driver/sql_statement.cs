@@ -145,7 +145,7 @@ namespace Clarion.Driver
       }
 
    /// <summary>
-   /// An SQL statement is built as a boolean constant node. Its parameters and callee name start
+   /// An SQL statement is built as a boolean constant node unless a kind and type are given. Its parameters and callee name start
    /// out null, so nothing is freed for them.
    /// </summary>
    public unsafe class sql_statement_: function_call_
@@ -158,7 +158,7 @@ namespace Clarion.Driver
          _->@params = null;
          _->from = null;
          }
-      public sql_statement_(node_kind k, node_type t) : this() { }
+      public sql_statement_(node_kind k, node_type t) : this() { _->kind = k; _->type = t; }
 
       protected override void destruct()
          {
