@@ -45,6 +45,7 @@ namespace Clarion.Driver
     public unsafe class CThreads_ : __Cla_Class
     {
         private static string m_sLock = string.Empty;
+        [System.ThreadStatic]
         private static CThreadGateKeeper* m_ThreadGateKeeper = null;
         private static Hashtable m_htData = new Hashtable();
 
