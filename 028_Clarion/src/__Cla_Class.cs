@@ -172,16 +172,19 @@ namespace Clarion
 
 		/// <summary>
 		/// Converted strings are cached for the process lifetime and never freed. The table is read
-		/// and written without a lock.
+		/// and written under a lock on itself.
 		/// </summary>
 		public static unsafe sbyte* C(string s)
 		{
-			if (!m_htText.ContainsKey(s))
+			lock (m_htText)
 			{
-				m_htText[s] = (int)mem.ToBytes(s);
-			}
+				if (!m_htText.ContainsKey(s))
+				{
+					m_htText[s] = (int)mem.ToBytes(s);
+				}
 
-			return (sbyte*)((int)(m_htText[s]));
+				return (sbyte*)((int)(m_htText[s]));
+			}
 		}
 
 		protected void assert(bool b)
