@@ -147,20 +147,23 @@ namespace Clarion
         /// </summary>
         unsafe public static void* alloc(UInt32 size)
         {
-            UInt32 p = PH;
+            UInt32 p;
             v_alloc* ptr = null;
             // The size is cast to Int32 before the header is added. Sizes near Int32.MaxValue wrap
             // around to a negative request.
             Int32 n = (Int32)size + v_alloc.size;
-            try
-            {
-                ptr = (v_alloc*)HeapAlloc(p, 8, n);
-            }
-            catch (Exception)
-            { throw new InvalidClarionOperationException(); }
-
             lock (m_htAlloc)
             {
+                p = PH;
+                try
+                {
+                    ptr = (v_alloc*)HeapAlloc(p, 8, n);
+                }
+                catch (Exception)
+                { throw new InvalidClarionOperationException(); }
+                if (ptr == null)
+                    throw new InvalidClarionOperationException();
+
                 // The count is raised only after HeapAlloc has returned. A failure that throws
                 // leaves the count unchanged.
                 m_htAlloc[p] = (UInt32)m_htAlloc[p] + 1;
@@ -202,6 +205,8 @@ namespace Clarion
             }
             catch (Exception)
             { throw new InvalidClarionOperationException(); }
+            if (p == null)
+                throw new InvalidClarionOperationException();
             // HeapReAlloc may move the block, so the header is rewritten at the new address. The
             // returned pointer replaces the old one.
             return p->Init(h, n, p);
@@ -209,7 +214,7 @@ namespace Clarion
     
         /// <summary>
         /// A null block is ignored. When the heap's live-block count reaches zero, the whole heap
-        /// is destroyed. The calling thread's heap mapping is also dropped, so that thread's next
+        /// is destroyed. The owning thread's heap mapping is also dropped, so that thread's next
         /// alloc creates a fresh heap.
         /// </summary>
         unsafe public static void free(void* block)
@@ -236,11 +241,17 @@ namespace Clarion
                 if (nAlloc == 0)
                 {
                     m_htAlloc.Remove(h);
-                    // The mapping removed here belongs to the thread calling free, which need not
-                    // be the thread that owns heap h.
-                    nThread = GetCurrentThreadId();
-                    if (m_htEval.ContainsKey(nThread))
+                    // The mapping removed here is the one that points to heap h, whichever
+                    // thread owns it.
+                    object owner = null;
+                    foreach (DictionaryEntry e in m_htEval)
+                        if ((UInt32)e.Value == h)
+                            owner = e.Key;
+                    if (owner != null)
+                    {
+                        nThread = (UInt32)owner;
                         m_htEval.Remove(nThread);
+                    }
                     HeapDestroy(h);
                 }
             }
