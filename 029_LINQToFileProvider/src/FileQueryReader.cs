@@ -210,15 +210,21 @@ namespace LINQToFileProvider
 
             if (returnValue != 0)
             {
+                var errorCode = RTLProcs.ERRORCODE();
+                var errorText = RTLProcs.ERROR();
+                m_started = true;
+                m_wasReget = false;
+                Dispose();
+
                 // Error 33 gets its own message. Both messages carry the code and the error text.
-                if (RTLProcs.ERRORCODE() == 33)
+                if (errorCode == 33)
                     throw new InvalidOperationException("To many records skiped. Internal view can't be opened." + 
-                        "(" + RTLProcs.ERRORCODE().ToString() + ") " + 
-                        RTLProcs.ERROR());
+                        "(" + errorCode.ToString() + ") " + 
+                        errorText);
 
                 throw new InvalidOperationException("Internal view can't be opened." + 
-                        "(" + RTLProcs.ERRORCODE().ToString() + ") " + 
-                        RTLProcs.ERROR());
+                        "(" + errorCode.ToString() + ") " + 
+                        errorText);
             }
 
 			// Set only after the view opened, so a failed Init leaves the reader unstarted.
@@ -271,6 +277,7 @@ namespace LINQToFileProvider
 				m_wasReopened = false;
 			}	
 			
+			m_wasReget = false;
 			return readSuccess;
 		}
 		#endregion
