@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using LINQToFileProvider.Language;
 using LINQToFileProvider.Data;
 
@@ -130,8 +131,14 @@ namespace LINQToFileProvider.Language
                             throw new NotSupportedException(String.Format("The constant for '{0}' is not supported", value));
                         }
                         break;
+                    case TypeCode.Single:
+                    case TypeCode.Double:
+                    case TypeCode.Decimal:
+                        // Fractional numbers always use a dot as the decimal separator.
+                        result = Convert.ToString(value, CultureInfo.InvariantCulture);
+                        break;
                     default:
-                        // Numbers and other primitives use ToString, so their text follows the
+                        // Other primitives use ToString, so their text follows the
                         // current culture.
                         result = value.ToString();
                         break;
