@@ -214,14 +214,15 @@ namespace LINQToFileProvider.Language
                     int i;
                     int.TryParse(index, out i);
                     string comp = (string)k.GetFileProp(PROP.LABEL, i);
-                    // m_pre may be null when the file name has no ".", and ToUpper then throws
-                    // here.
-                    comp = comp.Contains(":") ? comp.Replace(m_pre.ToUpper() + ":", "") : comp;
+                    // m_pre may be null when the file name has no "."; the component is then kept
+                    // as is.
+                    comp = comp.Contains(":") && m_pre != null ? comp.Replace(m_pre.ToUpper() + ":", "") : comp;
                     component = (j == 1) ? comp : component + "+" + comp;
                 }
 
-                // Two keys with the same component list make Add throw.
-                fieldsToKeys.Add(component.ToUpper(),idx);
+                // Of two keys with the same component list, the first one is kept.
+                if (!fieldsToKeys.ContainsKey(component.ToUpper()))
+                    fieldsToKeys.Add(component.ToUpper(),idx);
                 idx++;
             } while (true);
         }
