@@ -56,8 +56,8 @@ namespace LINQToFileProvider.QueryExtensions.AutoIncrement
         }
 
         /// <summary>
-        /// Where clauses pile onto the same source as the loop runs, so the second field's maximum
-        /// is filtered by the first field's clause as well.
+        /// Each field's where clause is applied to the unfiltered source on its own, so one field's
+        /// maximum is not filtered by another field's clause.
         /// </summary>
         protected Dictionary<string, ClaAny> GetMaxValues(FileQueryProvider provider, Expression source, Type recordType, List<string> fields, bool useWhere)
         {
@@ -67,11 +67,12 @@ namespace LINQToFileProvider.QueryExtensions.AutoIncrement
 
             foreach (string field in fields)
 	        {
+                Expression fieldSource = source;
                 if (useWhere)
                 {
                 LambdaExpression lambdaWhere = GetWhereClause(recordType, field);
 
-                    source = Expression.Call(typeof(System.Linq.Queryable), "Where",
+                    fieldSource = Expression.Call(typeof(System.Linq.Queryable), "Where",
                         new Type[] { recordType },
                         source, lambdaWhere);
                 }
@@ -85,7 +86,7 @@ namespace LINQToFileProvider.QueryExtensions.AutoIncrement
 
                 Expression maxExpression = Expression.Call(typeof(System.Linq.Queryable), "Max",
                     new Type[] { recordType, fieldInfo.FieldType },
-                    source, lambdaMax);
+                    fieldSource, lambdaMax);
 
                 object max = provider.Execute(maxExpression);
 
