@@ -48,7 +48,7 @@ namespace LINQToFileProvider.QueryExtensions
         /// </summary>
         public string Error
         {
-            get { return _DataErrorInfo.Error; }
+            get { return _DataErrorInfo == null ? string.Empty : _DataErrorInfo.Error; }
         }
 
         /// <summary>
@@ -59,7 +59,7 @@ namespace LINQToFileProvider.QueryExtensions
         public string this[string columnName]
         {
             // Returns the message for one column, taken from the most recent validation result.
-            get { return _DataErrorInfo[columnName]; }
+            get { return _DataErrorInfo == null ? string.Empty : _DataErrorInfo[columnName]; }
         }
     }
 }
