@@ -294,6 +294,20 @@ namespace LINQToFileProvider.QueryExtensions
         }
 
         /// <summary>
+        /// Moves the stored indexes of pending inserts at or after a position.
+        /// </summary>
+        private void ShiftInserted(int from, int delta)
+        {
+            foreach (CGroup key in this.inserted.Keys.ToList())
+            {
+                if (this.inserted[key] >= from)
+                {
+                    this.inserted[key] += delta;
+                }
+            }
+        }
+
+        /// <summary>
         /// Clears the collection.
         /// </summary>
         private void ClearAll()
@@ -319,7 +333,8 @@ namespace LINQToFileProvider.QueryExtensions
             // A fresh state is inserted at the same index so recordStates stays parallel to
             // InnerList.
             this.recordStates.Insert(index, RecordState.NewState());
-            // The value is the index at insertion time; ApplySort rewrites it when records move.
+            // The value is the record's current index; inserts, removals and ApplySort keep it up to date.
+            this.ShiftInserted(index, 1);
             this.inserted.Add(entity, index);
             this.syncronized.Add((T)value);
 
@@ -359,6 +374,8 @@ namespace LINQToFileProvider.QueryExtensions
             // The record is removed from the sort source first, so it cannot reappear after a
             // later ApplySort.
             this.syncronized.Remove((T)value);
+
+            this.ShiftInserted(index + 1, -1);
 
             // Just inserted case
             if (inserted.ContainsKey(entity))
@@ -561,6 +578,8 @@ namespace LINQToFileProvider.QueryExtensions
 
             // Update direction.
             this.columnSortDirections[fieldName] = nextDirection == ListSortDirection.Ascending ? ListSortDirection.Descending : ListSortDirection.Ascending;
+
+            this.OnListChanged(this.resetEvent);
         }
 
         public event ListChangedEventHandler ListChanged
