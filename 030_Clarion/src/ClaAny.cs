@@ -142,11 +142,11 @@ namespace Clarion
                 }
                 else
                 {
-                    // A group is stored as its string form; because the if below has an else, that
-                    // string is then replaced by the group itself.
+                    // A group is stored as its string form.
                     if (value is CGroup)
                     {
-                        m_RefOrVal = value.ToString();
+                        m_RefOrVal = RTLGroupSupport.CastClarion_CGroupToClarion_ClaString((CGroup)value);
+                        return;
                     }
 
                     // Enums are stored as their int value.
