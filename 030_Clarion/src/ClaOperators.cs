@@ -1123,15 +1123,15 @@ namespace Clarion
         // nulls skip it and reach the string check or CastToArithmetic below.
         if (bHaveNullable)
         {
-          // When both nullable operands are empty this returns true, the same answer
+          // When both nullable operands are empty this returns false, the opposite of the answer
           // ClaValueEquality gives for that case.
           if (oLeft == null && oRight == null)
-            return true; // null is not null
+            return false; // null equals null
 
-          // Exactly one empty nullable operand makes this return false, just as ClaValueEquality
-          // does for the same input.
+          // Exactly one empty nullable operand makes this return true, the opposite of what
+          // ClaValueEquality does for the same input.
           if (oLeft == null || oRight == null)
-            return false;
+            return true;
         }
 
         if (IsBaseString(oLeft) && IsBaseString(oRight))
