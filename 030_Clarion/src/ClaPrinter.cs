@@ -152,7 +152,7 @@ namespace Clarion
             else
             {
                 // Width and height are in tenths of a millimetre here too.
-                if (paper.width == 0 || paper.height == 0)
+                if (paper.width <= 0 || paper.height <= 0)
                 {
                     return null;
                 }
@@ -388,6 +388,9 @@ namespace Clarion
 				// against the newly chosen printer.
 				m_Graphics = null;
 				m_hDC = (IntPtr) 0;
+				m_DpiX = 0;
+				m_DpiY = 0;
+				m_Rct = new Rectangle(0, 0, 0, 0);
 				m_Device = value;
 				m_Settings.PrinterName = FindPrinter(m_Device);
 
@@ -492,7 +495,10 @@ namespace Clarion
 				// -1 means start at FromMin. Any set switches the print range to selected pages.
 				if (value == -1)
 				{
-					m_Settings.FromPage = FromMin;
+					if (FromMin >= 0)
+					{
+						m_Settings.FromPage = FromMin;
+					}
 				}
 				else
 				{
@@ -595,7 +601,7 @@ namespace Clarion
 
 		public int Resolution
 		{
-			get{return (int)GetGraphics().DpiX;}
+			get{return (int)DpiX();}
 			set{}
 		}
 		
@@ -622,7 +628,10 @@ namespace Clarion
 				// -1 means end at ToMax.
 				if (value == -1)
 				{
-					m_Settings.ToPage = ToMax;
+					if (ToMax >= 0)
+					{
+						m_Settings.ToPage = ToMax;
+					}
 				}
 				else
 				{
@@ -638,7 +647,7 @@ namespace Clarion
 
 		public int Yresolution
 		{
-			get{return (int)GetGraphics().DpiY;}
+			get{return (int)DpiY();}
 			set{} //Device-specific
 		}
 		
@@ -766,7 +775,7 @@ namespace Clarion
 		}
 
 		/// <summary>
-		/// Cached until UpdatePaper clears it. Printer paper is in hundredths of an inch (DPI/100);
+		/// Cached until UpdatePaper or Device clears it. Printer paper is in hundredths of an inch (DPI/100);
 		/// without a valid printer the stored paper in tenths of a millimetre is used (DPI/254),
 		/// and A4 is assumed when it has no size. At 300 DPI, A4 gives 2480x3507 pixels.
 		/// </summary>
@@ -908,6 +917,7 @@ namespace Clarion
 			if (pages.Length == 0)
 				return false;
 			m_Pages = pages;
+			m_PageCou = 0;
 
 			// Hard margins are in hundredths of an inch and are turned into pixels at the printer
 			// DPI.
