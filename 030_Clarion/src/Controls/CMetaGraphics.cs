@@ -281,6 +281,7 @@ namespace Clarion.Controls
                     m_texty += font.Height;
                 }
                 SHOW(-1, -1, text);
+                m_textx += (int)size.Width;
             }
         }
 
@@ -343,9 +344,9 @@ namespace Clarion.Controls
             int n = deltas.Length;
             int m = colors.Length;
 
-            // n is taken from the longer of deltas and colors, and trailing zero slices are
-            // dropped; deltas must be at least as long as colors, or indexing runs past its end.
-            if (n < m) n = m;
+            // n is taken from the shorter of deltas and colors, and trailing zero slices are
+            // dropped.
+            if (n > m) n = m;
             while (n > 0 && deltas[n - 1] == 0) n--;
 
             int sum = 0;
@@ -455,7 +456,7 @@ namespace Clarion.Controls
 
             if (start < 1800)
             {
-                if (end < 1800) return;
+                if (end < 1800 && start < end) return;
                 start = 1800;
             }
             if (end < 1800)
