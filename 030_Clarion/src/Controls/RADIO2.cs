@@ -119,6 +119,7 @@ namespace Clarion.Controls
                     // than the area, it stays at x 0.
                     if (xpos > rect.X)
                         rect.X = xpos;
+                    Common.X = rect.X;
 
                     Common.Width = fontHeight;
                     rect.X += (fontHeight * 2);
