@@ -12,8 +12,8 @@ namespace Clarion.Controls.Reports
         {
             CSimpleValidator v = (CSimpleValidator)CRepControl.GetValidator();
 
-            // This registers typeof(LINE), not typeof(LIST).
-            v.SetType(typeof(LINE));
+            // This registers typeof(LIST).
+            v.SetType(typeof(LIST));
 
             return v;
         }
