@@ -497,8 +497,8 @@ namespace Clarion.Controls.Reports
 				if ((pr.flags & PRFlags.PRFgroupheader) == PRFlags.PRFgroupheader)
 				{
 					// Group depth is capped at 10, the size of nvals and cntvals. Deeper headers
-					// reuse slot 10 instead of overrunning the array.
-					if (group < 10) group ++;
+					// reuse slot 9 instead of overrunning the array.
+					if (group < 9) group ++;
 					nvals[group] = 0;
 				}
 				else if ((pr.flags & PRFlags.PRFgroupfooter) == PRFlags.PRFgroupfooter)
@@ -517,11 +517,11 @@ namespace Clarion.Controls.Reports
 
 				long h = pr.height;
 
-				// fRestart is never cleared, so every record in the first pass is measured by its
-				// headerheight rather than its height.
+				// Only the first record on the page is measured by its headerheight rather than
+				// its height.
 				if (fRestart == true)
 				{
-					fRestart = true;
+					fRestart = false;
 					h = pr.headerheight;
 				}	
 
@@ -600,7 +600,7 @@ namespace Clarion.Controls.Reports
 
 				if ((pr.flags & PRFlags.PRFgroupheader) == PRFlags.PRFgroupheader)
 				{
-					if (group < 10) group++;
+					if (group < 9) group++;
 					nvals[group] = 0;
 					cntvals[group] = tie;
 				}
