@@ -540,9 +540,8 @@ namespace Clarion.Controls.Reports
             txt.Mbox = Mbox;
 
             m_Area = rect;
-            // The end position is inclusive, so it stops one before the first character moved to
-            // the copy.
-            m_CharRange.m_nEndPos = lastCharPos - 1;
+            // The end position is exclusive, so it is the first character moved to the copy.
+            m_CharRange.m_nEndPos = lastCharPos;
 
             return txt;
         }
