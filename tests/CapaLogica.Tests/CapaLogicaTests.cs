@@ -109,5 +109,11 @@ namespace CapaLogica.Tests
             Assert.Equal("ERRLEE", Read("OMNIKEY 5421 0||T1", "OMNIKEY 5421 1|OFF|T1"));
             Assert.Equal("ERRPNS", Read("OMNIKEY 5421 0||T1", "OMNIKEY 5421 1|04A1B2C3|RAW"));
         }
+
+        [Fact]
+        public void OneReaderNameIsAnsweredAsNoReader()
+        {
+            Assert.Equal("ERRSLE", Read("OMNIKEY 5421 0|04A1B2C3|T1"));
+        }
     }
 }
