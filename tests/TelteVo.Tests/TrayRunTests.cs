@@ -97,6 +97,24 @@ namespace TelteVo.Tests
         }
 
         [Fact]
+        public void AfterAReaderFailureEachCardIsReportedOnce()
+        {
+            Readers("", "");
+            Start();
+            System.Threading.Thread.Sleep(3000);
+            Readers("OFF", "");
+            Assert.Equal("ERRAPP TELTEVO", Receive());
+            Readers("", "");
+            System.Threading.Thread.Sleep(4000);
+            Readers("", "04CAFE01");
+            string next;
+            while ((next = Receive()) == "ERRAPP TELTEVO") { }
+            Assert.Equal("TAGEXT 02 04CAFE01", next);
+            peer.Client.ReceiveTimeout = 2000;
+            Assert.Throws<SocketException>(() => Receive());
+        }
+
+        [Fact]
         public void CloseCommandEndsTheProgram()
         {
             Readers("", "");
