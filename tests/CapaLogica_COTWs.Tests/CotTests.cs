@@ -208,6 +208,25 @@ namespace CapaLogica_COTWs.Tests
         }
 
         [Fact]
+        public void Remito_que_no_se_puede_leer_no_saca_de_pendiente_a_los_anteriores()
+        {
+            // 104 reads fine; 105 is at a branch without a number, so reading it fails.
+            CotFixture.Ejecutar("INSERT INTO Empresas_Suc VALUES (3, @v)", DBNull.Value);
+            CotFixture.Ejecutar("INSERT INTO Cbtes VALUES (104, GETDATE(), 'REM', 1, 14, 1, @v, NULL, 'VTA', NULL, NULL, 20)", "RUTA 8");
+            CotFixture.Ejecutar("INSERT INTO Cbtes VALUES (105, GETDATE(), 'REM', 3, 15, 1, @v, NULL, 'VTA', NULL, NULL, 20)", "RUTA 8");
+            try
+            {
+                Assert.ThrowsAny<Exception>(() => new CapaLogica_COTWs.Cbtes().TraerTodosRemitosPendientesAprobacion());
+                Assert.Equal(20, CotFixture.Leer("SELECT Id_Estado_Cbte FROM Cbtes WHERE Id_Trans = @id", 104));
+            }
+            finally
+            {
+                CotFixture.Ejecutar("DELETE FROM Cbtes WHERE Id_Trans IN (104, 105) AND Dir_Entrega = @v", "RUTA 8");
+                CotFixture.Ejecutar("DELETE FROM Empresas_Suc WHERE Id_Sucursal = 3 AND Sucursal_Nro IS NULL AND @v = 1", 1);
+            }
+        }
+
+        [Fact]
         public void Ticket_AGIP_vencido_o_faltante_y_activo()
         {
             var bl = new CapaLogica_COTWs.AR_AGIP_WS_Tickets_Acceso();
