@@ -58,6 +58,24 @@ namespace RenraVex.Tests
         }
 
         [Fact]
+        public void InvoiceWithoutExchangeRateIsSentWithItsPerception()
+        {
+            // 1004: as 1001 (with its 3% perception), at its own point of sale 3, no exchange rate stored.
+            Leer("INSERT INTO Empresas_Suc VALUES (3, 3)");
+            Leer("INSERT INTO Cbtes_Tipos VALUES ('FA3', 'FACTURA', 'A', 1, '1', 1, 0, 3, 1, 1, 1)");
+            Leer("INSERT INTO Cbtes (Id_Trans, Fecha, Id_Tipo_Cbte, Id_Sucursal, Comprobante_Nro, Id_Cliente, Destinatario, Cuit, Id_Estado_Cbte, Id_Moneda, Cotizacion, "
+                + "Imp_Neto, Imp_Gravado, Imp_Gravado2, Imp_Gravado3, Porc_iva, Porc_iva2, Porc_iva3, Imp_IVA, Imp_IVA2, Imp_IVA3, Imp_NoGravado, Imp_Exento, Imp_Percep, "
+                + "Imp_Total, Fecha_Venc, id_cond_pago, Id_Centro_Costo) VALUES (1004, CONVERT(DATE, GETDATE()), 'FA3', 3, 0, 2, 'CLIENTE RESPONSABLE S.A.', 30500010912, 16, '$', NULL, "
+                + "1000, 1000, 0, 0, 21, 0, 0, 210, 0, 0, 0, 0, 30, 1240, CONVERT(DATE, GETDATE() + 30), 2, 1)");
+            Leer("INSERT INTO Cbtes_Reten VALUES (1004, 1, 1000, 3, 30)");
+            Leer("INSERT INTO Clientes_CtaCte VALUES (1004, 2, GETDATE(), 16, 'FACTURA A PEND.', 1240, 1240)");
+            RenraVexFixture.Ejecutar(fx.RunDir, RenraVexFixture.Argumentos(), f => Convert.ToInt32(Leer("SELECT Id_Estado_Cbte FROM Cbtes WHERE Id_Trans = 1004")) < 16, 60000);
+            var trib = Assert.Single(Archivo<FECAEDetRequest>("1004", "TX").Tributos);
+            Assert.Equal(30, trib.Importe);
+            Assert.Equal(1, Convert.ToInt32(Leer("SELECT Id_Estado_Cbte FROM Cbtes WHERE Id_Trans = 1004")));
+        }
+
+        [Fact]
         public void NumberComesFromTheServiceNotTheDatabase()
         {
             // The service had authorised 3 vouchers of this series; the database's next number was 1.
@@ -122,6 +140,7 @@ namespace RenraVex.Tests
         [InlineData(new string[0], -1, "Uso: RenraVex")]
         [InlineData(new[] { "-u", "sa", "-s" }, -1, "no se especificó el server")]
         [InlineData(new[] { "-cuit", "0" }, -1, "cuit inválido")]
+        [InlineData(new[] { "-cuit", "20-12345678-6" }, -1, "cuit inválido")]
         [InlineData(new[] { "-srv", "wsfe" }, -2, "argumento desconocido: -srv")]
         public void BadCommandLines(string[] args, int codigo, string mensaje)
         {
@@ -170,6 +189,20 @@ namespace RenraVex.Tests
             var r = RenraVexFixture.Ejecutar(fx.EmptyDir, RenraVexFixture.Argumentos(), f => f.Controls.Find("lblEstado", true)[0].Text.Contains("No se pudo"), 30000);
             Assert.Equal(-3, r.Codigo);
             Assert.Contains(r.Mensajes, m => m.Contains("No se pudo obtener el ticket de acceso"));
+        }
+
+        [Fact]
+        public void TicketNotRenewedByTheToolExitsWithMinus3()
+        {
+            Vencer();
+            // The tool runs but cannot reach the login, so the stored ticket stays expired.
+            string dir = Directory.CreateDirectory(Path.Combine(fx.RunDir, "sin-login")).FullName;
+            File.Copy(Path.Combine(fx.RunDir, "CalveVanWSAA.exe"), Path.Combine(dir, "CalveVanWSAA.exe"), true);
+            File.WriteAllText(Path.Combine(dir, "CalveVanWSAA.exe.config"),
+                "<?xml version=\"1.0\"?><configuration><appSettings><add key=\"WSAA_URL\" value=\"http://127.0.0.1:1/wsaa\" /></appSettings></configuration>");
+            var r = RenraVexFixture.Ejecutar(dir, RenraVexFixture.Argumentos(), f => f.Controls.Find("lblEstado", true)[0].Text.Contains("No se pudo"), 30000);
+            Assert.Equal(-3, r.Codigo);
+            Assert.Contains(r.Mensajes, m => m.Contains("no se pudo obtener un ticket vigente"));
         }
     }
 }
