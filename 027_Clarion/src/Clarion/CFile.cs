@@ -867,7 +867,8 @@ namespace Clarion
         {
             InitParams(p, nOp);
 
-            mem.EnsureSize(ref str1, ref nAlloc1, s.Length);
+            mem.EnsureSize(ref str1, ref nAlloc1, s.Length + 1);
+            p->s1 = str1;
 
             this.StrCopy(p->s1, s);
             p->nLen1 = s.Length;
@@ -879,11 +880,11 @@ namespace Clarion
         {
             InitParams(p, nOp);
 
-            mem.EnsureSize(ref str1, ref nAlloc1, s.Length);
-            
             // This copies raw bytes with no zero terminator, and nLen1 uses the string length and
             // not the byte count.
             byte[] arrBytes = s.GetBytes();
+            mem.EnsureSize(ref str1, ref nAlloc1, arrBytes.Length);
+            p->s1 = str1;
             for (int i = 0; i < arrBytes.Length; i++)
             {
                 p->s1[i] = (sbyte)arrBytes[i];
@@ -900,7 +901,9 @@ namespace Clarion
             InitParams(p, nOp);
 
             mem.EnsureSize(ref str1, ref nAlloc1, a.Length);
-            mem.EnsureSize(ref str2, ref nAlloc2, s.Length);
+            mem.EnsureSize(ref str2, ref nAlloc2, s.Length + 1);
+            p->s1 = str1;
+            p->s2 = str2;
 
             this.StrCopy(p->s1, a);
             p->nLen1 = a.Length;
@@ -921,7 +924,7 @@ namespace Clarion
             mem.set(p, 0, (uint)sizeof(ClaData));
 
             mem.EnsureSize(ref str1, ref nAlloc1, a.Length);
-            mem.EnsureSize(ref str2, ref nAlloc2, s.Length);
+            mem.EnsureSize(ref str2, ref nAlloc2, s.Length + 1);
             mem.EnsureSize(ref str3, ref nAlloc3, 16384);
 
             p->nOp = nOp;
@@ -944,8 +947,10 @@ namespace Clarion
         {
             InitParams(p, nOp);
 
-            mem.EnsureSize(ref str1, ref nAlloc1, z1.Length);
-            mem.EnsureSize(ref str2, ref nAlloc2, z2.Length);
+            mem.EnsureSize(ref str1, ref nAlloc1, z1.Length + 1);
+            mem.EnsureSize(ref str2, ref nAlloc2, z2.Length + 1);
+            p->s1 = str1;
+            p->s2 = str2;
 
             StrCopy(p->s1, z1);
             p->nLen1 = z1.Length;
