@@ -513,6 +513,7 @@ namespace Clarion
             {
                 m_Sorts[i].QAdd(m_CurRecord);
             }
+            m_nCurPos = -1;
             m_nChanges++;
 
         }
@@ -803,7 +804,10 @@ namespace Clarion
 
         public void Clear()
         {
+            DestroySorts(false);
 			m_Sorts[0].Clear();
+			m_CurRecord = null;
+			m_nCurPos = -1;
         }
 
         public int IndexOf(object value)
