@@ -125,6 +125,35 @@ namespace DorbeVo.Clarion.Runtime.Classes.Tests
         }
 
         [Fact]
+        public void KeyedPutThatMovesTheRowThenPointerAndDelete()
+        {
+            PeopleQueue q = Fill();
+            q.__SORT("Name");
+            q.__GET(1);
+            q.Buffer.Name.AssignString("Zoe");
+            q.__PUT("Name");
+            Assert.Equal(3, q.__POINTER());
+            q.__DELETE();
+            Assert.Equal(new[] { "Bob", "Carol" }, new[] { q.NameAt(1), q.NameAt(2) });
+        }
+
+        [Fact]
+        public void ListClearedByABoundControlLeavesNoRowForKeysOrPut()
+        {
+            PeopleQueue q = Fill();
+            q.Buffer.Name.AssignString("Bob");
+            q.__GET("Name");
+            Assert.Equal(0, ErrData.CurrentErrorCode);
+
+            ((IList)q).Clear();
+            q.__PUT();
+            Assert.Equal(30, ErrData.CurrentErrorCode);
+            q.Buffer.Name.AssignString("Bob");
+            q.__GET("Name");
+            Assert.Equal(30, ErrData.CurrentErrorCode);
+        }
+
+        [Fact]
         public void KeyedAddGetAndPut()
         {
             PeopleQueue q = Fill();
