@@ -96,6 +96,16 @@ namespace DorbeVo.Clarion.Runtime.Classes.Tests
         }
 
         [Fact]
+        public void CommaDecimalAndSpacedAmPmEntriesAreRead()
+        {
+            bool valid;
+            Assert.Equal("1234.56", Deformat("1.234,56", "@N12`2", out valid, true));
+            Assert.True(valid);
+            Assert.Equal("8100001", Deformat("10:30:00 PM", "@T4", out valid, true));
+            Assert.True(valid);
+        }
+
+        [Fact]
         public void TimePicturesFormatAndDeformat()
         {
             Assert.Equal("1:00", ClaString.Format(360001, "@T1"));
