@@ -85,6 +85,19 @@ namespace DorbeVo.Clarion.Runtime.Classes.Tests
             Assert.Equal("CSTRING", ClaString.EStringKind.C.ToString());
             Assert.Equal("PSTRING", ClaString.EStringKind.Pascal.ToString());
         }
+
+        [Fact]
+        public void ByteStringCopyAndLongerPascalStringKeepTheirText()
+        {
+            ClaString b = new ClaString(5, true);
+            b.AssignString("abc");
+            Assert.Equal("abc  ", ((ClaString)b.Clone()).ToString());
+
+            ClaString p = new ClaString("ab", ClaString.EStringKind.PSTRING);
+            p.Length = 5;
+            Assert.Equal(5, p.Length);
+            Assert.Equal("ab   ", p.ToString());
+        }
     }
 
     public class ClaDateTimeTests
