@@ -433,6 +433,27 @@ namespace DorbeVo.Clarion.FileIO.Tests
         }
 
         [Fact]
+        public unsafe void Bfloat8JustBelowAPowerOfTwoReadsBackTheSame()
+        {
+            double d = 0;
+            fixed (sbyte* p = new sbyte[8])
+            {
+                CGroupBuffer buf = new CGroupBuffer(p, 8);
+                buf.SetClarion_BFloat8(1.9999999999, 0);
+                buf.GetClarion_BFloat8(ref d, 0);
+            }
+            Assert.Equal(1.9999999999, d);
+        }
+
+        [Fact]
+        public void CurrencyTextInTildesCountsItsCharacters()
+        {
+            Assert.Equal(13, CGroupBuffer.FieldSize("@N$9`2"));
+            Assert.Equal(15, CGroupBuffer.FieldSize("@N~EUR~9`2"));
+            Assert.Equal(15, CGroupBuffer.FieldSize("@N9`2~EUR~"));
+        }
+
+        [Fact]
         public unsafe void ZeroBytesReadAsNoDateAndNoTime()
         {
             ClaDate d = new ClaDate(80000);
