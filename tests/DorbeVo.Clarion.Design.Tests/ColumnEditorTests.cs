@@ -120,6 +120,40 @@ namespace DorbeVo.Clarion.Design.Tests
         }
 
         [Fact]
+        public void GroupDroppedOnAGroupInsideItStaysWhereItWas()
+        {
+            using (DesignSurface surface = new DesignSurface())
+            {
+                UIService ui = new UIService();
+                List list = NewList(surface, ui, false);
+                ListColumnGroup outer = new ListColumnGroup();
+                outer.CaptionText = "Outer";
+                list.Columns.Add(outer);
+                ListColumnGroup inner = new ListColumnGroup();
+                inner.CaptionText = "Inner";
+                outer.SubColumns.Add(inner);
+
+                ui.OnShown = delegate(Form dialog)
+                {
+                    TreeView tree = Field<TreeView>(dialog, "columnsTreeView");
+                    tree.ExpandAll();
+                    TreeNode outerNode = tree.Nodes[0].Nodes[0];
+                    System.Drawing.Rectangle at = outerNode.Nodes[0].Bounds;
+                    System.Drawing.Point p = tree.PointToScreen(new System.Drawing.Point(at.X + at.Width / 2, at.Y + at.Height / 2));
+                    DragEventArgs drop = new DragEventArgs(new DataObject(outerNode), 0, p.X, p.Y, DragDropEffects.Move, DragDropEffects.Move);
+                    dialog.GetType().GetMethod("columnsTreeView_DragDrop", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(dialog, new object[] { tree, drop });
+                    Assert.Same(outerNode, tree.Nodes[0].Nodes[0]);
+                    dialog.DialogResult = DialogResult.OK;
+                };
+                new ListEditor().EditComponent(list);
+
+                Assert.Same(outer, Assert.Single(list.Columns.Cast<BaseListColumn>()));
+                Assert.Null(outer.ParentColumn);
+                Assert.Same(outer, inner.ParentColumn);
+            }
+        }
+
+        [Fact]
         public void CaptionTypedInTheGridShowsInTheTreeAndCancelPutsItBack()
         {
             using (DesignSurface surface = new DesignSurface())
