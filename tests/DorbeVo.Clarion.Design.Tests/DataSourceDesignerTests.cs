@@ -54,5 +54,22 @@ namespace DorbeVo.Clarion.Design.Tests
             Assert.False(customer.Checked);
             Assert.Equal(new[] { "CUS:ID" }, customer.PrimaryKey);
         }
+
+        [Fact]
+        public void TwoAspFilesOfOneShortNameListTheFirst()
+        {
+            OpenProject();
+            ClaClass file = new ClaClass(ClarionType.File, "ASP", "Customer", "CU2");
+            ClaClass record = new ClaClass(ClarionType.Record, "ASP", "RECORD", null);
+            record.Fields.Add(new ClaField("Code", new ClaReturnType("Clarion.ClaString")));
+            file.InnerClasses.Add(record);
+            ClaCompilationUnit unit = new ClaCompilationUnit();
+            unit.Classes.Add(file);
+            ((Project)ProjectService.CurrentProject).Items.Add(new ProjectItem(ItemType.Compile, "customer2.clw"));
+            ParserService.RegisterParseInformation("customer2.clw", unit);
+
+            var files = ClarionDataSourceDesigner.GetFilesList("Customer", "*");
+            Assert.Equal(new[] { "CUS:ID", "CUS:Name" }, files["Customer"].Fields.Keys);
+        }
     }
 }
