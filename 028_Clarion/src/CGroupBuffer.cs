@@ -213,8 +213,9 @@ namespace Clarion
 
 			// The top 4 bytes take the converted single for the sign and exponent. The low 52
 			// mantissa bits of the double are then shifted left 3 and merged beneath the top 9
-			// bits.
-			SetClarion_BFloat4(o, iOffset + 4);
+			// bits. The mantissa bits below single precision are cleared first, so the single
+			// cannot round up into the next exponent.
+			SetClarion_BFloat4(BitConverter.Int64BitsToDouble(iBuffer & unchecked((long)0xFFFFFFFFE0000000)), iOffset + 4);
 
 			*(long*)(m_Record + iOffset) = ((*(long*)(m_Record + iOffset)) & unchecked((long)0xff80000000000000)) + Convert.ToInt64((iBuffer & 0x000fffffffffffff) << 3);
 		}
