@@ -1257,7 +1257,7 @@ namespace ClarionCompiler
 
             if (UseInLineCode() || bBody)
             {
-                if (e.HasGet && !this.IsCurrentInterface)
+                if (e.HasGet && !c.IsInterface)
                 {
                     CodeStatementCollection declarations = new CodeStatementCollection();
 
@@ -1288,7 +1288,7 @@ namespace ClarionCompiler
                     --Indent;
                 }
 
-                if (e.HasSet && !this.IsCurrentInterface)
+                if (e.HasSet && !c.IsInterface)
                 {
                     CodeStatementCollection declarations = new CodeStatementCollection();
 
