@@ -49,6 +49,27 @@ R   REAL
         }
 
         [Fact]
+        public void UlongComparedWithNegativeSignedValues()
+        {
+            string output = CompileAndRun(
+@"  PROGRAM
+U  ULONG
+L  LONG
+H  SHORT
+  CODE
+  U = 5
+  L = -1
+  H = -3
+  IF U > L THEN System.Console.Write('U>L ').
+  IF L < U THEN System.Console.Write('L<U ').
+  IF U <> H THEN System.Console.Write('U<>H ').
+  IF H >= U THEN System.Console.Write('H>=U').
+  System.Console.WriteLine()
+");
+            Assert.Equal("U>L L<U U<>H \n", output);
+        }
+
+        [Fact]
         public void ChooseAmongClarionStrings()
         {
             string output = CompileAndRun(

@@ -48,6 +48,63 @@ namespace DorbeVo.Clarion.Compiler.Tests
             Assert.Matches(@"IF n > 10\s+RETURN 0\s+END\s+RETURN SELF.Count", text);
         }
 
+        /// <summary>
+        /// NOINLINE writes the bodies at the end of the unit: a class's method, getter and chained
+        /// constructor get theirs whichever type came last, an interface's members none.
+        /// </summary>
+        [Fact]
+        public void BodiesWrittenAtTheEndOfTheUnitAndADelegateType()
+        {
+            foreach (bool bInterfaceLast in new bool[] { true, false })
+            {
+                CodeCompileUnit unit = new CodeCompileUnit();
+                CodeNamespace ns = new CodeNamespace("Demo");
+                unit.Namespaces.Add(ns);
+                CodeTypeDelegate del = new CodeTypeDelegate("Notify");
+                del.Parameters.Add(new CodeParameterDeclarationExpression(typeof(int), "n"));
+                del.ReturnType = new CodeTypeReference(typeof(int));
+                CodeTypeDeclaration cls = new CodeTypeDeclaration("Counter");
+                CodeMemberMethod met = new CodeMemberMethod();
+                met.Name = "Add";
+                met.Attributes = MemberAttributes.Public | MemberAttributes.Final;
+                met.Statements.Add(new CodeMethodReturnStatement());
+                cls.Members.Add(met);
+                CodeMemberProperty prop = new CodeMemberProperty();
+                prop.Name = "Mark";
+                prop.Type = new CodeTypeReference(typeof(char));
+                prop.Attributes = MemberAttributes.Public | MemberAttributes.Final;
+                prop.GetStatements.Add(new CodeMethodReturnStatement(new CodePrimitiveExpression('<')));
+                cls.Members.Add(prop);
+                CodeConstructor ctor = new CodeConstructor();
+                ctor.Attributes = MemberAttributes.Public;
+                ctor.ChainedConstructorArgs.Add(new CodePrimitiveExpression(5));
+                cls.Members.Add(ctor);
+                CodeTypeDeclaration itf = new CodeTypeDeclaration("IThing");
+                itf.IsInterface = true;
+                CodeMemberMethod touch = new CodeMemberMethod();
+                touch.Name = "Touch";
+                itf.Members.Add(touch);
+                CodeMemberProperty size = new CodeMemberProperty();
+                size.Name = "Size";
+                size.Type = new CodeTypeReference(typeof(int));
+                size.HasGet = true;
+                itf.Members.Add(size);
+                ns.Types.Add(del);
+                ns.Types.AddRange(bInterfaceLast ? new CodeTypeDeclaration[] { cls, itf } : new CodeTypeDeclaration[] { itf, cls });
+
+                CodeGeneratorOptions options = new CodeGeneratorOptions();
+                options["NOINLINE"] = true;
+                StringWriter sw = new StringWriter();
+                new CodeProvider().GenerateCodeFromCompileUnit(unit, sw, options);
+                string text = sw.ToString();
+                Assert.Contains("Notify PROCEDURE(SIGNED n), SIGNED,TYPE" + Environment.NewLine, text);
+                Assert.Matches(@"Counter\.CONSTRUCT PROCEDURE\(\)\s+CODE\s+SELF\.CONSTRUCT\(5\)", text);
+                Assert.Matches(@"Counter\.GET_Mark PROCEDURE\( \)\s+CODE\s+RETURN '<<'", text);
+                Assert.Matches(@"Counter\.Add PROCEDURE\(\)\s+CODE\s+RETURN", text);
+                Assert.DoesNotContain("IThing.", text);
+            }
+        }
+
         [Fact]
         public void CompileUnitCompiledByTheProviderGivesAWorkingAssembly()
         {

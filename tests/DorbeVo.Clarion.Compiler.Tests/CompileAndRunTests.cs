@@ -95,6 +95,31 @@ Show PROCEDURE(STRING s)
         }
 
         [Fact]
+        public void PrototypeInAProcedureLocalMapIsCalled()
+        {
+            string output = CompileAndRun(
+@"  PROGRAM
+  MAP
+Outer  PROCEDURE
+  END
+  CODE
+  Outer()
+
+Outer  PROCEDURE
+  MAP
+Inner    PROCEDURE(LONG n),LONG
+  END
+  CODE
+  System.Console.WriteLine(Inner(4))
+
+Inner  PROCEDURE(LONG n)
+  CODE
+  RETURN n * 2
+");
+            Assert.Equal("8\n", output);
+        }
+
+        [Fact]
         public void IfCaseAndLoopStatements()
         {
             string output = CompileAndRun(
@@ -162,6 +187,29 @@ Doubler.Get PROCEDURE()
   RETURN PARENT.Get() * 2
 ");
             Assert.Equal("24\n", output);
+        }
+
+        [Fact]
+        public void InternalDelegateWithAnAttributeInAClass()
+        {
+            string output = CompileAndRun(
+@"  PROGRAM
+  USING('System.ComponentModel')
+Box  CLASS,TYPE
+[Description('fn')]
+Fn     PROCEDURE(LONG n),LONG,DELEGATE,INTERNAL
+Dbl    PROCEDURE(LONG n),LONG
+     END
+B  &Box
+  CODE
+  B &= NEW Box
+  System.Console.WriteLine(B.Dbl(4))
+
+Box.Dbl PROCEDURE(LONG n)
+  CODE
+  RETURN n * 2
+");
+            Assert.Equal("8\n", output);
         }
 
         [Fact]

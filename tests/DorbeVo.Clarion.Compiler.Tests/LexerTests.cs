@@ -66,6 +66,13 @@ namespace DorbeVo.Clarion.Compiler.Tests
         }
 
         [Fact]
+        public void RepeatCountOfZeroAddsNoCopies()
+        {
+            Assert.Equal("Ab", Lex("  s = '<65{0}>b'\r\n", null)[2].StrData);
+            Assert.Equal("\r", Lex("  s = @LF0\r\n", null)[2].StrData);
+        }
+
+        [Fact]
         public void EquateThatNamesAnIdentifierIsReplacedOutsideColumnOne()
         {
             Hashtable equates = new Hashtable();
