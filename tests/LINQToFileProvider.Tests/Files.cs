@@ -24,6 +24,10 @@ namespace LINQToFileProvider.Tests
     //   CustID       LONG
     //   Item         STRING(10)
     //   END END
+    //
+    //   Pairs FILE,DRIVER('TOPSPEED'),PRE(ORD),CREATE   (records of Orders' shape)
+    //   PairKey    KEY(ORD:ID,ORD:CustID)
+    //   PairDesc   KEY(-ORD:ID,-ORD:CustID)
 
     public class CustomerRecord : CGroup, IClaClass
     {
@@ -178,6 +182,37 @@ namespace LINQToFileProvider.Tests
         {
             IdKey = new CKey(1, this);
             CustKey = new CKey(2, this);
+            RECORD.__CLA____File = this;
+        }
+
+        public override void __CLA_Store(CGroupBuffer __buf) { RECORD.__CLA___Store(__buf); }
+        public override void __CLA_Retrieve(CGroupBuffer __buf) { RECORD.__CLA___Retrieve(__buf); }
+        public override CGroup __CLA_GetRecord() { return RECORD; }
+    }
+
+    public class PairFile : CFile
+    {
+        static byte[] Info;
+
+        public OrderRecord RECORD = new OrderRecord();
+        public CKey PairKey;
+        public CKey PairDesc;
+
+        static PairFile()
+        {
+            FileDecl decl = new FileDecl { Label = "Pairs", Pre = "ORD" };
+            decl.Record.Fields.Add(new FieldDecl(FieldType.LONG, "ID", 1, 1));
+            decl.Record.Fields.Add(new FieldDecl(FieldType.LONG, "CustID", 1, 2));
+            decl.Record.Fields.Add(new FieldDecl(FieldType.STRING, "Item", 10, 3));
+            decl.Keys.Add(new KeyDecl { Label = "PairKey", Id = 1, Fields = new[] { 1, 2 }, File = decl });
+            decl.Keys.Add(new KeyDecl { Label = "PairDesc", Id = 2, Fields = new[] { 1, 2 }, Desc = new[] { true, true }, File = decl });
+            Info = new CFileInfo(decl).m_arrFileInfo;
+        }
+
+        public PairFile(string name) : base(Info, new ClaString(name), null, null)
+        {
+            PairKey = new CKey(1, this);
+            PairDesc = new CKey(2, this);
             RECORD.__CLA____File = this;
         }
 

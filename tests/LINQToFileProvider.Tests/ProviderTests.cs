@@ -172,6 +172,24 @@ namespace LINQToFileProvider.Tests
                 || c.ID == 26 || c.ID == 27 || c.ID == 28 || c.ID == 29 || c.ID == 1));
         }
 
+        [Fact]
+        public void FilterWithAFractionalValueUnderACommaCulture()
+        {
+            FileQueryProvider provider = new FileQueryProvider();
+            IQueryable<CustomerRecord> customers = provider.GetQueryableFile<CustomerRecord>(m_customers);
+            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                double least = 99.5;
+                Assert.Equal(new[] { 1, 3, 4 }, customers.Where(c => c.Credit > least).OrderBy(c => c.ID).Select(c => c.ID).ToList());
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
         List<string> Orders()
         {
             FileQueryProvider provider = new FileQueryProvider();
@@ -205,6 +223,28 @@ namespace LINQToFileProvider.Tests
         }
 
         [Fact]
+        public void DataViewCommitsAdditionsAfterARemovalBeforeThem()
+        {
+            FileQueryProvider provider = new FileQueryProvider();
+            FileDataView<CustomerRecord> view = provider.GetDataView(provider.GetQueryableFile<CustomerRecord>(m_customers).OrderBy(c => c.ID));
+            CustomerRecord eve = (CustomerRecord)((IBindingList)view).AddNew();
+            eve.ID = 8;
+            eve.Name.AssignString("Eve");
+            CustomerRecord fay = (CustomerRecord)((IBindingList)view).AddNew();
+            fay.ID = 9;
+            fay.Name.AssignString("Fay");
+            view.RemoveAt(0);
+            provider.SubmitChanges(view);
+
+            // the added records are stored ones now: an edit of one is written back
+            view.GetItemProperties(null)["Credit"].SetValue(fay, 90);
+            provider.SubmitChanges(view);
+            var stored = provider.GetQueryableFile<CustomerRecord>(m_customers).OrderBy(c => c.ID)
+                .Select(c => c.ID + ":" + c.Credit).ToList();
+            Assert.Equal(new[] { "2:50", "3:300", "4:400", "8:0", "9:90" }, stored);
+        }
+
+        [Fact]
         public void DataViewBindsAndSortsByAColumn()
         {
             FileQueryProvider provider = new FileQueryProvider();
@@ -234,6 +274,29 @@ namespace LINQToFileProvider.Tests
             provider.SubmitChanges(view);
 
             Assert.Equal(new[] { "10:7:pen", "12:7:pad" }, Orders());
+        }
+
+        [Fact]
+        public void EachFieldOfAnAllAutoIncrementKeyIsNumberedPastItsOwnMaximum()
+        {
+            // two keys over the same fields, ascending and descending
+            PairFile pairs = new PairFile(Path.Combine(m_dir, "pairs.dat"));
+            RTLProcs.CREATE(pairs);
+            RTLProcs.OPEN(pairs);
+            foreach (int[] row in new[] { new[] { 12, 3 }, new[] { 9, 5 } })
+            {
+                pairs.RECORD.ID = row[0];
+                pairs.RECORD.CustID = row[1];
+                RTLProcs.ADD(pairs);
+            }
+            RTLProcs.CLOSE(pairs);
+            FileQueryProvider provider = new FileQueryProvider();
+            provider.AddAutoInc(pairs, pairs.PairKey, 0);
+            FileDataView<OrderRecord> view = provider.GetDataView(provider.GetQueryableFile<OrderRecord>(pairs));
+            ((OrderRecord)((IBindingList)view).AddNew()).Item.AssignString("new");
+            provider.SubmitChanges(view);
+
+            Assert.Equal("13:6", provider.GetQueryableFile<OrderRecord>(pairs).Where(o => o.Item == "new").Select(o => o.ID + ":" + o.CustID).Single());
         }
 
         [Fact]
