@@ -21,6 +21,17 @@ namespace DorbeVo.Clarion.Runtime.Procedures.Tests
         }
 
         [Fact]
+        public void InequalityOfEmptyValuesIsTheOppositeOfEquality()
+        {
+            int? none = null, five = 5;
+            Assert.True(RTLSupport.ClaOperators.ClaValueEquality(none, none));
+            Assert.False(RTLSupport.ClaOperators.ClaValueInequality(none, none));
+            Assert.False(RTLSupport.ClaOperators.ClaValueEquality(five, none));
+            Assert.True(RTLSupport.ClaOperators.ClaValueInequality(five, none));
+            Assert.True(RTLSupport.ClaOperators.ClaValueInequality(none, five));
+        }
+
+        [Fact]
         public void DateArithmeticGivesADayNumber()
         {
             object next = RTLSupport.ClaOperators.ClaAdd(new ClaDate(RTLProcs.DATE(12, 31, 2023)), 1);

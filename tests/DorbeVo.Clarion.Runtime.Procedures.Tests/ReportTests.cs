@@ -91,6 +91,54 @@ namespace DorbeVo.Clarion.Runtime.Procedures.Tests
             }
         }
 
+        [Fact]
+        public void PieAndTypedTextDrawnIntoAHeader()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "procs-report-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            try
+            {
+                REPORT report = new REPORT("Chart");
+                HEADER header = new HEADER();
+                DETAIL detail = new DETAIL();
+                report.ClaControls.Add(header);
+                report.ClaControls.Add(detail);
+                report.THOUS = true;
+                report.AT = new ClaAT(500, 2000, 7500, 4000);
+                header.AT = new ClaAT(500, 400, 7500, 1500);
+                detail.AT = new ClaAT(0, 0, 7500, 300);
+                PrintPreviewFileQueue preview = new PrintPreviewFileQueue();
+                report[(int)EProp.preview] = preview;
+                report[(int)EProp.tempnamefunc] = (MetaNameProc)(page => Path.Combine(dir, "page" + page + ".png"));
+
+                RTLProcs.OPEN(report);
+                RTLProcs.SETTARGET(header);
+                // four slices and three colours: the slice without a colour is left out; both
+                // edges of the second slice are at the back, it runs round the front, so its
+                // side wall shows below it
+                RTLProcs.PIE(4000, 0, 1000, 1000, new[] { 10, 80, 10, 5 }, new[] { 0xFF, 0x8000, 0xFF0000 }, 100, 0, 0);
+                // each TYPE goes on where the one before ended
+                RTLProcs.TYPE("Type one;");
+                RTLProcs.TYPE("Type two;");
+                RTLProcs.TYPE("Type three.");
+                RTLProcs.SETTARGET((IClaControlContainer)null);
+                RTLProcs.PRINT(detail);
+                RTLProcs.CLOSE(report);
+
+                using (Bitmap page = new Bitmap(Path.Combine(dir, "page1.png")))
+                {
+                    float dpi = page.HorizontalResolution;
+                    Func<int, int> px = thou => (int)(thou * dpi / 1000);
+                    Assert.True(Inked(page, new Rectangle(px(4950), px(1320), px(100), px(60))), "side wall");
+                    Assert.True(Inked(page, new Rectangle(px(500 + 1500), px(400), px(400), px(150))), "third text");
+                }
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
         private static bool Inked(Bitmap bmp, Rectangle r)
         {
             for (int x = r.Left; x < r.Right; x++)
