@@ -9,6 +9,27 @@ namespace DorbeVo.Clarion.Compiler.Tests
     public partial class CompileAndRunTests
     {
         [Fact]
+        public void GroupAssignedToAnAnyKeepsTheValueItHadThen()
+        {
+            string output = CompileAndRun(
+@"  PROGRAM
+A  ANY
+G  GROUP
+F    LONG
+H    LONG
+   END
+  CODE
+  G.F = 65
+  G.H = 66
+  A = G
+  G.F = 67
+  G = A
+  System.Console.WriteLine(G.F & ' ' & G.H)
+");
+            Assert.Equal("65 66\n", output);
+        }
+
+        [Fact]
         public void UntypedReferenceParameterReadAndWrittenBack()
         {
             string output = CompileAndRun(
