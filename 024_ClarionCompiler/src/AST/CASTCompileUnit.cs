@@ -1648,7 +1648,9 @@ namespace ClarionCompiler.AST
             ICollection oNames = m_htReflectedAssms.Values;
 
             AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(ResolveHandler);
-            AppDomain.CurrentDomain.ReflectionOnlyAssemblyResolve += new ResolveEventHandler(ROResolveHandler);
+            AppDomain.CurrentDomain.ReflectionOnlyAssemblyResolve -= m_oROResolveHandler;
+            m_oROResolveHandler = new ResolveEventHandler(ROResolveHandler);
+            AppDomain.CurrentDomain.ReflectionOnlyAssemblyResolve += m_oROResolveHandler;
 
             List<AssemblyDefinition> asslist = new List<AssemblyDefinition>();
 
