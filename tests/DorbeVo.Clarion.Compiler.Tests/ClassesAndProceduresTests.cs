@@ -170,6 +170,31 @@ K.IA.M PROCEDURE()
         }
 
         [Fact]
+        public void DerivedMethodWithADefaultTheParentLacksIsReported()
+        {
+            string output;
+            Assert.Equal(1, Compile(
+@"  PROGRAM
+A  CLASS,TYPE
+M    PROCEDURE(<LONG x>),LONG,VIRTUAL
+   END
+B  CLASS(A),TYPE
+M    PROCEDURE(LONG x=5),LONG,DERIVED
+   END
+  CODE
+
+A.M PROCEDURE(<LONG x>)
+  CODE
+  RETURN 1
+B.M PROCEDURE(LONG x=5)
+  CODE
+  RETURN x
+", out output));
+            Assert.Contains("prog.cln(6,1)", output);
+            Assert.Contains("The parameter 'x' must have the same default value as in 'class 'NS.A''.", output);
+        }
+
+        [Fact]
         public void DefaultValueOnAnUnnamedPrototypeParameter()
         {
             string output = CompileAndRun(

@@ -112,6 +112,76 @@ ByName  VIEW(People),ORDER('PEO:Name')
         }
 
         [Fact]
+        public void ClassOfTheProgramPreferredToAnImportedClassOfTheSameName()
+        {
+            File.WriteAllText(Path.Combine(m_dir, "util.cln"),
+@"  MEMBER('prog.cln')
+  NAMESPACE Lib
+Timer  CLASS,TYPE,PUBLIC
+Tick     PROCEDURE(),LONG
+       END
+Timer.Tick PROCEDURE()
+  CODE
+  RETURN 7
+");
+            File.WriteAllText(Path.Combine(m_dir, "prog.cln"),
+@"  PROGRAM
+  USING('Lib')
+  USING('System.Timers')
+  MAP
+    MODULE('util.cln')
+    END
+  END
+T  &Timer
+  CODE
+  T &= NEW Timer
+  System.Console.WriteLine(T.Tick())
+");
+            string output;
+            Assert.True(Exec(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "clc.exe"),
+                "prog.cln util.cln", m_dir, out output) == 0, output);
+            Exec(Path.Combine(m_dir, "prog.exe"), "", m_dir, out output);
+            Assert.Equal("7\n", output.Replace("\r\n", "\n"));
+        }
+
+        [Fact]
+        public void AssemblyCultureWithoutAValueIsReported()
+        {
+            string output;
+            Assert.Equal(1, Compile("  PROGRAM\n  USING('System.Reflection')\n[assembly: AssemblyCulture()]\n  CODE\n", out output));
+            Assert.Contains("prog.cln(3,2)", output);
+            Assert.Contains("Culture should always be empty", output);
+        }
+
+        [Fact]
+        public void CurriedLambdaWithAParameterlessInnerLambdaAndAWrongChainedCall()
+        {
+            string source =
+@"  PROGRAM
+  MAP
+Five   PROCEDURE(),LONG,DELEGATE
+Adder  PROCEDURE(LONG a),Five,DELEGATE
+Make   PROCEDURE(),Adder
+  END
+F  Five
+  CODE
+  F = Make()(41)
+  System.Console.WriteLine(F())
+
+Make PROCEDURE()
+G  Adder
+  CODE
+  G = [a] -> [] -> a + 1
+  RETURN G
+";
+            Assert.Equal("42\n", CompileAndRun(source));
+            string output;
+            Assert.Equal(1, Compile(source.Replace("Make()(41)", "Make(5)(41)"), out output));
+            Assert.Contains("prog.cln(9,7)", output);
+            Assert.Contains("cannot be called with these arguments", output);
+        }
+
+        [Fact]
         public void ModuleOutsideAMapIsReported()
         {
             string output;

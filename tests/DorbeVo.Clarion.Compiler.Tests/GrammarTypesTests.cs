@@ -146,6 +146,54 @@ D  &DescriptionAttribute
         }
 
         [Fact]
+        public void EnumItemsValuedByConstantExpressionsOverOtherItems()
+        {
+            string output = CompileAndRun(
+@"  PROGRAM
+Color   ENUM
+Red       ITEM(2)
+Green     ITEM(Color.Red + Color.Red)
+Blue      ITEM(Red * Red + 1)
+Half      ITEM(1/4 > 0)
+Less      ITEM(3/4 <= 1/4)
+        END
+  CODE
+  System.Console.WriteLine((Color.Green + 0) & ' ' & (Color.Blue + 0) & ' ' & (Color.Half + 0) & (Color.Less + 0))
+");
+            Assert.Equal("4 5 10\n", output);
+        }
+
+        [Fact]
+        public void CstringSizedByALiteralKeepsTheFieldsAfterItInTheFile()
+        {
+            string output = CompileAndRun(
+@"  PROGRAM
+People  FILE,DRIVER('TOPSPEED'),CREATE,PRE(PEO),NAME('cs.dat')
+Record    RECORD
+Code        CSTRING('abc')
+Age         SIGNED
+Name        CLASTRING(5)
+          END
+        END
+  CODE
+  CREATE(People)
+  OPEN(People)
+  PEO:Code = 'xyz'
+  PEO:Age = 41
+  PEO:Name = 'Alice'
+  ADD(People)
+  CLOSE(People)
+  CLEAR(PEO:Record)
+  OPEN(People)
+  SET(People)
+  NEXT(People)
+  System.Console.WriteLine(PEO:Code & '|' & PEO:Age & '|' & PEO:Name)
+  CLOSE(People)
+");
+            Assert.Equal("xyz|41|Alice\n", output);
+        }
+
+        [Fact]
         public void EnumWithHeaderArgumentsAndAttributesAndAPictureArgument()
         {
             string output = CompileAndRun(
