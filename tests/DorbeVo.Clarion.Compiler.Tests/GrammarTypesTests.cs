@@ -164,7 +164,7 @@ Less      ITEM(3/4 <= 1/4)
         }
 
         [Fact]
-        public void CstringSizedByALiteralKeepsTheFieldsAfterItInTheFile()
+        public void FileRecordWithACstringSizedByALiteralAndAGroupDimensionedByAnExpression()
         {
             string output = CompileAndRun(
 @"  PROGRAM
@@ -172,6 +172,9 @@ People  FILE,DRIVER('TOPSPEED'),CREATE,PRE(PEO),NAME('cs.dat')
 Record    RECORD
 Code        CSTRING('abc')
 Age         SIGNED
+Ph          GROUP,DIM(1+1)
+N             SIGNED
+            END
 Name        CLASTRING(5)
           END
         END
@@ -181,16 +184,17 @@ Name        CLASTRING(5)
   PEO:Code = 'xyz'
   PEO:Age = 41
   PEO:Name = 'Alice'
+  PEO:Ph[1].N = 7
   ADD(People)
   CLOSE(People)
   CLEAR(PEO:Record)
   OPEN(People)
   SET(People)
   NEXT(People)
-  System.Console.WriteLine(PEO:Code & '|' & PEO:Age & '|' & PEO:Name)
+  System.Console.WriteLine(PEO:Code & '|' & PEO:Age & '|' & PEO:Name & '|' & PEO:Ph[1].N)
   CLOSE(People)
 ");
-            Assert.Equal("xyz|41|Alice\n", output);
+            Assert.Equal("xyz|41|Alice|7\n", output);
         }
 
         [Fact]
