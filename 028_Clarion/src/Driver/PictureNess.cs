@@ -78,9 +78,9 @@ namespace Clarion.Driver
 		public unsafe void ToMem( ref VarUfo u, ref vmem v)
 		{
 			base.ToMem( ref  u,  ref  v) ;
-			 // The length is kept in one signed byte, so a picture longer than 127 characters will
-			 // not read back with the same length.
-			 sbyte l = (sbyte ) Clarion.mem.strlen((void  *) (*@_).picture);
+			 // The length is kept in one unsigned byte, so a picture of up to 255 characters reads
+			 // back with the same length.
+			 byte l = (byte ) Clarion.mem.strlen((void  *) (*@_).picture);
 			// Writes a length byte and then the characters without a terminator; FromMem reads the
 			// same layout.
 			v.put_char((byte ) l) ;
