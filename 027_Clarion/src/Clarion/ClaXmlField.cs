@@ -147,14 +147,12 @@ namespace Clarion
         }
 
         /// <summary>
-        /// Unlike Size, LIKE is not resolved here, so the decimal adjustment uses the declared
-        /// type.
+        /// As in Size, LIKE is resolved here, so the decimal adjustment uses the actual type.
         /// </summary>
         public int GetLength()
         {
             // Get the type and size, for use with PDECIMAL and DECIMAL
-            FieldType type = (FieldType)Enum.Parse(typeof(FieldType),
-                fieldAttributes["type"].Value);
+            FieldType type = FldType(fieldNode);
             int size = int.Parse(fieldAttributes["size"].Value);
 
             if (type == FieldType.PDECIMAL || type == FieldType.DECIMAL)
