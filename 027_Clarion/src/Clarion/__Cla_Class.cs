@@ -145,11 +145,13 @@ namespace Clarion {
 
 		// 64-bit foo: works (no idea if this is right with wide characters)
 		unsafe static public sbyte* C(string s) {
-			// Look for converted string in Hashtable
-			if (!m_htText.ContainsKey(s)) {
-				m_htText[s] = (long)mem.ToBytes(s);
+			// Look for converted string in Hashtable, under a lock on it
+			lock (m_htText) {
+				if (!m_htText.ContainsKey(s)) {
+					m_htText[s] = (long)mem.ToBytes(s);
+				}
+				return (sbyte *)(long)m_htText[s];
 			}
-			return (sbyte *)(long)m_htText[s];
 		}
 
 		/// <summary>
