@@ -1,0 +1,64 @@
+using Clarion;
+using Clarion.Driver;
+using Clarion.RefWraps;
+using Xunit;
+
+namespace DorbeVo.Clarion.FileIO.Tests
+{
+    // The decimal stack of the value layer in 028/src/Driver: DECIMAL and PDECIMAL fields pushed,
+    // worked on and popped back into their packed bytes.
+    public unsafe class DecimalStackTests
+    {
+        static string Hex(byte* b, int n)
+        {
+            string s = "";
+            for (int i = 0; i < n; i++)
+                s += b[i].ToString("X2");
+            return s;
+        }
+
+        [Fact]
+        public void PackedDigitsComeBackWhole()
+        {
+            // DECIMAL(5,2) 123.45: the sign nibble, then the digits two to a byte
+            byte* src = stackalloc byte[3];
+            src[0] = 0x01; src[1] = 0x23; src[2] = 0x45;
+            byte* dst = stackalloc byte[3];
+            Cla.DPushDec(src, 3, 2);
+            Cla.DPopDec(dst, 3, 2);
+            Assert.Equal("012345", Hex(dst, 3));
+            // PDECIMAL(5,2): the digits first, the sign nibble last
+            Cla.DPushDec(src, 3, 2);
+            Cla.DPopPdec(dst, 3, 2);
+            Assert.Equal("12345F", Hex(dst, 3));
+        }
+
+        [Fact]
+        public void SubtractFromZeroAndNegativePower()
+        {
+            DECIMALSTACK* ds = DECIMALSTACK.CURRENT();
+            STACKEDDECIMAL* a = ds->push();
+            a->__Assign(0);
+            STACKEDDECIMAL* b = ds->push();
+            b->__Assign(1234);
+            a->__Subtract(ref *b);
+            ds->pop();
+            Assert.Equal(-1234.0, Cla.DPopReal());
+            a = ds->push();
+            a->__Assign(4);
+            a->__XOR(-2);
+            Assert.Equal(0.0625, Cla.DPopReal());
+        }
+
+        [Fact]
+        public void BoundDecimalWithEvenDigitsIsPushed()
+        {
+            byte* m = stackalloc byte[3];
+            Clarion_ClaDecimalRefVar d = new Clarion_ClaDecimalRefVar(new ClaDecimal(4, 2, 12.34m));
+            Ufo* u = (Ufo*)DecimalUfo.@new((sbyte*)m, 3, 2, 0, d);
+            u->DPush();
+            Assert.Equal(12.34, Cla.DPopReal());
+            u->delete();
+        }
+    }
+}
