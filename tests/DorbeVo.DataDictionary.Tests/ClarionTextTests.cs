@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using DorbeVo.DataDictionary.Design;
+using DorbeVo.DataDictionary.Schema;
 using Xunit;
 
 namespace DorbeVo.DataDictionary.Tests
@@ -45,6 +46,34 @@ namespace DorbeVo.DataDictionary.Tests
             Assert.Equal(FieldType.DECIMAL, again.DataType);
             Assert.Equal(9u, again.Characters);
             Assert.Equal((ushort)2, again.Places);
+        }
+
+        [Fact]
+        public void FieldWithADescriptionInParenthesesReadsBackWithItsId()
+        {
+            DDField price = (DDField)DDField.GetFields("Price DECIMAL(9,2)")[0];
+            price.Description = "price (net)";
+            string text = price.ToDetailedString(0, DictionaryItemClipboardFormat.Text, true);
+            DDField again = (DDField)DDField.GetFields(text)[0];
+            Assert.Equal(price.Id, again.Id);
+            Assert.Equal((ushort)2, again.Places);
+        }
+
+        [Fact]
+        public void CopiedGroupKeepsTheSourcesPrefixAndCountsItsNewFields()
+        {
+            FieldList list = DDField.GetFields(null, new[] { "Address GROUP,PRE(ADR)", "Street STRING(30)", "END" }, 0);
+            DDContainerField address = (DDContainerField)list.Fields[0];
+            DDContainerField copy = (DDContainerField)address.Copy(list, true);
+            Assert.Equal("ADR", address.Prefix);
+            Assert.Equal("ADR2", copy.Prefix);
+            Assert.Equal("ADR2", copy.DataTypePrefix);
+
+            FieldList other = DDField.GetFields(null, new[] { "Code STRING(8)" }, 0);
+            copy = (DDContainerField)address.Copy(other, true);
+            other.AddField(copy);
+            copy.AddField((DDField)DDField.GetFields("Zip STRING(5)")[0].Copy(copy, true));
+            Assert.Equal(43ul, other.Size);
         }
 
         [Fact]
