@@ -104,6 +104,34 @@ namespace DorbeVo.DataDictionary.Tests
         }
 
         [Fact]
+        public void AFieldPutFirstInARelatedKeyKeepsTheRelationsMappings()
+        {
+            DataDictionaryUser user = new DataDictionaryUser(name, false);
+            DDDataDictionary dd = (DDDataDictionary)user.DataDictionary;
+            DDFile customer = dd.AddTable("Customer", "TOPSPEED", "", new Dictionary<string, uint> { { "Code", 8 }, { "Name", 20 } });
+            customer.Insert(1);
+            DDFile orders = dd.AddTable("Orders", "TOPSPEED", "", new Dictionary<string, uint> { { "CustCode", 8 } });
+            orders.Insert(2);
+            DDKey codeKey = AddKey(customer, "CodeKey", customer.Fields[0]);
+            DDRelation relation = new DDRelation(dd);
+            relation.ParentFile = customer;
+            relation.ChildFile = orders;
+            relation.ParentKey = codeKey;
+            relation.ChildKey = AddKey(orders, "CustKey", orders.Fields[0]);
+            relation.ParentMappings[0].Field = orders.Fields[0];
+            relation.ChildMappings[0].Field = customer.Fields[0];
+            dd.AddRelation(relation);
+            relation.Insert(1);
+            DDKeyComponent first = new DDKeyComponent(codeKey);
+            first.Field = customer.Fields[1];
+
+            codeKey.KeyComponents.Insert(1, first);
+            Assert.Equal(new[] { "Name", "Code" }, codeKey.KeyComponents.Select(c => c.Field.Label).ToArray());
+            Assert.Equal(2, relation.ParentMappings.Count);
+            user.Close();
+        }
+
+        [Fact]
         public void DriverChangeDropsTheKeysItAnnouncesAndIsSaved()
         {
             DataDictionaryUser user = new DataDictionaryUser(name, false);
@@ -128,6 +156,52 @@ namespace DorbeVo.DataDictionary.Tests
         }
 
         [Fact]
+        public void ANumberOptionWithoutAValueIsReadBack()
+        {
+            DataDictionaryUser user = new DataDictionaryUser(name, false);
+            DDDataDictionary dd = (DDDataDictionary)user.DataDictionary;
+            DDFile customer = dd.AddTable("Customer", "TOPSPEED", "", new Dictionary<string, uint> { { "Code", 8 } });
+            customer.Insert(1);
+            DDOption width = new DDOption(customer);
+            width.Property = "Width";
+            width.EIPType = OptionType.Number;
+            customer.Options.Add(width);
+            width.Insert(1);
+            dd.IsDirty = true;
+            dd.Save();
+            user.Close();
+
+            user = new DataDictionaryUser(name, false);
+            DDOption back = ((DDFile)((DDDataDictionary)user.DataDictionary).Tables[0]).Options.Single();
+            Assert.Equal("Width", back.Property);
+            Assert.Equal("", back.Value);
+            user.Close();
+        }
+
+        [Fact]
+        public void SaveAsOfADictionaryOpenedReadOnlyKeepsTheOriginal()
+        {
+            DataDictionaryUser user = new DataDictionaryUser(name, false);
+            DDDataDictionary dd = (DDDataDictionary)user.DataDictionary;
+            dd.AddTable("Customer", "TOPSPEED", "", new Dictionary<string, uint> { { "Code", 8 } }).Insert(1);
+            dd.IsDirty = true;
+            dd.Save();
+            user.Close();
+            string copy = Path.Combine(dir, "copy.dct");
+
+            user = new DataDictionaryUser(name, true);
+            Assert.True(((DDDataDictionary)user.DataDictionary).SaveAs(copy));
+            user.Close();
+
+            foreach (string file in new[] { name, copy })
+            {
+                user = new DataDictionaryUser(file, true);
+                Assert.Equal("Customer", ((DDFile)((DDDataDictionary)user.DataDictionary).Tables.Single()).Label);
+                user.Close();
+            }
+        }
+
+        [Fact]
         public void ReplaceChangesTheFoundTextAndIsSaved()
         {
             DataDictionaryUser user = new DataDictionaryUser(name, false);
@@ -144,6 +218,35 @@ namespace DorbeVo.DataDictionary.Tests
 
             user = new DataDictionaryUser(name, true);
             Assert.Equal("client name", ((DDFile)((DDDataDictionary)user.DataDictionary).Tables[0]).Description);
+            user.Close();
+        }
+
+        [Fact]
+        public void SearchJoinsConditionsByAndAndFindsARelationOnce()
+        {
+            DataDictionaryUser user = new DataDictionaryUser(name, false);
+            DDDataDictionary dd = (DDDataDictionary)user.DataDictionary;
+            DDFile customer = dd.AddTable("Customer", "TOPSPEED", "", new Dictionary<string, uint> { { "Code", 8 } });
+            customer.Insert(1);
+            DDFile orders = dd.AddTable("Orders", "TOPSPEED", "", new Dictionary<string, uint> { { "CustCode", 8 } });
+            orders.Insert(2);
+            DDRelation relation = new DDRelation(dd);
+            relation.ParentFile = customer;
+            relation.ChildFile = orders;
+            relation.ParentKey = AddKey(customer, "CodeKey", customer.Fields[0]);
+            relation.ChildKey = AddKey(orders, "CustKey", orders.Fields[0]);
+            relation.ParentMappings[0].Field = orders.Fields[0];
+            relation.ChildMappings[0].Field = customer.Fields[0];
+            dd.AddRelation(relation);
+            relation.Insert(1);
+            SearchFilter both = new SearchFilter("Tables");
+            both.AddCondition("Label", "=", "Customer", "And");
+            both.AddCondition("Label", "=", "Orders", "");
+            SearchFilter relations = new SearchFilter("Relations");
+            relations.AddCondition("PrimaryKeyTableLabel", "=", "Customer", "");
+
+            Assert.Empty(dd.Search(both, new SearchCancelEventArgs()));
+            Assert.Same(relation, Assert.Single(dd.Search(relations, new SearchCancelEventArgs())));
             user.Close();
         }
 
@@ -179,6 +282,25 @@ namespace DorbeVo.DataDictionary.Tests
             Assert.Equal("Code", back.Fields[1].DerivedFromField.Label);
             Assert.Equal("ASCII", back.FileDriverName);
             Assert.Equal("client list", back.Description);
+            user.Close();
+        }
+
+        [Fact]
+        public void DerivedFromTakesAnotherBaseAndRefusesALoop()
+        {
+            DataDictionaryUser user = new DataDictionaryUser(name, false);
+            DDDataDictionary dd = (DDDataDictionary)user.DataDictionary;
+            DDFile customer = dd.AddTable("Customer", "TOPSPEED", "", new Dictionary<string, uint> { { "Code", 8 }, { "OldCode", 8 } });
+            customer.Insert(1);
+            DDFile orders = dd.AddTable("Orders", "TOPSPEED", "", new Dictionary<string, uint> { { "CustCode", 8 } });
+            orders.Insert(2);
+            DDField code = customer.Fields[0], custCode = orders.Fields[0];
+            custCode.DerivedFromField = code;
+
+            code.DerivedFromField = customer.Fields[1];
+            Assert.Same(customer.Fields[1], code.DerivedFromField);
+            Assert.Throws<InvalidOperationException>(() => code.DerivedFromField = custCode);
+            Assert.Same(customer.Fields[1], code.DerivedFromField);
             user.Close();
         }
 
