@@ -48,13 +48,15 @@ namespace Clarion.Controls.Reports
         public ClaIntVal WITHPRIOR { set {
                 if (value.IsDefault)
                     m_keepprior = 1;
-                m_keepprior = value.Value;
+                else
+                    m_keepprior = value.Value;
             } }
         [ClaAttribute]
         public ClaIntVal WITHNEXT { set {
                 if (value.IsDefault)
                     m_keepnext = 1;
-                m_keepnext = value.Value;
+                else
+                    m_keepnext = value.Value;
             } }
         /// <summary>
         /// The collection is created on first access, so ClaControls is never null.
@@ -601,7 +603,7 @@ namespace Clarion.Controls.Reports
             rect = new Rectangle(area.Left, (area.Bottom - 20), 20, 20);
             path.AddArc(rect, 90.0f, 90.0f);
             path.AddLine(new Point(area.Left, (area.Bottom - 10)), new Point(area.Left, (area.Top + 10)));
-            rect = new Rectangle((area.Left + 20), area.Top, 20, 20);
+            rect = new Rectangle(area.Left, area.Top, 20, 20);
             path.AddArc(rect, 180.0f, 90.0f);
             // The caller's pen LineJoin is changed only while drawing and is put back afterwards,
             // because the pen object is shared.
