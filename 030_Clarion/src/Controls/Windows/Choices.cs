@@ -52,6 +52,7 @@ namespace Clarion.Controls.Windows
 				switch (prop)
 				{
 				case EProp.choicefeq:
+					b = true;
 					// The ID must name a RADIO or nothing. Any other control type found under that
 					// ID makes this cast throw.
 					RADIO radio = (RADIO) FindByID(choice);
