@@ -54,6 +54,7 @@ namespace Clarion.Controls.Windows
         }
         public ClaAny m_Total = new ClaAny();
         private ClaAlign m_Indent;
+        private int m_AlignOffset;
         /// <summary>
         /// LEFT, RIGHT, CENTER and DECIMAL share m_Align and m_Indent, so setting one replaces the
         /// others. Setting null clears only the alignment it names.
@@ -305,6 +306,7 @@ object val)
                             {
                                 m_Align = EStrAlign.AL_NA;
                                 m_AlignIndent = 0;
+                                m_AlignOffset = 0;
                             }
                         }
                         else
@@ -321,6 +323,7 @@ object val)
                         i = Clarion.RTLSupport.CastObjectToInt(val);
                         int offs = GetWindow().AtToPixelX(i);
                         m_AlignIndent = offs;
+                        m_AlignOffset = i;
                         break;
                     case EProp.skip:
                         i = Clarion.RTLSupport.CastObjectToInt(val);
@@ -388,10 +391,10 @@ object val)
                 case EProp.centeroffset:
                     if (eAlign == EStrAlign.AL_NA)
                         eAlign = EStrAlign.AL_CENTER;
-                    // An active alignment reports offset 0, and an inactive one reports an empty
-                    // string. The stored indent is never returned.
+                    // An active alignment reports the offset as it was set, and an inactive one
+                    // reports an empty string.
                     if (m_Align == eAlign)
-                        return 0;
+                        return m_AlignOffset;
                     return "";
                 case EProp.skip:
                     return SKIP ? 1 : 0;
