@@ -738,7 +738,7 @@ namespace Clarion.Controls.Windows
                     if (area.Width != 0)
                         nWidth = area.Width;
 
-                    RectangleF stringArea = new RectangleF(innerPt.X, innerPt.Y, nWidth, area.Height);
+                    RectangleF stringArea = new RectangleF(area.Left, innerPt.Y, nWidth, area.Height);
                     // When rotated, the background is filled before the transform is applied, so
                     // it stays an upright box.
                     FillBack(gr, stringArea, stringSize);
