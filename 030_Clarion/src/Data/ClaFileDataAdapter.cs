@@ -43,9 +43,8 @@ namespace Clarion.Data
         /// </summary>
         ~ClaFileDataAdapter()
         {
-            // The view is closed at finalization, including the internal view built for a CFile
-            // source.
-            if (m_View != null)
+            // Only the internal view built for a CFile source is closed at finalization.
+            if (m_File != null && m_View != null)
             {
                 RTLProcs.CLOSE(m_View);
             }
@@ -204,6 +203,7 @@ namespace Clarion.Data
 		protected ArrayList m_labels;
 		private ArrayList m_fields;
 		private ArrayList m_IsMemoBlob;
+		private ArrayList m_viewFieldNo;
 		private string m_filter;
 		private bool m_bHasMemo;
 		private bool m_forceBlobs;
@@ -522,6 +522,7 @@ namespace Clarion.Data
 			m_labels = new ArrayList ();
 			m_fields = new ArrayList ();
 			m_IsMemoBlob = new ArrayList ();
+			m_viewFieldNo = new ArrayList ();
 
 			int nNoOfFlds = GetViewFields ();
 			for (int i = 0; i < nNoOfFlds; i ++)
@@ -538,6 +539,7 @@ namespace Clarion.Data
 				{
 					if (watched)
 						m_iCheckFields.Add (m_fields.Count);
+					m_viewFieldNo.Add (i + 1);
 					if (RTLProcs.HOWMANY (rec, nIdx) == 0)
 					{
 						ClaAny value = RTLProcs.WHAT (rec, nIdx);
@@ -759,18 +761,18 @@ namespace Clarion.Data
 
 		/// <summary>
 		/// WATCH is armed between RESET and REGET so that a later PUT fails with error 89 if the
-		/// record changed since it was read. The error state is cleared at the end, so callers'
-		/// CheckError after Reget does not see errors raised by this sequence.
+		/// record changed since it was read. The error state left by RESET is cleared, so callers'
+		/// CheckError after Reget sees the result of REGET.
 		/// </summary>
 		private void Reget (ClaString pos)
 		{
 			RTLProcs.RESET (m_View, pos);
+			Clarion.RTL.ErrData.ClearError ();
 
 			if (ConcurrencyCheck)
 				RTLProcs.WATCH (m_View);
 
 			RTLProcs.REGET (m_View, pos);
-			Clarion.RTL.ErrData.ClearError ();
 		}
 
 		/// <summary>
@@ -972,6 +974,7 @@ namespace Clarion.Data
 				pos = RTLProcs.POSITION (m_File);
 
 			bool bAlreadyOpen = true;
+			System.Exception fillEx = null;
 			try
 			{
 				// If already opened the VIEW is closed and reopened
@@ -1022,6 +1025,8 @@ namespace Clarion.Data
 				args.Continue = false;
 				args.Errors = ex;
 				OnFillError (args);
+				if (!args.Continue)
+					fillEx = ex;
 			}
 			if (bEnf1)
 				dst.EnforceConstraints = true;
@@ -1034,6 +1039,8 @@ namespace Clarion.Data
 				RTLProcs.RESET (m_File, pos);
 				RTLProcs.REGET (m_File, pos);
 			}
+			if (fillEx != null)
+				throw fillEx;
 			return nLines;
 		}
 
@@ -1192,7 +1199,7 @@ namespace Clarion.Data
 		}
 
 		/// <summary>
-		/// nCou is a label index, but it is passed as a 1-based view field number. Only fields from
+		/// nCou is a label index, mapped to its 1-based view field number or its blob's file. Only fields from
 		/// the view's primary file are writable, matching the rule that updates reach the primary
 		/// file only. With a CFile source every column is writable.
 		/// </summary>
@@ -1202,7 +1209,9 @@ namespace Clarion.Data
 				return false;
 			else
 			{
-				if (GetPrimaryFile () == GetFieldFile (nCou + 1))
+				ClaBlobRef rf = m_fields [nCou] as ClaBlobRef;
+				CFile file = rf != null ? rf.File : GetFieldFile ((int)m_viewFieldNo [nCou]);
+				if (GetPrimaryFile () == file)
 					return false;
 				return true;
 			}
@@ -1695,7 +1704,7 @@ namespace Clarion.Data
 		}
 
 		/// <summary>
-		/// Compares the row's Original values with the freshly read record using Equals on the
+		/// Compares the row's Original values with the freshly read record using Equals (byte arrays by content) on the
 		/// converted values, so both must convert to the same CLR type. Blobs are never compared.
 		/// Memos are compared only when binary and NoMemo is off.
 		/// </summary>
@@ -1725,7 +1734,7 @@ namespace Clarion.Data
 					{
 						bFnd = true;
 						columnValue = GetValue (columnsMapping [i], srcColumn.DataType);
-						if (columnValue.Equals (value) == false)
+						if (SameValue (columnValue, value) == false)
 						{
 							throw new DBConcurrencyException ("Record changed by another station");
 						}
@@ -1736,6 +1745,20 @@ namespace Clarion.Data
 			// checked, so this is an error rather than a silent pass.
 			if (bFnd == false && m_iCheckFields.Count != 0)
 				throw new DataException ("FILE/VIEW contains a watched field, but it not present in mapping");
+		}
+
+		private static bool SameValue (object a, object b)
+		{
+			byte[] x = a as byte[];
+			byte[] y = b as byte[];
+			if (x == null || y == null)
+				return a.Equals (b);
+			if (x.Length != y.Length)
+				return false;
+			for (int k = 0; k < x.Length; k++)
+				if (x[k] != y[k])
+					return false;
+			return true;
 		}
 
 		/// <summary>
@@ -1763,9 +1786,16 @@ namespace Clarion.Data
 					switch (isMemoBlob)
 					{
 						case FieldIsBlob: // use size flag
-							// Blobs are fetched through m_File with an int index, so a ClaBlobRef
-							// entry (view source with ForceBlobs) fails this cast.
-							CBlob blb = (CBlob)m_File [(PROP)PROP_Blob, (int)o];
+							// Blobs are fetched through their ClaBlobRef file, or through m_File
+							// with an int index.
+							CBlob blb;
+							if (o is ClaBlobRef)
+							{
+								ClaBlobRef rf = (ClaBlobRef)o;
+								blb = (CBlob)rf.File [(PROP)PROP_Blob, rf.Index];
+							}
+							else
+								blb = (CBlob)m_File [(PROP)PROP_Blob, (int)o];
 							if (bBinary)
 							{
 								byte[] barr;
@@ -1800,14 +1830,21 @@ namespace Clarion.Data
 							{
 								if (val == null)
 									val = new byte[0];
-								ClaString memo = (ClaString)m_File.GetMemo (-(int)o);
+								ClaString memo;
+								if (o is ClaBlobRef)
+									memo = (ClaString)((ClaBlobRef)o).File.GetMemo (-((ClaBlobRef)o).Index);
+								else
+									memo = (ClaString)m_File.GetMemo (-(int)o);
 								memo.AssignString ((byte[])val);
 							}
 							else
 							{ // HasEOS always true in Clarion 
 								if (val == null)
 									val = "";
-								m_File [(PROP)PROP_Value, (int)o] = (string)val;
+								if (o is ClaBlobRef)
+									((ClaBlobRef)o).File [(PROP)PROP_Value, ((ClaBlobRef)o).Index] = (string)val;
+								else
+									m_File [(PROP)PROP_Value, (int)o] = (string)val;
 							}
 							break;
 						default:
