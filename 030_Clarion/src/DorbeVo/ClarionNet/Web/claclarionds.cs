@@ -345,8 +345,8 @@ namespace DorbeVo.ClarionNet.Web
         }
 
         /// <summary>
-        /// A row whose edit fails is rolled back and skipped, without an error, and the other rows
-        /// are still written. The returned count is always 0.
+        /// A row whose edit fails rolls back every edit of this call and the error is rethrown, so
+        /// nothing is written. The returned count is always 0.
         /// </summary>
         protected override int ExecuteUpdate(IDictionary keys, IDictionary values, IDictionary oldValues)
         {
@@ -372,6 +372,8 @@ namespace DorbeVo.ClarionNet.Web
                         catch (Exception)
                             {
                                 row.CancelEdit();
+                                m_dataTable.RejectChanges();
+                                throw;
                             }
                     }
 
