@@ -319,8 +319,8 @@ namespace Clarion.Windows.Forms
                 m_lastVisibleDataRow = Math.Min(RowCount - 1, m_lastVisibleRow);
                 m_lastFullyVisibleDataRow = Math.Min(RowCount - 1, m_lastFullyVisibleRow);
 
-                m_visibleDataRowCount = Math.Max(0, m_lastVisibleDataRow - FirstVisibleRow);
-                m_fullyVisibleDataRowCount = Math.Max(0, m_lastFullyVisibleDataRow - FirstVisibleRow);
+                m_visibleDataRowCount = Math.Max(0, m_lastVisibleDataRow - FirstVisibleRow + 1);
+                m_fullyVisibleDataRowCount = Math.Max(0, m_lastFullyVisibleDataRow - FirstVisibleRow + 1);
 
                 // The bar can reach Maximum - LargeChange + 1. With the maximum at RowCount - 1
                 // and the page size at the fully visible count, the top row can go no further than
@@ -531,7 +531,7 @@ namespace Clarion.Windows.Forms
                             if (selectNextColumn)
                                 newColumn = GetNextEditableColumn(SelectedColumn);
                             else
-                                newColumn = GetPrevColumn(SelectedColumn);
+                                newColumn = GetPrevEditableColumn(SelectedColumn);
 
                             // A new row is posted once no editable column is left in the direction
                             // of travel. It is also posted when the next column is a checkbox
