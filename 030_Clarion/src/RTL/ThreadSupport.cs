@@ -368,13 +368,16 @@ namespace Clarion.RTL
 			Thread th = Thread.CurrentThread;
 			int nThID = GetThreadID(th);
 
-			ArrayList alToDispose=(ArrayList)m_htIDToDispose[nThID];
-			if (alToDispose == null)
+			lock(m_htThreadToID)
 			{
-				alToDispose = new ArrayList();
-				m_htIDToDispose[nThID] = alToDispose;
+				ArrayList alToDispose=(ArrayList)m_htIDToDispose[nThID];
+				if (alToDispose == null)
+				{
+					alToDispose = new ArrayList();
+					m_htIDToDispose[nThID] = alToDispose;
+				}
+				alToDispose.Add(obj);
 			}
-			alToDispose.Add(obj);
 		}
 
 		public static void PostForDisposeMain(object obj)
@@ -670,9 +673,11 @@ namespace Clarion.RTL
 
 			lock(m_htThreadToID)
 			{
-				// A signal set before this Reset is lost, so the wait depends on a later thread
-				// finishing.
+				// The check after Reset runs under the same lock as OnFinish, so a thread that
+				// finished before the Reset is seen here and no signal is missed.
 				m_Evnt.Reset();
+				if (IsLastThread())
+					return;
 			}
 			m_Evnt.WaitOne();
 		}
