@@ -56,7 +56,7 @@ namespace Clarion
                     // The two -1 arguments are the same pair passed on every ClaDecimal built in
                     // this method. Only the value and the kind change between calls.
                     case "Clarion.ClaDecimal": return new ClaDecimal(-1, -1, 0, ClaDecimal.EDecimalKind.Normal);
-                    case "PDECIMAL": return new ClaDecimal(-1, -1, 0, ClaDecimal.EDecimalKind.Normal);
+                    case "PDECIMAL": return new ClaDecimal(-1, -1, 0, ClaDecimal.EDecimalKind.Packed);
                     case "System.String": return "";
                     case "Clarion.ClaString": return new ClaString("", ClaString.EStringKind.Normal);
                     case "ASTRING": return new ClaString("", ClaString.EStringKind.Any);
@@ -136,7 +136,7 @@ namespace Clarion
                     case "System.Decimal": return CastStringToDecimal(((char)oAny).ToString());
                     // The ClaDecimal targets are parsed from the char's text.
                     case "Clarion.ClaDecimal": return CastStringToClaDecimal(((char)oAny).ToString(), ClaDecimal.EDecimalKind.Normal);
-                    case "PDECIMAL": return CastStringToClaDecimal(((char)oAny).ToString(), ClaDecimal.EDecimalKind.Normal);
+                    case "PDECIMAL": return CastStringToClaDecimal(((char)oAny).ToString(), ClaDecimal.EDecimalKind.Packed);
                     case "System.String": return ((char)oAny).ToString();
                     case "Clarion.ClaString": return new ClaString(((char)oAny).ToString(), ClaString.EStringKind.Normal);
                     case "ASTRING": return new ClaString(((char)oAny).ToString(), ClaString.EStringKind.Any);
