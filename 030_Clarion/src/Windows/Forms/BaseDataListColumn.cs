@@ -220,6 +220,7 @@ namespace Clarion.Windows.Forms {
 					// null.
 					if (m_dataPropertyName == null)
 						m_dataPropertyName = string.Empty;
+					m_propertyDescriptor = null;
 					this.InvalidateListControl();
 				}
 			}
