@@ -157,6 +157,7 @@ namespace Clarion.Windows.Forms
                     g.DrawImage( icon, iconPos );
 
                     g.Restore( state );
+                    icon.Dispose();
                 }
 
                 if( (paintAttributes.CellState & ListDataCellState.Focused) != 0 )
