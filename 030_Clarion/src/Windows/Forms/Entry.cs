@@ -67,14 +67,16 @@ namespace Clarion.Windows.Forms
         }
 
         /// <summary>
-        /// Builds display text from m_val. A blank entry under a template shows the template
-        /// default. A blank time or date value shows as empty instead of a formatted zero.
+        /// Builds display text from m_val. A blank entry with a blank value under a template shows
+        /// the template default. A blank time or date value shows as empty instead of a formatted
+        /// zero.
         /// </summary>
         private string ToText()
         {
             if (Text.Trim(new char[] { ' ' }) == "")
             {
-                if (m_temp != null && m_pict != null && PictTemplate.IsSupported(m_pict))
+                if (m_temp != null && m_pict != null && PictTemplate.IsSupported(m_pict) &&
+                    m_val.Trim(new char[] { ' ' }) == "")
                     return m_temp.GetDefault();
                 else if (m_val.Trim(new char[] { ' ' }) == "")
                 {
