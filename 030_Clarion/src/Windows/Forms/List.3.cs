@@ -213,7 +213,7 @@ namespace Clarion.Windows.Forms
                 {
                     // Looks the property up by DataPropertyName in the bound item properties. A
                     // name that does not match gives null and the string default.
-                    PropertyDescriptor pd = m_currencyManager.GetItemProperties()[column.DataPropertyName];
+                    PropertyDescriptor pd = GetItemProperties() != null ? GetItemProperties()[column.DataPropertyName] : null;
                     if (pd != null)
                     {
                         Type propertyType = pd.PropertyType;
