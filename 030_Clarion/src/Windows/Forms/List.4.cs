@@ -738,7 +738,7 @@ namespace Clarion.Windows.Forms
                                     // position, since tree rows order differently from the
                                     // underlying list.
                                     var crmlPos = m_currencyManager.List.IndexOf(row.DataObject);
-                                    if (m_currencyManager.Position != SelectedRowIndex)
+                                    if (m_currencyManager.Position != crmlPos)
                                     {
                                         m_currencyManager.Position = crmlPos;
                                     }
@@ -1071,10 +1071,10 @@ namespace Clarion.Windows.Forms
         {
             // Positive when moving towards row 0. Example: first row 10, target 7 gives 3, so the
             // content scrolls down 3 rows and OnScrollUp(3) is raised.
-            var scrolledRowCount = FirstVisibleRow - rowIndex;
+            var scrolledRowCount = rowIndex >= 0 ? FirstVisibleRow - rowIndex : 0;
             // A negative rowIndex never changes FirstVisibleRow, but the horizontal part still
-            // goes through ScrollRowsArea. In that case scrolledRowCount is still passed on, so a
-            // negative index with a nonzero count yields a vertical scroll without a row change.
+            // goes through ScrollRowsArea. In that case scrolledRowCount is zero, so only the
+            // horizontal part is scrolled and no scroll event is raised.
             if (scrolledRowCount != 0 && rowIndex >= 0)
             {
                 FirstVisibleRow = rowIndex;
