@@ -367,10 +367,13 @@ namespace Clarion.Windows.Forms
 						OnRowCountChanged();
 						break;
 					case ListChangedType.ItemDeleted:
-						RemoveAt(e.NewIndex);
-						for (int rowIndex = e.NewIndex; rowIndex < Count; rowIndex++)
+						if (e.NewIndex < Count)
 						{
-							this[rowIndex].DataObject = m_list[rowIndex];
+							RemoveAt(e.NewIndex);
+							for (int rowIndex = e.NewIndex; rowIndex < Count; rowIndex++)
+							{
+								this[rowIndex].DataObject = m_list[rowIndex];
+							}
 						}
 						OnRowCountChanged();
 						break;
@@ -378,6 +381,11 @@ namespace Clarion.Windows.Forms
 						// The opened state is saved before the reload and put back afterwards.
 						// m_list is cleared first so that Fill reads the nested property again.
 						bool opened = Opened;
+						IBindingList resetBindingList = m_list as IBindingList;
+						if (resetBindingList != null)
+						{
+							resetBindingList.ListChanged -= childView_ListChanged;
+						}
 						m_list = null;
 						Clear();
 						Fill();
@@ -650,6 +658,10 @@ namespace Clarion.Windows.Forms
 						// row FirstVisibleRow maps to slot VirtualBufferSize. Example:
 						// FirstVisibleRow 100, VirtualBufferSize 10, rowIndex 95 gives slot 5.
 						int delta = (rowIndex - FirstVisibleRow) + VirtualBufferSize;
+						// A row outside the buffer is read with the first visible row moved by
+						// the shift, so the slots stay in step with the rows asked for; it is
+						// moved back once the row is read.
+						int shift = 0;
 						if (delta < 0)
 						{
 							// A negative slot means the row lies above the buffer; shifting by the
@@ -659,12 +671,13 @@ namespace Clarion.Windows.Forms
 						}
 						else if (delta > (m_buffer.Count - 1))
 						{
-							// Past the end, the shift is one less than the overshoot, which leaves
+							// Past the end, the shift equals the overshoot, which leaves
 							// the row in the last slot. Example: 30 slots and delta 32 scrolls by
-							// 2, after which the row is at slot 29.
-							Scroll(delta - m_buffer.Count);
+							// 3, after which the row is at slot 29.
+							shift = delta - m_buffer.Count + 1;
 							delta = m_buffer.Count - 1;
 						}
+						FirstVisibleRow += shift;
 						if (delta < m_upperValidBound)
 						{
 							// Slots above the first data row (when FirstVisibleRow is less than
@@ -706,6 +719,7 @@ namespace Clarion.Windows.Forms
 						}
 						dataObject = m_buffer[delta];
 						m_returnRowCount = rowCount;
+						FirstVisibleRow -= shift;
 					}
 					return dataObject;
 				}
