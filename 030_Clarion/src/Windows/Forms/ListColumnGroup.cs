@@ -116,7 +116,6 @@ namespace Clarion.Windows.Forms
                 int j = i;
                 bool lastOnLine = false;
                 List<BaseDataListColumn> line = columnLines[columnLines.Count-1];
-                columnLines.Add(line);
 
                 while( j < SubColumns.Count )
                 {
