@@ -2588,7 +2588,7 @@ namespace Clarion.Windows.Forms
 					// combo items, and other nodes are ignored.
 					if (rootElement.Name == "PicturesFavourites")
 					{
-						foreach (XmlNode child in poolDocument.ChildNodes[0].ChildNodes)
+						foreach (XmlNode child in rootElement.ChildNodes)
 						{
 							if (child.Name == "Picture")
 								poolCombo.Items.Add(new ComboBoxItem(child));
@@ -2600,10 +2600,16 @@ namespace Clarion.Windows.Forms
 				}
 				catch
 				{
-					// When loading fails, a new empty root is started so Save As still has
-					// somewhere to add entries.
-					rootElement = poolDocument.CreateElement("PicturesFavourites");
-					poolDocument.AppendChild(rootElement);
+					// When the file does not exist, a new empty root is started so Save As still
+					// has somewhere to add entries. An existing file that cannot be used is left
+					// as it is and not saved over.
+					if (!File.Exists(FileName))
+					{
+						rootElement = poolDocument.CreateElement("PicturesFavourites");
+						poolDocument.AppendChild(rootElement);
+					}
+					else
+						rootElement = null;
 					ret = false;
 				}
 			}
