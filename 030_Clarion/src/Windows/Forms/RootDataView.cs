@@ -33,10 +33,16 @@ namespace Clarion.Windows.Forms
 			if ((dataView != null) && (dataView.Count > 0))
 			{
 				// Climb parent rows from the first row. It stops at a row with no parent, a row
-				// that is its own parent, or a cycle back to the start; a cycle clears oldRow.
+				// that is its own parent, or any cycle; a cycle clears oldRow.
 				DataRow row = dataView[0].Row, lastRow = row, oldRow = null;
+				HashSet<DataRow> visited = new HashSet<DataRow>();
 				while (lastRow != null)
 				{
+					if (!visited.Add(lastRow))
+					{
+						oldRow = null;
+						break;
+					}
 					oldRow = lastRow;
 					lastRow = lastRow.GetParentRow(m_propertyName);
 					if (lastRow == oldRow)
@@ -94,8 +100,11 @@ namespace Clarion.Windows.Forms
 		{
 			DataViewAsList.ApplySort(sorts);
 			// After sorting, the same sort is copied to the manager's settings for the table.
-			System.Data.DataViewSetting setting = m_rootDataView.DataViewManager.DataViewSettings[m_rootDataView.Table];
-			setting.Sort = m_rootDataView.Sort;
+			if (m_rootDataView.DataViewManager != null)
+			{
+				System.Data.DataViewSetting setting = m_rootDataView.DataViewManager.DataViewSettings[m_rootDataView.Table];
+				setting.Sort = m_rootDataView.Sort;
+			}
 		}
 
 		string IBindingListView.Filter
@@ -156,8 +165,11 @@ namespace Clarion.Windows.Forms
 		void IBindingList.ApplySort(PropertyDescriptor property, ListSortDirection direction)
 		{
 			((IBindingList)DataViewAsList).ApplySort(property, direction);
-			System.Data.DataViewSetting setting = m_rootDataView.DataViewManager.DataViewSettings[m_rootDataView.Table];
-			setting.Sort = m_rootDataView.Sort;
+			if (m_rootDataView.DataViewManager != null)
+			{
+				System.Data.DataViewSetting setting = m_rootDataView.DataViewManager.DataViewSettings[m_rootDataView.Table];
+				setting.Sort = m_rootDataView.Sort;
+			}
 		}
 
 		int IBindingList.Find(PropertyDescriptor property, object key)
