@@ -159,7 +159,17 @@ namespace Clarion.Windows.Forms
         {
             base.OnValidating(e);
             if (m_commit)
-                m_propDesc.SetValue(m_editingObject, Convert.ChangeType(Value, m_propDesc.PropertyType));
+            {
+                try
+                {
+                    m_propDesc.SetValue(m_editingObject, Convert.ChangeType(Value, m_propDesc.PropertyType));
+                }
+                catch (FormatException)
+                {
+                    e.Cancel = true;
+                    return;
+                }
+            }
             e.Cancel = OnEditEnd(m_commit, true, m_endEditReason);
         }
 
