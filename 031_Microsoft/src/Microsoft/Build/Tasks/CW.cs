@@ -373,6 +373,8 @@ namespace Microsoft.Build.Tasks
 
         private void AddAll(object[] compRes)
         {
+            if (compRes == null)
+                return;
             // Outputs 0 and 1 are the DLL and the library handled by the caller. Only outputs from
             // index 2 on are added as extra DLLs to copy, each renamed to ".dll" and keyed with
             // its own directory.
@@ -456,7 +458,7 @@ namespace Microsoft.Build.Tasks
                             using (XmlReader xmlr = XmlReader.Create(redFile.OpenName(fName, PrjDirectory)))
                             {
                                 xmlr.Read();
-                                while (xmlr.ReadToDescendant("PropertyGroup"))
+                                while (xmlr.ReadToFollowing("PropertyGroup"))
                                     if (xmlr.ReadToDescendant("OutputName"))
                                     {
                                         fNamep = xmlr.ReadString();
@@ -1270,7 +1272,7 @@ namespace Microsoft.Build.Tasks
                             if (TargetType.Equals("dll", StringComparison.OrdinalIgnoreCase))
                                 createdLibFile = redFil.OpenName(
                                     coreDlls.Convert(TargetName) + ".lib",
-                                    Path.GetDirectoryName(Path.GetFullPath(projectName)));
+                                    Path.GetDirectoryName(Path.GetFullPath(ProjectName)));
                         }
                         cb.Finish(result);
                     }
