@@ -396,10 +396,10 @@ namespace DorbeVo.DataDictionary.Design
         /// </summary>
         public Int32 Fields
         {
-            // Throws NullReferenceException when the field is not a container, because
+            // Returns zero when the field is not a container, because
             // ContainedFields is only created by the copy constructor for containers or by the
             // lazy interface getters.
-            get { return _ContainedDataFields.StoredData.Count; }
+            get { return _ContainedDataFields == null ? 0 : _ContainedDataFields.StoredData.Count; }
         }
 
         /// <summary>
