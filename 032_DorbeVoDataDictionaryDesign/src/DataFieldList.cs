@@ -326,11 +326,15 @@ namespace DorbeVo.DataDictionary.Design
                 // An invalid from throws before anything is removed, so a failed move leaves the
                 // list unchanged.
                 DataField fld = StoredData[from];
+                if (to < 0 || to > list.Count)
+                {
+                    return false;
+                }
                 list.RemoveAt(from);
                 // to is taken as a position in the list before removal. Example with items
                 // A,B,C,D: Move(0,3) removes A, decrements to to 2, and gives B,C,A,D, so A lands
-                // just before D. If to is beyond the shortened list, the removed item is lost and
-                // false is returned.
+                // just before D. If to is beyond the shortened list, nothing is moved and false
+                // is returned.
                 if (from < to)
                 {
                     to--;
