@@ -74,7 +74,7 @@ namespace DorbeVo.DataDictionary.Design
                     return form.DialogResultSelected;
                 }
                 // On cancel the result is a fresh copy of the caller's own sequence.
-                return new List<IField>(selectedItems);
+                return selectedItems != null ? new List<IField>(selectedItems) : new List<IField>();
             }
         }
 
