@@ -214,7 +214,7 @@ namespace DorbeVo.DataDictionary.Design
 
         private void SelectKeyDialog_Shown(object sender, EventArgs e)
         {
-            if (this.KeysTreeViewAdv.ItemCount > 0)
+            if (this.KeysTreeViewAdv.ItemCount > 0 && this.KeysTreeViewAdv.SelectedNode == null)
             {
                 this.KeysTreeViewAdv.SelectedNode = KeysTreeViewAdv.Root.Children[0];
             }
