@@ -78,8 +78,8 @@ namespace DorbeVo.DataDictionary.Design
         }
 
         /// <summary>
-        /// True only when a parent is given and no plain table is chosen, which means any choice
-        /// came from the related tree. Without a parent this is always false.
+        /// True only when a parent is given, a relation is chosen and no plain table is chosen.
+        /// Without a parent this is always false.
         /// </summary>
         public bool IsRelatedTableSelected
         {
@@ -89,7 +89,7 @@ namespace DorbeVo.DataDictionary.Design
                 {
                     if(_TableSelected != null)
                        return false;
-                    return true;
+                    return this._RelationSelected != null;
                 }
                 if (_TableSelected != null)
                 {
@@ -212,7 +212,7 @@ namespace DorbeVo.DataDictionary.Design
                                 viewJoin = new ViewJoinByTable(selectTableDialog.RelationSelected.Table,"");
                             }
                         }
-                        else
+                        else if (selectTableDialog._TableSelected != null)
                         {
                             viewJoin = new ViewJoinByTable(selectTableDialog._TableSelected,"");
                         }
@@ -493,6 +493,8 @@ namespace DorbeVo.DataDictionary.Design
         /// </summary>
         private void SelectTableDialog_Shown(object sender, EventArgs e)
         {
+            if (this._RelationSelected != null || this._TableSelected != null)
+                return;
             if (this._ParentTable != null && this.RelatedTablesTreeViewAdv.ItemCount > 0)
             {
                 this.RelatedTablesTreeViewAdv.SelectedNode = this.RelatedTablesTreeViewAdv.Root.Children[0];
