@@ -90,7 +90,8 @@ namespace DorbeVo.DataDictionary.Design
 
                 // Strings are caught here before the IEnumerable checks, since string is itself
                 // enumerable.
-                if (value is string) {
+                Type nullType = NullPropertyType(context, value);
+                if (value is string || nullType == typeof(string)) {
                     bool first = false;
                     System.Text.StringBuilder result = new System.Text.StringBuilder();
                     foreach (T item in entities) {
@@ -101,7 +102,9 @@ namespace DorbeVo.DataDictionary.Design
                     }
                     CloseContext();
                     return result.ToString();
-                } else if (value is IEnumerable<string>) {
+                } else if (value is IEnumerable<string> || (nullType != null
+                        && typeof(IEnumerable<string>).IsAssignableFrom(nullType)
+                        && nullType.IsAssignableFrom(typeof(List<string>)))) {
                     List<string> result = new List<string>();
                     foreach (T item in entities) {
                         result.Add(item.Name);
@@ -117,10 +120,17 @@ namespace DorbeVo.DataDictionary.Design
                     return result;
                 }
             }
-            // Also reached when value was null or of a type handled by none of the branches above,
-            // so the dialog result is discarded there.
+            // Also reached when value was null for a property type, or of a type, handled by none
+            // of the branches above, so the dialog result is discarded there.
             CloseContext();
             return base.EditValue(context, provider, value);
+        }
+
+        private static Type NullPropertyType(ITypeDescriptorContext context, object value)
+        {
+            if (value != null || context == null || context.PropertyDescriptor == null)
+                return null;
+            return context.PropertyDescriptor.PropertyType;
         }
     }
 }
