@@ -253,7 +253,7 @@ namespace DorbeVo.DataDictionary.Design
             // so that each join can pick out its own.
             foreach (IColumn c in projectedColumns)
             {
-                if (c.Table == table)
+                if (c != null && c.Table == table)
                 {
                     // Example: at indent 1 (after the increment) the "P" is padded to 31
                     // characters.
