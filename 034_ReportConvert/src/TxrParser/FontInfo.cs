@@ -45,7 +45,7 @@ namespace ReportConvert.TxrParser
             }
             if (Style != null) {
                 style = FontStyle.Regular;
-                if ((Style.Value & FontInfo.Bold) != 0) {
+                if ((Style.Value & (FontInfo.Italic - 1)) >= FontInfo.Bold) {
                     style |= FontStyle.Bold;
                 }
                 if ((Style.Value & FontInfo.Italic) != 0) {
