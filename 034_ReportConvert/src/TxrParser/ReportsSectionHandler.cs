@@ -34,11 +34,11 @@ namespace ReportConvert.TxrParser
                     // on to stop a malformed header.
                     analyzer.AssertIdentToken(StandardTokenId.TK_REPORT);
                     // key, if target RTF only
-                    if (analyzer.MatchToken(Tokens.OpenRnd) && analyzer.MatchToken(Tokens.String))
+                    if (analyzer.MatchToken(Tokens.OpenRnd))
                     {
-                        // The closing bracket is asserted only when an opening bracket and a
-                        // string were both matched. An opening bracket followed by anything else
-                        // is left unclosed here.
+                        // The key string inside the brackets is optional; the closing bracket is
+                        // asserted whenever an opening bracket was matched.
+                        analyzer.MatchToken(Tokens.String);
                         analyzer.AssertToken(Tokens.CloseRnd);
                     }
                     // prameters
@@ -512,8 +512,10 @@ namespace ReportConvert.TxrParser
         // parse report control fields.
         private void ParseControls(LexAnalyzer analyzer, IParseListener listener)
         {
-            while (analyzer.MatchToken(Tokens.EndOfLine))
+            bool blankLine = false;
+            while (blankLine || analyzer.MatchToken(Tokens.EndOfLine))
             {
+                blankLine = false;
                 if (analyzer.MatchIdentToken(StandardTokenId.TK_GROUP))
                 {
                     ParseControlAttribs(analyzer, listener, ReportControl.Group);
@@ -569,13 +571,14 @@ namespace ReportConvert.TxrParser
                 }
                 else if (analyzer.MatchToken(Tokens.EndOfLine))
                 {
+                    blankLine = true;
                     continue;
                 }
                 else
                 {
                     break;
                 }
-            } // END while (analyzer.MatchToken(Tokens.EndOfLine))
+            } // END while (blankLine || analyzer.MatchToken(Tokens.EndOfLine))
         }
 
 
