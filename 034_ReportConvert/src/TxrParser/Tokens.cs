@@ -229,7 +229,7 @@ namespace ReportConvert.TxrParser
     			// A dot followed by a digit is read as a number with the dot dropped, so ".5"
     			// gives 5; a second dot gives DotDot.
     			if (Match('.')) {
-    				if (Match(IsDigit)) {
+    				if (GetCurrentChar() != -1 && IsDigit((char)GetCurrentChar())) {
     					ScanNumber();
     				} else if (Match('.')) {
     					m_token.Type = Tokens.DotDot;
@@ -319,7 +319,7 @@ namespace ReportConvert.TxrParser
     					m_token.Type = Tokens.EndOfLine;
     					m_columnIndex = 0;
     					m_rowIndex++;
-    				} else if (Match('\0') || Match((char)26)) {
+    				} else if (Match('\0') || Match((char)26) || GetCurrentChar() == -1) {
     					m_token.Type = Tokens.EndOfFile;
     				} else {
     					m_token.Type = Tokens.Unknown;
