@@ -238,7 +238,7 @@ namespace Clarion.Controls
                         // Setting choicefeq copies the chosen radio's value into the USE variable.
                         // An unknown ID, or a group with no USE, leaves the variable unchanged.
                         case EProp.choicefeq:
-
+                            processed = true;
                             RADIO ctrl =  (RADIO)FindByID(ival);
                             if (ctrl != null)
                             {
