@@ -708,7 +708,7 @@ namespace Clarion.Controls.Reports
                     // uses the text width.
                     if(area.Width!=0) w = (float)(area.Width);
                     
-                    RectangleF bg = new RectangleF(pt.X, pt.Y, w, area.Height);
+                    RectangleF bg = new RectangleF(area.Left, pt.Y, w, area.Height);
                     FillBack(gr, bg, extent);
                     // The clip is set before any transform, so it is in page coordinates and
                     // limits drawing to the unrotated background box.
