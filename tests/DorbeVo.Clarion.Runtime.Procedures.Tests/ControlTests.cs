@@ -158,6 +158,16 @@ namespace DorbeVo.Clarion.Runtime.Procedures.Tests
             }
         }
 
+        [Fact]
+        public void WindowStringGivesBackTheAlignmentOffsetItWasSet()
+        {
+            global::Clarion.Controls.Windows.WINDOW window = new global::Clarion.Controls.Windows.WINDOW("Totals");
+            global::Clarion.Controls.Windows.STRING total = new global::Clarion.Controls.Windows.STRING("Total");
+            window.ClaControls.Add(total);
+            total[(int)global::Clarion.Controls.EProp.rightoffset] = 12;
+            Assert.Equal(12, total[(int)global::Clarion.Controls.EProp.rightoffset]);
+        }
+
         private static bool HasDarkPixel(Bitmap bmp, Rectangle r)
         {
             for (int x = r.Left; x < r.Right; x++)

@@ -139,6 +139,110 @@ namespace DorbeVo.Clarion.Runtime.Procedures.Tests
             }
         }
 
+        [Fact]
+        public void WithPriorWithoutAValueTakesThePriorDetailToTheNextPage()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "procs-report-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            try
+            {
+                REPORT report = new REPORT("Totals");
+                DETAIL line = new DETAIL();
+                STRING lineText = new STRING("Order line");
+                DETAIL total = new DETAIL();
+                STRING totalText = new STRING("Total");
+                report.ClaControls.Add(line);
+                line.ClaControls.Add(lineText);
+                report.ClaControls.Add(total);
+                total.ClaControls.Add(totalText);
+                report.THOUS = true;
+                report.AT = new ClaAT(500, 1000, 7500, 4000);
+                line.AT = new ClaAT(0, 0, 7500, 300);
+                lineText.AT = new ClaAT(0, 0, 3000, 250);
+                total.AT = new ClaAT(0, 0, 7500, 300);
+                totalText.AT = new ClaAT(0, 0, 3000, 250);
+                // WITHPRIOR with no value keeps the total with one detail before it.
+                total.WITHPRIOR = new ClaIntVal();
+                PrintPreviewFileQueue preview = new PrintPreviewFileQueue();
+                report[(int)EProp.preview] = preview;
+                report[(int)EProp.tempnamefunc] = (MetaNameProc)(page => Path.Combine(dir, "page" + page + ".png"));
+
+                RTLProcs.OPEN(report);
+                // 13 lines fill the first page, so the total and the 13th line go on to the second.
+                for (int i = 1; i <= 13; i++)
+                    RTLProcs.PRINT(line);
+                RTLProcs.PRINT(total);
+                RTLProcs.CLOSE(report);
+
+                Assert.Equal(2, preview.__RECORDS());
+                using (Bitmap page1 = new Bitmap(Path.Combine(dir, "page1.png")))
+                using (Bitmap page2 = new Bitmap(Path.Combine(dir, "page2.png")))
+                {
+                    float dpi = page1.HorizontalResolution;
+                    Func<int, int> px = thou => (int)(thou * dpi / 1000);
+                    Func<int, Rectangle> slot = n => new Rectangle(px(500), px(1000 + n * 300), px(3000), px(250));
+                    Assert.True(Inked(page1, slot(11)));
+                    Assert.False(Inked(page1, slot(12)));
+                    Assert.True(Inked(page2, slot(1)));
+                }
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
+        public void RoundBoxAndRotatedPageNumberAreDrawnWhereTheyArePlaced()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "procs-report-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            try
+            {
+                REPORT report = new REPORT("Boxes");
+                HEADER header = new HEADER();
+                DETAIL detail = new DETAIL();
+                FOOTER footer = new FOOTER();
+                STRING pageNo = new STRING(new CObjectPicture("@n3"));
+                report.ClaControls.Add(header);
+                report.ClaControls.Add(detail);
+                report.ClaControls.Add(footer);
+                footer.ClaControls.Add(pageNo);
+                report.THOUS = true;
+                report.AT = new ClaAT(500, 2000, 7500, 4000);
+                header.AT = new ClaAT(500, 400, 7500, 1500);
+                detail.AT = new ClaAT(0, 0, 7500, 300);
+                footer.AT = new ClaAT(500, 6200, 7500, 1000);
+                pageNo.AT = new ClaAT(6000, 0, 1000, 1000);
+                // a page number turned a quarter round, drawn once the page is done
+                pageNo.PAGENO = true;
+                pageNo.ANGLE = 900;
+                PrintPreviewFileQueue preview = new PrintPreviewFileQueue();
+                report[(int)EProp.preview] = preview;
+                report[(int)EProp.tempnamefunc] = (MetaNameProc)(page => Path.Combine(dir, "page" + page + ".png"));
+
+                RTLProcs.OPEN(report);
+                RTLProcs.SETTARGET(header);
+                RTLProcs.ROUNDBOX(0, 0, 2000, 1000, -1);
+                RTLProcs.SETTARGET((IClaControlContainer)null);
+                RTLProcs.PRINT(detail);
+                RTLProcs.CLOSE(report);
+
+                using (Bitmap page = new Bitmap(Path.Combine(dir, "page1.png")))
+                {
+                    float dpi = page.HorizontalResolution;
+                    Func<int, int> px = thou => (int)(thou * dpi / 1000);
+                    // the outline turns round the top left corner of the box
+                    Assert.True(Inked(page, new Rectangle(px(500), px(400), px(60), px(80))), "corner");
+                    Assert.True(Inked(page, new Rectangle(px(6500), px(6200), px(1000), px(1000))), "page number");
+                }
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
         private static bool Inked(Bitmap bmp, Rectangle r)
         {
             for (int x = r.Left; x < r.Right; x++)
