@@ -80,6 +80,43 @@ namespace DorbeVo.Clarion.Runtime.Procedures.Tests
         }
 
         [Fact]
+        public void AdapterFillOfAFileThatIsNotOpenThrows()
+        {
+            CustomerFile f = Customers();
+            ClaFileDataAdapter adapter = new ClaFileDataAdapter(f);
+            RTLProcs.CLOSE(f);
+            Assert.Throws<DataException>(() => adapter.Fill(new DataTable("Customer")));
+        }
+
+        [Fact]
+        public void AdapterUpdateOfARecordDeletedElsewhereFailsAndLeavesTheOthers()
+        {
+            CustomerFile f = Customers();
+            ClaFileDataAdapter adapter = new ClaFileDataAdapter(f);
+            DataSet ds = new DataSet();
+            adapter.Fill(ds);
+
+            // another station deletes Bob
+            f.RECORD.ID = 3;
+            RTLProcs.GET(f, f.IdKey);
+            RTLProcs.DELETE(f);
+            Assert.Equal(0, RTLProcs.ERRORCODE());
+
+            foreach (DataRow row in ds.Tables[0].Rows)
+                if (row["Name"].ToString().Trim() == "Bob")
+                    row["Name"] = "Robert";
+            DBConcurrencyException ex = Assert.Throws<DBConcurrencyException>(() => adapter.Update(ds));
+            Assert.Equal(ErrData.recordNotFound, ex.InnerException.Data["CODE"]);
+
+            List<string> rows = new List<string>();
+            RTLProcs.SET(f.IdKey);
+            for (RTLProcs.NEXT(f); RTLProcs.ERRORCODE() == 0; RTLProcs.NEXT(f))
+                rows.Add(f.RECORD.ID + ":" + f.RECORD.Name.ToString().Trim());
+            Assert.Equal(new[] { "5:alice", "7:Charlie" }, rows);
+            RTLProcs.CLOSE(f);
+        }
+
+        [Fact]
         public void ClearOfARecordClearsItsGroupsFields()
         {
             CustomerWithAddress rec = new CustomerWithAddress { ID = 1 };
