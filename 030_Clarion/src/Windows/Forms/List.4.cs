@@ -1087,9 +1087,9 @@ namespace Clarion.Windows.Forms
                 m_lastFullyVisibleRow = FirstVisibleRow + m_fullyVisibleRowCount - 1;
                 m_lastFullyVisibleDataRow = Math.Min(RowCount - 1, m_lastFullyVisibleRow);
 
-                // This is last minus first, with no +1. Example: first 5, last data row 9 gives 4.
-                m_visibleDataRowCount = Math.Max(0, m_lastVisibleDataRow - FirstVisibleRow);
-                m_fullyVisibleDataRowCount = Math.Max(0, m_lastFullyVisibleDataRow - FirstVisibleRow);
+                // This is last minus first, plus one. Example: first 5, last data row 9 gives 5.
+                m_visibleDataRowCount = Math.Max(0, m_lastVisibleDataRow - FirstVisibleRow + 1);
+                m_fullyVisibleDataRowCount = Math.Max(0, m_lastFullyVisibleDataRow - FirstVisibleRow + 1);
             }
 
             // Called even when no row changed so that a horizontal-only move is still scrolled.
