@@ -1,7 +1,11 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading;
+using System.Windows.Forms;
 using Clarion;
+using Clarion.RTL;
+using Clarion.Windows.Forms;
 using Xunit;
 
 namespace DorbeVo.Clarion.Runtime.Procedures.Tests
@@ -116,6 +120,80 @@ namespace DorbeVo.Clarion.Runtime.Procedures.Tests
             Assert.Equal(startedId, idInside);
             Assert.Equal("Customers", passed);
             Assert.NotEqual(startedId, RTLProcs.THREAD());
+        }
+
+        [Fact]
+        public void WaitForTheLastThreadEndsWhenAStartedThreadFinishes()
+        {
+            // The started procedure ends at about the time the waiting thread begins to wait; the
+            // wait must end every time, however the two meet.
+            Random random = new Random(1);
+            for (int i = 0; i < 3000; i++)
+            {
+                int spin = random.Next(0, 3000);
+                Thread waiter = new Thread(delegate()
+                {
+                    CThreadSupport.RegisterThread(Thread.CurrentThread);
+                    RTLProcs.START(delegate { Thread.SpinWait(spin); });
+                    CThreadSupport.WaitLastThread();
+                    CThreadSupport.UnRegisterThread(Thread.CurrentThread);
+                });
+                waiter.IsBackground = true;
+                waiter.Start();
+                Assert.True(waiter.Join(5000), "no wake-up at run " + i);
+            }
+        }
+
+        [Fact]
+        public void UntypedValuesCastToPackedDecimalsArePacked()
+        {
+            // Every source, an unset one and a char too, gives a PDECIMAL target its Packed kind.
+            ClaDecimal empty = (ClaDecimal)RTLSupport.CastObjectToTypedObject(null, "PDECIMAL");
+            ClaDecimal seven = (ClaDecimal)RTLSupport.CastObjectToTypedObject('7', "PDECIMAL");
+            Assert.Equal(ClaDecimal.EDecimalKind.Packed, empty.Kind);
+            Assert.Equal(ClaDecimal.EDecimalKind.Packed, seven.Kind);
+            Assert.Equal(7m, (decimal)seven);
+        }
+
+        private class KeyList : List
+        {
+            public void Key(Keys key)
+            {
+                OnKeyDown(new KeyEventArgs(key));
+            }
+        }
+
+        [Fact]
+        public void NewRowLeftBackwardsPastReadOnlyColumnsIsPosted()
+        {
+            System.Data.DataTable table = new System.Data.DataTable("Orders");
+            table.Columns.Add("Id", typeof(int));
+            table.Columns.Add("Customer", typeof(string));
+            table.Rows.Add(1, "Alpha");
+            using (Form form = new Form())
+            {
+                Button ok = new Button();
+                form.Controls.Add(ok);
+                KeyList list = new KeyList();
+                list.Dock = DockStyle.Fill;
+                list.AllowAddRows = true;
+                list.AllowEditRows = true;
+                list.DataSource = table;
+                form.Controls.Add(list);
+                form.Show();
+                Application.DoEvents();
+                ((BaseDataListColumn)list.Columns[0]).ReadOnly = true;
+
+                // Insert edits the new row's Customer; leaving it for another control goes
+                // backwards, where only the read-only Id lies, and ends the add with the row posted.
+                list.Key(Keys.Insert);
+                Entry editor = list.Controls.OfType<Entry>().Single();
+                editor.Text = "Bravo";
+                ok.Focus();
+                Application.DoEvents();
+                Assert.Equal(2, table.Rows.Count);
+                Assert.Equal("Bravo", table.Rows[1]["Customer"]);
+            }
         }
     }
 }
