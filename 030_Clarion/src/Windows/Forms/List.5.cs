@@ -666,7 +666,7 @@ namespace Clarion.Windows.Forms
 						{
 							// A negative slot means the row lies above the buffer; shifting by the
 							// shortfall brings it to slot 0.
-							Scroll(delta);
+							shift = delta;
 							delta = 0;
 						}
 						else if (delta > (m_buffer.Count - 1))
