@@ -28,6 +28,8 @@ namespace CWBuildTasksTests
         /// <summary>Builds a referenced project the way its Build target would.</summary>
         public Func<string, ITaskItem[]> Build;
         public readonly List<string> Built = new List<string>();
+        /// <summary>The target whose outputs the referenced project hands back.</summary>
+        public string Target = "Build";
 
         public bool BuildProjectFile(string projectFileName, string[] targetNames, IDictionary globalProperties, IDictionary targetOutputs)
         {
@@ -35,7 +37,7 @@ namespace CWBuildTasksTests
             ITaskItem[] outputs = Build == null ? null : Build(projectFileName);
             if (outputs == null)
                 return false;
-            targetOutputs["Build"] = outputs;
+            targetOutputs[Target] = outputs;
             return true;
         }
     }
@@ -163,6 +165,49 @@ namespace CWBuildTasksTests
             Assert.Equal(new[] { Path.Combine(libDir, "Util.cwproj") }, engine.Built);
             Assert.Contains("link\t" + Path.Combine(libDir, "Util.lib"), File.ReadAllText(cw.OutputFile));
             Assert.True(File.Exists(Path.Combine(dir, "Util.dll")));
+        }
+
+        [Fact]
+        public void CWLinksAReferencesOutputNameFromALaterGroupAndBuildsWhenItHandsBackNoBuildOutput()
+        {
+            File.WriteAllText(Path.Combine(dir, "app.clw"), "  PROGRAM\n  CODE\n");
+            string util = Path.Combine(dir, "Util.cwproj");
+            File.WriteAllText(util, "<Project><PropertyGroup><Configuration>Debug</Configuration></PropertyGroup>" +
+                "<PropertyGroup><OutputName>UtilLib</OutputName></PropertyGroup></Project>");
+            Engine engine = new Engine();
+            CW cw = NewCW(engine, "App", "app.clw");
+            cw.NoDependency = "true";
+            cw.References = new ITaskItem[] { new TaskItem(util) };
+
+            Assert.True(cw.Execute(), string.Join("\n", engine.Errors));
+            Assert.Contains("link\tUtilLib.lib", File.ReadAllText(cw.OutputFile));
+
+            // built first, its outputs under another target than Build, its references always copied
+            engine = new Engine { Target = "Make", Build = p => new ITaskItem[] { new TaskItem(Path.Combine(dir, "Util.dll")), new TaskItem(Path.Combine(dir, "Util.lib")) } };
+            cw = NewCW(engine, "App", "app.clw");
+            cw.References = new ITaskItem[] { new TaskItem(util, new Dictionary<string, string> { { "CopyReferencesToOutputDirectory", "Always" } }) };
+
+            Assert.True(cw.Execute(), string.Join("\n", engine.Errors));
+            Assert.Equal(new[] { util }, engine.Built);
+        }
+
+        [Fact]
+        public void CWDllTargetWithoutAProjectNameHandsBackItsImportLibraryFromTheCurrentFolder()
+        {
+            File.WriteAllText(Path.Combine(dir, "lib.clw"), "  MEMBER\n");
+            Engine engine = new Engine();
+            CW cw = new CW { BuildEngine = engine, Sources = new ITaskItem[] { new TaskItem("lib.clw") }, TargetName = "Lib1", TargetType = "Library", RedirectionFile = dir, ConfigDir = config };
+            string cwd = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = dir;
+            try
+            {
+                Assert.True(cw.Execute(), string.Join("\n", engine.Errors));
+            }
+            finally
+            {
+                Environment.CurrentDirectory = cwd;
+            }
+            Assert.Equal(Path.Combine(dir, "Lib1.lib"), cw.LibFile);
         }
 
         [Fact]

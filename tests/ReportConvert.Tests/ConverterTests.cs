@@ -128,6 +128,26 @@ public class ConverterTests
         Assert.Equal(SummaryRunning.Group, ((XRLabel)report.Bands[BandKind.GroupFooter].Controls.Single()).Summary.Running);
     }
 
+    [Fact]
+    public void AKeylessReportBracketABlankLineInABandAndTrailingSpacesConvertAndNormalWeightsStayRegular()
+    {
+        string dir, dct = CustomerDictionary(out dir);
+        string txr = Path.Combine(dir, "OLD.TXR");
+        File.WriteAllText(txr, string.Join("\r\n", "[LIBRARY]", "  VERSION(1)", "", "[REPORTS]", "Customers REPORT(),AT(1000,1000,6000,9000)",
+            "  DETAIL,AT(1000,1500,6000,300)", "    STRING('Plain'),AT(0,0,2000,200),FONT('Arial',10,,400)", "",
+            "    STRING('Semi'),AT(2000,0,2000,200),FONT('Arial',10,,600)", "    STRING('Strong'),AT(4000,0,2000,200),FONT('Arial',10,,700)", "  END", "  END  "));
+        string newLib = null;
+
+        Assert.True(new Converter().Convert(txr, dct, false, ref newLib));
+
+        XtraReport report;
+        using (var ms = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(ReportLibrary.Load(newLib, null).LibraryItems.Single().Report)))
+            report = XtraReport.FromStream(ms, true);
+        Assert.Equal(new[] { "Plain", "Semi", "Strong" }, report.Bands[BandKind.Detail].Controls.Cast<XRControl>().Select(c => c.Text));
+        // the controls' fonts: only a weight of 700 or more is bold
+        Assert.Equal(new[] { false, false, true }, new[] { 400, 600, 700 }.Select(w => new ReportConvert.TxrParser.FontInfo { Style = w }.ToFont().Bold));
+    }
+
     // the table's data file, written by a program compiled with clc
     static void WriteCustomers(string dir, string first, string second)
     {
