@@ -130,6 +130,18 @@ namespace DorbeVo.DataDictionary.Design.Tests
         }
 
         [Fact]
+        public void Dialogs_ReturnTheSelectionTheyOpenWithWhenAccepted()
+        {
+            IKey key = Drive.Dialog(() => SelectKeyDialog.Select(s.Dct, s.Customer, s.CusNameKey), form => Drive.Press(form, "_SelectButton"));
+            ITable table = Drive.Dialog(() => SelectTableDialog.Select(s.Dct, null, null, null, s.Product), form => Drive.Press(form, "_SelectButton"));
+            // With a parent the dialog opens on the Related Tables tab and its first relation.
+            ITable related = Drive.Dialog(() => SelectTableDialog.Select(s.Dct, s.Customer, null, null, null), form => Drive.Press(form, "_SelectButton"));
+            Assert.Same(s.CusNameKey, key);
+            Assert.Same(s.Product, table);
+            Assert.Same(s.Orders, related);
+        }
+
+        [Fact]
         public void SelectTableCollection_MovesThePickedTableAfterTheChosenOnes()
         {
             object[] available = null;
@@ -156,6 +168,19 @@ namespace DorbeVo.DataDictionary.Design.Tests
                 Drive.Press(form, "buttonOk");
             });
             Assert.Equal("CustomerId,Id", result);
+        }
+
+        [Fact]
+        public void TableNameCollectionEditor_FillsAnEmptyTextProperty()
+        {
+            JoinSettings settings = new JoinSettings();
+            FakeContext context = new FakeContext(s.Dct, settings, "Table");
+            object result = Drive.Dialog(() => new ITableNameCollectionTypeEditor().EditValue(context, context, settings.Table), form =>
+            {
+                Drive.Press(form, "buttonAddAll");
+                Drive.Press(form, "buttonOk");
+            });
+            Assert.Equal("Customer,Orders,Product", result);
         }
 
         [Fact]

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Xml.Serialization;
 using Xunit;
@@ -32,6 +33,17 @@ namespace DorbeVo.DataDictionary.Design.Tests
                 new string(' ', 24) + "END\r\n" +
                 " END\r\n";
             Assert.Equal(expected, text);
+        }
+
+        [Fact]
+        public void DataFieldList_MoveBeyondTheEndKeepsEveryField()
+        {
+            DataField a = new DataField(), b = new DataField();
+            DataFieldList fields = new DataFieldList(new List<DataField> { a, b });
+            Assert.False(fields.Move(0, 3));
+            Assert.Equal(new[] { a, b }, fields.StoredData);
+            // A field that is not a container holds no fields.
+            Assert.Equal(0, a.Fields);
         }
 
         [Fact]
