@@ -454,6 +454,8 @@ namespace Clarion.Driver
                 }
             }
             LoadRow(vs, row);
+            if (vs.Rows != null && FindRow(vs, b) >= 0)
+                vs.Pos = FindRow(vs, b);    // the row read is the one PUT and DELETE act on
             Ok();
         }
 

@@ -89,6 +89,26 @@ namespace DorbeVo.Clarion.Runtime.Procedures.Tests
         }
 
         [Fact]
+        public void AdapterUpdateWritesAModifiedRowToItsOwnRecord()
+        {
+            CustomerFile f = Customers();
+            ClaFileDataAdapter adapter = new ClaFileDataAdapter(f);
+            DataSet ds = new DataSet();
+            adapter.Fill(ds);
+            foreach (DataRow row in ds.Tables[0].Rows)
+                if (row["Name"].ToString().Trim() == "Bob")
+                    row["Name"] = "Robert";
+            adapter.Update(ds);
+
+            List<string> rows = new List<string>();
+            RTLProcs.SET(f.IdKey);
+            for (RTLProcs.NEXT(f); RTLProcs.ERRORCODE() == 0; RTLProcs.NEXT(f))
+                rows.Add(f.RECORD.ID + ":" + f.RECORD.Name.ToString().Trim());
+            Assert.Equal(new[] { "3:Robert", "5:alice", "7:Charlie" }, rows);
+            RTLProcs.CLOSE(f);
+        }
+
+        [Fact]
         public void AdapterUpdateOfARecordDeletedElsewhereFailsAndLeavesTheOthers()
         {
             CustomerFile f = Customers();
