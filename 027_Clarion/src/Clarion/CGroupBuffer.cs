@@ -663,17 +663,17 @@ namespace Clarion
         }
         unsafe public float BFloat4_float(int iOffset)
         {
-            int v4 = *(int *)(m_Record + iOffset);
-            if (v4 == 0) return 0;
+            int iBuffer = *(int *)(m_Record + iOffset);
+            if (iBuffer == 0) return 0;
             // Moves the legacy sign from bit 23 back to bit 31.
-            int v6 = (v4 & 0x800000) << 8;
+            int iSign = (iBuffer & 0x800000) << 8;
             // Removes the 2 added to the exponent byte on write, then shifts that byte down one
             // bit into IEEE position. For 0x81000000 this gives 0x3F800000, which is 1.0f.
-            v4 -= 0x02000000;
-            int v7 = (int)((v4 & 0xFF000000L) >> 1);
-            int v8 = (v4 & 0x7FFFFF);
-            int v5 = v6 + v7 + v8;
-            return *(float *)&v5;
+            iBuffer -= 0x02000000;
+            int iExponent = (int)((iBuffer & 0xFF000000L) >> 1);
+            int iMantissa = (iBuffer & 0x7FFFFF);
+            int iBits = iSign + iExponent + iMantissa;
+            return *(float *)&iBits;
         }
 
         public void GetClarion_BFloat8(ref double o, int iOffset)
@@ -685,17 +685,17 @@ namespace Clarion
         {
             unsafe
             {
-                long v4 = *(long *)(m_Record + iOffset);
+                long iBuffer = *(long *)(m_Record + iOffset);
                 // All eight bytes zero decode as 0, which mirrors SetClarion_BFloat4 leaving zero
                 // untouched.
-                if (v4 == 0) return 0;
-                double vb4 = BFloat4_float(iOffset + 4);
+                if (iBuffer == 0) return 0;
+                double BFloat4Part = BFloat4_float(iOffset + 4);
                 // The sign and 11-bit exponent are taken from the upper half decoded as a float
                 // and widened to double. Only the mantissa comes from the low 55 bits, shifted
                 // back down by 3.
-                long v8 = *(long *)(&vb4) & unchecked((long)0xFFF0000000000000);
-                v4 = ((v4 & 0x7FFFFFFFFFFFFF) >> 3) + v8;
-                return *(double *)&v4;
+                long iSignAndExponent = *(long *)(&BFloat4Part) & unchecked((long)0xFFF0000000000000);
+                iBuffer = ((iBuffer & 0x7FFFFFFFFFFFFF) >> 3) + iSignAndExponent;
+                return *(double *)&iBuffer;
             }
         }
 
