@@ -49,8 +49,8 @@ namespace Clarion
         public virtual void __CLA_CopyFrom(object obj)
 		{
 			CQueue q = (CQueue)obj;
-			m_nSorts = (int)q.m_nSorts;
-			m_nChanges = (long)q.m_nChanges;
+			m_nSorts = q.m_nSorts;
+			m_nChanges = q.m_nChanges;
 			m_rec = q.m_rec;
 			int j = 0;
 			// The key objects themselves are shared with the source queue, not copied, so later
@@ -93,7 +93,7 @@ namespace Clarion
 					pos--;
 				// A clone is stored so later edits to the record buffer do not change the stored
 				// entry.
-				IQRecord rec = (IQRecord)__GetRecord().__CLA___Clone();
+				IQRecord rec = __GetRecord().__CLA___Clone();
 				int npos = m_Sorts[0].QAdd(rec, pos);
 				for (int i = 1; i<m_nSorts; i++)
 				{
@@ -165,7 +165,7 @@ namespace Clarion
         private void _Add()
         {
             // Sorted main orders insert by key; otherwise the new record is appended at the end.
-            IQRecord rec = (IQRecord)__GetRecord().__CLA___Clone();
+            IQRecord rec = __GetRecord().__CLA___Clone();
             if (m_Sorts[0].IsSorted())
             {
                 m_nCurPos = m_Sorts[0].QAdd(rec);
@@ -538,7 +538,7 @@ namespace Clarion
 				int nKey = FindMatchKey(keys);
 				CQKey key = null;
 				if (nKey < 0) {
-					key = new CQKey(keys, (ICollection) m_Sorts[0]);
+					key = new CQKey(keys, m_Sorts[0]);
 				}
 				__AuxSort(nKey, key);
 
@@ -555,7 +555,7 @@ namespace Clarion
 				int nKey = FindMatchKey(cf);
 				CQKey key = null;
 				if (nKey < 0) {
-					key = new CQKey(cf, (ICollection) m_Sorts[0]);
+					key = new CQKey(cf, m_Sorts[0]);
 				}
 				__AuxSort(nKey, key);
 

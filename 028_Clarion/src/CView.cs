@@ -83,7 +83,7 @@ namespace Clarion
 				mem.free((*m_claVCBBLK).k);
 				mem.free((*m_claVCBBLK).filter);
 				mem.free((*m_claVCBBLK).order);
-				mem.free((void *)m_claVCBBLK);
+				mem.free(m_claVCBBLK);
 				m_claVCBBLK = null;
 			}
 
@@ -511,7 +511,7 @@ namespace Clarion
 			{
 				IEnumerator oEnum = arrFilesKeys.GetEnumerator();
 
-				sbyte *b1 = (sbyte *)(b + pRtlView->Comps);
+				sbyte *b1 = b + pRtlView->Comps;
 				pClaView->k = (ClaFile **)mem.alloc((uint)(sizeof(ClaFile *) * pRtlView->nCompNum));
 				oEnum.Reset();
 

@@ -83,7 +83,7 @@ namespace Clarion
                 bpsRet[i] = (byte)sRet[i];
             ClaString cStr = new ClaString((ClaString.EStringKind)2);
             cStr.AssignString(bpsRet);
-            return (Object)cStr;
+            return cStr;
         }
 
         public void CleanUpManagedData(Object ManagedObj)

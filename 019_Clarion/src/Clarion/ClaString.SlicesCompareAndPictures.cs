@@ -522,7 +522,7 @@ namespace Clarion
         static public ClaString CastingToClaString(EStringKind eLValueKind, object oRValue)
         {
             if (oRValue == null)
-                return (ClaString)null;
+                return null;
 
             if (!(oRValue is ClaString) ||
                 eLValueKind != ((ClaString)oRValue).m_eKind)

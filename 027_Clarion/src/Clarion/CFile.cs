@@ -230,7 +230,7 @@ namespace Clarion
             ClaMemo* pClaMemo = GetClaMemo(nMemoNum);
 
             if (pClaMemo != null)
-                return (int)pClaMemo->memo_size;
+                return pClaMemo->memo_size;
             return 0;
         }
         
@@ -1340,7 +1340,7 @@ namespace Clarion
                     // Key and memo numbers are assigned from 1 upward in declaration order.
                     // GetKey, GetClaMemo and the negative memo indices in the property calls
                     // depend on this numbering.
-                    pClaFile->k_desc[i] = (ClaKey*)NewClaKey(pFile, pClaFile, pKey, i + 1);
+                    pClaFile->k_desc[i] = NewClaKey(pFile, pClaFile, pKey, i + 1);
                 }
             }
 
@@ -1354,7 +1354,7 @@ namespace Clarion
                 for (int i = 0; i < pClaFile->num_memos; ++i)
                 {
                     RtlMemo* pMemo = (RtlMemo*)(memo_list[i] + (long)pFile);
-                    pClaFile->m_desc[i] = (ClaMemo*)NewClaMemo(pMemo, i + 1);
+                    pClaFile->m_desc[i] = NewClaMemo(pMemo, i + 1);
                 }
             }
 

@@ -1052,7 +1052,7 @@ namespace Clarion
 		{
 			ClaData* p = stackalloc ClaData[1];
 			o.InitParams(p, eClaOp.ViewRESETfile);
-			p->pFile = ((CFile)pFile).GetClaFile();
+			p->pFile = pFile.GetClaFile();
 			ClaCall(p, o, false, true);
 		}
 
@@ -1803,8 +1803,8 @@ namespace Clarion
 							Array oArray = (Array)pTemp;
 							// Array binds take one argument, sParam1, parsed as an integer index.
 							// This matches the BIND1 op chosen for arrays in Bind.
-							int i = (int)int.Parse(new string(p->sParam1));
-							p->sValue = mem.strset(oArray.GetValue((int)i).ToString());
+							int i = int.Parse(new string(p->sParam1));
+							p->sValue = mem.strset(oArray.GetValue(i).ToString());
 						}
 						else
 						{
@@ -1873,7 +1873,7 @@ namespace Clarion
 		{
 			ClaData* p = stackalloc ClaData[1];
 			string s = i.ToUpper().Trim();
-			char t = (char)' ';
+			char t = ' ';
 			Hashtable hashTable = (Hashtable)m_arrBinds[m_arrBinds.Count - 1];
 
 			//check to see which type of object it is and what the bind-key type shoule be

@@ -666,7 +666,7 @@ namespace Clarion
 
 		public static unsafe sbyte* strdup (sbyte *src)
 		{
-            int count = strlen((void*)src);
+            int count = strlen(src);
 			sbyte *block = (sbyte *) alloc ((uint) count+1);
 			if (block != null)
 			{
@@ -770,7 +770,7 @@ namespace Clarion
 			if (src2 != null)
 			{
 				int dst = strlen (src1);
-                int src = strlen((void*)src2) + 1;
+                int src = strlen(src2) + 1;
 				for (int i=0;i<src;i++)
 				{
 					src1[dst] = src2[i];
@@ -809,7 +809,7 @@ namespace Clarion
 			{
 				byte *t_src = (byte *) src;
 				byte *t_dst = (byte *) dst;
-                int count = strlen((void*)t_src) + 1;
+                int count = strlen(t_src) + 1;
 
 				if (t_src > t_dst)
 				{
@@ -1080,7 +1080,7 @@ namespace Clarion
 			if (nAlloc < nSize || nAlloc > BUFFER_MAX_SIZE || s == null)
 			{
 				s = (sbyte*) mem.realloc(s,(uint)nSize);
-				nAlloc = (int) nSize;
+				nAlloc = nSize;
 			}
 		}
 
