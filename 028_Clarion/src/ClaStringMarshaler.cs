@@ -81,7 +81,7 @@ namespace Clarion
             int i;
             for (i = 0; i < iLen; i++)
                 bpsRet[i] = (byte)sRet[i];
-            ClaString cStr = new ClaString((ClaString.EStringKind)2);
+            ClaString cStr = new ClaString(ClaString.EStringKind.CSTRING);
             cStr.AssignString(bpsRet);
             return cStr;
         }
