@@ -185,11 +185,11 @@ public partial class CFileInfo
             pRtlMemo->nAttrs |= (byte)(1);
             if (!pMemo.IsMemo())
             {
-                pRtlMemo->nAttrs |= (byte)(4);
+                pRtlMemo->nAttrs |= CFile.CLA_BLOB_ATTR;
             }
             if (pMemo.IsBinary())
             {
-                pRtlMemo->nAttrs |= (byte)(2);
+                pRtlMemo->nAttrs |= CFile.CLA_BINARY_ATTR;
             }
             // A length of -1 means none was declared, and nSize keeps its zeroed value.
             if (pMemo.GetLength() != -1)
