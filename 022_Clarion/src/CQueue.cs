@@ -479,8 +479,7 @@ namespace Clarion
         private int FindName(string name)
         {
             Type tp = __GetRecord().GetType();
-            int index = FindNameInType(name, tp);
-            return index;
+            return FindNameInType(name, tp);
         }
 
         /// <summary>

@@ -226,8 +226,7 @@ public class CQKey : ArrayList
         // Run length, for example 2 when first is 4 and last is 5.
         int DataLen = last + 1 - first;
 
-        int pos = IndexOf( rec, first, DataLen );
-        return pos;
+        return IndexOf( rec, first, DataLen );
     }
 
     //----------------

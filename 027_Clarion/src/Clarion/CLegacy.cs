@@ -684,8 +684,7 @@ namespace Clarion
 			{
 				case PROP.Key:
 				{
-					CKey pKey = o.GetKey(nIndex);
-					return pKey;
+					return o.GetKey(nIndex);
 				}
 				case PROP.Blob:
 				{
@@ -720,8 +719,7 @@ namespace Clarion
 				case PROP.FieldsFile:
 					// For file properties the reply text is a native file address in decimal,
 					// mapped back to the view's CFile.
-					CFile pFile = o.GetFile(((ClaFile *)int.Parse(new string(p->s2))));
-					return pFile;
+					return o.GetFile(((ClaFile *)int.Parse(new string(p->s2))));
 			}
 
 			p->s2[p->nLen2] = (sbyte)'\0';
