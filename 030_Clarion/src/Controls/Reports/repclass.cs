@@ -464,13 +464,13 @@ namespace Clarion.Controls.Reports
                     // A name parameter that is present but has no compile-time value is an error.
                     if (attr != null && attr.Parameters.Length > 0 && !attr.Parameters[0].HasValue)
                     {
-                        string str4;
-                        CValidateResult result2 = new CValidateResult();
-                        result2.Message = CErr.GetStr(ErrorMsg.MSG_NameMustConst, out str4, new object[0]);
-                        result2.Code = str4;
-                        result2.AttrCol = attr.Col;
-                        result2.AttrLine = attr.Line;
-                        list.Add(result2);
+                        string code;
+                        CValidateResult result = new CValidateResult();
+                        result.Message = CErr.GetStr(ErrorMsg.MSG_NameMustConst, out code, new object[0]);
+                        result.Code = code;
+                        result.AttrCol = attr.Col;
+                        result.AttrLine = attr.Line;
+                        list.Add(result);
                     }
                 }
                 bool headerFound = false;
@@ -483,13 +483,13 @@ namespace Clarion.Controls.Reports
                         {
                             if (footerFound)
                             {
-                                string str;
-                                CValidateResult result3 = new CValidateResult();
-                                result3.Message = CErr.GetStr(ErrorMsg.MSG_FOOTERAlready, out str, new object[0]);
-                                result3.Code = str;
-                                result3.AttrCol = validator.Col;
-                                result3.AttrLine = validator.Line;
-                                list.Add(result3);
+                                string code;
+                                CValidateResult result = new CValidateResult();
+                                result.Message = CErr.GetStr(ErrorMsg.MSG_FOOTERAlready, out code, new object[0]);
+                                result.Code = code;
+                                result.AttrCol = validator.Col;
+                                result.AttrLine = validator.Line;
+                                list.Add(result);
                             }
                             else
                             {
@@ -500,13 +500,13 @@ namespace Clarion.Controls.Reports
                         {
                             if (headerFound)
                             {
-                                string str2;
-                                CValidateResult result3 = new CValidateResult();
-                                result3.Message = CErr.GetStr(ErrorMsg.MSG_HEADERAlready, out str2, new object[0]);
-                                result3.Code = str2;
-                                result3.AttrCol = validator.Col;
-                                result3.AttrLine = validator.Line;
-                                list.Add(result3);
+                                string code;
+                                CValidateResult result = new CValidateResult();
+                                result.Message = CErr.GetStr(ErrorMsg.MSG_HEADERAlready, out code, new object[0]);
+                                result.Code = code;
+                                result.AttrCol = validator.Col;
+                                result.AttrLine = validator.Line;
+                                list.Add(result);
                             }
                             else
                             {
@@ -517,9 +517,9 @@ namespace Clarion.Controls.Reports
                     resultArray = validator.Validate();
                     if (resultArray != null)
                     {
-                        foreach (CValidateResult result5 in resultArray)
+                        foreach (CValidateResult result in resultArray)
                         {
-                            list.Add(result5);
+                            list.Add(result);
                         }
                     }
                 }
@@ -734,13 +734,13 @@ namespace Clarion.Controls.Reports
                 // One extra tile in each direction covers any partial remainder. Tiles that
                 // overrun the area are clipped, and the source rectangle is cut by the same amount
                 // converted back to image pixels, so the image is cropped rather than squeezed.
-                int width = (int)(area.Width / origSize.Width) + 1;
-                int num2 = (int)(area.Height / origSize.Height) + 1;
-                for (int num4 = 0; num4 < width; num4++)
+                int tilesAcross = (int)(area.Width / origSize.Width) + 1;
+                int tilesDown = (int)(area.Height / origSize.Height) + 1;
+                for (int column = 0; column < tilesAcross; column++)
                 {
-                    for (int num6 = 0; num6 < num2; num6++)
+                    for (int row = 0; row < tilesDown; row++)
                     {
-                        RectangleF drawRect = new RectangleF((float)area.X + origSize.Width * (float)num4, (float)area.Y + origSize.Height * (float)num6, origSize.Width, origSize.Height);
+                        RectangleF drawRect = new RectangleF((float)area.X + origSize.Width * (float)column, (float)area.Y + origSize.Height * (float)row, origSize.Width, origSize.Height);
                         SizeF drawSize = origSize;
                         if (drawRect.Bottom > (float)area.Bottom)
                         {
@@ -877,8 +877,8 @@ namespace Clarion.Controls.Reports
         {
             if (blob is ClaString)
             {
-                ClaString string2 = (ClaString)blob;
-                byte[] b = string2.GetBytes();
+                ClaString claString = (ClaString)blob;
+                byte[] b = claString.GetBytes();
                 // An empty blob leaves the current image unchanged, and anything other than a
                 // ClaString is ignored.
                 if (b.Length == 0)
@@ -894,15 +894,15 @@ namespace Clarion.Controls.Reports
 
         protected void FromString(string str)
         {
-            ClaString string2;
+            ClaString claString;
             MemoryStream stream;
             byte[] buffer;
             if (str == null)
             {
                 return;
             }
-            string2 = new ClaString(str);
-            buffer = string2.GetBytes();
+            claString = new ClaString(str);
+            buffer = claString.GetBytes();
             stream = new MemoryStream(buffer);
             this.m_img = Image.FromStream(stream);
         }
@@ -911,7 +911,7 @@ namespace Clarion.Controls.Reports
         {
             MemoryStream stream;
             byte[] buffer;
-            ClaString string2;
+            ClaString claString;
             if (this.m_img == null)
             {
                 return "";
@@ -921,9 +921,9 @@ namespace Clarion.Controls.Reports
             // GetBuffer returns the whole internal buffer, which can be longer than the data
             // written.
             buffer = stream.GetBuffer();
-            string2 = new ClaString();
-            string2.AssignString(buffer);
-            return ((object)string2).ToString();
+            claString = new ClaString();
+            claString.AssignString(buffer);
+            return ((object)claString).ToString();
         }
 
         /// <summary>
@@ -1009,30 +1009,30 @@ namespace Clarion.Controls.Reports
                 }
                 if (this.RedFile != null && this.RedType != (Type)null)
                 {
-                    MethodInfo info2 = this.RedType.GetMethod("Exists");
-                    bool flag = (bool)info2.Invoke(this.RedFile, new object[] { file, "." });
-                    if (flag)
+                    MethodInfo existsMethod = this.RedType.GetMethod("Exists");
+                    bool exists = (bool)existsMethod.Invoke(this.RedFile, new object[] { file, "." });
+                    if (exists)
                     {
-                        string str2 = null;
-                        MethodInfo info = this.RedType.GetMethod("OpenName");
+                        string openName = null;
+                        MethodInfo openNameMethod = this.RedType.GetMethod("OpenName");
                         try
                         {
-                            str2 = (string)info.Invoke(this.RedFile, new object[] { file, "." });
+                            openName = (string)openNameMethod.Invoke(this.RedFile, new object[] { file, "." });
                         }
                         catch
                         {
                         }
-                        if (str2 != null)
+                        if (openName != null)
                         {
-                            return str2;
+                            return openName;
                         }
                     }
                 }
                 string root = Path.GetPathRoot(this.m_File);
                 string directory = Path.GetDirectoryName(this.m_File);
-                string str3 = Path.Combine(root, directory);
-                str3 = Path.Combine(str3, file);
-                return str3;
+                string fullPath = Path.Combine(root, directory);
+                fullPath = Path.Combine(fullPath, file);
+                return fullPath;
             }
 
             
@@ -1079,33 +1079,33 @@ namespace Clarion.Controls.Reports
                     }
                     else
                     {
-                        string str2;
+                        string code;
                         result = new CValidateResult();
                         result.AttrCol = attribute.Col;
                         result.AttrLine = attribute.Line;
-                        result.Message = CErr.GetStr(ErrorMsg.MSG_ImageMustConst, out str2, new object[0]);
-                        result.Code = str2;
+                        result.Message = CErr.GetStr(ErrorMsg.MSG_ImageMustConst, out code, new object[0]);
+                        result.Code = code;
                     }
                     // At most one image error is appended after the base results, in that order.
                     if (result != null)
                     {
-                        CValidateResult[] result2;
+                        CValidateResult[] allResults;
                         if (results == null)
                         {
-                            result2 = new CValidateResult[] { result };
+                            allResults = new CValidateResult[] { result };
                         }
                         else
                         {
-                            result2 = new CValidateResult[results.Length + 1];
+                            allResults = new CValidateResult[results.Length + 1];
                             int i = 0;
                             foreach (CValidateResult item in results)
                             {
-                                result2[i] = item;
+                                allResults[i] = item;
                                 i++;
                             }
-                            result2[i] = result;
+                            allResults[i] = result;
                         }
-                        return result2;
+                        return allResults;
                     }
                 }
                 return results;
@@ -1281,9 +1281,9 @@ namespace Clarion.Controls.Reports
         public void swap()
         {
             int count = this.m_stacked.Count;
-            object obj2 = this.m_stacked[(count - 1)];
+            object top = this.m_stacked[(count - 1)];
             this.m_stacked[(count - 1)] = this.m_stacked[(count - 2)];
-            this.m_stacked[(count - 2)] = obj2;
+            this.m_stacked[(count - 2)] = top;
         }
 
         /// <summary>
