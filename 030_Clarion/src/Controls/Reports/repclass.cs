@@ -128,12 +128,12 @@ namespace Clarion.Controls.Reports
         public override bool Print(ClaGraphics gr)
         {
             Color color = this.GetBKGColor();
-            Color color2 = gr.m_Graphics.GetNearestColor(color);
+            Color nearestColor = gr.m_Graphics.GetNearestColor(color);
             // The graphics are cleared only when this band or one of its ancestors has a colour.
             // Color.Empty means there is no colour anywhere up the chain.
             if (color != Color.Empty)
             {
-                gr.m_Graphics.Clear(color2);
+                gr.m_Graphics.Clear(nearestColor);
             }
             foreach (CRepControl control in this.ClaControls)
             {
@@ -198,14 +198,14 @@ namespace Clarion.Controls.Reports
             // DoSkips runs only after gr is disposed, so the metafile it reworks is complete. It
             // returns the number of pixel rows it removed, and both the height and the background
             // rectangle below subtract that number.
-            int num = report.DoSkips(ref metafile);
+            int skippedRows = report.DoSkips(ref metafile);
             // The band's own area also counts as drawn extent, so a band is never measured smaller
             // than its AT size, even when its controls cover less.
             this.UpdateExtent((this.m_Area.Right - this.m_Area.Left), (this.m_Area.Bottom - this.m_Area.Top));
             // Height is measured from the band's top edge, so Top is added back, and the rows that
             // DoSkips removed from the metafile are taken off. For example, with m_maxy 120, Top
             // 10 and 30 skipped rows, the height is 100.
-            height = (this.m_maxy + this.m_Area.Top) - num;
+            height = (this.m_maxy + this.m_Area.Top) - skippedRows;
             width = this.m_maxx + this.m_Area.Left;
             // The minimum is applied first. A height below MINHEIGHT is raised and the maximum
             // check is skipped, so a MINHEIGHT larger than MAXHEIGHT wins. A MAXHEIGHT of zero
@@ -240,15 +240,15 @@ namespace Clarion.Controls.Reports
             // is carried over, otherwise delayed values would be lost with the first metafile.
             if (backColor != Color.Empty)
             {
-                Rectangle rectangle = new Rectangle(0, 0, this.m_maxx, (this.m_maxy - num));
-                ClaMetafile metafile2 = new ClaMetafile(report.Printer.CreateMeta());
-                ClaGraphics graphics2 = new ClaGraphics(metafile2, false);
-                Graphics graphics3 = graphics2.m_Graphics;
-                graphics3.FillRectangle(new SolidBrush(backColor), rectangle);
-                graphics3.DrawImage(metafile.m_Metafile, new Point(0, 0));
-                graphics3.Dispose();
-                metafile2.m_DelayList = metafile.m_DelayList;
-                return metafile2;
+                Rectangle rectangle = new Rectangle(0, 0, this.m_maxx, (this.m_maxy - skippedRows));
+                ClaMetafile filledMetafile = new ClaMetafile(report.Printer.CreateMeta());
+                ClaGraphics filledGr = new ClaGraphics(filledMetafile, false);
+                Graphics filledGraphics = filledGr.m_Graphics;
+                filledGraphics.FillRectangle(new SolidBrush(backColor), rectangle);
+                filledGraphics.DrawImage(metafile.m_Metafile, new Point(0, 0));
+                filledGraphics.Dispose();
+                filledMetafile.m_DelayList = metafile.m_DelayList;
+                return filledMetafile;
             }
             return metafile;
         }
@@ -320,15 +320,15 @@ namespace Clarion.Controls.Reports
         /// </summary>
         protected override bool SetProperty(EProp prop, object val)
         {
-            bool flag = base.SetProperty(prop, val);
-            if (flag)
+            bool handled = base.SetProperty(prop, val);
+            if (handled)
             {
                 return true;
             }
-            int width = 0;
+            int intValue = 0;
             try
             {
-                width = RTLSupport.CastObjectToInt(val);
+                intValue = RTLSupport.CastObjectToInt(val);
             }
             catch (Exception)
             {
@@ -337,31 +337,31 @@ namespace Clarion.Controls.Reports
             switch (p)
             {
                 case EProp.withprior:
-                    this.m_keepprior = width;
+                    this.m_keepprior = intValue;
                     break;
                 case EProp.withnext:
-                    this.m_keepnext = width;
+                    this.m_keepnext = intValue;
                     break;
                 case EProp.pagebefore:
-                    this.m_pagebefore = width;
+                    this.m_pagebefore = intValue;
                     break;
                 case EProp.pageafter:
-                    this.m_pageafter = width;
+                    this.m_pageafter = intValue;
                     break;
                 case EProp.minwidth:
                     // Size limits are stored in device pixels but set and read in AT units, so
                     // GetProperty converts them back. Rounding may make the value read back differ
                     // slightly from the value set.
-                    this.m_minwidth = this.GetReport().AtToPixelX(width);
+                    this.m_minwidth = this.GetReport().AtToPixelX(intValue);
                     break;
                 case EProp.maxwidth:
-                    this.m_maxwidth = this.GetReport().AtToPixelX(width);
+                    this.m_maxwidth = this.GetReport().AtToPixelX(intValue);
                     break;
                 case EProp.minheight:
-                    this.m_minheight = this.GetReport().AtToPixelY(width);
+                    this.m_minheight = this.GetReport().AtToPixelY(intValue);
                     break;
                 case EProp.maxheight:
-                    this.m_maxheight = this.GetReport().AtToPixelY(width);
+                    this.m_maxheight = this.GetReport().AtToPixelY(intValue);
                     break;
                 default:
                     return false;
@@ -622,8 +622,8 @@ namespace Clarion.Controls.Reports
         
         protected override bool SetProperty(EProp prop, object val)
         {
-            bool flag = (base.SetProperty(prop, val));
-            if (!flag)
+            bool handled = (base.SetProperty(prop, val));
+            if (!handled)
             {
                 EProp p = prop;
                 if (p == EProp.round)
@@ -933,32 +933,32 @@ namespace Clarion.Controls.Reports
         /// </summary>
         private SizeF GetRealAtSz()
         {
-            SizeF sizeF = new SizeF(0.0f, 0.0f);
-            SizeF sizeF2 = new SizeF(0.0f, 0.0f);
+            SizeF atSize = new SizeF(0.0f, 0.0f);
+            SizeF imageSize = new SizeF(0.0f, 0.0f);
             if (this.m_img != null)
             {
-                sizeF2 = ConvertSize(this.m_img.Size, this.m_img.HorizontalResolution, this.m_img.VerticalResolution, this.GetReport().m_DpiX, this.GetReport().m_DpiY);
+                imageSize = ConvertSize(this.m_img.Size, this.m_img.HorizontalResolution, this.m_img.VerticalResolution, this.GetReport().m_DpiX, this.GetReport().m_DpiY);
             }
             if (base.AT != null)
             {
                 if (base.AT.height != -1)
                 {
-                    sizeF.Height = (float)base.AT.height;
+                    atSize.Height = (float)base.AT.height;
                 }
                 if (base.AT.width != -1)
                 {
-                    sizeF.Width = (float)base.AT.width;
+                    atSize.Width = (float)base.AT.width;
                 }
             }
-            if (sizeF.Height == 0f)
+            if (atSize.Height == 0f)
             {
-                sizeF.Height = this.GetReport().PixelToAtY((int)sizeF2.Height);
+                atSize.Height = this.GetReport().PixelToAtY((int)imageSize.Height);
             }
-            if (sizeF.Width == 0f)
+            if (atSize.Width == 0f)
             {
-                sizeF.Width = this.GetReport().PixelToAtX((int)sizeF2.Width);
+                atSize.Width = this.GetReport().PixelToAtX((int)imageSize.Width);
             }
-            return sizeF;
+            return atSize;
         }
 
         protected override object GetProperty(EProp prop)
