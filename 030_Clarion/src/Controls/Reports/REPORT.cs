@@ -1331,11 +1331,11 @@ namespace Clarion.Controls.Reports
 			switch (prop)
 			{
                 case EProp.tempnamefunc:
-                    return (object)m_MetaNameProc;
+                    return m_MetaNameProc;
                 case EProp.flushpagenumfunc:
-                    return (object)m_FlushPageProc;
+                    return m_FlushPageProc;
                 case EProp.text:
-                    return (object)JobName;
+                    return JobName;
                 case EProp.landscape:
                     return LANDSCAPE ? 1 : 0;
                 case EProp.flushpreview:
@@ -1343,7 +1343,7 @@ namespace Clarion.Controls.Reports
                 case EProp.printdocument:
                     return GetPrintDocument();
                 case EProp.nextpageno:
-                    return (object)m_nPageNo;
+                    return m_nPageNo;
                 case EProp.mm:
                     return MM ? 1 : 0;
                 case EProp.thous:

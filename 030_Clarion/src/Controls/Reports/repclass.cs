@@ -67,13 +67,13 @@ namespace Clarion.Controls.Reports
                 return m_Ctrls;
             } }
         public FOOTER Footer { get {
-                return ((FOOTER)(object)this.FindByType(typeof(FOOTER)));
+                return ((FOOTER)this.FindByType(typeof(FOOTER)));
             } }
         public HEADER Header { get {
-                return ((HEADER)(object)this.FindByType(typeof(HEADER)));
+                return ((HEADER)this.FindByType(typeof(HEADER)));
             } }
         public FORM Form { get {
-                return ((FORM)(object)this.FindByType(typeof(FORM)));
+                return ((FORM)this.FindByType(typeof(FORM)));
             } }
 
         // Instance methods
@@ -286,7 +286,7 @@ namespace Clarion.Controls.Reports
         {
             if (this.GetType() == typeof(DETAIL))
             {
-                return ((object)trigger == (object)this);
+                return (trigger == this);
             }
             BREAK parentBreak = this.GetParentBreak();
             if (parentBreak == null)
@@ -309,7 +309,7 @@ namespace Clarion.Controls.Reports
             }
             if (this.Parent != null)
             {
-                return ((CRepControlContainer)(object)this.Parent).GetBKGColor();
+                return ((CRepControlContainer)this.Parent).GetBKGColor();
             }
             return Color.Empty;
         }
@@ -333,8 +333,7 @@ namespace Clarion.Controls.Reports
             catch (Exception)
             {
             }
-            EProp p = prop;
-            switch (p)
+            switch (prop)
             {
                 case EProp.withprior:
                     this.m_keepprior = intValue;
@@ -372,8 +371,7 @@ namespace Clarion.Controls.Reports
         protected override object GetProperty(EProp prop)
         {
             int num;
-            EProp p = prop;
-            switch (p)
+            switch (prop)
             {
                 case EProp.withprior:
                     num = this.m_keepprior;
@@ -400,8 +398,7 @@ namespace Clarion.Controls.Reports
                     num = this.GetReport().PixelToAtY(this.m_maxheight);
                     break;
                 default:
-                    object obj = base.GetProperty(prop);
-                    return obj;
+                    return base.GetProperty(prop);
             }
             return num;
         }
@@ -536,7 +533,7 @@ namespace Clarion.Controls.Reports
         // Static methods
         public static CValidator GetValidator()
         {
-            CSimpleValidator validator = (CSimpleValidator)(object)CRepControl.GetValidator();
+            CSimpleValidator validator = (CSimpleValidator)CRepControl.GetValidator();
             validator.SetType(typeof(BOX));
             return validator;
         }
@@ -625,8 +622,7 @@ namespace Clarion.Controls.Reports
             bool handled = (base.SetProperty(prop, val));
             if (!handled)
             {
-                EProp p = prop;
-                if (p == EProp.round)
+                if (prop == EProp.round)
                 {
                     // Any nonzero value turns rounding on. It is read back as 0 or 1.
                     int num = (RTLSupport.CastObjectToInt(val));
@@ -642,13 +638,11 @@ namespace Clarion.Controls.Reports
 
         protected override object GetProperty(EProp prop)
         {
-            EProp p = prop;
-            if (p == EProp.round)
+            if (prop == EProp.round)
             {
                 return (this.ROUND ? 1 : 0);
             }
-            object obj2 = base.GetProperty(prop);
-            return obj2;
+            return base.GetProperty(prop);
         }
     }
 
@@ -658,7 +652,7 @@ namespace Clarion.Controls.Reports
         // Static methods
         public static CValidator GetValidator()
         {
-            CSimpleValidator validator = (CSimpleValidator)(object)CRepControl.GetValidator();
+            CSimpleValidator validator = (CSimpleValidator)CRepControl.GetValidator();
             validator.SetType(typeof(ELLIPSE));
             return validator;
         }
@@ -795,8 +789,7 @@ namespace Clarion.Controls.Reports
             Rectangle rect = this.m_Area;
             rect.X = 0;
             rect.Y = 0;
-            bool flag = Draw(graphics, this.m_img, rect, this.m_bTiled, this.m_bCentered);
-            return flag;
+            return Draw(graphics, this.m_img, rect, this.m_bTiled, this.m_bCentered);
         }
 
         protected override bool SetProperty(EProp prop, object val)
@@ -807,8 +800,7 @@ namespace Clarion.Controls.Reports
                 // The value is converted to an int before the property is known, so the conversion
                 // applies to every property this class handles.
                 int num = (RTLSupport.CastObjectToInt(val));
-                EProp p = prop;
-                switch (p)
+                switch (prop)
                 {
                     case EProp.tiled:
                         this.TILED = !(num == 0);
@@ -923,7 +915,7 @@ namespace Clarion.Controls.Reports
             buffer = stream.GetBuffer();
             claString = new ClaString();
             claString.AssignString(buffer);
-            return ((object)claString).ToString();
+            return claString.ToString();
         }
 
         /// <summary>
@@ -963,10 +955,7 @@ namespace Clarion.Controls.Reports
 
         protected override object GetProperty(EProp prop)
         {
-            SizeF sizeF;
-            SizeF sizeF2;
-            EProp p = prop;
-            switch (p)
+            switch (prop)
             {
                 case EProp.tiled:
                     return (this.TILED ? 1 : 0);
@@ -978,14 +967,11 @@ namespace Clarion.Controls.Reports
                 case EProp.imageblob:
                     return this.SaveToString();
                 case EProp.height:
-                    sizeF = this.GetRealAtSz();
-                    return (int)sizeF.Height;
+                    return (int)this.GetRealAtSz().Height;
                 case EProp.width:
-                    sizeF2 = this.GetRealAtSz();
-                    return (int)sizeF2.Width;
+                    return (int)this.GetRealAtSz().Width;
             }
-            object obj2 = base.GetProperty(prop);
-            return obj2;
+            return base.GetProperty(prop);
         }
 
         // Nested Types
@@ -1007,7 +993,7 @@ namespace Clarion.Controls.Reports
                 {
                     return file;
                 }
-                if (this.RedFile != null && this.RedType != (Type)null)
+                if (this.RedFile != null && this.RedType != null)
                 {
                     MethodInfo existsMethod = this.RedType.GetMethod("Exists");
                     bool exists = (bool)existsMethod.Invoke(this.RedFile, new object[] { file, "." });
@@ -1050,7 +1036,7 @@ namespace Clarion.Controls.Reports
                     if (attribute.Parameters[0].HasValue)
                     {
                         string str = attribute.Parameters[0].Value.ToString();
-                        if (str.Length > 0 && (object)attribute.Parameters[0].OrigValue != null)
+                        if (str.Length > 0 && attribute.Parameters[0].OrigValue != null)
                         {
                             try
                             {
@@ -1118,7 +1104,7 @@ namespace Clarion.Controls.Reports
         // Static methods
         public static CValidator GetValidator()
         {
-            CSimpleValidator validator = (CSimpleValidator)(object)CRepControl.GetValidator();
+            CSimpleValidator validator = (CSimpleValidator)CRepControl.GetValidator();
             validator.SetType(typeof(LINE));
             return validator;
         }
