@@ -106,7 +106,7 @@ namespace Clarion.Controls
             {
                 // Packs RGB with red in the low byte, e.g. R=255, G=0, B=128 gives 255 + 128*65536
                 // = 8388863.
-                int color = (int)m_PenColor.R + (int)((int)m_PenColor.G) * 256 + (int)((int)m_PenColor.B) * 65536;
+                int color = m_PenColor.R + m_PenColor.G * 256 + m_PenColor.B * 65536;
                 return color;
             }
             set
@@ -136,7 +136,7 @@ namespace Clarion.Controls
 
         Pen GetPen()
         {
-            return new Pen(m_PenColor, (float)m_PenWidth) {DashStyle = m_PenStyle} ;
+            return new Pen(m_PenColor, m_PenWidth) {DashStyle = m_PenStyle} ;
         }
 
         public void LINE(int x, int y, int width, int height)
@@ -176,7 +176,7 @@ namespace Clarion.Controls
             // Angles are in tenths of a degree, counter-clockwise; they are negated because GDI+
             // sweeps clockwise. The integer division drops the fraction, so 455 becomes 45
             // degrees.
-            gr.DrawArc(GetPen(), rect, (float)(-startangle / 10), (float)(-(endangle - startangle) / 10));
+            gr.DrawArc(GetPen(), rect, (-startangle / 10), (-(endangle - startangle) / 10));
         }
 
         public void CHORD(int x, int y, int width, int height, int startangle, int endangle, int fill)
@@ -184,7 +184,7 @@ namespace Clarion.Controls
             Graphics grf = GetGraphics();
             GraphicsPath gp = new GraphicsPath();
             Rectangle rect = new Rectangle(x, y, width, height);
-            gp.AddArc(rect, (float)(-startangle / 10), (float)(-(endangle - startangle) / 10));
+            gp.AddArc(rect, (-startangle / 10), (-(endangle - startangle) / 10));
             gp.CloseFigure();
             grf.DrawPath(GetPen(), gp);
             if (fill != -1)
@@ -292,9 +292,9 @@ namespace Clarion.Controls
         Point getstartpoint(int x, int y, int w, int h, int angle)
         {
             Point pt = new Point(0, 0);
-            double phi = (double)angle * (3.1415926 / 1800.0);
-            int y0 = (int)((double)w * Math.Cos(phi) / 2.0);
-            int y1 = (int)((double)h * Math.Sin(phi) / 2.0);
+            double phi = angle * (3.1415926 / 1800.0);
+            int y0 = (int)(w * Math.Cos(phi) / 2.0);
+            int y1 = (int)(h * Math.Sin(phi) / 2.0);
             pt.X = x + w / 2 + y0;
             pt.Y = y + h / 2 - y1;
             return pt;
@@ -377,7 +377,7 @@ namespace Clarion.Controls
                     // slices are drawn last-to-first below so that front slices overlap back ones.
                     if (e + e < wholevalue)
                     {
-                        pts[1] = getstartpoint(x, y, w, h, -(int)((long)e * 3600L / (long)wholevalue) + 900);
+                        pts[1] = getstartpoint(x, y, w, h, -(int)(e * 3600L / wholevalue) + 900);
                         pts[2].X = pts[1].X;
                         pts[2].Y = pts[1].Y + depth;
                         POLYGON(PointsToArray(pts), colors[n - 1]);
@@ -385,7 +385,7 @@ namespace Clarion.Controls
                     }
                     if (startangle + startangle > wholevalue)
                     {
-                        pts[1] = getstartpoint(x, y, w, h, -(int)((long)startangle * 3600L / (long)wholevalue) + 900);
+                        pts[1] = getstartpoint(x, y, w, h, -(int)(startangle * 3600L / wholevalue) + 900);
                         pts[2].X = pts[1].X;
                         pts[2].Y = pts[1].Y + depth;
                         POLYGON(PointsToArray(pts), colors[0]);
@@ -419,9 +419,9 @@ namespace Clarion.Controls
             // Converts value units to tenths of a degree with long arithmetic to avoid overflow,
             // e.g. 25 of 100 gives 900. It then turns the angle into one measured
             // counter-clockwise from the top.
-            start = (int)((long)start * 3600L / (long)wholevalue);
+            start = (int)(start * 3600L / wholevalue);
             start = -start + 900; /* convert from engineering format */
-            end = (int)((long)end * 3600L / (long)wholevalue);
+            end = (int)(end * 3600L / wholevalue);
             end = -end + 900;
 
             if (depth > 0)
@@ -439,8 +439,8 @@ namespace Clarion.Controls
             if (l < k)
                 l += 3600;
 
-            gr.FillPie(new System.Drawing.SolidBrush(color), rc, (float)(-k / 10), (float)(-(l - k) / 10));
-            gr.DrawPie(GetPen(), rc, (float)(-k / 10), (float)(-(l - k) / 10));
+            gr.FillPie(new System.Drawing.SolidBrush(color), rc, (-k / 10), (-(l - k) / 10));
+            gr.DrawPie(GetPen(), rc, (-k / 10), (-(l - k) / 10));
         }
 
         /// <summary>
@@ -474,10 +474,10 @@ namespace Clarion.Controls
             if (a1 < a0)
                 a1 += 3600;
 
-            path.AddArc(x, y, w, h, (float)(-a0 / 10), (float)(-(a1 - a0) / 10));
+            path.AddArc(x, y, w, h, (-a0 / 10), (-(a1 - a0) / 10));
             path.AddLine(pt1.X, pt1.Y, pt1.X, pt1.Y + depth);
             // The lower arc runs back the other way so that the path closes as one outline.
-            path.AddArc(x, y + depth, w, h, (float)(-a1 / 10), (float)((a1 - a0) / 10));
+            path.AddArc(x, y + depth, w, h, (-a1 / 10), ((a1 - a0) / 10));
             path.AddLine(pt0.X, pt0.Y + depth, pt0.X, pt0.Y);
 
             Graphics gr = GetGraphics();

@@ -114,7 +114,7 @@ namespace Clarion.Controls
 
                     // This clamps the title gap so that the gap plus its margin never exceeds the
                     // box width.
-                    if (((uint)titleWidth + fontHeight) > rect.Width)
+                    if ((titleWidth + fontHeight) > rect.Width)
                     {
                         titleWidth = (uint)(rect.Width - fontHeight);
                     }

@@ -63,7 +63,7 @@ namespace Clarion.Controls.Reports
 
 			// print footer
 			// Create a print record, finish it, and print it with delay on.
-			PrintRecord pr = new PrintRecord((CDETAIL)this.Footer, m_groupfootermeta, m_groupfooterwidth, m_groupfooterheight, rep);
+			PrintRecord pr = new PrintRecord(this.Footer, m_groupfootermeta, m_groupfooterwidth, m_groupfooterheight, rep);
 			// The footer metafile was formatted earlier by FormatFooter; it is handed to the
 			// record and cleared here so it is not reused.
 			pr.delay(this);
@@ -117,7 +117,7 @@ namespace Clarion.Controls.Reports
 				TallyFields(this, ETallyMode.tallypush);
 
 				REPORT rep = GetReport();
-				PrintRecord pout = new PrintRecord((CDETAIL)this.Header, PRFlags.PRFgroupheader | PRFlags.PRFgroupbreak, rep);
+				PrintRecord pout = new PrintRecord(this.Header, PRFlags.PRFgroupheader | PRFlags.PRFgroupbreak, rep);
 				rep.Print(pout);
 			}
 		}

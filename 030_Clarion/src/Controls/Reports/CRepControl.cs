@@ -40,7 +40,7 @@ namespace Clarion.Controls.Reports
                 Clarion.Controls.CValidator.ClaAttribute cnt = FindAttr("USE");
                 Clarion.Controls.CValidator.ClaAttribute use = FindAttr("CNT");
                 // An error is produced only when neither attribute is present.
-                if ((cnt == (Clarion.Controls.CValidator.ClaAttribute)null) && (use == (Clarion.Controls.CValidator.ClaAttribute)null))
+                if ((cnt == null) && (use == null))
                 {
                     res = new Clarion.Controls.CValidateResult();
                     res.AttrCol = m_Col;
@@ -84,7 +84,7 @@ namespace Clarion.Controls.Reports
                             res = res1;
                             break;
                     }
-                    if (res != (Clarion.Controls.CValidateResult)null) break;
+                    if (res != null) break;
                 }
                 return res;
             }
@@ -302,7 +302,7 @@ namespace Clarion.Controls.Reports
             ClaString.GetPictureInfo(pic, out max_len, out has_pt1, out patt);
             // The picture's maximum length is measured as that many '#' characters, which stand in
             // for one fixed-width glyph each.
-            SetStringDefaultSize(ref rect, gr, new string('#',(int) max_len));
+            SetStringDefaultSize(ref rect, gr, new string('#',max_len));
         }
         public void SetStringDefaultSize(ref System.Drawing.Rectangle rect, System.Drawing.Graphics gr,
                                     string text)
@@ -598,7 +598,7 @@ namespace Clarion.Controls.Reports
                     if(COLOR!=null)
                         return COLOR.color;
                     else
-                        return (int)-1;
+                        return -1;
                 }
             }
 
@@ -706,7 +706,7 @@ namespace Clarion.Controls.Reports
                     float w = extent.Width;
                     // The rotated background uses the area's width when one is set, and otherwise
                     // uses the text width.
-                    if(area.Width!=0) w = (float)(area.Width);
+                    if(area.Width!=0) w = area.Width;
                     
                     RectangleF bg = new RectangleF(area.Left, pt.Y, w, area.Height);
                     FillBack(gr, bg, extent);
@@ -720,7 +720,7 @@ namespace Clarion.Controls.Reports
                     // by 360-90 = 270 and 905 also gives 90. The rotation is applied first and the
                     // move to the area centre is appended after it, so the text turns about its
                     // own centre and not about the page origin.
-                    gr.RotateTransform(360-(int)m_nAngle/10);
+                    gr.RotateTransform(360-m_nAngle/10);
                     gr.TranslateTransform(area.X + area.Width/2, area.Y + area.Height/2, 
                                                 System.Drawing.Drawing2D.MatrixOrder.Append);
                 }
@@ -777,7 +777,7 @@ namespace Clarion.Controls.Reports
             // When ptChr is missing, the full length is returned, so the whole text counts as the
             // integer part.
             int index = str.IndexOf(ptChr);
-            if(index!=-1) return (int)index;
+            if(index!=-1) return index;
             return str.Length;
         }
 

@@ -296,7 +296,7 @@ namespace Clarion.Controls.Reports
 				return;
 			}
 
-			PrintRecord pr = new PrintRecord( (CDETAIL) det, 0, this);
+			PrintRecord pr = new PrintRecord( det, 0, this);
 
 			FormatBreaks();
 			Print(pr);
@@ -677,7 +677,7 @@ namespace Clarion.Controls.Reports
 								if (this.m_FormMeta == null)
 								{
 									int n = 0;
-									this.m_FormMeta = this.Form.GetMeta(ref n, ref n, (CMetaGraphics) null);
+									this.m_FormMeta = this.Form.GetMeta(ref n, ref n, null);
 								}
 								this.Form.PaintMeta(this.m_FormMeta, 0, 0, false);
 							}
@@ -848,7 +848,7 @@ namespace Clarion.Controls.Reports
 
 			if (m_PreviewFld == null)
 			{
-				ClaAny var = RTLProcs.WHAT((CQueue) m_Preview, 1);
+				ClaAny var = RTLProcs.WHAT(m_Preview, 1);
 				var.Value = name;
 			}
 			else this.m_PreviewFld.AssignString(name);
@@ -868,7 +868,7 @@ namespace Clarion.Controls.Reports
 			ClaAny fld;
 			if (m_PreviewFld == null)
 			{
-				fld = RTLProcs.WHAT((CQueue) m_Preview, 1);
+				fld = RTLProcs.WHAT(m_Preview, 1);
 
 				fn = fld.Value.ToString().Trim();
 			}
@@ -1173,7 +1173,7 @@ namespace Clarion.Controls.Reports
 			int n = 0;
 
 			if (this.Header != null)
-				this.m_LastHeaderMeta = this.Header.GetMeta(ref n, ref n, (CMetaGraphics) null);
+				this.m_LastHeaderMeta = this.Header.GetMeta(ref n, ref n, null);
 			else this.m_LastHeaderMeta = null;
 		}
 

@@ -734,16 +734,16 @@ namespace Clarion.Controls.Reports
                 {
                     for (int row = 0; row < tilesDown; row++)
                     {
-                        RectangleF drawRect = new RectangleF((float)area.X + origSize.Width * (float)column, (float)area.Y + origSize.Height * (float)row, origSize.Width, origSize.Height);
+                        RectangleF drawRect = new RectangleF(area.X + origSize.Width * column, area.Y + origSize.Height * row, origSize.Width, origSize.Height);
                         SizeF drawSize = origSize;
-                        if (drawRect.Bottom > (float)area.Bottom)
+                        if (drawRect.Bottom > area.Bottom)
                         {
-                            drawSize.Height -= drawRect.Bottom - (float)area.Bottom;
+                            drawSize.Height -= drawRect.Bottom - area.Bottom;
                             drawRect.Height = area.Bottom - drawRect.Y;
                         }
-                        if (drawRect.Right > (float)area.Right)
+                        if (drawRect.Right > area.Right)
                         {
-                            drawSize.Width -= drawRect.Right - (float)area.Right;
+                            drawSize.Width -= drawRect.Right - area.Right;
                             drawRect.Width = area.Right - drawRect.X;
                         }
                         // The source rectangle is in image pixels, so the clipped device size is
@@ -759,8 +759,8 @@ namespace Clarion.Controls.Reports
                 RectangleF rectangle = new RectangleF(0.0f, 0.0f, 0.0f, 0.0f);
                 // A centred image keeps its natural size. When the area is smaller, the offset
                 // goes negative and the image extends past the area.
-                rectangle.X = ((float)((area.Width - origSize.Width) / 2f + (float)area.X));
-                rectangle.Y = ((float)((area.Height - origSize.Height) / 2f + (float)area.Y));
+                rectangle.X = ((float)((area.Width - origSize.Width) / 2f + area.X));
+                rectangle.Y = ((float)((area.Height - origSize.Height) / 2f + area.Y));
                 rectangle.Width = origSize.Width;
                 rectangle.Height = origSize.Height;
                 gr.DrawImage(img, rectangle);
@@ -935,11 +935,11 @@ namespace Clarion.Controls.Reports
             {
                 if (base.AT.height != -1)
                 {
-                    atSize.Height = (float)base.AT.height;
+                    atSize.Height = base.AT.height;
                 }
                 if (base.AT.width != -1)
                 {
-                    atSize.Width = (float)base.AT.width;
+                    atSize.Width = base.AT.width;
                 }
             }
             if (atSize.Height == 0f)

@@ -350,7 +350,7 @@ namespace Clarion.Controls.Windows
 			FormatOutText(gr, m_Text, area, 0, 0);
 
 			ClaFONT font = GetClaFont();
-			Pen pen = new Pen(font.GetColor(), (float)1);
+			Pen pen = new Pen(font.GetColor(), 1);
 			if (m_bCheck)
 			{
 				// Without a mark font, a checked box is drawn as a rectangle crossed by both

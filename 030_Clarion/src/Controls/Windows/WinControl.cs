@@ -61,7 +61,7 @@ namespace Clarion.Controls.Windows
                 // Each set replaces the wrapper, so earlier holders of m_Use keep the old
                 // reference.
                 ClaAny a = new ClaAny();
-                a.Reference = (IClaReference)value;
+                a.Reference = value;
                 m_Use = a;
             }
         }
@@ -705,7 +705,7 @@ namespace Clarion.Controls.Windows
                             // This centres the text between the edges and then shifts it right by
                             // the indent. For example, Left 0, Right 100 and text width 40 give X
                             // = 30 + indent.
-                            innerPt.X = ((float)(area.Right + area.Left) - stringSize.Width) / 2f + m_AlignIndent;
+                            innerPt.X = ((area.Right + area.Left) - stringSize.Width) / 2f + m_AlignIndent;
                             break;
                         case EStrAlign.AL_RIGHT :
                             innerPt.X = area.Right - stringSize.Width - m_AlignIndent;

@@ -844,7 +844,7 @@ namespace Clarion.Windows.Forms
                             }
                             finally
                             {
-                                if (f2 != null) ((IDisposable)f2).Dispose();
+                                if (f2 != null) f2.Dispose();
                             }
                         }
                     }

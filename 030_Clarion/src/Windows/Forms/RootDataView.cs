@@ -164,7 +164,7 @@ namespace Clarion.Windows.Forms
 
 		void IBindingList.ApplySort(PropertyDescriptor property, ListSortDirection direction)
 		{
-			((IBindingList)DataViewAsList).ApplySort(property, direction);
+			DataViewAsList.ApplySort(property, direction);
 			if (m_rootDataView.DataViewManager != null)
 			{
 				System.Data.DataViewSetting setting = m_rootDataView.DataViewManager.DataViewSettings[m_rootDataView.Table];
@@ -323,7 +323,7 @@ namespace Clarion.Windows.Forms
 		{
 			get
 			{
-				return m_rootDataView as IBindingListView;
+				return m_rootDataView;
 			}
 		}
 	}
