@@ -192,7 +192,7 @@ namespace Clarion.Windows.Forms {
 
         [Category("Tree")]
         [Description("The amount of offset to indent each new level of the tree")]
-        [DefaultValue(30)]
+        [DefaultValue(DefaultValues.IndentSize)]
         public int Indent
         {
             get { return m_indent; }
@@ -274,7 +274,7 @@ namespace Clarion.Windows.Forms {
         [Category("Appearance")]
         [TypeConverter(typeof(ImageIndexConverter))]
         [RelatedImageList("OwnerListControl.Images")]
-        [DefaultValue(-1)]
+        [DefaultValue(DefaultValues.NoIcon)]
         public int IconIndex {
 			get { return m_iconIndex; }
 			set {
@@ -332,7 +332,7 @@ namespace Clarion.Windows.Forms {
 
 		[Description]
         [Category("Appearance")]
-		[DefaultValue(-1)]
+		[DefaultValue(DefaultValues.NoStyle)]
 		[TypeConverter(typeof(StyleIndexConverter))]
         public int Style {
 			get { return m_style; }
@@ -346,7 +346,7 @@ namespace Clarion.Windows.Forms {
 
         [Description]
         [Category("Total")]
-        [DefaultValue(-1)]
+        [DefaultValue(DefaultValues.NoStyle)]
         [TypeConverter(typeof(TotalStyleIndexConverter))]
         public int TotalStyle
         {
@@ -382,7 +382,7 @@ namespace Clarion.Windows.Forms {
 
 		[Description]
         [Category("Appearance")]
-        [DefaultValue(-1)]
+        [DefaultValue(DefaultValues.NoStyle)]
 		[TypeConverter(typeof(StyleIndexConverter))]
 		public int AlternatingStyle {
 			get { return m_alternatingStyle; }
@@ -568,7 +568,7 @@ namespace Clarion.Windows.Forms {
             int colStyle;
             ListTotalStyle cs;
             if (UseTotalStyle) {
-                colStyle = -1;
+                colStyle = DefaultValues.NoStyle;
                 if (this.OwnerListControl.UseSameTotalStyles)
                 {
                     if (this.OwnerListControl.AlternateColumnTotalStyle && styleAlternated)
@@ -853,7 +853,7 @@ namespace Clarion.Windows.Forms {
 
         internal override BaseListColumn GetColumnFromPoint(Point p, out ListHitTestType hitTest, out int rowIndex) {
             BaseListColumn result = null;
-            rowIndex = -1;
+            rowIndex = DefaultValues.InvalidRowIndex;
             hitTest = ListHitTestType.None;
             Rectangle columnRectangle = this.HeaderDisplayRectangle;
             // The resize band spans 5 pixels on either side of the header's right edge. It is
@@ -909,7 +909,7 @@ namespace Clarion.Windows.Forms {
             m_flags[s_flagReadonly] = false;
             m_flags[s_flagCalculateTotal] = false;
 
-            m_width = 100;
+            m_width = DefaultValues.ColumnWidth;
             m_colors = new ListColors();
             // Both colour sets share one handler, which repaints only when UseColor is set.
             m_colors.Changed += new EventHandler(m_colors_Changed);
@@ -919,18 +919,18 @@ namespace Clarion.Windows.Forms {
             m_totalColors.Changed += new EventHandler(m_totalsColors_Changed);
             // A style index of -1 means no style is selected, and it matches the DefaultValue of
             // -1.
-            m_style = -1;
-            m_alternatingStyle = -1;
-            m_totalStyle = -1;
+            m_style = DefaultValues.NoStyle;
+            m_alternatingStyle = DefaultValues.NoStyle;
+            m_totalStyle = DefaultValues.NoStyle;
             m_dataPropertyName = "";
             m_picture = "";
 
             m_dataJustification = Alignment.Left;
             m_totalJustification = Alignment.Left;
             m_propertyDescriptor = null;
-            m_indent = 30;
+            m_indent = DefaultValues.IndentSize;
             m_iconMode = Clarion.Windows.Forms.IconMode.None;
-            m_iconIndex = -1;
+            m_iconIndex = DefaultValues.NoIcon;
             m_dataIndent = 0;
             m_totalBoundingRect = Rectangle.Empty;
             m_cellBoundingRect = Rectangle.Empty;

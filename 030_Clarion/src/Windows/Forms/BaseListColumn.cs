@@ -62,10 +62,10 @@ namespace Clarion.Windows.Forms
             m_state = ColumnState.None;
             m_ownerListControl = null;
             m_headerAlignment = Alignment.Center;
-            m_oldWidth = 100;
+            m_oldWidth = DefaultValues.ColumnWidth;
             m_headerColors = new ListColumnHeaderColors();
             m_headerColors.Changed += new EventHandler(m_headerColors_Changed);
-            m_headerStyle = -1;
+            m_headerStyle = DefaultValues.NoStyle;
             m_tooltip = string.Empty;
 			m_headerIndent = 0;
             m_captionBoundingRect = Rectangle.Empty;
@@ -163,7 +163,7 @@ namespace Clarion.Windows.Forms
         /// </summary>
         [Description()]
         [Category("Appearance")]
-		[DefaultValue(100)]
+		[DefaultValue(DefaultValues.ColumnWidth)]
         public abstract int Width { get; set; }
 
 
@@ -322,7 +322,7 @@ namespace Clarion.Windows.Forms
         [Category("Header")]
         [TypeConverter(typeof(HeaderStyleIndexConverter))]
         [Description()]
-        [DefaultValue(-1)]
+        [DefaultValue(DefaultValues.NoStyle)]
         public int HeaderStyle
         {
             get { return m_headerStyle; }
@@ -665,11 +665,11 @@ namespace Clarion.Windows.Forms
             Font captionFont = this.OwnerListControl.Font;
             Color captionColor = this.OwnerListControl.ForeColor;
             Color bgColor = SystemColors.Control;
-            int headerStyle = -1;
+            int headerStyle = DefaultValues.NoStyle;
             ListColumnHeaderStyle headerStyleDef;
             if (this.UseHeaderStyle)
             {
-				headerStyle = -1;
+				headerStyle = DefaultValues.NoStyle;
 				if (this is ListColumnGroup)
 				{
 					if (this.OwnerListControl.UseSameHeaderStyles)

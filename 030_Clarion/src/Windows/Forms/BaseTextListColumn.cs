@@ -33,7 +33,7 @@ namespace Clarion.Windows.Forms
 
         [Category("Data"),   // localizable
         Description(DescriptionAttribute.DescriptionValue.TextListColumn_NullValueTextDescr),
-        DefaultValue("(null)")]
+        DefaultValue(DefaultValues.NullValueText)]
         public string NullValueText
         {
             get { return m_nullValueText; }
@@ -179,7 +179,7 @@ namespace Clarion.Windows.Forms
         private void Initialize()
         {
             m_showNullsAs = ListColumnShowNulls.NullValueText;
-            m_nullValueText = "(null)";
+            m_nullValueText = DefaultValues.NullValueText;
         }
 
         #endregion

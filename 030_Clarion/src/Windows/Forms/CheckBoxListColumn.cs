@@ -15,13 +15,13 @@ namespace Clarion.Windows.Forms
         public CheckBoxListColumn()
         {
             // Starts at 50 pixels wide, enough for the checkbox glyph.
-            WidthInternal = 50;
+            WidthInternal = DefaultValues.CheckBoxColumnWidth;
         }
 
         public CheckBoxListColumn( List ownerList )
             : base( ownerList )
         {
-            WidthInternal = 50;
+            WidthInternal = DefaultValues.CheckBoxColumnWidth;
         }
 
         #endregion

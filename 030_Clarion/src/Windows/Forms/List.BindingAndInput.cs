@@ -19,7 +19,7 @@ namespace Clarion.Windows.Forms
         private void InitializeControl()
         {
             EndEdit(false);
-            m_selectedRowIndex = -1;
+            m_selectedRowIndex = DefaultValues.InvalidRowIndex;
             m_selectedRowSet = null;
             m_addedObject = null;
             m_editedObject = null;
@@ -53,7 +53,7 @@ namespace Clarion.Windows.Forms
             m_currencyManager = null;
             m_rootRowSet = null;
             m_selectedRowSet = null;
-            m_selectedRowIndex = -1;
+            m_selectedRowIndex = DefaultValues.InvalidRowIndex;
             m_selectedColumn = null;
             m_addedObject = null;
             m_editedObject = null;

@@ -46,7 +46,7 @@ namespace Clarion.Windows.Forms
                 // styled columns, not all columns.
                 if (column.UseStyle)
                 {
-                    styleIndex = -1;
+                    styleIndex = DefaultValues.NoStyle;
                     if (UseSameStyles)
                     {
                         // With shared styles and green bar on, alternation is either by column
@@ -439,7 +439,7 @@ namespace Clarion.Windows.Forms
         private BaseListColumn GetColumnAndRowFromPoint(Point p, out ListHitTestType hitTest, out int rowIndex, out RowSetBase rowSet)
         {
             BaseListColumn listColumn = null;
-            rowIndex = -1;
+            rowIndex = DefaultValues.InvalidRowIndex;
             var columnRowIndex = -1;
             rowSet = null;
 

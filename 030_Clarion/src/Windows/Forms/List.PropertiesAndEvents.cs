@@ -55,7 +55,7 @@ namespace Clarion.Windows.Forms
 		[Description("Value of Column Header style")]
 		[Category("Appearance")]
 		[TypeConverter(typeof(HeaderStyleIndexConverter))]
-		[DefaultValue(-1)]
+		[DefaultValue(DefaultValues.NoStyle)]
 		public int ColumnHeaderStyle
 		{
 			get
@@ -78,7 +78,7 @@ namespace Clarion.Windows.Forms
 		[Description("Value of Column style")]
 		[Category("Appearance")]
 		[TypeConverter(typeof(TotalStyleIndexConverter))]
-		[DefaultValue(-1)]
+		[DefaultValue(DefaultValues.NoStyle)]
 		public int ColumnTotalStyle
 		{
 			get
@@ -98,7 +98,7 @@ namespace Clarion.Windows.Forms
 		[Description("Value of Group header style")]
 		[Category("Appearance")]
 		[TypeConverter(typeof(HeaderStyleIndexConverter))]
-		[DefaultValue(-1)]
+		[DefaultValue(DefaultValues.NoStyle)]
 		public int ColumnGroupHeaderStyle
 		{
 			get
@@ -118,7 +118,7 @@ namespace Clarion.Windows.Forms
 		[Description("Value of alternate Column Header style")]
 		[Category("Appearance")]
 		[TypeConverter(typeof(HeaderStyleIndexConverter))]
-		[DefaultValue(-1)]
+		[DefaultValue(DefaultValues.NoStyle)]
 		public int AlternatingColumnHeaderStyle
 		{
 			get
@@ -138,7 +138,7 @@ namespace Clarion.Windows.Forms
 		[Description("Value of alternate Total style")]
 		[Category("Appearance")]
 		[TypeConverter(typeof(TotalStyleIndexConverter))]
-		[DefaultValue(-1)]
+		[DefaultValue(DefaultValues.NoStyle)]
 		public int AlternatingColumnTotalStyle
 		{
 			get

@@ -193,7 +193,7 @@ namespace Clarion.Windows.Forms
       m_headerAreaHeight = 0;
       // Row, header and total heights start at 20 pixels. The integral heights start equal to
       // these and are kept apart because they may be changed separately later.
-      m_rowHeight = 20;
+      m_rowHeight = DefaultValues.RowHeight;
       m_headerHeight = 20;
       m_totalHeight = 20;
       m_integralRowHeight = m_rowHeight;
@@ -209,7 +209,7 @@ namespace Clarion.Windows.Forms
       m_lastFullyVisibleRow = 0;
       m_lastFullyVisibleDataRow = 0;
       // -1 means no row is selected.
-      m_selectedRowIndex = -1;
+      m_selectedRowIndex = DefaultValues.InvalidRowIndex;
       m_virtualModeRowCount = 0;
 
       m_selectedColumn = null;
@@ -284,19 +284,19 @@ namespace Clarion.Windows.Forms
       m_flags[s_flagTotalColorAlternateColumns] = false;
 
       // -1 in any style index means no style from the collections is chosen.
-      m_columnHeaderStyle = -1;
-      m_alternatingColumnHeaderStyle = -1;
-      m_columnGroupHeaderStyle = -1;
-      m_columnStyle = -1;
-      m_alternatingColumnStyle = -1;
-      m_totalStyle = -1;
-      m_alternatingTotalStyle = -1;
+      m_columnHeaderStyle = DefaultValues.NoStyle;
+      m_alternatingColumnHeaderStyle = DefaultValues.NoStyle;
+      m_columnGroupHeaderStyle = DefaultValues.NoStyle;
+      m_columnStyle = DefaultValues.NoStyle;
+      m_alternatingColumnStyle = DefaultValues.NoStyle;
+      m_totalStyle = DefaultValues.NoStyle;
+      m_alternatingTotalStyle = DefaultValues.NoStyle;
 
       m_paintAttributes = null;
       m_paintEventArgs = null;
       m_toolTip = new ToolTip();
       m_tooltipColumn = null;
-      m_tooltipRow = -1;
+      m_tooltipRow = DefaultValues.InvalidRowIndex;
 
       m_virtualModeBuffer = null;
       m_virtualModeBufferSize = 0;
@@ -384,7 +384,7 @@ namespace Clarion.Windows.Forms
       RowSetBase rowSet;
       BaseListColumn column = GetColumnAndRowFromPoint(p, out hitTest, out rowIndex, out rowSet);
       if (column == null)
-        columnIndex = -1;
+        columnIndex = DefaultValues.InvalidColumnIndex;
       else
         columnIndex = column.Index;
       return hitTest != ListHitTestType.None;
@@ -600,7 +600,7 @@ namespace Clarion.Windows.Forms
     }
 
     [Category("Appearance")]
-    [DefaultValue(20)]
+    [DefaultValue(DefaultValues.RowHeight)]
     [Description("The height of the row")]
     public int RowHeight
     {
@@ -973,7 +973,7 @@ namespace Clarion.Windows.Forms
       }
     }
 
-    [DefaultValue(-1)]
+    [DefaultValue(DefaultValues.NoStyle)]
     [Category("Appearance")]
     [Description("Value of column style")]
     [TypeConverter(typeof(Clarion.Windows.Forms.StyleIndexConverter))]
@@ -996,7 +996,7 @@ namespace Clarion.Windows.Forms
     }
 
     [Category("Appearance")]
-    [DefaultValue(-1)]
+    [DefaultValue(DefaultValues.NoStyle)]
     [Description("Value of alternating column style")]
     [TypeConverter(typeof(Clarion.Windows.Forms.StyleIndexConverter))] // modify dropdown list
     public int AlternatingColumnStyle

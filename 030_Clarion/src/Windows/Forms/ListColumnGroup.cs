@@ -206,7 +206,7 @@ namespace Clarion.Windows.Forms
         internal override BaseListColumn GetColumnFromPoint( Point p, out ListHitTestType hitTest, out int rowIndex )
         {
             BaseListColumn column = null;
-            rowIndex = -1;
+            rowIndex = DefaultValues.InvalidRowIndex;
             hitTest = ListHitTestType.None;
             Rectangle headerDisplayBounds = HeaderDisplayRectangle;
             // There is a 5-pixel grab zone on each side of the header's right edge for resizing.

@@ -366,8 +366,8 @@ namespace Clarion.Windows.Forms
             string strVal = value as string;
             // Case-insensitive under the supplied culture, so "(NONE)" also becomes -1; any other
             // text is parsed as an integer.
-            if (strVal != null && String.Compare(strVal, "(none)", true, culture) == 0)
-                return -1;
+            if (strVal != null && String.Compare(strVal, DefaultValues.NoneString, true, culture) == 0)
+                return DefaultValues.NoStyle;
             else
                 return base.ConvertFrom(context, culture, value);
         }
@@ -376,8 +376,8 @@ namespace Clarion.Windows.Forms
         {
             if (destinationType == null)
                 throw new ArgumentNullException("destinationType");
-            else if (destinationType == typeof(string) && value is int && ((int)value) == -1)
-                return "(none)";
+            else if (destinationType == typeof(string) && value is int && ((int)value) == DefaultValues.NoStyle)
+                return DefaultValues.NoneString;
             else
                 return base.ConvertTo(context, culture, value, destinationType);
         }
@@ -416,7 +416,7 @@ namespace Clarion.Windows.Forms
                 IList styles = GetStyleList(ownerList);
                 // One extra slot for "(none)": with 3 styles the values are 0, 1, 2, -1.
                 values = new object[styles.Count + 1];
-                values[styles.Count] = -1;
+                values[styles.Count] = DefaultValues.NoStyle;
                 for (int i = 0; i < styles.Count; i++)
                 {
                     values[i] = i;

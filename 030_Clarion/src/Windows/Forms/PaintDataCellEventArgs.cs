@@ -49,7 +49,7 @@ namespace Clarion.Windows.Forms
             m_font = null;
             // -1 means no icon; painting draws icons only for non-negative indexes within the
             // image list.
-            m_iconIndex = -1;
+            m_iconIndex = DefaultValues.NoIcon;
             m_level = 0;
             m_picture = string.Empty;
             m_formattedValue = string.Empty;
