@@ -56,8 +56,7 @@ namespace Clarion.Controls
         Image CreMeta()
         {
             // The printer's metafile, or a bitmap where metafiles are not recorded.
-            Image m = new ClaMetafile(m_rep.m_printer.CreateMeta()).m_Metafile;
-            return m;
+            return new ClaMetafile(m_rep.m_printer.CreateMeta()).m_Metafile;
         }
 
         /// <summary>
@@ -124,8 +123,7 @@ namespace Clarion.Controls
             {
                 // Index 6 also maps to Solid, so IndexOf finds 0 first and a style set to 6 reads
                 // back as 0.
-                int i = Array.IndexOf(m_PenStyleTrans, m_PenStyle,0,7);
-                return i;
+                return Array.IndexOf(m_PenStyleTrans, m_PenStyle,0,7);
             }
             set
             {

@@ -699,8 +699,7 @@ namespace Clarion.Controls.Reports
 
 			if (m_Align == align)
 			{
-				int ret = GetReport().PixelToAtX(m_AlignIndent);
-				return ret;
+				return GetReport().PixelToAtX(m_AlignIndent);
 			}
 			// An offset for an alignment that is not active reads back as an empty string, not 0.
 			return "";

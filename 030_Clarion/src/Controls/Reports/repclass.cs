@@ -79,8 +79,7 @@ namespace Clarion.Controls.Reports
         // Instance methods
         public IClaControl FindByID(int nID)
         {
-            IClaControl control = this.ClaControls.FindByID(nID);
-            return control;
+            return this.ClaControls.FindByID(nID);
         }
 
         /// <summary>

@@ -9,8 +9,7 @@ namespace Clarion.Controls.Windows
     {
         public static CValidator GetValidator()
         {
-            CAppValidator val = new CAppValidator();
-            return val;
+            return new CAppValidator();
         }
         public class CAppValidator : CGenericValidator
         {
@@ -63,8 +62,7 @@ namespace Clarion.Controls.Windows
                         string code;
                         res.Message = CErr.GetStr(ErrorMsg.MSG_OnlyMENUBAR, out code);
                         res.Code = code;
-                        CValidateResult[] results = new CValidateResult[] { res };
-                        return results;
+                        return new CValidateResult[] { res };
                     }
                 }
                 return base.Validate();
@@ -186,8 +184,7 @@ object val)
         {
             get
             {
-                object ret = GetProperty((EProp)propID);
-                return ret;
+                return GetProperty((EProp)propID);
             }
             set
             {

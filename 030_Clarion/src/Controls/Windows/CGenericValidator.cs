@@ -241,8 +241,7 @@ namespace Clarion.Controls.Windows
                 return null;
             }
 
-            CValidateResult[] val = (CValidateResult[])m_vrs.ToArray(typeof(CValidateResult));
-            return val;
+            return (CValidateResult[])m_vrs.ToArray(typeof(CValidateResult));
         }
     }
 }

@@ -448,8 +448,7 @@ namespace Clarion.Controls.Windows
 									  };
 			// FROM is passed in a separate list of its own, apart from the general attribute list.
 			string[] s2 = new string[]{"FROM"};
-			CGenericValidator cv = new CGenericValidator(c, b, os, s2);
-			return cv;
+			return new CGenericValidator(c, b, os, s2);
 		}
 
         [ClaAttribute]

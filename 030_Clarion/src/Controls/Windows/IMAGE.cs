@@ -15,8 +15,7 @@ namespace Clarion.Controls.Windows
     {
         public static CValidator GetValidator()
         {
-            CImageValidator val = new CImageValidator();
-            return val;
+            return new CImageValidator();
         }
         /// <summary>
         /// Checks an IMAGE declaration and resolves its file name to a full path, so the file can

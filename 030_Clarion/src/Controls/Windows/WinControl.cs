@@ -1087,8 +1087,7 @@ namespace Clarion.Controls.Windows
 
         public IClaControl FindByID(int nID)
         {
-            IClaControl ctrl = ClaControls.FindByID(nID);
-            return ctrl;
+            return ClaControls.FindByID(nID);
         }
 
         public CWinControl FindByType(System.Type tp)
