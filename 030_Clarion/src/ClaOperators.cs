@@ -899,8 +899,8 @@ namespace Clarion
         if (IsBaseString(oLeft) && IsBaseString(oRight))
         {
           return StringGreaterThan(
-            oLeft == null ? (string)null : oLeft.ToString(),
-            oRight == null ? (string)null : oRight.ToString()
+            oLeft == null ? null : oLeft.ToString(),
+            oRight == null ? null : oRight.ToString()
           );
         }
 
@@ -944,8 +944,8 @@ namespace Clarion
         if (IsBaseString(oLeft) && IsBaseString(oRight))
         {
           return StringGreaterThanOrEqual(
-            oLeft == null ? (string)null : oLeft.ToString(),
-            oRight == null ? (string)null : oRight.ToString()
+            oLeft == null ? null : oLeft.ToString(),
+            oRight == null ? null : oRight.ToString()
           );
         }
 
@@ -988,8 +988,8 @@ namespace Clarion
         if (IsBaseString(oLeft) && IsBaseString(oRight))
         {
           return StringLessThan(
-            oLeft == null ? (string)null : oLeft.ToString(),
-            oRight == null ? (string)null : oRight.ToString()
+            oLeft == null ? null : oLeft.ToString(),
+            oRight == null ? null : oRight.ToString()
           );
         }
 
@@ -1033,8 +1033,8 @@ namespace Clarion
         if (IsBaseString(oLeft) && IsBaseString(oRight))
         {
           return StringLessThanOrEqual(
-            oLeft == null ? (string)null : oLeft.ToString(),
-            oRight == null ? (string)null : oRight.ToString()
+            oLeft == null ? null : oLeft.ToString(),
+            oRight == null ? null : oRight.ToString()
           );
         }
 
@@ -1084,8 +1084,8 @@ namespace Clarion
         if (IsBaseString(oLeft) && IsBaseString(oRight))
         {
           return StringEqual(
-            oLeft == null ? (string)null : oLeft.ToString(),
-            oRight == null ? (string)null : oRight.ToString()
+            oLeft == null ? null : oLeft.ToString(),
+            oRight == null ? null : oRight.ToString()
           );
         }
 
@@ -1137,8 +1137,8 @@ namespace Clarion
         if (IsBaseString(oLeft) && IsBaseString(oRight))
         {
           return StringNotEqual(
-            oLeft == null ? (string)null : oLeft.ToString(),
-            oRight == null ? (string)null : oRight.ToString()
+            oLeft == null ? null : oLeft.ToString(),
+            oRight == null ? null : oRight.ToString()
           );
         }
 

@@ -795,7 +795,7 @@ namespace Clarion
             if (strText == null || strPattern == null)
                 return false;
 
-            EMatchMode eRegular = (EMatchMode)(iMode & (int)0xF);
+            EMatchMode eRegular = (EMatchMode)(iMode & 0xF);
             bool bNoCase = ((iMode & retryButton) == retryButton);
 
             switch (eRegular)

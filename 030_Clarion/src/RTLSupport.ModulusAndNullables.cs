@@ -136,7 +136,7 @@ namespace Clarion
         {
             if(!(iLeft.HasValue && iRight.HasValue))
             {
-                return (int?)null;
+                return null;
             }
 
             return Modulus(iLeft.Value, iRight.Value);
@@ -146,7 +146,7 @@ namespace Clarion
         {
             if(!(iLeft.HasValue && iRight.HasValue))
             {
-                return (long?)null;
+                return null;
             }
 
             return Modulus(iLeft.Value, iRight.Value);
@@ -156,7 +156,7 @@ namespace Clarion
         {
             if(!(dLeft.HasValue && dRight.HasValue))
             {
-                return (float?)null;
+                return null;
             }
 
             // The casts are safe here because both values were checked to be present just above.
@@ -167,7 +167,7 @@ namespace Clarion
         {
             if(!(dLeft.HasValue && dRight.HasValue))
             {
-                return (double?)null;
+                return null;
             }
 
             return Modulus((double)dLeft, (double)dRight);
@@ -177,7 +177,7 @@ namespace Clarion
         {
             if(!(decLeft.HasValue && decRight.HasValue))
             {
-                return (decimal?)null;
+                return null;
             }
 
             return Modulus(decLeft.Value, decRight.Value);
@@ -187,7 +187,7 @@ namespace Clarion
         {
             if(!(cdecLeft.HasValue && cdecRight.HasValue))
             {
-                return (ClaDecimal?)null;
+                return null;
             }
 
             return Modulus(cdecLeft.Value, cdecRight.Value);
@@ -323,7 +323,7 @@ namespace Clarion
         public static ClaDecimal? ConvertNullableToNullableClaDecimal(object oExpr) 
         {
             if (oExpr == null)
-                return (ClaDecimal?) null;
+                return null;
             else
                 return (ClaDecimal?) CastObjectToClaDecimal(oExpr, ClaDecimal.EDecimalKind.Decimal);
         }

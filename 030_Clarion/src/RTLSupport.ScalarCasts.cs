@@ -187,7 +187,7 @@ namespace Clarion
             } else if( oAny is ClaDecimal ) {
                 return (byte)((ClaDecimal)oAny);
             } else if( oAny is ClaAny ) {
-                return (byte)RTLSupport.CastObjectToByte( ((ClaAny)oAny).Value );
+                return RTLSupport.CastObjectToByte( ((ClaAny)oAny).Value );
             }
 
             throw new InvalidCastException();
@@ -245,7 +245,7 @@ namespace Clarion
             } else if( oAny is ClaDecimal ) {
                 return (sbyte)((ClaDecimal)oAny);
             } else if( oAny is ClaAny ) {
-                return (sbyte)RTLSupport.CastObjectToSByte( ((ClaAny)oAny).Value );
+                return RTLSupport.CastObjectToSByte( ((ClaAny)oAny).Value );
             }
 
             throw new InvalidCastException();
@@ -303,7 +303,7 @@ namespace Clarion
             } else if( oAny is ClaDecimal ) {
                 return (short)((ClaDecimal)oAny);
             } else if( oAny is ClaAny ) {
-                return (short)RTLSupport.CastObjectToShort( ((ClaAny)oAny).Value );
+                return RTLSupport.CastObjectToShort( ((ClaAny)oAny).Value );
             }
 
             throw new InvalidCastException();
@@ -361,7 +361,7 @@ namespace Clarion
             } else if( oAny is ClaDecimal ) {
                 return (ushort)((ClaDecimal)oAny);
             } else if( oAny is ClaAny ) {
-                return (ushort)RTLSupport.CastObjectToUShort( ((ClaAny)oAny).Value );
+                return RTLSupport.CastObjectToUShort( ((ClaAny)oAny).Value );
             }
 
             throw new InvalidCastException();
@@ -419,7 +419,7 @@ namespace Clarion
             } else if( oAny is ClaDecimal ) {
                 return (int)((ClaDecimal)oAny);
             } else if( oAny is ClaAny ) {
-                return (int)RTLSupport.CastObjectToInt( ((ClaAny)oAny).Value );
+                return RTLSupport.CastObjectToInt( ((ClaAny)oAny).Value );
             }
 
             throw new InvalidCastException();
@@ -477,7 +477,7 @@ namespace Clarion
             } else if( oAny is ClaDecimal ) {
                 return (uint)((ClaDecimal)oAny);
             } else if( oAny is ClaAny ) {
-                return (uint)RTLSupport.CastObjectToUInt( ((ClaAny)oAny).Value );
+                return RTLSupport.CastObjectToUInt( ((ClaAny)oAny).Value );
             }
 
             throw new InvalidCastException();
@@ -617,9 +617,9 @@ namespace Clarion
             } else if( oAny is string ) {
                 return (float)RTLSupport.CastStringToReal( (string)oAny );
             } else if( oAny is bool ) {
-                return (float)RTLSupport.CastBoolToLong( (bool)oAny );
+                return RTLSupport.CastBoolToLong( (bool)oAny );
             } else if( oAny is char ) {
-                return (float)RTLSupport.CastStringToLong(((char)oAny).ToString());
+                return RTLSupport.CastStringToLong(((char)oAny).ToString());
             } else if( oAny is byte ) {
                 return (byte)oAny;
             } else if( oAny is SByte ) {
@@ -675,9 +675,9 @@ namespace Clarion
             } else if( oAny is string ) {
                 return (double)RTLSupport.CastStringToReal( (string)oAny );
             } else if( oAny is bool ) {
-                return (double)RTLSupport.CastBoolToLong( (bool)oAny );
+                return RTLSupport.CastBoolToLong( (bool)oAny );
             } else if( oAny is char ) {
-                return (double)RTLSupport.CastStringToLong(((char)oAny).ToString());
+                return RTLSupport.CastStringToLong(((char)oAny).ToString());
             } else if( oAny is byte ) {
                 return (byte)oAny;
             } else if( oAny is SByte ) {
@@ -737,13 +737,13 @@ namespace Clarion
             } else if( oAny is char ) {
                 return new ClaDate( (int)RTLSupport.CastStringToLong(((char)oAny).ToString()) );
             } else if( oAny is byte ) {
-                return new ClaDate( (int)(byte)oAny );
+                return new ClaDate( (byte)oAny );
             } else if( oAny is SByte ) {
-                return new ClaDate( (int)(sbyte)oAny );
+                return new ClaDate( (sbyte)oAny );
             } else if( oAny is Int16 ) {
-                return new ClaDate( (int)(short)oAny );
+                return new ClaDate( (short)oAny );
             } else if( oAny is UInt16 ) {
-                return new ClaDate( (int)(ushort)oAny );
+                return new ClaDate( (ushort)oAny );
             } else if( oAny is Int32 ) {
                 return new ClaDate( (int)oAny );
             } else if( oAny is UInt32 ) {

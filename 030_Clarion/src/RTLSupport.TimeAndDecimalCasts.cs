@@ -40,15 +40,15 @@ namespace Clarion
             else if (oAny is System.Char)
                 return new ClaTime((int)CastStringToLong(((System.Char)oAny).ToString()));
             else if (oAny is System.Byte)
-                return new ClaTime((int)((System.Byte)oAny));
+                return new ClaTime((System.Byte)oAny);
             else if (oAny is System.SByte)
-                return new ClaTime((int)((System.SByte)oAny));
+                return new ClaTime((System.SByte)oAny);
             else if (oAny is System.Int16)
-                return new ClaTime((int)((System.Int16)oAny));
+                return new ClaTime((System.Int16)oAny);
             else if (oAny is System.UInt16)
-                return new ClaTime((int)((System.UInt16)oAny));
+                return new ClaTime((System.UInt16)oAny);
             else if (oAny is System.Int32)
-                return new ClaTime((int)((System.Int32)oAny));
+                return new ClaTime((System.Int32)oAny);
             else if (oAny is System.UInt32)
                 return new ClaTime((int)((System.UInt32)oAny));
             else if (oAny is System.Int64)
@@ -132,27 +132,27 @@ namespace Clarion
             else if (oAny is String)
                 return RTLSupport.CastStringToDecimal((String)oAny);
             else if (oAny is System.Boolean)
-                return (System.Decimal)RTLSupport.CastBoolToLong((System.Boolean)oAny);
+                return RTLSupport.CastBoolToLong((System.Boolean)oAny);
             else if (oAny is System.Char)
                 return RTLSupport.CastStringToDecimal(((System.Char)oAny).ToString());
             else if (oAny is System.Byte)
-                return (System.Decimal)((System.Byte)oAny);
+                return (System.Byte)oAny;
             else if (oAny is System.SByte)
-                return (System.Decimal)((System.SByte)oAny);
+                return (System.SByte)oAny;
             else if (oAny is System.Int16)
-                return (System.Decimal)((System.Int16)oAny);
+                return (System.Int16)oAny;
             else if (oAny is System.UInt16)
-                return (System.Decimal)((System.UInt16)oAny);
+                return (System.UInt16)oAny;
             else if (oAny is System.Int32)
-                return (System.Decimal)((System.Int32)oAny);
+                return (System.Int32)oAny;
             else if (oAny is System.UInt32)
-                return (System.Decimal)((System.UInt32)oAny);
+                return (System.UInt32)oAny;
             else if (oAny is System.Int64)
-                return (System.Decimal)((System.Int64)oAny);
+                return (System.Int64)oAny;
             else if (oAny is System.UInt64)
-                return (System.Decimal)((System.UInt64)oAny);
+                return (System.UInt64)oAny;
             else if (oAny is System.Enum)
-                return (System.Decimal)((System.Int32)oAny);
+                return (System.Int32)oAny;
             else if (oAny is System.Single)
                 return (System.Decimal)((System.Single)oAny);
             else if (oAny is System.Double)
@@ -204,21 +204,21 @@ namespace Clarion
             else if (oAny is System.Char)
                 return RTLSupport.CastStringToClaDecimal(((System.Char)oAny).ToString(), eKind);
             else if (oAny is System.Byte)
-                return new ClaDecimal(-1, -1, (int)((System.Byte)oAny), eKind);
+                return new ClaDecimal(-1, -1, (System.Byte)oAny, eKind);
             else if (oAny is System.SByte)
-                return new ClaDecimal(-1, -1, (int)((System.SByte)oAny), eKind);
+                return new ClaDecimal(-1, -1, (System.SByte)oAny, eKind);
             else if (oAny is System.Int16)
-                return new ClaDecimal(-1, -1, (int)((System.Int16)oAny), eKind);
+                return new ClaDecimal(-1, -1, (System.Int16)oAny, eKind);
             else if (oAny is System.UInt16)
-                return new ClaDecimal(-1, -1, (int)((System.UInt16)oAny), eKind);
+                return new ClaDecimal(-1, -1, (System.UInt16)oAny, eKind);
             else if (oAny is System.Int32)
-                return new ClaDecimal(-1, -1, (int)((System.Int32)oAny), eKind);
+                return new ClaDecimal(-1, -1, (System.Int32)oAny, eKind);
             else if (oAny is System.UInt32)
-                return new ClaDecimal(-1, -1, (uint)((System.UInt32)oAny), eKind);
+                return new ClaDecimal(-1, -1, (System.UInt32)oAny, eKind);
             else if (oAny is System.Int64)
-                return new ClaDecimal(-1, -1, (long)((System.Int64)oAny), eKind);
+                return new ClaDecimal(-1, -1, (System.Int64)oAny, eKind);
             else if (oAny is System.UInt64)
-                return new ClaDecimal(-1, -1, (ulong)((System.UInt64)oAny), eKind);
+                return new ClaDecimal(-1, -1, (System.UInt64)oAny, eKind);
             else if (oAny is System.Enum)
                 return new ClaDecimal(-1, -1, (int)oAny, eKind);
             else if (oAny is System.Single)

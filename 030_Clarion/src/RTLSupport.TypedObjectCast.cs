@@ -183,8 +183,8 @@ namespace Clarion
                     case "PSTRING": return new ClaString(((byte)oAny).ToString(ClaCulture), ClaString.EStringKind.Pascal);
                     // Date and time are built from the number taken as a serial value, widened or
                     // narrowed to int first.
-                    case "Clarion.ClaDate": return new ClaDate((int)(byte)oAny);
-                    case "Clarion.ClaTime": return new ClaTime((int)(byte)oAny);
+                    case "Clarion.ClaDate": return new ClaDate((byte)oAny);
+                    case "Clarion.ClaTime": return new ClaTime((byte)oAny);
                 }
 
                 throw new InvalidCastException();
@@ -217,8 +217,8 @@ namespace Clarion
                     case "ASTRING": return new ClaString(((sbyte)oAny).ToString(ClaCulture), ClaString.EStringKind.Any);
                     case "CSTRING": return new ClaString(((sbyte)oAny).ToString(ClaCulture), ClaString.EStringKind.C);
                     case "PSTRING": return new ClaString(((sbyte)oAny).ToString(ClaCulture), ClaString.EStringKind.Pascal);
-                    case "Clarion.ClaDate": return new ClaDate((int)(sbyte)oAny);
-                    case "Clarion.ClaTime": return new ClaTime((int)(sbyte)oAny);
+                    case "Clarion.ClaDate": return new ClaDate((sbyte)oAny);
+                    case "Clarion.ClaTime": return new ClaTime((sbyte)oAny);
                 }
 
                 throw new InvalidCastException();
@@ -250,8 +250,8 @@ namespace Clarion
                     case "ASTRING": return new ClaString(((short)oAny).ToString(ClaCulture), ClaString.EStringKind.Any);
                     case "CSTRING": return new ClaString(((short)oAny).ToString(ClaCulture), ClaString.EStringKind.C);
                     case "PSTRING": return new ClaString(((short)oAny).ToString(ClaCulture), ClaString.EStringKind.Pascal);
-                    case "Clarion.ClaDate": return new ClaDate((int)(short)oAny);
-                    case "Clarion.ClaTime": return new ClaTime((int)(short)oAny);
+                    case "Clarion.ClaDate": return new ClaDate((short)oAny);
+                    case "Clarion.ClaTime": return new ClaTime((short)oAny);
                 }
 
                 throw new InvalidCastException();
@@ -283,8 +283,8 @@ namespace Clarion
                     case "ASTRING": return new ClaString(((ushort)oAny).ToString(ClaCulture), ClaString.EStringKind.Any);
                     case "CSTRING": return new ClaString(((ushort)oAny).ToString(ClaCulture), ClaString.EStringKind.C);
                     case "PSTRING": return new ClaString(((ushort)oAny).ToString(ClaCulture), ClaString.EStringKind.Pascal);
-                    case "Clarion.ClaDate": return new ClaDate((int)(ushort)oAny);
-                    case "Clarion.ClaTime": return new ClaTime((int)(ushort)oAny);
+                    case "Clarion.ClaDate": return new ClaDate((ushort)oAny);
+                    case "Clarion.ClaTime": return new ClaTime((ushort)oAny);
                 }
 
                 throw new InvalidCastException();

@@ -558,7 +558,7 @@ namespace Clarion
         public static Array InitializeArray(Array arrArray, params object[] arrInitVals)
         {
             int[] arrIndices = new int[arrArray.Rank];
-            GetIndices(arrArray, 0, arrIndices, (System.Collections.IEnumerator)arrInitVals.GetEnumerator());
+            GetIndices(arrArray, 0, arrIndices, arrInitVals.GetEnumerator());
 
             return arrArray;
         }
@@ -635,8 +635,8 @@ namespace Clarion
         public static long CastBoolToLong(bool bVar)
         {
             if (bVar == false)
-                return (long)0;
-            return (long) 1;
+                return 0;
+            return 1;
         }
         public static string CastBoolToString(bool bVar)
         {
@@ -657,7 +657,7 @@ namespace Clarion
         }
         public static long CastStringToLong(ClaString strValue)
         {
-            return ClaString.CastStringToLong(((ClaString)strValue).ToString());
+            return ClaString.CastStringToLong(strValue.ToString());
         }
         public static double CastStringToReal(string strValue)
         {
@@ -665,7 +665,7 @@ namespace Clarion
         }
         public static double CastStringToReal(ClaString strValue)
         {
-            return ClaString.CastStringToReal((((ClaString)strValue).ToString()));
+            return ClaString.CastStringToReal((strValue.ToString()));
         }
         public static ClaDecimal CastStringToClaDecimal(string strValue)
         {
@@ -681,7 +681,7 @@ namespace Clarion
         }
         public static ClaDecimal CastStringToClaDecimal(ClaString strValue, ClaDecimal.EDecimalKind eKind)
         {
-            return ClaString.CastStringToClaDecimal(((ClaString)strValue).ToString(), eKind);
+            return ClaString.CastStringToClaDecimal(strValue.ToString(), eKind);
         }
         public static decimal CastStringToDecimal(string strValue)
         {
@@ -689,7 +689,7 @@ namespace Clarion
         }
         public static decimal CastStringToDecimal(ClaString strValue)
         {
-            return ClaString.CastStringToDecimal(((ClaString)strValue).ToString());
+            return ClaString.CastStringToDecimal(strValue.ToString());
         }
 
         /// <summary>
@@ -718,7 +718,7 @@ namespace Clarion
                 // For positives, subtracting whole multiples of 2^64 leaves a value in [0, 2^64),
                 // which may still exceed long.MaxValue.
                 decResult = decimal.Floor(decVar) - (decimal.Floor(Math.Abs(decVar) / UPPER64) * UPPER64);
-                if(decResult > (decimal)long.MaxValue) // then we need to push it back into range by removing the overflow amount
+                if(decResult > long.MaxValue) // then we need to push it back into range by removing the overflow amount
                     decResult = decResult - UPPER64;
                 return (long)decResult;
             }
@@ -737,7 +737,7 @@ namespace Clarion
         /// </summary>
         public static int CastDecimalToInt(decimal decVar)
         {
-            const decimal UPPER32 = (decimal)0x100000000; //4294967296;
+            const decimal UPPER32 = 0x100000000; //4294967296;
             decimal decResult;
             if(decVar < 0)
             {
@@ -767,7 +767,7 @@ namespace Clarion
         /// </summary>
         public static short CastDecimalToShort(decimal decVar)
         {
-            const decimal UPPER16 = (decimal)0x10000; //65536;
+            const decimal UPPER16 = 0x10000; //65536;
             decimal decResult;
             if(decVar < 0)
             {
@@ -805,7 +805,7 @@ namespace Clarion
         /// </summary>
         public static sbyte CastDecimalToSByte(decimal decVar)
         {
-            const decimal UPPO8 = (decimal)0x100; //256;
+            const decimal UPPO8 = 0x100; //256;
             decimal decResult;
             if(decVar < 0)
             {

@@ -713,7 +713,7 @@ namespace Clarion.Data
 		private string GetTableName ()
 		{
 			if (TableMappings.Contains ("Table")) {
-				ITableMapping map = (ITableMapping)TableMappings ["Table"];
+				ITableMapping map = TableMappings ["Table"];
 				return map.DataSetTable;
 			}
 			if (MissingMappingAction == MissingMappingAction.Error)
@@ -742,7 +742,7 @@ namespace Clarion.Data
 		private string GetFieldName (string srcName, string tableName)
 		{
 			if (TableMappings.Contains (tableName)) {
-				ITableMapping map = (ITableMapping)TableMappings [tableName];
+				ITableMapping map = TableMappings [tableName];
 				return GetFieldName (srcName, map);
 			}
 			if (MissingMappingAction == MissingMappingAction.Error)
@@ -1077,7 +1077,7 @@ namespace Clarion.Data
 				if (row1 is ClaDataRow)
 				{
 					ClaString pos = RTLProcs.POSITION (m_View);
-					((ClaDataRow)row1).POSITION = (string)pos.ToString ();
+					((ClaDataRow)row1).POSITION = pos.ToString ();
 				}
 			}
 			catch (Exception ex)
@@ -1144,9 +1144,9 @@ namespace Clarion.Data
 						if (o is ClaBlobRef)
 						{
 							ClaBlobRef rf = (ClaBlobRef)o;
-                            return ((ClaString)rf.File.GetMemo(-rf.Index)).GetBytes();
+                            return rf.File.GetMemo(-rf.Index).GetBytes();
 						}
-                        return ((ClaString)m_File.GetMemo(-(int)o)).GetBytes();
+                        return m_File.GetMemo(-(int)o).GetBytes();
 					}
 					else
 					{
@@ -1832,9 +1832,9 @@ namespace Clarion.Data
 									val = new byte[0];
 								ClaString memo;
 								if (o is ClaBlobRef)
-									memo = (ClaString)((ClaBlobRef)o).File.GetMemo (-((ClaBlobRef)o).Index);
+									memo = ((ClaBlobRef)o).File.GetMemo (-((ClaBlobRef)o).Index);
 								else
-									memo = (ClaString)m_File.GetMemo (-(int)o);
+									memo = m_File.GetMemo (-(int)o);
 								memo.AssignString ((byte[])val);
 							}
 							else

@@ -505,7 +505,7 @@ namespace Clarion.DynamicView
 
         public object GetFile()
         {
-            return m_File as object;
+            return m_File;
         }
 
         public System.Collections.ICollection GetJoins()

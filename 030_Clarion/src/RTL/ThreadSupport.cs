@@ -517,7 +517,7 @@ namespace Clarion.RTL
 
 		public static int GetThreadID(Thread th)
 		{
-			object thIDObj = (object)m_htThreadToID[th];
+			object thIDObj = m_htThreadToID[th];
 			if (thIDObj == null)
 				return 0;
 			return (int)thIDObj;
