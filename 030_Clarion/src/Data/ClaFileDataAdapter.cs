@@ -462,18 +462,15 @@ namespace Clarion.Data
 		}
 		private object GetViewProp (PROP nProp) 
 		{
-            PROP p = (PROP)nProp;
-			return m_View.GetProperty (p, 0);
+			return m_View.GetProperty (nProp, 0);
 		}
 		private object GetFileProp (PROP nProp, int idx) 
 		{
-            PROP p = (PROP)nProp;
-            return m_File.GetProperty(p, idx);
+            return m_File.GetProperty(nProp, idx);
 		}
 		private object GetFileProp (PROP nProp) 
 		{
-            PROP p = (PROP)nProp;
-            return m_File.GetProperty(p, 0);
+            return m_File.GetProperty(nProp, 0);
 		}
 		#endregion
 
