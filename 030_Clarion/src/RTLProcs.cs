@@ -796,7 +796,7 @@ namespace Clarion
                 return false;
 
             EMatchMode eRegular = (EMatchMode)(iMode & 0xF);
-            bool bNoCase = ((iMode & retryButton) == retryButton);
+            bool bNoCase = ((iMode & (int)EMatchMode.NoCase) == (int)EMatchMode.NoCase);
 
             switch (eRegular)
             {
