@@ -4215,7 +4215,7 @@ namespace Clarion
             if (filenames == null)
                 filenames = new ClaString();
 
-            if ((flag & ignoreButton) == ignoreButton)
+            if ((flag & 0x20) == 0x20)
             {
                 using (FolderBrowserDialog dlg = new FolderBrowserDialog())
                 {
