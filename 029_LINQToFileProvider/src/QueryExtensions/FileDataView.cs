@@ -131,7 +131,7 @@ namespace LINQToFileProvider.QueryExtensions
 
                 if (validatable)
                 {
-                    group.__CLA___SetValidator((IRecordValidator)validationManager);
+                    group.__CLA___SetValidator(validationManager);
                 }
 
                 // Each loaded record reports its edits through OnRecordChanged, which is how
@@ -341,7 +341,7 @@ namespace LINQToFileProvider.QueryExtensions
             bool validatable = false;
             if (this.validationManager.HasValidator(entity.GetType().ToString()))
             {
-                entity.__CLA___SetValidator((IRecordValidator)validationManager);
+                entity.__CLA___SetValidator(validationManager);
                 validatable = true;
             }
 

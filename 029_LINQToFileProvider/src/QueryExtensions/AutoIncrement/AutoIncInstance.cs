@@ -26,7 +26,7 @@ namespace LINQToFileProvider.QueryExtensions.AutoIncrement
             // An index of 0 means every field auto-increments. Otherwise the fields before the
             // index are fixed values, and the rest are numbered within the group those values
             // select.
-            CompoundAutoInc result = index == 0 ? new CompoundAllAutoInc(file, fields) as CompoundAutoInc : new CompoundCommonAutoInc(file, fields, index);
+            CompoundAutoInc result = index == 0 ? new CompoundAllAutoInc(file, fields) : new CompoundCommonAutoInc(file, fields, index);
             result.m_label = label;
             return result;
         }
