@@ -175,7 +175,7 @@ namespace DevExpress.Data.Filtering.Helpers
                 return IsTrue(value);
             if (type.IsEnum)
                 return Enum.ToObject(type, Convert.ToInt32(value, CultureInfo.InvariantCulture));
-            return Convert.ChangeType(value is string ? (object)ToNumber(value) : value, type, CultureInfo.InvariantCulture);
+            return Convert.ChangeType(value is string ? ToNumber(value) : value, type, CultureInfo.InvariantCulture);
         }
 
         private static bool IsNumber(object value)
