@@ -21,7 +21,7 @@ namespace Dorbevo.ReportWriter.Parser
 		{
 			using (TextReader reader = new StringReader(expr)) {
 				Lexer lexer = new Lexer(reader);
-				m_result  = Parse6(lexer);
+				m_result  = ParseLogical(lexer);
 				lexer.AssertToken(Tokens.EndOfFile);
 			}
 		}
@@ -38,14 +38,14 @@ namespace Dorbevo.ReportWriter.Parser
 		/// Lowest precedence: "and" and "or" share one level and group left to right, so "a or b
 		/// and c" is "(a or b) and c".
 		/// </summary>
-		private CriteriaOperator Parse6(Lexer lexer)
+		private CriteriaOperator ParseLogical(Lexer lexer)
 		{
-			CriteriaOperator res = Parse4(lexer);
+			CriteriaOperator res = ParseComparison(lexer);
 			while (true) {
 								if (lexer.MatchToken(Tokens.And)) {
-					res = new ClaBinaryOperator(EASTBinaryOperatorType.And, res, Parse4(lexer));
+					res = new ClaBinaryOperator(EASTBinaryOperatorType.And, res, ParseComparison(lexer));
 				} else if (lexer.MatchToken(Tokens.Or)) {
-					res = new ClaBinaryOperator(EASTBinaryOperatorType.Or, res, Parse4(lexer));
+					res = new ClaBinaryOperator(EASTBinaryOperatorType.Or, res, ParseComparison(lexer));
 				} else {
 					break;
 				}
@@ -56,22 +56,22 @@ namespace Dorbevo.ReportWriter.Parser
 		/// <summary>
 		/// Comparisons chain left to right, so "1 &lt; 2 &lt; 3" parses as "(1 &lt; 2) &lt; 3".
 		/// </summary>
-		private CriteriaOperator Parse4(Lexer lexer)
+		private CriteriaOperator ParseComparison(Lexer lexer)
 		{
-			CriteriaOperator res = Parse1(lexer);
+			CriteriaOperator res = ParseAdditive(lexer);
 			while (true) {
 				if (lexer.MatchToken(Tokens.Less)) {
-					res = new ClaBinaryOperator(EASTBinaryOperatorType.Lt, res, Parse1(lexer));
+					res = new ClaBinaryOperator(EASTBinaryOperatorType.Lt, res, ParseAdditive(lexer));
 				} else if (lexer.MatchToken(Tokens.LessEqual)) {
-					res = new ClaBinaryOperator(EASTBinaryOperatorType.Le, res, Parse1(lexer));
+					res = new ClaBinaryOperator(EASTBinaryOperatorType.Le, res, ParseAdditive(lexer));
 				} else if (lexer.MatchToken(Tokens.Greater)) {
-					res = new ClaBinaryOperator(EASTBinaryOperatorType.Gt, res, Parse1(lexer));
+					res = new ClaBinaryOperator(EASTBinaryOperatorType.Gt, res, ParseAdditive(lexer));
 				} else if (lexer.MatchToken(Tokens.GreaterEqual)) {
-					res = new ClaBinaryOperator(EASTBinaryOperatorType.Ge, res, Parse1(lexer));
+					res = new ClaBinaryOperator(EASTBinaryOperatorType.Ge, res, ParseAdditive(lexer));
 				} else if (lexer.MatchToken(Tokens.Equal)) {
-					res = new ClaBinaryOperator(EASTBinaryOperatorType.Eq, res, Parse1(lexer));
+					res = new ClaBinaryOperator(EASTBinaryOperatorType.Eq, res, ParseAdditive(lexer));
 				} else if (lexer.MatchToken(Tokens.NotEqual)) {
-					res = new ClaBinaryOperator(EASTBinaryOperatorType.Ne, res, Parse1(lexer));
+					res = new ClaBinaryOperator(EASTBinaryOperatorType.Ne, res, ParseAdditive(lexer));
 				} else {
 					break;
 				}
@@ -82,18 +82,18 @@ namespace Dorbevo.ReportWriter.Parser
 		/// <summary>
 		/// "+", "-" and "&amp;" share one level, so "'a' &amp; 1 + 2" is "('a' &amp; 1) + 2".
 		/// </summary>
-		private CriteriaOperator Parse1(Lexer lexer)
+		private CriteriaOperator ParseAdditive(Lexer lexer)
 		{
-			CriteriaOperator res = Parse2(lexer);
+			CriteriaOperator res = ParseMultiplicative(lexer);
 			while (true) {
 				if (lexer.MatchToken(Tokens.Plus)) {
-					CriteriaOperator op = Parse2(lexer);
+					CriteriaOperator op = ParseMultiplicative(lexer);
 					res = new ClaBinaryOperator(EASTBinaryOperatorType.Add, res, op);
 				} else if (lexer.MatchToken(Tokens.Minus)) {
-					CriteriaOperator op = Parse2(lexer);
+					CriteriaOperator op = ParseMultiplicative(lexer);
 					res = new ClaBinaryOperator(EASTBinaryOperatorType.Sub, res, op);
 				} else if (lexer.MatchToken(Tokens.Ampersand)) {  
-					CriteriaOperator op = Parse2(lexer);
+					CriteriaOperator op = ParseMultiplicative(lexer);
 					res = new ClaBinaryOperator(EASTBinaryOperatorType.Concat, res, op);
 				} else {
 					break;
@@ -102,18 +102,18 @@ namespace Dorbevo.ReportWriter.Parser
 			return res;
 		}
 
-		private CriteriaOperator Parse2(Lexer lexer)
+		private CriteriaOperator ParseMultiplicative(Lexer lexer)
 		{
-			CriteriaOperator res = Parse5(lexer);
+			CriteriaOperator res = ParsePower(lexer);
 			while (true) {
 				if (lexer.MatchToken(Tokens.Asterisk)) {
-					CriteriaOperator op = Parse5(lexer);
+					CriteriaOperator op = ParsePower(lexer);
 					res = new ClaBinaryOperator(EASTBinaryOperatorType.Mult, res, op);
 				} else if (lexer.MatchToken(Tokens.Slash)) {
-					CriteriaOperator op = Parse5(lexer);
+					CriteriaOperator op = ParsePower(lexer);
 					res = new ClaBinaryOperator(EASTBinaryOperatorType.Div, res, op);
 				} else if (lexer.MatchToken(Tokens.Percent)) {
-					CriteriaOperator op = Parse5(lexer);
+					CriteriaOperator op = ParsePower(lexer);
 					res = new ClaBinaryOperator(EASTBinaryOperatorType.Mod, res, op);
 				} else
 					break;
@@ -125,12 +125,12 @@ namespace Dorbevo.ReportWriter.Parser
 		/// "^" binds tighter than "*" and groups left to right, so "2^3^2" is "(2^3)^2", that is
 		/// 64.
 		/// </summary>
-		private CriteriaOperator Parse5(Lexer lexer)
+		private CriteriaOperator ParsePower(Lexer lexer)
 		{
-			CriteriaOperator res = Parse3(lexer);
+			CriteriaOperator res = ParseOperand(lexer);
 			while (true) {
 				if (lexer.MatchToken(Tokens.Caret)) {
-					CriteriaOperator op = Parse3(lexer);
+					CriteriaOperator op = ParseOperand(lexer);
 					res = new ClaBinaryOperator(EASTBinaryOperatorType.Pow, res, op);
 				} else
 					break;
@@ -138,11 +138,11 @@ namespace Dorbevo.ReportWriter.Parser
 			return res;
 		}
 
-		private CriteriaOperator Parse3(Lexer lexer)
+		private CriteriaOperator ParseOperand(Lexer lexer)
 		{
 			CriteriaOperator res		= null;
 			if (lexer.MatchToken(Tokens.LeftBracket)) {
-				res = Parse6(lexer);
+				res = ParseLogical(lexer);
 				lexer.AssertToken(Tokens.RightBracket);
 			} else if (lexer.MatchToken(Tokens.Identifier)) {
 				Token tok            = lexer.MatchedToken;
@@ -151,7 +151,7 @@ namespace Dorbevo.ReportWriter.Parser
 					// An immediate ")" gives a call with no operands; after a comma another
 					// operand is always parsed, so "f(a,)" is an error.
 					while (!lexer.MatchToken(Tokens.RightBracket)) {
-						func.Operands.Add(Parse6(lexer));
+						func.Operands.Add(ParseLogical(lexer));
 						if (!lexer.MatchToken(Tokens.Comma)) {
 							lexer.AssertToken(Tokens.RightBracket);
 							break;
@@ -164,11 +164,11 @@ namespace Dorbevo.ReportWriter.Parser
 			} else if (lexer.MatchToken(Tokens.Not)) {  
 				// "not" and a unary "+" take a whole logical expression, so "not a and b" parses
 				// as "not (a and b)"; a unary "-" takes one operand, so "-a + b" is "(-a) + b".
-				res = new ClaUnaryOperator(EASTUnaryOperatorType.Not, Parse6(lexer));
+				res = new ClaUnaryOperator(EASTUnaryOperatorType.Not, ParseLogical(lexer));
 			} else if (lexer.MatchToken(Tokens.Minus)) {
-				res = new ClaUnaryOperator(EASTUnaryOperatorType.Minus, Parse3(lexer));
+				res = new ClaUnaryOperator(EASTUnaryOperatorType.Minus, ParseOperand(lexer));
 			} else if (lexer.MatchToken(Tokens.Plus)) {
-				res = new ClaUnaryOperator(EASTUnaryOperatorType.Plus, Parse6(lexer));
+				res = new ClaUnaryOperator(EASTUnaryOperatorType.Plus, ParseLogical(lexer));
 			} else if (lexer.MatchToken(Tokens.String)) {
 				res = new OperandValue(lexer.MatchedToken.Text);
 			} else if (lexer.MatchToken(Tokens.IntNumber)) {
