@@ -37,8 +37,7 @@ namespace DevExpress.XtraReports {
 		}
 
 		public override AttributeCollection GetAttributes() {
-			AttributeCollection way = base.GetAttributes();
-			return way;
+			return base.GetAttributes();
 		}
 		/// <summary>
 		/// The replaced descriptor is moved to the end of the collection. If no property has that
@@ -82,8 +81,7 @@ namespace DevExpress.XtraReports {
 			return m_parent.GetComponentName();
 		}
 		public override TypeConverter GetConverter() {
-			TypeConverter tc = m_parent.GetConverter();
-			return tc;
+			return m_parent.GetConverter();
 		}
 		public override EventDescriptor GetDefaultEvent() {
 			return m_parent.GetDefaultEvent();

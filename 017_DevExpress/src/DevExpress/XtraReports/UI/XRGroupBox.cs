@@ -68,8 +68,7 @@ namespace DevExpress.XtraReports.UI {
 			// Only a box with children gets the framed, captioned brick. Either way, child bricks
 			// are nested inside the returned brick.
 			if(childrenBricks.Length > 0) {
-				GroupPanelBrick cpb = new GroupPanelBrick(this);
-				br = cpb;
+				br = new GroupPanelBrick(this);
 			} else{ 
 			br = new SeparableBrick(this);
 			}
