@@ -51,8 +51,7 @@ namespace LINQToFileProvider.Language
             CGroup record = file.__CLA_GetRecord();
             // Columns bind to the file's live record buffer, so compiled predicates read whatever
             // record is loaded when they are called.
-            Expression result = Expression.Field(Expression.Constant(record), column.Name);
-            return result;
+            return Expression.Field(Expression.Constant(record), column.Name);
         }
         /// <summary>
         /// Visit a NamedValueExpression in a partitioning expression and replace with a values that is

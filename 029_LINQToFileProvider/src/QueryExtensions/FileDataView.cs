@@ -607,9 +607,7 @@ namespace LINQToFileProvider.QueryExtensions
 								new[] { typeof(T), func.Body.Type },
 								param2, func);
 
-			var xx = Expression.Lambda<Func<IEnumerable<T>, IOrderedEnumerable<T>>>(expr, param2).Compile();
-
-			return xx;
+			return Expression.Lambda<Func<IEnumerable<T>, IOrderedEnumerable<T>>>(expr, param2).Compile();
 		}
 
         int IBindingList.Find(PropertyDescriptor property, object key)
