@@ -17,11 +17,11 @@ namespace DorbeVo.DataDictionary
 {
 	public partial class DDField : DDLabeledItem, DorbeVo.DataDictionary.Design.IColumn
 	{
-		private EventHandler bq;
-		private EventHandler<PropertyChangedEventArgs<ulong>> br;
-		private EventHandler bs;
-		private EventHandler<PropertyVisibilityEventArgs> bt;
-		private EventHandler bu;
+		private EventHandler referenceChanged;
+		private EventHandler<PropertyChangedEventArgs<ulong>> sizeHasChanged;
+		private EventHandler charactersChanged;
+		private EventHandler<PropertyVisibilityEventArgs> characterVisibilityChanged;
+		private EventHandler decimalPlacesChanged;
 
 		public System.Collections.Generic.List<Design.FieldType> ValidTypes
 		{
@@ -803,8 +803,8 @@ namespace DorbeVo.DataDictionary
         
         public event EventHandler ReferenceChanged
         {
-            add { bq += value; }
-            remove { bq -= value; }
+            add { referenceChanged += value; }
+            remove { referenceChanged -= value; }
         }
 		public bool Reference
 		{
@@ -820,8 +820,8 @@ namespace DorbeVo.DataDictionary
 					DataDictionaryItem touch = GetTouchCopy();
 					referenceField = value;
 					Touch(touch);
-					if (bq != null)
-						bq(this, null);
+					if (referenceChanged != null)
+						referenceChanged(this, null);
 				}
 			}
 		}
@@ -862,13 +862,13 @@ namespace DorbeVo.DataDictionary
 
         public event EventHandler<PropertyChangedEventArgs<ulong>> SizeHasChanged
         {
-            add { br += value; }
-            remove { br -= value; }
+            add { sizeHasChanged += value; }
+            remove { sizeHasChanged -= value; }
         }
 		protected void OnSizeChanged(ulong oldLen, ulong newLen)
 		{
-			if (br != null)
-				br(this, new PropertyChangedEventArgs<ulong>(oldLen, newLen));
+			if (sizeHasChanged != null)
+				sizeHasChanged(this, new PropertyChangedEventArgs<ulong>(oldLen, newLen));
 		}
 		private void OnSizeChanged(ulong oldLen)
 		{
@@ -876,24 +876,24 @@ namespace DorbeVo.DataDictionary
 		}
         public event EventHandler CharactersChanged
         {
-            add { bs += value; }
-            remove { bs -= value; }
+            add { charactersChanged += value; }
+            remove { charactersChanged -= value; }
         }
         private void OnCharactersChanged()
         {
-            if (bs != null)
-                bs(this, null);
+            if (charactersChanged != null)
+                charactersChanged(this, null);
         }
         public event EventHandler<PropertyVisibilityEventArgs> CharacterVisibilityChanged
         {
-            add { bt += value; }
-            remove { bt -= value; }
+            add { characterVisibilityChanged += value; }
+            remove { characterVisibilityChanged -= value; }
         }
         private void OnCharacterVisibilityChanged(AccessibleStates newState)
         {
             ProcessPropertyVisibility("Character", newState);
-            if (bt != null)
-                bt(this, new PropertyVisibilityEventArgs(newState));
+            if (characterVisibilityChanged != null)
+                characterVisibilityChanged(this, new PropertyVisibilityEventArgs(newState));
         }
 
         /// <summary>
@@ -967,14 +967,14 @@ namespace DorbeVo.DataDictionary
 
 		public event EventHandler DecimalPlacesChanged
 		{
-			add { bu += value; }
-			remove { bu -= value; }
+			add { decimalPlacesChanged += value; }
+			remove { decimalPlacesChanged -= value; }
 		}
 		
 		private void OnDecimalPlacesHaveChanged()
 		{
-			if (bu != null)
-				bu(this, null);
+			if (decimalPlacesChanged != null)
+				decimalPlacesChanged(this, null);
 		}
 		public ushort ActualPlaces { get { return LikedField.Places; } }
 		
