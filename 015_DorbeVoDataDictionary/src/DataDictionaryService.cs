@@ -297,7 +297,7 @@ namespace DorbeVo.DataDictionary
             return false;
         }
 
-        static EventHandler<DataDictionaryLoadingEventArgs> cp;
+        static EventHandler<DataDictionaryLoadingEventArgs> dictionaryLoading;
 
         /// <summary>
         /// Explicit accessors over a private delegate field. Subscribers may set Cancel to stop the
@@ -305,16 +305,16 @@ namespace DorbeVo.DataDictionary
         /// </summary>
         public static event EventHandler<DataDictionaryLoadingEventArgs> DictionaryLoading
         {
-            add { cp = (EventHandler<DataDictionaryLoadingEventArgs>)System.Delegate.Combine(cp, value); }
-            remove { cp = (EventHandler<DataDictionaryLoadingEventArgs>)System.Delegate.Remove(cp, value); }
+            add { dictionaryLoading = (EventHandler<DataDictionaryLoadingEventArgs>)System.Delegate.Combine(dictionaryLoading, value); }
+            remove { dictionaryLoading = (EventHandler<DataDictionaryLoadingEventArgs>)System.Delegate.Remove(dictionaryLoading, value); }
         }
 
         private static bool OnDictionaryLoading(string fileName)
         {
-            if (cp != null)
+            if (dictionaryLoading != null)
             {
                 DataDictionaryLoadingEventArgs args = new DataDictionaryLoadingEventArgs(fileName);
-                cp(null, args);
+                dictionaryLoading(null, args);
                 return !args.Cancel;
             }
 
