@@ -2019,10 +2019,10 @@ namespace DorbeVo.DataDictionary
                 if (e.Cancel) break;
 
                 itemMatchFlag = false;
-                conditionEvaluator = (IPropertyConditionEvaluator)item;
+                conditionEvaluator = item;
                 itemMatchFlag = this.EvaluateCondition(filter.Conditions, conditionEvaluator, e);
                 if (!itemMatchFlag) continue;
-                yield return (ISearchResult)item;
+                yield return item;
             }
         }
 
@@ -2060,7 +2060,7 @@ namespace DorbeVo.DataDictionary
                         break;
                     }
 
-                    conditionEvaluator = (IPropertyConditionEvaluator)item;
+                    conditionEvaluator = item;
                     conditionsMatched = this.EvaluateCondition(filter.Conditions, conditionEvaluator, e);
                     if (anyItems)
                     {
@@ -2085,7 +2085,7 @@ namespace DorbeVo.DataDictionary
             string newValue, 
             SearchCancelEventArgs e) where T : ISearchResult, IPropertyValueReplacer
         {
-            IPropertyValueReplacer propertyReplacer = (IPropertyValueReplacer)objectToModify;
+            IPropertyValueReplacer propertyReplacer = objectToModify;
             return propertyReplacer.Replace(
                 propertyName, 
                 findWhat, 

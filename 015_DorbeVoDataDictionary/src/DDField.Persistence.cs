@@ -410,7 +410,7 @@ namespace DorbeVo.DataDictionary
                 if (Parent is DDContainerField)
                 {
                     list.AddRange(((DDContainerField)Parent).ContainerList);
-                    list.Add((DDField)(DDContainerField)Parent);
+                    list.Add((DDContainerField)Parent);
                 }
 
                 return list;

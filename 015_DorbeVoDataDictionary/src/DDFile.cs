@@ -1818,7 +1818,7 @@ namespace DorbeVo.DataDictionary
       {
         foreach (DDKey Key in Keys)
         {
-          yield return (IKey)Key;
+          yield return Key;
         }
       }
     }

@@ -180,7 +180,7 @@ namespace DorbeVo.DataDictionary
         #region protected abstract functions
         protected override void DoDelete()
         {
-            DataDictionary.PhysicalFile.Categories.Delete((object)Convert.ToClaString(IdCategory));
+            DataDictionary.PhysicalFile.Categories.Delete(Convert.ToClaString(IdCategory));
 			
             if (DataDictionary.Categories.Count == 1)
             {

@@ -453,7 +453,7 @@ namespace DorbeVo.DataDictionary
 
             toReturn.EnableTouching();
 
-            return toReturn as DataDictionaryItem;
+            return toReturn;
         }
 
         protected override void CopyReferences(DataDictionaryItem itemCopied)

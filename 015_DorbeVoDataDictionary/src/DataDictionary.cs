@@ -535,7 +535,7 @@ namespace DorbeVo.DataDictionary
 		{
 			foreach (T child in List)
 			{
-				DataDictionaryItem item = child as DataDictionaryItem;
+				DataDictionaryItem item = child;
 				DataDictionaryItem found = item.DeepFind(id, t);
 				if (found != null) return found;
 			}
@@ -546,7 +546,7 @@ namespace DorbeVo.DataDictionary
 		{
 			foreach (T child in List)
 			{
-				DataDictionaryItem item = child as DataDictionaryItem;
+				DataDictionaryItem item = child;
 				DDLabeledItem found = ((DDLabeledItem)item).DeepFind(label, t);
 				if (found != null) return found;
 			}

@@ -181,14 +181,14 @@ base( parent, items )
         public
         void Add( T newItem )
         {
-            DDLabeledItem item = (DDLabeledItem)newItem;
+            DDLabeledItem item = newItem;
             Add( item.Label, newItem );
         }
 
         public
         void Insert( int index, T newItem )
         {
-            DDLabeledItem item = (DDLabeledItem)newItem;
+            DDLabeledItem item = newItem;
             names.Add( item.Label, item.Id );
             // The item is placed at index - 1, so callers pass a one-based position; passing 0
             // gives -1. The name is registered before the item is stored, so a duplicate label
@@ -362,7 +362,7 @@ base( parent, items )
             result.IsOwner = false;
             foreach( T item in itemList )
             {
-                DataDictionaryItem ddi = ( DataDictionaryItem ) item;
+                DataDictionaryItem ddi = item;
                 result.Add( ddi.UniqueName, item );
             }
 

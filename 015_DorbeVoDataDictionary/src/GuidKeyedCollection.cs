@@ -107,7 +107,7 @@ namespace DorbeVo.DataDictionary
         /// </summary>
         protected override Guid GetKeyForItem(T item)
         {
-            IItemWithGuid iitem = (IItemWithGuid)item;
+            IItemWithGuid iitem = item;
             return iitem.GetGuid();
         }
 
