@@ -619,7 +619,7 @@ namespace DorbeVo.DataDictionary.Design
                 // becomes 31 and one space is added.
                 sb.Append(' ', indent - sb.Length);
             }
-            sb.Append(FieldFormater.ToString(format, this as IField));
+            sb.Append(FieldFormater.ToString(format, this));
             return sb;
         }
 

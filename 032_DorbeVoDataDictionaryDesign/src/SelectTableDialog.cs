@@ -340,7 +340,7 @@ namespace DorbeVo.DataDictionary.Design
 
         private void TableNodeIcon_ValueNeeded(object sender, Aga.Controls.Tree.NodeControls.NodeControlValueEventArgs e)
         {
-            ITable table = (((Aga.Controls.Tree.NodeControls.NodeEventArgs)(e)).Node).Tag as ITable;
+            ITable table = e.Node.Tag as ITable;
         }
 
         /// <summary>
@@ -349,9 +349,9 @@ namespace DorbeVo.DataDictionary.Design
         private void RelationNodeTextBox_ValueNeeded(object sender, Aga.Controls.Tree.NodeControls.NodeControlValueEventArgs e)
         {
             ITable parentTable = (this.RelatedTablesTreeViewAdv.Model as SelectRelationTreeModel).ParentTable;
-            if ((((Aga.Controls.Tree.NodeControls.NodeEventArgs)(e)).Node).Tag is IRelation)
+            if (e.Node.Tag is IRelation)
             {
-                IRelation relation = (((Aga.Controls.Tree.NodeControls.NodeEventArgs)(e)).Node).Tag as IRelation;
+                IRelation relation = e.Node.Tag as IRelation;
                 if (relation.IsOneToMany(parentTable))
                 {
                     e.Value = relation.Relation.Name;
@@ -367,9 +367,9 @@ namespace DorbeVo.DataDictionary.Design
         private void RelationNodeIconFileType_ValueNeeded(object sender, Aga.Controls.Tree.NodeControls.NodeControlValueEventArgs e)
         {
             ITable parentTable = (this.RelatedTablesTreeViewAdv.Model as SelectRelationTreeModel).ParentTable;
-            if ((((Aga.Controls.Tree.NodeControls.NodeEventArgs)(e)).Node).Tag is IRelation)
+            if (e.Node.Tag is IRelation)
             {
-                IRelation relation = (((Aga.Controls.Tree.NodeControls.NodeEventArgs)(e)).Node).Tag as IRelation;
+                IRelation relation = e.Node.Tag as IRelation;
                 if (parentTable == relation.Table)
                 {
                     return;
@@ -384,9 +384,9 @@ namespace DorbeVo.DataDictionary.Design
         private void RelationNodeIcon_ValueNeeded(object sender, Aga.Controls.Tree.NodeControls.NodeControlValueEventArgs e)
         {
             ITable parentTable = (this.RelatedTablesTreeViewAdv.Model as SelectRelationTreeModel).ParentTable;
-            if ((((Aga.Controls.Tree.NodeControls.NodeEventArgs)(e)).Node).Tag is IRelation)
+            if (e.Node.Tag is IRelation)
             {
-                IRelation relation = (((Aga.Controls.Tree.NodeControls.NodeEventArgs)(e)).Node).Tag as IRelation;
+                IRelation relation = e.Node.Tag as IRelation;
                 if (relation.IsOneToMany(parentTable))
                 {
                     if (relation.Relation.IsAlias)

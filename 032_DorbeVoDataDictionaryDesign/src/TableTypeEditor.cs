@@ -66,7 +66,7 @@ namespace DorbeVo.DataDictionary.Design
                     }
                     // addtables stays null when FromDataPad is off or no context service is found,
                     // leaving only the dictionary source.
-                    ITable result = SelectTableDialog.Select(service, source, (ITable)null, (IEnumerable<ITable>)null, addtables, (ITable)selected);
+                    ITable result = SelectTableDialog.Select(service, source, (ITable)null, (IEnumerable<ITable>)null, addtables, selected);
                     if (value is string || context.PropertyDescriptor.PropertyType == typeof(string)) {
                         if (result != null)
                             return result.Name;

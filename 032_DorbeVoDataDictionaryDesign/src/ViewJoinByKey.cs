@@ -215,7 +215,7 @@ namespace DorbeVo.DataDictionary.Design
         /// </summary>
         public object Clone()
         {
-            return new ViewJoinByKey((IViewJoinByKey)this);
+            return new ViewJoinByKey(this);
         }
     }
 }

@@ -100,7 +100,7 @@ namespace DorbeVo.DataDictionary.Design
         /// </summary>
         public object Clone()
         {
-            return new ViewJoinByTable((IViewJoinByTable)this);
+            return new ViewJoinByTable(this);
         }
         #endregion
     }
