@@ -245,14 +245,14 @@ namespace DorbeVo.DataDictionary
 		public string GetOptionsString() {
 			System.Text.StringBuilder sb = new System.Text.StringBuilder();
 			if (optionsList != null) {
-				// Despite its name, first becomes true after the first option is written, and from
+				// notFirst becomes true after the first option is written, and from
 				// then on a ',' goes before each option.
-				bool first = false;
+				bool notFirst = false;
 				foreach (DDOption opt in optionsList) {
-					if (first)
+					if (notFirst)
 						sb.Append(",");
 					else
-						first = true;
+						notFirst = true;
 					sb.Append(opt.Property);
 					sb.Append("(");
 					if (opt.EIPType == OptionType.Boolean) { // Windows puts 1 and 0 instead of TRUE and FALSE

@@ -784,13 +784,13 @@ namespace DorbeVo.DataDictionary
                 builder.Append("(");
                 // The flag starts false, so no comma goes before the first component. A descending
                 // component gets a '-': (A,-B).
-                bool first = false;
+                bool notFirst = false;
                 foreach (DDKeyComponent keyComponent in this.KeyComponents)
                 {
-                    if (first)
+                    if (notFirst)
                         builder.Append(',');
                     else
-                        first = true;
+                        notFirst = true;
                     if (!keyComponent.Ascending)
                         builder.Append('-');
                     builder.Append(keyComponent.Field.Label);
@@ -904,13 +904,13 @@ namespace DorbeVo.DataDictionary
             if (this.KeyComponents.Count > 0)
             {
                 builder.Append('(');
-                bool first = false;
+                bool notFirst = false;
                 foreach (DDKeyComponent keyComponent in this.KeyComponents)
                 {
-                    if (first)
+                    if (notFirst)
                         builder.Append(',');
                     else
-                        first = true;
+                        notFirst = true;
                     if (!keyComponent.Ascending)
                         builder.Append('-');
                     if (withPrefix)
@@ -1524,17 +1524,17 @@ namespace DorbeVo.DataDictionary
         {
             // The flag is set after the first name is written, so the result is "A,B" with no
             // trailing comma. An empty input gives "".
-            bool first = false;
+            bool notFirst = false;
 
             StringBuilder builder = new StringBuilder();
             foreach (IKeyComponent keyComponent in componentsCollection)
             {
-                if (first)
+                if (notFirst)
                 {
                     builder.Append(',');
                 }
                 builder.Append(keyComponent.Column.Name);
-                first = true;
+                notFirst = true;
             }
             return builder.ToString();
         }

@@ -73,13 +73,13 @@ namespace DorbeVo.DataDictionary.Design
                     if (value is string || context.PropertyDescriptor.PropertyType == typeof(string)) {
                         // The flag is set after the first name, so commas go only between names:
                         // columns A, B give "A,B", and no selection gives "".
-                        bool first = false;
+                        bool notFirst = false;
                         System.Text.StringBuilder resultcolumns = new System.Text.StringBuilder();
                         foreach (IColumn item in columns) {
-                            if (first)
+                            if (notFirst)
                                 resultcolumns.Append(",");
                             resultcolumns.Append(item.Name);
-                            first = true;
+                            notFirst = true;
                         }
                         return resultcolumns.ToString();
                     } else {

@@ -92,13 +92,13 @@ namespace DorbeVo.DataDictionary.Design
                 // enumerable.
                 Type nullType = NullPropertyType(context, value);
                 if (value is string || nullType == typeof(string)) {
-                    bool first = false;
+                    bool notFirst = false;
                     System.Text.StringBuilder result = new System.Text.StringBuilder();
                     foreach (T item in entities) {
-                        if (first)
+                        if (notFirst)
                             result.Append(Separator);
                         result.Append(item.Name);
-                        first = true;
+                        notFirst = true;
                     }
                     CloseContext();
                     return result.ToString();

@@ -102,14 +102,14 @@ namespace DorbeVo.DataDictionary.Design
 
                     // Commas go only between names: tables A, B give "A,B", and an empty pick
                     // gives "".
-                    bool first = false;
+                    bool notFirst = false;
                     System.Text.StringBuilder result = new System.Text.StringBuilder();
                     foreach (ITable item in tables) {
-                        if (first)
+                        if (notFirst)
                             result.Append(",");
 
                         result.Append(item.Name);
-                        first = true;
+                        notFirst = true;
                     }
                     return result.ToString();
                 }
