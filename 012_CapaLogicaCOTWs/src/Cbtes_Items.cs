@@ -7,7 +7,7 @@ namespace CapaLogica_COTWs
 {
     public class Cbtes_Items
     {
-        CapaDatos_COTWs.Cbtes_Items ObjLogicaCbtes_Items = new CapaDatos_COTWs.Cbtes_Items();
+        CapaDatos_COTWs.Cbtes_Items ObjDatosCbtes_Items = new CapaDatos_COTWs.Cbtes_Items();
 
         /*Método para Traer todos los items de un remito*/
         public List<CapaEntidades_COTWs.Cbtes_Items> TraerItems(int pId_Trans)
@@ -19,7 +19,7 @@ namespace CapaLogica_COTWs
             {
                 // pId_Trans is passed through unchecked, so zero or negative ids reach the data
                 // layer as is.
-                vResultado = ObjLogicaCbtes_Items.TraerItems(pId_Trans);
+                vResultado = ObjDatosCbtes_Items.TraerItems(pId_Trans);
             }
             catch (Exception er)
             {
