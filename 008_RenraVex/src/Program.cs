@@ -66,7 +66,7 @@ namespace RenraVex
             // and options may appear in any order.
             for(int i=0; i<=args.Length -1; i++)
             {
-                string arg = (string)args[i];
+                string arg = args[i];
                 if(String.Compare(arg, "-s", true)==0) {
                     // This checks that args[i + 1] exists before reading it.
                     if(args.Length < i + 2)
@@ -74,7 +74,7 @@ namespace RenraVex
                         MessageBox.Show("Error: no se especificó el server");
                         return -1; // error
                     }
-                    server = (string)args[i + 1];
+                    server = args[i + 1];
                     i++;
                 }
                 else if(String.Compare(arg, "-u", true)==0) {
@@ -83,7 +83,7 @@ namespace RenraVex
                         MessageBox.Show("Error: no se especificó el usuario");
                         return -1; // error
                     }
-                    usuario = (string)args[i + 1];
+                    usuario = args[i + 1];
                     i++;
                 }
                 else if(String.Compare(arg, "-cuit", true)==0) {
@@ -106,7 +106,7 @@ namespace RenraVex
                         MessageBox.Show("Error: no se especificó la base de datos");
                         return -1; // error
                     }
-                    database = (string)args[i + 1];
+                    database = args[i + 1];
                     i++;
                 }
                 else if(String.Compare(arg, "-p", true)==0) {
@@ -115,7 +115,7 @@ namespace RenraVex
                         MessageBox.Show("Error: no se especificó la clave");
                         return -1; // error
                     }
-                    clave = (string)args[i + 1];
+                    clave = args[i + 1];
                     i++;
                 }
                 else if(String.Compare(arg, "-n", true)==0) {
@@ -124,7 +124,7 @@ namespace RenraVex
                         MessageBox.Show("Error: no se especificó el nombre de la base");
                         return -1; // error
                     }
-                    empresa = (string)args[i + 1];
+                    empresa = args[i + 1];
                     i++;
                 }
                 else if(String.Compare(arg, "-v", true)==0) {

@@ -20,7 +20,7 @@ namespace RenraVex
 
             SqlConnection conSqlGral = new SqlConnection(Program.StrConexion);
             SqlCommand cmdGral = new SqlCommand(strSql, conSqlGral);
-            cmdGral.Parameters.AddWithValue("@pIdParametro", (object)pIdParametro ?? string.Empty);
+            cmdGral.Parameters.AddWithValue("@pIdParametro", pIdParametro ?? string.Empty);
 
             try
             {

@@ -249,7 +249,7 @@ namespace RenraVex {
 						// together fill the printable width. With columns of 100, 200 and 100 px
 						// (anchoCelda 400) and a 600 px margin, they print at 150, 300 and 150.
 						// The floor can leave a few pixels unused on the right.
-						anchoCol = (int) Math.Floor ((double) ( ((double)objColumn.Width / (double)anchoCelda) * anchoCelda * ((double)e.MarginBounds.Width / (double)anchoCelda) ));
+						anchoCol = (int) Math.Floor ( ((double)objColumn.Width / anchoCelda) * anchoCelda * ((double)e.MarginBounds.Width / anchoCelda) );
 
 						// Calcula el alto del Encabezado según su Texto
 						anchoEncabezado = (int) e.Graphics.MeasureString( objColumn.HeaderText, objColumn.InheritedStyle.Font , anchoCol ).Height + 11;

@@ -20,7 +20,7 @@ namespace CapaDatos_COTWs
             SqlCommand cmdGral = new SqlCommand(strSql, conSqlGral);
             // A null id is sent as an empty string, because AddWithValue with null would leave the
             // parameter without a value.
-            cmdGral.Parameters.AddWithValue("@pIdParametro", (object)pIdParametro ?? string.Empty);
+            cmdGral.Parameters.AddWithValue("@pIdParametro", pIdParametro ?? string.Empty);
 
             try
             {
