@@ -175,8 +175,7 @@ namespace RenraVex
                     Cabecera.CbteTipo = Convert.ToInt32(Tipo);
                     Cabecera.PtoVta = Convert.ToInt32(Pto);
 
-                    wsfev1.FECAEDetRequest Detalle = new wsfev1.FECAEDetRequest();
-                    wsfev1.FECAEDetRequest E = Detalle;
+                    wsfev1.FECAEDetRequest E = new wsfev1.FECAEDetRequest();
 
                     // Concepto 3 is sent for every document, so both service dates below are
                     // always filled, using the document date.
@@ -240,8 +239,7 @@ namespace RenraVex
                         Sql.Query("SELECT ISNULL(T.Id_Tributario,'') AS Id_Tributario, ISNULL(T.Descripcion,'') AS Descripcion, ISNULL(R.Imp_Base_Imponible,0) AS Imp_Base_Imponible, CAST(ISNULL(r.Porc,0) AS DECIMAL(5,2)) AS Porc, CONVERT(DECIMAL(13,2),ISNULL(R.Importe,0)/ISNULL(C.COTIZACION,1)) AS Importe, ISNULL(T.Origen,'') AS Origen, ISNULL(T.Tipo_Imp,'') AS Tipo_Imp FROM Cbtes_Reten R, Cbtes_Reten_Tipos T, Cbtes C WHERE R.Id_Tipo_Reten = T.Id_Tipo_Reten AND C.Id_Trans = R.Id_Trans AND R.Id_Trans = " + Codigo);
                         while (Sql.Next() == 0)
                         {
-                            var wTributo = new wsfev1.Tributo();
-                            var T = wTributo;
+                            var T = new wsfev1.Tributo();
                             // Sql.Col is 1-based in this query: 6 is Origen and 7 is Tipo_Imp. An
                             // unknown origin leaves Id at its default.
                             switch (Sql.Col(6).Trim().ToUpper())
@@ -271,7 +269,7 @@ namespace RenraVex
                             T.BaseImp = Convert.ToDouble(Sql.Col(3));
                             T.Alic = Convert.ToDouble(Sql.Col(4));
                             T.Importe = Convert.ToDouble(Sql.Col(5));
-                            tributo[j] = wTributo;
+                            tributo[j] = T;
                             j++;
                         }
                         E.Tributos = tributo;
@@ -292,35 +290,32 @@ namespace RenraVex
 
                         if (Convert.ToDouble(listpend.Items[i].SubItems[19].Text) != 0)
                         {
-                            var IVA = new wsfev1.AlicIva();
-                            var iva = IVA;
+                            var iva = new wsfev1.AlicIva();
                             // Each slot's rate column (28, 29 or 30) selects the AFIP rate id
                             // through cargarIva, paired with the matching base (16 to 18) and
                             // amount (19 to 21).
                             iva.Id = cargarIva(Convert.ToDouble(listpend.Items[i].SubItems[28].Text.Trim()));
                             iva.BaseImp = Convert.ToDouble(listpend.Items[i].SubItems[16].Text);
                             iva.Importe = Convert.ToDouble(listpend.Items[i].SubItems[19].Text);
-                            alicIva[w] = IVA;
+                            alicIva[w] = iva;
                             w++;
                         }
                         if (Convert.ToDouble(listpend.Items[i].SubItems[20].Text) != 0)
                         {
-                            var IVA = new wsfev1.AlicIva();
-                            var iva = IVA;
+                            var iva = new wsfev1.AlicIva();
                             iva.Id = cargarIva(Convert.ToDouble(listpend.Items[i].SubItems[29].Text.Trim()));
                             iva.BaseImp = Convert.ToDouble(listpend.Items[i].SubItems[17].Text);
                             iva.Importe = Convert.ToDouble(listpend.Items[i].SubItems[20].Text);
-                            alicIva[w] = IVA;
+                            alicIva[w] = iva;
                             w++;
                         }
                         if (Convert.ToDouble(listpend.Items[i].SubItems[21].Text) != 0)
                         {
-                            var IVA = new wsfev1.AlicIva();
-                            var iva = IVA;
+                            var iva = new wsfev1.AlicIva();
                             iva.Id = cargarIva(Convert.ToDouble(listpend.Items[i].SubItems[30].Text.Trim()));
                             iva.BaseImp = Convert.ToDouble(listpend.Items[i].SubItems[18].Text);
                             iva.Importe = Convert.ToDouble(listpend.Items[i].SubItems[21].Text);
-                            alicIva[w] = IVA;
+                            alicIva[w] = iva;
                             w++;
                         }
                         E.Iva = alicIva;
@@ -384,10 +379,9 @@ namespace RenraVex
                     }
                     //FIN - DATOS OPCIONALES PARA NOTAS DE CREDITO/DEBITO ELECTRONICA
 
-                    DetalleArray[0] = Detalle;
-                    wsfev1.FECAERequest request = Encabezado;
-                    request.FeCabReq = Cabecera;
-                    request.FeDetReq = DetalleArray;
+                    DetalleArray[0] = E;
+                    Encabezado.FeCabReq = Cabecera;
+                    Encabezado.FeDetReq = DetalleArray;
                     #endregion
 
                     try
@@ -403,7 +397,7 @@ namespace RenraVex
                         // names from morning and afternoon calls can coincide and the later file
                         // overwrites the earlier one.
                         using (StreamWriter sw = new StreamWriter(Program.carpeta.Trim() + "\\" + listpend.Items[i].SubItems[0].Text.Trim() + "-" + DateTime.Now.ToString("yyMMdd-hhmmss") + "-TX.xml"))
-                            new XmlSerializer(Detalle.GetType()).Serialize(sw, Detalle);
+                            new XmlSerializer(E.GetType()).Serialize(sw, E);
 
                         wsfev1.FECAEResponse tmpFE;
                         tmpFE = objWSFEV1.FECAESolicitar(FEAuthRequest, Encabezado);
