@@ -164,11 +164,9 @@ namespace RenraVex
                     objTicketAutorizacion_Exp.Cuit = Program.cuit;
 
                     #region declaración-carga
-                    ClsFEXRequest FEXreq = new ClsFEXRequest();
 
                     wsfev1.FECAECabRequest Cabecera = new wsfev1.FECAECabRequest();
                     wsfev1.FECAERequest Encabezado = new wsfev1.FECAERequest();
-                    wsfev1.FECAEResponse FEResp = new wsfev1.FECAEResponse();
                     FECAEDetRequest[] DetalleArray = new RenraVex.wsfev1.FECAEDetRequest[1];
 
                     Cabecera.CantReg = 1;
