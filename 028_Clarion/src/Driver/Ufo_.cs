@@ -120,31 +120,31 @@ namespace Clarion.Driver
                 // Headers without the new-format bit are not readable here.
                 assert("Error: Cannot read old format variables");
             }
-            sbyte num2 = (sbyte) (d & 0x1f);
+            sbyte type = (sbyte) (d & 0x1f);
             // The value bit forces the type to 0x12, which sends the read to the string path
             // below.
             if ((d & 0x80) != 0)
             {
-                num2 = 0x12;
+                type = 0x12;
             }
             if (((pointer != 0) && ((d & 0x20) != 0)) && ((d & 0x80) == 0))
             {
                 DynStr picture = new DynStr();
                 s.get_string(picture);
             }
-            if (num2 <= 9)
+            if (type <= 9)
             {
                 // Type codes up to 6 carry a 4-byte integer. Codes 7 to 9 carry an 8-byte double.
-                if (num2 <= 6)
+                if (type <= 6)
                 {
-                    int num;
-                    s.get_chars((void*) &num, (uint)4);
-                    this.Assign(num);
+                    int integer;
+                    s.get_chars((void*) &integer, (uint)4);
+                    this.Assign(integer);
                     return;
                 }
-                double num3;
-                s.get_chars((void*) &num3, (uint)8);
-                this.Assign(num3);
+                double real;
+                s.get_chars((void*) &real, (uint)8);
+                this.Assign(real);
                 return;
             }
             // Every other code is read as a string and assigned as text.
