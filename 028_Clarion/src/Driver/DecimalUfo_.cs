@@ -32,10 +32,9 @@ namespace Clarion.Driver
         public unsafe DecimalUfo_(sbyte* m, sbyte sze, sbyte pre, sbyte copy)
             : this((IClaReference)null)
         {
-            DecimalUfo_ _THIS = this;
             // Init takes the storage first, so prec and size are written only after the native
             // block and address exist.
-            _THIS.Init(m, (uint)sze, copy);
+            this.Init(m, (uint)sze, copy);
             _->prec = pre;
             _->size = sze;
         }
@@ -43,8 +42,7 @@ namespace Clarion.Driver
         public unsafe DecimalUfo_(sbyte* m, sbyte sze, sbyte pre, sbyte copy, IClaReference o)
             : this(o)
         {
-            DecimalUfo_ _THIS = this;
-            _THIS.Init(m, (uint)sze, copy);
+            this.Init(m, (uint)sze, copy);
             _->prec = pre;
             _->size = sze;
         }
@@ -90,8 +88,7 @@ namespace Clarion.Driver
         /// </summary>
         public override int Distincts(int l)
         {
-            DecimalUfo_ _THIS = this;
-            _THIS.DPush();
+            this.DPush();
             Cla.DPushLong(l);
             return (Cla.DecDistinct());
         }
@@ -108,8 +105,7 @@ namespace Clarion.Driver
                 case TypeKind.TYP_DECIMAL:
                 case TypeKind.TYP_PICTURE:
                     {
-                        DecimalUfo_ _THIS = this;
-                        _THIS.DPush();
+                        this.DPush();
                         u.DPush();
                         return (Cla.DecDistinct());
                     }
@@ -119,8 +115,7 @@ namespace Clarion.Driver
                     }
                 case TypeKind.TYP_STRING:
                     {
-                        DecimalUfo_ _THIS = this;
-                        _THIS.Push();
+                        this.Push();
                         u.Push();
                         return (Cla.StackCompare());
                     }
@@ -235,17 +230,15 @@ namespace Clarion.Driver
             // A type byte that does not match this wrapper raises error 11, but reading continues.
             if (v.get_char() != Type())
             {
-                DecimalUfo_ _THIS = this;
-                _THIS.error(11);
+                this.error(11);
             }
             sbyte s = (sbyte)v.get_char();
             // Storage is reallocated when the stored size differs, or when the current buffer is
             // not owned, so that the bytes read never land in borrowed memory.
             if (s != _->size || ((_->flags & (sbyte)Flag.CLOWNED) == 0))
             {
-                DecimalUfo_ _THIS = this;
-                _THIS.Free();
-                _THIS.Init(null, (uint)s, 1);
+                this.Free();
+                this.Init(null, (uint)s, 1);
             }
             _->prec = (sbyte)v.get_char();
             // The byte order read here is type, size, precision, then data, and must stay in step
@@ -261,8 +254,7 @@ namespace Clarion.Driver
 
         public override int Null()
         {
-            DecimalUfo_ _THIS = this;
-            _THIS.DPush();
+            this.DPush();
             // A zero value gives 1 and any other value gives 0.
             if (Cla.DecCompareN() != 0)
             {
@@ -282,8 +274,7 @@ namespace Clarion.Driver
 
         public override void Push()
         {
-            DecimalUfo_ _THIS = this;
-            _THIS.DPush();
+            this.DPush();
             Cla.DStack2Stack();
         }
 

@@ -17,13 +17,11 @@ namespace Clarion.Driver
         protected unsafe FloatUfo_(IClaReference o) : base((int)sizeof(FloatUfo), o) { }
 
 		public unsafe FloatUfo_(sbyte * m, sbyte copy) : this((IClaReference)null) {
-            FloatUfo_ _THIS = this;
 			// The storage size is always 4 bytes for a float.
-			_THIS.Init(m, (uint)4, copy);
+			this.Init(m, (uint)4, copy);
 		}
 		public unsafe FloatUfo_(sbyte * m, sbyte copy, IClaReference o) : this(o) {
-            FloatUfo_ _THIS = this;
-			_THIS.Init(m, (uint)4, copy);
+			this.Init(m, (uint)4, copy);
 		}
 		public override unsafe /*virtual*/  VarUfo * AClone(sbyte copy) {
 			return (VarUfo*)(FloatUfo.@new(_->address, copy, @object));

@@ -13,14 +13,12 @@ namespace Clarion.Driver
     protected unsafe PdecimalUfo_(Clarion.RefWraps.IClaReference o) : base((int)sizeof(PdecimalUfo), o) { }
     
 		public unsafe PdecimalUfo_(sbyte * m, sbyte sze, sbyte pre, sbyte copy) : this((Clarion.RefWraps.IClaReference)null) {
-      PdecimalUfo_ _THIS = this;
-			_THIS.Init(m, (uint)sze, copy);
+			this.Init(m, (uint)sze, copy);
 			_->prec = pre;
 			_->size = sze;
 		}
 		public unsafe PdecimalUfo_(sbyte * m, sbyte sze, sbyte pre, sbyte copy, Clarion.RefWraps.IClaReference o) : this(o) {
-      PdecimalUfo_ _THIS = this;
-			_THIS.Init(m, (uint)sze, copy);
+			this.Init(m, (uint)sze, copy);
 			_->prec = pre;
 			_->size = sze;
 		}

@@ -26,13 +26,11 @@ namespace Clarion.Driver
         }
 
         public unsafe RealUfo_(sbyte * m, sbyte copy) : this((IClaReference)null) {
-            RealUfo_ _THIS = this;
 			// The storage size is always 8 bytes for a double.
-			_THIS.Init(m, (uint)8, copy);
+			this.Init(m, (uint)8, copy);
 		}
 		public unsafe RealUfo_(sbyte * m, sbyte copy, IClaReference o) : this(o) {
-            RealUfo_ _THIS = this;
-			_THIS.Init(m, (uint)8, copy);
+			this.Init(m, (uint)8, copy);
 		}
 		public override unsafe /*virtual*/  VarUfo * AClone(sbyte copy) {
 			// The clone keeps the same address and bound object, so only copy decides whether

@@ -13,14 +13,12 @@ namespace Clarion.Driver
     /// The size is always 4 and the precision always 0, whatever the caller passes.
     /// </summary>
     public unsafe UlongUfo_(sbyte * m, sbyte copy) : this((IClaReference)null) {
-        UlongUfo_ _THIS = this;
-			_THIS.Init(m, (uint)4, copy);
+			this.Init(m, (uint)4, copy);
 			_->prec = (sbyte)0;
 			_->size = (sbyte)4;
 		}
 		public unsafe UlongUfo_(sbyte * m, sbyte copy, IClaReference o) : this(o) {
-        UlongUfo_ _THIS = this;
-			_THIS.Init(m, (uint)4, copy);
+			this.Init(m, (uint)4, copy);
 			_->prec = (sbyte)0;
 			_->size = (sbyte)4;
 		}
