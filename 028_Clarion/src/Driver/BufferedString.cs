@@ -166,7 +166,7 @@ namespace Clarion.Driver
             uint len = (uint)mem.strlen(STACKEDDECIMAL_.gcvt(v, 15, buf));
             // Drops a trailing '.' from gcvt's output, so a whole number such as 3 prints as "3"
             // rather than "3.".
-            if (len != 0 && buf[len - 1] == '.') buf[len - 1] = (sbyte)0;
+            if (len != 0 && buf[len - 1] == '.') buf[len - 1] = 0;
 
             __Add(buf);
         }
@@ -197,7 +197,7 @@ namespace Clarion.Driver
         /// </summary>
         public sbyte* Str()
         {
-            @_->str[@_->len] = (sbyte)0;
+            @_->str[@_->len] = 0;
             return @_->str;
         }
 

@@ -75,12 +75,12 @@ namespace Clarion.Driver
         /// </summary>
         public unsafe ByteUfo_(sbyte* m, sbyte copy) : this((Clarion.RefWraps.IClaReference) null)
         {
-            this.Init(m, (uint) 1, copy);
+            this.Init(m, 1, copy);
         }
 
         public unsafe ByteUfo_(sbyte* m, sbyte copy, Clarion.RefWraps.IClaReference o) : this(o)
         {
-            this.Init(m, (uint) 1, copy);
+            this.Init(m, 1, copy);
         }
     }
 }

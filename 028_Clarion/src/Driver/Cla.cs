@@ -341,7 +341,7 @@ namespace Clarion.Driver
             char[] chars = ret.ToCharArray();
             if (chars.Length == 0)
             {
-                Dest[0] = (sbyte)0;
+                Dest[0] = 0;
                 return 0;
             }
             fixed (char* a = &chars[0])
@@ -352,7 +352,7 @@ namespace Clarion.Driver
                     Dest[i] = (sbyte)a[i];
                     i++;
                 }
-                Dest[i] = (sbyte)0;
+                Dest[i] = 0;
             }
             return ret.Length;
         }
@@ -372,7 +372,7 @@ namespace Clarion.Driver
             // as unsigned.
             if (radix == 10 && value < 0)
             {
-                *DestStr = (sbyte)45;
+                *DestStr = 45;
                 ix = 1;
                 value = -value;
             }

@@ -141,7 +141,7 @@ namespace Clarion.Driver
                 s.len = (uint)Cla.StackLen2();
                 s.str = (sbyte*)mem.alloc(s.len + 1);
                 Cla.PopString(s.str, s.len);
-                ((byte*)s.str)[s.len] = (byte)0;
+                ((byte*)s.str)[s.len] = 0;
 
                 // Convert.ToDecimal parses with the invariant culture's number format.
                 decimal d = Convert.ToDecimal(new string(s.str), CultureInfo.InvariantCulture);

@@ -18,10 +18,10 @@ namespace Clarion.Driver
 
 		public unsafe FloatUfo_(sbyte * m, sbyte copy) : this((IClaReference)null) {
 			// The storage size is always 4 bytes for a float.
-			this.Init(m, (uint)4, copy);
+			this.Init(m, 4, copy);
 		}
 		public unsafe FloatUfo_(sbyte * m, sbyte copy, IClaReference o) : this(o) {
-			this.Init(m, (uint)4, copy);
+			this.Init(m, 4, copy);
 		}
 		public override unsafe /*virtual*/  VarUfo * AClone(sbyte copy) {
 			return (VarUfo*)(FloatUfo.@new(_->address, copy, @object));
@@ -51,7 +51,7 @@ namespace Clarion.Driver
 			}
 			return (*((float *)(_->address)));
 		}
-		public override uint Size() {return((uint)4);}
+		public override uint Size() {return 4;}
 
 		public override uint Type() {
 			return ((uint)TypeKind.TYP_FLOAT);

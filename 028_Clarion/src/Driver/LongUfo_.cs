@@ -196,12 +196,12 @@ namespace Clarion.Driver
         /// </summary>
         public unsafe LongUfo_(sbyte* m, sbyte copy) : this((Clarion.RefWraps.IClaReference) null)
         {
-            this.Init(m, (uint) 4, copy);
+            this.Init(m, 4, copy);
         }
 
         public unsafe LongUfo_(sbyte* m, sbyte copy, Clarion.RefWraps.IClaReference o) : this(o)
         {
-            this.Init(m, (uint) 4, copy);
+            this.Init(m, 4, copy);
         }
     }
 }

@@ -27,10 +27,10 @@ namespace Clarion.Driver
 
         public unsafe RealUfo_(sbyte * m, sbyte copy) : this((IClaReference)null) {
 			// The storage size is always 8 bytes for a double.
-			this.Init(m, (uint)8, copy);
+			this.Init(m, 8, copy);
 		}
 		public unsafe RealUfo_(sbyte * m, sbyte copy, IClaReference o) : this(o) {
-			this.Init(m, (uint)8, copy);
+			this.Init(m, 8, copy);
 		}
 		public override unsafe /*virtual*/  VarUfo * AClone(sbyte copy) {
 			// The clone keeps the same address and bound object, so only copy decides whether
@@ -120,7 +120,7 @@ namespace Clarion.Driver
 			return (*((double *)_->address));
 		}
 		public override uint Size() {
-			return ((uint)8);
+			return 8;
 		}
 
 		public override uint Type() {

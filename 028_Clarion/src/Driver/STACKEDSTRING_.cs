@@ -120,7 +120,7 @@ case StringKind.ST_STRING:
     // bytes.
     if ( _->st.len <= (__Cla_ulong)64 ) {
         str = _->space;
-        _->size = (uint)64;
+        _->size = 64;
         _->heap = ( __Cla_ushort ) ( ( ( __Cla_int ) AllocationKind.ST_INLINE << 8 ) | ( int )StringKind.ST_STRING );
     } 
     else  {

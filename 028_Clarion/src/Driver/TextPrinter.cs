@@ -19,8 +19,8 @@ namespace Clarion.Driver
 		public void print_newline()
 		{
 			// Line ends are written as CR then LF.
-			print_char((sbyte)13);
-			print_char((sbyte)10);
+			print_char(13);
+			print_char(10);
 		}
 
 		/// <summary> print_chars ...</summary>

@@ -110,7 +110,7 @@ namespace Clarion.Driver
             sbyte pointer = 0;
             // Two-byte header. Its low 5 bits give the type, and higher bits flag format, picture
             // and value.
-            s.get_chars((void*) &d, (uint)2);
+            s.get_chars(&d, 2);
             if ((d & 0x800) != 0)
             {
                 pointer = 0;
@@ -138,12 +138,12 @@ namespace Clarion.Driver
                 if (type <= 6)
                 {
                     int integer;
-                    s.get_chars((void*) &integer, (uint)4);
+                    s.get_chars(&integer, 4);
                     this.Assign(integer);
                     return;
                 }
                 double real;
-                s.get_chars((void*) &real, (uint)8);
+                s.get_chars(&real, 8);
                 this.Assign(real);
                 return;
             }
@@ -160,7 +160,7 @@ namespace Clarion.Driver
 
         public virtual unsafe VarUfo* AClone(sbyte copy)
         {
-            return (VarUfo*) this.Clone((sbyte) 1);
+            return (VarUfo*) this.Clone(1);
         }
 
         public virtual int Distinct(ref Ufo u)

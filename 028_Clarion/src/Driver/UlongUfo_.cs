@@ -13,14 +13,14 @@ namespace Clarion.Driver
     /// The size is always 4 and the precision always 0, whatever the caller passes.
     /// </summary>
     public unsafe UlongUfo_(sbyte * m, sbyte copy) : this((IClaReference)null) {
-			this.Init(m, (uint)4, copy);
-			_->prec = (sbyte)0;
-			_->size = (sbyte)4;
+			this.Init(m, 4, copy);
+			_->prec = 0;
+			_->size = 4;
 		}
 		public unsafe UlongUfo_(sbyte * m, sbyte copy, IClaReference o) : this(o) {
-			this.Init(m, (uint)4, copy);
-			_->prec = (sbyte)0;
-			_->size = (sbyte)4;
+			this.Init(m, 4, copy);
+			_->prec = 0;
+			_->size = 4;
 		}
 		public override unsafe  VarUfo * AClone(sbyte copy) {
 			return (VarUfo*)(UlongUfo.@new(_->address, copy, @object));

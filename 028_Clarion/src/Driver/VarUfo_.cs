@@ -108,7 +108,7 @@ namespace Clarion.Driver
             // caller's memory, and the old address is dropped without being freed.
             if ((this.@_->flags & 1) == 0)
             {
-                this.Init(null, nbytes, (sbyte) 1);
+                this.Init(null, nbytes, 1);
             }
             v.get_chars((void*) this.@_->address, nbytes);
         }
