@@ -2,47 +2,6 @@ using System;
 using System.Runtime.InteropServices;
 
 namespace Clarion.Driver {
-    #region Usings
-using __Cla_char_ptr = System.IntPtr;
-using __Cla_double = System.Double;
-using __Cla_double_ptr = System.IntPtr;
-using __Cla_i64RC = System.Int32;
-using __Cla_int = System.Int32;
-using __Cla_int_ref = System.IntPtr;
-using __Cla_int_ptr  = System.IntPtr;
-using __Cla_long = System.Int32;
-using __Cla_long_ref = System.IntPtr;
-using __Cla_long_ptr  = System.IntPtr;
-using __Cla_longlong = System.Int64;
-using __Cla_longlong_ptr = System.IntPtr;
-using __Cla_mode_t = System.Int32;
-using __Cla_pid_t = System.Int32;
-using __Cla_s32 = System.Int32;
-using __Cla_schar = System.SByte;
-using __Cla_short = System.Int16;
-using __Cla_ssize_t = System.Int32;
-using __Cla_time64_t = System.Int64;
-using __Cla_u16 = System.UInt16;
-using __Cla_u32 = System.UInt32;
-using __Cla_uchar = System.Byte;
-using __Cla_uint = System.UInt32;
-using __Cla_uint_ref = System.IntPtr;
-using __Cla_uint_ptr = System.IntPtr;
-using __Cla_uint32 = System.UInt32;
-using __Cla_uint32_ptr = System.IntPtr;
-using __Cla_ulong = System.UInt32;
-using __Cla_ulong_ref = System.IntPtr;
-using __Cla_ulong_ptr = System.IntPtr;
-using __Cla_ulong64_t = System.UInt64;
-using __Cla_ulong64_t_ptr = System.IntPtr;
-using __Cla_ulonglong = System.UInt64;
-using __Cla_ulonglong_ptr = System.IntPtr;
-using __Cla_ungetc_ptr = System.IntPtr;
-using __Cla_unsigned = System.UInt32;
-using __Cla_ushort = System.UInt16;
-using __Cla_useconds_t = System.UInt32;
-using __Cla_uuint_ptr  = System.UInt32;
-#endregion
 
 
 unsafe public partial class STACKEDSTRING_ : __Cla_Class  { 
@@ -104,7 +63,7 @@ default:
     /// whole length; a smaller value copies only that many leading bytes, leaving the rest of the
     /// buffer unset.
     /// </summary>
-    public void clone ( __Cla_int tocopy ) { 
+    public void clone ( int tocopy ) { 
         if ( ( int )Allocation (  ) != 0 )
     return;
 
@@ -118,27 +77,27 @@ case StringKind.ST_STRING:
     sbyte * str;
     // Up to 64 bytes go into the inline buffer; longer text gets a heap block of exactly len
     // bytes.
-    if ( _->st.len <= (__Cla_ulong)64 ) {
+    if ( _->st.len <= (uint)64 ) {
         str = _->space;
         _->size = 64;
-        _->heap = ( __Cla_ushort ) ( ( ( __Cla_int ) AllocationKind.ST_INLINE << 8 ) | ( int )StringKind.ST_STRING );
+        _->heap = ( ushort ) ( ( ( int ) AllocationKind.ST_INLINE << 8 ) | ( int )StringKind.ST_STRING );
     } 
     else  {
         str = ( sbyte * ) mem.alloc ( _->st.len ) ;
         _->size = _->st.len ;
-        _->heap = ( __Cla_ushort ) ( ( ( __Cla_int ) AllocationKind.ST_HEAP << 8 ) | ( int )StringKind.ST_STRING );
+        _->heap = ( ushort ) ( ( ( int ) AllocationKind.ST_HEAP << 8 ) | ( int )StringKind.ST_STRING );
     }
     if ( tocopy == -1 )
         tocopy = ( int )_->st.len;
     if ( tocopy != 0 )
-        mem.cpy ( str, _->st.str, (__Cla_ulong)tocopy ) ;
+        mem.cpy ( str, _->st.str, (uint)tocopy ) ;
     _->st.str = str;
 
     break;
 case StringKind.ST_BSTRING: {
 
     _->bstr = Cla.CloneBString (  _->bstr ) ;
-    _->heap = ( __Cla_ushort ) ( ( ( __Cla_int ) AllocationKind.ST_INLINE << 8 ) | ( int )StringKind.ST_BSTRING );
+    _->heap = ( ushort ) ( ( ( int ) AllocationKind.ST_INLINE << 8 ) | ( int )StringKind.ST_BSTRING );
     break;
 }
 default: 
@@ -148,22 +107,22 @@ default:
    /// <summary>
    /// Grows or shrinks the string; any bytes added past the old end are filled with blanks.
    /// </summary>
-   public  void resize ( __Cla_ulong len ) { 
+   public  void resize ( uint len ) { 
         @string (  ) ;
     
-    __Cla_ulong l =  _->st.len ;
+    uint l =  _->st.len ;
 
     if ( changesize (  len ) > 0 )
     {
         if ( ( ( sbyte* ) _->st.str ) != null )
-            mem.set ( ( sbyte* ) ( _->st.str + l ), (byte)0x20, (__Cla_ulong)(len - l)) ;
+            mem.set ( ( sbyte* ) ( _->st.str + l ), (byte)0x20, (uint)(len - l)) ;
     }
 }
    /// <summary>
    /// Returns 1 when the string grew, -1 when it shrank, 0 when the length is unchanged or a heap
    /// allocation failed.
    /// </summary>
-   public  __Cla_int changesize ( __Cla_ulong len ) { 
+   public  int changesize ( uint len ) { 
         @string (  ) ;
           
     if ( _->st.len == len )
@@ -198,13 +157,13 @@ default:
             }
 
    _->st.str = _->space;
-   _->heap = ( __Cla_ushort ) ( ( ( __Cla_int ) AllocationKind.ST_INLINE << 8 ) | ( int )StringKind.ST_STRING );
+   _->heap = ( ushort ) ( ( ( int ) AllocationKind.ST_INLINE << 8 ) | ( int )StringKind.ST_STRING );
    _->size = 64;
         }
         else
         {
             // Heap capacity rounds up to a multiple of 4: a request of 65 gets 68 bytes.
-            __Cla_uint newlen = align ( len, 4 ) ;
+            uint newlen = align ( len, 4 ) ;
             sbyte*    newbuf = ( sbyte* ) mem.alloc ( newlen ) ;
 
             if (newbuf == null)
@@ -213,13 +172,13 @@ default:
             if ( _->st.str != null ) {
 
                 if ( _->st.len != 0 )
-                    mem.cpy ( newbuf,  _->st.str, (__Cla_ulong) _->st.len ) ;
+                    mem.cpy ( newbuf,  _->st.str, (uint) _->st.len ) ;
                 if ( alloc == AllocationKind.ST_HEAP )
                     mem.free ( _->st.str ) ;
             }
 
    _->st.str = newbuf;
-   _->heap = ( __Cla_ushort ) ( ( ( __Cla_int ) AllocationKind.ST_HEAP << 8 ) | ( int )StringKind.ST_STRING );
+   _->heap = ( ushort ) ( ( ( int ) AllocationKind.ST_HEAP << 8 ) | ( int )StringKind.ST_STRING );
    _->size = newlen;
         }
     }
@@ -228,14 +187,14 @@ default:
        return 1;
         }
 
-         __Cla_uint align ( __Cla_uint n, __Cla_uint b )  {
+         uint align ( uint n, uint b )  {
             // Rounds n up to a multiple of b, where b must be a power of two; align(65, 4) is 68.
             return  n + b - 1 & ~( b - 1 );
          }
 
-   public  __Cla_ulong length (  ) { 
+   public  uint length (  ) { 
         
-    __Cla_ulong len;
+    uint len;
 switch(  Kind (  ) )    {
 case StringKind.ST_ASTRING: 
     len = Cla.AStringLen (  _->astr ) ;
@@ -253,14 +212,14 @@ default:
    /// Pads or truncates to sz bytes, placing the text left, right or centred. sz of 0xffffffff
    /// keeps the current length; sz of 0 empties the string.
    /// </summary>
-   public  void justify ( JustifyKind mode, __Cla_unsigned sz ) { 
+   public  void justify ( JustifyKind mode, uint sz ) { 
         @string (  ) ;
     sbyte *str =  _->st.str;
 
     if ( str == null )
         _->st.len = 0;
 
-    __Cla_unsigned len =  _->st.len;
+    uint len =  _->st.len;
 
     if ( sz == 0xffffffff )
         sz = len;
@@ -271,7 +230,7 @@ default:
         return ;
     }
 
-    __Cla_unsigned rlen = len;
+    uint rlen = len;
 
     if ( rlen > 0 ) {
         // A non-zero mode drops trailing blanks first; with mode 0 a string not starting with a
@@ -317,7 +276,7 @@ default:
         return ;
     }
 
-    __Cla_unsigned slen;
+    uint slen;
     if ( len < sz ) {
         slen = _->st.len - rlen;
         changesize (  sz );
@@ -333,7 +292,7 @@ default:
 
     // Blank padding before the text: 0 on the left, all of it on the right, half rounded up when
     // centred. With rlen 3 and sz 8 centred, offset is 3, leaving 2 blanks after.
-    __Cla_unsigned offset;
+    uint offset;
     if ( mode ==  0 )
         offset = 0;
     else if ( mode == JustifyKind.JUSTIFY_RIGHT )
@@ -354,7 +313,7 @@ default:
 
     _->st.len = sz;
 }
-   public  __Cla_int compare ( ref STACKEDSTRING other )
+   public  int compare ( ref STACKEDSTRING other )
     {   @string (  ) ;
         other.@string (  ) ;
   
@@ -383,12 +342,12 @@ case StringKind.ST_ASTRING:
 case StringKind.ST_BSTRING: 
     return;
 case StringKind.ST_VARIANT:
-    _->bstr = (__Cla_ushort*) Cla.Variant2BString ( _->variant, ( int )Allocation (  ) != 0 ? 0 : 1 ) ;
+    _->bstr = (ushort*) Cla.Variant2BString ( _->variant, ( int )Allocation (  ) != 0 ? 0 : 1 ) ;
     break;
 default:
     return;
 }
-_->heap = ( __Cla_ushort ) ( ( ( __Cla_int ) AllocationKind.ST_INLINE << 8 ) | ( int )StringKind.ST_BSTRING ) ;
+_->heap = ( ushort ) ( ( ( int ) AllocationKind.ST_INLINE << 8 ) | ( int )StringKind.ST_BSTRING ) ;
 }
    /// <summary>
    /// Clips, copies at most 100 bytes as a C string and pushes the result on the decimal stack;
@@ -422,7 +381,7 @@ _->heap = ( __Cla_ushort ) ( ( ( __Cla_int ) AllocationKind.ST_INLINE << 8 ) | (
     _->st.str = dest.str;
     _->st.len = dest.len;
     _->size = dest.len;
-    _->heap = ( ( __Cla_int ) AllocationKind.ST_HEAP << 8 ) | ( int )StringKind.ST_STRING ;
+    _->heap = ( ( int ) AllocationKind.ST_HEAP << 8 ) | ( int )StringKind.ST_STRING ;
 }
    public  void deformat ( sbyte * pic ) { 
         
@@ -445,13 +404,13 @@ _->heap = ( __Cla_ushort ) ( ( ( __Cla_int ) AllocationKind.ST_INLINE << 8 ) | (
     _->st.len = dest.len;
     _->size = dest.len;
     
-    _->heap = ( ( __Cla_int ) AllocationKind.ST_HEAP << 8 ) | ( int )StringKind.ST_STRING ;
+    _->heap = ( ( int ) AllocationKind.ST_HEAP << 8 ) | ( int )StringKind.ST_STRING ;
 }
    public  AllocationKind Allocation (  ) { 
-        return ( AllocationKind ) ( (__Cla_uchar) ( _->heap >> 8 ) ) ;
+        return ( AllocationKind ) ( (byte) ( _->heap >> 8 ) ) ;
 }
    public  StringKind Kind (  ) { 
-        return ( StringKind ) ( (__Cla_int) ( _->heap & 0xff ) ) ;
+        return ( StringKind ) ( (int) ( _->heap & 0xff ) ) ;
 }
    /// <summary>
    /// A heap string's buffer passes straight to d, so both then share one buffer; other strings are
@@ -460,7 +419,7 @@ _->heap = ( __Cla_ushort ) ( ( ( __Cla_int ) AllocationKind.ST_INLINE << 8 ) | (
    public  void __CopyTo ( ref StrDesc d ) { 
         @string (  ) ;
     sbyte *s =  _->st.str;
-    __Cla_unsigned l =  _->st.len;
+    uint l =  _->st.len;
     if ( Allocation (  ) == AllocationKind.ST_HEAP )
     {
         d.str = s;
@@ -487,7 +446,7 @@ _->heap = ( __Cla_ushort ) ( ( ( __Cla_int ) AllocationKind.ST_INLINE << 8 ) | (
         if ( s.Allocation (  ) != AllocationKind.ST_INLINE )
             _->st.str = s.st.str;
         else {
-            mem.move ( ( byte* ) _->space, ( byte* ) s.st.str, s.Kind (  ) == StringKind.ST_VARIANT ? (__Cla_u32)16 : s.st.len ) ;
+            mem.move ( ( byte* ) _->space, ( byte* ) s.st.str, s.Kind (  ) == StringKind.ST_VARIANT ? (uint)16 : s.st.len ) ;
             _->st.str =  _->space ;
          }
         _->st.len = s.st.len;
@@ -502,18 +461,18 @@ _->heap = ( __Cla_ushort ) ( ( ( __Cla_int ) AllocationKind.ST_INLINE << 8 ) | (
     if ( ( int )Kind (  ) >= ( int )StringKind.ST_BSTRING || ( int )s.Kind (  ) >= ( int )StringKind.ST_BSTRING ) {    //  own-stack adding to a variant string?..
         bstring (  );
         s.bstring (  );
-        __Cla_ushort *ns = Cla.BStringConcat (  _->bstr, s.bstr );
+        ushort *ns = Cla.BStringConcat (  _->bstr, s.bstr );
         if ( Allocation (  ) == AllocationKind.ST_HEAP )
             Cla.ClearBString (  _->bstr, 0 );
         _->bstr = ns;
-        _->heap = ( ( __Cla_int ) AllocationKind.ST_INLINE << 8 ) | ( int )StringKind.ST_BSTRING ;
+        _->heap = ( ( int ) AllocationKind.ST_INLINE << 8 ) | ( int )StringKind.ST_BSTRING ;
     } else {
         s.@string (  );
 
-        __Cla_unsigned addlen = s.length (  );
+        uint addlen = s.length (  );
         if ( addlen != 0 ) {
             @string (  );
-            __Cla_unsigned thislen = this.length (  );
+            uint thislen = this.length (  );
             if ( changesize ( thislen + addlen ) > 0 )
                 mem.move ( ( byte* ) ( _->st.str + thislen ), ( byte* ) s.st.str, addlen ) ;
         }

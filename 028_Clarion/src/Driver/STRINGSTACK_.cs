@@ -2,47 +2,6 @@ using System;
 using System.Runtime.InteropServices;
 
 namespace Clarion.Driver {
-    #region Usings
-using __Cla_char_ptr = System.IntPtr;
-using __Cla_double = System.Double;
-using __Cla_double_ptr = System.IntPtr;
-using __Cla_i64RC = System.Int32;
-using __Cla_int = System.Int32;
-using __Cla_int_ref = System.IntPtr;
-using __Cla_int_ptr  = System.IntPtr;
-using __Cla_long = System.Int32;
-using __Cla_long_ref = System.IntPtr;
-using __Cla_long_ptr  = System.IntPtr;
-using __Cla_longlong = System.Int64;
-using __Cla_longlong_ptr = System.IntPtr;
-using __Cla_mode_t = System.Int32;
-using __Cla_pid_t = System.Int32;
-using __Cla_s32 = System.Int32;
-using __Cla_schar = System.SByte;
-using __Cla_short = System.Int16;
-using __Cla_ssize_t = System.Int32;
-using __Cla_time64_t = System.Int64;
-using __Cla_u16 = System.UInt16;
-using __Cla_u32 = System.UInt32;
-using __Cla_uchar = System.Byte;
-using __Cla_uint = System.UInt32;
-using __Cla_uint_ref = System.IntPtr;
-using __Cla_uint_ptr = System.IntPtr;
-using __Cla_uint32 = System.UInt32;
-using __Cla_uint32_ptr = System.IntPtr;
-using __Cla_ulong = System.UInt32;
-using __Cla_ulong_ref = System.IntPtr;
-using __Cla_ulong_ptr = System.IntPtr;
-using __Cla_ulong64_t = System.UInt64;
-using __Cla_ulong64_t_ptr = System.IntPtr;
-using __Cla_ulonglong = System.UInt64;
-using __Cla_ulonglong_ptr = System.IntPtr;
-using __Cla_ungetc_ptr = System.IntPtr;
-using __Cla_unsigned = System.UInt32;
-using __Cla_ushort = System.UInt16;
-using __Cla_useconds_t = System.UInt32;
-using __Cla_uuint_ptr  = System.UInt32;
-#endregion
 
 
 unsafe public class STRINGSTACK_ : __Cla_Class  { 
@@ -62,7 +21,7 @@ _->creator = THREAD.CREATOR (  ) ;
         while ( _->sp != 0 )
                 drop (  );
 }
-   public  __Cla_unsigned depth (  ) { 
+   public  uint depth (  ) { 
         return  _->sp ;
 }
    /// <summary>
@@ -95,7 +54,7 @@ _->creator = THREAD.CREATOR (  ) ;
     if ( s != null )
         s->kill (  );
 }
-   public  STACKEDSTRING *  pick (  __Cla_unsigned idx ) { 
+   public  STACKEDSTRING *  pick (  uint idx ) { 
         
     if ( idx >= _->sp ) {
         THROW(FaultArea.area_stringstack, FaultCode.fault_index);
@@ -109,7 +68,7 @@ _->creator = THREAD.CREATOR (  ) ;
    /// Lifts the entry idx below the top up to the top, moving the ones above it down by one; idx 0
    /// changes nothing.
    /// </summary>
-   public  void rotate (  __Cla_unsigned idx ) { 
+   public  void rotate (  uint idx ) { 
           
           if ( idx >= _->sp ) 
           {   __Cla_Class.THROW( FaultArea.area_stringstack, FaultCode.fault_index );
@@ -119,7 +78,7 @@ _->creator = THREAD.CREATOR (  ) ;
     if ( idx == 0 )
         return;
 
-    __Cla_unsigned topidx = _->sp - idx;
+    uint topidx = _->sp - idx;
  // Entries are copied by value, so the buffers each one owns move along with it and nothing is
  // freed.
  STACKEDSTRING first = _->Entries[topidx-1]   ;
@@ -132,12 +91,12 @@ _->creator = THREAD.CREATOR (  ) ;
    public  STACKEDSTRING *  tos (  ) { 
         return pick(0);
 }
-   public  void move (   ref STRINGSTACK to, __Cla_unsigned n ) { 
+   public  void move (   ref STRINGSTACK to, uint n ) { 
         
     if ( n == 0xffffffff )
         n =  _->sp ;
     // Copies from the deepest of the n entries up, so their order is kept on the target stack.
-    for ( __Cla_unsigned i = n; i != 0; i-- ) { 
+    for ( uint i = n; i != 0; i-- ) { 
         STACKEDSTRING * sd = to . push (  );
         STACKEDSTRING * ss = pick(i-1);
         if ( sd != null && ss != null ) {
@@ -154,7 +113,7 @@ _->creator = THREAD.CREATOR (  ) ;
         n--;
     }
 }
-   public  __Cla_int Unrealize (  __Cla_int k )
+   public  int Unrealize (  int k )
    {   if ( k != 0 && _->creator == k )
            return k;
        return 0;

@@ -2,47 +2,6 @@ using System;
 using System.Drawing;
 using System.Runtime.InteropServices;
 
-#region Usings
-using __Cla_char_ptr = System.IntPtr;
-using __Cla_double = System.Double;
-using __Cla_double_ptr = System.IntPtr;
-using __Cla_i64RC = System.Int32;
-using __Cla_int = System.Int32;
-using __Cla_int_ref = System.IntPtr;
-using __Cla_int_ptr  = System.IntPtr;
-using __Cla_long = System.Int32;
-using __Cla_long_ref = System.IntPtr;
-using __Cla_long_ptr  = System.IntPtr;
-using __Cla_longlong = System.Int64;
-using __Cla_longlong_ptr = System.IntPtr;
-using __Cla_mode_t = System.Int32;
-using __Cla_pid_t = System.Int32;
-using __Cla_s32 = System.Int32;
-using __Cla_schar = System.SByte;
-using __Cla_short = System.Int16;
-using __Cla_ssize_t = System.Int32;
-using __Cla_time64_t = System.Int64;
-using __Cla_u16 = System.UInt16;
-using __Cla_u32 = System.UInt32;
-using __Cla_uchar = System.Byte;
-using __Cla_uint = System.UInt32;
-using __Cla_uint_ref = System.IntPtr;
-using __Cla_uint_ptr = System.IntPtr;
-using __Cla_uint32 = System.UInt32;
-using __Cla_uint32_ptr = System.IntPtr;
-using __Cla_ulong = System.UInt32;
-using __Cla_ulong_ref = System.IntPtr;
-using __Cla_ulong_ptr = System.IntPtr;
-using __Cla_ulong64_t = System.UInt64;
-using __Cla_ulong64_t_ptr = System.IntPtr;
-using __Cla_ulonglong = System.UInt64;
-using __Cla_ulonglong_ptr = System.IntPtr;
-using __Cla_ungetc_ptr = System.IntPtr;
-using __Cla_unsigned = System.UInt32;
-using __Cla_ushort = System.UInt16;
-using __Cla_useconds_t = System.UInt32;
-using __Cla_uuint_ptr  = System.UInt32;
-#endregion
 
 namespace Clarion.Driver {
 	/// <summary>
