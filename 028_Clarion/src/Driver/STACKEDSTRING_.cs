@@ -77,7 +77,7 @@ case StringKind.ST_STRING:
     sbyte * str;
     // Up to 64 bytes go into the inline buffer; longer text gets a heap block of exactly len
     // bytes.
-    if ( _->st.len <= (uint)64 ) {
+    if ( _->st.len <= 64 ) {
         str = _->space;
         _->size = 64;
         _->heap = ( ushort ) ( ( ( int ) AllocationKind.ST_INLINE << 8 ) | ( int )StringKind.ST_STRING );
@@ -115,7 +115,7 @@ default:
     if ( changesize (  len ) > 0 )
     {
         if ( ( ( sbyte* ) _->st.str ) != null )
-            mem.set ( ( sbyte* ) ( _->st.str + l ), (byte)0x20, (uint)(len - l)) ;
+            mem.set ( ( sbyte* ) ( _->st.str + l ), (byte)0x20, len - l) ;
     }
 }
    /// <summary>
@@ -172,7 +172,7 @@ default:
             if ( _->st.str != null ) {
 
                 if ( _->st.len != 0 )
-                    mem.cpy ( newbuf,  _->st.str, (uint) _->st.len ) ;
+                    mem.cpy ( newbuf,  _->st.str, _->st.len ) ;
                 if ( alloc == AllocationKind.ST_HEAP )
                     mem.free ( _->st.str ) ;
             }
@@ -446,7 +446,7 @@ _->heap = ( ushort ) ( ( ( int ) AllocationKind.ST_INLINE << 8 ) | ( int )String
         if ( s.Allocation (  ) != AllocationKind.ST_INLINE )
             _->st.str = s.st.str;
         else {
-            mem.move ( ( byte* ) _->space, ( byte* ) s.st.str, s.Kind (  ) == StringKind.ST_VARIANT ? (uint)16 : s.st.len ) ;
+            mem.move ( ( byte* ) _->space, ( byte* ) s.st.str, s.Kind (  ) == StringKind.ST_VARIANT ? 16 : s.st.len ) ;
             _->st.str =  _->space ;
          }
         _->st.len = s.st.len;
