@@ -59,7 +59,7 @@ namespace Clarion.Driver
             ICONTEXT* retV = @_->context;
             if (newcontext != null)
             {
-                ProtoEvaluator* that1 = @_; that1->context = newcontext;
+                @_->context = newcontext;
             }
             return retV;
         }
@@ -73,7 +73,7 @@ namespace Clarion.Driver
             ICOMPILER* retV = @_->compiler;
             if (newcompiler != null)
             {
-                ProtoEvaluator* that1 = @_; that1->compiler = newcompiler;
+                @_->compiler = newcompiler;
             }
             return retV;
         }
@@ -84,11 +84,10 @@ namespace Clarion.Driver
         /// </summary>
         public override IPRINTER* PRINTER(IPRINTER* newprinter)
         {
-            ProtoEvaluator* that1 = @_;
-            if (@_->printer == null) that1->printer = (IPRINTER*)PrintEngine.@new();
+            if (@_->printer == null) @_->printer = (IPRINTER*)PrintEngine.@new();
 
             IPRINTER* retV = @_->printer;
-            if (newprinter != null) that1->printer = newprinter;
+            if (newprinter != null) @_->printer = newprinter;
             return retV;
         }
 
