@@ -131,7 +131,7 @@ namespace Clarion.Driver
                 for (int i = 0; i < ps.Length; i++)
                 {
                     Type pt = ps[i].ParameterType;
-                    a[i] = pt.IsAssignableFrom(typeof(ClaString)) ? (object)args[i + 1]
+                    a[i] = pt.IsAssignableFrom(typeof(ClaString)) ? args[i + 1]
                         : Convert.ChangeType(args[i + 1].ToString(), pt, CultureInfo.InvariantCulture);
                 }
                 return Plain(met.Invoke(null, a));

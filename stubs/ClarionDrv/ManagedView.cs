@@ -69,7 +69,7 @@ namespace Clarion.Driver
             n.Parent = parent;
             ClaFile* cf = n.File.GetClaFile();
             for (int i = 0; i < cf->num_keys; i++)
-                if ((void*)cf->k_desc[i] == (void*)cv->k[nComp])
+                if (cf->k_desc[i] == cv->k[nComp])
                     n.JoinKey = n.St.Layout.KeyOf(i + 1);
             if (parent != null)
                 parent.Children.Add(n);
@@ -274,7 +274,7 @@ namespace Clarion.Driver
                     {
                         FileState st = vs.Nodes[nodes[i]].St;
                         int r = row[nodes[i]];
-                        v[i] = r == 0 ? (object)new byte[0] : st.Layout.Value(st.Table.Recs[r - 1], fields[i], false);
+                        v[i] = r == 0 ? new byte[0] : st.Layout.Value(st.Table.Recs[r - 1], fields[i], false);
                     }
                     keyed.Add(new KeyValuePair<object[], int[]>(v, row));
                 }

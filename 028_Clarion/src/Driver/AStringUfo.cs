@@ -150,7 +150,7 @@ public class AStringUfo_ : StringUfo_ {
         // do nothing
     }
     public override unsafe void Pop() {
-        *(void **)(_->address)=(void*)Cla.PopAString();
+        *(void **)(_->address)= Cla.PopAString();
     }
     public override unsafe void Push() {
         Cla.PushAString(ASTR());

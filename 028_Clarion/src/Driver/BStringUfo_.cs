@@ -5,7 +5,7 @@ namespace Clarion.Driver
     {
         public BStringUfo* _ { get { return (BStringUfo*)an; } }
 
-        protected BStringUfo_(Clarion.RefWraps.IClaReference o) : base(((int)sizeof(BStringUfo)),o){ }
+        protected BStringUfo_(Clarion.RefWraps.IClaReference o) : base(sizeof(BStringUfo), o){ }
 
         /// <summary>
         /// When copy is nonzero the wrapper holds its own clone of bs; otherwise it only borrows

@@ -133,7 +133,7 @@ namespace Clarion.Driver
         {
             if (s != null)
             {
-                StrDesc D; D.str = (sbyte*)s; D.len = (uint)mem.strlen(s);
+                StrDesc D; D.str = s; D.len = (uint)mem.strlen(s);
                 __Add(D);
             }
         }

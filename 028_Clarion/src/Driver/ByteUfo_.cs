@@ -73,7 +73,7 @@ namespace Clarion.Driver
         /// <summary>
         /// Without a reference, Long always reads the single buffer byte.
         /// </summary>
-        public unsafe ByteUfo_(sbyte* m, sbyte copy) : this((Clarion.RefWraps.IClaReference) null)
+        public unsafe ByteUfo_(sbyte* m, sbyte copy) : this(null)
         {
             this.Init(m, 1, copy);
         }

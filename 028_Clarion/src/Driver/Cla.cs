@@ -260,20 +260,20 @@ namespace Clarion.Driver
             return (sp);
         }
 
-        public static unsafe int atoi(sbyte* Str) { return (int)strtol(Str, null, 10); }
-        public static unsafe int atol(sbyte* Str) { return (int)strtol(Str, null, 10); }
+        public static unsafe int atoi(sbyte* Str) { return strtol(Str, null, 10); }
+        public static unsafe int atol(sbyte* Str) { return strtol(Str, null, 10); }
 
         public static int abs(int val)
         {
             if (val < 0)
-                return (int)(-val);
-            return (int)val;
+                return -val;
+            return val;
         }
         public static int labs(int val)
         {
             if (val < 0)
-                return (int)(-val);
-            return (int)val;
+                return -val;
+            return val;
         }
         public static unsafe int trailing_garbage(sbyte * pic)
         	{
@@ -307,7 +307,7 @@ namespace Clarion.Driver
             uint len = (uint)mem.strlen(string_);
             if (len != 0)
             {
-                sbyte* str = (sbyte*)(&string_[len]);
+                sbyte* str = &string_[len];
                 while (true)
                 {
                     str--;
@@ -324,8 +324,8 @@ namespace Clarion.Driver
         {
             switch ((char)c)
             {
-                case '_': return ((sbyte)32);
-                case '`': return ((sbyte)SETkey);
+                case '_': return 32;
+                case '`': return SETkey;
                 case 'v': return ((sbyte)'0');
                 default: return c;
             }
@@ -423,7 +423,7 @@ namespace Clarion.Driver
             // Base 0 picks the base from the prefix: "0x" means 16, a leading "0" means 8, and
             // anything else means 10.
             if (base_ == 0)
-                base_ = GuessBase((sbyte*)(Source + ix), SourceLen);
+                base_ = GuessBase(Source + ix, SourceLen);
             int chars;
 
             int ret;
@@ -531,7 +531,7 @@ namespace Clarion.Driver
             // packed argument is changed only in this local copy.
             if (b->yr > MAX_YEAR)
             {
-                b->yr = (ushort) MAX_YEAR;
+                b->yr = MAX_YEAR;
                 b->mo = 12;
                 b->dy = PREV;
             }
@@ -671,7 +671,7 @@ namespace Clarion.Driver
                 if (dec != null)
                     return (dec->__uint());
             }
-            return ((uint)(0));
+            return 0;
         }
         public static unsafe void DPushULong(uint val)
         {
@@ -762,7 +762,7 @@ namespace Clarion.Driver
             {
                 // With no source, a nonzero slen fills the whole payload: with 0 when slen is
                 // negative as an int, otherwise with 0xFF.
-                mem.@set((dst + 1), (int)slen < 0 ? (byte)0 : (byte)255, (uint)dlen);
+                mem.@set((dst + 1), (int)slen < 0 ? (byte)0 : (byte)255, dlen);
                 slen = dlen;
             }
             *dst = (sbyte)(slen);

@@ -29,9 +29,9 @@ namespace Clarion.Driver
         public static bool isdigit(sbyte c) { return c >= '0' && c <= '9'; }
         public static bool isalnum(sbyte c) { return isalpha(c) || isdigit(c); }
         public static bool isspace(sbyte c) { return c == ' ' || (c >= 9 && c <= 13); }
-        public static int toupper(sbyte c) { return (c >= 'a' && c <= 'z') ? c - 32 : (int)(byte)c; }
+        public static int toupper(sbyte c) { return (c >= 'a' && c <= 'z') ? c - 32 : (byte)c; }
         public static int UPC(sbyte c) { return toupper(c); }
-        public static int DIFFC(sbyte c1, sbyte c2) { return (int)(byte)c1 - (int)(byte)c2; }
+        public static int DIFFC(sbyte c1, sbyte c2) { return (byte)c1 - (byte)c2; }
         public static int min(int a, int b) { return a < b ? a : b; }
         public static uint min(uint a, uint b) { return a < b ? a : b; }
 

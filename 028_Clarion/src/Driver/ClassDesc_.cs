@@ -53,7 +53,7 @@ namespace Clarion.Driver
 				@_->nfields = NFIELDS(b);
 				
 				// Ok, now allocate an array of field descriptors, and build them.
-				@_->fields = (field_descriptor*)mem.calloc((uint)(@_->nfields + 1), (uint)sizeof(field_descriptor));
+				@_->fields = (field_descriptor*)mem.calloc(@_->nfields + 1, (uint)sizeof(field_descriptor));
 				build();
 			}
 			else
@@ -64,7 +64,7 @@ namespace Clarion.Driver
 		}
 		public void* Definition()
 		{
-			return (void*)@_->@base;
+			return @_->@base;
 		}
 		
 		public void Definition(ref byte* target)
@@ -143,7 +143,7 @@ namespace Clarion.Driver
 				fd->level = lev;
 				fd->offset += (int)offset;
 				// Next member starts after this one; e.g. offset 4, size 8, 3 elements gives 28.
-				offset = (uint)(fd->offset) + ((uint)(fd->size) * (uint)fd->nelements());
+				offset = (uint)(fd->offset) + (fd->size * fd->nelements());
 				
 				if (fd->type == 22 /* TCLASSGROUP */)
 				{

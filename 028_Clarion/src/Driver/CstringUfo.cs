@@ -35,7 +35,7 @@ namespace Clarion.Driver
 		 /// The cast forces the Ufo_ version of Assign(sbyte*) instead of any override in the
 		 /// string classes.
 		 /// </summary>
-		 public unsafe  void Assign( sbyte  * s) { ((Ufo_)That).Assign(  s); }
+		 public unsafe  void Assign( sbyte  * s) { That.Assign(  s); }
 		 public unsafe  void String( sbyte  * s, uint  max) { That.String(  s,   max); }
 		 public  int Distinct( double s) { return That.Distinct(  s); }
 		 public  int Distinct( int l) { return That.Distinct(  l); }
@@ -99,7 +99,7 @@ namespace Clarion.Driver
 {
 }
 
-		public unsafe CstringUfo_ ( sbyte  * m, uint  sze, sbyte copy) : this ((IClaReference)null) { 
+		public unsafe CstringUfo_ ( sbyte  * m, uint  sze, sbyte copy) : this (null) { 
 			 Init( m, sze, copy); (*@_).size = sze; 
 		}
 		public unsafe CstringUfo_ ( sbyte  * m, uint  sze, sbyte copy, IClaReference o) : this (o) { 
@@ -113,11 +113,11 @@ namespace Clarion.Driver
 		{
 			// Converts in place over strlen bytes only, so the terminator and any bytes after it
 			// are left alone.
-			Clarion.mem.CharToOemBuff((*@_).address,(*@_).address,(uint ) Clarion.mem.strlen((void  *) (*@_).address)) ;
+			Clarion.mem.CharToOemBuff((*@_).address,(*@_).address,(uint ) Clarion.mem.strlen((*@_).address)) ;
 		}
 		public override unsafe void OEMANSITRANS()
 		{
-			Clarion.mem.OemToCharBuff((*@_).address,(*@_).address,(uint ) Clarion.mem.strlen((void  *) (*@_).address)) ;
+			Clarion.mem.OemToCharBuff((*@_).address,(*@_).address,(uint ) Clarion.mem.strlen((*@_).address)) ;
 		}
 		public override unsafe void Clear( sbyte  way)
 		{
@@ -135,7 +135,7 @@ namespace Clarion.Driver
 			int h = HASHINIT;
 			 // The terminator is included, so an empty string still hashes one byte; "AB" hashes 3
 			 // bytes.
-			 uint l = (uint ) (1+Clarion.mem.strlen((void  *) (*@_).address));
+			 uint l = (uint ) (1+Clarion.mem.strlen((*@_).address));
 			while( (l-- != 0))
 {
 				// l counts down, so each byte is mixed with its distance from the end.
@@ -161,13 +161,13 @@ namespace Clarion.Driver
 		public override  uint Type()
 		{
 			// Type code 19 identifies this wrapper.
-			return (uint ) (19) ;
+			return 19;
 		}
 		public override unsafe uint Store( void  * StoreTo)
 		{
 			 // Stores the text and its terminator, for example 4 bytes for "abc", and returns that
 			 // count so the caller can move past it; StoreTo must have room for it.
-			 uint l = (uint ) (1+Clarion.mem.strlen((void  *) (*@_).address));
+			 uint l = (uint ) (1+Clarion.mem.strlen((*@_).address));
 			 Clarion.mem.cpy( StoreTo,(*@_).address,l) ;
 			return l ;
 		}

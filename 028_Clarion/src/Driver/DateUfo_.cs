@@ -19,11 +19,11 @@ namespace Clarion.Driver {
         /// The base allocation size follows sizeof(DateUfo).
         /// </summary>
         protected unsafe DateUfo_(IClaReference o) : 
-                base(((int)(sizeof(DateUfo))), o) {
+                base(sizeof(DateUfo), o) {
         }
         
         public unsafe DateUfo_(sbyte* m, sbyte copy) : 
-                this(((IClaReference)(null))) {
+                this(null) {
             // The field width is 4 bytes, matching Size.
             this.Init(m, 4, copy);
         }

@@ -277,7 +277,7 @@ namespace Clarion.Driver
         /// </summary>
         public unsafe void Assign(sbyte* s)
         {
-            ((Ufo_)That).Assign(s);
+            That.Assign(s);
         }
 
         public unsafe void String(sbyte* s, uint max)

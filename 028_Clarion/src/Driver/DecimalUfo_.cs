@@ -21,7 +21,7 @@ namespace Clarion.Driver
         {
             // Reserves the native block at this wrapper's own struct size; derived wrappers use
             // the sized overload to reserve their larger structs.
-            @const((int)sizeof(DecimalUfo), o);
+            @const(sizeof(DecimalUfo), o);
         }
 
         protected unsafe DecimalUfo_(int nSize, IClaReference o)
@@ -30,7 +30,7 @@ namespace Clarion.Driver
         }
 
         public unsafe DecimalUfo_(sbyte* m, sbyte sze, sbyte pre, sbyte copy)
-            : this((IClaReference)null)
+            : this(null)
         {
             // Init takes the storage first, so prec and size are written only after the native
             // block and address exist.
@@ -243,7 +243,7 @@ namespace Clarion.Driver
             _->prec = (sbyte)v.get_char();
             // The byte order read here is type, size, precision, then data, and must stay in step
             // with ToMem.
-            v.get_chars((void*)_->address, (uint)_->size);
+            v.get_chars(_->address, (uint)_->size);
         }
 
         public override int Long()

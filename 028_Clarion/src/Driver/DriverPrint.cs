@@ -164,7 +164,7 @@ namespace Clarion.Driver
 
             // The buffered string starts with the 32000-byte block and may move it as it grows, so
             // the result comes from ptr, not s.
-            _->ptr= BufferedString.@new((uint)PRINTBUFFERSIZE,s);
+            _->ptr= BufferedString.@new(PRINTBUFFERSIZE, s);
 
             // Print the root node of the expression graph, and recurse down...
 
@@ -182,7 +182,7 @@ namespace Clarion.Driver
                 return s;
             }
 
-            mem.free((void *)s);    // return a null string
+            mem.free(s);    // return a null string
             return null;
         }
     }

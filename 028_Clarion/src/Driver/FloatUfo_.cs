@@ -14,9 +14,9 @@ namespace Clarion.Driver
         //	Constructor
         //
         // *******************************************************************
-        protected unsafe FloatUfo_(IClaReference o) : base((int)sizeof(FloatUfo), o) { }
+        protected unsafe FloatUfo_(IClaReference o) : base(sizeof(FloatUfo), o) { }
 
-		public unsafe FloatUfo_(sbyte * m, sbyte copy) : this((IClaReference)null) {
+		public unsafe FloatUfo_(sbyte * m, sbyte copy) : this(null) {
 			// The storage size is always 4 bytes for a float.
 			this.Init(m, 4, copy);
 		}

@@ -78,7 +78,7 @@ namespace Clarion.Driver
         /// </summary>
         public unsafe void Assign(sbyte* s)
         {
-            ((Ufo_)this.that).Assign(s);
+            that.Assign(s);
         }
 
         /// <summary>

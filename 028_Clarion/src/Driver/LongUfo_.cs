@@ -154,7 +154,7 @@ namespace Clarion.Driver
 
         public override double Real()
         {
-            return (double) this.Long();
+            return this.Long();
         }
 
         public override uint Size()
@@ -182,7 +182,7 @@ namespace Clarion.Driver
         /// </summary>
         protected unsafe LongUfo_(Clarion.RefWraps.IClaReference o)
         {
-            this.@const((int) sizeof(LongUfo), o);
+            this.@const(sizeof(LongUfo), o);
         }
         /// <summary>
         /// Lets subclasses reserve a block sized for their own struct.
@@ -194,7 +194,7 @@ namespace Clarion.Driver
         /// <summary>
         /// Without a reference, Long always reads the 4-byte buffer.
         /// </summary>
-        public unsafe LongUfo_(sbyte* m, sbyte copy) : this((Clarion.RefWraps.IClaReference) null)
+        public unsafe LongUfo_(sbyte* m, sbyte copy) : this(null)
         {
             this.Init(m, 4, copy);
         }

@@ -750,7 +750,7 @@ namespace Clarion.Driver
                     // after the test.
                     Ufo* u = U(ref e);
                     int i = ((*u).Null() != 0) ? 0 : 1;
-                    mem.free((void*)u);
+                    mem.free(u);
                     return i > 0 ? 1 : 0;
                 }
                 else if (((*@_).type == node_type.nt_boolean) || ((*@_).type == node_type.nt_long))
@@ -907,7 +907,7 @@ namespace Clarion.Driver
                         S(ref e);
                         // One byte more than the stack string's length makes room for the
                         // terminator PopCString writes. For example, "abc" allocates 4 bytes.
-                        int i = (int)Cla.StackLen2() + 1;
+                        int i = Cla.StackLen2() + 1;
                         (*k).@string = (sbyte*)mem.alloc(i);
                         Cla.PopCString((*k).@string, (uint)i);
                         break;
@@ -995,7 +995,7 @@ namespace Clarion.Driver
                             (*f).maxparams = (sbyte)(*(*b).fi).maxparams;
                             (*f).to_call = (*(*b).fi).to_call;
                             (*f).@params = (node**)mem.alloc(size);
-                            mem.@set((void*)(*f).@params, 0, size);
+                            mem.@set((*f).@params, 0, size);
                         }
                         break;
                     }
@@ -1170,7 +1170,7 @@ namespace Clarion.Driver
             {
                 if (((*@_).type == node_type.nt_string) || ((*@_).type == node_type.nt_picture))
                 {
-                    mem.free((void*)(*@_).@string);
+                    mem.free((*@_).@string);
                 }
 
             }
@@ -1195,7 +1195,7 @@ namespace Clarion.Driver
                     default:
                         // Every type other than long and real is printed from the string field,
                         // which must be non-null there.
-                        Cla.PushString((*@_).@string, (uint)mem.strlen((void*)(*@_).@string));
+                        Cla.PushString((*@_).@string, (uint)mem.strlen((*@_).@string));
                         break;
                 }
                 s.PopString();

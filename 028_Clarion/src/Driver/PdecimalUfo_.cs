@@ -10,9 +10,9 @@ namespace Clarion.Driver
     /// <summary>
     /// Reserves the larger PdecimalUfo struct through the base's sized constructor.
     /// </summary>
-    protected unsafe PdecimalUfo_(Clarion.RefWraps.IClaReference o) : base((int)sizeof(PdecimalUfo), o) { }
+    protected unsafe PdecimalUfo_(Clarion.RefWraps.IClaReference o) : base(sizeof(PdecimalUfo), o) { }
     
-		public unsafe PdecimalUfo_(sbyte * m, sbyte sze, sbyte pre, sbyte copy) : this((Clarion.RefWraps.IClaReference)null) {
+		public unsafe PdecimalUfo_(sbyte * m, sbyte sze, sbyte pre, sbyte copy) : this(null) {
 			this.Init(m, (uint)sze, copy);
 			_->prec = pre;
 			_->size = sze;

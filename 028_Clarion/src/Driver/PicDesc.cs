@@ -80,7 +80,7 @@ namespace Clarion.Driver
 
 		unsafe void Clear()
 		{
-			mem.set(place ,(byte)(0),(uint)(sizeof(PicPlaces)*MaxPicLen));
+			mem.set(place , 0, (uint)(sizeof(PicPlaces)*MaxPicLen));
 		}
 
 		private unsafe void Init(sbyte* ptok)
@@ -140,7 +140,7 @@ namespace Clarion.Driver
 			Cla.ltoa( v, ls, 10 );
 			n = (*ls == '-') ? 1 : 0;
 
-			FormatPict( s, l, (int)mem.strlen( ls + n ),
+			FormatPict( s, l, mem.strlen(ls + n),
 				n, ls + n );
 		}
 

@@ -54,52 +54,52 @@ namespace Clarion.Driver
 			// report error 9.
 			switch( (sbyte)ph.h.dtype)
 {
-			case (sbyte ) (1):
+			case 1:
 				(*@_).type = 6;
 				break;
 
-			case (sbyte ) (2):
+			case 2:
 				(*@_).type = 9;
 				break;
 
-			case (sbyte ) (3):
+			case 3:
 				(*@_).type = 10;
 				break;
 
-			case (sbyte ) (0):
+			case 0:
 				(*@_).type = 18;
 				break;
 			}
 
-			 uint l = (uint ) Clarion.mem.strlen((void  *) ph.picture);
-			(*@_).picture = (sbyte  * ) Clarion.mem.alloc((uint ) (1+l));
-			 Clarion.mem.strcpy((void  *) (*@_).picture,(void  *) ph.picture) ;
+			 uint l = (uint ) Clarion.mem.strlen(ph.picture);
+			(*@_).picture = (sbyte  * ) Clarion.mem.alloc(1+l);
+			 Clarion.mem.strcpy((*@_).picture, ph.picture) ;
 		}
 		public unsafe void ToMem( ref VarUfo u, ref vmem v)
 		{
 			base.ToMem( ref  u,  ref  v) ;
 			 // The length is kept in one unsigned byte, so a picture of up to 255 characters reads
 			 // back with the same length.
-			 byte l = (byte ) Clarion.mem.strlen((void  *) (*@_).picture);
+			 byte l = (byte ) Clarion.mem.strlen((*@_).picture);
 			// Writes a length byte and then the characters without a terminator; FromMem reads the
 			// same layout.
-			v.put_char((byte ) l) ;
-			v.put_chars((void *)(*@_).picture,(uint ) l) ;
+			v.put_char(l) ;
+			v.put_chars((*@_).picture, l) ;
 		}
 		public unsafe void FromMem( ref VarUfo u, ref vmem v)
 		{
 			base.FromMem( ref  u,  ref  v) ;
 			// Releases the current picture before allocating the one read from v.
 			Free();
-			 byte l = (byte ) v.get_char();
+			 byte l = v.get_char();
 			(*@_).picture = (sbyte  * ) Clarion.mem.alloc(l+1) ;
-			v.get_chars((void *)(*@_).picture,(uint ) l) ;
+			v.get_chars((*@_).picture, l) ;
 			(*@_).picture[l] = 0;
 		}
 		public unsafe void OldFromMem( ref VarUfo u, ref vmem s)
 {
 			 ushort word;
-			s.get_chars((void *)(&word),2) ;
+			s.get_chars(&word, 2) ;
 			// Old-format data is read only if bit 0x0800 of the leading word is set; otherwise the
 			// assert fires before the size bytes are read.
 			if((word&0x0800)==0)
@@ -107,13 +107,13 @@ namespace Clarion.Driver
 				assert("Error: Cannot read old format variables");
 			}
 
-			s.get_chars((void *)u.address,(*@_).size) ;
+			s.get_chars(u.address, (*@_).size) ;
 			
 			return;
 		}
 		public unsafe void Free()
 {
-			 Clarion.mem.free((void  *) (*@_).picture);
+			 Clarion.mem.free((*@_).picture);
 			(*@_).picture = null;
 		}
 		public unsafe sbyte  * GetPicture()

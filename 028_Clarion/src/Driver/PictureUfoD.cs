@@ -44,7 +44,7 @@ namespace Clarion.Driver
 		public override bool Equals(object o){ return Cla.Same(this, (PictureUfoD)o); }
 		public override int GetHashCode(){ return That.Hash(); }
 		 public void error( int i) { That.error(  i); }
-		 public unsafe  void Assign( sbyte  * s) { ((Ufo_)That).Assign(  s); }
+		 public unsafe  void Assign( sbyte  * s) { That.Assign(  s); }
 		 public unsafe  void String( sbyte  * s, uint  max) { That.String(  s,   max); }
 		 public  int Distinct( double s) { return That.Distinct(  s); }
 		 public  int Distinct( int l) { return That.Distinct(  l); }
@@ -98,17 +98,17 @@ namespace Clarion.Driver
 {
 }
 
-		public unsafe PictureUfoD_ ( sbyte  * m,  PicDesc pic, sbyte copy) : this ((IClaReference)null) { 
+		public unsafe PictureUfoD_ ( sbyte  * m,  PicDesc pic, sbyte copy) : this (null) { 
 			 // The display width comes from PictureNess, and the check reports error 9 unless the
 			 // type code is 10.
-			 Init( m, (*(*@_).PictureNess).size, copy); if((*@_).Type()!=(uint ) (10)) {
-				(*@_).error((int ) (9));
+			 Init( m, (*(*@_).PictureNess).size, copy); if((*@_).Type()!= 10) {
+				(*@_).error(9);
 			}
 
 		}
 		public unsafe PictureUfoD_ ( sbyte  * m,  PicDesc pic, sbyte copy, IClaReference o) : this (o) { 
-			 Init( m, (*(*@_).PictureNess).size, copy); if((*@_).Type()!=(uint ) (10)) {
-				(*@_).error((int ) (9));
+			 Init( m, (*(*@_).PictureNess).size, copy); if((*@_).Type()!= 10) {
+				(*@_).error(9);
 			}
 
 		}
@@ -120,13 +120,13 @@ namespace Clarion.Driver
 		}
 		public override  uint BaseType()
 		{
-			return (uint ) (29) ;
+			return 29;
 		}
 		public override unsafe void Clear( sbyte  way)
 		{
 			 // Every text operation here uses the PictureNess width rather than the decimal byte
 			 // size.
-			 Cla.storestr((void *)(*@_).address,(*(*@_).PictureNess).size,null,(uint ) way) ;
+			 Cla.storestr((*@_).address, (*(*@_).PictureNess).size,null,(uint ) way) ;
 		}
 		public override unsafe void DPop()
 		{

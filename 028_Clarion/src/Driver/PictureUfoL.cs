@@ -95,17 +95,17 @@ namespace Clarion.Driver
 {
 }
 
-		public unsafe PictureUfoL_ ( sbyte  * m,  PicDesc pic, sbyte copy) : this ((IClaReference)null) { 
+		public unsafe PictureUfoL_ ( sbyte  * m,  PicDesc pic, sbyte copy) : this (null) { 
 			 // Init runs before any size is set in this wrapper, and the type check right after it
 			 // reports error 9 unless the type code is 6.
-			 Init( m, (*@_).size, copy); if((*@_).Type()!=(uint ) (6)) {
-				(*@_).error((int ) (9));
+			 Init( m, (*@_).size, copy); if((*@_).Type()!= 6) {
+				(*@_).error(9);
 			}
 
 		}
 		public unsafe PictureUfoL_ ( sbyte  * m,  PicDesc pic, sbyte copy, IClaReference o) : this (o) { 
-			 Init( m, (*@_).size, copy); if((*@_).Type()!=(uint ) (6)) {
-				(*@_).error((int ) (9));
+			 Init( m, (*@_).size, copy); if((*@_).Type()!= 6) {
+				(*@_).error(9);
 			}
 
 		}
@@ -124,12 +124,12 @@ namespace Clarion.Driver
 		public override  uint BaseType()
 		{
 			// Base type 29 is shared with PictureUfoD.
-			return (uint ) (29) ;
+			return 29;
 		}
 		public override unsafe void Clear( sbyte  way)
 		{
 			 // Clears the whole display-width text with storestr, not a numeric zero.
-			 Cla.storestr((void *)(*@_).address,(*@_).size,null,(uint ) way) ;
+			 Cla.storestr((*@_).address, (*@_).size,null,(uint ) way) ;
 		}
 		public override unsafe void DPop()
 		{

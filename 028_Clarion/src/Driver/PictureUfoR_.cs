@@ -20,7 +20,7 @@ namespace Clarion.Driver
 
 		protected PictureUfoR_ (int nSize, IClaReference o) : base (nSize, o) { }
 
-        public unsafe PictureUfoR_ (sbyte* m, PicDesc pic, sbyte copy) : this ((IClaReference)null)
+        public unsafe PictureUfoR_ (sbyte* m, PicDesc pic, sbyte copy) : this (null)
         {
             Init(m, @_->size, copy);
         }
@@ -49,7 +49,7 @@ namespace Clarion.Driver
 
         public override unsafe void Clear(sbyte way)
 		{
-			Cla.storestr((void*)@_->address, @_->size, null, (uint)way);
+			Cla.storestr(@_->address, @_->size, null, (uint)way);
 		}
 
         public override unsafe void Free()

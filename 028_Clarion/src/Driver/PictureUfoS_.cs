@@ -21,7 +21,7 @@ namespace Clarion.Driver
         /// Memory, picture and copy arguments are not used here; only an empty reference is passed
         /// on.
         /// </summary>
-        public unsafe PictureUfoS_(sbyte* m ,PicDesc pic ,sbyte copy) : this((Clarion.RefWraps.IClaReference) null) {}
+        public unsafe PictureUfoS_(sbyte* m ,PicDesc pic ,sbyte copy) : this(null) {}
         public unsafe PictureUfoS_(sbyte* m ,PicDesc pic ,sbyte copy ,Clarion.RefWraps.IClaReference o) : this(o) {}
         /// <summary>
         /// The clone points at the same address and picture text, keeping this holder's reference

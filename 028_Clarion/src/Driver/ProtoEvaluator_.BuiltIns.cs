@@ -167,7 +167,7 @@ namespace Clarion.Driver
                 case func_type.ft_val:
                     {
                         string s = Str(f, 0);
-                        return s.Length == 0 ? 0 : (int)(byte)s[0];
+                        return s.Length == 0 ? 0 : (byte)s[0];
                     }
                 case func_type.ft_all:
                     {

@@ -56,7 +56,7 @@ namespace Clarion.Driver
 			/// <summary>
 			/// The cast selects the Ufo_ string overload over any more specific Assign overload.
 			/// </summary>
-			public unsafe void Assign(sbyte * s) {((Ufo_)That).Assign(s);}
+			public unsafe void Assign(sbyte * s) { That.Assign(s);}
 			public unsafe void String( sbyte * s,  uint max) {That.String(s, max);}
 			public  int Distinct( double s) {return That.Distinct(s);}
 			public  int Distinct( int l) {return That.Distinct(l);}

@@ -17,7 +17,7 @@ namespace Clarion.Driver
         // *******************************************************************
         protected unsafe RealUfo_(IClaReference o)
         {
-			@const((int)sizeof(RealUfo), o);
+			@const(sizeof(RealUfo), o);
         }
 
         protected unsafe RealUfo_(int nSize, IClaReference o)
@@ -25,7 +25,7 @@ namespace Clarion.Driver
 			@const(nSize, o);
         }
 
-        public unsafe RealUfo_(sbyte * m, sbyte copy) : this((IClaReference)null) {
+        public unsafe RealUfo_(sbyte * m, sbyte copy) : this(null) {
 			// The storage size is always 8 bytes for a double.
 			this.Init(m, 8, copy);
 		}

@@ -84,7 +84,7 @@ namespace Clarion.Driver {
             (*@_).value = (byte*)mem.alloc(MAX_DIGIT + 1);
         }
         public override unsafe void delete() {
-            mem.free((void*)(*@_).value);
+            mem.free((*@_).value);
             base.delete();
         }
         public unsafe STACKEDDECIMAL* @_ {
@@ -183,7 +183,7 @@ namespace Clarion.Driver {
             if (len == 0) {
                 return;
             }
-            mem.@set((void*)dest, (byte)0, (int)len);
+            mem.@set(dest, 0, len);
             byte remaining = (byte)(2 * len - 1);
             // A precision larger than the field's digit capacity cannot be stored, so the field
             // stays zero.
@@ -252,7 +252,7 @@ namespace Clarion.Driver {
                 *(++dest) = combine(*(ushort*)(--src_later));
             }
             if (final_nibble != 0) {
-                *(++dest) = combine((byte)0, *(--src_later));
+                *(++dest) = combine(0, *(--src_later));
             }
         }
         /// <summary>
@@ -274,7 +274,7 @@ namespace Clarion.Driver {
                 return;
             }
             byte remaining = (byte)(len - 1);
-            mem.@set((void*)dest, (byte)0, (int)remaining);
+            mem.@set(dest, 0, remaining);
             dest[remaining] = PDECIMAL_PLUS;
             // A field of len bytes carries 2*len - 1 digits, because one nibble is the sign.
             remaining = (byte)(2 * remaining + 1);
@@ -327,7 +327,7 @@ namespace Clarion.Driver {
             dest -= src_window >> 1;
             //  Odd digit
             if ((src_window & 1) != 0) {
-                *(--dest) = combine((byte)0, *(++src_later));
+                *(--dest) = combine(0, *(++src_later));
                 src_digits_remaining--;
             }
             byte final_nibble = (byte)(src_digits_remaining & 1);
@@ -768,7 +768,7 @@ namespace Clarion.Driver {
             int sign;
             int decpt;
             sbyte* buff = fcvt(v, 15, &decpt, &sign);
-            uint len = (uint)mem.strlen((void*)buff);
+            uint len = (uint)mem.strlen(buff);
             if (len == 0) {
                 return;
             }
@@ -778,7 +778,7 @@ namespace Clarion.Driver {
                 //  It is just a overflow or underflow.
                 return;
             }
-            int lsd = (int)(msd - (long)len + 1);
+            int lsd = (int)(msd - len + 1);
             if (lsd < 0) {
                 lsd = 0;
             }
@@ -989,7 +989,7 @@ namespace Clarion.Driver {
                 }
                 // The divisor is first rounded at index 3, which drops its three lowest array
                 // positions.
-                other.round((byte)3);
+                other.round(3);
                 other.canonize();
                 sbyte op2_pos = other.vsign;
                 if (op2_pos == 0) {
@@ -1274,7 +1274,7 @@ namespace Clarion.Driver {
                 // index for the normalising multiply below.
                 if (msd == MAX_DIGIT - 1 || (*@_).hi == MAX_DIGIT - 1) {
                     //  Precision regulation
-                    round((byte)1);
+                    round(1);
                     shift(1);
                     other.shift(1);
                 }
@@ -1507,7 +1507,7 @@ namespace Clarion.Driver {
             // for.
             if (Info.MantLen + Info.ImplicitZeros < Info.PrePointChars + Info.PostPointChars) {
                 uint fill_leng = Info.PrePointChars + Info.PostPointChars - (Info.MantLen + Info.ImplicitZeros);
-                mem.@set((void*)(DestStr + i), (byte)48, fill_leng);
+                mem.@set(DestStr + i, 48, fill_leng);
                 i += fill_leng;
             }
             DestStr[i] = 0;
@@ -1534,7 +1534,7 @@ namespace Clarion.Driver {
         }
         private static unsafe void _SetSpecialStr(RealNumberType NumberType, byte* DestStr
               , uint DestLen, uint* NumChars) {
-            uint type_nameLen = (uint)mem.strlen((void*)TypeNames[(int)NumberType]);
+            uint type_nameLen = (uint)mem.strlen(TypeNames[(int)NumberType]);
             if (type_nameLen > DestLen) {
                 *NumChars = 0;
                 return;
@@ -2183,7 +2183,7 @@ namespace Clarion.Driver {
                 return 0;
             }
             if (FillLength != 0) {
-                mem.@set((void*)(DestStr + DstIdx), (byte)32, FillLength);
+                mem.@set(DestStr + DstIdx, 32, FillLength);
                 DstIdx += FillLength;
             }
             if (Info.SignChar != 0) {
@@ -2191,7 +2191,7 @@ namespace Clarion.Driver {
             }
             ElemCount = Cla.min(Info.PrePointChars, Info.ImplicitZeros);
             if (ElemCount != 0) {
-                mem.@set((void*)(DestStr + DstIdx), (byte)48, ElemCount);
+                mem.@set(DestStr + DstIdx, 48, ElemCount);
                 DstIdx += ElemCount;
                 //Adjust what is left
                 Info.PrePointChars -= ElemCount;
@@ -2200,7 +2200,7 @@ namespace Clarion.Driver {
             // Copy the pre-point digits if any
             ElemCount = Cla.min(Info.PrePointChars, Info.MantLen);
             if (ElemCount != 0) {
-                mem.cpy((void*)(DestStr + DstIdx), (void*)((byte*)Info.Mantissa + SrcMantIdx), ElemCount);
+                mem.cpy(DestStr + DstIdx, (byte*)Info.Mantissa + SrcMantIdx, ElemCount);
                 DstIdx += ElemCount;
                 //Advance indices to what we copied
                 SrcMantIdx += ElemCount;
@@ -2208,7 +2208,7 @@ namespace Clarion.Driver {
                 Info.PrePointChars -= ElemCount;
             }
             if (Info.PrePointChars > 0) {
-                mem.@set((void*)(DestStr + DstIdx), (byte)48, Info.PrePointChars);
+                mem.@set(DestStr + DstIdx, 48, Info.PrePointChars);
                 DstIdx += Info.PrePointChars;
             }
             if (Info.PointChars != 0) {
@@ -2216,7 +2216,7 @@ namespace Clarion.Driver {
             }
             ElemCount = Cla.min(Info.PostPointChars, Info.ImplicitZeros);
             if (ElemCount != 0) {
-                mem.@set((void*)(DestStr + DstIdx), (byte)48, ElemCount);
+                mem.@set(DestStr + DstIdx, 48, ElemCount);
                 DstIdx += ElemCount;
                 //Adjust what is left
                 Info.PostPointChars -= ElemCount;
@@ -2224,7 +2224,7 @@ namespace Clarion.Driver {
             // Copy the post-point digits if any
             ElemCount = Cla.min(Info.PostPointChars, Info.MantLen - SrcMantIdx);
             if (ElemCount != 0) {
-                mem.cpy((void*)(DestStr + DstIdx), (void*)((byte*)Info.Mantissa + SrcMantIdx), ElemCount);
+                mem.cpy(DestStr + DstIdx, (byte*)Info.Mantissa + SrcMantIdx, ElemCount);
                 DstIdx += ElemCount;
                 //Advance indices to what we copied
                 SrcMantIdx += ElemCount;
@@ -2232,16 +2232,16 @@ namespace Clarion.Driver {
                 Info.PostPointChars -= ElemCount;
             }
             if (Info.PostPointChars > 0) {
-                mem.@set((void*)(DestStr + DstIdx), (byte)48, Info.PostPointChars);
+                mem.@set(DestStr + DstIdx, 48, Info.PostPointChars);
                 DstIdx += Info.PostPointChars;
             }
             // Copy exponential digits if any
             if (Info.ExpChars != 0) {
-                mem.cpy((void*)(DestStr + DstIdx), (void*)Info.Exponent, Info.ExpChars);
+                mem.cpy(DestStr + DstIdx, Info.Exponent, Info.ExpChars);
                 DstIdx += Info.ExpChars;
             }
             if (RightFill != 0) {
-                mem.@set((void*)(DestStr + DstIdx), (byte)32, RightFill);
+                mem.@set(DestStr + DstIdx, 32, RightFill);
                 DstIdx += RightFill;
             }
             return DstIdx;

@@ -64,7 +64,7 @@ default:
     /// buffer unset.
     /// </summary>
     public void clone ( int tocopy ) { 
-        if ( ( int )Allocation (  ) != 0 )
+        if ( Allocation (  ) != 0 )
     return;
 
 switch(  Kind (  ) )    {
@@ -80,12 +80,12 @@ case StringKind.ST_STRING:
     if ( _->st.len <= 64 ) {
         str = _->space;
         _->size = 64;
-        _->heap = ( ushort ) ( ( ( int ) AllocationKind.ST_INLINE << 8 ) | ( int )StringKind.ST_STRING );
+        _->heap = ( ( int ) AllocationKind.ST_INLINE << 8 ) | ( int )StringKind.ST_STRING;
     } 
     else  {
         str = ( sbyte * ) mem.alloc ( _->st.len ) ;
         _->size = _->st.len ;
-        _->heap = ( ushort ) ( ( ( int ) AllocationKind.ST_HEAP << 8 ) | ( int )StringKind.ST_STRING );
+        _->heap = ( ( int ) AllocationKind.ST_HEAP << 8 ) | ( int )StringKind.ST_STRING;
     }
     if ( tocopy == -1 )
         tocopy = ( int )_->st.len;
@@ -97,7 +97,7 @@ case StringKind.ST_STRING:
 case StringKind.ST_BSTRING: {
 
     _->bstr = Cla.CloneBString (  _->bstr ) ;
-    _->heap = ( ushort ) ( ( ( int ) AllocationKind.ST_INLINE << 8 ) | ( int )StringKind.ST_BSTRING );
+    _->heap = ( ( int ) AllocationKind.ST_INLINE << 8 ) | ( int )StringKind.ST_BSTRING;
     break;
 }
 default: 
@@ -114,8 +114,8 @@ default:
 
     if ( changesize (  len ) > 0 )
     {
-        if ( ( ( sbyte* ) _->st.str ) != null )
-            mem.set ( ( sbyte* ) ( _->st.str + l ), (byte)0x20, len - l) ;
+        if ( _->st.str != null )
+            mem.set ( _->st.str + l, 0x20, len - l) ;
     }
 }
    /// <summary>
@@ -157,7 +157,7 @@ default:
             }
 
    _->st.str = _->space;
-   _->heap = ( ushort ) ( ( ( int ) AllocationKind.ST_INLINE << 8 ) | ( int )StringKind.ST_STRING );
+   _->heap = ( ( int ) AllocationKind.ST_INLINE << 8 ) | ( int )StringKind.ST_STRING;
    _->size = 64;
         }
         else
@@ -178,7 +178,7 @@ default:
             }
 
    _->st.str = newbuf;
-   _->heap = ( ushort ) ( ( ( int ) AllocationKind.ST_HEAP << 8 ) | ( int )StringKind.ST_STRING );
+   _->heap = ( ( int ) AllocationKind.ST_HEAP << 8 ) | ( int )StringKind.ST_STRING;
    _->size = newlen;
         }
     }
@@ -304,12 +304,12 @@ default:
         str = ( sbyte* ) mem.move ( ( byte* ) ( _->st.str + offset ), ( byte* ) str, rlen ) ;
 
     if ( offset != 0 )
-        mem.set ( _->st.str, (byte)0x20, offset ) ;
+        mem.set ( _->st.str, 0x20, offset ) ;
 
     offset = sz - ( rlen + offset ) ;
 
     if ( offset != 0 )
-        mem.set ( str + rlen, (byte)0x20, offset ) ;
+        mem.set ( str + rlen, 0x20, offset ) ;
 
     _->st.len = sz;
 }
@@ -342,12 +342,12 @@ case StringKind.ST_ASTRING:
 case StringKind.ST_BSTRING: 
     return;
 case StringKind.ST_VARIANT:
-    _->bstr = (ushort*) Cla.Variant2BString ( _->variant, ( int )Allocation (  ) != 0 ? 0 : 1 ) ;
+    _->bstr = Cla.Variant2BString ( _->variant, Allocation (  ) != 0 ? 0 : 1 ) ;
     break;
 default:
     return;
 }
-_->heap = ( ushort ) ( ( ( int ) AllocationKind.ST_INLINE << 8 ) | ( int )StringKind.ST_BSTRING ) ;
+_->heap = ( ( int ) AllocationKind.ST_INLINE << 8 ) | ( int )StringKind.ST_BSTRING ;
 }
    /// <summary>
    /// Clips, copies at most 100 bytes as a C string and pushes the result on the decimal stack;

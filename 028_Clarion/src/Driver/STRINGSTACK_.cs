@@ -85,7 +85,7 @@ _->creator = THREAD.CREATOR (  ) ;
     do 
     {
         _->Entries[topidx-1] = _->Entries[topidx];
-    }  while ((uint)(++topidx) < _->sp);
+    }  while (++topidx < _->sp);
     _->Entries[topidx-1] = first;
 }
    public  STACKEDSTRING *  tos (  ) { 

@@ -20,11 +20,11 @@ namespace Clarion.Driver {
         /// how much memory the base class reserves.
         /// </summary>
         protected unsafe ShortUfo_(IClaReference o) : 
-                base(((int)(sizeof(ShortUfo))), o) {
+                base(sizeof(ShortUfo), o) {
         }
         
         public unsafe ShortUfo_(sbyte* m, sbyte copy) : 
-                this(((IClaReference)(null))) {
+                this(null) {
             // The field width is fixed at 2 bytes here. It must match Size and Store.
             this.Init(m, 2, copy);
         }
@@ -68,7 +68,7 @@ namespace Clarion.Driver {
             if ((this.@object != null)) {
                 // A bound object takes precedence over the buffer. The unboxing cast requires
                 // Value to be a boxed short, otherwise it throws InvalidCastException.
-                return ((short)(((object)(@object.Value))));
+                return ((short)@object.Value);
             }
             return *((short*)(this._->address));
         }

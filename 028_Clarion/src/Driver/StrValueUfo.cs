@@ -100,7 +100,7 @@ namespace Clarion.Driver
         /// The cast to the base class is needed because the string-pointer Assign is declared on
         /// Ufo_.
         /// </summary>
-        public unsafe void Assign (sbyte* s) { ((Ufo_)this.That).Assign( s) ; }
+        public unsafe void Assign (sbyte* s) { That.Assign( s) ; }
         public unsafe void String (sbyte* s ,uint max) { That.String( s,  max) ; }
         public   int Distinct (double s) { return That.Distinct( s) ; }
         public   int Distinct (int l) { return That.Distinct( l) ; }

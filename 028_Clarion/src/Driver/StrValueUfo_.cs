@@ -63,12 +63,12 @@ namespace Clarion.Driver
         { 
             if (this._->type == 10)
             { 
-                mem.free(( void* )this._->d);
+                mem.free(_->d);
             }
 
             if (this._->type == 18)
             { 
-                mem.free(( void* )( *this._->s).str);
+                mem.free((*_->s).str);
             }
 
             this._->type = 18;

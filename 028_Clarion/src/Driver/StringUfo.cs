@@ -113,7 +113,7 @@ namespace Clarion.Driver
         
         public unsafe void Assign(sbyte* s)
         {
-            ((Ufo_)this.That).Assign(s);
+            That.Assign(s);
         }
         
         public unsafe void String(sbyte* s, uint max)

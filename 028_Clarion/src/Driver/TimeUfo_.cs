@@ -19,11 +19,11 @@ namespace Clarion.Driver {
         /// The base allocation size follows sizeof(TimeUfo).
         /// </summary>
         protected unsafe TimeUfo_(IClaReference o) : 
-                base(((int)(sizeof(TimeUfo))), o) {
+                base(sizeof(TimeUfo), o) {
         }
         
         public unsafe TimeUfo_(sbyte* m, sbyte copy) : 
-                this(((IClaReference)(null))) {
+                this(null) {
             // The field width is 4 bytes, matching Size.
             this.Init(m, 4, copy);
         }

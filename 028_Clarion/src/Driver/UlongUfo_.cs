@@ -7,12 +7,12 @@ namespace Clarion.Driver
   public class UlongUfo_ : DecimalUfo_
   {
     public unsafe UlongUfo* _ { get { return(UlongUfo*)an; } }
-    protected unsafe UlongUfo_(IClaReference o) : base((int)sizeof(UlongUfo), o) { }
+    protected unsafe UlongUfo_(IClaReference o) : base(sizeof(UlongUfo), o) { }
 
     /// <summary>
     /// The size is always 4 and the precision always 0, whatever the caller passes.
     /// </summary>
-    public unsafe UlongUfo_(sbyte * m, sbyte copy) : this((IClaReference)null) {
+    public unsafe UlongUfo_(sbyte * m, sbyte copy) : this(null) {
 			this.Init(m, 4, copy);
 			_->prec = 0;
 			_->size = 4;
@@ -67,7 +67,7 @@ namespace Clarion.Driver
 				// int range.
 				return(System.Convert.ToInt32(@object.Value));
 			}
-			return((double) *((int *)_->address));
+			return *((int *)_->address);
 		}
 
 		public override uint Type() {

@@ -19,11 +19,11 @@ namespace Clarion.Driver {
         /// The base allocation size follows sizeof(UshortUfo).
         /// </summary>
         protected unsafe UshortUfo_(IClaReference o) : 
-                base(((int)(sizeof(UshortUfo))), o) {
+                base(sizeof(UshortUfo), o) {
         }
         
         public unsafe UshortUfo_(sbyte* m, sbyte copy) : 
-                this(((IClaReference)(null))) {
+                this(null) {
             // The field width is fixed at 2 bytes, which must match the 2 returned by Store.
             this.Init(m, 2, copy);
         }
@@ -64,7 +64,7 @@ namespace Clarion.Driver {
         public override unsafe int Long() {
             if ((this.@object != null)) {
                 // A bound Value must be a boxed ushort, or the unboxing cast throws.
-                return ((ushort)(((object)(@object.Value))));
+                return ((ushort)@object.Value);
             }
             return *((ushort*)(this._->address));
         }

@@ -51,7 +51,7 @@ namespace Clarion.Driver
 		public unsafe VARIANT_()
 		{
 			// Allocates native storage sized for one VARIANT; @_ then points into it.
-			this.@const((Int32)sizeof(VARIANT));
+			this.@const(sizeof(VARIANT));
 		}
 
 		#region Instance of VARIANT_

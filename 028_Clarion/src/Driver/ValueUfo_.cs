@@ -131,7 +131,7 @@ namespace Clarion.Driver
             // A new 32-byte block is allocated for every pop; Free must release it before the next
             // reuse.
             this._->d = (sbyte*) mem.alloc(ValueUfo_.DecSize) ;
-            Cla.DPopDec(( void* )this._->d ,ValueUfo_.DecSize ,ValueUfo_.DecPrec);
+            Cla.DPopDec(_->d, ValueUfo_.DecSize ,ValueUfo_.DecPrec);
         }
         public override unsafe void Pop ()
         { 

@@ -26,7 +26,7 @@ namespace Clarion.Driver
                 // uses before filling it.
                 if (m != null)
                 {
-                    mem.cpy((void*) this.@_->address, (void*) m, size);
+                    mem.cpy(@_->address, m, size);
                 }
             }
             else
@@ -70,7 +70,7 @@ namespace Clarion.Driver
         public unsafe uint VarUfo__Store(void* StoreTo)
         {
             uint n = this.Size();
-            mem.cpy(StoreTo, (void*) this.Address(), n);
+            mem.cpy(StoreTo, this.Address(), n);
             return n;
         }
         public override unsafe sbyte* Address()
@@ -88,7 +88,7 @@ namespace Clarion.Driver
         {
             if ((this.@_->flags & 1) != 0)
             {
-                mem.free((void*) this.@_->address);
+                mem.free(@_->address);
             }
             // Clearing both fields makes a second Free a no-op instead of a second release.
             this.@_->address = null;
@@ -110,14 +110,14 @@ namespace Clarion.Driver
             {
                 this.Init(null, nbytes, 1);
             }
-            v.get_chars((void*) this.@_->address, nbytes);
+            v.get_chars(@_->address, nbytes);
         }
         public override unsafe void ToMem(ref vmem v)
         {
             // Layout is one type byte followed by Size() raw bytes. A LongUfo writes 5 bytes, a
             // ByteUfo 2.
             v.put_char((byte) this.Type());
-            v.put_chars((void*) this.@_->address, this.Size());
+            v.put_chars(@_->address, this.Size());
         }
     }
 }

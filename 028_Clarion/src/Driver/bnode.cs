@@ -92,7 +92,7 @@ namespace Clarion.Driver
          }
       public bnode* find(sbyte* s)
          {
-         return((bnode*)That.find(s));
+         return That.find(s);
          }
       public void clear()
          {

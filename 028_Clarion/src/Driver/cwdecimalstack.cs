@@ -275,7 +275,7 @@ namespace Clarion.Driver
 			// Each entry is constructed once here. Later pushes only reset it.
 			for (int i = 0; i < DECIMALSTACKSIZE; i++)
 			{
-				((STACKEDDECIMAL*)@_->Entries)[i].@const();
+				@_->Entries[i].@const();
 			}
 		}
 		unsafe protected override void destruct()

@@ -72,7 +72,7 @@ namespace Clarion.Driver
 			{
 				// Only the leading ErrorBlock part of the thread's record is copied. prev, creator
 				// and the message buffer are untouched.
-				mem.cpy((void*)@_, (void*)e, (uint)sizeof(ErrorBlock));
+				mem.cpy(@_, e, (uint)sizeof(ErrorBlock));
 			}
 			else
 			{
@@ -275,9 +275,9 @@ namespace Clarion.Driver
 			@_->ErrCode = 0;
 			@_->FileError = null;
 			// The text fields are fixed-width and space-padded, not zero-terminated.
-			mem.@set((sbyte*)@_->ErrStr, (byte)' ', 256);
-			mem.@set((sbyte*)@_->FErrStr, (byte)' ', 256);
-			mem.@set((sbyte*)@_->FErrNum, (byte)' ', 80);
+			mem.@set(@_->ErrStr, (byte)' ', 256);
+			mem.@set(@_->FErrStr, (byte)' ', 256);
+			mem.@set(@_->FErrNum, (byte)' ', 80);
 		}
 		unsafe public void @set(int err)
 		{

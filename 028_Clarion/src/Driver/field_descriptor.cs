@@ -183,7 +183,7 @@ namespace Clarion.Driver
 				/* For multi dimensional arrays must construct a n-array of ufo's. */
 				fixed(field_descriptor* t = &this)
 					for(int i = ndims; i != 0; i--)
-						ufo = (VarUfo*)ArrayUfo.@new(ufo, t->dim[i-1], (sbyte)0);
+						ufo = (VarUfo*)ArrayUfo.@new(ufo, t->dim[i-1], 0);
 			}
 
 			return ufo;

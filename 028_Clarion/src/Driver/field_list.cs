@@ -236,7 +236,7 @@ namespace Clarion.Driver
 					pr.print_newline();
 					--lev;
 				}
-				lev = (byte)field->level;
+				lev = field->level;
 
 				uint nl = 0;
 				// Top-level names are not printed, matching entry 0 having no label.

@@ -86,7 +86,7 @@ namespace Clarion.Driver
             int k = _->maxparams;
             while (k != 0)
                {
-               node* np = (node*)_->@params[--k];
+               node* np = _->@params[--k];
                if (np != null)
                   np->S(ref e);
                else

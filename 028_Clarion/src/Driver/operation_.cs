@@ -272,12 +272,12 @@ namespace Clarion.Driver
 				if( ( (@_->op == node_operator.no_and) &&
 						( l == known_state.known_false ||
 							r == known_state.known_false ||
-							( (int)l == 0 && (int)r == 0 )
+							( l == 0 && r == 0 )
 						) )
 				  ||
 					( (@_->op == node_operator.no_or) &&
-						( (int)l == 0 ||
-							(int)r == 0 ||
+						( l == 0 ||
+							r == 0 ||
 							( l == known_state.known_false && r == known_state.known_false )
 						) ) )
 				{
@@ -356,7 +356,7 @@ namespace Clarion.Driver
 				r = @_->right->An( ref e, context, n, i );
 				if( l == known_state.known_false || r == known_state.known_false )
 					return known_state.known_false;
-				else if( (int)l == 0 && (int)r == 0 )
+				else if( l == 0 && r == 0 )
 					return known_state.known_true;
 				else return known_state.known_unknown;
 			}
@@ -364,7 +364,7 @@ namespace Clarion.Driver
 			{
 				l = @_->left->An( ref e, context, n, i );
 				r = @_->right->An( ref e, context, n, i );
-				if( (int)l == 0 || (int)r == 0 )
+				if( l == 0 || r == 0 )
 					return known_state.known_true;
 				else if( l == known_state.known_false && r == known_state.known_false )
 					return known_state.known_false;
@@ -373,7 +373,7 @@ namespace Clarion.Driver
 			else if( @_->op == node_operator.no_not )
 			{
 				l = @_->left->An( ref e, context, n, i );
-				if( (int)l == 0 )
+				if( l == 0 )
 					return known_state.known_false;
 				else if( l == known_state.known_false )
 					return known_state.known_true;
@@ -395,7 +395,7 @@ namespace Clarion.Driver
 			{
 				case node_operator.no_not:
 					l = @_->left->AnR( ref e, context, n, i );
-					if( (int)l == 0 )
+					if( l == 0 )
 						return known_state.known_false;
 					else if( l == known_state.known_false )
 						return known_state.known_true;
@@ -405,14 +405,14 @@ namespace Clarion.Driver
 					if( l == known_state.known_false ) return known_state.known_false;
 					r = @_->right->AnR( ref e, context, n, i );
 					if( r == known_state.known_false ) return known_state.known_false;
-					else if( (int)l == 0 && (int)r == 0 )
+					else if( l == 0 && r == 0 )
 						return known_state.known_true;
 					else return known_state.known_unknown;
 				case node_operator.no_or:
 					l = @_->left->AnR( ref e, context, n, i );
-					if( (int)l == 0 ) return known_state.known_true;
+					if( l == 0 ) return known_state.known_true;
 					r = @_->right->AnR( ref e, context, n, i );
-					if( (int)r == 0 ) return known_state.known_true;
+					if( r == 0 ) return known_state.known_true;
 					else if( l == known_state.known_false && r == known_state.known_false )
 						return known_state.known_false;
 					else return known_state.known_unknown;

@@ -70,7 +70,7 @@ namespace Clarion.Driver
 
       public ICONTEXTENTRY* bind(sbyte* s, Ufo* u)
          {
-         return (((ICONTEXT_)That).bind(s, u));
+         return (That.bind(s, u));
          }
 
       public ICONTEXTENTRY* bind(sbyte* s, int n, TypeKind k, void* tc)
@@ -80,7 +80,7 @@ namespace Clarion.Driver
 
       public ICONTEXTENTRY* bind(sbyte* s, IVALUE* v)
          {
-         return (((ICONTEXT_)That).bind(s, v));
+         return (That.bind(s, v));
          }
 
       public ICONTEXTENTRY* bind(sbyte* s, node_operator op)
@@ -103,19 +103,19 @@ namespace Clarion.Driver
          // them without copying.
          if (scope_.RTL_BUILTINS == null)
             scope_.RTL_BUILTINS = new sbyte*[] {
-                        (sbyte*)C(""), (sbyte*)C("MEMORY"), (sbyte*)C("SUB"), (sbyte*)C("INSTRING"),
-                        (sbyte*)C("CLIP"), (sbyte*)C("ALL"), (sbyte*)C("CENTER"), (sbyte*)C("CHR"),
-                        (sbyte*)C("DEFORMAT"), (sbyte*)C("FORMAT"), (sbyte*)C("LEFT"), (sbyte*)C("LEN"),
-                        (sbyte*)C("LOWER"), (sbyte*)C("NUMERIC"), (sbyte*)C("RIGHT"), (sbyte*)C("UPPER"),
-                        (sbyte*)C("VAL"), (sbyte*)C("ABS"), (sbyte*)C("INRANGE"), (sbyte*)C("INT"),
-                        (sbyte*)C("LOGE"), (sbyte*)C("LOG10"), (sbyte*)C("RANDOM"), (sbyte*)C("ROUND"),
-                        (sbyte*)C("SQRT"), (sbyte*)C("SIN"), (sbyte*)C("COS"), (sbyte*)C("TAN"), (sbyte*)C("ASIN"),
-                        (sbyte*)C("ACOS"), (sbyte*)C("ATAN"), (sbyte*)C("BAND"), (sbyte*)C("BOR"),
-                        (sbyte*)C("BXOR"), (sbyte*)C("BSHIFT"), (sbyte*)C("TODAY"), (sbyte*)C("CLOCK"),
-                        (sbyte*)C("DATE"), (sbyte*)C("DAY"), (sbyte*)C("MONTH"), (sbyte*)C("YEAR"),
-                        (sbyte*)C("AGE"), (sbyte*)C("CHOOSE"),(sbyte*)C("INLIST"), (sbyte*)C("GETINI"), 
-                        (sbyte*)C("MATCH"), (sbyte*)C("NULL"), (sbyte*)C("SQL"), 
-                        (sbyte*)C("STRPOS"), (sbyte*)C("PATH"), (sbyte*)C("LONGPATH"), (sbyte*)C("SHORTPATH"), (sbyte*)C("QUOTE"),(sbyte*)C("UNQUOTE")};
+                        C(""), C("MEMORY"), C("SUB"), C("INSTRING"),
+                        C("CLIP"), C("ALL"), C("CENTER"), C("CHR"),
+                        C("DEFORMAT"), C("FORMAT"), C("LEFT"), C("LEN"),
+                        C("LOWER"), C("NUMERIC"), C("RIGHT"), C("UPPER"),
+                        C("VAL"), C("ABS"), C("INRANGE"), C("INT"),
+                        C("LOGE"), C("LOG10"), C("RANDOM"), C("ROUND"),
+                        C("SQRT"), C("SIN"), C("COS"), C("TAN"), C("ASIN"),
+                        C("ACOS"), C("ATAN"), C("BAND"), C("BOR"),
+                        C("BXOR"), C("BSHIFT"), C("TODAY"), C("CLOCK"),
+                        C("DATE"), C("DAY"), C("MONTH"), C("YEAR"),
+                        C("AGE"), C("CHOOSE"),C("INLIST"), C("GETINI"), 
+                        C("MATCH"), C("NULL"), C("SQL"), 
+                        C("STRPOS"), C("PATH"), C("LONGPATH"), C("SHORTPATH"), C("QUOTE"),C("UNQUOTE")};
          return (That.bind(scope_.RTL_BUILTINS[(int)f], f, t, l, u));
          }
       }
