@@ -182,7 +182,7 @@ public class AStringUfo_ : StringUfo_ {
         v.put_unsigned(s.len);
         v.put_chars(s.str, s.len);
     }
-    public override uint Type() {return 43;}
+    public override uint Type() {return (uint)TypeKind.TYP_ASTRING;}
     /// <summary>
     /// This copies exactly len bytes with no terminator or padding, and returns that count.
     /// </summary>

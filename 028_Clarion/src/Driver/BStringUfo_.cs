@@ -86,7 +86,7 @@ namespace Clarion.Driver
             v.put_unsigned(len);/* byte length */
             v.put_chars(BSTR(),len);
         }
-        public override uint Type() { return 42; }
+        public override uint Type() { return (uint)TypeKind.TYP_BSTRING; }
         public override uint Store(void *StoreTo)
         {
             uint len=MemSize();

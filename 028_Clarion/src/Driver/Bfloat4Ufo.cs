@@ -420,7 +420,7 @@ namespace Clarion.Driver
         public override uint Type()
         {
             // Type code 13 identifies this four-byte binary float field.
-            return 13u;
+            return (uint)TypeKind.TYP_BFLOAT4;
         }
         
         /// <summary>

@@ -422,7 +422,7 @@ namespace Clarion.Driver
         public override uint Type()
         {
             // Type code 14 identifies this eight-byte binary float field.
-            return 14u;
+            return (uint)TypeKind.TYP_BFLOAT8;
         }
     }
 }

@@ -52,7 +52,7 @@ namespace Clarion.Driver
 
         public override uint Type()
         {
-            return 1;
+            return (uint)TypeKind.TYP_BYTE;
         }
         public override unsafe uint Store(void* StoreTo)
         {

@@ -161,7 +161,7 @@ namespace Clarion.Driver
 		public override  uint Type()
 		{
 			// Type code 19 identifies this wrapper.
-			return 19;
+			return (uint)TypeKind.TYP_CSTRING;
 		}
 		public override unsafe uint Store( void  * StoreTo)
 		{

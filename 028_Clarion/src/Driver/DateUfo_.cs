@@ -71,7 +71,7 @@ namespace Clarion.Driver {
         }
         
         public override uint Type() {
-            return 4;
+            return (uint)TypeKind.TYP_BDATE;
         }
     }
 }

@@ -35,7 +35,7 @@ namespace Clarion.Driver
         }
         public override uint BaseType()
         {
-            return 6;
+            return (uint)TypeKind.TYP_LONG;
         }
         /// <summary>
         /// Negative and positive ways store the lowest and highest int, so the value sorts before
@@ -84,7 +84,7 @@ namespace Clarion.Driver
                 case TypeKind.TYP_STRING:
                     // A string operand is compared numerically through u.Long(). Only a type whose
                     // BaseType is 29 compares both as stack values.
-                    if (this.BaseType() != 29)
+                    if (this.BaseType() != (uint)TypeKind.TYP_PICTURE)
                     {
                         return this.Distinct(u.Long());
                     }
@@ -164,7 +164,7 @@ namespace Clarion.Driver
 
         public override uint Type()
         {
-            return 6;
+            return (uint)TypeKind.TYP_LONG;
         }
 
         public override unsafe uint Store(void* StoreTo)

@@ -101,13 +101,13 @@ namespace Clarion.Driver
 		public unsafe PictureUfoD_ ( sbyte  * m,  PicDesc pic, sbyte copy) : this (null) { 
 			 // The display width comes from PictureNess, and the check reports error 9 unless the
 			 // type code is 10.
-			 Init( m, (*(*@_).PictureNess).size, copy); if((*@_).Type()!= 10) {
+			 Init( m, (*(*@_).PictureNess).size, copy); if((*@_).Type()!= (uint)TypeKind.TYP_DECIMAL) {
 				(*@_).error(9);
 			}
 
 		}
 		public unsafe PictureUfoD_ ( sbyte  * m,  PicDesc pic, sbyte copy, IClaReference o) : this (o) { 
-			 Init( m, (*(*@_).PictureNess).size, copy); if((*@_).Type()!= 10) {
+			 Init( m, (*(*@_).PictureNess).size, copy); if((*@_).Type()!= (uint)TypeKind.TYP_DECIMAL) {
 				(*@_).error(9);
 			}
 
@@ -120,7 +120,7 @@ namespace Clarion.Driver
 		}
 		public override  uint BaseType()
 		{
-			return 29;
+			return (uint)TypeKind.TYP_PICTURE;
 		}
 		public override unsafe void Clear( sbyte  way)
 		{

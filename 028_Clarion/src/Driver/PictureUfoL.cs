@@ -98,13 +98,13 @@ namespace Clarion.Driver
 		public unsafe PictureUfoL_ ( sbyte  * m,  PicDesc pic, sbyte copy) : this (null) { 
 			 // Init runs before any size is set in this wrapper, and the type check right after it
 			 // reports error 9 unless the type code is 6.
-			 Init( m, (*@_).size, copy); if((*@_).Type()!= 6) {
+			 Init( m, (*@_).size, copy); if((*@_).Type()!= (uint)TypeKind.TYP_LONG) {
 				(*@_).error(9);
 			}
 
 		}
 		public unsafe PictureUfoL_ ( sbyte  * m,  PicDesc pic, sbyte copy, IClaReference o) : this (o) { 
-			 Init( m, (*@_).size, copy); if((*@_).Type()!= 6) {
+			 Init( m, (*@_).size, copy); if((*@_).Type()!= (uint)TypeKind.TYP_LONG) {
 				(*@_).error(9);
 			}
 
@@ -124,7 +124,7 @@ namespace Clarion.Driver
 		public override  uint BaseType()
 		{
 			// Base type 29 is shared with PictureUfoD.
-			return 29;
+			return (uint)TypeKind.TYP_PICTURE;
 		}
 		public override unsafe void Clear( sbyte  way)
 		{

@@ -44,7 +44,7 @@ namespace Clarion.Driver
 
         public override uint BaseType()
 		{
-            return 29u;
+            return (uint)TypeKind.TYP_PICTURE;
 		}
 
         public override unsafe void Clear(sbyte way)

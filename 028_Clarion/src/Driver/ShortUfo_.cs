@@ -78,7 +78,7 @@ namespace Clarion.Driver {
         }
         
         public override uint Type() {
-            return 2;
+            return (uint)TypeKind.TYP_SHORT;
         }
         
         /// <summary>

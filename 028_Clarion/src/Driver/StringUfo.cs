@@ -448,7 +448,7 @@ namespace Clarion.Driver
         
         public override uint BaseType()
         {
-            return 18u;
+            return (uint)TypeKind.TYP_STRING;
         }
         
         public override unsafe void Clear(sbyte way)
@@ -608,7 +608,7 @@ namespace Clarion.Driver
         
         public override uint Type()
         {
-            return 18u;
+            return (uint)TypeKind.TYP_STRING;
         }
         
         /// <summary>

@@ -73,7 +73,7 @@ namespace Clarion.Driver {
         }
         
         public override uint Type() {
-            return 5;
+            return (uint)TypeKind.TYP_BTIME;
         }
     }
 }

@@ -281,7 +281,7 @@ namespace Clarion.Driver
         /// </summary>
         public virtual int Null()
         {
-            if (this.BaseType() == 0x12)
+            if (this.BaseType() == (uint)TypeKind.TYP_STRING)
             {
                 this.Push();
                 if (Cla.StackCompareN() == 0)

@@ -70,7 +70,7 @@ namespace Clarion.Driver {
         }
         
         public override uint Type() {
-            return 3;
+            return (uint)TypeKind.TYP_USHORT;
         }
         
         /// <summary>
