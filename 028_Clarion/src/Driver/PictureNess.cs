@@ -54,20 +54,20 @@ namespace Clarion.Driver
 			// report error 9.
 			switch( (sbyte)ph.h.dtype)
 {
-			case 1:
-				(*@_).type = 6;
+			case PicDesc.PICLONG:
+				(*@_).type = (sbyte)TypeKind.TYP_LONG;
 				break;
 
-			case 2:
-				(*@_).type = 9;
+			case PicDesc.PICREAL:
+				(*@_).type = (sbyte)TypeKind.TYP_REAL;
 				break;
 
-			case 3:
-				(*@_).type = 10;
+			case PicDesc.PICDECIMAL:
+				(*@_).type = (sbyte)TypeKind.TYP_DECIMAL;
 				break;
 
-			case 0:
-				(*@_).type = 18;
+			case PicDesc.PICSTRING:
+				(*@_).type = (sbyte)TypeKind.TYP_STRING;
 				break;
 			}
 
