@@ -61,7 +61,7 @@ namespace Clarion.Driver
     public unsafe partial class ValueUfo_
     {
         // The value types a temporary holds: long, real, decimal, string, wide string, variant.
-        private const sbyte TLong = 6, TReal = 9, TDecimal = 10, TString = 18, TBString = 42, TVariant = 45;
+        private const sbyte TLong = (sbyte)TypeKind.TYP_LONG, TReal = (sbyte)TypeKind.TYP_REAL, TDecimal = (sbyte)TypeKind.TYP_DECIMAL, TString = (sbyte)TypeKind.TYP_STRING, TBString = (sbyte)TypeKind.TYP_BSTRING, TVariant = (sbyte)TypeKind.TYP_VARIANT;
 
         public ValueUfo_(ref VARIANT va)
         {

@@ -18,19 +18,19 @@ namespace Clarion.Driver
         { 
             // Native storage must be sized before the type and value fields below are written.
             @const(sizeof(ValueUfo)) ;
-            this._->type = 6;
+            this._->type = TLong;
             *this._->l = 0;
         }
         public unsafe ValueUfo_(int lo)
         { 
             @const(sizeof(ValueUfo)) ;
-            this._->type = 6;
+            this._->type = TLong;
             *this._->l = lo;
         }
         public unsafe ValueUfo_(double dou)
         { 
             @const(sizeof(ValueUfo)) ;
-            this._->type = 9;
+            this._->type = TReal;
             *this._->r = dou;
         }
         /// <summary>
@@ -40,7 +40,7 @@ namespace Clarion.Driver
         public unsafe ValueUfo_(sbyte* str)
         { 
             @const(sizeof(ValueUfo)) ;
-            this._->type = 6;
+            this._->type = TLong;
             Cla.PushCString(str) ;
             this._->Pop() ;
         }
@@ -48,7 +48,7 @@ namespace Clarion.Driver
         { 
             @const(sizeof(ValueUfo)) ;
             this._->b = Cla.CloneBString(bs) ;
-            this._->type = 42;
+            this._->type = TBString;
         }
         /// <summary>
         /// A temporary has no fixed field address, so callers get null.
@@ -60,7 +60,7 @@ namespace Clarion.Driver
         public override unsafe void Assign (double dou)
         { 
             this.Free() ;
-            this._->type = 9;
+            this._->type = TReal;
             *this._->r = dou;
         }
         /// <summary>
@@ -80,7 +80,7 @@ namespace Clarion.Driver
             {
                 case (int)TypeKind.TYP_LONG:
                     *this._->l = u.Long();
-                    this._->type = 6;
+                    this._->type = TLong;
                     return;
                 case (int)TypeKind.TYP_DECIMAL:
                     // Decimals go through the decimal stack to keep their precision.
@@ -89,7 +89,7 @@ namespace Clarion.Driver
                     return;
                 case (int)TypeKind.TYP_REAL:
                     *this._->r = u.Real();
-                    this._->type = 9;
+                    this._->type = TReal;
                     return;
                 case (int)TypeKind.TYP_STRING:
                 case (int)TypeKind.TYP_PICTURE:
@@ -127,7 +127,7 @@ namespace Clarion.Driver
         public override unsafe void DPop ()
         { 
             this.Free() ;
-            this._->type = 10;
+            this._->type = TDecimal;
             // A new 32-byte block is allocated for every pop; Free must release it before the next
             // reuse.
             this._->d = (sbyte*) mem.alloc(ValueUfo_.DecSize) ;
@@ -140,20 +140,20 @@ namespace Clarion.Driver
             // matches decides the type.
             if (Cla.PopVariantQuery(ref this._->v) != 0)
             { 
-                this._->type = 45;
+                this._->type = TVariant;
                 return;
             }
 
             if (Cla.PopBStringQuery(ref this._->b) != 0)
             { 
-                this._->type = 42;
+                this._->type = TBString;
                 return;
             }
 
             // The popped temp's text pointer is taken over directly; this holder then owns it.
             var s = default(StrDesc);
             Cla.PopTemp(&s) ;
-            this._->type = 18;
+            this._->type = TString;
             ( *this._->s).len = s.len;
             ( *this._->s).str = s.str;
         }
