@@ -562,7 +562,7 @@ namespace Clarion.Driver
             // nibble of the last byte, where 0x0d means negative.
             mem.@set(decimal_, (byte)((way != 0) ? 0x99 : 0), size);
             sbyte* qp = (sbyte*)decimal_;
-            if (type == 10)
+            if (type == (sbyte)TypeKind.TYP_DECIMAL)
             {
                 *qp = (sbyte)(*qp & (way > 0 ? 0x0f : 0x8f));
             }

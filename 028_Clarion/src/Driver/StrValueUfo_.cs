@@ -12,7 +12,7 @@ namespace Clarion.Driver
         public unsafe StrValueUfo_()
         { 
             @const(sizeof(StrValueUfo)) ;
-            this._->type = 18;
+            this._->type = (sbyte)TypeKind.TYP_STRING;
             ( *this._->s).str = null;
             ( *this._->s).len = 0u;
         }
@@ -61,17 +61,17 @@ namespace Clarion.Driver
         /// </summary>
         public override unsafe void Free ()
         { 
-            if (this._->type == 10)
+            if (this._->type == (sbyte)TypeKind.TYP_DECIMAL)
             { 
                 mem.free(_->d);
             }
 
-            if (this._->type == 18)
+            if (this._->type == (sbyte)TypeKind.TYP_STRING)
             { 
                 mem.free((*_->s).str);
             }
 
-            this._->type = 18;
+            this._->type = (sbyte)TypeKind.TYP_STRING;
             ( *this._->s).str = null;
             ( *this._->s).len = 0u;
         }
