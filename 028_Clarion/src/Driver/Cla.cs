@@ -360,7 +360,7 @@ namespace Clarion.Driver
         public static unsafe sbyte* itoa(int value, sbyte* DestStr, int radix)
         {
             // An out-of-range radix gives an empty string.
-            if (radix < 2 || radix > RELEASE)
+            if (radix < 2 || radix > MaxRadix)
             {
                 *DestStr = 0;
                 return (DestStr);
@@ -409,7 +409,7 @@ namespace Clarion.Driver
         {
             // Base 1, a negative base, or a base above the limit makes no conversion: endptr is
             // set back to Source and 0 is returned.
-            if (base_ < 0 || base_ == 1 || base_ > RELEASE)
+            if (base_ < 0 || base_ == 1 || base_ > MaxRadix)
             {
                 if (endptr != null)
                     *endptr = Source;
@@ -690,7 +690,7 @@ namespace Clarion.Driver
             // The IEEE exponent field is 11 bits; the offset is rebased to the target format's
             // bias and then clamped to 8 bits below, so large exponents saturate at 0xff rather
             // than wrapping.
-            ushort tmp = (ushort)(((flt[3] >> 4) & 0x7ff) - InitialTableSize + BfloatBias);
+            ushort tmp = (ushort)(((flt[3] >> 4) & 0x7ff) - IeeeDoubleBias + BfloatBias);
 
             // When the top word is zero the value is treated as zero and copied as is, so the
             // stored bytes stay all zero and need no field repacking.
@@ -722,7 +722,7 @@ namespace Clarion.Driver
             ushort* dest = (ushort*)@in;
             // This uses the same exponent rebasing as the 8-byte form, but only two destination
             // words are written, so the low mantissa words are dropped.
-            ushort tmp = (ushort)(((flt[3] >> 4) & 0x7ff) - InitialTableSize + BfloatBias);
+            ushort tmp = (ushort)(((flt[3] >> 4) & 0x7ff) - IeeeDoubleBias + BfloatBias);
 
             if (flt[3] == 0)
             {

@@ -14,11 +14,11 @@ namespace Clarion.Driver
     public partial class Cla
     {
         #region constants
-        public const int RELEASE = 36;          // largest radix ltoa/ultoa take
+        public const int MaxRadix = 36;         // largest radix ltoa/ultoa take
         public const int SETkey = 0x60;         // key code of the '`' set key
         public const int PREV = 0;              // day of a date that is taken from the month before
         public const int MAX_YEAR = 9999;
-        public const int InitialTableSize = 1023; // exponent bias of an 8-byte IEEE real
+        public const int IeeeDoubleBias = 1023;   // exponent bias of an 8-byte IEEE real
         public const int BfloatBias = 129;        // exponent bias of a BASIC real
         public static int DigraphActive = 0;
         [ThreadStatic] public static int errno;
@@ -80,7 +80,7 @@ namespace Clarion.Driver
 
         public static unsafe sbyte* ultoa(uint value, sbyte* dest, int radix)
         {
-            if (radix < 2 || radix > RELEASE)
+            if (radix < 2 || radix > MaxRadix)
                 radix = 10;
             sbyte* tmp = stackalloc sbyte[34];
             int n = 0;
@@ -757,7 +757,7 @@ namespace Clarion.Driver
             ulong m = 0;
             for (int i = 6; i >= 0; i--)
                 m = (m << 8) | (i == 6 ? (ulong)(b[i] & 0x7F) : b[i]);
-            ulong bits = ((ulong)(b[6] & 0x80) << 56) | ((ulong)(b[7] - BfloatBias + InitialTableSize) << 52) | (m >> 3);
+            ulong bits = ((ulong)(b[6] & 0x80) << 56) | ((ulong)(b[7] - BfloatBias + IeeeDoubleBias) << 52) | (m >> 3);
             return BitConverter.Int64BitsToDouble((long)bits);
         }
 
