@@ -31,7 +31,7 @@ namespace Clarion.Driver
         public override void Free()
         {
             // Flag bit 1 is tested before clearing the string; otherwise only the base free runs.
-            if((_->flags&1)!=0)
+            if((_->flags&CopyMask)!=0)
                 Cla.ClearBString(BSTR());
             VarUfo__Free();
         }
@@ -40,7 +40,7 @@ namespace Clarion.Driver
             // Error 11 is raised when the stored type tag does not match this type.
             if(Type()!=v.get_char()) error(11);
             var memsize = v.get_unsigned();/* get the bstring byte length */
-            if((_->flags&1)!=0)
+            if((_->flags&CopyMask)!=0)
                 Cla.ClearBString(BSTR());
             else 
                 this.Init(null, (uint)sizeof(ushort *), 1);/* create an empty bstring */

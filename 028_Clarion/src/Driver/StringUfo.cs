@@ -580,11 +580,11 @@ namespace Clarion.Driver
                 string s = this.@object.Value.ToString();
                 // Flag bit 1 marks an address this wrapper allocated itself. Such a buffer is
                 // released before it is replaced.
-                if ((((*this._).flags & 1) != 0))
+                if ((((*this._).flags & CopyMask) != 0))
                 {
                     mem.free((*this._).address);
                 }
-                (*this._).flags = ((sbyte)(((*this._).flags | 1)));
+                (*this._).flags = ((sbyte)(((*this._).flags | CopyMask)));
                 (*this._).address = mem.strdup(s);
                 (*this._).size = ((uint)(s.Length));
                 // The size now equals the string length, so the pushed text is exactly the managed

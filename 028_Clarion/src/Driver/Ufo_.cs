@@ -14,7 +14,7 @@ namespace Clarion.Driver
         public const sbyte KillNode = 2;
         public const sbyte NewFormat = 8;
         /// <summary>
-        /// OldFromMem tests these masks as the literals 0x800, 0x20, 0x1f and 0x80.
+        /// The bits of the two-byte header that OldFromMem reads.
         /// </summary>
         public const ushort OldNewFormat = 0x800;
         public const ushort OldPictureMask = 0x20;
@@ -111,7 +111,7 @@ namespace Clarion.Driver
             // Two-byte header. Its low 5 bits give the type, and higher bits flag format, picture
             // and value.
             s.get_chars(&d, 2);
-            if ((d & 0x800) != 0)
+            if ((d & OldNewFormat) != 0)
             {
                 pointer = 0;
             }
@@ -120,14 +120,14 @@ namespace Clarion.Driver
                 // Headers without the new-format bit are not readable here.
                 assert("Error: Cannot read old format variables");
             }
-            sbyte type = (sbyte) (d & 0x1f);
+            sbyte type = (sbyte) (d & OldTypeMask);
             // The value bit forces the type to 0x12, which sends the read to the string path
             // below.
-            if ((d & 0x80) != 0)
+            if ((d & OldValueMask) != 0)
             {
                 type = 0x12;
             }
-            if (((pointer != 0) && ((d & 0x20) != 0)) && ((d & 0x80) == 0))
+            if (((pointer != 0) && ((d & OldPictureMask) != 0)) && ((d & OldValueMask) == 0))
             {
                 DynStr picture = new DynStr();
                 s.get_string(picture);
@@ -148,7 +148,7 @@ namespace Clarion.Driver
                 return;
             }
             // Every other code is read as a string and assigned as text.
-            if (((d & 0x80) != 0) || (pointer == 0))
+            if (((d & OldValueMask) != 0) || (pointer == 0))
             {
                 DynStr rvstr = new DynStr();
                 s.get_string(rvstr);

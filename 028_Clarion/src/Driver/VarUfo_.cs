@@ -20,7 +20,7 @@ namespace Clarion.Driver
             this.@_->flags = 0;
             if (copy != 0)
             {
-                this.@_->flags = (sbyte) (this.@_->flags | 1);
+                this.@_->flags = (sbyte) (this.@_->flags | CopyMask);
                 this.@_->address = (sbyte*) mem.alloc(size);
                 // m may be null. The new block is then left as mem.alloc returns it, which FromMem
                 // uses before filling it.
@@ -86,7 +86,7 @@ namespace Clarion.Driver
 
         public unsafe void VarUfo__Free()
         {
-            if ((this.@_->flags & 1) != 0)
+            if ((this.@_->flags & CopyMask) != 0)
             {
                 mem.free(@_->address);
             }
@@ -106,7 +106,7 @@ namespace Clarion.Driver
             uint nbytes = (uint) Cla.TypeSize((byte) this.Type());
             // An aliasing wrapper switches to its own block first. Stream data never reaches the
             // caller's memory, and the old address is dropped without being freed.
-            if ((this.@_->flags & 1) == 0)
+            if ((this.@_->flags & CopyMask) == 0)
             {
                 this.Init(null, nbytes, 1);
             }
