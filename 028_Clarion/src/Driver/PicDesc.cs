@@ -140,7 +140,7 @@ namespace Clarion.Driver
 			Cla.ltoa( v, ls, 10 );
 			n = (*ls == '-') ? 1 : 0;
 
-			FormatPict( s, l, mem.strlen(ls + n),
+			FormatPict( s, l, mem.strlen( ls + n ),
 				n, ls + n );
 		}
 
