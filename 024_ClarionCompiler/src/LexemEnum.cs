@@ -8,7 +8,7 @@
 //  - ACTION .. DATA: structure words; after DATA, before PUBLIC: words a dot or the C7 mode demotes;
 //  - PUBLIC .. before SLAB: attribute words (kept only right after a comma in an attribute list);
 //  - in a PRAGMA string every word up to RLAB is an identifier (LINE, after it, stays a word);
-//  - CAnalyzer.2.cs: kinds _GT_ .. FORM (less the gap XOR .. EQUALS) may restart the parse after
+//  - CAnalyzer.ParseLoop.cs: kinds _GT_ .. FORM (less the gap XOR .. EQUALS) may restart the parse after
 //    an error, RECORD .. INSTANCE are reported as reserved keywords, kinds from MAX_ID on only
 //    after 3 tokens;
 //  - MIN_STMTS .. MAX_ID bound the words an EQUATE may not alias; OR .. QSTNG the words an
