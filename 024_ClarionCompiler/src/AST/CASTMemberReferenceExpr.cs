@@ -525,7 +525,7 @@ namespace ClarionCompiler.AST
                         if (ParentObject is CASTWithArgumentsExpr 
                         && ((CASTWithArgumentsExpr) ParentObject).Expr == this && fNewErrors)
                         {
-                            // Issue #1887 : Do not report an error if we at
+                            // Do not report an error if we at
                             // least match extension
                         }
                         else if (!strTypeName.Equals("System.Void", StringComparison.CurrentCultureIgnoreCase))

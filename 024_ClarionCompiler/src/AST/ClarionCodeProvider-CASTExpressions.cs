@@ -413,7 +413,7 @@ namespace ClarionCompiler.AST
 				bool lastCharIsRef = (lastchar == '#') || (lastchar == '$') || (lastchar == '\"') || (lastchar == '?');
 				object oParams1 = oParams;
 
-				// if it is OMITTED(0) then simple OMITTED works too, #2160
+				// if it is OMITTED(0) then simple OMITTED works too
 				if (NameUp == "OMITTED" && ParentObject is CASTWithArgumentsExpr
 					&& oParams != null && oParams is CASTExpressionCollection)
 				{
@@ -551,7 +551,7 @@ namespace ClarionCompiler.AST
 				{
 					;
 				}
-				// We don't allow inside enclosing procedures anymore (see #1234)
+				// We don't allow inside enclosing procedures anymore
 				if ((temp != null) && (temp == oOtherProc) &&
 					!(oParentProc is CASTVariableDecl))
 				{

@@ -396,7 +396,7 @@ namespace ClarionCompiler.AST
         {
             base.ResolveNames(oParent, oOwnerClass, oParams);
             
-            // we need to mark this for each searching in variable scope - [bug 12923]
+            // we need to mark this for each searching in variable scope
             m_InitContext = m_Context;
             
             foreach (ASTQueryClause oClause in BodyClauses)
