@@ -65,15 +65,15 @@ namespace ClarionCompiler
             for (char c = (char)0; c < 256; ++c)
             {
                 if (Char.IsDigit(c))
-                    m_arrCharType[(int)c] = CT_NUM;
+                    m_arrCharType[c] = CT_NUM;
                 else if (Char.IsLetter(c))
-                    m_arrCharType[(int)c] = CT_ALPHA;
+                    m_arrCharType[c] = CT_ALPHA;
                 else
-                    m_arrCharType[(int)c] = 0;
+                    m_arrCharType[c] = 0;
             }
-            m_arrCharType[(int)'_'] = CT_OTHERID;
-            m_arrCharType[(int)':'] = CT_OTHERID;
-            m_arrCharType[(int)'#'] = CT_SHARP;
+            m_arrCharType['_'] = CT_OTHERID;
+            m_arrCharType[':'] = CT_OTHERID;
+            m_arrCharType['#'] = CT_SHARP;
 
             InitIDs();
         }

@@ -809,7 +809,7 @@ PostOperatorSwitch:
 
                 // The new type gets no declaration so that it does not resolve back into this
                 // expression. When an enum type is carried through, it is used as is.
-                m_oExprType = oNullableType != null ? oNullableType : new CASTType(eType, (CASTDeclaration)null, ERWAccess.READONLY, false, 0); // null CASTDeclaration to prevent infinite recursion!
+                m_oExprType = oNullableType != null ? oNullableType : new CASTType(eType, null, ERWAccess.READONLY, false, 0); // null CASTDeclaration to prevent infinite recursion!
                 if (oNullableType == null)
                 {
                     // NA means no type could be worked out, usually after an error was reported.
@@ -931,20 +931,20 @@ PostOperatorSwitch:
                 // Divide always uses ClaDecimal unless an operand is floating point. Integer
                 // division therefore gives a decimal quotient. For example, 7 / 2 folds to 3.5 and
                 // not to 3.
-                ClaDecimal LeftDecimal = Decimal || Operator == EASTBinaryOperatorType.Divide ? ((ClaDecimal)RTLSupport.CastObjectToClaDecimal(oLeft, 0)) : new ClaDecimal(0);
-                ClaDecimal RightDecimal = Decimal || Operator == EASTBinaryOperatorType.Divide ? ((ClaDecimal)RTLSupport.CastObjectToClaDecimal(oRight, 0)) : new ClaDecimal(0);
+                ClaDecimal LeftDecimal = Decimal || Operator == EASTBinaryOperatorType.Divide ? RTLSupport.CastObjectToClaDecimal(oLeft, 0) : new ClaDecimal(0);
+                ClaDecimal RightDecimal = Decimal || Operator == EASTBinaryOperatorType.Divide ? RTLSupport.CastObjectToClaDecimal(oRight, 0) : new ClaDecimal(0);
 
-                decimal LeftDecimal2 = Decimal2 ? ((decimal)RTLSupport.CastObjectToDecimal(oLeft)) : new decimal(0);
-                decimal RightDecimal2 = Decimal2 ? ((decimal)RTLSupport.CastObjectToDecimal(oRight)) : new decimal(0);
+                decimal LeftDecimal2 = Decimal2 ? RTLSupport.CastObjectToDecimal(oLeft) : new decimal(0);
+                decimal RightDecimal2 = Decimal2 ? RTLSupport.CastObjectToDecimal(oRight) : new decimal(0);
 
                 double LeftDouble = FloatingPoint ? ((double)RTLSupport.CastObjectToReal(oLeft)) : 0;
                 double RightDouble = FloatingPoint ? ((double)RTLSupport.CastObjectToReal(oRight)) : 0;
 
-                long LeftLong = Integral ? ((long)RTLSupport.CastObjectToLong(oLeft)) : 0;
-                long RightLong = Integral ? ((long)RTLSupport.CastObjectToLong(oRight)) : 0;
+                long LeftLong = Integral ? RTLSupport.CastObjectToLong(oLeft) : 0;
+                long RightLong = Integral ? RTLSupport.CastObjectToLong(oRight) : 0;
 
-                ulong LeftULong = Unsigned ? ((ulong)RTLSupport.CastObjectToULong(oLeft)) : 0;
-                ulong RightULong = Unsigned ? ((ulong)RTLSupport.CastObjectToULong(oRight)) : 0;
+                ulong LeftULong = Unsigned ? RTLSupport.CastObjectToULong(oLeft) : 0;
+                ulong RightULong = Unsigned ? RTLSupport.CastObjectToULong(oRight) : 0;
 
                 bool LeftBoolean = Boolean ? (RTLSupport.CastObjectToBool(oLeft)) : false;
                 bool RightBoolean = Boolean ? (RTLSupport.CastObjectToBool(oRight)) : false;
@@ -1018,7 +1018,7 @@ PostOperatorSwitch:
                         else if (FloatingPoint)
                             oResult = Math.Pow(LeftDouble, RightDouble);
                         else
-                            oResult = ClaDecimal.Power((ClaDecimal)RTLSupport.CastObjectToClaDecimal(oLeft, 0), (double)RTLSupport.CastObjectToReal(oRight));
+                            oResult = ClaDecimal.Power(RTLSupport.CastObjectToClaDecimal(oLeft, 0), (double)RTLSupport.CastObjectToReal(oRight));
                         break;
 
                     case EASTBinaryOperatorType.Modulus:
@@ -1031,7 +1031,7 @@ PostOperatorSwitch:
                         else if (Integral)
                             oResult = RTLSupport.Modulus(LeftLong, RightLong);
                         else if (Unsigned)
-                            oResult = RTLSupport.Modulus((decimal)LeftULong, (decimal)RightULong);
+                            oResult = RTLSupport.Modulus(LeftULong, (decimal)RightULong);
                         else
                             oResult = RTLSupport.Modulus(LeftInt, RightInt);
                         break;

@@ -492,7 +492,7 @@ namespace ClarionCompiler.AST
             {
                 CASTType oParent = Parent;
                 CASTClassDecl oClass = oParent.ClassDecl;
-                if (oClass != null && (object)oClass is CASTGroupDecl)
+                if (oClass != null && oClass is CASTGroupDecl)
                 {
                     foreach (CASTDeclaration oDecl in oClass.Declarations.Items)
                     {

@@ -87,7 +87,7 @@ namespace ClarionCompiler.AST {
                 oListTest = ((CASTClassDecl)htenum.Value).GetOverloaded(strName, null, null, ref bFound);
               } else {
                 if (m_GenInterfaces != null) {
-                  gTenum = (IEnumerator)m_GenInterfaces.Items.GetEnumerator();
+                  gTenum = m_GenInterfaces.Items.GetEnumerator();
                   bTestGenInterface = true;
                 }
               }

@@ -216,7 +216,7 @@ namespace ClarionCompiler.AST
         foreach (CASTClassDecl pc in htlInterfaces.Values)
           if (pc != null)
           {
-            pc.ResolveNames((CASTElement)oParent, this, null);
+            pc.ResolveNames(oParent, this, null);
             if (!IsInterface)
               pc.FillInterfaceRealization(this, null);
           }
@@ -229,7 +229,7 @@ namespace ClarionCompiler.AST
           CASTClassDecl pcl = ptInvoked.ClassDecl;
           if (pcl != null)
           {
-            pcl.ResolveNames((CASTElement)oParent, this, null);
+            pcl.ResolveNames(oParent, this, null);
             if (!IsInterface)
               pcl.FillInterfaceRealization(this, pc2);
           }
@@ -625,7 +625,7 @@ namespace ClarionCompiler.AST
               plNext = ((CASTClassDecl)pdeEnumInterface.Value).GetOverloaded(strName, null, parms, ref bNoContLocal);
             else if (m_GenInterfaces != null)
             {
-              pdeEnumInterface1 = (IEnumerator)m_GenInterfaces.Items.GetEnumerator();
+              pdeEnumInterface1 = m_GenInterfaces.Items.GetEnumerator();
               bFirstIfce = true;
             }
           }

@@ -386,7 +386,7 @@ namespace ClarionCompiler.AST
 
 		public override bool		CanBeUsedAsType()
 		{
-			if((object)this is CASTControlContainerDecl)
+			if(this is CASTControlContainerDecl)
 				return false;
 
 			return true;

@@ -1337,7 +1337,7 @@ namespace ClarionCompiler.AST
                                     // that differs from any source position.
                                     oNS.Pos = new CASTPosition(0, 0, ii, 1, strToResNSUp, CASTPragma.Default);
                                     oNS.OriginalName = arrNSs[iii];
-                                    oNS.ResolvedParent = oCurrentNamespace != null ? (CASTElement)oCurrentNamespace : this;
+                                    oNS.ResolvedParent = oCurrentNamespace != null ? oCurrentNamespace : this;
 
                                     htNamespaces.Add(oNS);
                                     TryAddFullNameDecl(oNS);
@@ -1409,7 +1409,7 @@ namespace ClarionCompiler.AST
                         }
                         bool bExtensionProcessing = false;
                         if (oRefType.IsClass)
-                            bExtensionProcessing = IsExtension((MemberInfo)oRefType);
+                            bExtensionProcessing = IsExtension(oRefType);
 
                         if (bGlobalClass)
                         {
@@ -1777,7 +1777,7 @@ namespace ClarionCompiler.AST
                                             CASTNamespace oNS = new CASTNamespace(true);
                                             oNS.Pos = new CASTPosition(0, 0, ms_inx, 1, strToResNSUp, CASTPragma.Default);
                                             oNS.OriginalName = arrNSs[iii];
-                                            oNS.ResolvedParent = oCurrentNamespace != null ? (CASTElement)oCurrentNamespace : this;
+                                            oNS.ResolvedParent = oCurrentNamespace != null ? oCurrentNamespace : this;
 
                                             htNamespaces.Add(oNS);
                                             TryAddFullNameDecl(oNS);
@@ -1998,7 +1998,7 @@ namespace ClarionCompiler.AST
                             if (sModule.Length == 0)
                                 CError.Report(ErrorCode.EXTERNAL_DECLARATION_OPEN_FAILURE0, oToResolve.Pos, ((CASTDeclaration)oToResolve).Name);
                             else
-                                CError.Report(ErrorCode.EXTERNAL_DECLARATION_OPEN_FAILURE, oToResolve.Pos, ((CASTDeclaration)oToResolve).Name, (string)sModule);
+                                CError.Report(ErrorCode.EXTERNAL_DECLARATION_OPEN_FAILURE, oToResolve.Pos, ((CASTDeclaration)oToResolve).Name, sModule);
                         }
                     }
                 }
@@ -2331,7 +2331,7 @@ namespace ClarionCompiler.AST
                         {
                             if (!oNS.DataExists || !oNS.Data.Contains(CLexAnalyzer.GetID(sClassName).NameUp))
                             {
-                                string sNSUp = CLexAnalyzer.GetID((string)key + "." + sClassName).NameUp;
+                                string sNSUp = CLexAnalyzer.GetID(key + "." + sClassName).NameUp;
                                 if (!CF)
                                 {
                                     Type oClass = null;
@@ -2527,7 +2527,7 @@ namespace ClarionCompiler.AST
                                 CASTNamespace oNS = new CASTNamespace(false);
                                 oNS.Pos = new CASTPosition();
                                 oNS.OriginalName = s;
-                                oNS.ResolvedParent = oCurrentNamespace != null ? (CASTElement)oCurrentNamespace : this;
+                                oNS.ResolvedParent = oCurrentNamespace != null ? oCurrentNamespace : this;
 
                                 htNamespaces.Add(oNS);
                                 TryAddFullNameDecl(oNS, true);
@@ -2673,7 +2673,7 @@ namespace ClarionCompiler.AST
             {
                 if (m_htFullNameDecls.Contains(strNameUp))
                 {
-                    oResult = (CASTElement)GetDeclFromFullName(strName);
+                    oResult = GetDeclFromFullName(strName);
                 }
                 else
                 {
@@ -2758,7 +2758,7 @@ namespace ClarionCompiler.AST
                 else if (oBase is ParameterInfo)
                     arrAttributes = CustomAttributeData.GetCustomAttributes((ParameterInfo)oBase);
                 else if (oBase is Type)
-                    arrAttributes = CustomAttributeData.GetCustomAttributes((MemberInfo)(Type)oBase);
+                    arrAttributes = CustomAttributeData.GetCustomAttributes((Type)oBase);
                 if (arrAttributes != null && arrAttributes.Count > 0)
                 {
                     oResult = null;
@@ -2862,7 +2862,7 @@ namespace ClarionCompiler.AST
                         {
                             // When no live type can be found, the method returns null at once,
                             // even if a later attribute would match.
-                            Type oCurType = (Type)GetAttributeType(oAttribute.Constructor.DeclaringType.FullName);
+                            Type oCurType = GetAttributeType(oAttribute.Constructor.DeclaringType.FullName);
                             if(oCurType == null)
                             {
                                 return null;
@@ -2875,7 +2875,7 @@ namespace ClarionCompiler.AST
 
                             foreach (Mono.Cecil.CustomAttributeArgument argument in oAttribute.ConstructorArguments)
                             {
-                                string sArgType = ((ParameterReference)oAttribute.Constructor.Parameters[jj]).ParameterType.FullName;
+                                string sArgType = oAttribute.Constructor.Parameters[jj].ParameterType.FullName;
                                 Type ty1 = oCurType.Assembly.GetType(sArgType);
                                 if (ty1 != null)
                                     arrTypes[jj] = ty1;
@@ -2911,7 +2911,7 @@ namespace ClarionCompiler.AST
         private Type GetAttributeType(string strFullName)
         {
             Type ty = (Type)m_htAttributeName2Type[strFullName];
-            if (ty != (Type)null) return ty;
+            if (ty != null) return ty;
             Type oAnyOne = typeof(ClaAny);
             AssemblyName[] oReferencedAssm = oAnyOne.Assembly.GetReferencedAssemblies();
             try
@@ -2974,7 +2974,7 @@ namespace ClarionCompiler.AST
                 else if (oBase is ParameterInfo)
                     arrAttributes = CustomAttributeData.GetCustomAttributes((ParameterInfo)oBase);
                 else if (oBase is Type)
-                    arrAttributes = CustomAttributeData.GetCustomAttributes((MemberInfo)(Type)oBase);
+                    arrAttributes = CustomAttributeData.GetCustomAttributes((Type)oBase);
                 if (arrAttributes != null && arrAttributes.Count > 0)
                 {
                     object oResult = null;

@@ -462,7 +462,7 @@ namespace ClarionCompiler.AST
       if (ParentObject == null && oParent != null) 
       {
         // The cast is a no-op, since oParent is already declared as CASTElement.
-        m_oParent = (CASTElement) oParent;
+        m_oParent = oParent;
       }
 
       if (OwnerClass == null)
@@ -854,7 +854,7 @@ namespace ClarionCompiler.AST
       // result is null at the root.
       if (ParentObject != null) 
       {
-        return (CodeTypeDeclaration) ParentObject.GetLambdaClass();
+        return ParentObject.GetLambdaClass();
       }
       return null;
     }
@@ -890,7 +890,7 @@ namespace ClarionCompiler.AST
       // Nested closures ask the parent chain for the enclosing closure. ParentObject must be
       // non-null here or this throws. A null result means there is no enclosing closure, and then
       // no outer field is added.
-      CodeTypeDeclaration outerClosure = (CodeTypeDeclaration)ParentObject.GetLambdaClass();
+      CodeTypeDeclaration outerClosure = ParentObject.GetLambdaClass();
       if (outerClosure != null) 
       {
         // The field named by m_LambdaOuter links this closure to the enclosing one, so captured

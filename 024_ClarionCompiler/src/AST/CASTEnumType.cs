@@ -237,7 +237,7 @@ namespace ClarionCompiler.AST
                     CError.Report(ErrorCode.ERR_EnumValExpected, Pos);
                 } else {
                     // Converted through long, so the value is an integer, never a fraction.
-                    m_lValue = (decimal)RTLSupport.CastObjectToLong(oRes);
+                    m_lValue = RTLSupport.CastObjectToLong(oRes);
                 }
             }
 

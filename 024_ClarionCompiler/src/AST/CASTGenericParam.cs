@@ -246,7 +246,7 @@ namespace ClarionCompiler.AST
             CASTElement oScope, next;
             // ParentObject is the declaration owning the parameter, so the search starts from the
             // scope enclosing that declaration.
-            oScope = ((CASTElement)ParentObject).ParentObject;
+            oScope = ParentObject.ParentObject;
             if (oScope != null && ParentObject is CASTDeclaration
                     && ((CASTDeclaration)ParentObject).IsLocalAssembly)
             {

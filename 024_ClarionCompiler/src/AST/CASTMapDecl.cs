@@ -160,7 +160,7 @@ namespace ClarionCompiler.AST
 			/// the module without an external source file
 			CASTModuleDecl procMod = (CASTModuleDecl)m_htMap[string.Empty];
 			if(procMod != null && procMod.ProcPrototypesExists)
-				((Hashtable)procMod.ProcPrototypes).Remove(oElement);
+				procMod.ProcPrototypes.Remove(oElement);
 		}
 
 		/// <summary>

@@ -264,7 +264,7 @@ namespace ClarionCompiler.AST
             }
             // The innermost target of the chain is expected to be a simple reference. The cast
             // throws if it is anything else.
-            oNewObj = (CASTExpression)new CASTSimpleReferenceExpr(((CASTSimpleReferenceExpr)oExisting).Name, oExpr.Pos);
+            oNewObj = new CASTSimpleReferenceExpr(((CASTSimpleReferenceExpr)oExisting).Name, oExpr.Pos);
             oCur.TargetObject = oNewObj;
             oNewObj.ResolvedElement = ((CASTSimpleReferenceExpr)oExisting).ResolvedElement;
             oNewObj.ResolvedParent = oCur;            
@@ -273,7 +273,7 @@ namespace ClarionCompiler.AST
 
             // Walks back outward from the innermost copy. The outermost copy is never indexed
             // here, so any indices left over stay on oExpr's enclosing expression.
-            oExisting = (CASTExpression)oNewObj;
+            oExisting = oNewObj;
             while (oExisting != oRetVal)
             {
                 oDecl = (CASTDeclaration)oExisting.ResolvedElement;

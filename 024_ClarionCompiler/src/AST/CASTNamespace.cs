@@ -33,7 +33,7 @@ namespace ClarionCompiler.AST
                 m_collUsings = new CASTUsingCollection();
                 CASTUsingDecl c = new CASTUsingDecl(CASTType.m_strInternal);
                 c.ResolvedParent = this;
-                ((ArrayList) m_collUsings).Add(c);
+                m_collUsings.Add(c);
             }
             m_collInnerNamespaces = new CASTNamespaceCollection();
             m_eDefaultAccessModifier = EAccessModifier.NA;

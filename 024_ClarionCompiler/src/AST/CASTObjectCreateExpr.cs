@@ -290,7 +290,7 @@ namespace ClarionCompiler.AST
 						CError.Report(ErrorCode.BadAnon, this.Pos);
 						return this;
 					}
-					CASTType newType = new CASTType(EClarType.OBJECT, (CASTDeclaration)classDecl, ERWAccess.READWRITE, true, 0);
+					CASTType newType = new CASTType(EClarType.OBJECT, classDecl, ERWAccess.READWRITE, true, 0);
 					newType.GenericArgs = genArgs;
 					m_oType = newType;
 					return this;
@@ -773,7 +773,7 @@ namespace ClarionCompiler.AST
 				clone.m_collDimVals = (CASTExpressionCollection)m_collDimVals.Clone();
 				clone.m_collDimVals.SetParent(clone);
 			}
-			return (CASTElement)clone;
+			return clone;
 		}
 	}
 }

@@ -58,7 +58,7 @@ namespace ClarionCompiler.AST
 		{
 			get
 			{
-				return (CASTType) m_oType;
+				return m_oType;
 			}
 
 			set

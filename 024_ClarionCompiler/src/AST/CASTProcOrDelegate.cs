@@ -103,12 +103,12 @@ namespace ClarionCompiler.AST
                 // reads of Proc do not report it again.
                 if (StaticForInstanceUse)
                 {
-                    Clarion.CError.Report(Clarion.ErrorCode.EID_070_STATMEMB_USED_IN_NONSTATIC_CONTEXT, m_oUsePos, m_oProc.GetReportName((CASTClassDecl)null));
+                    Clarion.CError.Report(Clarion.ErrorCode.EID_070_STATMEMB_USED_IN_NONSTATIC_CONTEXT, m_oUsePos, m_oProc.GetReportName(null));
                     StaticForInstanceUse = false;
                 }
                 if (NonstaticForTypeUse)
                 {
-                    Clarion.CError.Report(Clarion.ErrorCode.EID_071_NONSTATMEMB_USED_IN_STATIC_CONTEXT, m_oUsePos, m_oProc.GetReportName((CASTClassDecl)null));
+                    Clarion.CError.Report(Clarion.ErrorCode.EID_071_NONSTATMEMB_USED_IN_STATIC_CONTEXT, m_oUsePos, m_oProc.GetReportName(null));
                     NonstaticForTypeUse = false;
                 }
                 return m_oProc;

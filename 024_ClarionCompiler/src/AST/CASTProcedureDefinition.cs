@@ -718,7 +718,7 @@ namespace ClarionCompiler.AST{
 							else if(GenericParamsExists){
 								int i=0;
 								foreach(CASTGenericParam oParm in GenericParams.Items){
-									ProcParamSubst.Add((CASTElement)((CASTProcedureDecl)m_oResolvedName).GenericParams.Items[i],oParm.Name);
+									ProcParamSubst.Add(((CASTProcedureDecl)m_oResolvedName).GenericParams.Items[i],oParm.Name);
 									i++;
 								}
 							}
@@ -911,7 +911,7 @@ namespace ClarionCompiler.AST{
 					newVarDecl.Type.ResolvedParent = newVarDecl;
 				    if (newVarDecl.Type.IsClaString()) {
 						// Implicit string variables get a length argument of 32.
-						CASTPrimitiveExpr lenArg = new CASTPrimitiveExpr((object)32,newVarDecl.Pos);
+						CASTPrimitiveExpr lenArg = new CASTPrimitiveExpr(32,newVarDecl.Pos);
 						lenArg.ResolvedParent = newVarDecl;
 						if(!newVarDecl.ArgumentsExists)
 							newVarDecl.Arguments = new CASTExpressionCollection();

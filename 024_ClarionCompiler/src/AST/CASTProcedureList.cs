@@ -307,7 +307,7 @@ namespace ClarionCompiler.AST
                         while (i < slist.Count && !bReload)     // scan list
                         {
                             CASTProcedureDecl idDecl = (CASTProcedureDecl)slist[i];
-                            if ((object)idDecl != (object)topProc)
+                            if (idDecl != topProc)
                             {
                                 // check whether one parameter is more specific
                                 // For procedures with generic parameters check types

@@ -395,11 +395,11 @@ namespace ClarionCompiler.AST
                                     if (oRes is long)
                                         oValue = -((long)oRes);
                                     else if (oRes is ulong)
-                                        oValue = new decimal(0) - ((decimal)(ulong)oRes);
+                                        oValue = new decimal(0) - (ulong)oRes;
                                     else if (oRes is int)
                                         oValue = -((int)oRes);
                                     else if (oRes is uint)
-                                        oValue = -((long)(uint)oRes);
+                                        oValue = -(uint)oRes;
                                 }
                             }
                         }

@@ -430,7 +430,7 @@ namespace ClarionCompiler.AST
                     {
                         CASTClassDecl oClassDecl = (CASTClassDecl)this.m_oExpr.ResolvedElement;
                         
-                        oOwnerType = (CASTType)this.m_oExpr.GetExprType();
+                        oOwnerType = this.m_oExpr.GetExprType();
 
                         if (oOwnerType == null)
                         {

@@ -455,7 +455,7 @@ namespace ClarionCompiler.ASTCodeGenerator
 		/// </summary>
 		private void MakeOffSizeAttributes(CodeTypeDeclaration typeDecl)
 		{
-			IASTFileField decl				= m_decl as IASTFileField;
+			IASTFileField decl				= m_decl;
 			CodeAttributeDeclaration decl1	= new CodeAttributeDeclaration(new CodeTypeReference(typeof(Clarion.ClaGroupOffsetAttribute)));
 			CodePrimitiveExpression prim1	= new CodePrimitiveExpression(decl.GetGroupOffset());
 			decl1.Arguments.Add(new CodeAttributeArgument(prim1));

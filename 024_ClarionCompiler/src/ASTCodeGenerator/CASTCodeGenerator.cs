@@ -204,8 +204,8 @@ namespace ClarionCompiler.ASTCodeGenerator
 											)
 							{
 								exportList.AddProcedure(cName, 
-										((CASTProcedureDecl)procDecl).Name, 
-										((CASTProcedureDecl)procDecl).ExtName);
+										procDecl.Name, 
+										procDecl.ExtName);
 							}
 						}
 					
@@ -882,35 +882,35 @@ namespace ClarionCompiler.ASTCodeGenerator
 					// CS0103 becomes CLA50103.
 					if (err.ErrorNumber == "CS1703")
 					{
-						CError.Report(err.ErrorText,(Clarion.CASTPosition)null, false, false, "CLA51703");
+						CError.Report(err.ErrorText,null, false, false, "CLA51703");
 					}
 					else if (err.ErrorNumber == "CS0433")
 					{
-						CError.Report(err.ErrorText,(Clarion.CASTPosition)null, false, false, "CLA50433");
+						CError.Report(err.ErrorText,null, false, false, "CLA50433");
 					}
 					else if (err.ErrorNumber == "CS0012")
 					{
-						CError.Report(err.ErrorText,(Clarion.CASTPosition)null, false, false, "CLA50012");
+						CError.Report(err.ErrorText,null, false, false, "CLA50012");
 					}
 					else if (err.ErrorNumber == "CS0234")
 					{
-						CError.Report(err.ErrorText,(Clarion.CASTPosition)null, false, false, "CLA50234");
+						CError.Report(err.ErrorText,null, false, false, "CLA50234");
 					}
 					else if (err.ErrorNumber == "CS0591")
 					{
-						CError.Report(err.ErrorText,(Clarion.CASTPosition)null, false, false, "CLA50591");
+						CError.Report(err.ErrorText,null, false, false, "CLA50591");
 					}
 					else if (err.ErrorNumber == "CS0695")
 					{
-						CError.Report(err.ErrorText,(Clarion.CASTPosition)null, false, false, "CLA50695");
+						CError.Report(err.ErrorText,null, false, false, "CLA50695");
 					}
 					else if (err.ErrorNumber == "CS1566")
 					{
-						CError.Report(err.ErrorText,(Clarion.CASTPosition)null, false, false, "CLA51566");
+						CError.Report(err.ErrorText,null, false, false, "CLA51566");
 					}
 					else if (!err.IsWarning)
 					{
-						CError.Report(err.ErrorText,(Clarion.CASTPosition)null, false, false, err.ErrorNumber.Replace("CS", "CLA5"));
+						CError.Report(err.ErrorText,null, false, false, err.ErrorNumber.Replace("CS", "CLA5"));
 					}
 				}
 				// Any parsed entry fails the build. Warnings never reach here, because

@@ -368,7 +368,7 @@ namespace ClarionCompiler.ASTCodeGenerator
                     // operands, a literal 0 is used instead, so the arithmetic helper has a real
                     // left operand.
                     return TypeConverter.ConvertArithmetic( new CASTType(EClarType.SHORT),
-                                                            TypeConverter.IsNullableType(oInnerType) ? (CodeExpression)new CodePrimitiveExpression((Int32)0) : new CodeSnippetExpression(""),
+                                                            TypeConverter.IsNullableType(oInnerType) ? new CodePrimitiveExpression(0) : new CodeSnippetExpression(""),
                                                             EASTBinaryOperatorType.Add, 
                                                             oInnerType, 
                                                             oInner, 
@@ -382,7 +382,7 @@ namespace ClarionCompiler.ASTCodeGenerator
                         oInner = TypeConverter.GetCreateClaDecimalFromExpr(oInner);
                     }
                     return TypeConverter.ConvertArithmetic( new CASTType(EClarType.SHORT), 
-                                                            TypeConverter.IsNullableType(oInnerType) ? (CodeExpression)new CodePrimitiveExpression((Int32)0) : new CodeSnippetExpression(""),
+                                                            TypeConverter.IsNullableType(oInnerType) ? new CodePrimitiveExpression(0) : new CodeSnippetExpression(""),
                                                             EASTBinaryOperatorType.Subtract, 
                                                             oInnerType, 
                                                             oInner, 
@@ -578,7 +578,7 @@ namespace ClarionCompiler.ASTCodeGenerator
                                 // add procedure for item i, and its first parameter's type drives
                                 // the conversion of that item.
                                 CASTProcedureDecl oProcDecl = (CASTProcedureDecl)oExpr.InitAdds[dbg_I];
-                                CASTType oArgExprType = ((CASTParameterDecl)((CASTProcedureDecl)oProcDecl).Parameters.Items[0]).Type;
+                                CASTType oArgExprType = ((CASTParameterDecl)oProcDecl.Parameters.Items[0]).Type;
                                 CodeExpression oArgExpr = TypeConverter.ConvertExpr(oArgExprType, oInitList);
 
                                 CodeMethodInvokeExpression oMethodInvokeExpr = new CodeMethodInvokeExpression(oTempReference, oProcDecl.Name, oArgExpr);
@@ -656,7 +656,7 @@ namespace ClarionCompiler.ASTCodeGenerator
                 else
                 {
                     // Rank is written with commas. For example, 3 dimensions gives "[,,]".
-                    strSuffix += new string(',', (int)oExpr.Dimensions - 1);
+                    strSuffix += new string(',', oExpr.Dimensions - 1);
                 }
                 strSuffix += "]";
 
@@ -968,12 +968,12 @@ namespace ClarionCompiler.ASTCodeGenerator
                 // The loop compares by object identity and walks from each procedure to the
                 // procedure that declares its parent class. It stops at the procedure that owns
                 // the referenced declaration.
-                while ((object)oProc != (object)oRes.ParentObject.ResolvedElement)
+                while (oProc != oRes.ParentObject.ResolvedElement)
                 {
-                    oProc = (CASTProcedureDecl)((CASTProcedureDecl)oProc).ParentClass.ParentObject.ResolvedElement;
+                    oProc = (CASTProcedureDecl)oProc.ParentClass.ParentObject.ResolvedElement;
                     // The segment is not appended on the final step, so the procedure that owns
                     // the declaration adds no extra hop.
-                    if ((object)oProc != (object)oRes.ParentObject.ResolvedElement)
+                    if (oProc != oRes.ParentObject.ResolvedElement)
                         strParent += ".__This.__Parent";
                 }
             }
@@ -1411,7 +1411,7 @@ namespace ClarionCompiler.ASTCodeGenerator
             }
             else
             {
-                return ConvertSimpleReferenceExpr((CASTExpression)oExpr);
+                return ConvertSimpleReferenceExpr(oExpr);
             }
         }
 
@@ -1423,7 +1423,7 @@ namespace ClarionCompiler.ASTCodeGenerator
             }
             else
             {
-                return ConvertSimpleReferenceExpr((CASTExpression)oExpr);
+                return ConvertSimpleReferenceExpr(oExpr);
             }
         }
 

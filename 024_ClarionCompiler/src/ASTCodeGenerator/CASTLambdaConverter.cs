@@ -1575,7 +1575,7 @@ namespace ClarionCompiler.ASTCodeGenerator
 				                                            new CodeTypeReferenceCollection(new CodeTypeReference[] { new ClaCodeTypeReference(typeof(Delegate).FullName) })));
                     if (oExpr.Arguments[1] is CASTSimpleReferenceExpr)
                     {
-                        oQueDelegate = CASTExprConverter.ConvertSimpleReferenceProcedureExpr((CASTExpression)(CASTSimpleReferenceExpr)oExpr.Arguments[1]);
+                        oQueDelegate = CASTExprConverter.ConvertSimpleReferenceProcedureExpr((CASTSimpleReferenceExpr)oExpr.Arguments[1]);
                     }
                     else
                     {

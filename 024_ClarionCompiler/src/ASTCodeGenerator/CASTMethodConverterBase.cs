@@ -344,7 +344,7 @@ namespace ClarionCompiler.ASTCodeGenerator
     /// </summary>
     protected void FixVirtual(CodeMemberMethod met)
     {
-      if ((met.Attributes & MemberAttributes.ScopeMask) == (MemberAttributes)0)
+      if ((met.Attributes & MemberAttributes.ScopeMask) == 0)
       {
         switch (met.Attributes & MemberAttributes.AccessMask)
         {

@@ -309,7 +309,7 @@ namespace ClarionCompiler.ASTCodeGenerator
                 }
                 for (int i = 0; i < count; i++)
                 {
-                    if ((object)pt[i] != (object)this.m_path[i])
+                    if (pt[i] != this.m_path[i])
                     {
                         return false;
                     }

@@ -702,7 +702,7 @@ namespace ClarionCompiler.ASTCodeGenerator
         case EClarType.LONG:
           return (long)0;
         case EClarType.SIGNED:
-          return (int)0;
+          return 0;
         case EClarType.UNSIGNED:
           return (uint)0;
         case EClarType.ULONG:

@@ -583,7 +583,7 @@ namespace ClarionCompiler.ASTCodeGenerator
                 if ( oDestStmt != null && ( oDestStmt is CASTLoopStmt || oDestStmt is CASTForEachStmt ) )
                 {
                     // Cycle continues at the loop's first step.
-                    CASTStatement nextStatement = (CASTStatement)oDestStmt.FlowInfo.m_Next;
+                    CASTStatement nextStatement = oDestStmt.FlowInfo.m_Next;
                     oFlow.m_Next = nextStatement;
                 } else
                 {

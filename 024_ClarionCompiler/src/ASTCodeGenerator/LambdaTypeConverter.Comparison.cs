@@ -52,7 +52,7 @@ namespace ClarionCompiler.ASTCodeGenerator
                         // The target type is resolved against the right operand's parent object. A
                         // char operand is converted through it before equalizing and is then
                         // treated as SIGNED.
-                        CASTType typeNull = new CASTType((EClarType)EClarType.SIGNED);
+                        CASTType typeNull = new CASTType(EClarType.SIGNED);
                         typeNull.InitParent = typeRight.ParentObject;
                         typeNull.ForceResolve();
                         if (typeExplicitLeft.InternalType == EClarType.CHAR)
@@ -75,7 +75,7 @@ namespace ClarionCompiler.ASTCodeGenerator
 
                             if (equal != EClarType.NULL)
                             {
-                                CASTType t = new CASTType((EClarType)equal);
+                                CASTType t = new CASTType(equal);
                                 t.InitParent = typeLeft.ParentObject;
                                 t.ForceResolve();
 
@@ -885,7 +885,7 @@ namespace ClarionCompiler.ASTCodeGenerator
             {
                 // This type is not made nullable. Only non-nullable operands reach this point,
                 // because the nullable block above always returns.
-                CASTType typeNullable = new CASTType((EClarType)conformType);
+                CASTType typeNullable = new CASTType(conformType);
                 typeNullable.InitParent = typeLeft.ParentObject;
                 typeNullable.ForceResolve();
 

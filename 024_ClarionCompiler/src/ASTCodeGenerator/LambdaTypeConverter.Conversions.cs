@@ -1834,7 +1834,7 @@ namespace ClarionCompiler.ASTCodeGenerator
 
                         // Blob and memo use the ClaString constructor with a single string
                         // argument, so no kind field is passed.
-                        oExprNew.Parameters.Add((CodeExpression)oExprFrom.Expression);
+                        oExprNew.Parameters.Add(oExprFrom.Expression);
                         oConvertExpr = oExprNew;
                     }
                     else if (ef == EClarType.BOOL)

@@ -44,7 +44,7 @@ public partial class CAnalyzer : CASTElement
                       {
                         attr.Arguments = new CASTExpressionCollection();
                       }
-                      ((ArrayList)attr.Arguments).Add( (CASTExpression)m_arrElements[ i ] );
+                      attr.Arguments.Add( (CASTExpression)m_arrElements[ i ] );
                       m_arrElements[ i ].InitParent = attr;
                   }
                   // Drops the arguments from the element stack. If no element starts at or before
@@ -95,7 +95,7 @@ public partial class CAnalyzer : CASTElement
               {
                 decl.Attributes = new CASTAttributeCollection();
               }
-              ((ArrayList)decl.Attributes).Add( attr );
+              decl.Attributes.Add( attr );
               attr.InitParent = decl;
               decl.BodyReg.PositionBody = m_iPositionEnd;
               decl.BodyReg.LineBody = m_iLineEnd;
@@ -447,7 +447,7 @@ public partial class CAnalyzer : CASTElement
           equate.Data = m_oPre.ItemizeValue;
           CASTBinaryOperatorExpr bexpr1 = new CASTBinaryOperatorExpr( 
                   new CASTPrimitiveExpr( m_oPre.ItemizeValue ), 
-                  EASTBinaryOperatorType.Add, new CASTPrimitiveExpr( (object)1 )); 
+                  EASTBinaryOperatorType.Add, new CASTPrimitiveExpr( 1 )); 
           bexpr1.InitParent = m_arrElements[0];
           m_oPre.ItemizeValue = bexpr1.Evaluate();
           if (m_oPre.ItemizeValue == CASTExpression.NotAValue)
@@ -468,7 +468,7 @@ public partial class CAnalyzer : CASTElement
 
           CASTBinaryOperatorExpr bexpr1 = new CASTBinaryOperatorExpr( 
                   new CASTPrimitiveExpr( equate.Data ), 
-                  EASTBinaryOperatorType.Add, new CASTPrimitiveExpr( (object)1 )); 
+                  EASTBinaryOperatorType.Add, new CASTPrimitiveExpr( 1 )); 
           bexpr1.InitParent = m_arrElements[0];
           m_oPre.ItemizeValue = bexpr1.Evaluate();
           if (m_oPre.ItemizeValue == CASTExpression.NotAValue)

@@ -345,7 +345,7 @@ namespace ClarionCompiler.SyntaxAnalyzer
 								{
 									cASTViewDecl.Project.Fields = new CASTExpressionCollection();
 								}
-								((ArrayList)cASTViewDecl.Project.Fields).Add((CASTExpression)cASTViewProjDecl.Fields[j]);
+								cASTViewDecl.Project.Fields.Add((CASTExpression)cASTViewProjDecl.Fields[j]);
 								((CASTExpression)cASTViewProjDecl.Fields[j]).InitParent = cASTViewDecl.Project;
 							}
 						}
@@ -703,7 +703,7 @@ namespace ClarionCompiler.SyntaxAnalyzer
 						{
 							cASTDeclaration.Attributes = new CASTAttributeCollection();
 						}
-						((ArrayList)cASTDeclaration.Attributes).Add((CASTAttribute)this.m_arrElements[j]);
+						cASTDeclaration.Attributes.Add((CASTAttribute)this.m_arrElements[j]);
 						this.m_arrElements[j].InitParent = cASTDeclaration;
 					}
 					// The attributes are dropped from the element list. If no element matches,

@@ -175,9 +175,9 @@ namespace ClarionCompiler.SyntaxAnalyzer
 				if (m_arrElements[m_iElementsNum - 1] is CASTProcedureDefinition)
 				{
 					oCASTProc = ((CASTProcedureDefinition)m_arrElements[m_iElementsNum - 1]);
-					((CASTRegion)oCASTProc.BodyReg).PositionEnd = m_arrTokensStack[m_iStackPos].PositionEnd;
-					((CASTRegion)oCASTProc.BodyReg).LineEnd = m_arrTokensStack[m_iStackPos].LineEnd;
-					((CASTRegion)oCASTProc.BodyReg).ColumnEnd = m_arrTokensStack[m_iStackPos].ColumnEnd;
+					oCASTProc.BodyReg.PositionEnd = m_arrTokensStack[m_iStackPos].PositionEnd;
+					oCASTProc.BodyReg.LineEnd = m_arrTokensStack[m_iStackPos].LineEnd;
+					oCASTProc.BodyReg.ColumnEnd = m_arrTokensStack[m_iStackPos].ColumnEnd;
 					oCASTProc.Inline = true;
 				}
 
@@ -189,9 +189,9 @@ namespace ClarionCompiler.SyntaxAnalyzer
 				if (m_arrElements[m_iElementsNum - 1] is CASTProcedureDecl)
 				{
 					oCASTProcDecl = ((CASTProcedureDecl)m_arrElements[m_iElementsNum - 1]);
-					((CASTRegion)oCASTProcDecl.BodyReg).PositionEnd = m_arrTokensStack[m_iStackPos].PositionEnd;
-					((CASTRegion)oCASTProcDecl.BodyReg).LineEnd = m_arrTokensStack[m_iStackPos].LineEnd;
-					((CASTRegion)oCASTProcDecl.BodyReg).ColumnEnd = m_arrTokensStack[m_iStackPos].ColumnEnd;
+					oCASTProcDecl.BodyReg.PositionEnd = m_arrTokensStack[m_iStackPos].PositionEnd;
+					oCASTProcDecl.BodyReg.LineEnd = m_arrTokensStack[m_iStackPos].LineEnd;
+					oCASTProcDecl.BodyReg.ColumnEnd = m_arrTokensStack[m_iStackPos].ColumnEnd;
 					oCASTProcDecl.Inline = true;
 				}
 
@@ -220,9 +220,9 @@ namespace ClarionCompiler.SyntaxAnalyzer
 				if ((m_iElementsNum > 1) && (m_arrElements[m_iElementsNum - 1] is CASTProcedureDecl))
 				{
 					CASTProcedureDecl oCASTProcDecl = ((CASTProcedureDecl)m_arrElements[m_iElementsNum - 1]);
-					((CASTRegion)oCASTProcDecl.BodyReg).PositionEnd = m_arrTokensStack[m_iStackPos].PositionEnd;
-					((CASTRegion)oCASTProcDecl.BodyReg).LineEnd = m_arrTokensStack[m_iStackPos].LineEnd;
-					((CASTRegion)oCASTProcDecl.BodyReg).ColumnEnd = m_arrTokensStack[m_iStackPos].ColumnEnd;
+					oCASTProcDecl.BodyReg.PositionEnd = m_arrTokensStack[m_iStackPos].PositionEnd;
+					oCASTProcDecl.BodyReg.LineEnd = m_arrTokensStack[m_iStackPos].LineEnd;
+					oCASTProcDecl.BodyReg.ColumnEnd = m_arrTokensStack[m_iStackPos].ColumnEnd;
 					oCASTProcDecl.Inline = true;
 				}
 			}
@@ -237,7 +237,7 @@ namespace ClarionCompiler.SyntaxAnalyzer
 		{
 			if (m_arrTokensStack[m_iStackPos].Kind == LexemEnum.ID)
 			{
-				CASTProcedureDecl oCASTProcDecl = new CASTProcedureDecl(m_arrTokensStack[m_iStackPos].ID.Name, (CASTPosition)m_arrTokensStack[m_iStackPos].BodyReg(m_arrTokensStack[m_iStackPos]));
+				CASTProcedureDecl oCASTProcDecl = new CASTProcedureDecl(m_arrTokensStack[m_iStackPos].ID.Name, m_arrTokensStack[m_iStackPos].BodyReg(m_arrTokensStack[m_iStackPos]));
 				oCASTProcDecl.ChunkName = ((CLexAnalyzer.GetID(m_arrTokensStack[m_iStackPos].ID.Name)).NameUp);
 
 				switch (m_arrTokensStack[m_iStackPos].ID.Keyword)
@@ -277,7 +277,7 @@ namespace ClarionCompiler.SyntaxAnalyzer
 			{
 				if ((m_arrTokensStack[m_iStackPos - 1].Kind == LexemEnum.PROCEDURE) || (m_arrTokensStack[m_iStackPos - 1].Kind == LexemEnum.FUNCTION))
 				{
-					CASTProcedureDecl oCASTProcDecl = new CASTProcedureDecl(m_arrTokensStack[m_iStackPos - 2].ID.Name, (CASTPosition)m_arrTokensStack[m_iStackPos - 2].BodyReg(m_arrTokensStack[m_iStackPos - 1]));
+					CASTProcedureDecl oCASTProcDecl = new CASTProcedureDecl(m_arrTokensStack[m_iStackPos - 2].ID.Name, m_arrTokensStack[m_iStackPos - 2].BodyReg(m_arrTokensStack[m_iStackPos - 1]));
 					oCASTProcDecl.ChunkName = ((CLexAnalyzer.GetID(m_arrTokensStack[m_iStackPos - 2].ID.Name)).NameUp);
 
 					switch (m_arrTokensStack[m_iStackPos - 2].ID.Keyword)
@@ -373,7 +373,7 @@ namespace ClarionCompiler.SyntaxAnalyzer
 						oReturn = ((CASTType)m_arrElements[m_iElementsNum - 1]);
 						m_iElementsNum--;
 					}
-					CASTProcedureDecl oCASTProcDecl = new CASTProcedureDecl(m_arrTokensStack[m_iStackPos - 2].ID.Name, (CASTPosition)m_arrTokensStack[m_iStackPos - 5].BodyReg(m_arrTokensStack[m_iStackPos]));
+					CASTProcedureDecl oCASTProcDecl = new CASTProcedureDecl(m_arrTokensStack[m_iStackPos - 2].ID.Name, m_arrTokensStack[m_iStackPos - 5].BodyReg(m_arrTokensStack[m_iStackPos]));
 					oCASTProcDecl.Interface = oReturn;
 					oCASTProcDecl.ChunkName = ((CLexAnalyzer.GetID(m_arrTokensStack[m_iStackPos - 2].ID.Name)).NameUp);
 
@@ -449,9 +449,9 @@ namespace ClarionCompiler.SyntaxAnalyzer
 					}
 				}
 
-				((CASTRegion)oCASTProcDecl.BodyReg).PositionEnd = m_arrTokensStack[m_iStackPos].PositionEnd;
-				((CASTRegion)oCASTProcDecl.BodyReg).LineEnd = m_arrTokensStack[m_iStackPos].LineEnd;
-				((CASTRegion)oCASTProcDecl.BodyReg).ColumnEnd = m_arrTokensStack[m_iStackPos].ColumnEnd;
+				oCASTProcDecl.BodyReg.PositionEnd = m_arrTokensStack[m_iStackPos].PositionEnd;
+				oCASTProcDecl.BodyReg.LineEnd = m_arrTokensStack[m_iStackPos].LineEnd;
+				oCASTProcDecl.BodyReg.ColumnEnd = m_arrTokensStack[m_iStackPos].ColumnEnd;
 				// The body starts where RPAR ends, so the prototype's body and end regions
 				// coincide.
 				oCASTProcDecl.BodyReg.PositionBody = m_arrTokensStack[m_iStackPos].PositionEnd;
@@ -496,9 +496,9 @@ namespace ClarionCompiler.SyntaxAnalyzer
 					}
 				}
 
-				((CASTRegion)oCASTProcDecl.BodyReg).PositionEnd = m_arrTokensStack[m_iStackPos].PositionEnd;
-				((CASTRegion)oCASTProcDecl.BodyReg).LineEnd = m_arrTokensStack[m_iStackPos].LineEnd;
-				((CASTRegion)oCASTProcDecl.BodyReg).ColumnEnd = m_arrTokensStack[m_iStackPos].ColumnEnd;
+				oCASTProcDecl.BodyReg.PositionEnd = m_arrTokensStack[m_iStackPos].PositionEnd;
+				oCASTProcDecl.BodyReg.LineEnd = m_arrTokensStack[m_iStackPos].LineEnd;
+				oCASTProcDecl.BodyReg.ColumnEnd = m_arrTokensStack[m_iStackPos].ColumnEnd;
 				oCASTProcDecl.BodyReg.PositionBody = m_arrTokensStack[m_iStackPos].PositionEnd;
 				oCASTProcDecl.BodyReg.LineBody = m_arrTokensStack[m_iStackPos].LineEnd;
 				oCASTProcDecl.BodyReg.ColumnBody = m_arrTokensStack[m_iStackPos].ColumnEnd;
@@ -567,9 +567,9 @@ namespace ClarionCompiler.SyntaxAnalyzer
 				oCASTEvent.Type.InitParent = oCASTEvent;
 				m_iElementsNum--;
 
-				((CASTRegion)oCASTEvent.BodyReg).PositionEnd = m_iPositionEnd;
-				((CASTRegion)oCASTEvent.BodyReg).LineEnd = m_iLineRPAR;
-				((CASTRegion)oCASTEvent.BodyReg).ColumnEnd = m_iColumnRPAR;
+				oCASTEvent.BodyReg.PositionEnd = m_iPositionEnd;
+				oCASTEvent.BodyReg.LineEnd = m_iLineRPAR;
+				oCASTEvent.BodyReg.ColumnEnd = m_iColumnRPAR;
 				oCASTEvent.BodyReg.PositionBody = m_iPositionEnd;
 				oCASTEvent.BodyReg.LineBody = m_iLineRPAR;
 				oCASTEvent.BodyReg.ColumnBody = m_iColumnRPAR;
@@ -614,9 +614,9 @@ namespace ClarionCompiler.SyntaxAnalyzer
 						CError.Report(ErrorCode.CF_PropertyCantBeReference, oCASTParam.Pos);
 					}
 					oCASTProperty.ReturnType = oReturn;
-					((CASTRegion)oCASTProperty.BodyReg).PositionEnd = m_arrTokensStack[m_iStackPos].PositionEnd;
-					((CASTRegion)oCASTProperty.BodyReg).LineEnd = m_arrTokensStack[m_iStackPos].LineEnd;
-					((CASTRegion)oCASTProperty.BodyReg).ColumnEnd = m_arrTokensStack[m_iStackPos].ColumnEnd;
+					oCASTProperty.BodyReg.PositionEnd = m_arrTokensStack[m_iStackPos].PositionEnd;
+					oCASTProperty.BodyReg.LineEnd = m_arrTokensStack[m_iStackPos].LineEnd;
+					oCASTProperty.BodyReg.ColumnEnd = m_arrTokensStack[m_iStackPos].ColumnEnd;
 					oCASTProperty.BodyReg.PositionBody = m_arrTokensStack[m_iStackPos].PositionEnd;
 					oCASTProperty.BodyReg.LineBody = m_arrTokensStack[m_iStackPos].LineEnd;
 					oCASTProperty.BodyReg.ColumnBody = m_arrTokensStack[m_iStackPos].ColumnEnd;
@@ -667,9 +667,9 @@ namespace ClarionCompiler.SyntaxAnalyzer
 					oReturn.IsReference = false;
 					oReturn.InitParent = oCASTIndexer;
 					oCASTIndexer.ReturnType = oReturn;
-					((CASTRegion)oCASTIndexer.BodyReg).PositionEnd = m_arrTokensStack[m_iStackPos].PositionEnd;
-					((CASTRegion)oCASTIndexer.BodyReg).LineEnd = m_arrTokensStack[m_iStackPos].LineEnd;
-					((CASTRegion)oCASTIndexer.BodyReg).ColumnEnd = m_arrTokensStack[m_iStackPos].ColumnEnd;
+					oCASTIndexer.BodyReg.PositionEnd = m_arrTokensStack[m_iStackPos].PositionEnd;
+					oCASTIndexer.BodyReg.LineEnd = m_arrTokensStack[m_iStackPos].LineEnd;
+					oCASTIndexer.BodyReg.ColumnEnd = m_arrTokensStack[m_iStackPos].ColumnEnd;
 					oCASTIndexer.BodyReg.PositionBody = m_arrTokensStack[m_iStackPos].PositionEnd;
 					oCASTIndexer.BodyReg.LineBody = m_arrTokensStack[m_iStackPos].LineEnd;
 					oCASTIndexer.BodyReg.ColumnBody = m_arrTokensStack[m_iStackPos].ColumnEnd;

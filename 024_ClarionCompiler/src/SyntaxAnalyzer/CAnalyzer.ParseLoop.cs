@@ -1219,7 +1219,7 @@ namespace ClarionCompiler.SyntaxAnalyzer
 							m_oName.Procedures = new CASTProcedureCollection();
 						}
 						m_oName.Procedures.Add(
-							(CASTElement) m_arrProcedures[i]);
+							m_arrProcedures[i]);
 					}
 				}
 

@@ -270,7 +270,7 @@ namespace ClarionCompiler.SyntaxAnalyzer
             oInitList.Array = new CASTExpressionCollection(); }
           // The nested list's own collection is added into the outer list as one entry. Items
           // later added to the nested list then become visible through the outer list.
-          oInitList.Array.Add((CASTElementCollection)oInitArray.Array);
+          oInitList.Array.Add(oInitArray.Array);
           oInitArray.InitParent = oInitList.ParentObject;
           AddStatement(AddObject(oInitArray));
         }
@@ -383,7 +383,7 @@ namespace ClarionCompiler.SyntaxAnalyzer
           {
             int j = -1;
             CASTPrimitiveExpr oPrimitiveExpr = new CASTPrimitiveExpr(j);
-            oPrimitiveExpr.Pos = new CASTPosition((CASTPosition)((CASTElement)oArrayRef.Indices[1]).Reg);
+            oPrimitiveExpr.Pos = new CASTPosition(((CASTElement)oArrayRef.Indices[1]).Reg);
             oPrimitiveExpr.InitParent = m_oName;
             if (!oArrayRef.IndicesExists) {
               oArrayRef.Indices = new CASTExpressionCollection(); }

@@ -15,7 +15,7 @@ namespace ClarionCompiler.SyntaxAnalyzer
       node.Id = (CASTType) this.m_arrElements[this.m_iElementsNum - 1];
       node.Opt = (CASTParameterDecl) this.m_arrElements[this.m_iElementsNum - 2];
       this.m_iElementsNum -= 2;
-      this.AddObject((CASTElement) node);
+      this.AddObject(node);
     }
 
     public void queryfrom()
@@ -33,7 +33,7 @@ namespace ClarionCompiler.SyntaxAnalyzer
       node.Pos = this.m_arrElements[this.m_iElementsNum - 1].Pos;
       node.Select = (ASTQuerySelect) this.m_arrElements[this.m_iElementsNum - 1];
       --this.m_iElementsNum;
-      this.AddObject((CASTElement) node);
+      this.AddObject(node);
       // The body is counted into the current statement frame.
       ++this.m_arrStatements[this.m_iStatementsNum - 1];
     }
@@ -68,7 +68,7 @@ namespace ClarionCompiler.SyntaxAnalyzer
           node.BodyClauses.Add((ASTQueryClause) this.m_arrElements[index]);
       }
       this.m_iElementsNum = num;
-      this.AddObject((CASTElement) node);
+      this.AddObject(node);
     }
 
     public void from()
@@ -80,7 +80,7 @@ namespace ClarionCompiler.SyntaxAnalyzer
       node.InExpr = (CASTExpression) this.m_arrElements[this.m_iElementsNum - 1];
       node.Type = (ASTQueryType) this.m_arrElements[this.m_iElementsNum - 2];
       this.m_iElementsNum -= 2;
-      this.AddObject((CASTElement) node);
+      this.AddObject(node);
     }
 
     public void let()
@@ -92,7 +92,7 @@ namespace ClarionCompiler.SyntaxAnalyzer
       node.Expr = (CASTExpression) this.m_arrElements[this.m_iElementsNum - 1];
       node.Id = (CASTType) this.m_arrElements[this.m_iElementsNum - 2];
       this.m_iElementsNum -= 2;
-      this.AddObject((CASTElement) node);
+      this.AddObject(node);
     }
 
     public void where()
@@ -103,7 +103,7 @@ namespace ClarionCompiler.SyntaxAnalyzer
       node.Pos = this.m_arrTokensStack[this.m_iStackPos - 1].Pos;
       node.Expr = (CASTExpression) this.m_arrElements[this.m_iElementsNum - 1];
       --this.m_iElementsNum;
-      this.AddObject((CASTElement) node);
+      this.AddObject(node);
     }
 
     public void joinin()
@@ -117,7 +117,7 @@ namespace ClarionCompiler.SyntaxAnalyzer
       node.InExpr = (CASTExpression) this.m_arrElements[this.m_iElementsNum - 3];
       node.Type = (ASTQueryType) this.m_arrElements[this.m_iElementsNum - 4];
       this.m_iElementsNum -= 4;
-      this.AddObject((CASTElement) node);
+      this.AddObject(node);
     }
 
     public void joininto()
@@ -132,7 +132,7 @@ namespace ClarionCompiler.SyntaxAnalyzer
       node.InExpr = (CASTExpression) this.m_arrElements[this.m_iElementsNum - 4];
       node.Type = (ASTQueryType) this.m_arrElements[this.m_iElementsNum - 5];
       this.m_iElementsNum -= 5;
-      this.AddObject((CASTElement) node);
+      this.AddObject(node);
     }
 
     public void orderby()
@@ -146,7 +146,7 @@ namespace ClarionCompiler.SyntaxAnalyzer
           for (int index2 = index1 + 1; index2 < this.m_iElementsNum; ++index2)
             node.Orderings.Add((ASTQueryOrdering) this.m_arrElements[index2]);
           this.m_iElementsNum = index1 + 1;
-          this.AddObject((CASTElement) node);
+          this.AddObject(node);
           break;
         }
       }
@@ -160,7 +160,7 @@ namespace ClarionCompiler.SyntaxAnalyzer
       node.Pos = this.m_arrElements[this.m_iElementsNum - 1].Pos;
       node.Expr = (CASTExpression) this.m_arrElements[this.m_iElementsNum - 1];
       --this.m_iElementsNum;
-      this.AddObject((CASTElement) node);
+      this.AddObject(node);
     }
 
     public void ordering1()
@@ -174,7 +174,7 @@ namespace ClarionCompiler.SyntaxAnalyzer
       // descending.
       node.Ascending = true;
       --this.m_iElementsNum;
-      this.AddObject((CASTElement) node);
+      this.AddObject(node);
     }
 
     public void ordering2()
@@ -186,7 +186,7 @@ namespace ClarionCompiler.SyntaxAnalyzer
       node.Expr = (CASTExpression) this.m_arrElements[this.m_iElementsNum - 1];
       node.Descending = true;
       --this.m_iElementsNum;
-      this.AddObject((CASTElement) node);
+      this.AddObject(node);
     }
 
     public void selectclause()
@@ -197,7 +197,7 @@ namespace ClarionCompiler.SyntaxAnalyzer
       node.Pos = this.m_arrTokensStack[this.m_iStackPos - 1].Pos;
       node.Expr = (CASTExpression) this.m_arrElements[this.m_iElementsNum - 1];
       --this.m_iElementsNum;
-      this.AddObject((CASTElement) node);
+      this.AddObject(node);
     }
 
     public void groupclause()
@@ -209,7 +209,7 @@ namespace ClarionCompiler.SyntaxAnalyzer
       node.ByExpr = (CASTExpression) this.m_arrElements[this.m_iElementsNum - 1];
       node.Expr = (CASTExpression) this.m_arrElements[this.m_iElementsNum - 2];
       this.m_iElementsNum -= 2;
-      this.AddObject((CASTElement) node);
+      this.AddObject(node);
     }
 
     public void lambda0()
@@ -238,13 +238,13 @@ namespace ClarionCompiler.SyntaxAnalyzer
               if (element.OriginalName == null)
               {
                 element.OriginalName = element.Type.OriginalName;
-                element.Type = (CASTType) null;
+                element.Type = null;
               }
-              element.InitParent = (CASTElement) this.m_oName;
+              element.InitParent = this.m_oName;
               if (!node.ParametersExists)
                 node.Parameters = new CASTParameterCollection();
-              node.Parameters.Add((CASTElement) element);
-              element.InitParent = (CASTElement) node;
+              node.Parameters.Add(element);
+              element.InitParent = node;
             }
           }
           // If no element lies before the lambda start, nothing is cut and the body is never
@@ -253,7 +253,7 @@ namespace ClarionCompiler.SyntaxAnalyzer
           break;
         }
       }
-      this.AddObject((CASTElement) node);
+      this.AddObject(node);
     }
 
     public void expas1()
@@ -274,14 +274,14 @@ namespace ClarionCompiler.SyntaxAnalyzer
           if (this.m_arrElements[index].Pos.Index <= node.Pos.Index)
           {
             node.Type = (CASTType) this.m_arrElements[index + 1];
-            node.Type.InitParent = (CASTElement) node;
+            node.Type.InitParent = node;
             node.Type.IsRefCompatible = true;
             this.m_iElementsNum = index + 1;
             break;
           }
         }
         --this.m_iElementsNum;
-        this.AddObject((CASTElement) node);
+        this.AddObject(node);
       }
       else
       {
@@ -295,13 +295,13 @@ namespace ClarionCompiler.SyntaxAnalyzer
           if (this.m_arrElements[index].Pos.Index <= node.Pos.Index)
           {
             node.Type = (CASTType) this.m_arrElements[index + 1];
-            node.Type.InitParent = (CASTElement) node;
+            node.Type.InitParent = node;
             this.m_iElementsNum = index + 1;
             break;
           }
         }
         --this.m_iElementsNum;
-        this.AddObject((CASTElement) node);
+        this.AddObject(node);
       }
     }
 
@@ -320,14 +320,14 @@ namespace ClarionCompiler.SyntaxAnalyzer
           if (this.m_arrElements[index].Pos.Index <= node.Pos.Index)
           {
             node.Type = (CASTType) this.m_arrElements[index + 1];
-            node.Type.InitParent = (CASTElement) node;
+            node.Type.InitParent = node;
             node.Type.IsReference = true;
             this.m_iElementsNum = index + 1;
             break;
           }
         }
         --this.m_iElementsNum;
-        this.AddObject((CASTElement) node);
+        this.AddObject(node);
       }
       else
       {
@@ -341,14 +341,14 @@ namespace ClarionCompiler.SyntaxAnalyzer
           if (this.m_arrElements[index].Pos.Index <= node.Pos.Index)
           {
             node.Type = (CASTType) this.m_arrElements[index + 1];
-            node.Type.InitParent = (CASTElement) node;
+            node.Type.InitParent = node;
             node.Type.IsReference = true;
             this.m_iElementsNum = index + 1;
             break;
           }
         }
         --this.m_iElementsNum;
-        this.AddObject((CASTElement) node);
+        this.AddObject(node);
       }
     }
 
@@ -367,7 +367,7 @@ namespace ClarionCompiler.SyntaxAnalyzer
           if (this.m_arrElements[index].Pos.Index <= node.Pos.Index)
           {
             node.Type = (CASTType) this.m_arrElements[index + 1];
-            node.Type.InitParent = (CASTElement) node;
+            node.Type.InitParent = node;
             node.Type.IsArrayReference = true;
             node.Type.Dimensions = this.m_arrTokensStack[this.m_iStackPos - 2].IntData;
             this.m_iElementsNum = index + 1;
@@ -375,7 +375,7 @@ namespace ClarionCompiler.SyntaxAnalyzer
           }
         }
         --this.m_iElementsNum;
-        this.AddObject((CASTElement) node);
+        this.AddObject(node);
       }
       else
       {
@@ -389,7 +389,7 @@ namespace ClarionCompiler.SyntaxAnalyzer
           if (this.m_arrElements[index].Pos.Index <= node.Pos.Index)
           {
             node.Type = (CASTType) this.m_arrElements[index + 1];
-            node.Type.InitParent = (CASTElement) node;
+            node.Type.InitParent = node;
             node.Type.IsArrayReference = true;
             node.Type.Dimensions = this.m_arrTokensStack[this.m_iStackPos - 2].IntData;
             this.m_iElementsNum = index + 1;
@@ -397,7 +397,7 @@ namespace ClarionCompiler.SyntaxAnalyzer
           }
         }
         --this.m_iElementsNum;
-        this.AddObject((CASTElement) node);
+        this.AddObject(node);
       }
     }
 
@@ -416,7 +416,7 @@ namespace ClarionCompiler.SyntaxAnalyzer
           if (this.m_arrElements[index].Pos.Index <= node.Pos.Index)
           {
             node.Type = (CASTType) this.m_arrElements[index + 1];
-            node.Type.InitParent = (CASTElement) node;
+            node.Type.InitParent = node;
             node.Type.IsReference = true;
             node.Type.IsArrayReference = true;
             node.Type.Dimensions = this.m_arrTokensStack[this.m_iStackPos - 2].IntData;
@@ -425,7 +425,7 @@ namespace ClarionCompiler.SyntaxAnalyzer
           }
         }
         --this.m_iElementsNum;
-        this.AddObject((CASTElement) node);
+        this.AddObject(node);
       }
       else
       {
@@ -439,7 +439,7 @@ namespace ClarionCompiler.SyntaxAnalyzer
           if (this.m_arrElements[index].Pos.Index <= node.Pos.Index)
           {
             node.Type = (CASTType) this.m_arrElements[index + 1];
-            node.Type.InitParent = (CASTElement) node;
+            node.Type.InitParent = node;
             node.Type.IsReference = true;
             node.Type.IsArrayReference = true;
             node.Type.Dimensions = this.m_arrTokensStack[this.m_iStackPos - 2].IntData;
@@ -448,7 +448,7 @@ namespace ClarionCompiler.SyntaxAnalyzer
           }
         }
         --this.m_iElementsNum;
-        this.AddObject((CASTElement) node);
+        this.AddObject(node);
       }
     }
 
@@ -481,11 +481,11 @@ namespace ClarionCompiler.SyntaxAnalyzer
       CASTTypeOfExpr node = new CASTTypeOfExpr(castParameterDecl.Type);
       node.Pos = this.m_arrTokensStack[this.m_iStackPos - 1].Pos;
       --this.m_iElementsNum;
-      this.AddObject((CASTElement) node);
+      this.AddObject(node);
       if (!castParameterDecl.ByRef)
         return;
       Clarion.CASTPosition pos = this.m_arrTokensStack[this.m_iStackPos].Pos;
-      Clarion.CError.Report((Enum) Clarion.ErrorCode.UnexpectedToken, pos, new string[0]);
+      Clarion.CError.Report(Clarion.ErrorCode.UnexpectedToken, pos, new string[0]);
     }
 
     public void exptypeof2()
@@ -497,11 +497,11 @@ namespace ClarionCompiler.SyntaxAnalyzer
       CASTTypeOfExpr node = new CASTTypeOfExpr(castParameterDecl.Type);
       node.Pos = this.m_arrTokensStack[this.m_iStackPos - 3].Pos;
       --this.m_iElementsNum;
-      this.AddObject((CASTElement) node);
+      this.AddObject(node);
       if (!castParameterDecl.ByRef)
         return;
       Clarion.CASTPosition pos = this.m_arrTokensStack[this.m_iStackPos - 1].Pos;
-      Clarion.CError.Report((Enum) Clarion.ErrorCode.UnexpectedToken, pos, new string[0]);
+      Clarion.CError.Report(Clarion.ErrorCode.UnexpectedToken, pos, new string[0]);
     }
 
     public void expnew1()
@@ -551,7 +551,7 @@ namespace ClarionCompiler.SyntaxAnalyzer
         if (this.m_arrElements[index1].Pos.Index <= parent.Pos.Index)
         {
           parent.Type = (CASTType) this.m_arrElements[index1 + 1];
-          parent.Type.InitParent = (CASTElement) parent;
+          parent.Type.InitParent = parent;
           parent.Type.IsRefCompatible = true;
           // A second backward scan finds where the argument list begins, by comparing element
           // positions with the token just below the top of the token stack. Every element above
@@ -564,11 +564,11 @@ namespace ClarionCompiler.SyntaxAnalyzer
               {
                 // Each argument is parented to m_oName before being added, and then re-parented to
                 // the creation node once it is in the collection.
-                this.m_arrElements[index3].InitParent = (CASTElement) this.m_oName;
+                this.m_arrElements[index3].InitParent = this.m_oName;
                 if (!parent.ParametersExists)
                   parent.Parameters = new CASTExpressionCollection();
-                ((ArrayList) parent.Parameters).Add((object) (CASTExpression) this.m_arrElements[index3]);
-                this.m_arrElements[index3].InitParent = (CASTElement) parent;
+                parent.Parameters.Add((CASTExpression) this.m_arrElements[index3]);
+                this.m_arrElements[index3].InitParent = parent;
               }
               this.m_iElementsNum = index2 + 1;
               break;
@@ -595,7 +595,7 @@ namespace ClarionCompiler.SyntaxAnalyzer
         if (this.m_arrElements[index1].Pos.Index <= parent.Pos.Index)
         {
           parent.Type = (CASTType) this.m_arrElements[index1 + 1];
-          parent.Type.InitParent = (CASTElement) parent;
+          parent.Type.InitParent = parent;
           parent.Type.IsReference = true;
           for (int index2 = this.m_iElementsNum - 1; index2 > -1; --index2)
           {
@@ -603,11 +603,11 @@ namespace ClarionCompiler.SyntaxAnalyzer
             {
               for (int index3 = index2 + 1; index3 < this.m_iElementsNum; ++index3)
               {
-                this.m_arrElements[index3].InitParent = (CASTElement) this.m_oName;
+                this.m_arrElements[index3].InitParent = this.m_oName;
                 if (!parent.ParametersExists)
                   parent.Parameters = new CASTExpressionCollection();
-                ((ArrayList) parent.Parameters).Add((object) (CASTExpression) this.m_arrElements[index3]);
-                this.m_arrElements[index3].InitParent = (CASTElement) parent;
+                parent.Parameters.Add((CASTExpression) this.m_arrElements[index3]);
+                this.m_arrElements[index3].InitParent = parent;
               }
               this.m_iElementsNum = index2 + 1;
               break;
@@ -632,7 +632,7 @@ namespace ClarionCompiler.SyntaxAnalyzer
         if (this.m_arrElements[index1].Pos.Index <= parent.Pos.Index)
         {
           parent.Type = (CASTType) this.m_arrElements[index1 + 1];
-          parent.Type.InitParent = (CASTElement) parent;
+          parent.Type.InitParent = parent;
           parent.Type.IsRefCompatible = true;
           for (int index2 = this.m_iElementsNum - 1; index2 > -1; --index2)
           {
@@ -640,11 +640,11 @@ namespace ClarionCompiler.SyntaxAnalyzer
             {
               for (int index3 = index2 + 1; index3 < this.m_iElementsNum; ++index3)
               {
-                this.m_arrElements[index3].InitParent = (CASTElement) this.m_oName;
+                this.m_arrElements[index3].InitParent = this.m_oName;
                 if (!parent.ParametersExists)
                   parent.Parameters = new CASTExpressionCollection();
-                ((ArrayList) parent.Parameters).Add((object) (CASTExpression) this.m_arrElements[index3]);
-                this.m_arrElements[index3].InitParent = (CASTElement) parent;
+                parent.Parameters.Add((CASTExpression) this.m_arrElements[index3]);
+                this.m_arrElements[index3].InitParent = parent;
               }
               this.m_iElementsNum = index2 + 1;
               break;

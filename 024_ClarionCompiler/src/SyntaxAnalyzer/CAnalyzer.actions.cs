@@ -31,11 +31,11 @@ namespace ClarionCompiler.SyntaxAnalyzer
             {
                 CASTOfClause concat = new CASTOfClause();
                 concat.Pos = this.m_arrTokensStack[this.m_iStackPos - 3].Pos;
-                obj1.InitParent = (CASTElement)concat;
+                obj1.InitParent = concat;
                 concat.ToExpr = (CASTExpression)obj1;
-                obj2.InitParent = (CASTElement)concat;
+                obj2.InitParent = concat;
                 concat.TestExpr = (CASTExpression)obj2;
-                castElement = (CASTElement)concat;
+                castElement = concat;
             }
             else
             {
@@ -45,11 +45,11 @@ namespace ClarionCompiler.SyntaxAnalyzer
                     return;
                 CASTOrOfClause concat = new CASTOrOfClause();
                 concat.Pos = this.m_arrTokensStack[this.m_iStackPos - 3].Pos;
-                obj1.InitParent = (CASTElement)concat;
+                obj1.InitParent = concat;
                 concat.ToExpr = (CASTExpression)obj1;
-                obj2.InitParent = (CASTElement)concat;
+                obj2.InitParent = concat;
                 concat.TestExpr = (CASTExpression)obj2;
-                castElement = (CASTElement)concat;
+                castElement = concat;
             }
             // The region runs from the OF/OROF keyword to the parser's current end position.
             castElement.Reg = this.m_arrTokensStack[this.m_iStackPos - 3].Reg(this.m_iPositionEnd, this.m_iLineEnd, this.m_iColumnEnd);
@@ -71,9 +71,9 @@ namespace ClarionCompiler.SyntaxAnalyzer
             if (this.m_iStatementsNum <= 1 || !(this.m_arrElements[this.m_arrStatements[this.m_iStatementsNum - 1]] is CASTExecuteStmt))
                 return;
             CASTExecuteStmt castExecuteStmt = (CASTExecuteStmt)this.m_arrElements[this.m_arrStatements[this.m_iStatementsNum - 1]];
-            ((CASTRegion)castExecuteStmt.Reg).PositionEnd = this.m_arrTokensStack[this.m_iStackPos].PositionEnd;
-            ((CASTRegion)castExecuteStmt.Reg).LineEnd = this.m_arrTokensStack[this.m_iStackPos].LineEnd;
-            ((CASTRegion)castExecuteStmt.Reg).ColumnEnd = this.m_arrTokensStack[this.m_iStackPos].ColumnEnd;
+            castExecuteStmt.Reg.PositionEnd = this.m_arrTokensStack[this.m_iStackPos].PositionEnd;
+            castExecuteStmt.Reg.LineEnd = this.m_arrTokensStack[this.m_iStackPos].LineEnd;
+            castExecuteStmt.Reg.ColumnEnd = this.m_arrTokensStack[this.m_iStackPos].ColumnEnd;
             // This pops the statement frame. The element count is reset to the EXECUTE's index
             // plus one, so the EXECUTE stays as the last element and everything above it is
             // dropped. Example: an EXECUTE at index 4 leaves m_iElementsNum at 5.
@@ -95,11 +95,11 @@ namespace ClarionCompiler.SyntaxAnalyzer
             if (!(element1 is CASTExecuteStmt) || !(element2 is CASTStatement))
                 return;
             CASTExecuteStmt castExecuteStmt = (CASTExecuteStmt)element1;
-            element2.InitParent = (CASTElement)castExecuteStmt;
+            element2.InitParent = castExecuteStmt;
             castExecuteStmt.DefaultStatement = (CASTStatement)element2;
-            ((CASTRegion)castExecuteStmt.Reg).PositionEnd = this.m_arrTokensStack[this.m_iStackPos].PositionEnd;
-            ((CASTRegion)castExecuteStmt.Reg).LineEnd = this.m_arrTokensStack[this.m_iStackPos].LineEnd;
-            ((CASTRegion)castExecuteStmt.Reg).ColumnEnd = this.m_arrTokensStack[this.m_iStackPos].ColumnEnd;
+            castExecuteStmt.Reg.PositionEnd = this.m_arrTokensStack[this.m_iStackPos].PositionEnd;
+            castExecuteStmt.Reg.LineEnd = this.m_arrTokensStack[this.m_iStackPos].LineEnd;
+            castExecuteStmt.Reg.ColumnEnd = this.m_arrTokensStack[this.m_iStackPos].ColumnEnd;
             // Same frame pop as in stmtexec. The default statement is not counted after this and
             // survives only as a child of the EXECUTE.
             this.m_iElementsNum = this.m_arrStatements[--this.m_iStatementsNum];
@@ -121,11 +121,11 @@ namespace ClarionCompiler.SyntaxAnalyzer
             // The region runs from the EXECUTE keyword to the token after it.
             element.Reg = this.m_arrTokensStack[this.m_iStackPos - 2].Reg(this.m_arrTokensStack[this.m_iStackPos - 1]);
             element.StatementIndex = arrElement;
-            ((CASTElement)arrElement).InitParent = (CASTElement)element;
+            arrElement.InitParent = element;
             // The index expression is popped, so the new statement takes its slot and opens a
             // frame.
             --this.m_iElementsNum;
-            this.AddStatement(this.AddObject((CASTElement)element));
+            this.AddStatement(this.AddObject(element));
         }
 
         /// <summary>
@@ -142,9 +142,9 @@ namespace ClarionCompiler.SyntaxAnalyzer
             CASTExecuteStmt castExecuteStmt = (CASTExecuteStmt)element;
             // The parent is set to m_oName before AddChild and then to the EXECUTE afterwards. The
             // try, catch, report and attribute builders follow the same order.
-            this.m_arrElements[this.m_iElementsNum - 1].InitParent = (CASTElement)this.m_oName;
+            this.m_arrElements[this.m_iElementsNum - 1].InitParent = this.m_oName;
             castExecuteStmt.AddChild(this.m_arrElements[this.m_iElementsNum - 1]);
-            this.m_arrElements[this.m_iElementsNum - 1].InitParent = (CASTElement)castExecuteStmt;
+            this.m_arrElements[this.m_iElementsNum - 1].InitParent = castExecuteStmt;
             --this.m_iElementsNum;
         }
 
@@ -160,11 +160,11 @@ namespace ClarionCompiler.SyntaxAnalyzer
                 return;
             CASTLoopStmt castLoopStmt = (CASTLoopStmt)arrElement1;
             CASTExpression arrElement3 = (CASTExpression)arrElement2;
-            arrElement3.InitParent = (CASTElement)castLoopStmt;
+            arrElement3.InitParent = castLoopStmt;
             castLoopStmt.Times = arrElement3;
-            ((CASTRegion)castLoopStmt.Reg).PositionEnd = this.m_arrTokensStack[this.m_iStackPos].PositionEnd;
-            ((CASTRegion)castLoopStmt.Reg).LineEnd = this.m_arrTokensStack[this.m_iStackPos].LineEnd;
-            ((CASTRegion)castLoopStmt.Reg).ColumnEnd = this.m_arrTokensStack[this.m_iStackPos].ColumnEnd;
+            castLoopStmt.Reg.PositionEnd = this.m_arrTokensStack[this.m_iStackPos].PositionEnd;
+            castLoopStmt.Reg.LineEnd = this.m_arrTokensStack[this.m_iStackPos].LineEnd;
+            castLoopStmt.Reg.ColumnEnd = this.m_arrTokensStack[this.m_iStackPos].ColumnEnd;
             --this.m_iElementsNum;
         }
 
@@ -189,13 +189,13 @@ namespace ClarionCompiler.SyntaxAnalyzer
             // The assignment's region runs from the variable to the current end, not just to the
             // start value.
             concat.Reg = new CASTRegion(expr3.Pos, this.m_iPositionEnd, this.m_iLineEnd, this.m_iColumnEnd);
-            concat.InitParent = (CASTElement)castLoopStmt;
+            concat.InitParent = castLoopStmt;
             castLoopStmt.InitStatement = concat;
             castLoopStmt.Limit = (CASTExpression)element2;
-            ((CASTRegion)castLoopStmt.Reg).PositionEnd = ((CASTRegion)element2.Reg).PositionEnd;
-            ((CASTRegion)castLoopStmt.Reg).LineEnd = ((CASTRegion)element2.Reg).LineEnd;
-            ((CASTRegion)castLoopStmt.Reg).ColumnEnd = ((CASTRegion)element2.Reg).ColumnEnd;
-            element2.InitParent = (CASTElement)castLoopStmt;
+            castLoopStmt.Reg.PositionEnd = element2.Reg.PositionEnd;
+            castLoopStmt.Reg.LineEnd = element2.Reg.LineEnd;
+            castLoopStmt.Reg.ColumnEnd = element2.Reg.ColumnEnd;
+            element2.InitParent = castLoopStmt;
             // All three expressions are popped. They are reachable from then on through the loop
             // node.
             this.m_iElementsNum -= 3;
@@ -218,11 +218,11 @@ namespace ClarionCompiler.SyntaxAnalyzer
             // The NOT node's position is set to the token below the top, not to the condition's
             // own start.
             concat.Pos = this.m_arrTokensStack[this.m_iStackPos - 1].Pos;
-            concat.InitParent = (CASTElement)castLoopStmt;
-            castLoopStmt.PreWhileExpr = (CASTExpression)concat;
-            ((CASTRegion)castLoopStmt.Reg).PositionEnd = ((CASTRegion)concat.Reg).PositionEnd;
-            ((CASTRegion)castLoopStmt.Reg).LineEnd = ((CASTRegion)concat.Reg).LineEnd;
-            ((CASTRegion)castLoopStmt.Reg).ColumnEnd = ((CASTRegion)concat.Reg).ColumnEnd;
+            concat.InitParent = castLoopStmt;
+            castLoopStmt.PreWhileExpr = concat;
+            castLoopStmt.Reg.PositionEnd = concat.Reg.PositionEnd;
+            castLoopStmt.Reg.LineEnd = concat.Reg.LineEnd;
+            castLoopStmt.Reg.ColumnEnd = concat.Reg.ColumnEnd;
             --this.m_iElementsNum;
         }
 
@@ -237,11 +237,11 @@ namespace ClarionCompiler.SyntaxAnalyzer
             if (!(element1 is CASTLoopStmt) || !(element2 is CASTExpression))
                 return;
             CASTLoopStmt castLoopStmt = (CASTLoopStmt)element1;
-            element2.InitParent = (CASTElement)castLoopStmt;
+            element2.InitParent = castLoopStmt;
             castLoopStmt.PreWhileExpr = (CASTExpression)element2;
-            ((CASTRegion)castLoopStmt.Reg).PositionEnd = ((CASTRegion)element2.Reg).PositionEnd;
-            ((CASTRegion)castLoopStmt.Reg).LineEnd = ((CASTRegion)element2.Reg).LineEnd;
-            ((CASTRegion)castLoopStmt.Reg).ColumnEnd = ((CASTRegion)element2.Reg).ColumnEnd;
+            castLoopStmt.Reg.PositionEnd = element2.Reg.PositionEnd;
+            castLoopStmt.Reg.LineEnd = element2.Reg.LineEnd;
+            castLoopStmt.Reg.ColumnEnd = element2.Reg.ColumnEnd;
             --this.m_iElementsNum;
         }
 
@@ -255,11 +255,11 @@ namespace ClarionCompiler.SyntaxAnalyzer
                 return;
             CASTLoopStmt element = (CASTLoopStmt)this.m_arrElements[this.m_arrStatements[this.m_iStatementsNum - 1]];
             CASTExpression arrElement = (CASTExpression)this.m_arrElements[this.m_iElementsNum - 1];
-            arrElement.InitParent = (CASTElement)element;
+            arrElement.InitParent = element;
             element.Step = arrElement;
-            ((CASTRegion)element.Reg).PositionEnd = ((CASTRegion)arrElement.Reg).PositionEnd;
-            ((CASTRegion)element.Reg).LineEnd = ((CASTRegion)arrElement.Reg).LineEnd;
-            ((CASTRegion)element.Reg).ColumnEnd = ((CASTRegion)arrElement.Reg).ColumnEnd;
+            element.Reg.PositionEnd = arrElement.Reg.PositionEnd;
+            element.Reg.LineEnd = arrElement.Reg.LineEnd;
+            element.Reg.ColumnEnd = arrElement.Reg.ColumnEnd;
             --this.m_iElementsNum;
         }
 
@@ -271,7 +271,7 @@ namespace ClarionCompiler.SyntaxAnalyzer
         {
             CASTTryCatchFinallyStmt element = new CASTTryCatchFinallyStmt();
             element.Reg = this.m_arrTokensStack[this.m_iStackPos].Reg(this.m_arrTokensStack[this.m_iStackPos]);
-            this.AddStatement(this.AddObject((CASTElement)element));
+            this.AddStatement(this.AddObject(element));
         }
 
         /// <summary>
@@ -288,11 +288,11 @@ namespace ClarionCompiler.SyntaxAnalyzer
             // not run and no TryStatements collection is created.
             for (int iStatementsNum = this.m_arrStatements[this.m_iStatementsNum - 1] + 1; iStatementsNum < this.m_iElementsNum; ++iStatementsNum)
             {
-                this.m_arrElements[iStatementsNum].InitParent = (CASTElement)this.m_oName;
+                this.m_arrElements[iStatementsNum].InitParent = this.m_oName;
                 if (!castTryCatchFinallyStmt.TryStatementsExists)
                     castTryCatchFinallyStmt.TryStatements = new CASTStatementCollection();
                 castTryCatchFinallyStmt.TryStatements.AddChild(this.m_arrElements[iStatementsNum]);
-                this.m_arrElements[iStatementsNum].InitParent = (CASTElement)castTryCatchFinallyStmt;
+                this.m_arrElements[iStatementsNum].InitParent = castTryCatchFinallyStmt;
             }
             // Unlike stmtexec, the statement frame count is not decremented here.
             this.m_iElementsNum = this.m_arrStatements[this.m_iStatementsNum - 1];
@@ -313,17 +313,17 @@ namespace ClarionCompiler.SyntaxAnalyzer
             CASTType type = new CASTType(CASTType.m_strCException, this.m_arrTokensStack[this.m_iStackPos].Pos);
             CASTParameterDecl concat = new CASTParameterDecl(type);
             CASTCatchClause castCatchClause = new CASTCatchClause(this.m_arrTokensStack[this.m_iStackPos].Reg(this.m_arrTokensStack[this.m_iStackPos]));
-            type.InitParent = (CASTElement)concat;
-            castCatchClause.InitParent = (CASTElement)castTryCatchFinallyStmt;
+            type.InitParent = concat;
+            castCatchClause.InitParent = castTryCatchFinallyStmt;
             castCatchClause.Exception = concat;
             concat.Pos = this.m_arrTokensStack[this.m_iStackPos].Pos;
-            concat.InitParent = (CASTElement)castCatchClause;
+            concat.InitParent = castCatchClause;
             if (!castTryCatchFinallyStmt.CatchClausesExists)
                 castTryCatchFinallyStmt.CatchClauses = new CASTCatchClauseCollection();
-            castTryCatchFinallyStmt.CatchClauses.Add((object)castCatchClause);
+            castTryCatchFinallyStmt.CatchClauses.Add(castCatchClause);
             // This uses AddObject without AddStatement, so the catch clause opens no statement
             // frame. catch2 and catch3 find it by scanning instead.
-            this.AddObject((CASTElement)castCatchClause);
+            this.AddObject(castCatchClause);
         }
 
         /// <summary>
@@ -341,7 +341,7 @@ namespace ClarionCompiler.SyntaxAnalyzer
             if (!(this.m_arrElements[this.m_iElementsNum - 1] is CASTCatchClause))
                 return;
             CASTCatchClause castCatchClause = (CASTCatchClause)this.m_arrElements[this.m_iElementsNum - 1];
-            castParameterDecl.InitParent = (CASTElement)castCatchClause;
+            castParameterDecl.InitParent = castCatchClause;
             castCatchClause.Exception = castParameterDecl;
         }
 
@@ -359,11 +359,11 @@ namespace ClarionCompiler.SyntaxAnalyzer
                     // If nothing follows the clause, no Statements collection is created.
                     for (int iElementsNum2 = iElementsNum1 + 1; iElementsNum2 < this.m_iElementsNum; ++iElementsNum2)
                     {
-                        this.m_arrElements[iElementsNum2].InitParent = (CASTElement)this.m_oName;
+                        this.m_arrElements[iElementsNum2].InitParent = this.m_oName;
                         if (!castCatchClause.StatementsExists)
                             castCatchClause.Statements = new CASTStatementCollection();
                         castCatchClause.Statements.AddChild(this.m_arrElements[iElementsNum2]);
-                        this.m_arrElements[iElementsNum2].InitParent = (CASTElement)castCatchClause;
+                        this.m_arrElements[iElementsNum2].InitParent = castCatchClause;
                     }
                     // This sets the count to the clause's index, so the clause itself is removed
                     // from the stack as well.
@@ -386,11 +386,11 @@ namespace ClarionCompiler.SyntaxAnalyzer
                     CASTCatchClause castCatchClause = (CASTCatchClause)this.m_arrElements[iElementsNum1];
                     for (int iElementsNum2 = iElementsNum1 + 1; iElementsNum2 < this.m_iElementsNum; ++iElementsNum2)
                     {
-                        this.m_arrElements[iElementsNum2].InitParent = (CASTElement)this.m_oName;
+                        this.m_arrElements[iElementsNum2].InitParent = this.m_oName;
                         if (!castCatchClause.StatementsExists)
                             castCatchClause.Statements = new CASTStatementCollection();
                         castCatchClause.Statements.AddChild(this.m_arrElements[iElementsNum2]);
-                        this.m_arrElements[iElementsNum2].InitParent = (CASTElement)castCatchClause;
+                        this.m_arrElements[iElementsNum2].InitParent = castCatchClause;
                     }
                     this.m_iElementsNum = iElementsNum1 + 1;
                     --this.m_iElementsNum;
@@ -424,11 +424,11 @@ namespace ClarionCompiler.SyntaxAnalyzer
             CASTTryCatchFinallyStmt castTryCatchFinallyStmt = (CASTTryCatchFinallyStmt)this.m_arrElements[this.m_arrStatements[this.m_iStatementsNum - 1]];
             for (int iStatementsNum = this.m_arrStatements[this.m_iStatementsNum - 1] + 1; iStatementsNum < this.m_iElementsNum; ++iStatementsNum)
             {
-                this.m_arrElements[iStatementsNum].InitParent = (CASTElement)this.m_oName;
+                this.m_arrElements[iStatementsNum].InitParent = this.m_oName;
                 if (!castTryCatchFinallyStmt.FinallyStatementsExists)
                     castTryCatchFinallyStmt.FinallyStatements = new CASTStatementCollection();
                 castTryCatchFinallyStmt.FinallyStatements.AddChild(this.m_arrElements[iStatementsNum]);
-                this.m_arrElements[iStatementsNum].InitParent = (CASTElement)castTryCatchFinallyStmt;
+                this.m_arrElements[iStatementsNum].InitParent = castTryCatchFinallyStmt;
                 this.m_arrElements[iStatementsNum].IsInFinally = true;
             }
             this.m_iElementsNum = this.m_arrStatements[this.m_iStatementsNum - 1];
@@ -447,7 +447,7 @@ namespace ClarionCompiler.SyntaxAnalyzer
             // Names that contain the reserved marker are reported, but the declaration is still
             // built.
             if (element.OriginalName.Contains("__CLN__"))
-                CError.Report((Enum)ErrorCode.CLEF_RESERVED_WORD, element.Pos, new string[1] { element.OriginalName });
+                CError.Report(ErrorCode.CLEF_RESERVED_WORD, element.Pos, new string[1] { element.OriginalName });
             int num1;
             // Scans down to the last element that starts at or before the REPORT keyword. Every
             // element above it is taken as a report argument, in order.
@@ -458,12 +458,12 @@ namespace ClarionCompiler.SyntaxAnalyzer
                     int num2 = num1 + 1;
                     while (num2 < this.m_iElementsNum)
                     {
-                        this.m_arrElements[num2].InitParent = (CASTElement)this.m_oName;
+                        this.m_arrElements[num2].InitParent = this.m_oName;
                         if (!element.ArgumentsExists)
                             element.Arguments = new CASTExpressionCollection();
                         // The cast throws if a collected element is not an expression.
-                        element.Arguments.Add((object)(CASTExpression)this.m_arrElements[num2]);
-                        this.m_arrElements[num2].InitParent = (CASTElement)element;
+                        element.Arguments.Add((CASTExpression)this.m_arrElements[num2]);
+                        this.m_arrElements[num2].InitParent = element;
                         ++num2;
                     }
                     this.m_iElementsNum = num1 + 1;
@@ -472,7 +472,7 @@ namespace ClarionCompiler.SyntaxAnalyzer
             }
             // If no element is at or before the keyword, no arguments are taken and the stack is
             // left alone.
-            this.AddStatement(this.AddObject((CASTElement)element));
+            this.AddStatement(this.AddObject(element));
         }
 
         /// <summary>
@@ -489,15 +489,15 @@ namespace ClarionCompiler.SyntaxAnalyzer
             int num2 = 0;
             while (num1 < this.m_iElementsNum)
             {
-                this.m_arrElements[num1].InitParent = (CASTElement)this.m_oName;
+                this.m_arrElements[num1].InitParent = this.m_oName;
                 element.AddChild(this.m_arrElements[num1]);
-                this.m_arrElements[num1].InitParent = (CASTElement)element;
+                this.m_arrElements[num1].InitParent = element;
                 ++num1;
                 ++num2;
             }
-            ((CASTRegion)element.BodyReg).PositionEnd = this.m_arrTokensStack[this.m_iStackPos].PositionEnd;
-            ((CASTRegion)element.BodyReg).LineEnd = this.m_arrTokensStack[this.m_iStackPos].LineEnd;
-            ((CASTRegion)element.BodyReg).ColumnEnd = this.m_arrTokensStack[this.m_iStackPos].ColumnEnd;
+            element.BodyReg.PositionEnd = this.m_arrTokensStack[this.m_iStackPos].PositionEnd;
+            element.BodyReg.LineEnd = this.m_arrTokensStack[this.m_iStackPos].LineEnd;
+            element.BodyReg.ColumnEnd = this.m_arrTokensStack[this.m_iStackPos].ColumnEnd;
             // The frame pop leaves the container as the last element, as in stmtexec.
             this.m_iElementsNum = this.m_arrStatements[--this.m_iStatementsNum];
             ++this.m_iElementsNum;
@@ -522,7 +522,7 @@ namespace ClarionCompiler.SyntaxAnalyzer
             }
             else
                 element.BodyReg = this.m_arrTokensStack[this.m_iStackPos].BodyReg(this.m_arrTokensStack[this.m_iStackPos]);
-            this.AddStatement(this.AddObject((CASTElement)element));
+            this.AddStatement(this.AddObject(element));
         }
 
         /// <summary>
@@ -539,11 +539,11 @@ namespace ClarionCompiler.SyntaxAnalyzer
                     int iElementsNum2 = iElementsNum1 + 1;
                     while (iElementsNum2 < this.m_iElementsNum)
                     {
-                        this.m_arrElements[iElementsNum2].InitParent = (CASTElement)this.m_oName;
+                        this.m_arrElements[iElementsNum2].InitParent = this.m_oName;
                         if (!element.ArgumentsExists)
                             element.Arguments = new CASTExpressionCollection();
-                        element.Arguments.Add((object)(CASTExpression)this.m_arrElements[iElementsNum2]);
-                        this.m_arrElements[iElementsNum2].InitParent = (CASTElement)element;
+                        element.Arguments.Add((CASTExpression)this.m_arrElements[iElementsNum2]);
+                        this.m_arrElements[iElementsNum2].InitParent = element;
                         ++iElementsNum2;
                     }
                     this.m_iElementsNum = iElementsNum1 + 1;
@@ -568,7 +568,7 @@ namespace ClarionCompiler.SyntaxAnalyzer
             }
             else
                 element.Reg = this.m_arrTokensStack[this.m_iStackPos].Reg(this.m_arrTokensStack[this.m_iStackPos]);
-            this.AddObject((CASTElement)element);
+            this.AddObject(element);
         }
 
         /// <summary>
@@ -586,17 +586,17 @@ namespace ClarionCompiler.SyntaxAnalyzer
                     int iElementsNum2 = iElementsNum1 + 1;
                     while (iElementsNum2 < this.m_iElementsNum)
                     {
-                        this.m_arrElements[iElementsNum2].InitParent = (CASTElement)this.m_oName;
+                        this.m_arrElements[iElementsNum2].InitParent = this.m_oName;
                         if (!element.ArgumentsExists)
                             element.Arguments = new CASTExpressionCollection();
-                        element.Arguments.Add((object)(CASTExpression)this.m_arrElements[iElementsNum2]);
-                        this.m_arrElements[iElementsNum2].InitParent = (CASTElement)element;
+                        element.Arguments.Add((CASTExpression)this.m_arrElements[iElementsNum2]);
+                        this.m_arrElements[iElementsNum2].InitParent = element;
                         ++iElementsNum2;
                     }
                     this.m_iElementsNum = iElementsNum1 + 1;
-                    ((CASTRegion)element.Reg).PositionEnd = this.m_iPositionEnd;
-                    ((CASTRegion)element.Reg).LineEnd = this.m_iLineRPAR;
-                    ((CASTRegion)element.Reg).ColumnEnd = this.m_iColumnRPAR;
+                    element.Reg.PositionEnd = this.m_iPositionEnd;
+                    element.Reg.LineEnd = this.m_iLineRPAR;
+                    element.Reg.ColumnEnd = this.m_iColumnRPAR;
                     this.AddComments(element);
                     break;
                 }
@@ -612,9 +612,9 @@ namespace ClarionCompiler.SyntaxAnalyzer
         {
             CASTControlAttribute concat = new CASTControlAttribute();
             concat.Pos = this.m_arrTokensStack[this.m_iStackPos - 1].Pos;
-            ((CASTRegion)concat.Reg).PositionEnd = this.m_iPositionEnd;
-            ((CASTRegion)concat.Reg).LineEnd = this.m_iLineRPAR;
-            ((CASTRegion)concat.Reg).ColumnEnd = this.m_iColumnRPAR;
+            concat.Reg.PositionEnd = this.m_iPositionEnd;
+            concat.Reg.LineEnd = this.m_iLineRPAR;
+            concat.Reg.ColumnEnd = this.m_iColumnRPAR;
             concat.Name = this.m_arrTokensStack[this.m_iStackPos - 1].ID.Name;
             concat.AttrType = this.GetAttributeType(this.m_arrTokensStack[this.m_iStackPos - 1].ID);
             concat.IsOLE = false;
@@ -630,11 +630,11 @@ namespace ClarionCompiler.SyntaxAnalyzer
                         int iElementsNum2 = iElementsNum1 + 1;
                         while (iElementsNum2 < this.m_iElementsNum)
                         {
-                            this.m_arrElements[iElementsNum2].InitParent = (CASTElement)this.m_oName;
+                            this.m_arrElements[iElementsNum2].InitParent = this.m_oName;
                             if (!concat.ArgumentsExists)
                                 concat.Arguments = new CASTExpressionCollection();
-                            concat.Arguments.Add((object)(CASTExpression)this.m_arrElements[iElementsNum2]);
-                            this.m_arrElements[iElementsNum2].InitParent = (CASTElement)concat;
+                            concat.Arguments.Add((CASTExpression)this.m_arrElements[iElementsNum2]);
+                            this.m_arrElements[iElementsNum2].InitParent = concat;
                             ++iElementsNum2;
                         }
                         if (concat.AttrType == EASTAttributeType.FORMAT)
@@ -646,15 +646,15 @@ namespace ClarionCompiler.SyntaxAnalyzer
                             // is recorded as a chunk under its upper-cased ID, and the third
                             // argument gets the same check.
                             if (concat.Arguments[0] is CASTSimpleReferenceExpr && ((CASTSimpleReferenceExpr)concat.Arguments[0]).Name[0] == '?')
-                                this.m_oCU.AddChunk(CLexAnalyzer.GetID(((CASTSimpleReferenceExpr)concat.Arguments[0]).Name).NameUp, ((CASTSimpleReferenceExpr)concat.Arguments[0]).Pos, (CASTNamespace)this.m_oName);
+                                this.m_oCU.AddChunk(CLexAnalyzer.GetID(((CASTSimpleReferenceExpr)concat.Arguments[0]).Name).NameUp, ((CASTSimpleReferenceExpr)concat.Arguments[0]).Pos, this.m_oName);
                             if (concat.Arguments.Count > 2 && concat.Arguments[2] is CASTSimpleReferenceExpr && ((CASTSimpleReferenceExpr)concat.Arguments[2]).Name[0] == '?')
-                                this.m_oCU.AddChunk(CLexAnalyzer.GetID(((CASTSimpleReferenceExpr)concat.Arguments[2]).Name).NameUp, ((CASTSimpleReferenceExpr)concat.Arguments[2]).Pos, (CASTNamespace)this.m_oName);
+                                this.m_oCU.AddChunk(CLexAnalyzer.GetID(((CASTSimpleReferenceExpr)concat.Arguments[2]).Name).NameUp, ((CASTSimpleReferenceExpr)concat.Arguments[2]).Pos, this.m_oName);
                         }
-                        concat.InitParent = (CASTElement)this.m_oName;
+                        concat.InitParent = this.m_oName;
                         if (!element.AttributesExists)
                             element.Attributes = new CASTAttributeCollection();
-                        element.Attributes.Add((object)concat);
-                        concat.InitParent = (CASTElement)element;
+                        element.Attributes.Add(concat);
+                        concat.InitParent = element;
                         element.BodyReg.PositionBody = this.m_iPositionEnd;
                         element.BodyReg.LineBody = this.m_iLineRPAR;
                         element.BodyReg.ColumnBody = this.m_iColumnRPAR;
@@ -674,9 +674,9 @@ namespace ClarionCompiler.SyntaxAnalyzer
         {
             CASTControlAttribute concat = new CASTControlAttribute();
             concat.Pos = this.m_arrTokensStack[this.m_iStackPos - 1].Pos;
-            ((CASTRegion)concat.Reg).PositionEnd = this.m_iPositionEnd;
-            ((CASTRegion)concat.Reg).LineEnd = this.m_iLineRPAR;
-            ((CASTRegion)concat.Reg).ColumnEnd = this.m_iColumnRPAR;
+            concat.Reg.PositionEnd = this.m_iPositionEnd;
+            concat.Reg.LineEnd = this.m_iLineRPAR;
+            concat.Reg.ColumnEnd = this.m_iColumnRPAR;
             concat.Name = this.m_arrTokensStack[this.m_iStackPos - 1].ID.Name;
             concat.AttrType = this.GetAttributeType(this.m_arrTokensStack[this.m_iStackPos - 1].ID);
             concat.IsOLE = false;
@@ -692,11 +692,11 @@ namespace ClarionCompiler.SyntaxAnalyzer
                         int iElementsNum2 = iElementsNum1 + 1;
                         while (iElementsNum2 < this.m_iElementsNum)
                         {
-                            this.m_arrElements[iElementsNum2].InitParent = (CASTElement)this.m_oName;
+                            this.m_arrElements[iElementsNum2].InitParent = this.m_oName;
                             if (!concat.ArgumentsExists)
                                 concat.Arguments = new CASTExpressionCollection();
-                            concat.Arguments.Add((object)(CASTExpression)this.m_arrElements[iElementsNum2]);
-                            this.m_arrElements[iElementsNum2].InitParent = (CASTElement)concat;
+                            concat.Arguments.Add((CASTExpression)this.m_arrElements[iElementsNum2]);
+                            this.m_arrElements[iElementsNum2].InitParent = concat;
                             ++iElementsNum2;
                         }
                         if (concat.AttrType == EASTAttributeType.FORMAT)
@@ -705,19 +705,19 @@ namespace ClarionCompiler.SyntaxAnalyzer
                         {
                             arrElement.AttrUse = true;
                             if (concat.Arguments[0] is CASTSimpleReferenceExpr && ((CASTSimpleReferenceExpr)concat.Arguments[0]).Name[0] == '?')
-                                this.m_oCU.AddChunk(CLexAnalyzer.GetID(((CASTSimpleReferenceExpr)concat.Arguments[0]).Name).NameUp, ((CASTSimpleReferenceExpr)concat.Arguments[0]).Pos, (CASTNamespace)this.m_oName);
+                                this.m_oCU.AddChunk(CLexAnalyzer.GetID(((CASTSimpleReferenceExpr)concat.Arguments[0]).Name).NameUp, ((CASTSimpleReferenceExpr)concat.Arguments[0]).Pos, this.m_oName);
                             if (concat.Arguments.Count > 2 && concat.Arguments[2] is CASTSimpleReferenceExpr && ((CASTSimpleReferenceExpr)concat.Arguments[2]).Name[0] == '?')
-                                this.m_oCU.AddChunk(CLexAnalyzer.GetID(((CASTSimpleReferenceExpr)concat.Arguments[2]).Name).NameUp, ((CASTSimpleReferenceExpr)concat.Arguments[2]).Pos, (CASTNamespace)this.m_oName);
+                                this.m_oCU.AddChunk(CLexAnalyzer.GetID(((CASTSimpleReferenceExpr)concat.Arguments[2]).Name).NameUp, ((CASTSimpleReferenceExpr)concat.Arguments[2]).Pos, this.m_oName);
                         }
-                        concat.InitParent = (CASTElement)this.m_oName;
+                        concat.InitParent = this.m_oName;
                         if (!arrElement.AttributesExists)
                             arrElement.Attributes = new CASTAttributeCollection();
-                        arrElement.Attributes.Add((object)concat);
-                        concat.InitParent = (CASTElement)arrElement;
+                        arrElement.Attributes.Add(concat);
+                        concat.InitParent = arrElement;
                         this.m_iElementsNum = iElementsNum1 + 1;
-                        ((CASTRegion)arrElement.Reg).PositionEnd = this.m_iPositionEnd;
-                        ((CASTRegion)arrElement.Reg).LineEnd = this.m_iLineRPAR;
-                        ((CASTRegion)arrElement.Reg).ColumnEnd = this.m_iColumnRPAR;
+                        arrElement.Reg.PositionEnd = this.m_iPositionEnd;
+                        arrElement.Reg.LineEnd = this.m_iLineRPAR;
+                        arrElement.Reg.ColumnEnd = this.m_iColumnRPAR;
                         this.AddComments(arrElement);
                     }
                     break;

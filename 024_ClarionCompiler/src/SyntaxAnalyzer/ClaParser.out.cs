@@ -322,9 +322,9 @@ namespace ClarionCompiler.SyntaxAnalyzer
                 oClass.BodyReg.PositionBody=m_iPositionEnd;
                 oClass.BodyReg.LineBody=m_iLineRPAR;
                 oClass.BodyReg.ColumnBody=m_iColumnRPAR;
-                ((CASTRegion)oClass.BodyReg).PositionEnd=m_iPositionEnd;
-                ((CASTRegion)oClass.BodyReg).LineEnd=m_iLineRPAR;
-                ((CASTRegion)oClass.BodyReg).ColumnEnd=m_iColumnRPAR;
+                oClass.BodyReg.PositionEnd=m_iPositionEnd;
+                oClass.BodyReg.LineEnd=m_iLineRPAR;
+                oClass.BodyReg.ColumnEnd=m_iColumnRPAR;
             }
             m_oPre.Lex.InProfile=false;
         }
@@ -613,9 +613,9 @@ namespace ClarionCompiler.SyntaxAnalyzer
                     oProcedure.BodyReg.PositionBody=m_iPositionEnd;
                     oProcedure.BodyReg.LineBody=m_iLineEnd;
                     oProcedure.BodyReg.ColumnBody=m_iColumnEnd;
-                    ((CASTRegion)oProcedure.BodyReg).PositionEnd=m_iPositionEnd;
-                    ((CASTRegion)oProcedure.BodyReg).LineEnd=m_iLineEnd;
-                    ((CASTRegion)oProcedure.BodyReg).ColumnEnd=m_iColumnEnd;
+                    oProcedure.BodyReg.PositionEnd=m_iPositionEnd;
+                    oProcedure.BodyReg.LineEnd=m_iLineEnd;
+                    oProcedure.BodyReg.ColumnEnd=m_iColumnEnd;
                     // The parameters are removed from the element stack, leaving the procedure on
                     // top.
                     m_iElementsNum=i+1;
