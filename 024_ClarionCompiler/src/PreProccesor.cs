@@ -500,8 +500,7 @@ namespace ClarionCompiler
 
 					while (oIndices.Count > 0)
 					{
-						int num0 = oIndices.Count;
-						if (num0 == 1)
+						if (oIndices.Count == 1)
 						{
 							if (this.m_arrTokens[oIndices[0]].Kind == LexemEnum._LT_)
 								this.m_arrTokens[oIndices[0]].Kind = LexemEnum.LT;

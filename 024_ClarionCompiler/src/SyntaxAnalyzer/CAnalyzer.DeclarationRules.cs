@@ -128,14 +128,12 @@ namespace ClarionCompiler.SyntaxAnalyzer
 			{
 				CASTWindowContainerDecl cASTWindowContainerDecl = (CASTWindowContainerDecl)cASTElement;
 				int i = this.m_arrStatements[this.m_iStatementsNum - 1] + 1;
-				int num = 0;
 				while (i < this.m_iElementsNum)
 				{
 					this.m_arrElements[i].InitParent = this.m_oName;
 					cASTWindowContainerDecl.AddChild(this.m_arrElements[i]);
 					this.m_arrElements[i].InitParent = cASTWindowContainerDecl;
 					i++;
-					num++;
 				}
 				cASTWindowContainerDecl.BodyReg.PositionEnd = this.m_arrTokensStack[this.m_iStackPos].PositionEnd;
 				cASTWindowContainerDecl.BodyReg.LineEnd = this.m_arrTokensStack[this.m_iStackPos].LineEnd;
@@ -212,14 +210,12 @@ namespace ClarionCompiler.SyntaxAnalyzer
 			{
 				CASTReportContainerDecl cASTReportContainerDecl = (CASTReportContainerDecl)cASTElement;
 				int i = this.m_arrStatements[this.m_iStatementsNum - 1] + 1;
-				int num = 0;
 				while (i < this.m_iElementsNum)
 				{
 					this.m_arrElements[i].InitParent = this.m_oName;
 					cASTReportContainerDecl.AddChild(this.m_arrElements[i]);
 					this.m_arrElements[i].InitParent = cASTReportContainerDecl;
 					i++;
-					num++;
 				}
 				cASTReportContainerDecl.BodyReg.PositionEnd = this.m_arrTokensStack[this.m_iStackPos].PositionEnd;
 				cASTReportContainerDecl.BodyReg.LineEnd = this.m_arrTokensStack[this.m_iStackPos].LineEnd;
@@ -297,7 +293,6 @@ namespace ClarionCompiler.SyntaxAnalyzer
 				bool flag2 = false;
 				CASTViewDecl cASTViewDecl = (CASTViewDecl)cASTElement;
 				int i = this.m_arrStatements[this.m_iStatementsNum - 1] + 1;
-				int num = 0;
 				while (i < this.m_iElementsNum)
 				{
 					if (this.m_arrElements[i] is CASTViewJoinDecl)
@@ -351,7 +346,6 @@ namespace ClarionCompiler.SyntaxAnalyzer
 						}
 					}
 					i++;
-					num++;
 				}
 				cASTViewDecl.BodyReg.PositionEnd = this.m_arrTokensStack[this.m_iStackPos].PositionEnd;
 				cASTViewDecl.BodyReg.LineEnd = this.m_arrTokensStack[this.m_iStackPos].LineEnd;
@@ -411,14 +405,12 @@ namespace ClarionCompiler.SyntaxAnalyzer
 			{
 				CASTEnumDecl cASTEnumDecl = (CASTEnumDecl)cASTElement;
 				int i = this.m_arrStatements[this.m_iStatementsNum - 1] + 1;
-				int num = 0;
 				while (i < this.m_iElementsNum)
 				{
 					this.m_arrElements[i].InitParent = this.m_oName;
 					cASTEnumDecl.AddChild(this.m_arrElements[i]);
 					this.m_arrElements[i].InitParent = cASTEnumDecl;
 					i++;
-					num++;
 				}
 				cASTEnumDecl.BodyReg.PositionEnd = this.m_arrTokensStack[this.m_iStackPos].PositionEnd;
 				cASTEnumDecl.BodyReg.LineEnd = this.m_arrTokensStack[this.m_iStackPos].LineEnd;
@@ -482,14 +474,12 @@ namespace ClarionCompiler.SyntaxAnalyzer
 			{
 				CASTItemizeDecl cASTItemizeDecl = (CASTItemizeDecl)cASTElement;
 				int i = this.m_arrStatements[this.m_iStatementsNum - 1] + 1;
-				int num = 0;
 				while (i < this.m_iElementsNum)
 				{
 					this.m_arrElements[i].InitParent = this.m_oName;
 					cASTItemizeDecl.AddChild(this.m_arrElements[i]);
 					this.m_arrElements[i].InitParent = cASTItemizeDecl;
 					i++;
-					num++;
 				}
 				cASTItemizeDecl.BodyReg.PositionEnd = this.m_arrTokensStack[this.m_iStackPos].PositionEnd;
 				cASTItemizeDecl.BodyReg.LineEnd = this.m_arrTokensStack[this.m_iStackPos].LineEnd;

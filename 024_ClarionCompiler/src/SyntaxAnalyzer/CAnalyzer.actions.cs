@@ -485,15 +485,12 @@ namespace ClarionCompiler.SyntaxAnalyzer
                 return;
             CASTControlContainerDecl element = (CASTControlContainerDecl)this.m_arrElements[this.m_arrStatements[this.m_iStatementsNum - 1]];
             int num1 = this.m_arrStatements[this.m_iStatementsNum - 1] + 1;
-            // num2 counts the adopted children but is never read.
-            int num2 = 0;
             while (num1 < this.m_iElementsNum)
             {
                 this.m_arrElements[num1].InitParent = this.m_oName;
                 element.AddChild(this.m_arrElements[num1]);
                 this.m_arrElements[num1].InitParent = element;
                 ++num1;
-                ++num2;
             }
             element.BodyReg.PositionEnd = this.m_arrTokensStack[this.m_iStackPos].PositionEnd;
             element.BodyReg.LineEnd = this.m_arrTokensStack[this.m_iStackPos].LineEnd;
