@@ -510,21 +510,21 @@ namespace ClarionCompiler
 						}
 						else
 						{
-							int num1 = 0;
+							int iDepth = 0;
 							int iFirstLT = 0;
 							int iPrevCount = oIndices.Count;
 							for (int i=0, n=oIndices.Count; i < n; i++)
 							{
 								if (this.m_arrTokens[oIndices[i]].Kind == LexemEnum._LT_)
 								{
-									if (num1 == 0)
+									if (iDepth == 0)
 										iFirstLT = i;
-									num1++;
+									iDepth++;
 								}
 								else
-									num1--;
+									iDepth--;
 
-								if (num1 < 0)
+								if (iDepth < 0)
 								{
 									this.m_arrTokens[oIndices[i]].Kind = LexemEnum.GT;
 									oIndices.RemoveAt(i);
@@ -532,7 +532,7 @@ namespace ClarionCompiler
 								}
 							}
 
-							if (num1 > 0)
+							if (iDepth > 0)
 							{
 								this.m_arrTokens[oIndices[iFirstLT]].Kind = LexemEnum.LT;
 								oIndices.RemoveAt(iFirstLT);
@@ -550,7 +550,7 @@ namespace ClarionCompiler
 								// Guards against an endless loop: when a pass resolves nothing and
 								// the brackets balance, or no comparison was found, the remaining
 								// brackets are left ambiguous.
-								if ((i == iLast) || (num1 == 0))
+								if ((i == iLast) || (iDepth == 0))
 									oIndices.Clear();
 							}
 						}

@@ -52,7 +52,7 @@ namespace ClarionCompiler.AST
         {
             // Set only on the silent path, so a true return while reporting does not mean every
             // member was bindable.
-            bool flag = false;
+            bool bNotBindable = false;
             // serializable
             this.Serializable = (this.Parent.ClassDecl is CASTGroupDecl) ? this.Parent.ClassDecl.IsSerializable() : true;
             // storeable
@@ -110,12 +110,12 @@ namespace ClarionCompiler.AST
                                 }
                                 else
                                 {
-                                    flag = true;
+                                    bNotBindable = true;
                                 }
                             }
                         }
                     }
-                    // The flags are only ever ANDed, so one failing member clears the group's flag
+                    // The flags are only ever ANDed, so one failing member clears the group's bNotBindable
                     // for good in this pass.
                     this.Serializable = this.Serializable && s;
                     this.IsStoreable = this.IsStoreable && st;
@@ -132,7 +132,7 @@ namespace ClarionCompiler.AST
                     }
                 }
             }
-            return !flag;
+            return !bNotBindable;
         }
 
         /// <summary>

@@ -655,7 +655,7 @@ namespace ClarionCompiler.AST
                 {
                     if (oResult != null && oResult != oNode)
                     {   //two different declarations found - prefer a non-imported or public class, otherwise report ambiguity
-						bool flag = true;
+						bool bAmbiguous = true;
 						if(oResult is CASTClassDecl && oNode is CASTClassDecl)
                         {
 							CASTClassDecl oResultClassDecl = (CASTClassDecl)oResult;
@@ -667,11 +667,11 @@ namespace ClarionCompiler.AST
 							if(oResultClassDecl.Imported && !oNodeClassDecl.Imported)
                             {
 								oResult = oNode;
-								flag = false;
+								bAmbiguous = false;
                             }
 							else if(oNodeClassDecl.Imported && !oResultClassDecl.Imported)
                             {
-								flag = false;
+								bAmbiguous = false;
 								continue;
                             }
 							else if(oNodeClassDecl.Imported && oResultClassDecl.Imported)
@@ -679,16 +679,16 @@ namespace ClarionCompiler.AST
 								if((oResultClassDecl.AccessModifier & EAccessModifier.PUBLIC) == EAccessModifier.PUBLIC)
 								{
 									oResult = oNode;
-									flag = false;
+									bAmbiguous = false;
                                 }
 								else if((oNodeClassDecl.AccessModifier & EAccessModifier.PUBLIC) == EAccessModifier.PUBLIC)
                                 {
-									flag = false;
+									bAmbiguous = false;
                                 }
                             }
                         }
 
-						if (flag)
+						if (bAmbiguous)
 						{
 							CError.Report(ErrorCode.AMBIGUOUS_SYMBOL, oToResolve.Pos, CASTType.GetReportName(name));
 							return null;

@@ -25,20 +25,20 @@ namespace ClarionCompiler.ASTCodeGenerator
         internal static CodeExpression ConvertExpr(CASTType typeTo, CASTExpression oExprFrom, bool bValueAssign)
         {
             CASTType type;
-            object obj2;
+            object oValue;
             string strNameTo;
             // Fold to a constant only when no report data is involved; with the compact option
             // set, argument-taking expressions are never folded and always go through the runtime
             // conversion path.
             if (!oExprFrom.HasReportData && (!CASTCodeGenerator.GetInstance().GetCompOpt().compact || !(oExprFrom is CASTWithArgumentsExpr)))
             {
-                obj2 = oExprFrom.Evaluate();
+                oValue = oExprFrom.Evaluate();
                 strNameTo = GetToTypeNameForEvalCasting(typeTo.InternalType);
                 // NotAValue marks an expression that cannot be evaluated at compile time, and a
                 // null type name means the target type has no typed-constant form.
-                if (obj2 != CASTExpression.NotAValue && strNameTo != null)
+                if (oValue != CASTExpression.NotAValue && strNameTo != null)
                 {
-                    return new CodePrimitiveExpression(RTLSupport.CastObjectToTypedObject(obj2, strNameTo));
+                    return new CodePrimitiveExpression(RTLSupport.CastObjectToTypedObject(oValue, strNameTo));
                 }
             }
             type = oExprFrom.GetExprType();

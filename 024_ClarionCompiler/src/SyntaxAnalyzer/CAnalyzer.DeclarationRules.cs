@@ -287,17 +287,17 @@ namespace ClarionCompiler.SyntaxAnalyzer
 			CASTElement cASTElement = this.m_arrElements[this.m_arrStatements[this.m_iStatementsNum - 1]];
 			if (cASTElement is CASTViewDecl)
 			{
-				// flag limits ERR_FIELDS_INSIDE_JOIN to one report per view. flag2 records that a
+				// bReported limits ERR_FIELDS_INSIDE_JOIN to one report per view. bJoinSeen records that a
 				// JOIN has already been seen.
-				bool flag = false;
-				bool flag2 = false;
+				bool bReported = false;
+				bool bJoinSeen = false;
 				CASTViewDecl cASTViewDecl = (CASTViewDecl)cASTElement;
 				int i = this.m_arrStatements[this.m_iStatementsNum - 1] + 1;
 				while (i < this.m_iElementsNum)
 				{
 					if (this.m_arrElements[i] is CASTViewJoinDecl)
 					{
-						flag2 = true;
+						bJoinSeen = true;
 						this.m_arrElements[i].InitParent = this.m_oName;
 						if (!cASTViewDecl.JoinsExists)
 						{
@@ -311,9 +311,9 @@ namespace ClarionCompiler.SyntaxAnalyzer
 						CASTViewProjDecl cASTViewProjDecl = (CASTViewProjDecl)this.m_arrElements[i];
 						// A PROJECT that follows any JOIN in the same view is reported, and its
 						// fields are still merged.
-						if (flag2 && !flag)
+						if (bJoinSeen && !bReported)
 						{
-							flag = true;
+							bReported = true;
 							CError.Report(ErrorCode.ERR_FIELDS_INSIDE_JOIN, cASTViewProjDecl.Pos);
 						}
 						// An existing Project with no fields is replaced by this projection

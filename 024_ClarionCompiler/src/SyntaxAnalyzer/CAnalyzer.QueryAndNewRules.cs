@@ -59,15 +59,15 @@ namespace ClarionCompiler.SyntaxAnalyzer
         return;
       ASTQuerySelect node = (ASTQuerySelect) this.m_arrElements[this.m_iElementsNum - 1];
       --this.m_iElementsNum;
-      int num = this.m_arrStatements[this.m_iStatementsNum - 1] + 1;
-      if (this.m_arrElements[num] is CASTType)
-        ++num;
-      for (int index = num; index < this.m_iElementsNum; ++index)
+      int iFirstClause = this.m_arrStatements[this.m_iStatementsNum - 1] + 1;
+      if (this.m_arrElements[iFirstClause] is CASTType)
+        ++iFirstClause;
+      for (int index = iFirstClause; index < this.m_iElementsNum; ++index)
       {
         if (this.m_arrElements[index] is ASTQueryClause)
           node.BodyClauses.Add((ASTQueryClause) this.m_arrElements[index]);
       }
-      this.m_iElementsNum = num;
+      this.m_iElementsNum = iFirstClause;
       this.AddObject(node);
     }
 

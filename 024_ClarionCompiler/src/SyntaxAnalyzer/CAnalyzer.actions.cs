@@ -17,25 +17,25 @@ namespace ClarionCompiler.SyntaxAnalyzer
             // nothing.
             if (this.m_iStatementsNum <= 1)
                 return;
-            // obj1 is the newest element, the expression after TO, so it becomes the upper bound.
-            // obj2, the one before it, becomes the lower bound (TestExpr).
-            CASTElement obj1 = this.m_arrElements[this.m_iElementsNum - 1];
-            CASTElement obj2 = this.m_arrElements[this.m_iElementsNum - 2];
+            // toExpr is the newest element, the expression after TO, so it becomes the upper bound.
+            // testExpr, the one before it, becomes the lower bound (TestExpr).
+            CASTElement toExpr = this.m_arrElements[this.m_iElementsNum - 1];
+            CASTElement testExpr = this.m_arrElements[this.m_iElementsNum - 2];
             // It only acts when the token just below the top is TO. Any other shape is left for
             // other actions.
-            if (!(obj1 is CASTExpression) || !(obj2 is CASTExpression) || this.m_arrTokensStack[this.m_iStackPos - 1].Kind != LexemEnum.TO)
+            if (!(toExpr is CASTExpression) || !(testExpr is CASTExpression) || this.m_arrTokensStack[this.m_iStackPos - 1].Kind != LexemEnum.TO)
                 return;
             CASTElement castElement;
             // The keyword sits three tokens down: OF/OROF, then the first expression, then TO.
             if (this.m_arrTokensStack[this.m_iStackPos - 3].Kind == LexemEnum.OF)
             {
-                CASTOfClause concat = new CASTOfClause();
-                concat.Pos = this.m_arrTokensStack[this.m_iStackPos - 3].Pos;
-                obj1.InitParent = concat;
-                concat.ToExpr = (CASTExpression)obj1;
-                obj2.InitParent = concat;
-                concat.TestExpr = (CASTExpression)obj2;
-                castElement = concat;
+                CASTOfClause ofClause = new CASTOfClause();
+                ofClause.Pos = this.m_arrTokensStack[this.m_iStackPos - 3].Pos;
+                toExpr.InitParent = ofClause;
+                ofClause.ToExpr = (CASTExpression)toExpr;
+                testExpr.InitParent = ofClause;
+                ofClause.TestExpr = (CASTExpression)testExpr;
+                castElement = ofClause;
             }
             else
             {
@@ -43,13 +43,13 @@ namespace ClarionCompiler.SyntaxAnalyzer
                 // element stack stays untouched.
                 if (this.m_arrTokensStack[this.m_iStackPos - 3].Kind != LexemEnum.OROF)
                     return;
-                CASTOrOfClause concat = new CASTOrOfClause();
-                concat.Pos = this.m_arrTokensStack[this.m_iStackPos - 3].Pos;
-                obj1.InitParent = concat;
-                concat.ToExpr = (CASTExpression)obj1;
-                obj2.InitParent = concat;
-                concat.TestExpr = (CASTExpression)obj2;
-                castElement = concat;
+                CASTOrOfClause orOfClause = new CASTOrOfClause();
+                orOfClause.Pos = this.m_arrTokensStack[this.m_iStackPos - 3].Pos;
+                toExpr.InitParent = orOfClause;
+                orOfClause.ToExpr = (CASTExpression)toExpr;
+                testExpr.InitParent = orOfClause;
+                orOfClause.TestExpr = (CASTExpression)testExpr;
+                castElement = orOfClause;
             }
             // The region runs from the OF/OROF keyword to the parser's current end position.
             castElement.Reg = this.m_arrTokensStack[this.m_iStackPos - 3].Reg(this.m_iPositionEnd, this.m_iLineEnd, this.m_iColumnEnd);
@@ -88,15 +88,15 @@ namespace ClarionCompiler.SyntaxAnalyzer
         {
             if (this.m_iStatementsNum <= 1)
                 return;
-            // element1 is the innermost open statement and element2 is the top of the element
+            // openStmt is the innermost open statement and topElement is the top of the element
             // stack. Both must have the expected kinds, or nothing changes.
-            CASTElement element1 = this.m_arrElements[this.m_arrStatements[this.m_iStatementsNum - 1]];
-            CASTElement element2 = this.m_arrElements[this.m_iElementsNum - 1];
-            if (!(element1 is CASTExecuteStmt) || !(element2 is CASTStatement))
+            CASTElement openStmt = this.m_arrElements[this.m_arrStatements[this.m_iStatementsNum - 1]];
+            CASTElement topElement = this.m_arrElements[this.m_iElementsNum - 1];
+            if (!(openStmt is CASTExecuteStmt) || !(topElement is CASTStatement))
                 return;
-            CASTExecuteStmt castExecuteStmt = (CASTExecuteStmt)element1;
-            element2.InitParent = castExecuteStmt;
-            castExecuteStmt.DefaultStatement = (CASTStatement)element2;
+            CASTExecuteStmt castExecuteStmt = (CASTExecuteStmt)openStmt;
+            topElement.InitParent = castExecuteStmt;
+            castExecuteStmt.DefaultStatement = (CASTStatement)topElement;
             castExecuteStmt.Reg.PositionEnd = this.m_arrTokensStack[this.m_iStackPos].PositionEnd;
             castExecuteStmt.Reg.LineEnd = this.m_arrTokensStack[this.m_iStackPos].LineEnd;
             castExecuteStmt.Reg.ColumnEnd = this.m_arrTokensStack[this.m_iStackPos].ColumnEnd;
@@ -117,11 +117,11 @@ namespace ClarionCompiler.SyntaxAnalyzer
             CASTExecuteStmt element = new CASTExecuteStmt();
             // The cast throws if the top element is not an expression. The grammar is expected to
             // guarantee one is there.
-            CASTExpression arrElement = (CASTExpression)this.m_arrElements[this.m_iElementsNum - 1];
+            CASTExpression indexExpr = (CASTExpression)this.m_arrElements[this.m_iElementsNum - 1];
             // The region runs from the EXECUTE keyword to the token after it.
             element.Reg = this.m_arrTokensStack[this.m_iStackPos - 2].Reg(this.m_arrTokensStack[this.m_iStackPos - 1]);
-            element.StatementIndex = arrElement;
-            arrElement.InitParent = element;
+            element.StatementIndex = indexExpr;
+            indexExpr.InitParent = element;
             // The index expression is popped, so the new statement takes its slot and opens a
             // frame.
             --this.m_iElementsNum;
@@ -154,14 +154,14 @@ namespace ClarionCompiler.SyntaxAnalyzer
         /// </summary>
         public void loophd2()
         {
-            CASTElement arrElement1 = this.m_arrElements[this.m_arrStatements[this.m_iStatementsNum - 1]];
-            CASTElement arrElement2 = this.m_arrElements[this.m_iElementsNum - 1];
-            if (!(arrElement2 is CASTExpression) || !(arrElement1 is CASTLoopStmt))
+            CASTElement openStmt = this.m_arrElements[this.m_arrStatements[this.m_iStatementsNum - 1]];
+            CASTElement topElement = this.m_arrElements[this.m_iElementsNum - 1];
+            if (!(topElement is CASTExpression) || !(openStmt is CASTLoopStmt))
                 return;
-            CASTLoopStmt castLoopStmt = (CASTLoopStmt)arrElement1;
-            CASTExpression arrElement3 = (CASTExpression)arrElement2;
-            arrElement3.InitParent = castLoopStmt;
-            castLoopStmt.Times = arrElement3;
+            CASTLoopStmt castLoopStmt = (CASTLoopStmt)openStmt;
+            CASTExpression timesExpr = (CASTExpression)topElement;
+            timesExpr.InitParent = castLoopStmt;
+            castLoopStmt.Times = timesExpr;
             castLoopStmt.Reg.PositionEnd = this.m_arrTokensStack[this.m_iStackPos].PositionEnd;
             castLoopStmt.Reg.LineEnd = this.m_arrTokensStack[this.m_iStackPos].LineEnd;
             castLoopStmt.Reg.ColumnEnd = this.m_arrTokensStack[this.m_iStackPos].ColumnEnd;
@@ -174,28 +174,28 @@ namespace ClarionCompiler.SyntaxAnalyzer
         /// </summary>
         public void loophd3()
         {
-            CASTElement element1 = this.m_arrElements[this.m_arrStatements[this.m_iStatementsNum - 1]];
-            CASTElement element2 = this.m_arrElements[this.m_iElementsNum - 1];
-            CASTElement element3 = this.m_arrElements[this.m_iElementsNum - 2];
-            CASTElement element4 = this.m_arrElements[this.m_iElementsNum - 3];
-            if (!(element2 is CASTExpression) || !(element3 is CASTExpression) || !(element4 is CASTExpression) || !(element1 is CASTLoopStmt))
+            CASTElement openStmt = this.m_arrElements[this.m_arrStatements[this.m_iStatementsNum - 1]];
+            CASTElement topElement = this.m_arrElements[this.m_iElementsNum - 1];
+            CASTElement startElement = this.m_arrElements[this.m_iElementsNum - 2];
+            CASTElement counterElement = this.m_arrElements[this.m_iElementsNum - 3];
+            if (!(topElement is CASTExpression) || !(startElement is CASTExpression) || !(counterElement is CASTExpression) || !(openStmt is CASTLoopStmt))
                 return;
-            CASTLoopStmt castLoopStmt = (CASTLoopStmt)element1;
-            CASTExpression expr2 = (CASTExpression)element3;
-            CASTExpression expr3 = (CASTExpression)element4;
+            CASTLoopStmt castLoopStmt = (CASTLoopStmt)openStmt;
+            CASTExpression startExpr = (CASTExpression)startElement;
+            CASTExpression counterExpr = (CASTExpression)counterElement;
             // The counter initialisation is built as a plain assignment "var = start" and stored
             // as the loop's InitStatement.
-            CASTAssignStmt concat = new CASTAssignStmt(expr3, EASTAssignType.Assign, expr2);
+            CASTAssignStmt initStmt = new CASTAssignStmt(counterExpr, EASTAssignType.Assign, startExpr);
             // The assignment's region runs from the variable to the current end, not just to the
             // start value.
-            concat.Reg = new CASTRegion(expr3.Pos, this.m_iPositionEnd, this.m_iLineEnd, this.m_iColumnEnd);
-            concat.InitParent = castLoopStmt;
-            castLoopStmt.InitStatement = concat;
-            castLoopStmt.Limit = (CASTExpression)element2;
-            castLoopStmt.Reg.PositionEnd = element2.Reg.PositionEnd;
-            castLoopStmt.Reg.LineEnd = element2.Reg.LineEnd;
-            castLoopStmt.Reg.ColumnEnd = element2.Reg.ColumnEnd;
-            element2.InitParent = castLoopStmt;
+            initStmt.Reg = new CASTRegion(counterExpr.Pos, this.m_iPositionEnd, this.m_iLineEnd, this.m_iColumnEnd);
+            initStmt.InitParent = castLoopStmt;
+            castLoopStmt.InitStatement = initStmt;
+            castLoopStmt.Limit = (CASTExpression)topElement;
+            castLoopStmt.Reg.PositionEnd = topElement.Reg.PositionEnd;
+            castLoopStmt.Reg.LineEnd = topElement.Reg.LineEnd;
+            castLoopStmt.Reg.ColumnEnd = topElement.Reg.ColumnEnd;
+            topElement.InitParent = castLoopStmt;
             // All three expressions are popped. They are reachable from then on through the loop
             // node.
             this.m_iElementsNum -= 3;
@@ -214,15 +214,15 @@ namespace ClarionCompiler.SyntaxAnalyzer
             CASTLoopStmt castLoopStmt = (CASTLoopStmt)element;
             // The cast throws if the top element is not an expression. Only the statement kind is
             // checked above.
-            CASTUnaryOperatorExpr concat = new CASTUnaryOperatorExpr((CASTExpression)this.m_arrElements[this.m_iElementsNum - 1], EASTUnaryOperatorType.Not);
+            CASTUnaryOperatorExpr notExpr = new CASTUnaryOperatorExpr((CASTExpression)this.m_arrElements[this.m_iElementsNum - 1], EASTUnaryOperatorType.Not);
             // The NOT node's position is set to the token below the top, not to the condition's
             // own start.
-            concat.Pos = this.m_arrTokensStack[this.m_iStackPos - 1].Pos;
-            concat.InitParent = castLoopStmt;
-            castLoopStmt.PreWhileExpr = concat;
-            castLoopStmt.Reg.PositionEnd = concat.Reg.PositionEnd;
-            castLoopStmt.Reg.LineEnd = concat.Reg.LineEnd;
-            castLoopStmt.Reg.ColumnEnd = concat.Reg.ColumnEnd;
+            notExpr.Pos = this.m_arrTokensStack[this.m_iStackPos - 1].Pos;
+            notExpr.InitParent = castLoopStmt;
+            castLoopStmt.PreWhileExpr = notExpr;
+            castLoopStmt.Reg.PositionEnd = notExpr.Reg.PositionEnd;
+            castLoopStmt.Reg.LineEnd = notExpr.Reg.LineEnd;
+            castLoopStmt.Reg.ColumnEnd = notExpr.Reg.ColumnEnd;
             --this.m_iElementsNum;
         }
 
@@ -232,16 +232,16 @@ namespace ClarionCompiler.SyntaxAnalyzer
         /// </summary>
         public void loophd5()
         {
-            CASTElement element1 = this.m_arrElements[this.m_arrStatements[this.m_iStatementsNum - 1]];
-            CASTElement element2 = this.m_arrElements[this.m_iElementsNum - 1];
-            if (!(element1 is CASTLoopStmt) || !(element2 is CASTExpression))
+            CASTElement openStmt = this.m_arrElements[this.m_arrStatements[this.m_iStatementsNum - 1]];
+            CASTElement topElement = this.m_arrElements[this.m_iElementsNum - 1];
+            if (!(openStmt is CASTLoopStmt) || !(topElement is CASTExpression))
                 return;
-            CASTLoopStmt castLoopStmt = (CASTLoopStmt)element1;
-            element2.InitParent = castLoopStmt;
-            castLoopStmt.PreWhileExpr = (CASTExpression)element2;
-            castLoopStmt.Reg.PositionEnd = element2.Reg.PositionEnd;
-            castLoopStmt.Reg.LineEnd = element2.Reg.LineEnd;
-            castLoopStmt.Reg.ColumnEnd = element2.Reg.ColumnEnd;
+            CASTLoopStmt castLoopStmt = (CASTLoopStmt)openStmt;
+            topElement.InitParent = castLoopStmt;
+            castLoopStmt.PreWhileExpr = (CASTExpression)topElement;
+            castLoopStmt.Reg.PositionEnd = topElement.Reg.PositionEnd;
+            castLoopStmt.Reg.LineEnd = topElement.Reg.LineEnd;
+            castLoopStmt.Reg.ColumnEnd = topElement.Reg.ColumnEnd;
             --this.m_iElementsNum;
         }
 
@@ -254,12 +254,12 @@ namespace ClarionCompiler.SyntaxAnalyzer
             if (!(this.m_arrElements[this.m_arrStatements[this.m_iStatementsNum - 1]] is CASTLoopStmt))
                 return;
             CASTLoopStmt element = (CASTLoopStmt)this.m_arrElements[this.m_arrStatements[this.m_iStatementsNum - 1]];
-            CASTExpression arrElement = (CASTExpression)this.m_arrElements[this.m_iElementsNum - 1];
-            arrElement.InitParent = element;
-            element.Step = arrElement;
-            element.Reg.PositionEnd = arrElement.Reg.PositionEnd;
-            element.Reg.LineEnd = arrElement.Reg.LineEnd;
-            element.Reg.ColumnEnd = arrElement.Reg.ColumnEnd;
+            CASTExpression stepExpr = (CASTExpression)this.m_arrElements[this.m_iElementsNum - 1];
+            stepExpr.InitParent = element;
+            element.Step = stepExpr;
+            element.Reg.PositionEnd = stepExpr.Reg.PositionEnd;
+            element.Reg.LineEnd = stepExpr.Reg.LineEnd;
+            element.Reg.ColumnEnd = stepExpr.Reg.ColumnEnd;
             --this.m_iElementsNum;
         }
 
@@ -311,13 +311,13 @@ namespace ClarionCompiler.SyntaxAnalyzer
                 return;
             CASTTryCatchFinallyStmt castTryCatchFinallyStmt = (CASTTryCatchFinallyStmt)this.m_arrElements[this.m_iElementsNum - 1];
             CASTType type = new CASTType(CASTType.m_strCException, this.m_arrTokensStack[this.m_iStackPos].Pos);
-            CASTParameterDecl concat = new CASTParameterDecl(type);
+            CASTParameterDecl exceptionParam = new CASTParameterDecl(type);
             CASTCatchClause castCatchClause = new CASTCatchClause(this.m_arrTokensStack[this.m_iStackPos].Reg(this.m_arrTokensStack[this.m_iStackPos]));
-            type.InitParent = concat;
+            type.InitParent = exceptionParam;
             castCatchClause.InitParent = castTryCatchFinallyStmt;
-            castCatchClause.Exception = concat;
-            concat.Pos = this.m_arrTokensStack[this.m_iStackPos].Pos;
-            concat.InitParent = castCatchClause;
+            castCatchClause.Exception = exceptionParam;
+            exceptionParam.Pos = this.m_arrTokensStack[this.m_iStackPos].Pos;
+            exceptionParam.InitParent = castCatchClause;
             if (!castTryCatchFinallyStmt.CatchClausesExists)
                 castTryCatchFinallyStmt.CatchClauses = new CASTCatchClauseCollection();
             castTryCatchFinallyStmt.CatchClauses.Add(castCatchClause);
@@ -448,25 +448,25 @@ namespace ClarionCompiler.SyntaxAnalyzer
             // built.
             if (element.OriginalName.Contains("__CLN__"))
                 CError.Report(ErrorCode.CLEF_RESERVED_WORD, element.Pos, new string[1] { element.OriginalName });
-            int num1;
+            int iBase;
             // Scans down to the last element that starts at or before the REPORT keyword. Every
             // element above it is taken as a report argument, in order.
-            for (num1 = this.m_iElementsNum - 1; num1 > -1; --num1)
+            for (iBase = this.m_iElementsNum - 1; iBase > -1; --iBase)
             {
-                if (this.m_arrElements[num1].Pos.Index <= this.m_arrTokensStack[this.m_iStackPos - 1].Index)
+                if (this.m_arrElements[iBase].Pos.Index <= this.m_arrTokensStack[this.m_iStackPos - 1].Index)
                 {
-                    int num2 = num1 + 1;
-                    while (num2 < this.m_iElementsNum)
+                    int iArg = iBase + 1;
+                    while (iArg < this.m_iElementsNum)
                     {
-                        this.m_arrElements[num2].InitParent = this.m_oName;
+                        this.m_arrElements[iArg].InitParent = this.m_oName;
                         if (!element.ArgumentsExists)
                             element.Arguments = new CASTExpressionCollection();
                         // The cast throws if a collected element is not an expression.
-                        element.Arguments.Add((CASTExpression)this.m_arrElements[num2]);
-                        this.m_arrElements[num2].InitParent = element;
-                        ++num2;
+                        element.Arguments.Add((CASTExpression)this.m_arrElements[iArg]);
+                        this.m_arrElements[iArg].InitParent = element;
+                        ++iArg;
                     }
-                    this.m_iElementsNum = num1 + 1;
+                    this.m_iElementsNum = iBase + 1;
                     break;
                 }
             }
@@ -484,13 +484,13 @@ namespace ClarionCompiler.SyntaxAnalyzer
             if (this.m_iStatementsNum <= 1 || !(this.m_arrElements[this.m_arrStatements[this.m_iStatementsNum - 1]] is CASTControlContainerDecl))
                 return;
             CASTControlContainerDecl element = (CASTControlContainerDecl)this.m_arrElements[this.m_arrStatements[this.m_iStatementsNum - 1]];
-            int num1 = this.m_arrStatements[this.m_iStatementsNum - 1] + 1;
-            while (num1 < this.m_iElementsNum)
+            int iChild = this.m_arrStatements[this.m_iStatementsNum - 1] + 1;
+            while (iChild < this.m_iElementsNum)
             {
-                this.m_arrElements[num1].InitParent = this.m_oName;
-                element.AddChild(this.m_arrElements[num1]);
-                this.m_arrElements[num1].InitParent = element;
-                ++num1;
+                this.m_arrElements[iChild].InitParent = this.m_oName;
+                element.AddChild(this.m_arrElements[iChild]);
+                this.m_arrElements[iChild].InitParent = element;
+                ++iChild;
             }
             element.BodyReg.PositionEnd = this.m_arrTokensStack[this.m_iStackPos].PositionEnd;
             element.BodyReg.LineEnd = this.m_arrTokensStack[this.m_iStackPos].LineEnd;
@@ -607,14 +607,14 @@ namespace ClarionCompiler.SyntaxAnalyzer
         /// </summary>
         public void dataattr1()
         {
-            CASTControlAttribute concat = new CASTControlAttribute();
-            concat.Pos = this.m_arrTokensStack[this.m_iStackPos - 1].Pos;
-            concat.Reg.PositionEnd = this.m_iPositionEnd;
-            concat.Reg.LineEnd = this.m_iLineRPAR;
-            concat.Reg.ColumnEnd = this.m_iColumnRPAR;
-            concat.Name = this.m_arrTokensStack[this.m_iStackPos - 1].ID.Name;
-            concat.AttrType = this.GetAttributeType(this.m_arrTokensStack[this.m_iStackPos - 1].ID);
-            concat.IsOLE = false;
+            CASTControlAttribute attr = new CASTControlAttribute();
+            attr.Pos = this.m_arrTokensStack[this.m_iStackPos - 1].Pos;
+            attr.Reg.PositionEnd = this.m_iPositionEnd;
+            attr.Reg.LineEnd = this.m_iLineRPAR;
+            attr.Reg.ColumnEnd = this.m_iColumnRPAR;
+            attr.Name = this.m_arrTokensStack[this.m_iStackPos - 1].ID.Name;
+            attr.AttrType = this.GetAttributeType(this.m_arrTokensStack[this.m_iStackPos - 1].ID);
+            attr.IsOLE = false;
             for (int iElementsNum1 = this.m_iElementsNum - 1; iElementsNum1 > -1; --iElementsNum1)
             {
                 // Only the first element at or before the attribute name is checked. If it is not
@@ -628,30 +628,30 @@ namespace ClarionCompiler.SyntaxAnalyzer
                         while (iElementsNum2 < this.m_iElementsNum)
                         {
                             this.m_arrElements[iElementsNum2].InitParent = this.m_oName;
-                            if (!concat.ArgumentsExists)
-                                concat.Arguments = new CASTExpressionCollection();
-                            concat.Arguments.Add((CASTExpression)this.m_arrElements[iElementsNum2]);
-                            this.m_arrElements[iElementsNum2].InitParent = concat;
+                            if (!attr.ArgumentsExists)
+                                attr.Arguments = new CASTExpressionCollection();
+                            attr.Arguments.Add((CASTExpression)this.m_arrElements[iElementsNum2]);
+                            this.m_arrElements[iElementsNum2].InitParent = attr;
                             ++iElementsNum2;
                         }
-                        if (concat.AttrType == EASTAttributeType.FORMAT)
+                        if (attr.AttrType == EASTAttributeType.FORMAT)
                             element.AttrFormat = true;
-                        else if (concat.AttrType == EASTAttributeType.USE && concat.ArgumentsExists)
+                        else if (attr.AttrType == EASTAttributeType.USE && attr.ArgumentsExists)
                         {
                             element.AttrUse = true;
                             // A USE argument whose name starts with '?' is a control reference. It
                             // is recorded as a chunk under its upper-cased ID, and the third
                             // argument gets the same check.
-                            if (concat.Arguments[0] is CASTSimpleReferenceExpr && ((CASTSimpleReferenceExpr)concat.Arguments[0]).Name[0] == '?')
-                                this.m_oCU.AddChunk(CLexAnalyzer.GetID(((CASTSimpleReferenceExpr)concat.Arguments[0]).Name).NameUp, ((CASTSimpleReferenceExpr)concat.Arguments[0]).Pos, this.m_oName);
-                            if (concat.Arguments.Count > 2 && concat.Arguments[2] is CASTSimpleReferenceExpr && ((CASTSimpleReferenceExpr)concat.Arguments[2]).Name[0] == '?')
-                                this.m_oCU.AddChunk(CLexAnalyzer.GetID(((CASTSimpleReferenceExpr)concat.Arguments[2]).Name).NameUp, ((CASTSimpleReferenceExpr)concat.Arguments[2]).Pos, this.m_oName);
+                            if (attr.Arguments[0] is CASTSimpleReferenceExpr && ((CASTSimpleReferenceExpr)attr.Arguments[0]).Name[0] == '?')
+                                this.m_oCU.AddChunk(CLexAnalyzer.GetID(((CASTSimpleReferenceExpr)attr.Arguments[0]).Name).NameUp, ((CASTSimpleReferenceExpr)attr.Arguments[0]).Pos, this.m_oName);
+                            if (attr.Arguments.Count > 2 && attr.Arguments[2] is CASTSimpleReferenceExpr && ((CASTSimpleReferenceExpr)attr.Arguments[2]).Name[0] == '?')
+                                this.m_oCU.AddChunk(CLexAnalyzer.GetID(((CASTSimpleReferenceExpr)attr.Arguments[2]).Name).NameUp, ((CASTSimpleReferenceExpr)attr.Arguments[2]).Pos, this.m_oName);
                         }
-                        concat.InitParent = this.m_oName;
+                        attr.InitParent = this.m_oName;
                         if (!element.AttributesExists)
                             element.Attributes = new CASTAttributeCollection();
-                        element.Attributes.Add(concat);
-                        concat.InitParent = element;
+                        element.Attributes.Add(attr);
+                        attr.InitParent = element;
                         element.BodyReg.PositionBody = this.m_iPositionEnd;
                         element.BodyReg.LineBody = this.m_iLineRPAR;
                         element.BodyReg.ColumnBody = this.m_iColumnRPAR;
@@ -669,14 +669,14 @@ namespace ClarionCompiler.SyntaxAnalyzer
         /// </summary>
         public void dataattr2()
         {
-            CASTControlAttribute concat = new CASTControlAttribute();
-            concat.Pos = this.m_arrTokensStack[this.m_iStackPos - 1].Pos;
-            concat.Reg.PositionEnd = this.m_iPositionEnd;
-            concat.Reg.LineEnd = this.m_iLineRPAR;
-            concat.Reg.ColumnEnd = this.m_iColumnRPAR;
-            concat.Name = this.m_arrTokensStack[this.m_iStackPos - 1].ID.Name;
-            concat.AttrType = this.GetAttributeType(this.m_arrTokensStack[this.m_iStackPos - 1].ID);
-            concat.IsOLE = false;
+            CASTControlAttribute attr = new CASTControlAttribute();
+            attr.Pos = this.m_arrTokensStack[this.m_iStackPos - 1].Pos;
+            attr.Reg.PositionEnd = this.m_iPositionEnd;
+            attr.Reg.LineEnd = this.m_iLineRPAR;
+            attr.Reg.ColumnEnd = this.m_iColumnRPAR;
+            attr.Name = this.m_arrTokensStack[this.m_iStackPos - 1].ID.Name;
+            attr.AttrType = this.GetAttributeType(this.m_arrTokensStack[this.m_iStackPos - 1].ID);
+            attr.IsOLE = false;
             for (int iElementsNum1 = this.m_iElementsNum - 1; iElementsNum1 > -1; --iElementsNum1)
             {
                 if (this.m_arrElements[iElementsNum1].Pos.Index <= this.m_arrTokensStack[this.m_iStackPos - 1].Index)
@@ -685,37 +685,37 @@ namespace ClarionCompiler.SyntaxAnalyzer
                     // nothing is popped.
                     if (this.m_arrElements[iElementsNum1] is CASTControlDecl)
                     {
-                        CASTControlDecl arrElement = (CASTControlDecl)this.m_arrElements[iElementsNum1];
+                        CASTControlDecl control = (CASTControlDecl)this.m_arrElements[iElementsNum1];
                         int iElementsNum2 = iElementsNum1 + 1;
                         while (iElementsNum2 < this.m_iElementsNum)
                         {
                             this.m_arrElements[iElementsNum2].InitParent = this.m_oName;
-                            if (!concat.ArgumentsExists)
-                                concat.Arguments = new CASTExpressionCollection();
-                            concat.Arguments.Add((CASTExpression)this.m_arrElements[iElementsNum2]);
-                            this.m_arrElements[iElementsNum2].InitParent = concat;
+                            if (!attr.ArgumentsExists)
+                                attr.Arguments = new CASTExpressionCollection();
+                            attr.Arguments.Add((CASTExpression)this.m_arrElements[iElementsNum2]);
+                            this.m_arrElements[iElementsNum2].InitParent = attr;
                             ++iElementsNum2;
                         }
-                        if (concat.AttrType == EASTAttributeType.FORMAT)
-                            arrElement.AttrFormat = true;
-                        else if (concat.AttrType == EASTAttributeType.USE && concat.ArgumentsExists)
+                        if (attr.AttrType == EASTAttributeType.FORMAT)
+                            control.AttrFormat = true;
+                        else if (attr.AttrType == EASTAttributeType.USE && attr.ArgumentsExists)
                         {
-                            arrElement.AttrUse = true;
-                            if (concat.Arguments[0] is CASTSimpleReferenceExpr && ((CASTSimpleReferenceExpr)concat.Arguments[0]).Name[0] == '?')
-                                this.m_oCU.AddChunk(CLexAnalyzer.GetID(((CASTSimpleReferenceExpr)concat.Arguments[0]).Name).NameUp, ((CASTSimpleReferenceExpr)concat.Arguments[0]).Pos, this.m_oName);
-                            if (concat.Arguments.Count > 2 && concat.Arguments[2] is CASTSimpleReferenceExpr && ((CASTSimpleReferenceExpr)concat.Arguments[2]).Name[0] == '?')
-                                this.m_oCU.AddChunk(CLexAnalyzer.GetID(((CASTSimpleReferenceExpr)concat.Arguments[2]).Name).NameUp, ((CASTSimpleReferenceExpr)concat.Arguments[2]).Pos, this.m_oName);
+                            control.AttrUse = true;
+                            if (attr.Arguments[0] is CASTSimpleReferenceExpr && ((CASTSimpleReferenceExpr)attr.Arguments[0]).Name[0] == '?')
+                                this.m_oCU.AddChunk(CLexAnalyzer.GetID(((CASTSimpleReferenceExpr)attr.Arguments[0]).Name).NameUp, ((CASTSimpleReferenceExpr)attr.Arguments[0]).Pos, this.m_oName);
+                            if (attr.Arguments.Count > 2 && attr.Arguments[2] is CASTSimpleReferenceExpr && ((CASTSimpleReferenceExpr)attr.Arguments[2]).Name[0] == '?')
+                                this.m_oCU.AddChunk(CLexAnalyzer.GetID(((CASTSimpleReferenceExpr)attr.Arguments[2]).Name).NameUp, ((CASTSimpleReferenceExpr)attr.Arguments[2]).Pos, this.m_oName);
                         }
-                        concat.InitParent = this.m_oName;
-                        if (!arrElement.AttributesExists)
-                            arrElement.Attributes = new CASTAttributeCollection();
-                        arrElement.Attributes.Add(concat);
-                        concat.InitParent = arrElement;
+                        attr.InitParent = this.m_oName;
+                        if (!control.AttributesExists)
+                            control.Attributes = new CASTAttributeCollection();
+                        control.Attributes.Add(attr);
+                        attr.InitParent = control;
                         this.m_iElementsNum = iElementsNum1 + 1;
-                        arrElement.Reg.PositionEnd = this.m_iPositionEnd;
-                        arrElement.Reg.LineEnd = this.m_iLineRPAR;
-                        arrElement.Reg.ColumnEnd = this.m_iColumnRPAR;
-                        this.AddComments(arrElement);
+                        control.Reg.PositionEnd = this.m_iPositionEnd;
+                        control.Reg.LineEnd = this.m_iLineRPAR;
+                        control.Reg.ColumnEnd = this.m_iColumnRPAR;
+                        this.AddComments(control);
                     }
                     break;
                 }

@@ -253,7 +253,7 @@ namespace ClarionCompiler.SyntaxAnalyzer
         /// </summary>
         public static bool FindProgram(ArrayList files, string[] sources, ClarionCompiler.AST.CASTCompileUnit oCU, Hashtable htFiles, Hashtable htIncludePaths, string[] arrIncDirs, object oRedFile, Type oRedType, int iIndex)
         {
-            bool flag = false;
+            bool bFound = false;
             PreProccesor preProccesor;
             preProccesor = new PreProccesor(oCU, null, htFiles, htIncludePaths, null, null, null, false);
             Clarion.CError.Initialize();
@@ -272,7 +272,7 @@ namespace ClarionCompiler.SyntaxAnalyzer
                             files[i] = files[0];
                             files[0] = str;
                         }
-                        flag = true;
+                        bFound = true;
                         break;
                     }
                 }
@@ -289,17 +289,17 @@ namespace ClarionCompiler.SyntaxAnalyzer
                     {
                         if (j > 0)
                         {
-                            string str2 = sources[j];
+                            string strSource = sources[j];
                             sources[j] = sources[0];
-                            sources[0] = str2;
+                            sources[0] = strSource;
                         }
-                        flag = true;
+                        bFound = true;
                         break;
                     }
                 }
             }
             Clarion.CError.SkipErrors(false);
-            return flag;
+            return bFound;
         }
 
         public bool FileIsIncluded(ClarionCompiler.AST.CASTModule curModule, string fullFileName)
@@ -424,12 +424,12 @@ namespace ClarionCompiler.SyntaxAnalyzer
             // until empty rather than iterated once.
             while (this.LinkedFiles.Count > 0)
             {
-                string str4 = (string) this.LinkedFiles[0];
-                string nameUp = CLexAnalyzer.GetID(Path.GetFullPath(str4)).NameUp;
+                string strLinkedFile = (string) this.LinkedFiles[0];
+                string nameUp = CLexAnalyzer.GetID(Path.GetFullPath(strLinkedFile)).NameUp;
                 if (!hashtable.ContainsKey(nameUp))
                 {
                     hashtable[nameUp] = string.Empty;
-                    this.Initialize(str4, null, ((ClarionCompiler.AST.CASTModule) this.m_oCU.Modules[0]).Equates, ((ClarionCompiler.AST.CASTModule) this.m_oCU.Modules[0]).LastIndex, null, ECompileMode.NORMAL, null, false);
+                    this.Initialize(strLinkedFile, null, ((ClarionCompiler.AST.CASTModule) this.m_oCU.Modules[0]).Equates, ((ClarionCompiler.AST.CASTModule) this.m_oCU.Modules[0]).LastIndex, null, ECompileMode.NORMAL, null, false);
                 }
                 this.LinkedFiles.RemoveAt(0);
             }
