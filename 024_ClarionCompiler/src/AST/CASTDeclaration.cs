@@ -5,7 +5,6 @@ using System.Reflection;
 using System.Reflection.Emit;
 using Clarion;
 using Ast = ClarionCompiler.AST;
-using Laa = Clarion;
 #endregion
 
 namespace ClarionCompiler.AST
@@ -108,8 +107,8 @@ namespace ClarionCompiler.AST
             {
                 // Reports at the type's position when it has one and falls back to the
                 // declaration's position otherwise.
-                Laa.CASTPosition pos = (Type.Pos == null) ? Pos : Type.Pos;
-                Laa.CError.Report(ErrorCode.ee_EDCL_DELREQ, pos);
+                Clarion.CASTPosition pos = (Type.Pos == null) ? Pos : Type.Pos;
+                Clarion.CError.Report(ErrorCode.ee_EDCL_DELREQ, pos);
             }
             return oRet;
         }        
@@ -245,7 +244,7 @@ namespace ClarionCompiler.AST
             if (m_eGetAccessModifier != EAccessModifier.NA && m_eSetAccessModifier != EAccessModifier.NA)
             {
                 string str = this is CASTIndexerDecl ? "indexer" : "property";
-                Laa.CError.Report(ErrorCode.w_ACFG_INVACC, Pos, str);
+                Clarion.CError.Report(ErrorCode.w_ACFG_INVACC, Pos, str);
             }
             if (m_eGetAccessModifier != EAccessModifier.NA || m_eSetAccessModifier != EAccessModifier.NA)
             {
@@ -253,18 +252,18 @@ namespace ClarionCompiler.AST
                 if (GetOnly || SetOnly)
                 {
                     string str = this is CASTIndexerDecl ? "indexer" : "property";
-                    Laa.CError.Report(ErrorCode.w_ACCNA_PROP, Pos, str);
+                    Clarion.CError.Report(ErrorCode.w_ACCNA_PROP, Pos, str);
                 }
             }
             // An accessor modifier must be strictly more restrictive than the property's own. For
             // example, a PUBLIC getter on a PUBLIC property is reported.
             if (m_eGetAccessModifier != EAccessModifier.NA && !IsLessAccessMod(m_eGetAccessModifier, this.AccessModifier))
             {
-                Laa.CError.Report(ErrorCode.w_ACFG_PROP, Pos, "getter");
+                Clarion.CError.Report(ErrorCode.w_ACFG_PROP, Pos, "getter");
             }
             if (m_eSetAccessModifier != EAccessModifier.NA && !IsLessAccessMod(m_eSetAccessModifier, this.AccessModifier))
             {
-                Laa.CError.Report(ErrorCode.w_ACFG_PROP, Pos, "setter");
+                Clarion.CError.Report(ErrorCode.w_ACFG_PROP, Pos, "setter");
             }
         }
 
@@ -555,7 +554,7 @@ namespace ClarionCompiler.AST
             if (this.SetOnly || this.Auto || this.IsAbstract)
             {
                 string str = this is CASTIndexerDecl ? "indexer" : "property";
-                Laa.CError.Report(ErrorCode.ee_CLSS_PROPRESO, oResolved.Pos, str);
+                Clarion.CError.Report(ErrorCode.ee_CLSS_PROPRESO, oResolved.Pos, str);
             }
         }
 
@@ -565,7 +564,7 @@ namespace ClarionCompiler.AST
             if (this.GetOnly || this.Auto || this.IsAbstract)
             {
                 string str = this is CASTIndexerDecl ? "indexer" : "property";
-                Laa.CError.Report(ErrorCode.ee_CLSS_PROPRESS, oResolved.Pos,  str);
+                Clarion.CError.Report(ErrorCode.ee_CLSS_PROPRESS, oResolved.Pos,  str);
             }
             else
             {
@@ -593,7 +592,7 @@ namespace ClarionCompiler.AST
                             if (SetOnly)
                             {
                                 string str = this is CASTIndexerDecl ? "Indexer" : "Property";
-                                Laa.CError.Report(ErrorCode.ee_ATTR_PROPATTR, attribute.Pos, str);
+                                Clarion.CError.Report(ErrorCode.ee_ATTR_PROPATTR, attribute.Pos, str);
                             }
                             break;
                         case EASTAttributeType.SETONLY:
@@ -603,7 +602,7 @@ namespace ClarionCompiler.AST
                             if (GetOnly)
                             {
                                 string str = this is CASTIndexerDecl ? "Indexer" : "Property";
-                                Laa.CError.Report(ErrorCode.ee_ATTR_PROPATTR, attribute.Pos, str);
+                                Clarion.CError.Report(ErrorCode.ee_ATTR_PROPATTR, attribute.Pos, str);
                             }
                             break;
                         case EASTAttributeType.AUTO:
@@ -613,7 +612,7 @@ namespace ClarionCompiler.AST
                             // interface.
                             if (this is CASTIndexerDecl || (ParentObject is CASTClassDecl && ((CASTClassDecl)ParentObject).IsInterface))
                             {
-                                Laa.CError.Report(ErrorCode.ee_CLSS_PROPIMPLPARM, attribute.Pos, attribute.Name);
+                                Clarion.CError.Report(ErrorCode.ee_CLSS_PROPIMPLPARM, attribute.Pos, attribute.Name);
                             }
                             break;
                     }
@@ -625,7 +624,7 @@ namespace ClarionCompiler.AST
                 // AUTO combined with GETONLY or SETONLY only raises a warning.
                 if (SetOnly || GetOnly)
                 {
-                    Laa.CError.Report(ErrorCode.w_ATTR_AUTOCONF, Pos);
+                    Clarion.CError.Report(ErrorCode.w_ATTR_AUTOCONF, Pos);
                 }
             }
             // The base runs last, so it sees the attributes already marked as processed.
@@ -708,7 +707,7 @@ namespace ClarionCompiler.AST
                     if (nAttrType == EASTAttributeType.STATIC)
                     {
                         attribute.Processed = true;
-                        Laa.CError.Report(ErrorCode.ee_CLSS_IDXSTATIC, attribute.Pos, attribute.AttrType.ToString());
+                        Clarion.CError.Report(ErrorCode.ee_CLSS_IDXSTATIC, attribute.Pos, attribute.AttrType.ToString());
                     }                    
                 }
             }
