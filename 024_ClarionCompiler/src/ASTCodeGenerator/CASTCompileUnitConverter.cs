@@ -115,8 +115,8 @@ namespace ClarionCompiler.ASTCodeGenerator
                 tryStatement.TryStatements.Add(startMain);
                 // The FileNotFoundException clause must come before the System.Exception clause.
                 // C# rejects a catch that follows a catch of its base type.
-                tryStatement.CatchClauses.Add(GenCatch1());
-                tryStatement.CatchClauses.Add(GenCatch2());
+                tryStatement.CatchClauses.Add(GenCatchFileNotFound());
+                tryStatement.CatchClauses.Add(GenCatchException());
                 m_Main.Statements.Add(tryStatement);
             }
             else
@@ -125,7 +125,7 @@ namespace ClarionCompiler.ASTCodeGenerator
 
         /// <summary>
         /// The emitted expression refers to the catch variable "exInit", so it is valid only inside
-        /// the clauses built by GenCatch1 and GenCatch2. The shown text is "Exception Type: " +
+        /// the clauses built by GenCatchFileNotFound and GenCatchException. The shown text is "Exception Type: " +
         /// exInit's type name + blank line + msg. That is always the caught exception's type, even
         /// when msg comes from the inner exception.
         /// </summary>
@@ -164,7 +164,7 @@ namespace ClarionCompiler.ASTCodeGenerator
             return inovke;
         }
         //catch(System.IO.FileNotFoundException exInit)
-        private CodeCatchClause GenCatch1()
+        private CodeCatchClause GenCatchFileNotFound()
         {
             // The variable name must stay "exInit" to match the references GenMsgBox and the
             // message builders emit.
@@ -182,7 +182,7 @@ namespace ClarionCompiler.ASTCodeGenerator
             return catchIoFileNotExist;
         }
         //catch(System.Exception exInit)
-        private CodeCatchClause GenCatch2()
+        private CodeCatchClause GenCatchException()
         {
             CodeCatchClause catchSysExec = new CodeCatchClause("exInit", new ClaCodeTypeReference(typeof(System.Exception)));
             CodePropertyReferenceExpression innerExInit =
