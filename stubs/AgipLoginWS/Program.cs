@@ -1,7 +1,7 @@
 // Stand-in for the tax agency's login web service (LoginWS, SOAP 1.1 operation loginCms): takes a
 // ticket request signed as CMS (PKCS#7), checks the signature and the request, and issues an
 // access ticket with its own token, sign and expiry (12 hours). Refusals go back as SOAP faults.
-// Serves on 127.0.0.1 so the SelleRel service (014) can run here.
+// Serves on 127.0.0.1 so the SelleRel service can run here.
 // Start: mono AgipLoginWS.exe [port] [service ...]   (default 8091 arba_remito_elec): the
 // services named are the ones it issues tickets for. It prints one "listening" line when ready.
 using System;

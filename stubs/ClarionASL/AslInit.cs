@@ -1,4 +1,4 @@
-// Stands in for the start and end of the native ASL layer (the C++/CLI half of 003 that loads the
+// Stands in for the start and end of the native ASL layer (the C++/CLI half of Clarion.ASL that loads the
 // native applets with the environment options): the managed build has no applets to load, so
 // nothing can fail to load and there is nothing to unload.
 using System;

@@ -1,4 +1,4 @@
-// Stands in for the native ASL library's file-driver registry (the C++/CLI half of 003 over the
+// Stands in for the native ASL library's file-driver registry (the C++/CLI half of Clarion.ASL over the
 // native runtime, not in the tree): a managed table of the drivers this build can use and what
 // each allows, answering the same questions IASLFileDriver asks. TOPSPEED is the driver the
 // runtime's managed file driver (stubs/ClarionDrv) stores FILEs with; ASCII is a plain text file

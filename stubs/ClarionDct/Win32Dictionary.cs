@@ -2,7 +2,7 @@
 // dictionary formats, text import/export, SQL import and synchronising and the conversion
 // program generator all run in the native runtime, which this build has not. Each of them
 // reports that it cannot run here; the rename bookkeeping works, and a new empty dictionary is
-// made by the data dictionary's own file layer (016's DataDictionaryFile).
+// made by the data dictionary's own file layer (DorbeVo.DataDictionary's DataDictionaryFile).
 using System;
 using System.Collections.Generic;
 
@@ -60,7 +60,7 @@ namespace Clarion.Dct
         }
 
         /// <summary>
-        /// A new empty dictionary file, made by 016's DataDictionaryFile (found by name: that layer
+        /// A new empty dictionary file, made by DorbeVo.DataDictionary's DataDictionaryFile (found by name: that layer
         /// builds on this one), which seeds the first version itself; null and the reason when it fails.
         /// </summary>
         public static IDisposable Create(string fileName, string versionName, ref string errorMessage)

@@ -46,7 +46,7 @@ namespace Clarion.Driver
 
         public override string Evaluate(string e)
         {
-            // the bound names rewritten by ParseExpr, then the evaluator of 028/src/Driver
+            // the bound names rewritten by ParseExpr, then the evaluator of Clarion.Driver/src/Driver
             string s = ParseExpr(e, null, Binds);
             ErrData.ClearError();
             return EvaluateParsed(s);

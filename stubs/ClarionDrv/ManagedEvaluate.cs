@@ -1,5 +1,5 @@
 // Stands in for the native driver library (ClarionDrv.dll): EVALUATE through the expression
-// evaluator of 028/src/Driver, with the bound names read back from this driver's BIND scopes.
+// evaluator of Clarion.Driver/src/Driver, with the bound names read back from this driver's BIND scopes.
 using System;
 using System.Collections;
 using System.Globalization;

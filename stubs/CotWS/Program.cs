@@ -1,7 +1,7 @@
 // Stand-in for the provincial transport-code (COT) web service: takes the multipart POST of a
 // delivery-note file (fields user/password or sign/token, and file), checks the file's records
 // and answers in XML: a COT code for each valid note, errors for each invalid one, or TBError
-// when the whole submission is refused. Serves on 127.0.0.1 so FentaTro (009) can run here.
+// when the whole submission is refused. Serves on 127.0.0.1 so FentaTro can run here.
 // Start: mono CotWS.exe [port]   (default 8090). It prints one "listening" line when ready.
 using System;
 using System.IO;

@@ -1,5 +1,5 @@
 // Stand-in for the IDE host libraries (ICSharpCode.Core and ICSharpCode.SharpDevelop), the members
-// the build tasks (031) call: string tables registered from an assembly's resources, the folder of
+// the build tasks call: string tables registered from an assembly's resources, the folder of
 // the host's settings files, and the project output kinds.
 using System;
 using System.Collections.Generic;

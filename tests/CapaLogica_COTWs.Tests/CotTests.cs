@@ -14,7 +14,7 @@ using Xunit;
 namespace CapaLogica_COTWs.Tests
 {
     /// <summary>
-    /// Starts the SQL Server stand-in with FentaTro's databases (010_CapaDatosCOTWs/db) on its own
+    /// Starts the SQL Server stand-in with FentaTro's databases (CapaDatos_COTWs/db) on its own
     /// port and the transport-code web service stand-in (stubs/CotWS); the COT files go to a
     /// temporary folder.
     /// </summary>
@@ -32,7 +32,7 @@ namespace CapaLogica_COTWs.Tests
             while (!File.Exists(Path.Combine(dir, "Clarion.sln")))
                 dir = Path.GetDirectoryName(dir);
             Root = dir;
-            Script("start.sh", "-p " + SqlPort + " 010_CapaDatosCOTWs/db/FentaTro.sql 010_CapaDatosCOTWs/db/FentaTroMaster.sql");
+            Script("start.sh", "-p " + SqlPort + " CapaDatos_COTWs/db/FentaTro.sql CapaDatos_COTWs/db/FentaTroMaster.sql");
 
             // Without MONO_IOMAP the data layer's backslash paths are plain names: all of them
             // stay inside this folder's parent.

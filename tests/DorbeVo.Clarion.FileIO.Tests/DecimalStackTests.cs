@@ -5,7 +5,7 @@ using Xunit;
 
 namespace DorbeVo.Clarion.FileIO.Tests
 {
-    // The decimal stack of the value layer in 028/src/Driver: DECIMAL and PDECIMAL fields pushed,
+    // The decimal stack of the value layer in Clarion.Driver/src/Driver: DECIMAL and PDECIMAL fields pushed,
     // worked on and popped back into their packed bytes.
     public unsafe class DecimalStackTests
     {

@@ -6,7 +6,7 @@ using Xunit;
 namespace DorbeVo.Clarion.Runtime.Procedures.Tests
 {
     // BIND, PUSHBIND/POPBIND and EVALUATE in the form generated code calls them: the expression
-    // goes through the runtime's bind scopes to the evaluator of 028/src/Driver.
+    // goes through the runtime's bind scopes to the evaluator of Clarion.Driver/src/Driver.
     public class EvaluateTests
     {
         public static string GREET(ClaString name)

@@ -16,7 +16,7 @@ using Xunit;
 namespace Logica_CWA.Tests
 {
     /// <summary>
-    /// Starts the SQL Server stand-in with FentaTro's database (010_CapaDatosCOTWs/db/FentaTro.sql:
+    /// Starts the SQL Server stand-in with FentaTro's database (CapaDatos_COTWs/db/FentaTro.sql:
     /// ticket table and certificate configuration) on its own port, and the login web service
     /// stand-in (stubs/AgipLoginWS).
     /// </summary>
@@ -33,7 +33,7 @@ namespace Logica_CWA.Tests
             while (!File.Exists(Path.Combine(dir, "Clarion.sln")))
                 dir = Path.GetDirectoryName(dir);
             Root = dir;
-            Script("start.sh", "-p " + SqlPort + " 010_CapaDatosCOTWs/db/FentaTro.sql");
+            Script("start.sh", "-p " + SqlPort + " CapaDatos_COTWs/db/FentaTro.sql");
             string exe = Directory.GetFiles(Path.Combine(Root, "stubs/AgipLoginWS/bin"), "AgipLoginWS.exe", SearchOption.AllDirectories)
                 .OrderByDescending(File.GetLastWriteTimeUtc).First();
             login = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" " + LoginPort + " arba_remito_elec") { UseShellExecute = false, RedirectStandardOutput = true });

@@ -15,7 +15,7 @@ using Xunit;
 namespace RenraVex.Tests
 {
     /// <summary>
-    /// Starts the SQL Server stand-in with a fresh 008_RenraVex/db/RenraVex.sql and the authorisation
+    /// Starts the SQL Server stand-in with a fresh RenraVex/db/RenraVex.sql and the authorisation
     /// service stand-in on the program's default address (127.0.0.1:8089: under the test host the
     /// program's settings come from their defaults, not from RenraVex.exe.config), prepares a run folder
     /// holding the CalveVanWSAA.exe stand-in, and runs the program once end to end from its command
@@ -38,7 +38,7 @@ namespace RenraVex.Tests
                 dir = Path.GetDirectoryName(dir);
             Root = dir;
             string cfg = AppDomain.CurrentDomain.BaseDirectory.Contains("Debug") ? "Debug" : "Release";
-            Script("start.sh", "-p " + SqlPort + " 008_RenraVex/db/RenraVex.sql");
+            Script("start.sh", "-p " + SqlPort + " RenraVex/db/RenraVex.sql");
             SqlConnection.ClearAllPools();
             try
             {

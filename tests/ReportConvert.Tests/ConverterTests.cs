@@ -155,7 +155,7 @@ public class ConverterTests
             "Customer FILE,DRIVER('TOPSPEED'),NAME('Customer.TPS'),PRE(CUS),CREATE", "record RECORD", "Name CLASTRING(20)", "  END", "  END",
             "  CODE", "  CREATE(Customer)", "  OPEN(Customer)", "  CUS:Name = '" + first + "'", "  ADD(Customer)", "  CUS:Name = '" + second + "'", "  ADD(Customer)", "  CLOSE(Customer)", ""));
         string bin = AppDomain.CurrentDomain.BaseDirectory;
-        Run(Path.Combine(bin, "../../../../../024_ClarionCompiler/clc/bin", new DirectoryInfo(bin).Parent.Name, "net48/clc.exe"), "prog.cln", dir);
+        Run(Path.Combine(bin, "../../../../../DorbeVo.Clarion.Compiler/clc/bin", new DirectoryInfo(bin).Parent.Name, "net48/clc.exe"), "prog.cln", dir);
         Run(Path.Combine(dir, "prog.exe"), "", dir);
     }
 
@@ -181,7 +181,7 @@ public class ConverterTests
             "  CODE", "  CREATE(Product)", "  OPEN(Product)", "  PRO:Name = 'Plum'", "  PRO:Price = 110.5", "  ADD(Product)",
             "  PRO:Name = 'Fig'", "  PRO:Price = 0.75", "  ADD(Product)", "  PRO:Name = 'Apple'", "  PRO:Price = 12.5", "  ADD(Product)", "  CLOSE(Product)", ""));
         string bin = AppDomain.CurrentDomain.BaseDirectory;
-        Run(Path.Combine(bin, "../../../../../024_ClarionCompiler/clc/bin", new DirectoryInfo(bin).Parent.Name, "net48/clc.exe"), "prog.cln", dir);
+        Run(Path.Combine(bin, "../../../../../DorbeVo.Clarion.Compiler/clc/bin", new DirectoryInfo(bin).Parent.Name, "net48/clc.exe"), "prog.cln", dir);
         Run(Path.Combine(dir, "prog.exe"), "", dir);
         string newLib = null;
 
