@@ -142,6 +142,10 @@ namespace RenraVex.Tests
                     {
                         ((Mutex)mutex.GetValue(null)).Dispose();
                         mutex.SetValue(null, null);
+                        // A second instance's Mutex.OpenExisting handle is never disposed; until it is
+                        // finalized the name stays open and the next run would exit as a second instance.
+                        GC.Collect();
+                        GC.WaitForPendingFinalizers();
                     }
                     Sql.Cerrar();
                     Form1.timerAplicacion = new System.Windows.Forms.Timer();
