@@ -116,6 +116,14 @@ namespace DorbeVo.Clarion.Runtime.Classes.Tests
         }
 
         [Fact]
+        public void StringDayNumberConvertsToDateTime()
+        {
+            ClaString s = new ClaString("80000");
+            Assert.Equal(new DateTime(2020, 1, 9), ((IConvertible)s).ToDateTime(null));
+            Assert.Equal(new DateTime(2020, 1, 9), Convert.ChangeType(s, typeof(DateTime)));
+        }
+
+        [Fact]
         public void DateOfMonthDayYearCarriesOver()
         {
             Assert.Equal(80000, ClaDate.Date(1, 9, 2020));

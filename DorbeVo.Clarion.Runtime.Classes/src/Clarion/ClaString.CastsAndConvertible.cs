@@ -258,9 +258,9 @@ namespace Clarion
 
         public System.DateTime ToDateTime(IFormatProvider provider)
         {
-            // The value is read as an integer day or serial count and handed to Convert. Any
-            // fractional or textual date form is lost before conversion.
-            return Convert.ToDateTime((object)(int)CastStringToLong((string)this), provider);
+            // The value is read as an integer Clarion day number and converted through ClaDate.
+            // Any fractional or textual date form is lost before conversion.
+            return (DateTime)new ClaDate((int)CastStringToLong((string)this));
         }
 
         public decimal ToDecimal(IFormatProvider provider)
