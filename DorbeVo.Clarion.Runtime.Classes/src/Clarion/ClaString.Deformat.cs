@@ -1278,7 +1278,7 @@ namespace Clarion
                             {
                                 if (iDateSeperatorSize == 5 || iDateSeperatorSize == 6 || iDateSeperatorSize == 7 || iDateSeperatorSize == 8)
                                 {
-                                    objClaStringDate = new ClaDatePicture("@D6", 2, false, '/');
+                                    objClaStringDate = new ClaDatePicture("@D6", 6, false, '/');
                                     strFormatEntryText = objClaStringDate.FormatEntryText(strValue, out bValid);
 
                                     if (bValid)
