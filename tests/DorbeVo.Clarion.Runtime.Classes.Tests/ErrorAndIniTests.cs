@@ -96,5 +96,35 @@ namespace DorbeVo.Clarion.Runtime.Classes.Tests
                 Directory.Delete(dir, true);
             }
         }
+
+        [Fact]
+        public void WriteWhileTheFileCannotBeReadKeepsItsEntries()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "claini-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            string file = Path.Combine(dir, "app.ini");
+            File.WriteAllText(file, "[Main]\r\nName=First\r\n");
+            try
+            {
+                IniFileWriter writer = new IniFileWriter(file, true);
+                // Another holder lets the file be written but not read.
+                using (new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.Write))
+                {
+                    try
+                    {
+                        writer.Write("Window", "Width", "640");
+                    }
+                    catch (Exception)
+                    {
+                        // PUTINI drops a failed write the same way.
+                    }
+                }
+                Assert.Contains("Name=First", File.ReadAllText(file));
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
     }
 }

@@ -21,7 +21,6 @@ namespace System.IO {
                 // parsed sets it again and causes another reload.
                 reload = false;
                 lock (this) {
-                    details = new List<object>();
                     int I = 0;
                     string[] lines = null;
                     for (int i = 1; i < 5; i++) {
@@ -39,6 +38,8 @@ namespace System.IO {
                             System.Threading.Thread.Sleep(100);
                         }
                     }
+                    // The held entries are dropped only once the file has been read.
+                    details = new List<object>();
                     // Each section is held as a key/list pair. Top-level items are either such
                     // pairs or plain lines, and their order in the list is the order they are
                     // written back in.
