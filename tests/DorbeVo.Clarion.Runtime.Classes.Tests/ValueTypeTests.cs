@@ -1,5 +1,6 @@
 using System;
 using System.Data.SqlTypes;
+using System.Runtime.InteropServices;
 using Clarion;
 using Xunit;
 
@@ -84,6 +85,36 @@ namespace DorbeVo.Clarion.Runtime.Classes.Tests
             Assert.Equal("ASTRING", ClaString.EStringKind.Any.ToString());
             Assert.Equal("CSTRING", ClaString.EStringKind.C.ToString());
             Assert.Equal("PSTRING", ClaString.EStringKind.Pascal.ToString());
+        }
+
+        [DllImport("libc")]
+        private static extern IntPtr mmap(IntPtr addr, UIntPtr length, int prot, int flags, int fd, IntPtr offset);
+
+        [DllImport("libc")]
+        private static extern int munmap(IntPtr addr, UIntPtr length);
+
+        [Fact]
+        public void SliceOfAStringOverMemoryKeepsItsText()
+        {
+            // A block below 4 GB, as a string laid over memory takes a 32-bit address.
+            IntPtr p = mmap(new IntPtr(0x10000000), new UIntPtr(4096), 3, 0x22, -1, IntPtr.Zero);
+            Assert.InRange(p.ToInt64(), 1, uint.MaxValue);
+            try
+            {
+                uint adr = (uint)p.ToInt64();
+                ClaString s = new ClaString(ref adr, 10, ClaString.EStringKind.CLASTRING);
+                s.AssignString("abcdefghij");
+                ClaString r = s.GetReferenceToSlice(2, 5);
+                Assert.Equal("cde", r.ToString());
+                Assert.Equal("abcdefghij", s.ToString());
+                r.AssignString("XY");
+                Assert.Equal("abXY fghij", s.ToString());
+                Assert.Equal("bXY", s.GetSlice(1, 4).ToString());
+            }
+            finally
+            {
+                munmap(p, new UIntPtr(4096));
+            }
         }
 
         [Fact]

@@ -587,7 +587,7 @@ namespace Clarion
                                     else
                                     {
                                         uint uiUnsafeStorePointer = (uint)(m_pUnsafeStore + iIndexBegin);
-                                        strSlice = new ClaString(ref uiUnsafeStorePointer, (iIndexEnd - iIndexBegin), EStringKind.CLASTRING);
+                                        strSlice = new ClaString(ref uiUnsafeStorePointer, (iIndexEnd - iIndexBegin), EStringKind.CLASTRING, false);
                                     }
                                     break;
                                 case EStringKind.CSTRING:
@@ -599,7 +599,7 @@ namespace Clarion
                                     else
                                     {
                                         uint uiUnsafeStorePointer = (uint)(m_pUnsafeStore + iIndexBegin);
-                                        strSlice = new ClaString(ref uiUnsafeStorePointer, (iIndexEnd - iIndexBegin), EStringKind.CLASTRING);
+                                        strSlice = new ClaString(ref uiUnsafeStorePointer, (iIndexEnd - iIndexBegin), EStringKind.CLASTRING, false);
                                     }
                                     break;
                                 case EStringKind.PSTRING:
@@ -611,7 +611,7 @@ namespace Clarion
                                     else
                                     {
                                         uint uiUnsafeStorePointer = (uint)(m_pUnsafeStore + iIndexBegin);
-                                        strSlice = new ClaString(ref uiUnsafeStorePointer, (iIndexEnd - iIndexBegin), EStringKind.CLASTRING);
+                                        strSlice = new ClaString(ref uiUnsafeStorePointer, (iIndexEnd - iIndexBegin), EStringKind.CLASTRING, false);
                                     }
                                     break;
                                 default:
