@@ -586,8 +586,8 @@ namespace Clarion
                                     }
                                     else
                                     {
-                                        uint uiUnsafeStorePointer = (uint)(m_pUnsafeStore + iIndexBegin);
-                                        strSlice = new ClaString(ref uiUnsafeStorePointer, (iIndexEnd - iIndexBegin), EStringKind.CLASTRING, false);
+                                        strSlice = new ClaString(EStringKind.CLASTRING) { m_eDeposit = EStringDepository.UNSAFESTORE, m_pUnsafeStore = m_pUnsafeStore + iIndexBegin,
+                                                                                         m_iUnsafeStoreLength = iIndexEnd - iIndexBegin, m_bFixedLength = true };
                                     }
                                     break;
                                 case EStringKind.CSTRING:
@@ -598,8 +598,8 @@ namespace Clarion
                                     }
                                     else
                                     {
-                                        uint uiUnsafeStorePointer = (uint)(m_pUnsafeStore + iIndexBegin);
-                                        strSlice = new ClaString(ref uiUnsafeStorePointer, (iIndexEnd - iIndexBegin), EStringKind.CLASTRING, false);
+                                        strSlice = new ClaString(EStringKind.CLASTRING) { m_eDeposit = EStringDepository.UNSAFESTORE, m_pUnsafeStore = m_pUnsafeStore + iIndexBegin,
+                                                                                         m_iUnsafeStoreLength = iIndexEnd - iIndexBegin, m_bFixedLength = true };
                                     }
                                     break;
                                 case EStringKind.PSTRING:
@@ -610,8 +610,8 @@ namespace Clarion
                                     }
                                     else
                                     {
-                                        uint uiUnsafeStorePointer = (uint)(m_pUnsafeStore + iIndexBegin);
-                                        strSlice = new ClaString(ref uiUnsafeStorePointer, (iIndexEnd - iIndexBegin), EStringKind.CLASTRING, false);
+                                        strSlice = new ClaString(EStringKind.CLASTRING) { m_eDeposit = EStringDepository.UNSAFESTORE, m_pUnsafeStore = m_pUnsafeStore + iIndexBegin,
+                                                                                         m_iUnsafeStoreLength = iIndexEnd - iIndexBegin, m_bFixedLength = true };
                                     }
                                     break;
                                 default:

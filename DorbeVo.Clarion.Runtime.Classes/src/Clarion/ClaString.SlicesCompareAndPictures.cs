@@ -85,13 +85,10 @@ namespace Clarion
                                     iIndexEnd < 0   || iIndexEnd > iLongerStringMode)
                                         throw new IndexOutOfRangeException();          
 
-                                uint pTmpCla =  (uint)m_pUnsafeStore + (uint)iIndexBegin;
                                 // The new string is a plain CLASTRING over the same unmanaged
-                                // memory, so writes through it change this buffer; the address is
-                                // built as a 32-bit uint, so it holds only where pointers fit in
-                                // 32 bits.
-                                resString = new ClaString(ref pTmpCla, iIndexEnd-iIndexBegin, 
-                                                          EStringKind.CLASTRING, false);
+                                // memory, so writes through it change this buffer.
+                                resString = new ClaString(EStringKind.CLASTRING) { m_eDeposit = EStringDepository.UNSAFESTORE, m_pUnsafeStore = m_pUnsafeStore + iIndexBegin,
+                                                                                   m_iUnsafeStoreLength = iIndexEnd-iIndexBegin, m_bFixedLength = true };
                             
                                 break;
                             }
