@@ -190,6 +190,22 @@ namespace LINQToFileProvider.Tests
             }
         }
 
+        [Fact]
+        public void FilterWithAPowerOrACoalescingOperand()
+        {
+            FileQueryProvider provider = new FileQueryProvider();
+            IQueryable<CustomerRecord> customers = provider.GetQueryableFile<CustomerRecord>(m_customers);
+            // c.Credit ^ 2 > 50000, as a VB query builds it
+            System.Linq.Expressions.ParameterExpression c = System.Linq.Expressions.Expression.Parameter(typeof(CustomerRecord), "c");
+            System.Linq.Expressions.Expression credit = System.Linq.Expressions.Expression.Convert(System.Linq.Expressions.Expression.Field(c, "Credit"), typeof(double));
+            var squared = System.Linq.Expressions.Expression.Lambda<Func<CustomerRecord, bool>>(System.Linq.Expressions.Expression.GreaterThan(
+                System.Linq.Expressions.Expression.Power(credit, System.Linq.Expressions.Expression.Constant(2.0)), System.Linq.Expressions.Expression.Constant(50000.0)), c);
+            Assert.Equal(new[] { 3, 4 }, customers.Where(squared).OrderBy(x => x.ID).Select(x => x.ID).ToList());
+
+            ClaString none = new ClaString("", 20);
+            Assert.Equal(new[] { 2 }, customers.Where(x => x.ID > 1 && (x.Name ?? none) == "Bob").Select(x => x.ID).ToList());
+        }
+
         List<string> Orders()
         {
             FileQueryProvider provider = new FileQueryProvider();

@@ -475,9 +475,10 @@ namespace LINQToFileProvider.Language
         /// </summary>
         protected override Expression VisitBinary(BinaryExpression b)
         {
-            // Every binary node opens a condition clause, including the branches that exit before
-            // writing an operator. Every path that breaks out must reach FinishCondition below.
-            StartCondition(ClarionFilterType.Condition);
+            // Every binary node opens a clause, a condition one except for Coalesce, including the
+            // branches that exit before writing an operator. Every path that breaks out must reach
+            // FinishCondition below.
+            StartCondition(b.NodeType == ExpressionType.Coalesce ? ClarionFilterType.Method : ClarionFilterType.Condition);
 
             string op = this.GetOperator(b);
             Expression left = b.Left;
@@ -588,6 +589,7 @@ namespace LINQToFileProvider.Language
                 case ExpressionType.Modulo:
                 case ExpressionType.Multiply:
                 case ExpressionType.MultiplyChecked:
+                case ExpressionType.Power:
                 case ExpressionType.Subtract:
                 case ExpressionType.SubtractChecked:
 
@@ -602,13 +604,13 @@ namespace LINQToFileProvider.Language
 
                     break;
 
-                // Power and Coalesce return before FinishCondition. The condition opened above
-                // stays current and is never attached to its parent.
-                case ExpressionType.Power:
-                    return b;
-
+                // A filter value is never null, so a ?? b is the left operand alone, written ((a)).
                 case ExpressionType.Coalesce:
-                    return b;
+                    SetConditionSide(ConditionSide.MethodName);
+                    AddMember("");
+                    SetConditionSide(ConditionSide.MethodParam);
+                    Visit(left);
+                    break;
 
                 default:
                     throw new NotSupportedException(String.Format("The binary operator '{0}' is not supported", b.NodeType));
@@ -709,6 +711,7 @@ namespace LINQToFileProvider.Language
 
                 case ExpressionType.Divide: return "/";
                 case ExpressionType.Modulo: return "%";
+                case ExpressionType.Power: return "^";
                 case ExpressionType.ExclusiveOr: return "XOR";
             }
             // An unmapped node type yields an empty operator.
