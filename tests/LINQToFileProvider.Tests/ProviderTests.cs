@@ -206,6 +206,19 @@ namespace LINQToFileProvider.Tests
             Assert.Equal(new[] { 2 }, customers.Where(x => x.ID > 1 && (x.Name ?? none) == "Bob").Select(x => x.ID).ToList());
         }
 
+        static bool Compare(string method, object left, object right)
+        {
+            Type utils = typeof(FileQueryProvider).Assembly.GetType("LINQToFileProvider.Language.FileUtils");
+            return (bool)utils.GetMethod(method).Invoke(null, new[] { left, right });
+        }
+
+        [Fact]
+        public void DatesAndTimesMatchOnlyWhenEqual()
+        {
+            Assert.True(Compare("CompareClaDate", new ClaDate(80000), new ClaDate(80000)));
+            Assert.False(Compare("CompareClaDate", new ClaDate(80000), new ClaDate(80001)));
+        }
+
         List<string> Orders()
         {
             FileQueryProvider provider = new FileQueryProvider();

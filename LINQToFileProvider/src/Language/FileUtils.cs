@@ -108,12 +108,11 @@ namespace LINQToFileProvider.Language
         }
         
         /// <summary>
-        /// The result of CompareTo is discarded, so this returns true for any pair.
+        /// True when the two dates are equal.
         /// </summary>
         public static bool CompareClaDate(ClaDate left, ClaDate right)
         {
-            left.CompareTo(right);
-            return true;
+            return left.CompareTo(right) == 0;
         }
         
         public static bool CompareClaTime(ClaTime left, ClaTime right)
