@@ -217,6 +217,8 @@ namespace LINQToFileProvider.Tests
         {
             Assert.True(Compare("CompareClaDate", new ClaDate(80000), new ClaDate(80000)));
             Assert.False(Compare("CompareClaDate", new ClaDate(80000), new ClaDate(80001)));
+            Assert.True(Compare("CompareClaTime", new ClaTime(360001), new ClaTime(360001)));
+            Assert.False(Compare("CompareClaTime", new ClaTime(360001), new ClaTime(360101)));
         }
 
         List<string> Orders()

@@ -117,8 +117,7 @@ namespace LINQToFileProvider.Language
         
         public static bool CompareClaTime(ClaTime left, ClaTime right)
         {
-            left.CompareTo(right);
-            return true;
+            return left.CompareTo(right) == 0;
         }
 
 
