@@ -191,7 +191,7 @@ namespace LINQToFileProvider.Tests
         }
 
         [Fact]
-        public void FilterWithAPowerOrACoalescingOperand()
+        public void FilterWithAPowerACoalescingOrANegatedOperand()
         {
             FileQueryProvider provider = new FileQueryProvider();
             IQueryable<CustomerRecord> customers = provider.GetQueryableFile<CustomerRecord>(m_customers);
@@ -204,6 +204,7 @@ namespace LINQToFileProvider.Tests
 
             ClaString none = new ClaString("", 20);
             Assert.Equal(new[] { 2 }, customers.Where(x => x.ID > 1 && (x.Name ?? none) == "Bob").Select(x => x.ID).ToList());
+            Assert.Equal(new[] { 3, 4 }, customers.Where(x => -x.Credit < -200).OrderBy(x => x.ID).Select(x => x.ID).ToList());
         }
 
         static bool Compare(string method, object left, object right)

@@ -452,8 +452,13 @@ namespace LINQToFileProvider.Language
 
                 case ExpressionType.Negate:
                 case ExpressionType.NegateChecked:
-                    // The operand is written without a sign, so -x is emitted as x.
+                    StartCondition(ClarionFilterType.Method);
+                    SetConditionSide(ConditionSide.MethodName);
+                    // Negate is written as -(operand).
+                    AddMember("-");
+                    SetConditionSide(ConditionSide.MethodParam);
                     Visit(u.Operand);
+                    FinishCondition();
                     break;
 
                 case ExpressionType.UnaryPlus:
