@@ -467,5 +467,24 @@ namespace DorbeVo.Clarion.FileIO.Tests
             Assert.Equal(0, (int)d);
             Assert.Equal(0, (int)t);
         }
+
+        class BareFile : CFile
+        {
+            public override void __CLA_Store(CGroupBuffer oRecord) { }
+            public override void __CLA_Retrieve(CGroupBuffer oRecord) { }
+            public override CGroup __CLA_GetRecord() { return null; }
+        }
+
+        [Fact]
+        public unsafe void FileSetUpWithAnEmptyDriverName()
+        {
+            ClaFile w = new ClaFile();
+            w.rec_len = 4;
+            sbyte* driver = stackalloc sbyte[1];
+            driver[0] = 0;
+            BareFile f = new BareFile();
+            f.SetupFile(&w, driver);
+            Assert.Equal("", new string(f.DrvName));
+        }
     }
 }

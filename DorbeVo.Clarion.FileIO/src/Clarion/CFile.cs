@@ -137,7 +137,6 @@ namespace Clarion
 
         public unsafe void SetupFile(ClaFile* win32File, sbyte* driver)
         {
-            // An empty driver name leaves m_pClaFile null, and the next line then dereferences it.
             byte[] arrBytes = new ClaString(new string(driver)).GetBytes();
             if (arrBytes.Length > 0)
             {
@@ -146,6 +145,8 @@ namespace Clarion
                     m_pClaFile = NewClaFile(win32File, (sbyte*)p);
                 }
             }
+            else
+                m_pClaFile = NewClaFile(win32File, driver);
             m_pBuffer = new CGroupBuffer(m_pClaFile->rec_buf, m_pClaFile->rec_len);
         }
 
