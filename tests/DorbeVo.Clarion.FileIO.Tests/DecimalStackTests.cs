@@ -60,5 +60,18 @@ namespace DorbeVo.Clarion.FileIO.Tests
             Assert.Equal(12.34, Cla.DPopReal());
             u->delete();
         }
+
+        [Fact]
+        public void UlongAboveTheLongRangeReadsAsReal()
+        {
+            uint* m = stackalloc uint[1];
+            *m = 3000000000;
+            UlongUfo* u = UlongUfo.@new((sbyte*)m, 0);
+            Assert.Equal(3000000000.0, u->Real());
+            u->delete();
+            u = UlongUfo.@new((sbyte*)m, 0, new System_UInt64RefVar(3000000000));
+            Assert.Equal(3000000000.0, u->Real());
+            u->delete();
+        }
     }
 }

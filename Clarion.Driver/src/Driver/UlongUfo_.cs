@@ -63,11 +63,9 @@ namespace Clarion.Driver
 
 		public override unsafe  double Real() {
 			if (@object  != null) {
-				// Goes through Convert.ToInt32, which throws when the object's value is beyond the
-				// int range.
-				return(System.Convert.ToInt32(@object.Value));
+				return(System.Convert.ToUInt32(@object.Value));
 			}
-			return *((int *)_->address);
+			return *((uint *)_->address);
 		}
 
 		public override uint Type() {
