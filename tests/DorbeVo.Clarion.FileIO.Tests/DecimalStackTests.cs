@@ -73,5 +73,23 @@ namespace DorbeVo.Clarion.FileIO.Tests
             Assert.Equal(3000000000.0, u->Real());
             u->delete();
         }
+
+        [Fact]
+        public void RealWithAPictureStoresItsText()
+        {
+            byte* m = stackalloc byte[6];
+            fixed (byte* p = System.Text.Encoding.ASCII.GetBytes("@n6.1\0"))
+            {
+                PicDesc pic = new PicDesc();
+                pic.h.width = 6;
+                pic.h.dtype = PicDesc.PICREAL;
+                pic.picture = (sbyte*)p;
+                PictureUfoR* u = PictureUfoR.@new((sbyte*)m, pic, 0);
+                u->Assign(12.5);
+                Assert.Equal("  12.5", new string((sbyte*)m, 0, 6));
+                Assert.Equal(12.5, u->Real());
+                u->delete();
+            }
+        }
     }
 }

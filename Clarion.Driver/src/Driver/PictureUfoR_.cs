@@ -22,11 +22,17 @@ namespace Clarion.Driver
 
         public unsafe PictureUfoR_ (sbyte* m, PicDesc pic, sbyte copy) : this (null)
         {
+            @_->size = pic.h.width;
+            @_->type = (sbyte)TypeKind.TYP_REAL;
+            @_->picture = mem.strdup(pic.picture);
             Init(m, @_->size, copy);
         }
 
         public unsafe PictureUfoR_(sbyte* m, PicDesc pic, sbyte copy, IClaReference o) : this(o)
         {
+            @_->size = pic.h.width;
+            @_->type = (sbyte)TypeKind.TYP_REAL;
+            @_->picture = mem.strdup(pic.picture);
             Init(m, @_->size, copy);
         }
 
