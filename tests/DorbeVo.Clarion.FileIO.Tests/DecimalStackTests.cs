@@ -88,6 +88,7 @@ namespace DorbeVo.Clarion.FileIO.Tests
                 u->Assign(12.5);
                 Assert.Equal("  12.5", new string((sbyte*)m, 0, 6));
                 Assert.Equal(12.5, u->Real());
+                u->Free();
                 u->delete();
             }
         }

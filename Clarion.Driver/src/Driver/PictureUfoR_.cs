@@ -61,7 +61,8 @@ namespace Clarion.Driver
         public override unsafe void Free()
 		{
 			VarUfo__Free();
-			@_->PictureNess->Free();
+			mem.free(@_->picture);
+			@_->picture = null;
 		}
 
         public override unsafe void Pop()
