@@ -45,6 +45,22 @@ public class ExpressionEvaluatorTests
     }
 
     [Fact]
+    public void OperatorsBindAsInTheRuntimesExpressions()
+    {
+        var t = new DataTable();
+        t.Columns.Add("QTY", typeof(int));
+        t.Columns.Add("PRICE", typeof(decimal));
+        t.Rows.Add(2, 0.5m);
+        var view = new DataView(t);
+        PropertyDescriptorCollection props = ((ITypedList)view).GetItemProperties(null);
+
+        Assert.True(new ClaExpressionEvaluator(props, "QTY > 1 or PRICE > 1 and QTY > 5").Fit(view[0]));
+        Assert.Equal("n3", new ClaExpressionEvaluator(props, "'n' & QTY + 1").Evaluate(view[0]));
+        Assert.False(new ClaExpressionEvaluator(props, "not QTY > 5 and PRICE > 1").Fit(view[0]));
+        Assert.True(new ClaExpressionEvaluator(props, "QTY = +2 or PRICE > 1").Fit(view[0]));
+    }
+
+    [Fact]
     public void ADateOrTimeFieldReadsAsTheRuntimesNumber()
     {
         // the data set of a view holds its DATE and TIME fields as DateTime

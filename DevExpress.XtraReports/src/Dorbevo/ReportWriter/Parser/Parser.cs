@@ -35,8 +35,8 @@ namespace Dorbevo.ReportWriter.Parser
 		}
 
 		/// <summary>
-		/// Lowest precedence: "and" and "or" share one level and group left to right, so "a or b
-		/// and c" is "(a or b) and c".
+		/// Lowest precedence: "or" takes the rest of the expression as its right side, so "and" binds
+		/// tighter and "a or b and c" is "a or (b and c)", as in the runtime's own expressions.
 		/// </summary>
 		private CriteriaOperator ParseLogical(Lexer lexer)
 		{
@@ -45,7 +45,7 @@ namespace Dorbevo.ReportWriter.Parser
 								if (lexer.MatchToken(Tokens.And)) {
 					res = new ClaBinaryOperator(EASTBinaryOperatorType.And, res, ParseComparison(lexer));
 				} else if (lexer.MatchToken(Tokens.Or)) {
-					res = new ClaBinaryOperator(EASTBinaryOperatorType.Or, res, ParseComparison(lexer));
+					res = new ClaBinaryOperator(EASTBinaryOperatorType.Or, res, ParseLogical(lexer));
 				} else {
 					break;
 				}
@@ -80,7 +80,8 @@ namespace Dorbevo.ReportWriter.Parser
 		}
 
 		/// <summary>
-		/// "+", "-" and "&amp;" share one level, so "'a' &amp; 1 + 2" is "('a' &amp; 1) + 2".
+		/// "&amp;" takes the rest of the additive expression as its right side, so "+" and "-" bind
+		/// tighter and "'a' &amp; 1 + 2" is "'a' &amp; (1 + 2)".
 		/// </summary>
 		private CriteriaOperator ParseAdditive(Lexer lexer)
 		{
@@ -93,7 +94,7 @@ namespace Dorbevo.ReportWriter.Parser
 					CriteriaOperator op = ParseMultiplicative(lexer);
 					res = new ClaBinaryOperator(EASTBinaryOperatorType.Sub, res, op);
 				} else if (lexer.MatchToken(Tokens.Ampersand)) {  
-					CriteriaOperator op = ParseMultiplicative(lexer);
+					CriteriaOperator op = ParseAdditive(lexer);
 					res = new ClaBinaryOperator(EASTBinaryOperatorType.Concat, res, op);
 				} else {
 					break;
@@ -162,13 +163,13 @@ namespace Dorbevo.ReportWriter.Parser
 					res = new OperandProperty(tok.Text);
 				}
 			} else if (lexer.MatchToken(Tokens.Not)) {  
-				// "not" and a unary "+" take a whole logical expression, so "not a and b" parses
-				// as "not (a and b)"; a unary "-" takes one operand, so "-a + b" is "(-a) + b".
-				res = new ClaUnaryOperator(EASTUnaryOperatorType.Not, ParseLogical(lexer));
+				// "not" takes one comparison, so "not a and b" parses as "(not a) and b"; a unary
+				// "-" or "+" takes one operand, so "-a + b" is "(-a) + b".
+				res = new ClaUnaryOperator(EASTUnaryOperatorType.Not, ParseComparison(lexer));
 			} else if (lexer.MatchToken(Tokens.Minus)) {
 				res = new ClaUnaryOperator(EASTUnaryOperatorType.Minus, ParseOperand(lexer));
 			} else if (lexer.MatchToken(Tokens.Plus)) {
-				res = new ClaUnaryOperator(EASTUnaryOperatorType.Plus, ParseLogical(lexer));
+				res = new ClaUnaryOperator(EASTUnaryOperatorType.Plus, ParseOperand(lexer));
 			} else if (lexer.MatchToken(Tokens.String)) {
 				res = new OperandValue(lexer.MatchedToken.Text);
 			} else if (lexer.MatchToken(Tokens.IntNumber)) {
