@@ -61,6 +61,24 @@ public class ExpressionEvaluatorTests
     }
 
     [Fact]
+    public void NumbersReadTheSameInAnyCultureAndBeyondInt()
+    {
+        var t = new DataTable();
+        t.Columns.Add("PRICE", typeof(decimal));
+        t.Rows.Add(0.5m);
+        var view = new DataView(t);
+        PropertyDescriptorCollection props = ((ITypedList)view).GetItemProperties(null);
+        System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+        try
+        {
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("es-AR");
+            Assert.Equal(0.75m, System.Convert.ToDecimal(new ClaExpressionEvaluator(props, "PRICE * 1.5").Evaluate(view[0])));
+        }
+        finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
+        Assert.True(new ClaExpressionEvaluator(props, "PRICE < 20123456789").Fit(view[0]));
+    }
+
+    [Fact]
     public void ADateOrTimeFieldReadsAsTheRuntimesNumber()
     {
         // the data set of a view holds its DATE and TIME fields as DateTime

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Globalization;
 using System.Collections.Generic;
 using DevExpress.Data.Filtering;
 using DevExpress.Data.Filtering.Exceptions;
@@ -174,15 +175,16 @@ namespace Dorbevo.ReportWriter.Parser
 				res = new OperandValue(lexer.MatchedToken.Text);
 			} else if (lexer.MatchToken(Tokens.IntNumber)) {
 				int val;
-				// A digit run too large for int gives a null node instead of an error.
+				// A digit run too large for int is read as a decimal.
 				if (int.TryParse(lexer.MatchedToken.Text, out val)) {
 					res = new OperandValue(val);
+				} else {
+					res = new OperandValue(decimal.Parse(lexer.MatchedToken.Text, CultureInfo.InvariantCulture));
 				}
 			} else if (lexer.MatchToken(Tokens.RealNumber)) {
 				double val;
-				// Parsed with the current culture, so where the decimal separator is not "." the
-				// text "1.5" leaves a null node.
-				if (double.TryParse(lexer.MatchedToken.Text, out val)) {
+				// The decimal separator is always ".", whatever the current culture.
+				if (double.TryParse(lexer.MatchedToken.Text, NumberStyles.Float, CultureInfo.InvariantCulture, out val)) {
 					res = new OperandValue(val);
 				}
 			} else {
