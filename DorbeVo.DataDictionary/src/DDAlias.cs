@@ -365,15 +365,15 @@ namespace DorbeVo.DataDictionary
             _C6Ident         = record.C6Ident;
             EnableTouching();
 
+            // OnDisk is set before the Update below, since until then DoUpdate writes nothing.
+            OnDisk = true;
+
             // Only a label changed by the upgrade is written back, and never in a read-only
             // dictionary.
             if(upgradeChange && !DataDictionary.ReadOnly)
             {
                 Update();
             }
-
-            // OnDisk is set last. Until then DoUpdate writes nothing.
-            OnDisk = true;
         }
 
 

@@ -1,0 +1,68 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using Clarion.ASL;
+using DorbeVo.DataDictionary.Design;
+using Xunit;
+
+namespace DorbeVo.DataDictionary.Tests
+{
+    // Loading, driver changes and searches on a dictionary made new for each case.
+    public class DictionaryMendTests : IDisposable
+    {
+        readonly string dir = Path.Combine(Path.GetTempPath(), "dctmend-" + Guid.NewGuid().ToString("N"));
+        readonly string name;
+
+        public DictionaryMendTests()
+        {
+            Directory.CreateDirectory(dir);
+            name = Path.Combine(dir, "shop.dct");
+            new DataDictionaryFile(name);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(dir, true);
+        }
+
+        // Runs the load as UpgradeV6 does, with the dictionary marked as being upgraded.
+        static void Upgrading(DDDataDictionary dd, Action load)
+        {
+            FieldInfo inConvert = typeof(DDDataDictionary).GetField("inConvert", BindingFlags.NonPublic | BindingFlags.Instance);
+            inConvert.SetValue(dd, true);
+            try { load(); }
+            finally { inConvert.SetValue(dd, false); }
+        }
+
+        [Fact]
+        public void AliasRelabelledByAnUpgradeIsWrittenBack()
+        {
+            DataDictionaryUser user = new DataDictionaryUser(name, false);
+            DDDataDictionary dd = (DDDataDictionary)user.DataDictionary;
+            DDFile customer = dd.AddTable("Customer", "TOPSPEED", "", new Dictionary<string, uint> { { "Code", 8 } });
+            customer.Insert(1);
+            DDAlias alias = new DDAlias(customer);
+            alias.Label = "Cust";
+            alias.Insert(1);
+
+            Aliases.Record record = new Aliases.Record();
+            record._idAlias.AssignBytes(alias.Id.ToByteArray());
+            record._idTable.AssignBytes(customer.Id.ToByteArray());
+            record._name.AssignString("1Cust");
+            record._prefix.AssignString("CUS2");
+            Upgrading(dd, () => Assert.Equal("Alias_1Cust", new DDAlias(customer, record).Label));
+            dd.IsDirty = true;
+            dd.Save();
+            user.Close();
+
+            user = new DataDictionaryUser(name, false);
+            dd = (DDDataDictionary)user.DataDictionary;
+            Assert.Equal(new[] { "Alias_1Cust" }, dd.Tables.Cast<DDFile>().Single().Aliases.Select(a => a.Label).ToArray());
+            user.Close();
+        }
+    }
+}
