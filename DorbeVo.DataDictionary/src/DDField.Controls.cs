@@ -607,7 +607,7 @@ namespace DorbeVo.DataDictionary {
                                         while (pat[i] != 'y')
                                             i++;
                                         int j = i;
-                                        while (pat[j] == 'y') j++;
+                                        while (j < pat.Length && pat[j] == 'y') j++;
                                         if (j - i == 4)
                                             derivedPic = "@D02";
                                         else

@@ -64,5 +64,34 @@ namespace DorbeVo.DataDictionary.Tests
             Assert.Equal(new[] { "Alias_1Cust" }, dd.Tables.Cast<DDFile>().Single().Aliases.Select(a => a.Label).ToArray());
             user.Close();
         }
+
+        [Fact]
+        public void WindowsShortDatePictureIsLoadedWhenTheCultureEndsWithTheYear()
+        {
+            DataDictionaryUser user = new DataDictionaryUser(name, false);
+            DDDataDictionary dd = (DDDataDictionary)user.DataDictionary;
+            DDFile customer = dd.AddTable("Customer", "TOPSPEED", "", new Dictionary<string, uint> { { "Code", 8 } });
+            customer.Insert(1);
+            Fields.Record record = new Fields.Record();
+            record._idField.AssignBytes(Guid.NewGuid().ToByteArray());
+            record._columnName.AssignString("Born");
+            record.DataType = (byte)FieldType.DATE;
+            record._rowPicture.AssignString("@D17");
+
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
+            try
+            {
+                Assert.Equal("M/d/yyyy", CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern);
+                DDField field = null;
+                Upgrading(dd, () => field = new DDField(customer, record));
+                Assert.Equal("@D02", field.RowPicture);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+            user.Close();
+        }
     }
 }
