@@ -1176,7 +1176,7 @@ namespace DorbeVo.DataDictionary
                         }
                         else
                         {
-                            KeyType = KeyType.Key;
+                            KeyType = newType = KeyType.Key;
                         }
                     }
                     break;
@@ -1190,14 +1190,14 @@ namespace DorbeVo.DataDictionary
                         }
                         else
                         {
-                            KeyType = KeyType.Index;
+                            KeyType = newType = KeyType.Index;
                         }
                     }
                     break;
             }
 
-            // These checks use newType, which is the type read before the switch. If the switch
-            // has just changed KeyType, the attribute checks still test the old type.
+            // These checks use newType, the type the key has after the switch, as
+            // DriverChangeEffects does.
             if(!AttributeCase && !newDriver.Base.Supports(newType, Clarion.ASL.KeyAttribute.Case))
             {
                 AttributeCase = true;

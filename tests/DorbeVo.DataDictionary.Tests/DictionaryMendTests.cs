@@ -93,5 +93,42 @@ namespace DorbeVo.DataDictionary.Tests
             }
             user.Close();
         }
+
+        [Fact]
+        public void StaticIndexTurnedIntoAKeyKeepsWhatTheNewDriverAllowsKeys()
+        {
+            IASLFileDriver topSpeed = FileDriverRegistry.GetFileDriver("TOPSPEED");
+            IASLFileDriver keysOnly = (IASLFileDriver)Activator.CreateInstance(topSpeed.GetType(), BindingFlags.NonPublic | BindingFlags.Instance, null,
+                new object[] { "KEYSONLY", "", "", topSpeed.GetSupportedDataTypes(), new[] { KeyType.Key, KeyType.DynamicIndex },
+                    topSpeed.GetSupportedAttributes(KeyType.Key), topSpeed.GetSupportedAttributes(), topSpeed.MaxKeys, topSpeed.MaxMemos,
+                    topSpeed.MaxRecordLength, topSpeed.MaxDims }, null);
+            FileDriver newDriver = (FileDriver)Activator.CreateInstance(typeof(FileDriver), BindingFlags.NonPublic | BindingFlags.Instance, null,
+                new object[] { keysOnly }, null);
+
+            DataDictionaryUser user = new DataDictionaryUser(name, false);
+            DDDataDictionary dd = (DDDataDictionary)user.DataDictionary;
+            DDFile customer = dd.AddTable("Customer", "TOPSPEED", "", new Dictionary<string, uint> { { "Code", 8 }, { "Name", 20 } });
+            customer.Insert(1);
+            DDKey key = new DDKey(customer);
+            key.Label = "ByName";
+            key.KeyType = KeyType.Index;
+            customer.AddKey(key);
+            foreach (DDField field in customer.Fields)
+            {
+                DDKeyComponent component = new DDKeyComponent(key);
+                component.Field = field;
+                component.Ascending = field.Label == "Code";
+                key.KeyComponents.Add(component);
+            }
+            key.Insert(1);
+
+            Assert.Equal(1, customer.DriverChangeList(newDriver).Values.Sum(changes => changes.Count));
+            customer.FileDriver = newDriver;
+            Assert.Equal(KeyType.Key, key.KeyType);
+            Assert.False(key.AttributeUnique);
+            Assert.False(key.AttributeCase);
+            Assert.Equal(new[] { true, false }, key.KeyComponents.Select(c => c.Ascending).ToArray());
+            user.Close();
+        }
     }
 }
