@@ -1133,16 +1133,16 @@ namespace DorbeVo.DataDictionary
                 }
                 else if (operation == ">=")
                 {
-                    // Both sides must parse as Int32, or the result is false. The search value is
-                    // compared against the property value, so with a property of 5 and a value of
-                    // 7, ">=" is true and "<=" is false.
+                    // Both sides must parse as Int32, or the result is false. The property value is
+                    // compared against the search value, so with a property of 5 and a value of 7,
+                    // ">=" is false and "<=" is true.
                     int intChk = 0;
                     if (int.TryParse(strValue, out intChk))
                     {
                         int intValue = 0;
                         if (int.TryParse(value.ToString(), out intValue))
                         {
-                            if (intValue >= intChk)
+                            if (intValue <= intChk)
                             {
                                 return true;
                             }
@@ -1158,7 +1158,7 @@ namespace DorbeVo.DataDictionary
                         int intValue = 0;
                         if (int.TryParse(value.ToString(), out intValue))
                         {
-                            if (intValue <= intChk)
+                            if (intValue >= intChk)
                             {
                                 return true;
                             }

@@ -130,5 +130,23 @@ namespace DorbeVo.DataDictionary.Tests
             Assert.Equal(new[] { true, false }, key.KeyComponents.Select(c => c.Ascending).ToArray());
             user.Close();
         }
+
+        [Fact]
+        public void GreaterOrEqualAndLessOrEqualCompareThePropertyWithTheValue()
+        {
+            DataDictionaryUser user = new DataDictionaryUser(name, false);
+            DDDataDictionary dd = (DDDataDictionary)user.DataDictionary;
+            DDFile customer = dd.AddTable("Customer", "TOPSPEED", "", new Dictionary<string, uint> { { "Code", 5 } });
+            customer.Insert(1);
+            IPropertyConditionEvaluator code = customer.Fields[0];
+            SearchCancelEventArgs e = new SearchCancelEventArgs();
+
+            Assert.False(code.Evaluate("Characters", ">=", "7", e));
+            Assert.True(code.Evaluate("Characters", "<=", "7", e));
+            Assert.True(code.Evaluate("Characters", ">=", "3", e));
+            Assert.False(code.Evaluate("Characters", "<=", "3", e));
+            Assert.True(code.Evaluate("Characters", ">=", "5", e) && code.Evaluate("Characters", "<=", "5", e));
+            user.Close();
+        }
     }
 }
