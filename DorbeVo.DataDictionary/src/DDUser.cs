@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Security.Cryptography;
 using Clarion;
 
 using ICSharpCode.Core;
@@ -38,10 +39,47 @@ namespace DorbeVo.DataDictionary
 			get { return ((DDDataDictionary)Parent).Users.IndexOf(this) + 1; }
 		}
 
+		// The password is stored as HashMark + salt + "$" + PBKDF2 hash, both in Base64. An empty
+		// password (no login asked) and one stored before hashing are kept and compared as they are.
+		private const string HashMark = "PBKDF2$";
+		private const int HashedLength = 76;
+
+		internal static string HashPassword(string pwd)
+		{
+			if (string.IsNullOrEmpty(pwd))
+				return pwd;
+			byte[] salt = new byte[16];
+			using (RandomNumberGenerator random = RandomNumberGenerator.Create())
+				random.GetBytes(salt);
+			return HashMark + System.Convert.ToBase64String(salt) + "$" + System.Convert.ToBase64String(HashOf(pwd, salt));
+		}
+
+		internal static bool IsHashedPassword(string stored)
+		{
+			return stored != null && stored.Length == HashedLength && stored.StartsWith(HashMark, StringComparison.Ordinal);
+		}
+
+		internal static bool HashedPasswordMatches(string stored, string pwd)
+		{
+			byte[] salt = System.Convert.FromBase64String(stored.Substring(HashMark.Length, 24));
+			byte[] hash = System.Convert.FromBase64String(stored.Substring(HashMark.Length + 25));
+			byte[] given = HashOf(pwd ?? "", salt);
+			int differ = 0;
+			for (int i = 0; i < hash.Length; i++)
+				differ |= hash[i] ^ given[i];
+			return differ == 0;
+		}
+
+		private static byte[] HashOf(string pwd, byte[] salt)
+		{
+			using (Rfc2898DeriveBytes kdf = new Rfc2898DeriveBytes(pwd, salt, 10000, HashAlgorithmName.SHA256))
+				return kdf.GetBytes(32);
+		}
+
 		private string _Password;
 		public bool VerifyPassword(string pwd)
 		{
-			return _Password == pwd;
+			return IsHashedPassword(_Password) ? HashedPasswordMatches(_Password, pwd) : _Password == pwd;
 		}
 
 		public bool ChangePassword(string oldPwd, string newPwd)
@@ -59,10 +97,10 @@ namespace DorbeVo.DataDictionary
 			get { return _Password; }
 			set
 			{
-				if (value != _Password)
+				if (!VerifyPassword(value))
 				{
 					DataDictionaryItem temp = GetTouchCopy();
-					_Password = value;
+					_Password = HashPassword(value);
 					Touch(temp);
 				}
 			}

@@ -658,7 +658,8 @@ namespace DorbeVo.DataDictionary
             {
                 return false;
             }
-            if (RTLSupport.StringNotEqual((String)@file.@__CLA_CVar_Record.@Password, userPassword)) { return false; }
+            String storedPassword = ((String)@file.@__CLA_CVar_Record.@Password).TrimEnd(null);
+            if (DDUser.IsHashedPassword(storedPassword) ? !DDUser.HashedPasswordMatches(storedPassword, userPassword) : RTLSupport.StringNotEqual((String)@file.@__CLA_CVar_Record.@Password, userPassword)) { return false; }
             Assign(retRec, @file.@__CLA_CVar_Record);
             return true;
         }

@@ -4,7 +4,9 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text;
 using System.Threading;
+using System.Windows.Forms;
 using Clarion.ASL;
 using DorbeVo.DataDictionary.Design;
 using Xunit;
@@ -36,6 +38,59 @@ namespace DorbeVo.DataDictionary.Tests
             inConvert.SetValue(dd, true);
             try { load(); }
             finally { inConvert.SetValue(dd, false); }
+        }
+
+        // Opens the dictionary with the login form answered as the user would.
+        DataDictionaryUser OpenAs(string password)
+        {
+            EventHandler login = delegate
+            {
+                Form form = Application.OpenForms.OfType<LoginForm>().FirstOrDefault(f => f.Visible);
+                if (form == null)
+                    return;
+                form.Controls["userNameTextBox"].Text = "Administrator";
+                form.Controls["passwordTextBox"].Text = password;
+                form.DialogResult = DialogResult.OK;
+            };
+            Application.Idle += login;
+            try { return new DataDictionaryUser(name, false); }
+            finally { Application.Idle -= login; }
+        }
+
+        [Fact]
+        public void PasswordIsNotWrittenAsItIsAndOnesWrittenSoStillLogIn()
+        {
+            DataDictionaryUser user = new DataDictionaryUser(name, false);
+            DDDataDictionary dd = (DDDataDictionary)user.DataDictionary;
+            DDUser admin = dd.Users.Cast<DDUser>().Single();
+            admin.Password = "Sesame4711";
+            admin.Update();
+            dd.IsDirty = true;
+            dd.Save();
+            user.Close();
+            Assert.DoesNotContain("Sesame4711", Encoding.ASCII.GetString(File.ReadAllBytes(name)));
+
+            user = OpenAs("Sesame4711");
+            dd = (DDDataDictionary)user.DataDictionary;
+            admin = dd.Users.Cast<DDUser>().Single();
+            Assert.True(admin.VerifyPassword("Sesame4711"));
+            Assert.False(admin.VerifyPassword("sesame4711"));
+            // a password as an earlier build wrote it
+            DataDictionaryFile file = (DataDictionaryFile)typeof(DDDataDictionary)
+                .GetProperty("PhysicalFile", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dd, null);
+            Users.Record[] records = null;
+            file.Users.FetchByName(ref records);
+            records[0]._password.AssignString("secret");
+            file.Users.Update(records[0]);
+            dd.IsDirty = true;
+            dd.Save();
+            user.Close();
+
+            user = OpenAs("secret");
+            admin = ((DDDataDictionary)user.DataDictionary).Users.Cast<DDUser>().Single();
+            Assert.True(admin.ChangePassword("secret", "Sesame4711"));
+            Assert.True(admin.VerifyPassword("Sesame4711"));
+            user.Close();
         }
 
         [Fact]
