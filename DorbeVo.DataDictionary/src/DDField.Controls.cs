@@ -639,7 +639,7 @@ namespace DorbeVo.DataDictionary {
                                         }
                                     break;
                                 default:
-                                    if (i == 53) {
+                                    if (i == 5) {
                                         derivedPic = "@D010";
                                     }
                                     else

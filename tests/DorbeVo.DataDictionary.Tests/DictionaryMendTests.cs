@@ -141,6 +141,12 @@ namespace DorbeVo.DataDictionary.Tests
                 DDField field = null;
                 Upgrading(dd, () => field = new DDField(customer, record));
                 Assert.Equal("@D02", field.RowPicture);
+                // a short date that starts with a four-digit year keeps all four digits
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("sv-SE");
+                Assert.Equal("yyyy-MM-dd", CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern);
+                record._idField.AssignBytes(Guid.NewGuid().ToByteArray());
+                Upgrading(dd, () => field = new DDField(customer, record));
+                Assert.Equal("@D010-", field.RowPicture);
             }
             finally
             {
