@@ -2,7 +2,10 @@ using System;
 using System.CodeDom;
 using System.CodeDom.Compiler;
 using System.IO;
+using System.Reflection;
+using Clarion;
 using ClarionCompiler;
+using ClarionCompiler.AST;
 using Xunit;
 
 namespace DorbeVo.Clarion.Compiler.Tests
@@ -131,6 +134,37 @@ namespace DorbeVo.Clarion.Compiler.Tests
             Type t = res.CompiledAssembly.GetType("Demo.Doubler");
             Assert.Equal(42, t.GetMethod("Twice").Invoke(Activator.CreateInstance(t), new object[] { 21 }));
             Directory.Delete(dir, true);
+        }
+
+        /// <summary>
+        /// In a lambda built as an expression tree, a value put into a GROUP fills a new group
+        /// through CastClarion_ClaStringToClarion_CGroup and the result is converted to the group
+        /// type (Expression.Convert; there is no Expression.New of an expression and a type).
+        /// </summary>
+        [Fact]
+        public void ExpressionTreeConversionToAGroupIsAConvertOfTheGroupFill()
+        {
+            CError.Initialize();
+            CASTCompileUnit unit = new CASTCompileUnit();
+            unit.InitAssms();
+            unit.LinkChilds();
+            CASTType group = new CASTType(EClarType.GROUP, (CASTDeclaration)unit.GetDeclFromFullName("Clarion.BufferGroup"), ERWAccess.READWRITE, false, 0);
+            CASTType[] sources = { new CASTType(EClarType.LONG), new CASTType(EClarType.CLASTRING) };
+
+            Assembly asm = typeof(CodeProvider).Assembly;
+            Type lambda = asm.GetType("ClarionCompiler.ASTCodeGenerator.CASTLambdaConverter");
+            object param = lambda.GetMethod("GetExprFactoryMethod", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null,
+                new object[] { "Parameter", new CodeExpression[] { new CodeTypeOfExpression(typeof(long)) } });
+            MethodInfo convert = asm.GetType("ClarionCompiler.ASTCodeGenerator.LambdaTypeConverter").GetMethod("ConvertExpr",
+                BindingFlags.NonPublic | BindingFlags.Static, null,
+                new Type[] { typeof(CASTType), typeof(CASTType), lambda.GetNestedType("ICodeLinqExpression", BindingFlags.NonPublic), typeof(bool) }, null);
+            foreach (CASTType from in sources)
+            {
+                CodeMethodInvokeExpression res = (CodeMethodInvokeExpression)convert.Invoke(null, new object[] { group, from, param, true });
+                Assert.Equal("Convert", res.Method.MethodName);
+                Assert.Equal("CastClarion_ClaStringToClarion_CGroup", ((CodePrimitiveExpression)((CodeMethodInvokeExpression)res.Parameters[0]).Parameters[1]).Value);
+                Assert.Equal("Clarion.BufferGroup", ((CodeTypeOfExpression)res.Parameters[1]).Type.BaseType);
+            }
         }
     }
 }

@@ -1959,7 +1959,7 @@ namespace ClarionCompiler.ASTCodeGenerator
 
                         oExprCastToGroup.Parameters.Add(CASTLambdaConverter.GetExprFactoryMethod("New", new CodeTypeOfExpression(oTypeSysRef)));
                         oExprCastToGroup.Parameters.Add(oConvertExpr.Expression);
-                        oConvertExpr = CASTLambdaConverter.GetExprFactoryMethod("New", oExprCastToGroup, new CodeTypeOfExpression(oTypeSysRef));
+                        oConvertExpr = CASTLambdaConverter.GetExprFactoryMethod("Convert", oExprCastToGroup, new CodeTypeOfExpression(oTypeSysRef));
                     }
 
                     break;
