@@ -517,12 +517,11 @@ namespace ClarionCompiler.SyntaxAnalyzer
       if (m_arrElements[m_iElementsNum - 1] is CASTType)
       {
         CASTType tType = (CASTType)m_arrElements[m_iElementsNum - 1];
-        // The dimension count is set on an existing top type even when a new type is then built
-        // for another token.
-        tType.Dimensions = m_arrTokensStack[m_iStackPos - 2].IntData;
-
+        // The top type takes the dimension count only when it was built for this token; a type
+        // of an earlier token is left as it is and a new type is built below.
         if (m_arrElements[m_iElementsNum - 1].Pos.Index == m_arrTokensStack[m_iStackPos - 3].Index)
         {
+          tType.Dimensions = m_arrTokensStack[m_iStackPos - 2].IntData;
           return;
         }
       }
