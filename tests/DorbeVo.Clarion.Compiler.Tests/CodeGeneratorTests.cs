@@ -165,6 +165,14 @@ namespace DorbeVo.Clarion.Compiler.Tests
                 Assert.Equal("CastClarion_ClaStringToClarion_CGroup", ((CodePrimitiveExpression)((CodeMethodInvokeExpression)res.Parameters[0]).Parameters[1]).Value);
                 Assert.Equal("Clarion.BufferGroup", ((CodeTypeOfExpression)res.Parameters[1]).Type.BaseType);
             }
+
+            // An object reaches the group through CastObjectToClaString(object, EStringKind).
+            CodeMethodInvokeExpression fill = (CodeMethodInvokeExpression)((CodeMethodInvokeExpression)convert.Invoke(null,
+                new object[] { group, new CASTType(EClarType.OBJECT), param, true })).Parameters[0];
+            CodeMethodInvokeExpression unbox = (CodeMethodInvokeExpression)((CodeMethodInvokeExpression)fill.Parameters[4]).Parameters[0];
+            Assert.Equal("CastObjectToClaString", ((CodePrimitiveExpression)unbox.Parameters[1]).Value);
+            CodeMethodInvokeExpression kind = (CodeMethodInvokeExpression)((CodeMethodInvokeExpression)unbox.Parameters[4]).Parameters[1];
+            Assert.Equal("Clarion.ClaString.EStringKind", ((CodeTypeOfExpression)kind.Method.TargetObject).Type.BaseType);
         }
     }
 }

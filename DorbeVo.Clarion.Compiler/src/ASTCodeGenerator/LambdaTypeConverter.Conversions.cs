@@ -306,7 +306,7 @@ namespace ClarionCompiler.ASTCodeGenerator
                     // target type.
                     if (et == EClarType.GROUP)
                     {
-                        oExprFrom = GetRTLSupportMethod(sName, oExprFrom, GetClaDecKindField(EClarType.CLASTRING));
+                        oExprFrom = GetRTLSupportMethod(sName, oExprFrom, GetClaStrKindField(EClarType.CLASTRING));
 
                         CASTLambdaConverter.CodeLinqExpression oExprCastToGroup = CASTLambdaConverter.GetExprFactoryMethod("Call", 
                             new CodeTypeOfExpression(new ClaCodeTypeReference("Clarion.RTLGroupSupport")),
