@@ -173,6 +173,13 @@ namespace DorbeVo.Clarion.Compiler.Tests
             Assert.Equal("CastObjectToClaString", ((CodePrimitiveExpression)unbox.Parameters[1]).Value);
             CodeMethodInvokeExpression kind = (CodeMethodInvokeExpression)((CodeMethodInvokeExpression)unbox.Parameters[4]).Parameters[1];
             Assert.Equal("Clarion.ClaString.EStringKind", ((CodeTypeOfExpression)kind.Method.TargetObject).Type.BaseType);
+            // So does an object put into a BLOB or MEMO: the call has the kind argument too.
+            foreach (EClarType blob in new EClarType[] { EClarType.BLOB, EClarType.MEMO })
+            {
+                unbox = (CodeMethodInvokeExpression)convert.Invoke(null, new object[] { new CASTType(blob), new CASTType(EClarType.OBJECT), param, true });
+                Assert.Equal("CastObjectToClaString", ((CodePrimitiveExpression)unbox.Parameters[1]).Value);
+                Assert.Equal(5, unbox.Parameters.Count);
+            }
         }
     }
 }

@@ -292,9 +292,10 @@ namespace ClarionCompiler.ASTCodeGenerator
                             new CodeTypeOfExpression(new ClaCodeTypeReference(((CASTDeclaration)typeTo.ResolvedElement).FullName)));
                     }
 
-                    // String and fixed-decimal targets also pass the kind field. Without it the
-                    // helper could not build the right ClaString or ClaDecimal variant.
-                    if (TypeConverter.IsClaStr(typeTo.InternalType))
+                    // String, blob, memo and fixed-decimal targets also pass the kind field (a
+                    // blob or memo takes the CLASTRING kind). Without it the helper could not
+                    // build the right ClaString or ClaDecimal variant.
+                    if (TypeConverter.IsClaStr(typeTo.InternalType) || TypeConverter.IsBlobOrMemo(typeTo.InternalType))
                         return GetRTLSupportMethod(sName, oExprFrom, GetClaStrKindField(typeTo.InternalType));
 
                     if (TypeConverter.IsClaDec(typeTo.InternalType))
