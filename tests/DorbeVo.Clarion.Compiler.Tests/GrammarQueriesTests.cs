@@ -39,6 +39,38 @@ Big PROCEDURE(System.Collections.Generic.List<LONG> l)
             Assert.Equal("50\n40\n", output.Replace("\r\n", "\n"));
         }
 
+        /// <summary>Compiles and runs a program printing each value of the query over L (4, 1, 5).</summary>
+        string RunQueryOverL(string query)
+        {
+            File.WriteAllText(Path.Combine(m_dir, "prog.cln"),
+@"  PROGRAM
+  USING System.Linq
+  MAP
+  END
+L  System.Collections.Generic.List<LONG>
+  CODE
+  L = NEW System.Collections.Generic.List<LONG>()
+  L.Add(4)
+  L.Add(1)
+  L.Add(5)
+  FOREACH N# IN (" + query + @")
+    System.Console.WriteLine(N#)
+  END
+");
+            string output;
+            Assert.True(Exec(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "clc.exe"),
+                "prog.cln /r:System.Core.dll", m_dir, out output) == 0, output);
+            Exec(Path.Combine(m_dir, "prog.exe"), "", m_dir, out output);
+            return output.Replace("\r\n", "\n");
+        }
+
+        [Fact]
+        public void LetClausesPairTheirValuesWithTheRangeBeforeTheSelect()
+        {
+            Assert.Equal("13\n4\n16\n", RunQueryOverL("FROM x IN L LET y = x * 2 LET w = y + 1 SELECT x + w"));
+            Assert.Equal("13\n16\n", RunQueryOverL("FROM x IN L LET y = x * 2 WHERE y > 2 LET w = y + 1 SELECT x + w"));
+        }
+
         [Fact]
         public void LambdasAssignedToADelegateAndPassedToAProcedure()
         {

@@ -708,9 +708,8 @@ namespace ClarionCompiler.AST
                         ASTQuerySelect oSel = (ASTQuerySelect)oParams[i];
                         if (oFrom != null)
                         {
-                            // While X is unchanged, the let is folded into a pair object. After
-                            // generated ranges, the queued select's projection is applied directly
-                            // instead.
+                            // The let is folded into a pair object with the range variable while X
+                            // is unchanged, otherwise with the generated __Cla_x range.
                             if (oFrom.X.Count == oFrom.Xn)
                             {
                                 szString = szString
@@ -720,7 +719,8 @@ namespace ClarionCompiler.AST
                             else
                             {
                                 szString = szString
-                                    + ".Select([__Cla_x" + oFrom.X.Count.ToString() + "] -> " + oSel.Expr.ToString(oParams) + ")";
+                                    + ".Select([__Cla_x" + oFrom.X.Count.ToString() + "] -> new {__Cla_x"
+                                    + oFrom.X.Count.ToString() + ", " + Id.ToString() + " = " + Expr.ToString(oParams) + "})";
                             }
 
                             // When the queued select does not just return the range variable, a
