@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.IO;
 using Xunit;
 
@@ -69,6 +70,36 @@ L  System.Collections.Generic.List<LONG>
         {
             Assert.Equal("13\n4\n16\n", RunQueryOverL("FROM x IN L LET y = x * 2 LET w = y + 1 SELECT x + w"));
             Assert.Equal("13\n16\n", RunQueryOverL("FROM x IN L LET y = x * 2 WHERE y > 2 LET w = y + 1 SELECT x + w"));
+        }
+
+        [Fact]
+        public void JoinInAnIntoContinuationIsWrittenBackWithoutACrash()
+        {
+            File.WriteAllText(Path.Combine(m_dir, "prog.cln"),
+@"  PROGRAM
+  USING System.Linq
+  MAP
+  END
+L  System.Collections.Generic.List<LONG>
+  CODE
+  L = NEW System.Collections.Generic.List<LONG>()
+  FOREACH N# IN (FROM x IN L SELECT x * 10 INTO z JOIN y IN L ON z EQUALS y SELECT z + y)
+    System.Console.WriteLine(N#)
+  END
+");
+            string clc = Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "clc.exe");
+            ProcessStartInfo psi = System.Type.GetType("Mono.Runtime") != null
+                ? new ProcessStartInfo("mono", "\"" + clc + "\" prog.cln /r:System.Core.dll")
+                : new ProcessStartInfo(clc, "prog.cln /r:System.Core.dll");
+            psi.UseShellExecute = false;
+            psi.RedirectStandardError = true;
+            psi.WorkingDirectory = m_dir;
+            using (Process p = Process.Start(psi))
+            {
+                string errors = p.StandardError.ReadToEnd();
+                p.WaitForExit();
+                Assert.DoesNotContain("Exception", errors);
+            }
         }
 
         [Fact]

@@ -71,13 +71,19 @@ namespace ClarionCompiler.AST
         {
             string exprstr = string.Empty;
             ASTQueryFrom from = null;
+            string fromId = null;
             if (oParams[0] is ASTQueryFrom)
             {
                 from = (ASTQueryFrom)oParams[0];
+                fromId = from.Type.Id.ToString();
             }
             else if (oParams[0] is ASTQueryBody)
             {
+                // After an INTO continuation the outer range is the continuation name; generated
+                // ranges are still counted in the X of the query's from.
                 ASTQueryBody body = (ASTQueryBody)oParams[0];
+                from = body.Query.From;
+                fromId = body.IntoID.ToString();
             }
 
             if (oParams.Count > 1)
@@ -87,23 +93,21 @@ namespace ClarionCompiler.AST
                     if (oParams[i] is ASTQuerySelect)
                     {
                         ASTQuerySelect select = (ASTQuerySelect)oParams[i];
-                        // from is read here without a null check. A body as the first clause would
-                        // fail at this point.
                         if (from.X.Count == from.Xn)
                         {
                             // With an explicit type, Type's text is appended directly after the
                             // source expression.
                             if (Type.Opt != null)
                             {
-                                exprstr = exprstr + ".Join(" + InExpr.ToString(oParams) + Type.ToString(oParams) + ", [" + from.Type.Id.ToString()
+                                exprstr = exprstr + ".Join(" + InExpr.ToString(oParams) + Type.ToString(oParams) + ", [" + fromId
                                 + "] -> " + OnExpr.ToString(oParams) + ", [" + Type.Id.ToString() + "] -> " + EqualsExpr.ToString(oParams) + ", ["
-                                + from.Type.Id.ToString() + ", " + Type.Id.ToString() + "] -> " + select.Expr.ToString(oParams) + ")";
+                                + fromId + ", " + Type.Id.ToString() + "] -> " + select.Expr.ToString(oParams) + ")";
                             }
                             else
                             {
-                                exprstr = exprstr + ".Join(" + InExpr.ToString(oParams) + ", [" + from.Type.Id.ToString()
+                                exprstr = exprstr + ".Join(" + InExpr.ToString(oParams) + ", [" + fromId
                                 + "] -> " + OnExpr.ToString(oParams) + ", [" + Type.Id.ToString() + "] -> " + EqualsExpr.ToString(oParams) + ", ["
-                                + from.Type.Id.ToString() + ", " + Type.Id.ToString() + "] -> " + select.Expr.ToString(oParams) + ")";
+                                + fromId + ", " + Type.Id.ToString() + "] -> " + select.Expr.ToString(oParams) + ")";
                             }
                         }
                         else
@@ -130,9 +134,9 @@ namespace ClarionCompiler.AST
                 // object, for example new {a, b}.
                 if (from.X.Count == from.Xn)
                 {
-                    exprstr = exprstr + ".Join(" + InExpr.ToString(oParams) + ", [" + from.Type.Id.ToString()
+                    exprstr = exprstr + ".Join(" + InExpr.ToString(oParams) + ", [" + fromId
                     + "] -> " + OnExpr.ToString(oParams) + ", [" + Type.Id.ToString() + "] -> " + EqualsExpr.ToString(oParams) + ", ["
-                     + from.Type.Id.ToString() + ", " + Type.Id.ToString() + "] -> new {" + from.Type.Id.ToString() + ", " + Type.Id.ToString() + "})";
+                     + fromId + ", " + Type.Id.ToString() + "] -> new {" + fromId + ", " + Type.Id.ToString() + "})";
                 }
                 else
                    exprstr = exprstr + ".Join(" + InExpr.ToString(oParams) + ", [__Cla_x" + from.X.Count.ToString()
@@ -144,11 +148,11 @@ namespace ClarionCompiler.AST
                 // higher and switch to the next generated name.
                 Dictionary<string, bool> vlist = new Dictionary<string, bool>( StringComparer.CurrentCultureIgnoreCase );
                 from.X.Add(vlist);
-                if (!vlist.ContainsKey(from.Type.Id.ToString()))
+                if (!vlist.ContainsKey(fromId))
                 {
                     // The outer variable is flagged true and the joined variable false. How the
                     // flag is used is decided by whichever code reads X.
-                    vlist.Add(from.Type.Id.ToString(), true);
+                    vlist.Add(fromId, true);
                 }
                 if (!vlist.ContainsKey(Type.Id.ToString()))
                 {
