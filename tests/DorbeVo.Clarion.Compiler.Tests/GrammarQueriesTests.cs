@@ -70,6 +70,7 @@ L  System.Collections.Generic.List<LONG>
         {
             Assert.Equal("13\n4\n16\n", RunQueryOverL("FROM x IN L LET y = x * 2 LET w = y + 1 SELECT x + w"));
             Assert.Equal("13\n16\n", RunQueryOverL("FROM x IN L LET y = x * 2 WHERE y > 2 LET w = y + 1 SELECT x + w"));
+            Assert.Equal("4\n1\n5\n", RunQueryOverL("FROM x IN L LET y = x * 2 SELECT x"));
         }
 
         [Fact]

@@ -723,20 +723,18 @@ namespace ClarionCompiler.AST
                                     + oFrom.X.Count.ToString() + ", " + Id.ToString() + " = " + Expr.ToString(oParams) + "})";
                             }
 
-                            // When the queued select does not just return the range variable, a
-                            // new range is recorded before its projection is applied.
-                            if (!oFrom.Type.Id.ToString().Equals(oSel.Expr.ToString(oParams), StringComparison.CurrentCultureIgnoreCase))
-                            {
-                                Dictionary<String, Boolean> oQCVar = new Dictionary<string, bool>(StringComparer.CurrentCultureIgnoreCase);
-                                oFrom.X.Add(oQCVar);
-                                if (!oQCVar.ContainsKey(oFrom.Type.Id.ToString()))
-                                    oQCVar.Add(oFrom.Type.Id.ToString(), false);
-                                if (!oQCVar.ContainsKey(Id.ToString()))
-                                    oQCVar.Add(Id.ToString(), false);
+                            // The pair is recorded as a new range before the queued select's
+                            // projection is applied to it, even when the select just returns the
+                            // range variable.
+                            Dictionary<String, Boolean> oQCVar = new Dictionary<string, bool>(StringComparer.CurrentCultureIgnoreCase);
+                            oFrom.X.Add(oQCVar);
+                            if (!oQCVar.ContainsKey(oFrom.Type.Id.ToString()))
+                                oQCVar.Add(oFrom.Type.Id.ToString(), false);
+                            if (!oQCVar.ContainsKey(Id.ToString()))
+                                oQCVar.Add(Id.ToString(), false);
 
-                                szString = szString
-                                    + ".Select([__Cla_x" + oFrom.X.Count.ToString() + "] -> " + oSel.Expr.ToString(oParams) + ")";
-                            }
+                            szString = szString
+                                + ".Select([__Cla_x" + oFrom.X.Count.ToString() + "] -> " + oSel.Expr.ToString(oParams) + ")";
                         }
                         else if (oBody != null)
                         {
