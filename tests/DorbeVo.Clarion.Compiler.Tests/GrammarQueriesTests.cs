@@ -71,6 +71,7 @@ L  System.Collections.Generic.List<LONG>
             Assert.Equal("13\n4\n16\n", RunQueryOverL("FROM x IN L LET y = x * 2 LET w = y + 1 SELECT x + w"));
             Assert.Equal("13\n16\n", RunQueryOverL("FROM x IN L LET y = x * 2 WHERE y > 2 LET w = y + 1 SELECT x + w"));
             Assert.Equal("4\n1\n5\n", RunQueryOverL("FROM x IN L LET y = x * 2 SELECT x"));
+            Assert.Equal("81\n21\n101\n", RunQueryOverL("FROM x IN L SELECT x * 10 INTO z LET w = z + 1 SELECT z + w"));
         }
 
         [Fact]

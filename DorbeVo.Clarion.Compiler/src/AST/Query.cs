@@ -741,6 +741,15 @@ namespace ClarionCompiler.AST
                             szString = szString
                                 + ".Select([" + oBody.IntoID.ToString() + "] -> new {" + oBody.IntoID.ToString()
                                 + ", " + Id.ToString() + " = " + Expr.ToString(oParams) + "})";
+                            Dictionary<String, Boolean> oQCVar = new Dictionary<string, bool>(StringComparer.CurrentCultureIgnoreCase);
+                            oBody.Query.From.X.Add(oQCVar);
+                            if (!oQCVar.ContainsKey(oBody.IntoID.ToString()))
+                                oQCVar.Add(oBody.IntoID.ToString(), false);
+                            if (!oQCVar.ContainsKey(Id.ToString()))
+                                oQCVar.Add(Id.ToString(), false);
+
+                            szString = szString
+                                + ".Select([__Cla_x" + oBody.Query.From.X.Count.ToString() + "] -> " + oSel.Expr.ToString(oParams) + ")";
                         }
                     }
                     else if (oFrom != null)
