@@ -42,9 +42,10 @@ namespace ClarionCompiler.AST
 
             #region ...ArrDimsAttribute...
             // FullyLoaded is set before any member is read, so a nested or recursive request for
-            // the same class returns at the first check instead of loading twice. It is set even
-            // when the call only loads one named member.
-            FullyLoaded = true;
+            // the same class returns at the first check instead of loading twice. A call that only
+            // loads one named member leaves it unset, so the full load still runs later.
+            if (strAddDecl == null)
+                FullyLoaded = true;
             // Overload results worked out before this load may no longer match the declarations
             // added below, so they are dropped.
             this.OverloadedCache.Clear();
@@ -241,14 +242,18 @@ namespace ClarionCompiler.AST
                         }
                     }
 
-                    // The lists are cached as they were filtered for the first strAddDecl and
-                    // mode. Later calls for the same type reuse them unchanged.
-                    m_htCachedMethods[polType] = memebers;
-                    m_htCachedConstrs[polType] = constructors;
-                    m_htCachedProps[polType] = properties;
-                    m_htCachedEvents[polType] = events;
-                    m_htCachedFields[polType] = fields;
-                    m_htCachedOpers[polType] = new ArrayList[2] { m_arrFromCast, m_arrToCast };
+                    // Only a full load caches its lists, as they were filtered for the mode; lists
+                    // filtered for one name would hide the other members from later full loads.
+                    // Later calls for the same type reuse them unchanged.
+                    if (strAddDecl == null)
+                    {
+                        m_htCachedMethods[polType] = memebers;
+                        m_htCachedConstrs[polType] = constructors;
+                        m_htCachedProps[polType] = properties;
+                        m_htCachedEvents[polType] = events;
+                        m_htCachedFields[polType] = fields;
+                        m_htCachedOpers[polType] = new ArrayList[2] { m_arrFromCast, m_arrToCast };
+                    }
                 }
             }
 
