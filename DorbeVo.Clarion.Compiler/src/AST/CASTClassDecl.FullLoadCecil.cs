@@ -26,8 +26,10 @@ namespace ClarionCompiler.AST
 	            return;
 	
 	        // The flag is set before any member is read, so a nested type or member that asks for
-	        // this class again while it is loading does not start a second full load.
-	        FullyLoaded = true;
+	        // this class again while it is loading does not start a second full load. A call that
+	        // only loads one named member leaves it unset, so the full load still runs later.
+	        if (strAddDecl == null)
+	            FullyLoaded = true;
 	
 	        // Cached overload lookups may be stale once new members are added below, so they are
 	        // dropped first.
