@@ -77,7 +77,9 @@ L  System.Collections.Generic.List<LONG>
         [Fact]
         public void JoinInAnIntoContinuationIsWrittenBackWithoutACrash()
         {
-            File.WriteAllText(Path.Combine(m_dir, "prog.cln"),
+            foreach (string join in new[] { "JOIN y IN L ON z EQUALS y SELECT z + y", "JOIN y IN L ON z EQUALS y INTO g SELECT z" })
+            {
+                File.WriteAllText(Path.Combine(m_dir, "prog.cln"),
 @"  PROGRAM
   USING System.Linq
   MAP
@@ -85,22 +87,23 @@ L  System.Collections.Generic.List<LONG>
 L  System.Collections.Generic.List<LONG>
   CODE
   L = NEW System.Collections.Generic.List<LONG>()
-  FOREACH N# IN (FROM x IN L SELECT x * 10 INTO z JOIN y IN L ON z EQUALS y SELECT z + y)
+  FOREACH N# IN (FROM x IN L SELECT x * 10 INTO z " + join + @")
     System.Console.WriteLine(N#)
   END
 ");
-            string clc = Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "clc.exe");
-            ProcessStartInfo psi = System.Type.GetType("Mono.Runtime") != null
-                ? new ProcessStartInfo("mono", "\"" + clc + "\" prog.cln /r:System.Core.dll")
-                : new ProcessStartInfo(clc, "prog.cln /r:System.Core.dll");
-            psi.UseShellExecute = false;
-            psi.RedirectStandardError = true;
-            psi.WorkingDirectory = m_dir;
-            using (Process p = Process.Start(psi))
-            {
-                string errors = p.StandardError.ReadToEnd();
-                p.WaitForExit();
-                Assert.DoesNotContain("Exception", errors);
+                string clc = Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "clc.exe");
+                ProcessStartInfo psi = System.Type.GetType("Mono.Runtime") != null
+                    ? new ProcessStartInfo("mono", "\"" + clc + "\" prog.cln /r:System.Core.dll")
+                    : new ProcessStartInfo(clc, "prog.cln /r:System.Core.dll");
+                psi.UseShellExecute = false;
+                psi.RedirectStandardError = true;
+                psi.WorkingDirectory = m_dir;
+                using (Process p = Process.Start(psi))
+                {
+                    string errors = p.StandardError.ReadToEnd();
+                    p.WaitForExit();
+                    Assert.DoesNotContain("Exception", errors);
+                }
             }
         }
 

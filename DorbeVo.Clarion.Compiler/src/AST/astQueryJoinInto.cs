@@ -57,15 +57,19 @@ namespace ClarionCompiler.AST
         {
             string exprstr = string.Empty;
             ASTQueryFrom from = null;
-            // from is dereferenced below without a null check, so a body as the first clause would
-            // throw.
+            string fromId = null;
             if (oParams[0] is ASTQueryFrom)
             {
                 from = (ASTQueryFrom)oParams[0];
+                fromId = from.Type.Id.ToString();
             }
             else if (oParams[0] is ASTQueryBody)
             {
+                // As in the plain join, after an INTO continuation the outer range is the
+                // continuation name, and generated ranges are counted in the query's from.
                 ASTQueryBody body = (ASTQueryBody)oParams[0];
+                from = body.Query.From;
+                fromId = body.IntoID.ToString();
             }
 
             if (oParams.Count > 1)
@@ -79,30 +83,30 @@ namespace ClarionCompiler.AST
                         ASTQuerySelect select = (ASTQuerySelect)oParams[i];
                         if (Type.Opt != null)
                         {
-                            exprstr = exprstr + ".GroupJoin(" + InExpr.ToString(oParams) + Type.ToString(oParams) + ", [" + from.Type.Id.ToString()
+                            exprstr = exprstr + ".GroupJoin(" + InExpr.ToString(oParams) + Type.ToString(oParams) + ", [" + fromId
                             + "] -> " + OnExpr.ToString(oParams) + ", [" + Type.Id.ToString() + "] -> " + EqualsExpr.ToString(oParams) + ", ["
-                            + from.Type.Id.ToString() + ", " + IntoID.ToString() + "] -> " + select.Expr.ToString(oParams) + ")";
+                            + fromId + ", " + IntoID.ToString() + "] -> " + select.Expr.ToString(oParams) + ")";
                         }
                         else
                         {
-                            exprstr = exprstr + ".GroupJoin(" + InExpr.ToString(oParams) + ", [" + from.Type.Id.ToString()
+                            exprstr = exprstr + ".GroupJoin(" + InExpr.ToString(oParams) + ", [" + fromId
                             + "] -> " + OnExpr.ToString(oParams) + ", [" + Type.Id.ToString() + "] -> " + EqualsExpr.ToString(oParams) + ", ["
-                            + from.Type.Id.ToString() + ", " + IntoID.ToString() + "] -> " + select.Expr.ToString(oParams) + ")";
+                            + fromId + ", " + IntoID.ToString() + "] -> " + select.Expr.ToString(oParams) + ")";
                         }
                     }
                     else
                     {
                         if (Type.Opt != null)
                         {
-                            exprstr = exprstr + ".GroupJoin(" + InExpr.ToString(oParams) + Type.ToString(oParams) + ", [" + from.Type.Id.ToString()
+                            exprstr = exprstr + ".GroupJoin(" + InExpr.ToString(oParams) + Type.ToString(oParams) + ", [" + fromId
                             + "] -> " + OnExpr.ToString(oParams) + ", [" + Type.Id.ToString() + "] -> " + EqualsExpr.ToString(oParams) + ", ["
-                            + from.Type.Id.ToString() + ", " + IntoID.ToString() + "] -> new {" + from.Type.Id.ToString() + ", " + IntoID.ToString() + "})";
+                            + fromId + ", " + IntoID.ToString() + "] -> new {" + fromId + ", " + IntoID.ToString() + "})";
                         }
                         else
                         {
-                            exprstr = exprstr + ".GroupJoin(" + InExpr.ToString(oParams) + ", [" + from.Type.Id.ToString()
+                            exprstr = exprstr + ".GroupJoin(" + InExpr.ToString(oParams) + ", [" + fromId
                             + "] -> " + OnExpr.ToString(oParams) + ", [" + Type.Id.ToString() + "] -> " + EqualsExpr.ToString(oParams) + ", ["
-                            + from.Type.Id.ToString() + ", " + IntoID.ToString() + "] -> new {" + from.Type.Id.ToString() + ", " + IntoID.ToString() + "})";
+                            + fromId + ", " + IntoID.ToString() + "] -> new {" + fromId + ", " + IntoID.ToString() + "})";
                         }
                     }
                 }
@@ -113,9 +117,9 @@ namespace ClarionCompiler.AST
                 // X.Count differs from Xn.
                 if (from.X.Count == from.Xn)
                 {
-                    exprstr = exprstr + ".GroupJoin(" + InExpr.ToString(oParams) + ", [" + from.Type.Id.ToString()
+                    exprstr = exprstr + ".GroupJoin(" + InExpr.ToString(oParams) + ", [" + fromId
                     + "] -> " + OnExpr.ToString(oParams) + ", [" + Type.Id.ToString() + "] -> " + EqualsExpr.ToString(oParams) + ", ["
-                     + from.Type.Id.ToString() + ", " + IntoID.ToString() + "] -> new {" + from.Type.Id.ToString() + ", " + IntoID.ToString() + "})";
+                     + fromId + ", " + IntoID.ToString() + "] -> new {" + fromId + ", " + IntoID.ToString() + "})";
                 }
                 else
                     exprstr = exprstr + ".GroupJoin(" + InExpr.ToString(oParams) + ", [__Cla_x" + from.X.Count.ToString()
@@ -127,9 +131,9 @@ namespace ClarionCompiler.AST
                     // else covers only the single assignment.
                     Dictionary<string, bool> vlist = new Dictionary<string, bool>(StringComparer.CurrentCultureIgnoreCase);
                     from.X.Add(vlist);
-                    if (!vlist.ContainsKey(from.Type.Id.ToString()))
+                    if (!vlist.ContainsKey(fromId))
                     {
-                        vlist.Add(from.Type.Id.ToString(), false);
+                        vlist.Add(fromId, false);
                     }
                     if (!vlist.ContainsKey(IntoID.ToString()))
                     {
