@@ -754,13 +754,14 @@ namespace DorbeVo.DataDictionary
 			// suppressed.
 			EnableTouching();
 
+			// OnDisk is set before the Update below, since until then DoUpdate writes nothing.
+			OnDisk = true;
+
 			if (reservedName)
 			{
                 if (doSave && !DataDictionary.ReadOnly)
                     Update();
 			}
-
-			OnDisk = true;
 
 			return reservedName;
 		}

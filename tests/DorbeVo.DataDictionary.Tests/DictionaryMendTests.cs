@@ -121,6 +121,31 @@ namespace DorbeVo.DataDictionary.Tests
         }
 
         [Fact]
+        public void GlobalRelabelledByAnUpgradeIsWrittenBack()
+        {
+            DataDictionaryUser user = new DataDictionaryUser(name, false);
+            DDDataDictionary dd = (DDDataDictionary)user.DataDictionary;
+            DDGlobal global = new DDGlobal(dd);
+            global.Label = "Glob";
+            global.Insert(1);
+
+            Tables.Record record = new Tables.Record();
+            record._idTable.AssignBytes(global.Id.ToByteArray());
+            record.Usage = 1;
+            record._name.AssignString("1Glob");
+            record._prefix.AssignString("GLO");
+            Upgrading(dd, () => Assert.Equal("Global_1Glob", new DDGlobal(dd, record).Label));
+            dd.IsDirty = true;
+            dd.Save();
+            user.Close();
+
+            user = new DataDictionaryUser(name, false);
+            dd = (DDDataDictionary)user.DataDictionary;
+            Assert.Equal(new[] { "Global_1Glob" }, dd.Globals.Select(g => g.Label).ToArray());
+            user.Close();
+        }
+
+        [Fact]
         public void WindowsShortDatePictureIsLoadedWhenTheCultureEndsWithTheYear()
         {
             DataDictionaryUser user = new DataDictionaryUser(name, false);
