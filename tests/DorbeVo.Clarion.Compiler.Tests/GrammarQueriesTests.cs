@@ -40,8 +40,8 @@ Big PROCEDURE(System.Collections.Generic.List<LONG> l)
             Assert.Equal("50\n40\n", output.Replace("\r\n", "\n"));
         }
 
-        /// <summary>Compiles and runs a program printing each value of the query over L (4, 1, 5).</summary>
-        string RunQueryOverL(string query)
+        /// <summary>Writes prog.cln, a program printing each value of the query over L (4, 1, 5).</summary>
+        void WriteQueryOverL(string query)
         {
             File.WriteAllText(Path.Combine(m_dir, "prog.cln"),
 @"  PROGRAM
@@ -58,6 +58,12 @@ L  System.Collections.Generic.List<LONG>
     System.Console.WriteLine(N#)
   END
 ");
+        }
+
+        /// <summary>Compiles and runs the program of WriteQueryOverL.</summary>
+        string RunQueryOverL(string query)
+        {
+            WriteQueryOverL(query);
             string output;
             Assert.True(Exec(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "clc.exe"),
                 "prog.cln /r:System.Core.dll", m_dir, out output) == 0, output);
@@ -79,18 +85,7 @@ L  System.Collections.Generic.List<LONG>
         {
             foreach (string join in new[] { "JOIN y IN L ON z EQUALS y SELECT z + y", "JOIN y IN L ON z EQUALS y INTO g SELECT z" })
             {
-                File.WriteAllText(Path.Combine(m_dir, "prog.cln"),
-@"  PROGRAM
-  USING System.Linq
-  MAP
-  END
-L  System.Collections.Generic.List<LONG>
-  CODE
-  L = NEW System.Collections.Generic.List<LONG>()
-  FOREACH N# IN (FROM x IN L SELECT x * 10 INTO z " + join + @")
-    System.Console.WriteLine(N#)
-  END
-");
+                WriteQueryOverL("FROM x IN L SELECT x * 10 INTO z " + join);
                 string clc = Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "clc.exe");
                 ProcessStartInfo psi = System.Type.GetType("Mono.Runtime") != null
                     ? new ProcessStartInfo("mono", "\"" + clc + "\" prog.cln /r:System.Core.dll")
