@@ -29,7 +29,7 @@ public class ExpressionEvaluatorTests
     }
 
     [Fact]
-    public void UnaryMinusBracketedLogicAndReportWriterFunctions()
+    public void UnaryMinusBracketedLogicOperatorsNumbersAndReportWriterFunctions()
     {
         var t = new DataTable();
         t.Columns.Add("QTY", typeof(int));
@@ -42,32 +42,14 @@ public class ExpressionEvaluatorTests
         Assert.True(new ClaExpressionEvaluator(props, "(QTY > 1 and PRICE < 1)").Fit(view[0]));
         Assert.Equal("y", System.Convert.ToString(new ClaExpressionEvaluator(props, "CHOOSE(QTY > 1 and PRICE < 1, 'y', 'n')").Evaluate(view[0])));
         Assert.Equal(System.DateTime.Today.Year, System.Convert.ToInt32(new ClaExpressionEvaluator(props, "YEAR(TODAY())").Evaluate(view[0])));
-    }
 
-    [Fact]
-    public void OperatorsBindAsInTheRuntimesExpressions()
-    {
-        var t = new DataTable();
-        t.Columns.Add("QTY", typeof(int));
-        t.Columns.Add("PRICE", typeof(decimal));
-        t.Rows.Add(2, 0.5m);
-        var view = new DataView(t);
-        PropertyDescriptorCollection props = ((ITypedList)view).GetItemProperties(null);
-
+        // operators bind as in the runtime's own expressions
         Assert.True(new ClaExpressionEvaluator(props, "QTY > 1 or PRICE > 1 and QTY > 5").Fit(view[0]));
         Assert.Equal("n3", new ClaExpressionEvaluator(props, "'n' & QTY + 1").Evaluate(view[0]));
         Assert.False(new ClaExpressionEvaluator(props, "not QTY > 5 and PRICE > 1").Fit(view[0]));
         Assert.True(new ClaExpressionEvaluator(props, "QTY = +2 or PRICE > 1").Fit(view[0]));
-    }
 
-    [Fact]
-    public void NumbersReadTheSameInAnyCultureAndBeyondInt()
-    {
-        var t = new DataTable();
-        t.Columns.Add("PRICE", typeof(decimal));
-        t.Rows.Add(0.5m);
-        var view = new DataView(t);
-        PropertyDescriptorCollection props = ((ITypedList)view).GetItemProperties(null);
+        // numbers read the same in any culture, and beyond int
         System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
         try
         {
