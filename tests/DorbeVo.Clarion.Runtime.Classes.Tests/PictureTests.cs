@@ -25,6 +25,9 @@ namespace DorbeVo.Clarion.Runtime.Classes.Tests
             // halves of the decimal shown (1.005 is 1.00499... as a double) round away from zero,
             // as ROUND and decimals do
             Assert.Equal("      1.01", ClaString.Format(1.005, "@N10.2"));
+            // 123.456 is scaled past fifteen digits; the digits are still cut to the width.
+            Assert.Equal(" .1234560000000E+003", ClaString.Format(123.456, "@E20."));
+            Assert.Equal(" .1234560000000000E+003", ClaString.Format(123.456, "@E23."));
         }
 
         [Fact]

@@ -401,7 +401,7 @@ namespace Clarion
 				// nStLen is the number of digits that fit after the decimal separator once the
 				// sign, point, exponent and grouping are reserved.
 				int nStLen = nLen - nPrecStLen - 7 - nExpLen;
-				int nNumLen = nDouble.ToString().Length;
+				int nNumLen = strNumber.Length;
 				if (nStLen + nPrecStLen >= nNumLen) {
 					nCont += strNumber.Length - nPrecStLen;
 					strNumber = strNumber.PadRight(nStLen + nPrecStLen, '0');
@@ -417,7 +417,7 @@ namespace Clarion
 						nDouble += 0.1;
 					nDouble = Math.Round(nDouble);
 					nDouble = Math.Floor(nDouble);
-					strNumber = nDouble.ToString();
+					strNumber = nDouble.ToString("F0",new CultureInfo("en-US"));
 					// Rounding can add a digit (for example 9.99 becoming 10), so the exponent is
 					// adjusted from the length of the rounded string.
 					nCont += strNumber.Length - nPrecStLen;
