@@ -45,6 +45,8 @@ namespace DorbeVo.Clarion.Runtime.Classes.Tests
             Assert.True(valid);
             Assert.Equal(-1234.5m, decimal.Parse(Deformat("   -1,234.50", "@N-12.2", out valid), CultureInfo.InvariantCulture));
             Assert.Equal(-1234.5m, decimal.Parse(Deformat("  1,234.50-", "@N12.2-", out valid), CultureInfo.InvariantCulture));
+            // With ".." grouping, text without any '.' is read as it stands.
+            Assert.Equal("1e+005", Deformat("1e+005", "@E12..", out valid));
         }
 
         [Fact]

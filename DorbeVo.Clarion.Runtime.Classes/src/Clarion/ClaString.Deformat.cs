@@ -977,12 +977,12 @@ namespace Clarion
                         }
 
                         // A '.' in first position gets a leading "0", so ".5" becomes "0.5". When
-                        // there is no '.' at all, iLength is -1 and the else branch runs.
+                        // there is no '.' at all, iLength is -1 and the text is left as it is.
                         if (iLength == 0)
                         {
                             strValue = "0" + '!' + strValue.Substring(1, strValue.Length - 1);
                         }
-                        else
+                        else if (iLength > 0)
                         {
                             strValue = strValue.Substring(0, iLength) + '!' + strValue.Substring(iLength + 1, strValue.Length - iLength - 1);
                         }
