@@ -123,6 +123,8 @@ namespace DorbeVo.Clarion.Runtime.Classes.Tests
             Assert.Equal("180001", Deformat("12:30AM", "@T3", out valid));
             Assert.Equal("4860001", Deformat("1:30PM", "@T3", out valid));
             Assert.Equal("4500001", Deformat("1230pm", "@T4", out valid, true));
+            // Nothing after the separator before the seconds: no seconds.
+            Assert.Equal("4530001", Deformat("12:35:", "@T4", out valid));
             Assert.Equal("-1", Deformat("25:00", "@T1", out valid));
             Assert.False(valid);
         }

@@ -2031,9 +2031,8 @@ namespace Clarion
                                     iStringToNumberIndex++;
                                 }
 
-                                // The index is not checked again after the skip, so a value ending
-                                // right at the separator throws IndexOutOfRangeException.
-                                if (Char.IsDigit(strValue[iStringToNumberIndex]))
+                                // A value ending right at the separator reads no seconds.
+                                if (iStringToNumberIndex < strValue.Length && Char.IsDigit(strValue[iStringToNumberIndex]))
                                 {
                                     strTimeSecondHolder = strTimeSecondHolder + strValue[iStringToNumberIndex++];
                                     
