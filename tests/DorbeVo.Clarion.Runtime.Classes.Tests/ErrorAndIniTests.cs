@@ -68,11 +68,14 @@ namespace DorbeVo.Clarion.Runtime.Classes.Tests
             string dir = Path.Combine(Path.GetTempPath(), "claini-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             string file = Path.Combine(dir, "app.ini");
-            File.WriteAllText(file, "; settings\r\n[Main]\r\nName=First\r\n");
+            File.WriteAllText(file, "; settings\r\n[Main]\r\nName=First");
             try
             {
                 IniFileReader reader = new IniFileReader(file);
                 Assert.Equal("First", reader.Entry("main", "NAME"));
+                // Closing a writer that changed nothing leaves the file as it is.
+                new IniFileWriter(file, false).Close();
+                Assert.Equal("; settings\r\n[Main]\r\nName=First", File.ReadAllText(file));
 
                 IniFileWriter writer = new IniFileWriter(file, true);
                 writer.Write("Main", "Name", "Second");

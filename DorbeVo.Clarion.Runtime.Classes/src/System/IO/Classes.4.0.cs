@@ -95,7 +95,7 @@ namespace System.IO {
                         details.Add(pair);
                     }
                     // Snapshot of the top-level list as loaded. Flush replaces it after each
-                    // write.
+                    // write, and a change drops it, so Flush writes only when something changed.
                     this.original = new List<object>(this.details);
                 }
             }
@@ -232,6 +232,7 @@ namespace System.IO {
                                 if (pair1.Key.Equals(entry, StringComparison.CurrentCultureIgnoreCase)) {
                                     // Returning straight after the removal ends the enumeration of
                                     // the list that was just changed.
+                                    original = null;
                                     pair.Value.Remove(l);
                                     return;
                                 }
@@ -251,6 +252,7 @@ namespace System.IO {
                     if (pair.Key.Equals(section, StringComparison.CurrentCultureIgnoreCase)) {
                         // Removes only the first matching section. The return keeps the foreach
                         // from going on over the changed list.
+                        original = null;
                         details.Remove(o);
                         return;
                     }
@@ -295,6 +297,7 @@ namespace System.IO {
         /// TrySet.
         /// </summary>
         internal void Set(string section, string entry, string value) {
+            original = null;
             if (!TrySet(section, entry, value)) {
                 KeyValuePair<string, List<Object>> pair = new KeyValuePair<string, List<object>>(section, new List<object>());
                 details.Add(pair);
@@ -306,8 +309,9 @@ namespace System.IO {
 
         internal void Flush() {
             // Nothing is written without a watcher, so win.ini or a file that could not be created
-            // is never written.
-            if (details != null && !details.Equals(original) && watcher != null) {
+            // is never written, nor while the snapshot is held (nothing changed since the last
+            // load or write).
+            if (details != null && original == null && watcher != null) {
                 // The change handler is detached while writing, so the write does not report this
                 // instance's own output as an outside change.
                 watcher.Changed -= new FileSystemEventHandler(this.Reload);
