@@ -129,5 +129,36 @@ namespace DorbeVo.Clarion.Runtime.Classes.Tests
                 Directory.Delete(dir, true);
             }
         }
+
+        [Fact]
+        public void AFailedWriteStillSeesLaterOutsideChanges()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "claini-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            string file = Path.Combine(dir, "app.ini");
+            File.WriteAllText(file, "[Main]\r\nName=First\r\n");
+            try
+            {
+                IniFileReader reader = new IniFileReader(file);
+                IniFileWriter writer = new IniFileWriter(file, true);
+                // Another holder lets the file be read but not written.
+                using (new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.Read))
+                {
+                    Assert.ThrowsAny<IOException>(() => writer.Write("Main", "Name", "Second"));
+                }
+                File.WriteAllText(file, "[Main]\r\nName=Outside\r\n");
+                string seen = null;
+                for (int i = 0; i < 50 && seen != "Outside"; i++)
+                {
+                    Thread.Sleep(100);
+                    seen = reader.Entry("Main", "Name");
+                }
+                Assert.Equal("Outside", seen);
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
     }
 }

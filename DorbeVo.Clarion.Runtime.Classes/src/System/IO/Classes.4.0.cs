@@ -315,43 +315,47 @@ namespace System.IO {
                 // The change handler is detached while writing, so the write does not report this
                 // instance's own output as an outside change.
                 watcher.Changed -= new FileSystemEventHandler(this.Reload);
-                // The file is rewritten in full as ASCII.
-                using (StreamWriter writer = new StreamWriter(fileName, false, new System.Text.ASCIIEncoding())) {
-                    int length = 0;
-                    int eol = writer.NewLine.Length;
-                    foreach (object o in details) {
-                        if (o is KeyValuePair<string, List<Object>>) {
-                            KeyValuePair<string, List<Object>> pair = (KeyValuePair<string, List<object>>)o;
-                            writer.WriteLine("[" + pair.Key + "]");
-                            // The running count is characters plus the newline. For example,
-                            // "[Main]" with a two-character newline adds 4 + 2 + 2 = 8.
-                            length += pair.Key.Length + 2 + eol;
-                            foreach (object l in pair.Value) {
-                                if (l is KeyValuePair<string, string>) {
-                                    KeyValuePair<string, string> pair1 = (System.Collections.Generic.KeyValuePair<string, string>)l;
-                                    writer.WriteLine(pair1.Key + "=" + pair1.Value);
-                                    length += pair1.Key.Length + pair1.Value.Length + 1 + eol;
-                                } else {
-                                    writer.WriteLine(l.ToString());
-                                    length += l.ToString().Length + eol;
+                // A failed write still re-attaches the handler, so later outside changes are read.
+                try {
+                    // The file is rewritten in full as ASCII.
+                    using (StreamWriter writer = new StreamWriter(fileName, false, new System.Text.ASCIIEncoding())) {
+                        int length = 0;
+                        int eol = writer.NewLine.Length;
+                        foreach (object o in details) {
+                            if (o is KeyValuePair<string, List<Object>>) {
+                                KeyValuePair<string, List<Object>> pair = (KeyValuePair<string, List<object>>)o;
+                                writer.WriteLine("[" + pair.Key + "]");
+                                // The running count is characters plus the newline. For example,
+                                // "[Main]" with a two-character newline adds 4 + 2 + 2 = 8.
+                                length += pair.Key.Length + 2 + eol;
+                                foreach (object l in pair.Value) {
+                                    if (l is KeyValuePair<string, string>) {
+                                        KeyValuePair<string, string> pair1 = (System.Collections.Generic.KeyValuePair<string, string>)l;
+                                        writer.WriteLine(pair1.Key + "=" + pair1.Value);
+                                        length += pair1.Key.Length + pair1.Value.Length + 1 + eol;
+                                    } else {
+                                        writer.WriteLine(l.ToString());
+                                        length += l.ToString().Length + eol;
+                                    }
+                                    // Once more than 65535 characters have been written, the rest of
+                                    // this section is skipped, and the outer check then stops the
+                                    // whole file.
+                                    if (length > 65535) {
+                                        break;
+                                    }
                                 }
-                                // Once more than 65535 characters have been written, the rest of
-                                // this section is skipped, and the outer check then stops the
-                                // whole file.
-                                if (length > 65535) {
-                                    break;
-                                }
+                            } else {
+                                writer.WriteLine(o.ToString());
+                                length += o.ToString().Length + eol;
                             }
-                        } else {
-                            writer.WriteLine(o.ToString());
-                            length += o.ToString().Length + eol;
-                        }
-                        if (length > 65535) {
-                            break;
+                            if (length > 65535) {
+                                break;
+                            }
                         }
                     }
+                } finally {
+                    watcher.Changed += new FileSystemEventHandler(this.Reload);
                 }
-                watcher.Changed += new FileSystemEventHandler(this.Reload);
                 // The new snapshot matches what is now on disk.
                 this.original = new List<Object>(this.details);
             }
