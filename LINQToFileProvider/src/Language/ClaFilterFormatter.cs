@@ -422,7 +422,7 @@ namespace LINQToFileProvider.Language
             {
                 // ToString on a string or ClaString writes the object itself. On other types
                 // nothing is added to the filter.
-                if (m.Object.Type == typeof(string) || m.Method.DeclaringType == typeof(Clarion.ClaString))
+                if (m.Object.Type == typeof(string) || typeof(Clarion.ClaString).IsAssignableFrom(m.Object.Type))
                 {
                     Visit(m.Object);
                 }
