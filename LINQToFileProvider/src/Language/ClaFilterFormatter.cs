@@ -228,8 +228,19 @@ namespace LINQToFileProvider.Language
                         AddMember(start + 1);
 
                         // end
-                        sizeExp = (ConstantExpression)m.Arguments[1];
-                        if (m.Method.Name == "GetSlice")
+                        sizeExp = m.Arguments.Count > 1 ? (ConstantExpression)m.Arguments[1] : null;
+                        if (sizeExp == null)
+                        {
+                            // Substring(start) takes the rest of the string. SUB stops at the end,
+                            // so LEN of the string will do: start 2 gives SUB(x,3,LEN(x)).
+                            StartCondition(ClarionFilterType.Method);
+                            SetConditionSide(ConditionSide.MethodName);
+                            AddMember("LEN");
+                            SetConditionSide(ConditionSide.MethodParam);
+                            Visit(m.Object);
+                            FinishCondition();
+                        }
+                        else if (m.Method.Name == "GetSlice")
                         {
                             // GetSlice takes an end index, so the length is end minus start. For
                             // example, start 2 and end 5 give SUB(x,3,3).
