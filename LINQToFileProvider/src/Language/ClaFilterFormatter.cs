@@ -316,9 +316,9 @@ namespace LINQToFileProvider.Language
                         int start = Convert.ToInt32(startExp.Value);
                         AddMember(start + 1);
 
-                        // end
+                        // length, which SUB takes as it is
                         ConstantExpression sizeExp = (ConstantExpression)m.Arguments[2];
-                        AddMember(Convert.ToInt32(sizeExp.Value) - start);
+                        AddMember(Convert.ToInt32(sizeExp.Value));
 
                         FinishCondition();
                         return m;
