@@ -71,6 +71,7 @@ namespace DorbeVo.Clarion.FileIO.Tests
             u->delete();
             u = UlongUfo.@new((sbyte*)m, 0, new System_UInt64RefVar(3000000000));
             Assert.Equal(3000000000.0, u->Real());
+            Assert.Equal(-1294967296, u->Long());
             u->delete();
         }
 

@@ -56,7 +56,7 @@ namespace Clarion.Driver
 		/// </summary>
 		public override unsafe  int Long() {
 			if (@object  != null) {
-				return(System.Convert.ToInt32(@object.Value));
+				return(unchecked((int)System.Convert.ToInt64(@object.Value)));
 			}
 			return(*((int *)_->address));
 		}
