@@ -76,6 +76,18 @@ namespace DorbeVo.Clarion.FileIO.Tests
         }
 
         [Fact]
+        public void BStringPopTakesTheStackedString()
+        {
+            Ufo* u = (Ufo*)BStringUfo.@new(null, 1);
+            Cla.PushCString("abc");
+            u->Pop();
+            ushort* b = *(ushort**)((BStringUfo*)u)->address;
+            Assert.Equal("abc", new string((char*)b, 0, (int)Cla.BStringLen(b)));
+            u->Free();
+            u->delete();
+        }
+
+        [Fact]
         public void RealWithAPictureStoresItsText()
         {
             byte* m = stackalloc byte[6];

@@ -71,7 +71,7 @@ namespace Clarion.Driver
         public override void OEMANSITRANS() { }
         public override void Pop()
         {
-            Cla.Stack2BString(BSTR());
+            Cla.Stack2BString(ref *(ushort**)_->address);
         }
         public override void Push()
         {

@@ -786,7 +786,7 @@ namespace Clarion.Driver
         public static unsafe void duplicate(void* x, uint len, uint count)
         {
         }
-        public static unsafe void Stack2BString(ushort* bs)
+        public static unsafe void Stack2BString(ref ushort* bs)
         {
             // The incoming string is released before the popped one is taken.
             ClearBString(bs);
