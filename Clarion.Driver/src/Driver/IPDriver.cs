@@ -743,9 +743,9 @@ namespace Clarion.Driver
 		{
 			if (drvField->fldOvr != 0 && Fcb->fileAttr.create)
 			{
-				if (Field->name != null || *Field->name != 0)
+				if (Field->name == null || *Field->name == 0)
 				{
-					if (Field->comment != null || *Field->comment != 0)
+					if (Field->comment == null || *Field->comment == 0)
 						return OK;
 				}
 			}
