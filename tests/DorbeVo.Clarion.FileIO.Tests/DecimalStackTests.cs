@@ -83,6 +83,8 @@ namespace DorbeVo.Clarion.FileIO.Tests
             u->Pop();
             ushort* b = *(ushort**)((BStringUfo*)u)->address;
             Assert.Equal("abc", new string((char*)b, 0, (int)Cla.BStringLen(b)));
+            u->Clear(0);
+            Assert.True(*(ushort**)((BStringUfo*)u)->address == null);
             u->Free();
             u->delete();
         }

@@ -26,13 +26,13 @@ namespace Clarion.Driver
         /// </summary>
         public override VarUfo* AClone(sbyte copy) { return (VarUfo*)BStringUfo.@new(BSTR(),0,@object); }
         public override void ANSIOEMTRANS() { }
-        public override void Clear(sbyte way) { Cla.ClearBString(BSTR(),way); }
+        public override void Clear(sbyte way) { Cla.ClearBString(ref *(ushort**)_->address,way); }
         public override Ufo* Select(uint l, uint h) { return Ufo__Select(l,h); }
         public override void Free()
         {
             // Flag bit 1 is tested before clearing the string; otherwise only the base free runs.
             if((_->flags&CopyMask)!=0)
-                Cla.ClearBString(BSTR());
+                Cla.ClearBString(ref *(ushort**)_->address);
             VarUfo__Free();
         }
         public override void FromMem(ref vmem v)
@@ -41,7 +41,7 @@ namespace Clarion.Driver
             if(Type()!=v.get_char()) error(11);
             var memsize = v.get_unsigned();/* get the bstring byte length */
             if((_->flags&CopyMask)!=0)
-                Cla.ClearBString(BSTR());
+                Cla.ClearBString(ref *(ushort**)_->address);
             else 
                 this.Init(null, (uint)sizeof(ushort *), 1);/* create an empty bstring */
             *(IntPtr*)_->address = (IntPtr)Cla.MakeBString(memsize/2);/* may have null terminators */

@@ -125,8 +125,8 @@ namespace Clarion.Driver
             }
             return (0);
         }
-        public static unsafe void ClearBString(ushort* bs) { ClearBString(bs, 0); }
-        public static unsafe void ClearBString(ushort* bs, int method)
+        public static unsafe void ClearBString(ref ushort* bs) { ClearBString(ref bs, 0); }
+        public static unsafe void ClearBString(ref ushort* bs, int method)
         {
             // The string is freed only when it is not one of the BStrTmps temporaries.
             if (bs != null && BStrTmps.Find(bs) == 0)
@@ -789,7 +789,7 @@ namespace Clarion.Driver
         public static unsafe void Stack2BString(ref ushort* bs)
         {
             // The incoming string is released before the popped one is taken.
-            ClearBString(bs);
+            ClearBString(ref bs);
             STRINGSTACK* strstack = STRINGSTACK.CURRENT();
             if (strstack != null)
             {

@@ -463,7 +463,7 @@ _->heap = ( ( int ) AllocationKind.ST_INLINE << 8 ) | ( int )StringKind.ST_BSTRI
         s.bstring (  );
         ushort *ns = Cla.BStringConcat (  _->bstr, s.bstr );
         if ( Allocation (  ) == AllocationKind.ST_HEAP )
-            Cla.ClearBString (  _->bstr, 0 );
+            { ushort* old = _->bstr; Cla.ClearBString ( ref old, 0 ); }
         _->bstr = ns;
         _->heap = ( ( int ) AllocationKind.ST_INLINE << 8 ) | ( int )StringKind.ST_BSTRING ;
     } else {
