@@ -291,6 +291,20 @@ J  LONG[][]
         }
 
         [Fact]
+        public void NewValueTypeObjectIsComparedByReferenceButCannotBeReferenced()
+        {
+            string output = CompileAndRun(
+@"  PROGRAM
+O  &System.Object
+  CODE
+  System.Console.WriteLine(O &= NEW System.DateTime(2020, 1, 2))
+");
+            Assert.Equal("False\n", output);
+            Assert.Equal(1, Compile("  PROGRAM\nO  &System.Object\n  CODE\n  O &= NEW System.DateTime(2020, 1, 2)\n", out output));
+            Assert.Contains("prog.cln(4,8) : error CLA01147: This expression cannot be referenced.", output);
+        }
+
+        [Fact]
         public void ArraysCreatedWithInitializerLists()
         {
             string output = CompileAndRun(

@@ -548,8 +548,8 @@ namespace ClarionCompiler.AST
 
         /// <summary>
         /// Only applies to non-array value-type classes that cannot already take a reference; every
-        /// other type counts as referenceable. With bTestOnly set, a successful object creation is
-        /// marked as referenced; otherwise only the error is reported.
+        /// other type counts as referenceable. Without bTestOnly, a successful object creation is
+        /// marked as referenced and a failed one reported; with it nothing is marked or reported.
         /// </summary>
         public bool CanBeTreatedAsReference(bool bTestOnly)
         {
@@ -566,7 +566,7 @@ namespace ClarionCompiler.AST
 
                     bResult = oInstExpr.Type.CanReceiveRef(oInstExpr.Type);
 
-                    if (bTestOnly)
+                    if (!bTestOnly)
                     {
                         if (bResult)
                             oInstExpr.Referenced = true;
