@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using ClarionCompiler.AST;
 using Xunit;
 
 namespace DorbeVo.Clarion.Compiler.Tests
@@ -99,6 +101,25 @@ L  System.Collections.Generic.List<LONG>
                     p.WaitForExit();
                     Assert.DoesNotContain("Exception", errors);
                 }
+            }
+        }
+
+        [Fact]
+        public void FromInAnIntoContinuationIsWrittenBackAgainstTheContinuationName()
+        {
+            ASTQueryFrom x = new ASTQueryFrom();
+            x.Type = new ASTQueryType { Id = new CASTType("x", null) };
+            ASTQueryBody body = new ASTQueryBody { IntoID = new CASTType("z", null) };
+            body.Query = new ASTQuery { From = x };
+            // Alone after the continuation, and with another from queued after it (as in a group).
+            foreach (bool queued in new[] { false, true })
+            {
+                ASTQueryFrom y = new ASTQueryFrom { InExpr = new CASTSimpleReferenceExpr("L", null) };
+                y.Type = new ASTQueryType { Id = new CASTType("y", null) };
+                List<ASTQueryClause> before = new List<ASTQueryClause> { body };
+                if (queued)
+                    before.Add(new ASTQueryFrom());
+                Assert.Equal(".SelectMany([z] -> L, [z, y] -> new {z, y})", y.ToString(before));
             }
         }
 

@@ -177,10 +177,12 @@ namespace ClarionCompiler.AST
                         else
                         {
                             // Any queued clause other than a select gets the default pairing of
-                            // both range variables.
+                            // both range variables; after an "into" continuation the earlier one
+                            // is the continuation name.
+                            string szPrev = (oFrom != null) ? oFrom.Type.Id.ToString() : oBody.IntoID.ToString();
                             szString = szString
-                                + ".SelectMany([" + oFrom.Type.Id.ToString() + "] -> " + InExpr.ToString(oParams)
-                                + ", [" + oFrom.Type.Id.ToString() + ", " + Type.Id.ToString() + "] -> new {" + oFrom.Type.Id.ToString()
+                                + ".SelectMany([" + szPrev + "] -> " + InExpr.ToString(oParams)
+                                + ", [" + szPrev + ", " + Type.Id.ToString() + "] -> new {" + szPrev
                                 + ", " + Type.Id.ToString() + "})";
                             oRetVal = true;
                         }
@@ -189,12 +191,14 @@ namespace ClarionCompiler.AST
                 else
                 {
                     // With no queued clauses after the predecessor, the two ranges are simply
-                    // paired.
-                    if (oFrom.X.Count == oFrom.Xn)
+                    // paired; after an "into" continuation the earlier one is the continuation
+                    // name.
+                    if (oFrom == null || oFrom.X.Count == oFrom.Xn)
                     {
+                        string szPrev = (oFrom != null) ? oFrom.Type.Id.ToString() : oBody.IntoID.ToString();
                         szString = szString
-                            + ".SelectMany([" + oFrom.Type.Id.ToString() + "] -> " + InExpr.ToString(oParams)
-                            + ", [" + oFrom.Type.Id.ToString() + ", " + Type.Id.ToString() + "] -> new {" + oFrom.Type.Id.ToString()
+                            + ".SelectMany([" + szPrev + "] -> " + InExpr.ToString(oParams)
+                            + ", [" + szPrev + ", " + Type.Id.ToString() + "] -> new {" + szPrev
                             + ", " + Type.Id.ToString() + "})";
                     }
                     else
