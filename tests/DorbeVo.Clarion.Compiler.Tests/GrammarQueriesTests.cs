@@ -111,14 +111,17 @@ L  System.Collections.Generic.List<LONG>
             x.Type = new ASTQueryType { Id = new CASTType("x", null) };
             ASTQueryBody body = new ASTQueryBody { IntoID = new CASTType("z", null) };
             body.Query = new ASTQuery { From = x };
-            // Alone after the continuation, and with another from queued after it (as in a group).
-            foreach (bool queued in new[] { false, true })
+            // GROUP z BY y: the pair holds the new range y, not the group's element z.
+            ASTQuerySelect group = (ASTQuerySelect)System.Activator.CreateInstance(typeof(ASTQuerySelect).Assembly.GetType("ClarionCompiler.AST.ASTQueryGroup"));
+            group.Expr = new CASTSimpleReferenceExpr("z", null);
+            // Alone after the continuation, with another from queued after it, and before the group.
+            foreach (ASTQueryClause after in new ASTQueryClause[] { null, new ASTQueryFrom(), group })
             {
                 ASTQueryFrom y = new ASTQueryFrom { InExpr = new CASTSimpleReferenceExpr("L", null) };
                 y.Type = new ASTQueryType { Id = new CASTType("y", null) };
                 List<ASTQueryClause> before = new List<ASTQueryClause> { body };
-                if (queued)
-                    before.Add(new ASTQueryFrom());
+                if (after != null)
+                    before.Add(after);
                 Assert.Equal(".SelectMany([z] -> L, [z, y] -> new {z, y})", y.ToString(before));
             }
         }

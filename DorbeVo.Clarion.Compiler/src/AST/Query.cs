@@ -135,12 +135,12 @@ namespace ClarionCompiler.AST
                                 else if (oBody != null)
                                 {
                                     // After an "into" continuation, the lambda parameter is the
-                                    // continuation name, and the selected expression is paired
-                                    // with it.
+                                    // continuation name, and the new range variable is paired
+                                    // with it, so the group can see both.
                                     szString = szString
                                         + ".SelectMany([" + oBody.IntoID.ToString() + "] -> " + InExpr.ToString(oParams)
                                         + ", [" + oBody.IntoID.ToString() + ", " + Type.Id.ToString() + "] -> new {" + oBody.IntoID.ToString()
-                                        + ", " + oSel.Expr.ToString(oParams) + "})";
+                                        + ", " + Type.Id.ToString() + "})";
                                 }
                                 // oRetVal marks that a new composite range was introduced and must
                                 // be recorded in X below.
