@@ -282,7 +282,7 @@ namespace DorbeVo.DataDictionary {
                 // When values are present, each choice i uses values[i]. The two lists must have
                 // the same count, which the loader enforces for InList fields.
                 string[] choices = ValidationChoices.Split('|');
-                string[] values = ValidationValues == null ? null : ValidationValues.Split('|');
+                string[] values = string.IsNullOrEmpty(ValidationValues) ? null : ValidationValues.Split('|');
                 for (int inx = 0; inx < choices.Length; inx++) {
                     sb.Append(" RADIO('");
                     sb.Append(choices[inx]);

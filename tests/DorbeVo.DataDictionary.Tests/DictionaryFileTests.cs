@@ -528,6 +528,22 @@ namespace DorbeVo.DataDictionary.Tests
         }
 
         [Fact]
+        public void InListFieldWhoseValuesAreClearedGetsARadioForEachChoice()
+        {
+            DataDictionaryUser user = new DataDictionaryUser(name, false);
+            DDDataDictionary dd = (DDDataDictionary)user.DataDictionary;
+            DDFile customer = dd.AddTable("Customer", "TOPSPEED", "", new Dictionary<string, uint> { { "Paid", 1 } });
+            DDField field = customer.Fields[0];
+            field.ValidityChecks = FieldValidationType.InList;
+            field.ValidationChoices = "Yes|No";
+            field.ValidationValues = "Y|N";
+            field.ValidationValues = "";
+
+            Assert.Contains(" RADIO('No'),AT(,),USE(?Cus:Paid:Radio2)" + Environment.NewLine, field.DefaultWindowControls);
+            user.Close();
+        }
+
+        [Fact]
         public void StaticIndexTurnedIntoAKeyKeepsWhatTheNewDriverAllowsKeys()
         {
             IASLFileDriver topSpeed = FileDriverRegistry.GetFileDriver("TOPSPEED");
