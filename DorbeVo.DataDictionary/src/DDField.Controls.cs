@@ -615,15 +615,15 @@ namespace DorbeVo.DataDictionary {
                                     }
                                     break;
                                 case 'd':
-                                    // For day-first patterns, m scans the lowercase 'm' run from
+                                    // For day-first patterns, m scans the month's 'M' run from
                                     // the separator onward, and n skips a second separator and
-                                    // then the 'y' run. The values of m and n choose among @D05
-                                    // through @D08.
+                                    // then the 'y' run, up to the pattern's end. The values of
+                                    // m and n choose among @D05 through @D08.
                                     int m = i;
-                                    while (pat[m] == 'm')
+                                    while (pat[m] == 'M')
                                         m++;
                                     int n = m + 1;
-                                    while (pat[n] == 'y')
+                                    while (n < pat.Length && pat[n] == 'y')
                                         n++;
                                     if (m == 4) {
                                         if (n - m == 5)
