@@ -67,10 +67,11 @@ namespace DorbeVo.DataDictionary
         public DDKey(DataDictionaryItem parent, Keys.Record record)
             : base(parent, Convert.ToGuid(record.IdKey), record.Audit)
         {
-            FromRecord(record);
-			// The callback is set after FromRecord, so the components load only the first time
-			// KeyComponents is read, not during construction.
+			// The callback is set before FromRecord, whose write-back of a label corrected by an
+			// upgrade reads KeyComponents. The components still load only the first time
+			// KeyComponents is read.
 			InitKeyComponentsCallBack = InitKeyComponent;
+            FromRecord(record);
         }
         #endregion
 
@@ -598,14 +599,15 @@ namespace DorbeVo.DataDictionary
 
             EnableTouching();
 
+            // OnDisk is set before the Update below, since until then DoUpdate writes nothing.
+            OnDisk = true;
+
             // A label corrected during an upgrade is written back at once, unless the dictionary
             // is read-only.
             if (corrected && !DataDictionary.ReadOnly)
             {
                 Update();
             }
-
-            OnDisk = true;
         }
         private Keys.Record ToRecord()
         {

@@ -493,6 +493,33 @@ namespace DorbeVo.DataDictionary.Tests
         }
 
         [Fact]
+        public void KeyRelabelledByAnUpgradeIsWrittenBack()
+        {
+            DataDictionaryUser user = new DataDictionaryUser(name, false);
+            DDDataDictionary dd = (DDDataDictionary)user.DataDictionary;
+            DDFile customer = dd.AddTable("Customer", "TOPSPEED", "", new Dictionary<string, uint> { { "Code", 8 } });
+            customer.Insert(1);
+            DDKey key = AddKey(customer, "ByCode", customer.Fields[0]);
+
+            Keys.Record record = new Keys.Record();
+            record._idKey.AssignBytes(key.Id.ToByteArray());
+            record._idTable.AssignBytes(customer.Id.ToByteArray());
+            record._name.AssignString("1Code");
+            Upgrading(dd, () => key = new DDKey(customer, record));
+            Assert.Equal("Key_1Code", key.Label);
+            Assert.Equal("Code", key.KeyComponents.Single().Field.Label);
+            dd.IsDirty = true;
+            dd.Save();
+            user.Close();
+
+            user = new DataDictionaryUser(name, false);
+            dd = (DDDataDictionary)user.DataDictionary;
+            key = dd.Tables.Cast<DDFile>().Single().Keys.Single();
+            Assert.Equal("Key_1Code:Code", key.Label + ":" + key.KeyComponents.Single().Field.Label);
+            user.Close();
+        }
+
+        [Fact]
         public void WindowsShortDatePictureIsLoadedWhenTheCultureEndsWithTheYear()
         {
             DataDictionaryUser user = new DataDictionaryUser(name, false);
