@@ -564,11 +564,11 @@ namespace DorbeVo.DataDictionary
                 }
                 catch (InvalidClarionLabelException ex)
                 {
-                    // This runs only when ExternalName is still empty. It sets the same trimmed
-                    // disk value again and records a name-change note.
+                    // This runs only when ExternalName is still empty. The stored name is kept
+                    // as the external name, and a name-change note is recorded.
                     if (string.IsNullOrEmpty(ExternalName))
                     {
-                        ExternalName = record.ExternalName.ToString().TrimEnd();
+                        ExternalName = record.Name.ToString().TrimEnd();
                         DataDictionary.UpgradeCausedChange(this, String.Format(global::ICSharpCode.Core.ResourceService.GetString("DorbeVo.DataDictionary.Change.NameChanged"), ExternalName), ex.Message);
                     }
 

@@ -493,7 +493,7 @@ namespace DorbeVo.DataDictionary.Tests
         }
 
         [Fact]
-        public void KeyRelabelledByAnUpgradeIsWrittenBack()
+        public void KeyRelabelledByAnUpgradeKeepsItsNameAndIsWrittenBack()
         {
             DataDictionaryUser user = new DataDictionaryUser(name, false);
             DDDataDictionary dd = (DDDataDictionary)user.DataDictionary;
@@ -507,6 +507,7 @@ namespace DorbeVo.DataDictionary.Tests
             record._name.AssignString("1Code");
             Upgrading(dd, () => key = new DDKey(customer, record));
             Assert.Equal("Key_1Code", key.Label);
+            Assert.Equal("1Code", key.ExternalName);
             Assert.Equal("Code", key.KeyComponents.Single().Field.Label);
             dd.IsDirty = true;
             dd.Save();
@@ -515,7 +516,7 @@ namespace DorbeVo.DataDictionary.Tests
             user = new DataDictionaryUser(name, false);
             dd = (DDDataDictionary)user.DataDictionary;
             key = dd.Tables.Cast<DDFile>().Single().Keys.Single();
-            Assert.Equal("Key_1Code:Code", key.Label + ":" + key.KeyComponents.Single().Field.Label);
+            Assert.Equal("Key_1Code:1Code:Code", key.Label + ":" + key.ExternalName + ":" + key.KeyComponents.Single().Field.Label);
             user.Close();
         }
 
