@@ -618,14 +618,15 @@ namespace DorbeVo.DataDictionary {
                                     // For day-first patterns, m scans the month's 'M' run from
                                     // the separator onward, and n skips a second separator and
                                     // then the 'y' run, up to the pattern's end. The values of
-                                    // m and n choose among @D05 through @D08.
+                                    // m and n choose among @D05 through @D08: a month of one or
+                                    // two letters is numeric (@D05, @D06), a longer one a name.
                                     int m = i;
                                     while (pat[m] == 'M')
                                         m++;
                                     int n = m + 1;
                                     while (n < pat.Length && pat[n] == 'y')
                                         n++;
-                                    if (m == 4) {
+                                    if (m - i < 3) {
                                         if (n - m == 5)
                                             derivedPic = "@D06";
                                         else

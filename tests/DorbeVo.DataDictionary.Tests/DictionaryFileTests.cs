@@ -548,8 +548,8 @@ namespace DorbeVo.DataDictionary.Tests
                 Upgrading(dd, () => field = new DDField(customer, record));
                 Assert.Equal("@D010-", field.RowPicture);
                 // a day-first short date is read with its month run (.NET writes the month as M)
-                Thread.CurrentThread.CurrentCulture = new CultureInfo("en-AU");
-                Assert.Equal("d/MM/yyyy", CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern);
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("en-GB");
+                Assert.Equal("dd/MM/yyyy", CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern);
                 record._idField.AssignBytes(Guid.NewGuid().ToByteArray());
                 Upgrading(dd, () => field = new DDField(customer, record));
                 Assert.Equal("@D06", field.RowPicture);
