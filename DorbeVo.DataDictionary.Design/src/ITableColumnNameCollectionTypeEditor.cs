@@ -25,7 +25,7 @@ namespace DorbeVo.DataDictionary.Design
                 ITable currentTable = null;
                 // Any failure while resolving the scope table (missing attribute target, null
                 // value, no dictionary provider) is swallowed and treated as "no table", so the
-                // editor then returns an empty string.
+                // editor then returns the value unchanged.
                 try {
                     ScopeAttribute scopeAttribute = null;
                     scopeAttribute = (ScopeAttribute)context.PropertyDescriptor.Attributes[typeof(ScopeAttribute)];
@@ -90,9 +90,8 @@ namespace DorbeVo.DataDictionary.Design
                         return result;
                     }
                 }
-                // Without a resolvable table the value is cleared to an empty string, even for
-                // list-typed properties.
-                return "";
+                // Without a resolvable table the editor cannot open, so the value is kept as given.
+                return value;
             }
             return base.EditValue(context, provider, value);
         }

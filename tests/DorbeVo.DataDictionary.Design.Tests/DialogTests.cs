@@ -168,6 +168,9 @@ namespace DorbeVo.DataDictionary.Design.Tests
                 Drive.Press(form, "buttonOk");
             });
             Assert.Equal("CustomerId,Id", result);
+            // Without a scope table the editor cannot open and keeps the value it was given.
+            settings.Table = null;
+            Assert.Equal("CustomerId", new ITableColumnNameCollectionTypeEditor().EditValue(context, context, "CustomerId"));
         }
 
         [Fact]
