@@ -9,8 +9,10 @@ namespace DorbeVo.DataDictionary.Design
     /// Due to shortcomings in deserialization, the inheritance chain must be broken
     /// and all logic for these two classes supplied here.
     /// </remarks>
+    [Serializable]
     internal class InternalStoredViewProject
     {
+        [NonSerialized]
         private IViewProject viewProject;
 
         internal IViewProject ViewProject

@@ -29,7 +29,6 @@ namespace DorbeVo.DataDictionary.Design
         /// The serialization-only constructor creates vp, but the View setter later links it to the
         /// rebuilt view.
         /// </summary>
-        [NonSerialized]
         InternalStoredViewProject vp;
         #endregion
         #region Constructors

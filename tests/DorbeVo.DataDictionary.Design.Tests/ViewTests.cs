@@ -64,6 +64,14 @@ namespace DorbeVo.DataDictionary.Design.Tests
             Assert.Same(s.CusIdKey, back.PrimaryKey);
             Assert.Equal(new ITable[] { s.Customer, s.Orders, s.Product }, back.JoinedTables);
             Assert.Equal(view.Struct("CustView", "", "CUS:Name,ORD:Id"), back.Struct("CustView", "", "CUS:Name,ORD:Id"));
+
+            var binary = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+            MemoryStream bytes = new MemoryStream();
+            binary.Serialize(bytes, new StoredView(view));
+            bytes.Position = 0;
+            StoredView copy = (StoredView)binary.Deserialize(bytes);
+            copy.SetDictionary(s.Dct);
+            Assert.Equal(new ITable[] { s.Customer, s.Orders, s.Product }, ((IView)copy).JoinedTables);
         }
     }
 }
