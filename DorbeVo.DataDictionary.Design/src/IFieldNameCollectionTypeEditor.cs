@@ -54,8 +54,8 @@ namespace DorbeVo.DataDictionary.Design
                         return result;
                     }
                 }
-                // Without a field provider the value is cleared to an empty string.
-                return "";
+                // Without a field provider the value is returned unchanged.
+                return value;
             }
             return base.EditValue(context, provider, value);
         }

@@ -171,6 +171,8 @@ namespace DorbeVo.DataDictionary.Design.Tests
             // Without a scope table the editor cannot open and keeps the value it was given.
             settings.Table = null;
             Assert.Equal("CustomerId", new ITableColumnNameCollectionTypeEditor().EditValue(context, context, "CustomerId"));
+            // The field editor likewise keeps it when no field provider is served.
+            Assert.Equal("CustomerId", new IFieldNameCollectionTypeEditor().EditValue(context, context, "CustomerId"));
         }
 
         [Fact]
