@@ -97,14 +97,15 @@ public class ConverterTests
         Directory.CreateDirectory(dir);
         string txr = Path.Combine(dir, "SHOP.TXR");
         File.WriteAllText(txr, "[LIBRARY]\r\n  VERSION(1)\r\n\r\n[FILES]\r\n" +
-            "Product FILE,DRIVER('TOPSPEED'),PRE(PRO),CREATE\r\nrecord RECORD\r\nName STRING(20)\r\nPrice DECIMAL(7,2)\r\n  END\r\n  END\r\n");
+            "Product FILE,DRIVER('TOPSPEED'),PRE(PRO),CREATE\r\nrecord RECORD\r\nName STRING(20)\r\ninner RECORD\r\nCity STRING(20)\r\n  END\r\nPrice DECIMAL(7,2)\r\n  END\r\n  END\r\n");
         string dct = Path.Combine(dir, "SHOP.DCT");
         string newLib = null;
 
         Assert.True(new Converter().Convert(txr, dct, true, ref newLib));
 
         var user = new DataDictionaryUser(dct, true);
-        Assert.Equal(new[] { "Name", "Price" }, ((DDDataDictionary)user.DataDictionary).Tables.Find("Product").Fields.Select(f => f.Label));
+        // a nested RECORD's fields join the record, and the fields after it follow
+        Assert.Equal(new[] { "Name", "City", "Price" }, ((DDDataDictionary)user.DataDictionary).Tables.Find("Product").Fields.Select(f => f.Label));
         user.Close();
     }
 

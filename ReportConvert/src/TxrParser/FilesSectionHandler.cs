@@ -457,7 +457,6 @@ namespace ReportConvert.TxrParser {
 					listener.OnRecordParsing();
 					ParseRecord(analyzer, listener);
 					analyzer.AssertIdentToken(StandardTokenId.TK_END);
-					analyzer.MatchToken(Tokens.EndOfLine);
 					listener.OnRecordParsed();
 					continue;
 				}
@@ -488,8 +487,8 @@ namespace ReportConvert.TxrParser {
 					// OnGroupParsed.
 					listener.OnGroupParsing(label, prompt, header, overClause);
 					ParseRecord(analyzer, listener);
-					// Unlike RECORD, the end of line after a group END is not consumed here; the
-					// outer loop needs it to continue.
+					// As after a nested RECORD, the end of line after a group END is not consumed
+					// here; the outer loop needs it to continue.
 					analyzer.AssertIdentToken(StandardTokenId.TK_END);
 					listener.OnGroupParsed();
 					continue;
