@@ -701,15 +701,9 @@ namespace LINQToFileProvider.Language
                 case ExpressionType.OrElse:
                     return IsBoolean(b.Left.Type) ? "OR" : "|";
 
-                case ExpressionType.Equal:
-                    // Two boolean comparisons joined by equality are written with xor.
-                    return IsBoolean(b.Left.Type)
-                    && (b.Left is BinaryExpression)
-                    && IsBoolean(b.Right.Type)
-                    && (b.Right is BinaryExpression) ?
-                      "xor" // support "(a > b) == (c > d)"
-                      : "=";
-
+                // Two boolean comparisons compare as their values 1 and 0, so "(a > b) == (c > d)"
+                // is written with = as well.
+                case ExpressionType.Equal: return "=";
                 case ExpressionType.NotEqual: return "<>";
                 case ExpressionType.LessThan: return "<";
                 case ExpressionType.LessThanOrEqual: return "<=";
