@@ -210,6 +210,9 @@ namespace LINQToFileProvider.Tests
             Assert.Equal(new[] { 2 }, customers.Where(x => RTLProcs.SUB(x.Name.ToString(), 1, 2) == "ob").Select(x => x.ID).ToList());
             // an equality of two comparisons: Credit > 75 and ID > 1 agree for 3 and 4 only
             Assert.Equal(new[] { 3, 4 }, customers.Where(x => (x.Credit > 75) == (x.ID > 1)).OrderBy(x => x.ID).Select(x => x.ID).ToList());
+            // a field of a record is never null
+            Assert.Empty(customers.Where(x => x.Name == null).Select(x => x.ID).ToList());
+            Assert.Equal(new[] { 1, 2, 3, 4 }, customers.Where(x => x.Name != null).OrderBy(x => x.ID).Select(x => x.ID).ToList());
         }
 
         static bool Compare(string method, object left, object right)

@@ -531,8 +531,8 @@ namespace LINQToFileProvider.Language
                             ConstantExpression rightConst = (ConstantExpression)right;
                             if (rightConst.Value == null)
                             {
-                                // there is no need for condition when checking for NOT NULL.
-                                Visit(left); 
+                                // x == null is written (NULL(x) = 1) and x != null (NULL(x) <> 1).
+                                WriteNullTest(left, op);
                                 break;
                             }
                         }
@@ -542,7 +542,7 @@ namespace LINQToFileProvider.Language
                             ConstantExpression leftConst = (ConstantExpression)left;
                             if (leftConst.Value == null)
                             {
-                                Visit(right); 
+                                WriteNullTest(right, op);
                                 break;
                             }
                         }
@@ -635,6 +635,26 @@ namespace LINQToFileProvider.Language
 
             FinishCondition();
             return b;
+        }
+
+        /// <summary>
+        /// Writes a comparison of a value with null into the current condition as (NULL(x) op 1).
+        /// </summary>
+        private void WriteNullTest(Expression operand, string op)
+        {
+            SetConditionSide(ConditionSide.LeftSide);
+            StartCondition(ClarionFilterType.Method);
+            SetConditionSide(ConditionSide.MethodName);
+            AddMember("NULL");
+            SetConditionSide(ConditionSide.MethodParam);
+            Visit(operand);
+            FinishCondition();
+
+            SetConditionSide(ConditionSide.Clause);
+            AddMember(op);
+
+            SetConditionSide(ConditionSide.RightSide);
+            AddMember(1);
         }
 
         protected override Expression VisitConstant(ConstantExpression c)
