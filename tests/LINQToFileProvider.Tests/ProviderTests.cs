@@ -213,6 +213,8 @@ namespace LINQToFileProvider.Tests
             // a field of a record is never null
             Assert.Empty(customers.Where(x => x.Name == null).Select(x => x.ID).ToList());
             Assert.Equal(new[] { 1, 2, 3, 4 }, customers.Where(x => x.Name != null).OrderBy(x => x.ID).Select(x => x.ID).ToList());
+            // rounded to two decimals, 50 / 7 is 7.14
+            Assert.Equal(new[] { 2 }, customers.Where(x => Math.Round(x.Credit / 7.0, 2) == 7.14).Select(x => x.ID).ToList());
         }
 
         static bool Compare(string method, object left, object right)

@@ -399,13 +399,15 @@ namespace LINQToFileProvider.Language
                         AddMember("ROUND");
                         SetConditionSide(ConditionSide.MethodParam);
                         Visit(m.Arguments[0]);
-                        if (m.Arguments.Count > 1)
+                        if (m.Arguments.Count > 1 && m.Arguments[1].Type == typeof(int))
                         {
-                            Visit(m.Arguments[1]);
+                            // Round takes a count of digits and ROUND an order, so 2 digits are
+                            // written as 0.01.
+                            AddMember(1m / (decimal)Math.Pow(10, Convert.ToInt32(((ConstantExpression)m.Arguments[1]).Value)));
                         }
                         else
                         {
-                            // A missing precision argument is written as 1.
+                            // A missing precision argument, or a rounding mode alone, is written as 1.
                             AddMember(1);
                         }
                         FinishCondition();
