@@ -205,6 +205,10 @@ namespace DorbeVo.Clarion.Runtime.Procedures.Tests
                 Assert.True(bad.Cancel);
                 Assert.True(rejected);
                 Assert.Equal(2000.5m, Convert.ToDecimal(entry.Value));
+
+                // A DateTime under a numeric picture is shown as its date number.
+                entry.Value = new DateTime(2024, 1, 1);
+                Assert.Equal((decimal)RTLProcs.DATE(1, 1, 2024), Convert.ToDecimal(entry.Value));
             }
         }
 

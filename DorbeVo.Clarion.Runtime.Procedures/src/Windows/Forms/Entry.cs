@@ -317,7 +317,7 @@ namespace Clarion.Windows.Forms
         /// <summary>
         /// Converts an assigned value to stored text. DBNull is treated as null. Unsupported types
         /// throw InvalidCastException. Time and date pictures convert through ClaTime and ClaDate,
-        /// and accept DateTime directly. For other pictures, a DateTime becomes a decimal under
+        /// and accept DateTime directly. For other pictures, a DateTime becomes its date number under
         /// numeric pictures and plain text otherwise.
         /// </summary>
         private string TypeConvToValue(object oVal)
@@ -348,7 +348,7 @@ namespace Clarion.Windows.Forms
                 if (ClaString.IsNumericPicture(m_pict) ||
                     ClaString.IsScientificPicture(m_pict))
                     sVal = (string)RTLSupport.CastObjectToTypedObject(
-                                Convert.ToDecimal(oVal), "System.String");
+                                (decimal)(ClaDate)(DateTime)oVal, "System.String");
                 else
                     sVal = Convert.ToString(oVal);
             }
