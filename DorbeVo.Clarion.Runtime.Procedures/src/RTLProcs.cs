@@ -4485,6 +4485,7 @@ namespace Clarion
                 if (waitFlag != 0)
                 {
                     p.WaitForExit();
+                    RunCodeData.RunCode = p.ExitCode;
                 }
             }
             catch (Exception)

@@ -74,6 +74,15 @@ namespace DorbeVo.Clarion.Runtime.Procedures.Tests
         }
 
         [Fact]
+        public void RunWithTheWaitFlagLeavesTheExitCodeForRunCode()
+        {
+            RTLProcs.RUN("/bin/sh -c \"exit 3\"", 1);
+            Assert.Equal(3, RTLProcs.RUNCODE());
+            RTLProcs.RUN("/bin/true", 1);
+            Assert.Equal(0, RTLProcs.RUNCODE());
+        }
+
+        [Fact]
         public void RegistryWriteThenReadWithValueType()
         {
             const uint currentUser = 0x80000001;
