@@ -1844,10 +1844,11 @@ namespace Clarion
                     bool directory = ((fa & FileAttributes.Directory) == FileAttributes.Directory);
                     bool archive = ((fa & FileAttributes.Archive) == FileAttributes.Archive);
 
+                    // Directories are added once, by the loop below.
                     if ((bFileReadOnly || !readOnly) &&
                         (bFileHidden || !hidden) &&
                         (bFileSystemFile || !system) &&
-                        (bFileSubDirectory || !directory))
+                        !directory)
                     {
                         ClaString str = new ClaString(file.Name);
 

@@ -83,6 +83,34 @@ namespace DorbeVo.Clarion.Runtime.Procedures.Tests
         }
 
         [Fact]
+        public void DirectoryWithTheFolderAttributeListsEachEntryOnce()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "procs-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(dir, "sub"));
+            File.WriteAllText(Path.Combine(dir, "a.txt"), "x");
+            string cwd = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = dir;
+            try
+            {
+                FileListQueue q = new FileListQueue();
+                RTLProcs.DIRECTORY(q, "*.*", 0x10);
+                string[] names = new string[q.__RECORDS()];
+                for (int i = 0; i < names.Length; i++)
+                {
+                    RTLProcs.GET(q, i + 1);
+                    names[i] = ((object)q.Buffer.Name).ToString().Trim();
+                }
+                Array.Sort(names);
+                Assert.Equal(new[] { "a.txt", "sub" }, names);
+            }
+            finally
+            {
+                Environment.CurrentDirectory = cwd;
+                Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
         public void RegistryWriteThenReadWithValueType()
         {
             const uint currentUser = 0x80000001;

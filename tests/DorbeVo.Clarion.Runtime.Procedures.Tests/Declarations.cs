@@ -70,4 +70,58 @@ namespace DorbeVo.Clarion.Runtime.Procedures.Tests
             __ADD(0);
         }
     }
+
+    // A QUEUE laid out as DIRECTORY fills it: name, date, time, size and attributes.
+    public class FileListQueue : CQueue
+    {
+        public class Record : CGroup, IClaClass, IQRecord
+        {
+            public static string[] __CLA____FldNames = new string[] { "Name", "Date", "Time", "Size", "Attrib" };
+            public static Hashtable __CLA____FldExtNames = new Hashtable();
+            public ClaString Name = new ClaString(255);
+            public int Date;
+            public int Time;
+            public int Size;
+            public byte Attrib;
+            private int auxKey;
+
+            public override PropertyDescriptorCollection __CLA___GetTypeProperties(Type tp)
+            {
+                return CDataBindingSupport.GenPropertyList(tp);
+            }
+
+            public int __CLA___Compare(IQRecord rec, int nFld)
+            {
+                throw new NotSupportedException();
+            }
+
+            public IQRecord __CLA___Clone()
+            {
+                Record r = new Record();
+                r.__CLA___CopyFrom(this);
+                return r;
+            }
+
+            public void __CLA___CopyFrom(IQRecord rec)
+            {
+                Record from = (Record)rec;
+                Name = new ClaString(255);
+                Name.AssignString(from.Name);
+                Date = from.Date;
+                Time = from.Time;
+                Size = from.Size;
+                Attrib = from.Attrib;
+            }
+
+            public void __CLA___SetAuxKey(int key) { auxKey = key; }
+            public int __CLA___GetAuxKey() { return auxKey; }
+        }
+
+        public Record Buffer = new Record();
+
+        public FileListQueue()
+        {
+            m_rec = Buffer;
+        }
+    }
 }
