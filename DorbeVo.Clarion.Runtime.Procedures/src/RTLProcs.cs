@@ -1764,7 +1764,7 @@ namespace Clarion
                 string strStrField = WHO(qFiles, 1).ToUpper();
                 IClaReference refStr = WHAT(qFiles, 2).Reference;
                 int iDispatch = 2;
-                if (refStr.RefType.FullName == "System.String")
+                if (refStr.RefType.FullName == "System.String" || refStr.RefType == typeof(ClaString))
                 {
                     WHO(qFiles, 2).ToUpper();
                     iDispatch++;

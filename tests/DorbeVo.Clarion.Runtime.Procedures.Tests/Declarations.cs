@@ -71,14 +71,15 @@ namespace DorbeVo.Clarion.Runtime.Procedures.Tests
         }
     }
 
-    // A QUEUE laid out as DIRECTORY fills it: name, date, time, size and attributes.
+    // A QUEUE laid out as DIRECTORY fills it: name, short name, date, time, size and attributes.
     public class FileListQueue : CQueue
     {
         public class Record : CGroup, IClaClass, IQRecord
         {
-            public static string[] __CLA____FldNames = new string[] { "Name", "Date", "Time", "Size", "Attrib" };
+            public static string[] __CLA____FldNames = new string[] { "Name", "ShortName", "Date", "Time", "Size", "Attrib" };
             public static Hashtable __CLA____FldExtNames = new Hashtable();
             public ClaString Name = new ClaString(255);
+            public ClaString ShortName = new ClaString(13);
             public int Date;
             public int Time;
             public int Size;
@@ -107,6 +108,8 @@ namespace DorbeVo.Clarion.Runtime.Procedures.Tests
                 Record from = (Record)rec;
                 Name = new ClaString(255);
                 Name.AssignString(from.Name);
+                ShortName = new ClaString(13);
+                ShortName.AssignString(from.ShortName);
                 Date = from.Date;
                 Time = from.Time;
                 Size = from.Size;
