@@ -1068,8 +1068,8 @@ namespace Clarion
 						striCm_AM = "PM";
 					if (nHour > 12)
 						nHour -= 12;
-					// Midnight is shown as 12, not 0.
-					if (nHour == 0 && nMin == 0)
+					// The hour after midnight is shown as 12, not 0.
+					if (nHour == 0)
 						nHour = 12;
 					if (strPicture[2] == '0')
 						return (nHour >= 0 && nHour <= 9 ? "0" + nHour.ToString() : nHour.ToString()) + cTime + (nMin >= 0 && nMin <= 9 ? "0" + nMin.ToString() : nMin.ToString()) + striCm_AM;
