@@ -119,6 +119,7 @@ namespace DorbeVo.Clarion.Runtime.Classes.Tests
             Assert.Equal("12:00AM", ClaString.Format(1, "@T3"));
             // The whole hour after midnight is 12 AM, not 0.
             Assert.Equal("12:30AM", ClaString.Format(180001, "@T3"));
+            Assert.Equal("12:30:05AM", ClaString.Format(180501, "@T6"));
             bool valid;
             Assert.Equal("4530001", Deformat("12:35", "@T1", out valid));
             Assert.Equal("4530001", Deformat("12:35PM", "@T3", out valid));

@@ -1106,7 +1106,7 @@ namespace Clarion
 						striCm_AM = "PM";
 					if (nHour > 12)
 						nHour -= 12;
-					if (nHour == 0 && nMin == 0)
+					if (nHour == 0)
 						nHour = 12;
 					if (strPicture[2] == '0')
 						return (nHour >= 0 && nHour <= 9 ? "0" + nHour.ToString() : nHour.ToString()) + cTime + (nMin >= 0 && nMin <= 9 ? "0" + nMin.ToString() : nMin.ToString()) + cTime + (nSec >= 0 && nSec <= 9 ? "0" + nSec.ToString() : nSec.ToString()) + striCm_AM;
