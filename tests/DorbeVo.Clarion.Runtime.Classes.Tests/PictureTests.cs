@@ -154,6 +154,8 @@ namespace DorbeVo.Clarion.Runtime.Classes.Tests
             bool valid;
             Assert.Equal("12.5", Deformat("12.5kg", "@S5", out valid));
             Assert.Equal("555-1234", ClaString.Format(5551234, "@P###-####P"));
+            // A '<' place blanks only a leading zero; an inner zero is a digit.
+            Assert.Equal("  105", ClaString.Format(105, "@P<<<<<P"));
             Assert.Equal("5551234", Deformat("555-1234", "@P###-####P", out valid));
         }
 

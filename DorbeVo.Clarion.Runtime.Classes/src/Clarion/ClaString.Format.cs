@@ -1166,10 +1166,10 @@ namespace Clarion
 						char cTemp = strPic[nStPic];
 						if (cTemp == '#' || cTemp == '<') {
 							if (nStVal >= 0) {
-								// Digits fill the places from the right. '#' keeps a zero, while
-								// '<' shows a zero as a space, and places with no digit left
-								// become '0' or ' '.
-								strNumber = (cTemp == '<'?(strVal[nStVal]=='0'?' ':strVal[nStVal]):strVal[nStVal]) + strNumber;
+								// Digits fill the places from the right, '#' or '<' alike (leading
+								// zeros are already dropped, so an inner zero is shown). Places
+								// with no digit left become '0' for '#' or ' ' for '<'.
+								strNumber = strVal[nStVal] + strNumber;
 								nStVal--;
 							} else
 								strNumber = (cTemp == '#' ? '0' : ' ') + strNumber;
