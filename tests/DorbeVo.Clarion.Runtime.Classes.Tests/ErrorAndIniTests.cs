@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Threading;
+using Clarion;
 using Clarion.RTL;
 using Xunit;
 
@@ -68,20 +69,23 @@ namespace DorbeVo.Clarion.Runtime.Classes.Tests
             string dir = Path.Combine(Path.GetTempPath(), "claini-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             string file = Path.Combine(dir, "app.ini");
-            File.WriteAllText(file, "; settings\r\n[Main]\r\nName=First");
+            File.WriteAllText(file, "; settings\r\n[Main]\r\nName=First\r\nCity=M\u00e1laga", ClaString.GetEncoding());
             try
             {
                 IniFileReader reader = new IniFileReader(file);
                 Assert.Equal("First", reader.Entry("main", "NAME"));
+                Assert.Equal("M\u00e1laga", reader.Entry("Main", "City"));
                 // Closing a writer that changed nothing leaves the file as it is.
                 new IniFileWriter(file, false).Close();
-                Assert.Equal("; settings\r\n[Main]\r\nName=First", File.ReadAllText(file));
+                Assert.Equal("; settings\r\n[Main]\r\nName=First\r\nCity=M\u00e1laga", File.ReadAllText(file, ClaString.GetEncoding()));
 
                 IniFileWriter writer = new IniFileWriter(file, true);
                 writer.Write("Main", "Name", "Second");
                 writer.Write("Window", "Width", "640");
-                string text = File.ReadAllText(file);
+                string text = File.ReadAllText(file, ClaString.GetEncoding());
                 Assert.Contains("Name=Second", text);
+                // Accented text is written back as it was read.
+                Assert.Contains("City=M\u00e1laga", text);
                 Assert.Contains("[Window]", text);
                 Assert.Contains("; settings", text);
 

@@ -28,7 +28,7 @@ namespace System.IO {
                             // Up to four read attempts, 100 ms apart, in case the file is still
                             // held by the process that just changed it. After the fourth failure
                             // the reload flag is set again so the next call tries again.
-                            lines = File.ReadAllLines(fileName, new System.Text.ASCIIEncoding());
+                            lines = File.ReadAllLines(fileName, global::Clarion.ClaString.GetEncoding());
                             break;
                         } catch (IOException) {
                             if (i == 4) {
@@ -317,8 +317,8 @@ namespace System.IO {
                 watcher.Changed -= new FileSystemEventHandler(this.Reload);
                 // A failed write still re-attaches the handler, so later outside changes are read.
                 try {
-                    // The file is rewritten in full as ASCII.
-                    using (StreamWriter writer = new StreamWriter(fileName, false, new System.Text.ASCIIEncoding())) {
+                    // The file is rewritten in full in the ANSI code page it is read in.
+                    using (StreamWriter writer = new StreamWriter(fileName, false, global::Clarion.ClaString.GetEncoding())) {
                         int length = 0;
                         int eol = writer.NewLine.Length;
                         foreach (object o in details) {
