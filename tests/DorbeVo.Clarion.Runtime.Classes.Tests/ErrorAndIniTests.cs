@@ -97,6 +97,11 @@ namespace DorbeVo.Clarion.Runtime.Classes.Tests
                 NoSectionException ns = Assert.Throws<NoSectionException>(() => reader.Entry("Missing", "Name"));
                 Assert.Contains("Missing", ns.Message);
                 Assert.Throws<NoEntryException>(() => reader.Entry("Main", "Missing"));
+
+                // A file that cannot be created reports why, on reading and on writing.
+                string lost = Path.Combine(dir, "missing", "app.ini");
+                Assert.ThrowsAny<IOException>(() => new IniFileReader(lost).Entry("Main", "Name"));
+                Assert.ThrowsAny<IOException>(() => new IniFileWriter(lost, true).Write("Main", "Name", "First"));
             }
             finally
             {

@@ -12,10 +12,15 @@ namespace System.IO {
         private List<object> original;
         private FileSystemWatcher watcher;
         private bool reload;
+        private Exception error;
 
         internal void Load() {
+            // A file that neither existed nor could be created throws the reason on every use.
+            if (error != null) {
+                throw error;
+            }
             // Parsing happens only when the watcher has flagged a change, or on first use. Without
-            // a watcher (the file neither existed nor could be created) nothing is ever read.
+            // a watcher (a missing win.ini) nothing is ever read.
             if (reload && watcher != null) {
                 // The flag is cleared before reading, so a change reported while the file is being
                 // parsed sets it again and causes another reload.
@@ -117,7 +122,8 @@ namespace System.IO {
                     try {
                         using (File.Create(fileName)) { }
                         exists = true;
-                    } catch (Exception) {
+                    } catch (Exception e) {
+                        error = e;
                     }
                 }
             }
