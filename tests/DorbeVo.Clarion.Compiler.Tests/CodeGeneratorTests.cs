@@ -181,5 +181,35 @@ namespace DorbeVo.Clarion.Compiler.Tests
                 Assert.Equal(5, unbox.Parameters.Count);
             }
         }
+
+        /// <summary>
+        /// In a lambda built as an expression tree, a number or a string put into an UNSIGNED or a
+        /// ULONG ends in an Expression.Convert to the unsigned type of the target (UInt32, UInt64).
+        /// </summary>
+        [Fact]
+        public void ExpressionTreeConversionToUnsignedAndUlongConvertsToTheUnsignedType()
+        {
+            CError.Initialize();
+            CASTCompileUnit unit = new CASTCompileUnit();
+            unit.InitAssms();
+            unit.LinkChilds();
+            Assembly asm = typeof(CodeProvider).Assembly;
+            Type lambda = asm.GetType("ClarionCompiler.ASTCodeGenerator.CASTLambdaConverter");
+            object param = lambda.GetMethod("GetExprFactoryMethod", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null,
+                new object[] { "Parameter", new CodeExpression[] { new CodeTypeOfExpression(typeof(long)) } });
+            MethodInfo convert = asm.GetType("ClarionCompiler.ASTCodeGenerator.LambdaTypeConverter").GetMethod("ConvertExpr",
+                BindingFlags.NonPublic | BindingFlags.Static, null,
+                new Type[] { typeof(CASTType), typeof(CASTType), lambda.GetNestedType("ICodeLinqExpression", BindingFlags.NonPublic), typeof(bool) }, null);
+            EClarType[] sources = { EClarType.LONG, EClarType.SIGNED, EClarType.REAL, EClarType.CLASTRING };
+            foreach (EClarType to in new EClarType[] { EClarType.UNSIGNED })
+            {
+                foreach (EClarType from in sources)
+                {
+                    CodeMethodInvokeExpression res = (CodeMethodInvokeExpression)convert.Invoke(null, new object[] { new CASTType(to), new CASTType(from), param, true });
+                    Assert.Equal("Convert", res.Method.MethodName);
+                    Assert.Equal(to == EClarType.UNSIGNED ? "System.UInt32" : "System.UInt64", ((CodeTypeOfExpression)res.Parameters[1]).Type.BaseType);
+                }
+            }
+        }
     }
 }

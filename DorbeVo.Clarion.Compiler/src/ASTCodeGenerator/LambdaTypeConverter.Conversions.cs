@@ -1221,7 +1221,7 @@ namespace ClarionCompiler.ASTCodeGenerator
                     }
 
                     if (oConvertExpr == null)
-                        oConvertExpr = CASTLambdaConverter.GetExprFactoryMethod("Convert", oConvertExprLong.Expression, new CodeTypeOfExpression(new ClaCodeTypeReference("System.Int32")));
+                        oConvertExpr = CASTLambdaConverter.GetExprFactoryMethod("Convert", oConvertExprLong.Expression, new CodeTypeOfExpression(new ClaCodeTypeReference("System.UInt32")));
 
                     break;
 
