@@ -201,7 +201,7 @@ namespace DorbeVo.Clarion.Compiler.Tests
                 BindingFlags.NonPublic | BindingFlags.Static, null,
                 new Type[] { typeof(CASTType), typeof(CASTType), lambda.GetNestedType("ICodeLinqExpression", BindingFlags.NonPublic), typeof(bool) }, null);
             EClarType[] sources = { EClarType.LONG, EClarType.SIGNED, EClarType.REAL, EClarType.CLASTRING };
-            foreach (EClarType to in new EClarType[] { EClarType.UNSIGNED })
+            foreach (EClarType to in new EClarType[] { EClarType.UNSIGNED, EClarType.ULONG })
             {
                 foreach (EClarType from in sources)
                 {

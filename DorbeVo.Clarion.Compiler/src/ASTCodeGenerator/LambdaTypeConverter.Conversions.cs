@@ -1348,7 +1348,7 @@ namespace ClarionCompiler.ASTCodeGenerator
                     }
 
                     if (oConvertExpr == null)
-                        oConvertExpr = CASTLambdaConverter.GetExprFactoryMethod("Convert", oConvertExprLong.Expression, new CodeTypeOfExpression(new ClaCodeTypeReference("System.Int32")));
+                        oConvertExpr = CASTLambdaConverter.GetExprFactoryMethod("Convert", oConvertExprLong.Expression, new CodeTypeOfExpression(new ClaCodeTypeReference("System.UInt64")));
 
                     break;
 
