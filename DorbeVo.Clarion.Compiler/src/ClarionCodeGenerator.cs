@@ -805,7 +805,9 @@ namespace ClarionCompiler
             const String OpenTag = @"(?'OpenTag'<" + TagDelimiter + @"\s*>)";
             const String CloseTag = @"(?'CloseTag'</" + TagDelimiter + @"\s*>)";
             const String Whitespace = @"(?'WhiteSpace'\s+)";
-            const String Text = @"(?'Text'[^<>\s](" + Whitespace + @"[^<>\s]|[^<>\s])*)";
+            // a '<' or '>' that does not open a DATA/CODE tag is text (comparisons such as a < b or a <> b)
+            const String TextChar = @"([^<\s]|<(?!/?(DATA|CODE)\s*>))";
+            const String Text = @"(?'Text'" + TextChar + "(" + Whitespace + TextChar + "|" + TextChar + ")*)";
             const String Rex = OpenTag + "|" + CloseTag + "|" + Text + "|" + Whitespace;
 
             string dumbText1 = Regex.Replace(e.Text, "%ClassName", _className, RegexOptions.IgnoreCase | RegexOptions.ExplicitCapture);

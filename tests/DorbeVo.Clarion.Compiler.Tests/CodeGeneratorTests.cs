@@ -82,6 +82,9 @@ namespace DorbeVo.Clarion.Compiler.Tests
                 ctor.Attributes = MemberAttributes.Public;
                 ctor.ChainedConstructorArgs.Add(new CodePrimitiveExpression(5));
                 cls.Members.Add(ctor);
+                // A snippet's code may hold comparisons: their < and > are not tags.
+                cls.Members.Add(new CodeSnippetTypeMember("<DATA>Limit SIGNED</DATA><CODE>%ClassName.Check PROCEDURE()" + Environment.NewLine
+                    + " CODE" + Environment.NewLine + " IF SELF.Limit > 3 AND SELF.Limit <> 9 AND SELF.Limit < 20 THEN RETURN.</CODE>"));
                 CodeTypeDeclaration itf = new CodeTypeDeclaration("IThing");
                 itf.IsInterface = true;
                 CodeMemberMethod touch = new CodeMemberMethod();
@@ -104,6 +107,8 @@ namespace DorbeVo.Clarion.Compiler.Tests
                 Assert.Matches(@"Counter\.CONSTRUCT PROCEDURE\(\)\s+CODE\s+SELF\.CONSTRUCT\(5\)", text);
                 Assert.Matches(@"Counter\.GET_Mark PROCEDURE\( \)\s+CODE\s+RETURN '<<'", text);
                 Assert.Matches(@"Counter\.Add PROCEDURE\(\)\s+CODE\s+RETURN", text);
+                Assert.Contains("Limit SIGNED", text);
+                Assert.Matches(@"Counter\.Check PROCEDURE\(\)\s+CODE\s+IF SELF\.Limit > 3 AND SELF\.Limit <> 9 AND SELF\.Limit < 20 THEN RETURN\.", text);
                 Assert.DoesNotContain("IThing.", text);
             }
         }
