@@ -12,6 +12,7 @@ namespace DorbeVo.Clarion.FileIO.Tests
         public string Label;
         public int Length = 1;
         public int Number;
+        public int Precision;
 
         public FieldDecl(FieldType type, string label, int length, int number)
         {
@@ -23,7 +24,7 @@ namespace DorbeVo.Clarion.FileIO.Tests
         public string GetName() { return null; }
         public string GetPict() { return null; }
         public int GetLength() { return Length; }
-        public int GetPrecision() { return 0; }
+        public int GetPrecision() { return Precision; }
         public int[] GetDim() { return null; }
         public ICollection GetFields() { return null; }
         public int GetOffset() { return Number; }

@@ -475,6 +475,40 @@ namespace DorbeVo.Clarion.FileIO.Tests
             public override CGroup __CLA_GetRecord() { return null; }
         }
 
+        //   Price FILE,DRIVER('TOPSPEED'),PRE(PRI)
+        //   RECORD     RECORD
+        //   Amount       DECIMAL(7,2)
+        //   Rate         PDECIMAL(5,1)
+        //              END
+        //            END
+        class PriceFile : CFile
+        {
+            static byte[] Info;
+
+            static PriceFile()
+            {
+                FileDecl decl = new FileDecl { Label = "Price", Pre = "PRI" };
+                decl.Record.Fields.Add(new FieldDecl(FieldType.DECIMAL, "Amount", 4, 1) { Precision = 2 });
+                decl.Record.Fields.Add(new FieldDecl(FieldType.PDECIMAL, "Rate", 3, 2) { Precision = 1 });
+                Info = new CFileInfo(decl).m_arrFileInfo;
+            }
+
+            public PriceFile(string name) : base(Info, new ClaString(name), null, null) { }
+            public override void __CLA_Store(CGroupBuffer oRecord) { }
+            public override void __CLA_Retrieve(CGroupBuffer oRecord) { }
+            public override CGroup __CLA_GetRecord() { return null; }
+        }
+
+        [Fact]
+        public void DecimalFieldsExportTheirPlaces()
+        {
+            string xml = new PriceFile(Path.Combine(m_dir, "price.dat")).ToXML();
+            List<string> places = new List<string>();
+            foreach (System.Xml.Linq.XElement e in System.Xml.Linq.XElement.Parse(xml).Elements("Field"))
+                places.Add((string)e.Attribute("type") + ":" + (string)e.Attribute("places"));
+            Assert.Equal(new[] { "DECIMAL:2", "PDECIMAL:1" }, places);
+        }
+
         [Fact]
         public unsafe void FileSetUpWithAnEmptyDriverName()
         {

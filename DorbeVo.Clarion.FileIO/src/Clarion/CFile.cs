@@ -1733,12 +1733,11 @@ namespace Clarion
                 case "DECIMAL":
                 case "PDECIMAL":
                     writer.WriteAttributeString("size", (string)GetProperty(PROP.Size, fieldNo));
-                    // Of the types listed, only PDECIMAL ends in L, so STRING, CSTRING and PSTRING
-                    // take the picture branch only when they start with S. The places attribute
-                    // repeats the size value.
+                    // Of the types listed, only DECIMAL and PDECIMAL end in L, so STRING, CSTRING
+                    // and PSTRING take the picture branch only when they start with S.
                     if (type.ToUpperInvariant().EndsWith("L"))
                     {
-                        writer.WriteAttributeString("places", (string)GetProperty(PROP.Size, fieldNo));
+                        writer.WriteAttributeString("places", (string)GetProperty(PROP.Places, fieldNo));
                     }
                     else
                         if (type[0] == 'S' || type[0] == 's')
