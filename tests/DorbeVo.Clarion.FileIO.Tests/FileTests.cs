@@ -509,6 +509,42 @@ namespace DorbeVo.Clarion.FileIO.Tests
             Assert.Equal(new[] { "DECIMAL:2", "PDECIMAL:1" }, places);
         }
 
+        static eClaOp s_nOp;
+        static int s_n1;
+
+        // Stands in for the native driver's entry point: it notes the operation and its number.
+        static unsafe int NativeEntry(ClaData* p, Delegate pf)
+        {
+            s_nOp = p->nOp;
+            s_n1 = p->n1;
+            return 0;
+        }
+
+        [Fact]
+        public unsafe void FreeStateTellsTheNativeDriverWhichState()
+        {
+            var bf = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static;
+            var entry = typeof(CLegacy).GetField("ClaRtlCall", bf);
+            object saved = entry.GetValue(null);
+            entry.SetValue(null, Delegate.CreateDelegate(typeof(CLegacy).GetNestedType("ClaRtlCallFunc", bf & ~System.Reflection.BindingFlags.Static),
+                typeof(FileTests).GetMethod("NativeEntry", bf)));
+            try
+            {
+                CLegacy drv = (CLegacy)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(CLegacy));
+                CustomerFile f = NewCustomers();
+                drv.RestoreState(f, 7, false);
+                Assert.Equal(eClaOp.RESTORESTATE, s_nOp);
+                Assert.Equal(7, s_n1);
+                drv.FreeState(f, 7);
+                Assert.Equal(eClaOp.FREESTATE, s_nOp);
+                Assert.Equal(7, s_n1);
+            }
+            finally
+            {
+                entry.SetValue(null, saved);
+            }
+        }
+
         [Fact]
         public unsafe void FileSetUpWithAnEmptyDriverName()
         {

@@ -616,13 +616,11 @@ namespace Clarion
 			ClaCall(p, o, false, true);
 		}
 
-		/// <summary>
-		/// nSavedState is not passed to the driver.
-		/// </summary>
 		[InternalProc]	public override unsafe void FreeState (CFile o, int nSavedState)
 		{
 			ClaData* p = stackalloc ClaData[1];
 			o.InitParams(p, eClaOp.FREESTATE);
+			p->n1 = nSavedState;
 			ClaCall(p, o, false, true);
 		}
 
