@@ -341,9 +341,9 @@ namespace DorbeVo.DataDictionary {
                     StringBuilder sb = new StringBuilder();
                     switch (ValidityChecks) {
                         case FieldValidationType.Boolean:
-                            sb.Append(" CHECK(");
+                            sb.Append(" CHECK('");
                             WriteNoColonPrompt(sb);
-                            sb.Append(")");
+                            sb.Append("')");
                             break;
                         case FieldValidationType.InList:
                             sb.Append(" OPTION('");
@@ -422,9 +422,9 @@ namespace DorbeVo.DataDictionary {
                     {
                         StringBuilder sb = new StringBuilder();
                         if (ValidityChecks == FieldValidationType.Boolean) {
-                            sb.Append(" CHECK(");
+                            sb.Append(" CHECK('");
                             WriteNoColonPrompt(sb);
-                            sb.Append(")");
+                            sb.Append("')");
                         }
                         else {
                             if (DataType == FieldType.GROUP)

@@ -578,6 +578,21 @@ namespace DorbeVo.DataDictionary.Tests
         }
 
         [Fact]
+        public void LogicalFieldGetsACheckWithItsPromptQuoted()
+        {
+            DataDictionaryUser user = new DataDictionaryUser(name, false);
+            DDDataDictionary dd = (DDDataDictionary)user.DataDictionary;
+            DDFile customer = dd.AddTable("Customer", "TOPSPEED", "", new Dictionary<string, uint> { { "Paid", 1 } });
+            DDField field = customer.Fields[0];
+            field.PromptText = "&Paid:";
+            field.ValidityChecks = FieldValidationType.Boolean;
+
+            Assert.StartsWith(" CHECK('&Paid'),USE(Cus:Paid)", field.DefaultWindowControls);
+            Assert.StartsWith(" CHECK('&Paid'),USE(Cus:Paid)", field.DefaultReportControls);
+            user.Close();
+        }
+
+        [Fact]
         public void StaticIndexTurnedIntoAKeyKeepsWhatTheNewDriverAllowsKeys()
         {
             IASLFileDriver topSpeed = FileDriverRegistry.GetFileDriver("TOPSPEED");
