@@ -1403,8 +1403,7 @@ namespace DorbeVo.DataDictionary
             foreach (DDKeyComponent component in KeyComponents)
             {
                 index++;
-                // Unlike the other lookups, this one does not check Field for null.
-                if (component.Field.Id == columnId)
+                if (component.Field != null && component.Field.Id == columnId)
                 {
                     resultIndex = index;
                     break;

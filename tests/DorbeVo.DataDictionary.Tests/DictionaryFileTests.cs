@@ -521,6 +521,27 @@ namespace DorbeVo.DataDictionary.Tests
         }
 
         [Fact]
+        public void KeyCopiedToATableWithoutOneOfItsFieldsFindsTheOtherByColumnId()
+        {
+            DataDictionaryUser user = new DataDictionaryUser(name, false);
+            DDDataDictionary dd = (DDDataDictionary)user.DataDictionary;
+            DDFile customer = dd.AddTable("Customer", "TOPSPEED", "", new Dictionary<string, uint> { { "Name", 20 }, { "Code", 8 } });
+            customer.Insert(1);
+            DDFile order = dd.AddTable("Orders", "TOPSPEED", "", new Dictionary<string, uint> { { "Code", 8 } });
+            order.Insert(2);
+            DDKey key = AddKey(customer, "ByNameCode", customer.Fields[0]);
+            DDKeyComponent code = new DDKeyComponent(key);
+            code.Field = customer.Fields[1];
+            key.KeyComponents.Add(code);
+
+            IKey copy = (DDKey)key.Copy(order, true);
+            Assert.Null(((DDKey)copy).KeyComponents[0].Field);
+            Assert.Equal(1, copy.IndexOf(order.Fields[0].Id));
+            Assert.Equal(-1, copy.IndexOf(customer.Fields[0].Id));
+            user.Close();
+        }
+
+        [Fact]
         public void WindowsShortDatePictureIsLoadedWhenTheCultureEndsWithTheYear()
         {
             DataDictionaryUser user = new DataDictionaryUser(name, false);
