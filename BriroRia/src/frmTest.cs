@@ -613,8 +613,8 @@ namespace BriroRia
         }
 
         /// <summary>
-        /// Busy status hides the controls and counts the failure. A ready status resets the counter
-        /// and runs cargarYLeerCredencial, which always ends by closing the form.
+        /// Busy status hides the controls and counts the failure. A ready status resets the counter,
+        /// stops polling and runs cargarYLeerCredencial, which always ends by closing the form.
         /// </summary>
         private void timerImpresoraOcupada_Tick(object sender, EventArgs e)
         {
@@ -657,6 +657,8 @@ namespace BriroRia
                 txtEstadoImpresora.Text = "Lista para imprimir";
                 txtEstadoImpresora.Refresh();
                 contadorErrores = 0;
+                // As on the busy path, polling stops first: the sequence's message boxes would run it again.
+                timerImpresoraOcupada.Enabled = false;
                 cargarYLeerCredencial();
             }
         }

@@ -16,10 +16,12 @@ namespace BriroRia.Tests
     {
         private readonly string dir = Path.Combine(Path.GetTempPath(), "briroria-" + Guid.NewGuid().ToString("N"));
         private PrinterStandIn printer;
+        private string iniFile;
 
         public LoadRunTests()
         {
             Directory.CreateDirectory(dir);
+            iniFile = Path.Combine(dir, "rta.ini");
             string bin = AppDomain.CurrentDomain.BaseDirectory;
             foreach (string f in Directory.GetFiles(bin))
                 if (f.EndsWith(".dll") || f.EndsWith("BriroRia.exe")) File.Copy(f, Path.Combine(dir, Path.GetFileName(f)));
@@ -40,7 +42,7 @@ namespace BriroRia.Tests
             File.WriteAllText(Path.Combine(dir, "BriroRia.exe.config"),
                 "<?xml version=\"1.0\" encoding=\"utf-8\"?><configuration><appSettings>" +
                 "<add key=\"IPImpresora\" value=\"127.0.0.1\" /><add key=\"PuertoImpresora\" value=\"" + p.Port + "\" />" +
-                "<add key=\"TipoConexion\" value=\"TCP\" /><add key=\"ArchivoIni\" value=\"" + Path.Combine(dir, "rta.ini") + "\" />" +
+                "<add key=\"TipoConexion\" value=\"TCP\" /><add key=\"ArchivoIni\" value=\"" + iniFile + "\" />" +
                 "</appSettings></configuration>");
             var psi = new ProcessStartInfo("mono", "BriroRia.exe /LOAD") { WorkingDirectory = dir, UseShellExecute = false, RedirectStandardError = true };
             psi.EnvironmentVariables["PCSC_READERS"] = Path.Combine(dir, "readers.txt");
@@ -144,6 +146,30 @@ namespace BriroRia.Tests
                     string[] ini = WaitForIni(run);
                     Assert.Equal("Err_Code=ERRPNS", ini[1]);
                     Assert.Equal("Tag=AABBCCDD", ini[3]);
+                }
+                finally { if (!run.HasExited) run.Kill(); }
+            }
+        }
+
+        [Fact]
+        public void AResponseFileThatCannotBeWrittenStopsThePollingWhileItsBoxWaits()
+        {
+            // The response file's folder is missing, so writing the card read throws and the run
+            // ends in the exception's message box.
+            iniFile = Path.Combine(dir, "missing", "rta.ini");
+            using (Process run = Start("04A1B2C3"))
+            {
+                try
+                {
+                    for (int i = 0; i < 300 && printer.CardInside == null; i++) Thread.Sleep(100);
+                    Assert.Equal("04A1B2C3", printer.CardInside);
+                    Thread.Sleep(2000);
+                    // While the box waits, the printer is polled no more (the poll would run the load again).
+                    int sent = printer.Received.Count;
+                    Thread.Sleep(5000);
+                    Assert.Equal(sent, printer.Received.Count);
+                    Assert.True(AnswerUntilEnd(run), "BriroRia /LOAD did not end");
+                    Assert.False(File.Exists(iniFile));
                 }
                 finally { if (!run.HasExited) run.Kill(); }
             }
