@@ -83,7 +83,8 @@ namespace BriroRia
                         catch (Exception ex)
                         {
                             // Only the immediate first poll runs inside this try. Later ticks
-                            // raised by the timer run outside it.
+                            // raised by the timer run outside it, so polling stops before the box.
+                            timerImpresoraOcupada.Enabled = false;
                             MessageBox.Show("EXCEPCIÓN: " + ex);
                             Close();
                         }

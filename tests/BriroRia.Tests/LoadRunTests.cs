@@ -17,6 +17,7 @@ namespace BriroRia.Tests
         private readonly string dir = Path.Combine(Path.GetTempPath(), "briroria-" + Guid.NewGuid().ToString("N"));
         private PrinterStandIn printer;
         private string iniFile;
+        private string port;
 
         public LoadRunTests()
         {
@@ -41,7 +42,7 @@ namespace BriroRia.Tests
             p.Start(0);
             File.WriteAllText(Path.Combine(dir, "BriroRia.exe.config"),
                 "<?xml version=\"1.0\" encoding=\"utf-8\"?><configuration><appSettings>" +
-                "<add key=\"IPImpresora\" value=\"127.0.0.1\" /><add key=\"PuertoImpresora\" value=\"" + p.Port + "\" />" +
+                "<add key=\"IPImpresora\" value=\"127.0.0.1\" /><add key=\"PuertoImpresora\" value=\"" + (port ?? p.Port.ToString()) + "\" />" +
                 "<add key=\"TipoConexion\" value=\"TCP\" /><add key=\"ArchivoIni\" value=\"" + iniFile + "\" />" +
                 "</appSettings></configuration>");
             var psi = new ProcessStartInfo("mono", "BriroRia.exe /LOAD") { WorkingDirectory = dir, UseShellExecute = false, RedirectStandardError = true };
@@ -170,6 +171,23 @@ namespace BriroRia.Tests
                     Assert.Equal(sent, printer.Received.Count);
                     Assert.True(AnswerUntilEnd(run), "BriroRia /LOAD did not end");
                     Assert.False(File.Exists(iniFile));
+                }
+                finally { if (!run.HasExited) run.Kill(); }
+            }
+        }
+
+        [Fact]
+        public void ANonNumericPrinterPortIsShownOnceAndNotPolledAgain()
+        {
+            port = "abc";
+            using (Process run = Start("04A1B2C3"))
+            {
+                try
+                {
+                    // The first poll's exception is shown in a box; while it waits no further poll
+                    // runs (the next, unhandled, ended the program under the box).
+                    Assert.False(run.WaitForExit(10000), "BriroRia /LOAD ended before its box was answered");
+                    Assert.True(AnswerUntilEnd(run), "BriroRia /LOAD did not end");
                 }
                 finally { if (!run.HasExited) run.Kill(); }
             }
