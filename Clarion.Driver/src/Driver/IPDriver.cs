@@ -3771,6 +3771,7 @@ namespace Clarion.Driver
 					global::mem.free(s0);
 				}
 				Cla.FreeParsed((IVALUE*) n0);
+				(*cc).delete();
 				return status;
 			}
 			else
