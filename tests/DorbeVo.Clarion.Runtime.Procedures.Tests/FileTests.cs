@@ -48,6 +48,7 @@ namespace DorbeVo.Clarion.Runtime.Procedures.Tests
         {
             CustomerFile f = Customers();
             Assert.Equal(3, RTLProcs.RECORDS(f));
+            Assert.Equal(Path.Combine(m_dir, "customer.dat"), RTLProcs.NAME(f).ToString().Trim());
 
             RTLProcs.SET(f.NameKey);
             List<string> names = new List<string>();
