@@ -7,6 +7,9 @@ using Clarion.RTL;
 using ClarionCompilerFile;
 using Xunit;
 
+// Mono on this machine can crash when test classes load assemblies on several threads at once.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace DorbeVo.Clarion.FileIO.Tests
 {
     public class FileTests : IDisposable
